@@ -1,0 +1,8 @@
+using UnityEngine;
+
+/// <summary>
+/// Carries no data; listeners re-read the full list from GoodSpeciModelMgr.
+/// </summary>
+public class GoodSpecModelCntChangeEvent
+{
+}

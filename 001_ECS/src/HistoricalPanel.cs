@@ -1,0 +1,10 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+/// <summary>
+/// Panel with no behaviour of its own beyond BasePanel.
+/// </summary>
+public class HistoricalPanel : BasePanel
+{
+
+}

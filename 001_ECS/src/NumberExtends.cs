@@ -1,0 +1,54 @@
+using System;
+using UnityEngine;
+
+public static class NumberExtends
+{
+    public static float KeepUnit(this float self,int unit = 2)
+    {
+        // Truncates toward negative infinity by the factor 10*unit; with unit 2, 1.234 becomes
+        // floor(24.68)/20.
+        return Mathf.FloorToInt(self * 10 * (unit ))/(10*unit);
+    }
+    
+    public static T ToEnum<T>(this int self) where T : struct
+    {
+        T TEnum;
+        // Maps the number to a member name first, so an undefined value leaves TEnum at its
+        // default.
+        Enum.TryParse(Enum.GetName(typeof(T), self),true, out TEnum);
+        return TEnum;
+    }
+
+
+    /// <summary>
+    /// Clamps into [min, max]; the max test runs last, so it wins if min exceeds max.
+    /// </summary>
+    public static float GetRange(this float self,float min,float max)
+    {
+        float a = self;
+        if (self < min)
+        {
+            a = min;
+        }
+        if (self > max)
+        {
+            a = max;
+        }
+
+        return a;
+    }
+    public static int GetRange(this int self,int min,int max)
+    {
+        int a = self;
+        if (self < min)
+        {
+            a = min;
+        }
+        if (self > max)
+        {
+            a = max;
+        }
+
+        return a;
+    }
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+/// <summary>
+/// Uses the base panel behaviour unchanged.
+/// </summary>
+public class PropertyView_NoHight : PropertyView
+{
+    
+}

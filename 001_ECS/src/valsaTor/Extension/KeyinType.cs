@@ -1,0 +1,8 @@
+namespace valsaTor.Extension
+{
+    public enum KeyinType
+    {
+        Update = 0,
+        Append = 1,
+    }
+}
