@@ -1,4 +1,5 @@
 using ECS;
+using DeformationFuncs = ECS.DeformationFuncs;
 using System.Collections.Generic;
 using UniRx;
 using UnityEngine;

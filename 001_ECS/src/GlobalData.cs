@@ -27,6 +27,11 @@ public static class GlobalData
 
     public static readonly uint MaxEntity = 1000;
 
+    /// <summary>
+    /// Squared horizontal reach within which an edge snap holds (as CenterMatch's 2.5).
+    /// </summary>
+    public static float EdgeInterfaceCharacteristicDistance = 2.5f;
+
     //UI比例缩放
     public static Vector3 UICanvasScale=new Vector3(1f, 1f, 1f);
 

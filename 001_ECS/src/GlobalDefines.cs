@@ -72,6 +72,10 @@ public enum PosType
 {
     Out = 0,
     In = 1,
+    LeftPos = 2,
+    RightPos = 3,
+    左 = LeftPos,
+    右 = RightPos,
 }
 
 public enum StatusType

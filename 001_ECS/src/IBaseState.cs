@@ -18,4 +18,8 @@ public enum PlayMode
     Preview = 2,
     Unload = 3,
     Load = 4,
+    // Older names of the scene editing mode.
+    SceneEditor = Editor,
+    Scene = Editor,
+    EditorMode = Editor,
 }

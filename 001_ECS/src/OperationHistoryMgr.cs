@@ -191,8 +191,9 @@ public class OperationHistoryMgr : Singleton<OperationHistoryMgr>
     /// <param name="t_operationType"></param>
     /// <param name="t_members"></param>
     /// <returns></returns>
-    public bool SaveOperationDataToBin(E_OperationType t_operationType, string[] t_members, string t_content)
+    public bool SaveOperationDataToBin(E_OperationType t_operationType, string[] t_members = null, string t_content = null, string environmentData = null, string offset = null)
     {
+        t_content = t_content ?? environmentData ?? offset;
         try
         {
             // File names come from the running counter, not the slot index, so shifting slots in

@@ -12,6 +12,16 @@ namespace ECS
         private EntityManager entityManager;
         private SystemManager systemManager;
 
+        /// <summary>
+        /// Signature bit of each system; it equals the ComponentType bit the system needs.
+        /// </summary>
+        public enum E_SystemType
+        {
+            AnimatorSystem = (int)ComponentType.AnimatorComponent,
+            DeformationSystem = (int)ComponentType.DeformationComponent,
+            AppearanceSystem = (int)ComponentType.AppearanceComponent,
+        }
+
         //暂时用长度定死容量的方式实现缓存池的功能
         public void Initialized()
         {

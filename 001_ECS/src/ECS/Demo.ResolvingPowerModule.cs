@@ -102,9 +102,9 @@ namespace ECS
             foreach (var targetEntity in _interactionsSystem.selectedEntities.Values)
             {
                 r_tempPos = targetEntity.Position.Value;
-                // Only the height component is overwritten. The x and y of each entity stay as
+                // Only the height component is overwritten. The x and z of each entity stay as
                 // they were.
-                r_tempPos.z = heighst;
+                r_tempPos.y = heighst;
                 targetEntity.Position.Value = r_tempPos;
             }
 
@@ -137,13 +137,13 @@ namespace ECS
 
             // Each bound only widens the shared range, so the caller's min and max cover every
             // entity passed in.
-            float r_boundPos = r_vexPosFloatValue + t_centerPos.z;
+            float r_boundPos = r_vexPosFloatValue + t_centerPos.y;
             if (r_boundPos > t_rectMaxPos)
             {
                 t_rectMaxPos = r_boundPos;
             }
 
-            r_boundPos = t_centerPos.z - r_vexPosFloatValue;
+            r_boundPos = t_centerPos.y - r_vexPosFloatValue;
             if (r_boundPos < t_rectMinPos)
             {
                 t_rectMinPos = r_boundPos;

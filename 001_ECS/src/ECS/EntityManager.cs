@@ -127,6 +127,9 @@ namespace ECS
                 if (row == null)
                 {
                     SepLog.Log(LogCategory.Error,"未找到指定的实体");
+                    // The entity goes back to the pool it was taken from.
+                    availableEntities.Enqueue(entity);
+                    livingEntityCount--;
                     return null;
                 }
                 

@@ -94,12 +94,12 @@ namespace ECS
         }
         public void AddEntityToSelected(TransformComponent t_TransComp)
         {
-            // An entity that is already selected is a no-op and fires no events.
-            if (selectedEntities.ContainsKey(t_TransComp.Owner.ID)) return;
             if (t_TransComp == null)
             {
                 return;
             }
+            // An entity that is already selected is a no-op and fires no events.
+            if (selectedEntities.ContainsKey(t_TransComp.Owner.ID)) return;
             PoolsManager.Instance.SetModelObjLayerMask(t_TransComp.Owner.ModelTrans.gameObject, outlineLayer);
 
             selectedEntities.Add(t_TransComp.Owner.ID, t_TransComp);
@@ -1041,7 +1041,7 @@ namespace ECS
         public void OnEvent_MouseClick(TransformComponent t_TransComp)
         {
             //匹配ctrl
-            if (Input.GetKey(KeyCode.LeftControl) && GlobalConfig.GetPlayMode == GlobalConfig.PlayModel.Editor)
+            if (Input.GetKey(KeyCode.LeftControl) && GlobalConfig.GetPlayMode == PlayMode.Editor)
             {
 
                 //如果该组件代表的实体已经存在 那么该实体将会去除选中状态

@@ -1,4 +1,5 @@
 using ECS.DeformationFuncs;
+using UniRx;
 using UnityEngine;
 
 namespace ECS
@@ -9,6 +10,8 @@ namespace ECS
     /// </summary>
     public class Size_DefComponent : BaseComponent
     {
+        public ReactiveProperty<Vector3Int> Size => Coordinator.Instance.GetComponent<TransformComponent>(Owner).Size;
+
         public void Call_SetTheUIParameter(string t_ParameterName, string t_value, bool t_OffsetDir)
         {
             switch (t_ParameterName)

@@ -4,7 +4,7 @@ using System;
 using UnityEngine;
 using Astar;
 using SyvoZo;
-using static AnimatorSystem;
+using static ECS.AnimatorSystem;
 
 namespace ECS.MotionSimulationFuncs
 {

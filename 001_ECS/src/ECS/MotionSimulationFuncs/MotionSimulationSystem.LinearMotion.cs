@@ -3,7 +3,7 @@ using S_UnityUtil.Scripts.Manager;
 using Saner.Server;
 using UnityEngine.Pool;
 using ECS.Core;
-using ECS.MotionSimulationSystem;
+using static ECS.MotionSimulationSystem;
 
 namespace ECS.MotionSimulationFuncs
 {

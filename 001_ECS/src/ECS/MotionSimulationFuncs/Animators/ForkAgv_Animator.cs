@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using UnityEngine;
 using static ResourceManagerSystem;
-using static AnimatorSystem;
+using static ECS.AnimatorSystem;
 using ECS.MotionSimulationFuncs.TransFuncs;
 using SimulationData;
 
