@@ -1,0 +1,10 @@
+// Stand-in for UnityEngine.HideFlags: kept, no effect (there is no editor).
+namespace UnityEngine
+{
+    [System.Flags]
+    public enum HideFlags
+    {
+        None = 0, HideInHierarchy = 1, HideInInspector = 2, DontSaveInEditor = 4, NotEditable = 8,
+        DontSaveInBuild = 16, DontUnloadUnusedAsset = 32, DontSave = 52, HideAndDontSave = 61
+    }
+}
