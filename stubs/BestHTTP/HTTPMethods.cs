@@ -1,0 +1,8 @@
+// Stand-in for BestHTTP: the request methods.
+namespace BestHTTP
+{
+    public enum HTTPMethods
+    {
+        Post
+    }
+}
