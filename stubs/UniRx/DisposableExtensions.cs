@@ -1,0 +1,42 @@
+// Stand-in for UniRx: AddTo, which ties a subscription's end to a collection or to an object's OnDestroy.
+using System;
+using System.Collections.Generic;
+using UniRx.Triggers;
+using UnityEngine;
+
+namespace UniRx
+{
+    public static class DisposableExtensions
+    {
+        public static T AddTo<T>(this T disposable, ICollection<IDisposable> container) where T : IDisposable
+        {
+            if (disposable == null) throw new ArgumentNullException(nameof(disposable));
+            if (container == null) throw new ArgumentNullException(nameof(container));
+            container.Add(disposable);
+            return disposable;
+        }
+
+        public static T AddTo<T>(this T disposable, GameObject gameObject) where T : IDisposable
+        {
+            if (gameObject == null)
+            {
+                disposable.Dispose();
+                return disposable;
+            }
+            var trigger = gameObject.GetComponent<ObservableDestroyTrigger>();
+            if (trigger == null) trigger = gameObject.AddComponent<ObservableDestroyTrigger>();
+            trigger.AddDisposableOnDestroy(disposable);
+            return disposable;
+        }
+
+        public static T AddTo<T>(this T disposable, Component gameObjectComponent) where T : IDisposable
+        {
+            if (gameObjectComponent == null)
+            {
+                disposable.Dispose();
+                return disposable;
+            }
+            return AddTo(disposable, gameObjectComponent.gameObject);
+        }
+    }
+}
