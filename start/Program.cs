@@ -1,7 +1,65 @@
+// The start: does the host's part of Unity's player for the first scene, then runs the stand-in's frame loop.
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Reflection;
+using System.Threading;
+using UnityEngine;
+
 namespace Start
 {
     public static class Program
     {
-        public static int Main(string[] args) { return 0; }
+        public static int Main(string[] args)
+        {
+            int frames = args.Length > 0 && int.TryParse(args[0], out var n) ? n : 300;
+
+            Application.streamingAssetsPath = Path.Combine(Application.RepositoryRoot, "001_ECS", "StreamingAssets");
+            Application.persistentDataPath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData, Environment.SpecialFolderOption.Create), "WarehouseEditor");
+            Application.dataPath = Path.Combine(Application.persistentDataPath, "Data");
+            Directory.CreateDirectory(Application.dataPath);
+            int errors = 0;
+            Application.logMessageReceivedThreaded += (_, _, type) => { if (type == LogType.Error || type == LogType.Exception) Interlocked.Increment(ref errors); };
+            EngineHost.InstallContext();
+            Debug.Log($"[start] streaming assets: {Application.streamingAssetsPath}; persistent data: {Application.persistentDataPath}");
+
+            // the first scene's root objects, as far as their classes are in the build; as a scene loads,
+            // all of them exist before the first Awake
+            var scene = new[]
+            {
+                Root("Main Camera", "UnityEngine.Camera"),
+                Root("EventSystem", "UnityEngine.EventSystems.EventSystem", "UnityEngine.EventSystems.StandaloneInputModule"),
+                Root("GameEntry", "GameEntry"),
+                Root("GameGizmos", "GameGizmos"),
+            };
+            scene[0].tag = "MainCamera";
+            foreach (var go in scene) go.SetActive(true);
+
+            // frames at the player's pace (1/60 s), so work on other threads keeps up as it would
+            var clock = Stopwatch.StartNew();
+            int ran = 0;
+            for (; ran < frames && !EngineHost.QuitRequested; ran++)
+            {
+                EngineHost.Step();
+                var ahead = TimeSpan.FromSeconds((ran + 1) * Time.FrameStep) - clock.Elapsed;
+                if (ahead > TimeSpan.Zero) Thread.Sleep(ahead);
+            }
+            if (!EngineHost.QuitRequested) Application.Quit();
+            Debug.Log($"[start] {ran} frames run, {errors} errors logged");
+            return 0;
+        }
+
+        static GameObject Root(string name, params string[] types)
+        {
+            var go = new GameObject(name);
+            go.SetActive(false);
+            foreach (var t in types)
+            {
+                var type = typeof(GameObject).Assembly.GetType(t) ?? Assembly.Load("Program").GetType(t);
+                if (type != null) go.AddComponent(type);
+                else Debug.Log($"[start] {t} is not in the build yet");
+            }
+            return go;
+        }
     }
 }

@@ -83,7 +83,7 @@ namespace SyvoZo
             mLogWriter = new StreamWriter(mLogFileStream) {AutoFlush = true};
 
             mIsRunning = true;
-            mFileLogThread = new Thread(WriteLog);
+            mFileLogThread = new Thread(WriteLog) {IsBackground = true};
             mFileLogThread.Start();
         }
         
@@ -114,7 +114,7 @@ namespace SyvoZo
             mLogWriter = new StreamWriter(mLogFileStream) {AutoFlush = true};
 
             mIsRunning = true;
-            mFileLogThread = new Thread(WriteLog);
+            mFileLogThread = new Thread(WriteLog) {IsBackground = true};
             mFileLogThread.Start();
         }
 
@@ -130,7 +130,7 @@ namespace SyvoZo
                     {
                         // Loops rather than a single Wait so a wakeup with nothing queued waits
                         // again.
-                        while (mWaitingLogQueue.Count == 0)
+                        while (mIsRunning && mWaitingLogQueue.Count == 0)
                         {
                             Monitor.Wait(mLogLock);
                         }
@@ -180,15 +180,19 @@ namespace SyvoZo
         }
 
         /// <summary>
-        /// Clearing mIsRunning alone cannot stop a thread blocked in Monitor.Wait, so the thread is
-        /// also aborted.
+        /// Clears mIsRunning and wakes the writer thread, which then ends; the file is closed once it
+        /// has.
         /// </summary>
         public void Close()
         {
-            mIsRunning = false;
+            lock (mLogLock)
+            {
+                mIsRunning = false;
+                Monitor.Pulse(mLogLock);
+            }
+            mFileLogThread.Join();
             mLogWriter.Close();
             mLogFileStream.Close();
-            mFileLogThread.Abort();
         }
     }
 }

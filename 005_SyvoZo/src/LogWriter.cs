@@ -46,6 +46,7 @@ namespace SyvoZo
             // Must be recorded on the main thread; the two callbacks use it to route each message
             // exactly once.
             mMainThreadID = Thread.CurrentThread.ManagedThreadId;
+            UnityDispatcher.Init();
 
             mLogOutputList = new List<ILogOutput>()
             {
