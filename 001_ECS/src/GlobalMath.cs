@@ -252,7 +252,7 @@ public static class GlobalMath
     /// <returns>新的Int</returns>
     public static int ModifyBit(int number, int position, int bitValue)
     {
-        return ((bitValue) << (position)) | (number);
+        return bitValue != 0 ? number | (1 << position) : number & ~(1 << position);
     }
 
     /// <summary>
