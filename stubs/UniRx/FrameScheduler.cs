@@ -37,9 +37,10 @@ namespace UniRx
         }
 
         // Runs every item that is due, the earliest first; an item scheduled on the way that is due runs too.
+        // Time.time is a float sum of frame steps, so a due time is met within a tenth of a millisecond.
         internal void Run()
         {
-            double now = Time.time;
+            double now = Time.time + 1e-4;
             while (true)
             {
                 Item next = null;
