@@ -105,7 +105,7 @@ public class EventManager : Singleton<EventManager>
     /// </summary>
     /// <param name="eventKey"></param>
     /// <param name="trigger">触发的参数 没有可为null</param>
-    public void TriggerEvent(EventEnum eventKey, object trigger)
+    public void TriggerEvent(EventEnum eventKey, object trigger = null)
     {
         EventMode eventMode;
         // Triggering a key with no registration is silently ignored.

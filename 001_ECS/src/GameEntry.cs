@@ -62,6 +62,8 @@ public class GameEntry : MonoBehaviour
     private void InitGlobal()
     {
         Instance = this;
+        // The equipment managers create their classes by name from this assembly.
+        _Assembly = GetType().Assembly;
 
         // Fixed to local bundle mode: ModuleManager then loads configs locally instead of
         // downloading.

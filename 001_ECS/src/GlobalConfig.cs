@@ -1,4 +1,3 @@
-using UI.Manager;
 using UnityEngine;
 using UnityEngine.Rendering;
 using UniRx;

@@ -1,7 +1,5 @@
 using MainInterfaceUI;
 using System;
-using UI.Data;
-using UI.Manager;
 using UnityEngine;
 
 /// <summary>

@@ -29,4 +29,19 @@ public class PopWindow : MonoBehaviour
     {
         rectTransform.DOAnchorPos(startPos, 0.5f);
     }
+
+    public void OnEnter()
+    {
+        OpenWindow();
+    }
+
+    public void OnEnter(Ease ease)
+    {
+        rectTransform.DOAnchorPos(enPos, 0.5f).SetEase(ease);
+    }
+
+    public void OnExit()
+    {
+        CloseWindow();
+    }
 }

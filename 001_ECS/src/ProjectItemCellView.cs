@@ -11,7 +11,6 @@ using UnityEngine.Networking;
 using UnityEngine.UI;
 using UniRx.Triggers;
 using System;
-using EventType = SyvoZo.EventType;
 
 /// <summary>
 /// 工程项目单元视图

@@ -8,7 +8,7 @@ public class UIArch : Architecture<UIArch>
     {
         RegisterModel(AppSetting.LoadSetting());
         RegisterModel(new GoodSpeciModelMgr());
-        RegisterSystem(new UISystem());
+        RegisterSystem(UISystem.Instance);
         RegisterSystem(new MultiLanguageSystem());
         RegisterUtility(new AppSettingUtility());
         RegisterSystem(new _3D.Model.FbxImportSystem());

@@ -2,15 +2,6 @@ namespace MainInterfaceUI
 {
     public delegate void OnPageChange(int page);
 
-    public enum PopType
-    {
-        logW = 0,
-        logB = 1,
-        warning = 2,
-        error = 3,
-        custom = 4,
-    }
-
     public enum SortOrder
     {
         修改时间 = 0,
