@@ -1,6 +1,6 @@
 // The start: does the host's part of Unity's player for the first scene, then runs the stand-in's frame loop.
 using System;
-using System.Diagnostics;
+using Stopwatch = System.Diagnostics.Stopwatch;
 using System.IO;
 using System.Reflection;
 using System.Threading;
