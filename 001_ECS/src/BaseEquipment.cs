@@ -1,4 +1,3 @@
-using Saner;
 using EditorMode.UI;
 using UnityEngine;
 

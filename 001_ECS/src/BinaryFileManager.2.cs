@@ -2,12 +2,10 @@ using System.Collections.Generic;
 using System.IO;
 using SyvoZo;
 using UnityEngine;
-using cMath;
 using ECS;
 using EditorMode;
 using EditorMode.Model;
 using EditorMode.Model.Environment;
-using SanerUtil;
 using UniRx;
 public partial class BinaryFileManager : Singleton<BinaryFileManager>
 {

@@ -4,12 +4,10 @@ using System.Text;
 using SyvoZo;
 using UnityEngine;
 using System;
-using cMath;
 using ECS;
 using EditorMode;
 using EditorMode.Model;
 using EditorMode.Model.Environment;
-using SanerUtil;
 using UniRx;
 
 public partial class BinaryFileManager : Singleton<BinaryFileManager>

@@ -3,10 +3,6 @@ using CameraVideo;
 using EnhancedUI.EnhancedScroller;
 using SyvoZo;
 using TMPro;
-using UI.UIModel;
-using UI.UISystem;
-using UI.UIView;
-using Types;
 using UniRx;
 using UnityEngine;
 

@@ -5,7 +5,6 @@ using EnhancedUI.EnhancedScroller;
 using QueryAPI;
 using SyvoZo;
 using UI.UIEvents;
-using UI.UISystem;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;

@@ -1,4 +1,3 @@
-using QFramework;
 using UnityEngine.UI;
 using UnityEngine;
 using SyvoZo;

@@ -1,7 +1,5 @@
 using System;
-using PickByShape;
 using RenderHeads.Media.AVProMovieCapture;
-using Saner.Utils;
 using TMPro;
 using Unity.Mathematics;
 using UnityEngine;

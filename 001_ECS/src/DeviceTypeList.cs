@@ -1,7 +1,5 @@
 using System.Collections.Generic;
-using PickByShape;
 using RenderHeads.Media.AVProMovieCapture;
-using Saner.Utils;
 using SyvoZo;
 using TMPro;
 using Unity.Mathematics;

@@ -2,9 +2,7 @@ using System;
 using UnityEngine;
 
 using EditorMode.UI.RightTools;
-using EditorMode.Configuration;
 using EditorMode.UI;
-using Saner;
 
 /// <summary>
 /// 双接口可延申装备

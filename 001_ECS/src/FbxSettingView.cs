@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using MainInterfaceUI;
-using SyvoZo.Timer;
 using UnityEngine;
 using UnityEngine.UI;
 using Image = UnityEngine.UI.Image;

@@ -1,7 +1,6 @@
 using System;
 using RenderHeads.Media.AVProMovieCapture;
 using SyvoZo;
-using SyvoZo.Timer;
 using TMPro;
 using UI.UIEvents;
 using UnityEngine;

@@ -1,7 +1,6 @@
 using ECS;
 using UnityEngine;
 using DG.Tweening;
-using Saner.Utils;
 
 public class MultiShuttleFork : AbsZMCStackerFork
 {

@@ -3,14 +3,11 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Runtime.InteropServices;
 using System.Threading.Tasks;
-using UIViews.Common;
 using DG.Tweening;
 using ECS;
-using ProEnum;
 using SyvoZo;
 using UniRx;
 using UnityEngine;
-using View;
 using AnimatorSystem = ECS.AnimatorSystem;
 using Random = System.Random;
 

@@ -1,4 +1,3 @@
-using EditorMode.DataModel;
 using EditorMode.UI;
 using EditorMode.UI.RightTools;
 using UnityEngine;

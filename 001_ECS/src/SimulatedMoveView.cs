@@ -4,7 +4,6 @@ using System.Linq;
 using ECS;
 using EnhancedUI.EnhancedScroller;
 using SyvoZo;
-using UI.Component;
 using UI.UIEvents;
 using UniRx;
 using UniRx.Triggers;

@@ -1,11 +1,9 @@
-using MotionSimulation;
 using SyvoZo;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using ECS.AnimatorSystem;
 using ECS.MotionSimulationSystem;
-using UI.Work.Core;
 using UniRx;
 using UnityEngine;
 

@@ -1,7 +1,6 @@
 using UniRx;
 using UnityEngine;
 using DG.Tweening;
-using Saner.UI;
 public class ZMCFork : AbsZMCStackerFork
 {
     public override void InitFork(Transform deepFork, Transform shallowFork)

@@ -1,7 +1,6 @@
 using System;
 using System.Threading.Tasks;
 using DG.Tweening;
-using Saner.AppSettings.Runtime;
 using SyvoZo;
  
 using UniRx;

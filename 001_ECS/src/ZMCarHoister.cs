@@ -5,7 +5,6 @@ using UnityEngine;
 using UniRx;
 using UnityEngine.UI;
 using SyvoZo;
-using Saner.UI;
 using Random = UnityEngine.Random;
 using System.Diagnostics;
 using Debug = UnityEngine.Debug;

@@ -1,7 +1,6 @@
 using System;
 using ECS;
 using Newtonsoft.Json;
-using Server;
 using UniRx;
 using UnityEngine;
 

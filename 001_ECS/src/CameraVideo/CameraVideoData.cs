@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using ECS;
 using Newtonsoft.Json;
-using Server;
 using UniRx;
 using UnityEngine;
 

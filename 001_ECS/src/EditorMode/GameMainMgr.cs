@@ -5,7 +5,6 @@ using SyvoZo;
 using UnityEngine;
 using System;
 using UniRx;
-using EditorMode.Data.Binary;
 
 namespace EditorMode
 {

@@ -1,4 +1,3 @@
-using DioramaLearning;
 using System;
 using System.Collections.Generic;
 using System.IO;

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 
 using UnityEngine;
 
-using Saner;
 
 using EditorMode.UI;
 

@@ -1,9 +1,7 @@
 using System.Collections.Generic;
 using EditorMode.Model;
-using EditorMode.UI.GlobalComponent;
 using EditorMode.UI.LeftTools;
 using EditorMode.UI.Resource;
-using Saner;
 using UnityEngine;
 
 namespace EditorMode.UI

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using EditorMode.Model;
 using EditorMode.UI.Resource;
 using EditorMode.UI.RightTools;
-using Saner;
 using SyvoZo;
 using UnityEngine;
 using UnityEngine.UI;

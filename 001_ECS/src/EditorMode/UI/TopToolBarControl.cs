@@ -1,8 +1,6 @@
 using System;
-using EditorMode.Serializable;
 using EditorMode.UI.TopTools;
 using MainInterfaceUI;
-using Saner;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;

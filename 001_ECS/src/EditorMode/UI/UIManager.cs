@@ -1,6 +1,5 @@
 using EditorMode.Model.Environment;
 using EditorMode.UI;
-using Saner;
 using UnityEngine;
 
 

@@ -8,7 +8,6 @@ using Unity.Mathematics;
 using UniRx;
 using TMPro;
 using Toggle = UnityEngine.UI.Toggle;
-using ECSComponent;
 
 namespace UI.DataViews
 {

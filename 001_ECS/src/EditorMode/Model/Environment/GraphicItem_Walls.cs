@@ -1,5 +1,4 @@
 using System.Text;
-using EditorMode.Common;
 using TMPro;
 using UnityEngine;
 

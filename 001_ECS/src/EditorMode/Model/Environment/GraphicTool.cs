@@ -8,7 +8,6 @@ using UnityEngine.EventSystems;
 using UnityEngine.Events;
 using UnityEngine.UI;
 
-using EditorMode.Controller;
 
 namespace EditorMode.Model.Environment
 {

@@ -1,7 +1,6 @@
 using UnityEngine;
 using BestHTTP.Decompression.Zlib;
 using UnityEngine.UI;
-using PathologyCataloging;
 
 namespace EditorMode.UI.LeftTools
 {

@@ -1,5 +1,4 @@
 using UnityEngine;
-using PathologyCataloging;
 
 namespace EditorMode.UI.LeftTools
 {

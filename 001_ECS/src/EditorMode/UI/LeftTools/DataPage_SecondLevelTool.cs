@@ -5,7 +5,6 @@ using TMPro;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using LitJson;
-using PathologyCataloging;
 using UniRx;
 
 namespace EditorMode.UI.LeftTools

@@ -7,7 +7,6 @@ using UnityEngine.SceneManagement;
 using TMPro;
 using System;
 using DG.Tweening;
-using PathologyCataloging;
 using EditorMode.UI.RightTools;
 using EditorMode;
 

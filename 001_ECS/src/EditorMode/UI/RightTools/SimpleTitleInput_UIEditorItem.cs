@@ -1,4 +1,3 @@
-using PathologyCataloging;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;

@@ -4,7 +4,6 @@ using EditorMode.Model;
 using EditorMode.Model.Environment;
 using EditorMode.UI.Functions;
 using EditorMode.UI.Resource;
-using EditorMode.UI.Weapons;
 using UnityEngine;
 using UnityEngine.EventSystems;
 
