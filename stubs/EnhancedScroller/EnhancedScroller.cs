@@ -78,7 +78,8 @@ namespace EnhancedUI.EnhancedScroller
             _offsets.Clear();
             _sizes.Clear();
             _totalSize = 0;
-            var count = Delegate.GetNumberOfCells(this);
+            // Without a delegate the list is empty.
+            var count = Delegate?.GetNumberOfCells(this) ?? 0;
             for (var i = 0; i < count; i++)
             {
                 var size = Delegate.GetCellViewSize(this, i);
