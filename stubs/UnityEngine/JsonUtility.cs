@@ -49,7 +49,7 @@ namespace UnityEngine
                 foreach (var t in chain)
                     foreach (var f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                     {
-                        if (f.IsInitOnly || f.IsNotSerialized || f.IsDefined(typeof(System.Runtime.CompilerServices.CompilerGeneratedAttribute))) continue;
+                        if (f.IsInitOnly || f.IsDefined(typeof(NonSerializedAttribute), false) || f.IsDefined(typeof(System.Runtime.CompilerServices.CompilerGeneratedAttribute))) continue;
                         if (!f.IsPublic && !f.IsDefined(typeof(SerializeField), true)) continue;
                         if (!Serializable(f.FieldType, true)) continue;
                         var p = CreateProperty(f, memberSerialization);
@@ -68,7 +68,7 @@ namespace UnityEngine
                 if (allowList && t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>)) return Serializable(t.GetGenericArguments()[0], false);
                 if (typeof(IEnumerable).IsAssignableFrom(t) || t.IsAbstract || t.IsGenericTypeDefinition) return false;
                 if (t.IsValueType && t.Assembly == typeof(Object).Assembly) return true;
-                return t.IsSerializable;
+                return t.IsDefined(typeof(SerializableAttribute), false);
             }
         }
     }
