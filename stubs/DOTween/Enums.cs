@@ -27,5 +27,4 @@ namespace DG.Tweening
     }
 
     public delegate void TweenCallback();
-    public delegate void TweenCallback<in T>(T value);
 }

@@ -6,20 +6,11 @@ namespace DG.Tweening
 {
     public abstract class Tween
     {
-        public float timeScale = 1f;
         public bool isBackwards;
         public object id;
         public object target;
-        public TweenCallback onPlay;
-        public TweenCallback onPause;
-        public TweenCallback onRewind;
-        public TweenCallback onUpdate;
         public TweenCallback onStepComplete;
         public TweenCallback onComplete;
-        public TweenCallback onKill;
-        public TweenCallback onStart;
-        public float easeOvershootOrAmplitude = 1.70158f;
-        public float easePeriod;
 
         internal Ease easeType;
         internal bool autoKill = DOTween.defaultAutoKill;
@@ -34,7 +25,6 @@ namespace DG.Tweening
         internal float elapsedDelay;
         internal Sequence sequenceParent;
         bool startupDone;
-        bool playedOnce;
 
         // Reads the start values (a speed-based tween also works out its duration).
         protected abstract void Startup();
@@ -42,7 +32,7 @@ namespace DG.Tweening
         // Sets the target to its value at this time of the run.
         internal abstract void ApplyAt(float time);
 
-        protected float EasedRatio(float time) => EaseManager.Evaluate(easeType, time, duration, easeOvershootOrAmplitude, easePeriod);
+        protected float EasedRatio(float time) => EaseManager.Evaluate(easeType, time, duration, 1.70158f, 0f);
 
         // A tween of a destroyed engine object is killed quietly.
         bool TargetGone => target is UnityEngine.Object o && o == null;
@@ -57,10 +47,9 @@ namespace DG.Tweening
         internal bool Started => startupDone;
 
         // One frame of a tween that no sequence holds.
-        internal void Update(float deltaTime)
+        internal void Update(float dt)
         {
             if (!active || !isPlaying) return;
-            float dt = deltaTime * timeScale;
             if (!isBackwards && elapsedDelay < delay)
             {
                 elapsedDelay += dt;
@@ -80,19 +69,11 @@ namespace DG.Tweening
                 DoKill(false);
                 return;
             }
-            if (!playedOnce)
-            {
-                playedOnce = true;
-                Fire(onStart);
-                Fire(onPlay);
-            }
             float from = position;
             // A sequence moves what it holds to a time, so their direction is the move's.
             bool forward = sequenceParent == null ? !isBackwards : time >= from;
             position = time < 0f ? 0f : time > duration ? duration : time;
             ApplyAt(position);
-            if (!active) return;
-            Fire(onUpdate);
             if (!active) return;
 
             if (position < duration) isComplete = false;
@@ -108,7 +89,6 @@ namespace DG.Tweening
             {
                 if (sequenceParent == null) isPlaying = false;
                 Fire(onStepComplete);
-                Fire(onRewind);
             }
         }
 
@@ -116,16 +96,13 @@ namespace DG.Tweening
         {
             if (!active || sequenceParent != null) return;
             bool canMove = isBackwards ? position > 0f : !isComplete;
-            if (isPlaying || !canMove) return;
-            isPlaying = true;
-            if (playedOnce) Fire(onPlay);
+            if (canMove) isPlaying = true;
         }
 
         internal void DoPause()
         {
-            if (!active || sequenceParent != null || !isPlaying) return;
+            if (!active || sequenceParent != null) return;
             isPlaying = false;
-            Fire(onPause);
         }
 
         internal void DoRewind(bool includeDelay)
@@ -135,10 +112,8 @@ namespace DG.Tweening
             if (includeDelay) elapsedDelay = 0f;
             isComplete = false;
             if (!startupDone) return;
-            bool moved = position > 0f;
             position = 0f;
             ApplyAt(0f);
-            if (moved) Fire(onRewind);
         }
 
         internal void DoComplete()
@@ -156,7 +131,6 @@ namespace DG.Tweening
             if (!active) return;
             active = false;
             isPlaying = false;
-            Fire(onKill);
         }
 
         protected static void Fire(TweenCallback callback)

@@ -3,12 +3,6 @@ namespace DG.Tweening
 {
     public static class TweenExtensions
     {
-        public static T Play<T>(this T t) where T : Tween
-        {
-            t?.DoPlay();
-            return t;
-        }
-
         public static T Pause<T>(this T t) where T : Tween
         {
             t?.DoPause();
@@ -31,8 +25,6 @@ namespace DG.Tweening
 
         // Back to the start, paused.
         public static void Rewind(this Tween t, bool includeDelay = true) => t?.DoRewind(includeDelay);
-
-        public static void Complete(this Tween t) => t?.DoComplete();
 
         public static void Kill(this Tween t, bool complete = false) => t?.DoKill(complete);
 

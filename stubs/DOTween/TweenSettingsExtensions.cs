@@ -46,12 +46,6 @@ namespace DG.Tweening
             return t;
         }
 
-        public static T OnUpdate<T>(this T t, TweenCallback action) where T : Tween
-        {
-            if (t != null && t.active) t.onUpdate = action;
-            return t;
-        }
-
         public static Sequence Append(this Sequence s, Tween t)
         {
             if (s != null && s.active && !s.Started) s.AppendTween(t);
@@ -61,12 +55,6 @@ namespace DG.Tweening
         public static Sequence Join(this Sequence s, Tween t)
         {
             if (s != null && s.active && !s.Started) s.JoinTween(t);
-            return s;
-        }
-
-        public static Sequence Insert(this Sequence s, float atPosition, Tween t)
-        {
-            if (s != null && s.active && !s.Started) s.InsertAt(atPosition, t);
             return s;
         }
     }

@@ -17,30 +17,15 @@ namespace UniRx
 
         public static IObservable<long> Timer(TimeSpan dueTime) => RxObservable.Timer(dueTime, FrameScheduler.Instance);
 
-        public static IObservable<long> Timer(TimeSpan dueTime, TimeSpan period) => RxObservable.Timer(dueTime, period, FrameScheduler.Instance);
-
         public static IObservable<long> Interval(TimeSpan period) => RxObservable.Interval(period, FrameScheduler.Instance);
 
         public static IObservable<Unit> OnceApplicationQuit() => MainThreadDispatcher.Instance.OnApplicationQuitAsObservable();
 
         public static IObservable<T> Where<T>(this IObservable<T> source, Func<T, bool> predicate) => RxObservable.Where(source, predicate);
 
-        public static IObservable<TR> Select<T, TR>(this IObservable<T> source, Func<T, TR> selector) => RxObservable.Select(source, selector);
-
-        public static IObservable<T> Take<T>(this IObservable<T> source, int count) => RxObservable.Take(source, count);
-
-        public static IObservable<T> Skip<T>(this IObservable<T> source, int count) => RxObservable.Skip(source, count);
-
-        // UniRx's First is not blocking: the stream of the first value (an error when none comes).
-        public static IObservable<T> First<T>(this IObservable<T> source) => RxObservable.FirstAsync(source);
-
-        public static IObservable<T> First<T>(this IObservable<T> source, Func<T, bool> predicate) => RxObservable.FirstAsync(source, predicate);
-
         public static IObservable<IList<T>> Buffer<T, TWindowBoundary>(this IObservable<T> source, IObservable<TWindowBoundary> windowBoundaries)
             => RxObservable.Buffer(source, windowBoundaries);
 
         public static IObservable<T> Throttle<T>(this IObservable<T> source, TimeSpan dueTime) => RxObservable.Throttle(source, dueTime, FrameScheduler.Instance);
-
-        public static IObservable<T> Delay<T>(this IObservable<T> source, TimeSpan dueTime) => RxObservable.Delay(source, dueTime, FrameScheduler.Instance);
     }
 }

@@ -1,4 +1,5 @@
-// Stand-in for UniRx: ReactiveCollection<T>, a list that tells its subscribers of each add, remove, replace, move and reset.
+// Stand-in for UniRx: ReactiveCollection<T>, a list that tells its subscribers of each add, replace, reset and count change
+// (nothing here moves items, so the move stream stays silent).
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
@@ -12,15 +13,6 @@ namespace UniRx
         public int Index { get; }
         public T Value { get; }
         public CollectionAddEvent(int index, T value) { Index = index; Value = value; }
-        public override string ToString() => $"Index:{Index} Value:{Value}";
-    }
-
-    public struct CollectionRemoveEvent<T>
-    {
-        public int Index { get; }
-        public T Value { get; }
-        public CollectionRemoveEvent(int index, T value) { Index = index; Value = value; }
-        public override string ToString() => $"Index:{Index} Value:{Value}";
     }
 
     public struct CollectionMoveEvent<T>
@@ -28,8 +20,6 @@ namespace UniRx
         public int OldIndex { get; }
         public int NewIndex { get; }
         public T Value { get; }
-        public CollectionMoveEvent(int oldIndex, int newIndex, T value) { OldIndex = oldIndex; NewIndex = newIndex; Value = value; }
-        public override string ToString() => $"OldIndex:{OldIndex} NewIndex:{NewIndex} Value:{Value}";
     }
 
     public struct CollectionReplaceEvent<T>
@@ -38,15 +28,12 @@ namespace UniRx
         public T OldValue { get; }
         public T NewValue { get; }
         public CollectionReplaceEvent(int index, T oldValue, T newValue) { Index = index; OldValue = oldValue; NewValue = newValue; }
-        public override string ToString() => $"Index:{Index} OldValue:{OldValue} NewValue:{NewValue}";
     }
 
     [Serializable]
-    public class ReactiveCollection<T> : Collection<T>, IDisposable
+    public class ReactiveCollection<T> : Collection<T>
     {
-        [NonSerialized] bool isDisposed;
         [NonSerialized] Subject<CollectionAddEvent<T>> collectionAdd;
-        [NonSerialized] Subject<CollectionRemoveEvent<T>> collectionRemove;
         [NonSerialized] Subject<CollectionReplaceEvent<T>> collectionReplace;
         [NonSerialized] Subject<CollectionMoveEvent<T>> collectionMove;
         [NonSerialized] Subject<Unit> collectionReset;
@@ -68,9 +55,7 @@ namespace UniRx
 
         protected override void RemoveItem(int index)
         {
-            T oldItem = this[index];
             base.RemoveItem(index);
-            collectionRemove?.OnNext(new CollectionRemoveEvent<T>(index, oldItem));
             countChanged?.OnNext(Count);
         }
 
@@ -89,53 +74,12 @@ namespace UniRx
             if (beforeCount > 0) countChanged?.OnNext(Count);
         }
 
-        public void Move(int oldIndex, int newIndex) => MoveItem(oldIndex, newIndex);
-
-        protected virtual void MoveItem(int oldIndex, int newIndex)
-        {
-            T item = this[oldIndex];
-            base.RemoveItem(oldIndex);
-            base.InsertItem(newIndex, item);
-            collectionMove?.OnNext(new CollectionMoveEvent<T>(oldIndex, newIndex, item));
-        }
-
-        public IObservable<int> ObserveCountChanged(bool notifyCurrentCount = false)
-        {
-            if (isDisposed) return System.Reactive.Linq.Observable.Empty<int>();
-            var subject = countChanged ??= new Subject<int>();
-            return notifyCurrentCount ? System.Reactive.Linq.Observable.StartWith(subject, Count) : subject;
-        }
-
+        public IObservable<int> ObserveCountChanged() => Observe(ref countChanged);
         public IObservable<Unit> ObserveReset() => Observe(ref collectionReset);
         public IObservable<CollectionAddEvent<T>> ObserveAdd() => Observe(ref collectionAdd);
         public IObservable<CollectionMoveEvent<T>> ObserveMove() => Observe(ref collectionMove);
-        public IObservable<CollectionRemoveEvent<T>> ObserveRemove() => Observe(ref collectionRemove);
         public IObservable<CollectionReplaceEvent<T>> ObserveReplace() => Observe(ref collectionReplace);
 
-        IObservable<TEvent> Observe<TEvent>(ref Subject<TEvent> subject)
-        {
-            if (isDisposed) return System.Reactive.Linq.Observable.Empty<TEvent>();
-            return subject ??= new Subject<TEvent>();
-        }
-
-        public void Dispose()
-        {
-            if (isDisposed) return;
-            isDisposed = true;
-            Complete(ref collectionAdd);
-            Complete(ref collectionRemove);
-            Complete(ref collectionReplace);
-            Complete(ref collectionMove);
-            Complete(ref collectionReset);
-            Complete(ref countChanged);
-        }
-
-        static void Complete<TEvent>(ref Subject<TEvent> subject)
-        {
-            var s = subject;
-            subject = null;
-            s?.OnCompleted();
-            s?.Dispose();
-        }
+        IObservable<TEvent> Observe<TEvent>(ref Subject<TEvent> subject) => subject ??= new Subject<TEvent>();
     }
 }

@@ -5,26 +5,14 @@ using System.Reactive.Subjects;
 
 namespace UniRx
 {
-    public interface IReadOnlyReactiveProperty<T> : IObservable<T>
-    {
-        T Value { get; }
-        bool HasValue { get; }
-    }
-
-    public interface IReactiveProperty<T> : IReadOnlyReactiveProperty<T>
-    {
-        new T Value { get; set; }
-    }
-
     [Serializable]
-    public class ReactiveProperty<T> : IReactiveProperty<T>, IDisposable
+    public class ReactiveProperty<T> : IObservable<T>
     {
         // The code sets this field by reflection (by its name) to change the value without notifying.
         [UnityEngine.SerializeField]
         T value = default;
 
         [NonSerialized] Subject<T> publisher;
-        [NonSerialized] bool isDisposed;
 
         public ReactiveProperty() : this(default(T)) { }
 
@@ -33,56 +21,28 @@ namespace UniRx
             value = initialValue;
         }
 
-        protected virtual IEqualityComparer<T> EqualityComparer => EqualityComparer<T>.Default;
-
         public T Value
         {
             get => value;
             set
             {
-                if (EqualityComparer.Equals(this.value, value)) return;
-                SetValue(value);
-                Publish();
+                if (EqualityComparer<T>.Default.Equals(this.value, value)) return;
+                SetValueAndForceNotify(value);
             }
         }
 
-        public bool HasValue => true;
-
-        protected virtual void SetValue(T value) => this.value = value;
-
         public void SetValueAndForceNotify(T value)
         {
-            SetValue(value);
-            Publish();
-        }
-
-        void Publish()
-        {
-            if (isDisposed) return;
+            this.value = value;
             publisher?.OnNext(value);
         }
 
         public IDisposable Subscribe(IObserver<T> observer)
         {
-            if (isDisposed)
-            {
-                observer.OnCompleted();
-                return System.Reactive.Disposables.Disposable.Empty;
-            }
             publisher ??= new Subject<T>();
             var subscription = publisher.Subscribe(observer);
             observer.OnNext(value);
             return subscription;
-        }
-
-        public void Dispose()
-        {
-            if (isDisposed) return;
-            isDisposed = true;
-            var p = publisher;
-            publisher = null;
-            p?.OnCompleted();
-            p?.Dispose();
         }
 
         public override string ToString() => value == null ? "(null)" : value.ToString();

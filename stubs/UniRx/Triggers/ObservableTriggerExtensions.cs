@@ -22,12 +22,6 @@ namespace UniRx.Triggers
             return GetOrAddComponent<ObservableUpdateTrigger>(gameObject).UpdateAsObservable();
         }
 
-        public static IObservable<Unit> UpdateAsObservable(this Component component)
-        {
-            if (component == null || component.gameObject == null) return RxObservable.Empty<Unit>();
-            return component.gameObject.UpdateAsObservable();
-        }
-
         public static IObservable<Unit> OnDestroyAsObservable(this GameObject gameObject)
         {
             if (gameObject == null) return RxObservable.Return(Unit.Default);
