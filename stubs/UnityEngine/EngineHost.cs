@@ -149,7 +149,7 @@ namespace UnityEngine
             {
                 if (done()) return true;
                 if (s_QuitRequested) return false;
-                if (!s_Context.HasWork) Thread.Sleep(1);
+                if (!s_Context.HasWork) Thread.Sleep(5);
                 Step();
             }
             return done();
