@@ -17,7 +17,6 @@ namespace UnityEngine
         public static string persistentDataPath { get => s_PersistentDataPath ??= Path.Combine(Path.GetTempPath(), "WarehouseEditor", "persistent"); set => s_PersistentDataPath = value; }
         public static string dataPath { get => s_DataPath ??= Path.Combine(persistentDataPath, "Data"); set => s_DataPath = value; }
         public static string temporaryCachePath { get => s_TemporaryCachePath ??= Path.Combine(Path.GetTempPath(), "WarehouseEditor", "cache"); set => s_TemporaryCachePath = value; }
-        public static string consoleLogPath => "";
 
         /// <summary>The repository this build came from (its StreamingAssets ship there).</summary>
         public static string RepositoryRoot =>
@@ -25,34 +24,21 @@ namespace UnityEngine
             ?? Directory.GetCurrentDirectory();
 
         public static bool isPlaying => true;
-        public static bool isEditor => false;
         public static bool isFocused => true;
-        public static bool isBatchMode => true;
-        public static bool isMobilePlatform => false;
-        public static bool runInBackground { get; set; } = true;
         public static int targetFrameRate { get; set; } = -1;
         public static RuntimePlatform platform => RuntimePlatform.LinuxPlayer;
         public static SystemLanguage systemLanguage => SystemLanguage.ChineseSimplified;
         public static NetworkReachability internetReachability => NetworkReachability.ReachableViaLocalAreaNetwork;
-        public static string version => "1.0";
-        public static string productName => "WarehouseEditor";
-        public static string companyName => "DefaultCompany";
-        public static string identifier => "com.DefaultCompany.WarehouseEditor";
-        public static string unityVersion => "2021.3";
-        public static string absoluteURL => "";
 
         public delegate void LogCallback(string condition, string stackTrace, LogType type);
         public static event LogCallback logMessageReceived;
         public static event LogCallback logMessageReceivedThreaded;
         public static event Action quitting;
-        public static event Func<bool> wantsToQuit;
-        public static event Action<bool> focusChanged;
 
         /// <summary>Ends EngineHost.Run after this frame; scripts get OnApplicationQuit.</summary>
         public static void Quit() => Quit(0);
         public static void Quit(int exitCode)
         {
-            if (wantsToQuit != null && wantsToQuit.GetInvocationList().Cast<Func<bool>>().Any(f => !f())) return;
             EngineHost.RequestQuit();
         }
 

@@ -12,19 +12,12 @@ namespace UnityEngine
         public static float time { get; private set; }
         public static float unscaledTime { get; private set; }
         public static float fixedTime { get; private set; }
-        public static float fixedUnscaledTime => fixedTime;
-        public static float timeSinceLevelLoad => time;
-        public static double timeAsDouble => time;
         public static float deltaTime => s_InFixedStep ? fixedDeltaTime : unscaledDeltaTime * s_TimeScale;
         public static float unscaledDeltaTime => frameCount > 0 ? FrameStep : 0f;
-        public static float smoothDeltaTime => deltaTime;
         public static float fixedDeltaTime { get; set; } = 0.02f;
-        public static float maximumDeltaTime { get; set; } = 1f / 3f;
         public static float timeScale { get => s_TimeScale; set => s_TimeScale = value < 0f ? 0f : value; }
         // wall time is not read: real time runs with the loop's frames, so runs repeat
         public static float realtimeSinceStartup => unscaledTime;
-        public static double realtimeSinceStartupAsDouble => unscaledTime;
-        public static bool inFixedTimeStep => s_InFixedStep;
 
         internal static void BeginFrame()
         {
