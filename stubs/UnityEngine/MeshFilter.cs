@@ -4,7 +4,7 @@ namespace UnityEngine
     public sealed class MeshFilter : Component
     {
         Mesh m_Mesh;
-        bool m_Owned;
+        [System.NonSerialized] bool m_Owned;   // a copy made by Instantiate does not own the mesh
 
         public Mesh sharedMesh
         {

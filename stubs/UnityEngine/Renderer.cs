@@ -6,7 +6,7 @@ namespace UnityEngine
     public class Renderer : Component
     {
         Material[] m_Materials = new Material[0];
-        bool[] m_Owned = new bool[0];
+        [System.NonSerialized] bool[] m_Owned = new bool[0];   // a copy made by Instantiate owns none of them
 
         public bool enabled { get; set; } = true;
 
@@ -37,6 +37,7 @@ namespace UnityEngine
 
         Material Own(int i)
         {
+            if (m_Owned.Length != m_Materials.Length) m_Owned = new bool[m_Materials.Length];
             if (m_Materials[i] != null && !m_Owned[i])
             {
                 var copy = new Material(m_Materials[i]);
