@@ -3,14 +3,11 @@ using DG.Tweening;
 using ECS;
 using ECS.DeformationFuncs;
 using EditorMode;
-using EnhancedScroller;
-using Numerical;
 using SyvoZo;
 using Newtonsoft.Json;
 using UnityEngine;
 using UnityEngine.UI;
 using UniRx;
-using UPeople;
 using CameraVideo;
 
 public class DragMoveState : IBaseState, IController

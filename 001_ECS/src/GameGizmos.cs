@@ -1,7 +1,5 @@
 using ECS;
 using EditorMode.Model.Environment;
-using EditorMode.Model.Operation;
-using EditorMode.Model.Scene;
 using SyvoZo;
 using System;
 using UnityEngine;

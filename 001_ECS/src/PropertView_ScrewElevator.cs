@@ -1,5 +1,4 @@
 using ECS;
-using ECSComponent;
 using TMPro;
 using UI.DataViews;
 using UnityEngine;

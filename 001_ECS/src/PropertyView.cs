@@ -175,7 +175,7 @@ public class PropertyView : MonoBehaviour, IController
             Vector3 newDragVector3 = Vector3.zero;
             int nearIndex = 0;
             Vector3 endPos = targetTransformComponent.Owner.ModelTrans.position;
-            adsorption.Call_CalculateTheNewDragVec3(endPos, endPos, out newDragVector3, out nearIndex);
+            adsorption.Call_CalculateTheNewDragVec3(endPos, endPos, ref newDragVector3, ref nearIndex);
 
             adsorption.Call_OnAutoBind();
 
@@ -259,7 +259,7 @@ public class PropertyView : MonoBehaviour, IController
                 Vector3 newDragVector3 = Vector3.zero;
                 int nearIndex = 0;
                 Vector3 endPos = targetTransformComponent.Owner.ModelTrans.position;
-                adsorption.Call_CalculateTheNewDragVec3(endPos, endPos, out newDragVector3, out nearIndex);
+                adsorption.Call_CalculateTheNewDragVec3(endPos, endPos, ref newDragVector3, ref nearIndex);
 
                 adsorption.Call_OnAutoBind();
             }

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using ECS;
+using UniRx;
 using MainInterfaceUI;
 using TMPro;
 using UnityEngine;

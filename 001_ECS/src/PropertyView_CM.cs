@@ -1,4 +1,5 @@
 using ECS;
+using UniRx;
 using System;
 using TMPro;
 using UnityEngine;

@@ -2,6 +2,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using TMPro;
 using UniRx;
+using UniRx.Triggers;
 using ECS;
 using SyvoZo;
 using UnityEngine.EventSystems;

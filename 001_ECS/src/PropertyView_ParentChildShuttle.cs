@@ -1,7 +1,6 @@
 using System;
 using ECS;
 using EnhancedUI.EnhancedScroller;
-using Saner;
 using SyvoZo;
 using TMPro;
 using UniRx;

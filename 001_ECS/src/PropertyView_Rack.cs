@@ -1,10 +1,9 @@
 using System;
 using DG.Tweening;
 using ECS;
-using Game.Event;
-using ResKit;
 using TMPro;
 using UniRx;
+using UniRx.Triggers;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -11,7 +11,6 @@ using UnityEngine.SocialPlatforms.Impl;
 using UnityEngine.UI;
 using UnityEngine.UIElements;
 using Button = UnityEngine.UI.Button;
-using Event = ECS.Event;
 using Slider = UnityEngine.UI.Slider;
 
 public class PropertyView_StackerShelf : PropertyView
@@ -484,7 +483,7 @@ public class PropertyView_StackerShelf : PropertyView
         //Pallet类型
 
         mChosePalletTypeView.OnInit(_shelvesComponent, SetPalletName, SetPalletSize);
-        mChosePalletTypeView.SetIntractable(interactable: true);
+        mChosePalletTypeView.SetIntractable(true);
         
         //初始化速度属性
         AnimatorComponent comp = Coordinator.Instance.GetComponent<AnimatorComponent>(targetTransformComponent.Owner);

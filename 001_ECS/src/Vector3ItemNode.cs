@@ -163,7 +163,7 @@ public class Vector3ItemNode: MonoBehaviour, IController
     /// <summary>
     /// The before-change check set here replaces the one passed to OnInit.
     /// </summary>
-    public void AddAction(Action<int, float> onValueChangeEvent, Func<bool> onBeforeValueChangeEvent, Action onNeedRemoveMovePathEvent)
+    public void AddAction(Action<int, float> onValueChangeEvent, Func<bool> onBeforeValueChangeEvent = null, Action onNeedRemoveMovePathEvent = null)
     {
         this.OnValueChangeEvent = onValueChangeEvent;
         this.OnCanInvokeValueChangeEvent = onBeforeValueChangeEvent;

@@ -6,8 +6,6 @@ using UnityEngine.UI;
 using UnityEngine.SceneManagement;
 using System;
 using ECS.AdsorptionFuncs;
-using FA.UI.Picking;
-using FA.UI;
 
 namespace ECS
 {

@@ -1,6 +1,4 @@
-using CSVReader;
 using ECS.DeformationFuncs;
-using MapTools;
 using System;
 using System.Collections.Generic;
 using System.IO;

@@ -2,9 +2,7 @@ using System.Linq;
 using System.Data;
 using UnityEngine;
 using UniRx;
-using ActionScheme;
 using ECS.DeformationFuncs;
-using GlobalScripts.SystemExtends;
 namespace ECS
 {
     /// <summary>

@@ -1,5 +1,5 @@
-using CSVReader;
 using ECS.DeformationFuncs;
+using LiftingMachines = ECS.DeformationFuncs.LiftingMachines;
 using System.Collections.Generic;
 using System.Data;
 using UnityEngine;

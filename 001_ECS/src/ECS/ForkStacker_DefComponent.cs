@@ -1,8 +1,6 @@
 using UnityEngine;
 using UniRx;
-using ActionScheme;
 using ECS.DeformationFuncs;
-using GlobalScripts.SystemExtends;
 namespace ECS
 {
     /// <summary>

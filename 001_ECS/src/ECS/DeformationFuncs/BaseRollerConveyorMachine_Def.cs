@@ -1,4 +1,3 @@
-using Saner.UI;
 using System.Collections.Generic;
 using UnityEngine;
 namespace ECS.DeformationFuncs

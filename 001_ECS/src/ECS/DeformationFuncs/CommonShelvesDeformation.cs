@@ -1,6 +1,3 @@
-using GallaVanFramework;
-using ProcedureCenter;
-using QFramework;
 using UnityEngine;
 
 namespace ECS.DeformationFuncs

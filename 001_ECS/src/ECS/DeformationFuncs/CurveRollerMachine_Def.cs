@@ -1,4 +1,3 @@
-using Saner;
 using UnityEngine;
 
 namespace ECS.DeformationFuncs

@@ -12,6 +12,7 @@ namespace ECS.DeformationFuncs
     public class DoubleChainTransferMachine_Def : LinesModelDeformation
     {
         protected Transform t_liftDock;
+        protected Transform t_ConveyingDir;
         protected Transform t_LiftBody;
         protected Transform t_Chassis;
         protected Transform t_SupportBars;
@@ -63,6 +64,7 @@ namespace ECS.DeformationFuncs
             t_Chassis = t_transformRoot.Find("底盘");
 
             t_liftDock = t_transformRoot.Find("载货台");
+            t_ConveyingDir = t_transformRoot.Find("输送方向");
             // The dock's parts are looked up under the dock, so a missing dock throws here.
             t_LiftBody = t_liftDock.Find("主体");
             t_L_VertBeam = t_liftDock.Find("链条架中间001");

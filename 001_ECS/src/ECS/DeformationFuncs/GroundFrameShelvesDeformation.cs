@@ -1,7 +1,5 @@
 using UnityEngine;
 using System.Collections.Generic;
-using Saner;
-using ECS.Base;
 
 
 namespace ECS.DeformationFuncs {

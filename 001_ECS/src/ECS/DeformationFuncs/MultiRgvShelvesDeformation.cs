@@ -387,7 +387,7 @@ namespace ECS.DeformationFuncs {
         /// <summary>
         /// 更新货物数量
         /// </summary>
-        public void Call_UpdateTheNumOfGoods(bool isShelveChange, bool isClear = false) {
+        public void Call_UpdateTheNumOfGoods(bool isShelveChange = false, bool isClear = false) {
             CheckAndInitThisFuncs();
 
             _warehouseSystem.Call_UpdateTheNumOfGoods(isShelveChange, isClear);

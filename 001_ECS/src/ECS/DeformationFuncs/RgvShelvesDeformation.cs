@@ -4,7 +4,6 @@ using DG.Tweening;
 using UnityEngine.UI;
 using UnityEngine.Rendering;
 using UnityEngine.Rendering.Universal;
-using Saner.HelpApi;
 using ECS;
 using Object = System.Object;
 using Random = UnityEngine.Random;

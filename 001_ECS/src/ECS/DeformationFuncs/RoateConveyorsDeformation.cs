@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using UnityEngine;
-using Saner;
 
 namespace ECS.DeformationFuncs
 {

@@ -13,6 +13,7 @@ namespace ECS.DeformationFuncs
         /// together with the length and width.
         /// </summary>
         protected Transform t_liftDock;
+        protected Transform t_SumTransRoot;
         protected Transform t_LiftBody;      //升降装置主体
         /// <summary>
         /// 底座

@@ -1,5 +1,4 @@
 using UnityEngine;
-using Saner;
 
 namespace ECS.DeformationFuncs
 {

@@ -1,4 +1,3 @@
-using Saner;
 using System.Collections.Generic;
 using UnityEngine;
 

@@ -1,4 +1,3 @@
-using Saner.UI;
 using UnityEngine;
 namespace ECS.DeformationFuncs
 {

@@ -1,6 +1,4 @@
-using BGTestEuipment;
 using DG.Tweening;
-using ECS.Props.SpawnedProps;
 using System.Collections.Generic;
 using UnityEngine;
 

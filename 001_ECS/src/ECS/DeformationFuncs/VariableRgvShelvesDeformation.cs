@@ -1,7 +1,5 @@
 using UnityEngine;
 using System.Collections.Generic;
-using Saner;
-using Saner.ResKit;
 using System.Linq;
 
 namespace ECS.DeformationFuncs

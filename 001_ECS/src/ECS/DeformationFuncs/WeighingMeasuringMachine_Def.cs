@@ -1,7 +1,5 @@
 using UnityEngine;
 using System.Collections.Generic;
-using ECS.Props.SpawnedProps;
-using BGTestEuipment;
 using DG.Tweening;
 
 
