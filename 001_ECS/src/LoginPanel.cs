@@ -5,6 +5,7 @@ using SyvoZo;
 using SyvoZo.UI;
 using TMPro;
 using UniRx;
+using UniRx.Triggers;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
