@@ -49,6 +49,17 @@ namespace TMPro
         public int caretPosition { get; set; }
         public bool isFocused => m_AllowInput;
 
+        // The font size of the text and the placeholder.
+        public float pointSize
+        {
+            get => m_TextComponent != null ? m_TextComponent.fontSize : 0f;
+            set
+            {
+                if (m_TextComponent != null) m_TextComponent.fontSize = value;
+                if (m_Placeholder is TMP_Text p) p.fontSize = value;
+            }
+        }
+
         // Setting the content type sets the validation and input kind that go with it, as in TMP.
         public ContentType contentType
         {
