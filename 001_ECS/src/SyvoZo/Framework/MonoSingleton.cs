@@ -16,7 +16,7 @@ namespace SyvoZo
             {
                 if (mInstance == null)
                 {
-                    mInstance = FindObjectOfType<T>(true);
+                    mInstance = FindObjectOfType<T>();
                     if (mInstance == null)
                     {
                         mInstance = new GameObject(typeof(T).Name).AddComponent<T>();

@@ -1,0 +1,44 @@
+using System.Collections.Generic;
+using System.IO;
+using EditorMode;
+using UnityEngine;
+using Xunit;
+
+namespace Tests.Framework
+{
+    /// <summary>Job 5: defaults load, a rebind is checked for clashes, saved and read back at the next start.</summary>
+    public class HotKeyTests
+    {
+        [Fact]
+        public void RebindIsCheckedSavedAndReadBack()
+        {
+            var persistent = Fresh.Scene();
+            Fresh.HotKeyDefaults();
+            var manager = new HotKeyManager();
+            UIArch.Interface.RegisterModel(manager);                // as GameEntry registers it: Init loads the maps
+            Assert.Equal("LeftControl + S", manager.HotKeyMaps[HotKey.文件_保存].GetCurrentKeyCodeString());
+
+            var clash = manager.SetHotKey(HotKey.复制, new List<KeyCode> { KeyCode.LeftControl, KeyCode.S });
+            Assert.Equal((false, "“复制”与“保存”的热键冲突"), clash);
+            Assert.Equal("LeftControl + C", manager.HotKeyMaps[HotKey.复制].GetCurrentKeyCodeString());
+            Assert.True(manager.SetHotKey(HotKey.复制, new List<KeyCode> { KeyCode.LeftControl, KeyCode.D }).Item1);
+            manager.SaveAllHotKeysToLocal();
+            Assert.Contains("[306,100]", File.ReadAllText(Path.Combine(persistent, "HotKeyMaps.json")));   // LeftControl, D
+
+            EngineHost.Reset();                                      // the next start
+            Fresh.HotKeyDefaults();
+            var next = new HotKeyManager();
+            next.Init();
+            Assert.Equal("LeftControl + D", next.HotKeyMaps[HotKey.复制].GetCurrentKeyCodeString());
+            Assert.Equal("Delete", next.HotKeyMaps[HotKey.删除].GetCurrentKeyCodeString());
+
+            Input.SetKey(KeyCode.LeftControl, true);                 // a combination: all but the last key held, the last pressed
+            EngineHost.Step();
+            Input.SetKey(KeyCode.D, true);
+            EngineHost.Step();
+            Assert.True(next.CheckInput(HotKey.复制));
+            EngineHost.Step();
+            Assert.False(next.CheckInput(HotKey.复制));
+        }
+    }
+}

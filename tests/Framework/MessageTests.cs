@@ -1,0 +1,76 @@
+using System.Collections.Generic;
+using MainInterfaceUI;
+using SyvoZo;
+using TMPro;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+namespace Tests.Framework
+{
+    /// <summary>Job 3: tips, message boxes and the confirm pop-up get their text and style and run the chosen action.</summary>
+    public class MessageTests
+    {
+        class Sender : IController
+        {
+            public IArchitecture GetArchitecture() => UIArch.Interface;
+        }
+
+        static UI_PopWindowsControl PopUps()
+        {
+            var control = new GameObject("PopWindows").AddComponent<UI_PopWindowsControl>();
+            var window = Prefabs.Place(Prefabs.Make<UI_DoubleSelectionWindow>("DoubleSelectionWindow"));
+            window.transform.SetParent(control.transform, false);
+            new GameObject("Confirm").AddComponent<Button>().transform.SetParent(window.buttonGroup.transform, false);
+            new GameObject("Cancel").AddComponent<Button>().transform.SetParent(window.buttonGroup.transform, false);
+            control.doubleSelectionWindow = window;
+            return control;
+        }
+
+        [Fact]
+        public void TipsBoxesAndPopUpsShowTheirTextAndRunTheChosenAction()
+        {
+            EngineHost.Reset();
+            var logs = new List<string>();
+            Application.LogCallback onLog = (text, _, _) => logs.Add(text);
+            Application.logMessageReceived += onLog;
+            var toast = Prefabs.Place(Prefabs.Make<NotificatioManager>("Notification"));
+            var box = Prefabs.Place(Prefabs.Make<MsgBoxWindow>("MsgBox"));
+            var popUps = PopUps();
+            var sender = new Sender();
+            int confirmed = 0, cancelled = 0;
+
+            sender.SendMsgTipCom("保存成功", ShowStyleEnum.Center);
+            sender.SendMsgTipCom(20116, ShowStyleEnum.IN);             // by language ID
+            Assert.Contains("[Center] 保存成功", logs);
+            Assert.Contains("[IN] 创建成功", logs);
+            Assert.Equal("创建成功", toast.GetComponentInChildren<TextMeshProUGUI>(true).text);
+
+            sender.SendMsgTipCom(() => confirmed++, "确定删除？", () => cancelled++);
+            var boxText = box.GetComponentInChildren<TextMeshProUGUI>(true);
+            var canvasGroup = box.GetComponentInChildren<CanvasGroup>(true);
+            Assert.Equal("确定删除？", boxText.text);
+            Assert.Equal(1, canvasGroup.alpha);
+            Button(box, "confirmBtn").onClick.Invoke();
+            Assert.Equal((1, 0), (confirmed, cancelled));
+            Assert.Equal(0, canvasGroup.alpha);
+            sender.SendMsgTipCom(() => confirmed++, 20031);
+            Button(box, "cancelBtn").onClick.Invoke();
+            Assert.Equal((1, 0), (confirmed, cancelled));          // this box was given no cancel action
+
+            SepLog.Log(LogCategory.Error, "读取失败");
+            var window = (UI_DoubleSelectionWindow)popUps.doubleSelectionWindow;
+            Assert.True(window.gameObject.activeSelf);
+            Assert.Equal("读取失败", window.info.text);            // SepLog's custom type keeps the text as is
+            popUps.DoubleSelectionWindow("删除后会丢失编辑数据", () => confirmed++, () => cancelled++, PopType.error);
+            Assert.Equal("<color=#ff0000ff>删除后会丢失编辑数据</color>", window.info.text);
+            window.buttonGroup.GetComponentsInChildren<Button>()[1].onClick.Invoke();
+            Assert.Equal((1, 1), (confirmed, cancelled));
+            Assert.False(window.gameObject.activeSelf);
+            Application.logMessageReceived -= onLog;
+        }
+
+        static Button Button(MsgBoxWindow box, string field) =>
+            (Button)typeof(MsgBoxWindow).GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(box);
+    }
+}
