@@ -13,14 +13,6 @@ namespace UnityEngine
         public float m02, m12, m22, m32;
         public float m03, m13, m23, m33;
 
-        public Matrix4x4(Vector4 column0, Vector4 column1, Vector4 column2, Vector4 column3)
-        {
-            m00 = column0.x; m10 = column0.y; m20 = column0.z; m30 = column0.w;
-            m01 = column1.x; m11 = column1.y; m21 = column1.z; m31 = column1.w;
-            m02 = column2.x; m12 = column2.y; m22 = column2.z; m32 = column2.w;
-            m03 = column3.x; m13 = column3.y; m23 = column3.z; m33 = column3.w;
-        }
-
         public float this[int row, int column]
         {
             get => this[row + column * 4];
@@ -65,18 +57,6 @@ namespace UnityEngine
 
         public static Matrix4x4 zero => new Matrix4x4();
         public static Matrix4x4 identity => new Matrix4x4 { m00 = 1f, m11 = 1f, m22 = 1f, m33 = 1f };
-
-        public Vector4 GetColumn(int index) => new Vector4(this[0, index], this[1, index], this[2, index], this[3, index]);
-        public Vector4 GetRow(int index) => new Vector4(this[index, 0], this[index, 1], this[index, 2], this[index, 3]);
-        public void SetColumn(int index, Vector4 column)
-        {
-            this[0, index] = column.x; this[1, index] = column.y; this[2, index] = column.z; this[3, index] = column.w;
-        }
-        public void SetRow(int index, Vector4 row)
-        {
-            this[index, 0] = row.x; this[index, 1] = row.y; this[index, 2] = row.z; this[index, 3] = row.w;
-        }
-        public Vector3 GetPosition() => new Vector3(m03, m13, m23);
 
         public static Matrix4x4 operator *(Matrix4x4 lhs, Matrix4x4 rhs)
         {
@@ -123,32 +103,15 @@ namespace UnityEngine
         public static Matrix4x4 Rotate(Quaternion q)
         {
             Vector3 right = q * Vector3.right, up = q * Vector3.up, forward = q * Vector3.forward;
-            return new Matrix4x4(new Vector4(right.x, right.y, right.z, 0f), new Vector4(up.x, up.y, up.z, 0f),
-                new Vector4(forward.x, forward.y, forward.z, 0f), new Vector4(0f, 0f, 0f, 1f));
+            return new Matrix4x4
+            {
+                m00 = right.x, m10 = right.y, m20 = right.z,
+                m01 = up.x, m11 = up.y, m21 = up.z,
+                m02 = forward.x, m12 = forward.y, m22 = forward.z,
+                m33 = 1f,
+            };
         }
         public static Matrix4x4 TRS(Vector3 pos, Quaternion q, Vector3 s) => Translate(pos) * Rotate(q) * Scale(s);
-        public void SetTRS(Vector3 pos, Quaternion q, Vector3 s) => this = TRS(pos, q, s);
-
-        public Matrix4x4 transpose
-        {
-            get
-            {
-                Matrix4x4 r = new Matrix4x4();
-                for (int row = 0; row < 4; row++)
-                    for (int col = 0; col < 4; col++)
-                        r[row, col] = this[col, row];
-                return r;
-            }
-        }
-
-        public float determinant
-        {
-            get
-            {
-                Cofactors(this, out float[] inv);
-                return m00 * inv[0] + m10 * inv[4] + m20 * inv[8] + m30 * inv[12];
-            }
-        }
 
         public Matrix4x4 inverse => Inverse(this);
         public static Matrix4x4 Inverse(Matrix4x4 m)
@@ -185,16 +148,6 @@ namespace UnityEngine
             inv[15] = a[0] * a[5] * a[10] - a[0] * a[6] * a[9] - a[4] * a[1] * a[10] + a[4] * a[2] * a[9] + a[8] * a[1] * a[6] - a[8] * a[2] * a[5];
         }
 
-        public Vector3 lossyScale => new Vector3(GetColumn(0).magnitude, GetColumn(1).magnitude, GetColumn(2).magnitude);
-        public Quaternion rotation
-        {
-            get
-            {
-                Vector3 f = new Vector3(m02, m12, m22), u = new Vector3(m01, m11, m21);
-                return Quaternion.LookRotation(f, u);
-            }
-        }
-
         // OpenGL-style projection of a camera looking down -z in view space, as Unity's.
         public static Matrix4x4 Perspective(float fov, float aspect, float zNear, float zFar)
         {
@@ -217,12 +170,6 @@ namespace UnityEngine
                 m33 = 1f,
             };
         }
-        // Object-to-world matrix of an object at `from` facing `to` (columns: right, up, forward, position).
-        public static Matrix4x4 LookAt(Vector3 from, Vector3 to, Vector3 up)
-        {
-            Quaternion q = Quaternion.LookRotation(to - from, up);
-            return TRS(from, q, Vector3.one);
-        }
 
         public override bool Equals(object other) => other is Matrix4x4 m && Equals(m);
         public bool Equals(Matrix4x4 other)
@@ -230,7 +177,12 @@ namespace UnityEngine
             for (int i = 0; i < 16; i++) if (this[i] != other[i]) return false;
             return true;
         }
-        public override int GetHashCode() => GetColumn(0).GetHashCode() ^ (GetColumn(1).GetHashCode() << 2) ^ (GetColumn(2).GetHashCode() >> 2) ^ (GetColumn(3).GetHashCode() >> 1);
+        public override int GetHashCode()
+        {
+            var hash = new HashCode();
+            for (int i = 0; i < 16; i++) hash.Add(this[i]);
+            return hash.ToHashCode();
+        }
 
         public override string ToString() => ToString(null, null);
         public string ToString(string format) => ToString(format, null);

@@ -32,8 +32,6 @@ namespace UnityEngine
             }
         }
 
-        public void Set(float newX, float newY, float newZ) { x = newX; y = newY; z = newZ; }
-
         public static Vector3 zero => new Vector3(0f, 0f, 0f);
         public static Vector3 one => new Vector3(1f, 1f, 1f);
         public static Vector3 up => new Vector3(0f, 1f, 0f);
@@ -43,17 +41,14 @@ namespace UnityEngine
         public static Vector3 forward => new Vector3(0f, 0f, 1f);
         public static Vector3 back => new Vector3(0f, 0f, -1f);
         public static Vector3 positiveInfinity => new Vector3(float.PositiveInfinity, float.PositiveInfinity, float.PositiveInfinity);
-        public static Vector3 negativeInfinity => new Vector3(float.NegativeInfinity, float.NegativeInfinity, float.NegativeInfinity);
 
         public float magnitude => (float)Math.Sqrt(x * x + y * y + z * z);
         public float sqrMagnitude => x * x + y * y + z * z;
         public Vector3 normalized => Normalize(this);
 
         public void Normalize() => this = Normalize(this);
-        public void Scale(Vector3 scale) { x *= scale.x; y *= scale.y; z *= scale.z; }
 
         public static float Magnitude(Vector3 vector) => vector.magnitude;
-        public static float SqrMagnitude(Vector3 vector) => vector.sqrMagnitude;
         public static Vector3 Normalize(Vector3 value)
         {
             float mag = value.magnitude;
@@ -67,24 +62,10 @@ namespace UnityEngine
         public static float Distance(Vector3 a, Vector3 b) => (a - b).magnitude;
         public static Vector3 Min(Vector3 lhs, Vector3 rhs) => new Vector3(Math.Min(lhs.x, rhs.x), Math.Min(lhs.y, rhs.y), Math.Min(lhs.z, rhs.z));
         public static Vector3 Max(Vector3 lhs, Vector3 rhs) => new Vector3(Math.Max(lhs.x, rhs.x), Math.Max(lhs.y, rhs.y), Math.Max(lhs.z, rhs.z));
-        public static Vector3 ClampMagnitude(Vector3 vector, float maxLength)
-        {
-            float sqr = vector.sqrMagnitude;
-            if (sqr > maxLength * maxLength) return vector * (maxLength / (float)Math.Sqrt(sqr));
-            return vector;
-        }
 
         public static Vector3 Lerp(Vector3 a, Vector3 b, float t) => LerpUnclamped(a, b, Mathf.Clamp01(t));
         public static Vector3 LerpUnclamped(Vector3 a, Vector3 b, float t)
             => new Vector3(a.x + (b.x - a.x) * t, a.y + (b.y - a.y) * t, a.z + (b.z - a.z) * t);
-        public static Vector3 Slerp(Vector3 a, Vector3 b, float t) => SlerpUnclamped(a, b, Mathf.Clamp01(t));
-        public static Vector3 SlerpUnclamped(Vector3 a, Vector3 b, float t)
-        {
-            float magA = a.magnitude, magB = b.magnitude;
-            if (magA < kEpsilon || magB < kEpsilon) return LerpUnclamped(a, b, t);
-            Vector3 dir = RotateTowardsDirection(a / magA, b / magB, Angle(a, b) * Mathf.Deg2Rad * t);
-            return dir * (magA + (magB - magA) * t);
-        }
 
         public static Vector3 MoveTowards(Vector3 current, Vector3 target, float maxDistanceDelta)
         {
@@ -95,47 +76,18 @@ namespace UnityEngine
             return current + d / dist * maxDistanceDelta;
         }
 
-        // Rotates unit vector `from` toward unit vector `to` by `radians` in their common plane.
-        static Vector3 RotateTowardsDirection(Vector3 from, Vector3 to, float radians)
-        {
-            Vector3 axis = Cross(from, to);
-            if (axis.sqrMagnitude < kEpsilonNormalSqrt)
-            {
-                if (Dot(from, to) > 0f) return from;
-                axis = OrthoNormalTo(from);
-            }
-            return Quaternion.AngleAxis(radians * Mathf.Rad2Deg, axis) * from;
-        }
-
         internal static Vector3 OrthoNormalTo(Vector3 v)
         {
             Vector3 other = Math.Abs(v.x) < 0.9f ? right : up;
             return Cross(v, other).normalized;
         }
 
-        public static Vector3 RotateTowards(Vector3 current, Vector3 target, float maxRadiansDelta, float maxMagnitudeDelta)
-        {
-            float magA = current.magnitude, magB = target.magnitude;
-            if (magA < kEpsilon || magB < kEpsilon) return MoveTowards(current, target, maxMagnitudeDelta);
-            float angle = Angle(current, target) * Mathf.Deg2Rad;
-            float step = Math.Min(angle, maxRadiansDelta);
-            Vector3 dir = RotateTowardsDirection(current / magA, target / magB, step);
-            return dir * Mathf.MoveTowards(magA, magB, maxMagnitudeDelta);
-        }
-
-        public static Vector3 Project(Vector3 vector, Vector3 onNormal)
-        {
-            float sqr = Dot(onNormal, onNormal);
-            if (sqr < Mathf.Epsilon) return zero;
-            return onNormal * (Dot(vector, onNormal) / sqr);
-        }
         public static Vector3 ProjectOnPlane(Vector3 vector, Vector3 planeNormal)
         {
             float sqr = Dot(planeNormal, planeNormal);
             if (sqr < Mathf.Epsilon) return vector;
             return vector - planeNormal * (Dot(vector, planeNormal) / sqr);
         }
-        public static Vector3 Reflect(Vector3 inDirection, Vector3 inNormal) => inDirection - 2f * Dot(inNormal, inDirection) * inNormal;
 
         public static float Angle(Vector3 from, Vector3 to)
         {
@@ -149,14 +101,6 @@ namespace UnityEngine
             float angle = Angle(from, to);
             float s = Dot(axis, Cross(from, to));
             return s < 0f ? -angle : angle;
-        }
-
-        public static void OrthoNormalize(ref Vector3 normal, ref Vector3 tangent)
-        {
-            normal = normal.normalized;
-            if (normal == zero) normal = right;
-            tangent = ProjectOnPlane(tangent, normal).normalized;
-            if (tangent == zero) tangent = OrthoNormalTo(normal);
         }
 
         public static Vector3 operator +(Vector3 a, Vector3 b) => new Vector3(a.x + b.x, a.y + b.y, a.z + b.z);
