@@ -19,11 +19,14 @@ public class AssetLoader : Singleton<AssetLoader>
     public Dictionary<string, Dictionary<string, AssetRef>> base2Assets = new Dictionary<string, Dictionary<string, AssetRef>>();
 
     /// <summary>
-    /// Where the bundles and configs of a module are: the downloaded copy in hot-update mode,
-    /// else the shipped one.
+    /// Where the bundles and configs of a module are: the copy downloaded in hot-update mode when
+    /// there is one, else the shipped one.
     /// </summary>
-    public static string ModulePath(string moduleName) =>
-        Path.Combine(GlobalConfig.HotUpdate ? Application.persistentDataPath : Application.streamingAssetsPath, moduleName);
+    public static string ModulePath(string moduleName)
+    {
+        string downloaded = Path.Combine(Application.persistentDataPath, moduleName);
+        return File.Exists(Path.Combine(downloaded, moduleName + ".json")) ? downloaded : Path.Combine(Application.streamingAssetsPath, moduleName);
+    }
 
     /// <summary>
     /// The module's config, or null when it has none.

@@ -13,7 +13,7 @@ public class Downloader : Singleton<Downloader>
     public async Task<bool> Download(ModuleConfig moduleConfig)
     {
         string name = moduleConfig.moduleName;
-        string folder = AssetLoader.ModulePath(name);
+        string folder = Path.Combine(Application.persistentDataPath, name);
         Directory.CreateDirectory(folder);
         if (!await DownloadFile($"http://{moduleConfig.moduleUrl}/{name}/{name}.json", Path.Combine(folder, name + ".json")))
         {

@@ -9,19 +9,26 @@ namespace UnityEngine.ResourceManagement.AsyncOperations
     public struct AsyncOperationHandle<TObject>
     {
         readonly TaskCompletionSource<TObject> m_Source;
-        AsyncOperationHandle(TaskCompletionSource<TObject> source) { m_Source = source; }
+        readonly Func<TObject> m_Work;
+        AsyncOperationHandle(TaskCompletionSource<TObject> source, Func<TObject> work) { m_Source = source; m_Work = work; }
 
-        // the work runs on the loop's thread, with the continuations posted to the loop
+        // the work runs on the loop's thread, with the continuations posted to the loop, unless WaitForCompletion runs it first
         internal static AsyncOperationHandle<TObject> Later(Func<TObject> work)
         {
-            var source = new TaskCompletionSource<TObject>(TaskCreationOptions.RunContinuationsAsynchronously);
-            EngineHost.Context.Post(_ =>
-            {
-                try { source.TrySetResult(work()); }
-                catch (Exception e) { Debug.LogException(e); source.TrySetException(e); }
-            }, null);
-            return new AsyncOperationHandle<TObject>(source);
+            var handle = new AsyncOperationHandle<TObject>(new TaskCompletionSource<TObject>(TaskCreationOptions.RunContinuationsAsynchronously), work);
+            EngineHost.Context.Post(_ => handle.Run(), null);
+            return handle;
         }
+
+        void Run()
+        {
+            if (m_Source.Task.IsCompleted) return;
+            try { m_Source.TrySetResult(m_Work()); }
+            catch (Exception e) { Debug.LogException(e); m_Source.TrySetException(e); }
+        }
+
+        /// <summary>Does the work now, on the calling thread, and gives its result.</summary>
+        public TObject WaitForCompletion() { Run(); return Result; }
 
         public bool IsValid() => m_Source != null;
         public bool IsDone => m_Source != null && m_Source.Task.IsCompleted;

@@ -9,6 +9,8 @@ using Debug = UnityEngine.Debug;
 
 namespace _3D.Model
 {
+    using AssetLoader = TriLibCore.AssetLoader;
+
     /// <summary>
     /// Fbx导入系统 <br/>
     /// 支持多种格式，见支持表 ：<br/>
