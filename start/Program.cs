@@ -22,6 +22,7 @@ namespace Start
             Application.logMessageReceivedThreaded += (_, _, type) => { if (type == LogType.Error || type == LogType.Exception) Interlocked.Increment(ref errors); };
             EngineHost.InstallContext();
             Debug.Log($"[start] streaming assets: {Application.streamingAssetsPath}; persistent data: {Application.persistentDataPath}");
+            using var loginServer = Prefabs.Prepare();
 
             // the first scene's root objects, as far as their classes are in the build; as a scene loads,
             // all of them exist before the first Awake
@@ -38,9 +39,11 @@ namespace Start
             // frames at the player's pace (1/60 s), so work on other threads keeps up as it would
             var clock = Stopwatch.StartNew();
             int ran = 0;
+            string shown = null;
             for (; ran < frames && !EngineHost.QuitRequested; ran++)
             {
                 EngineHost.Step();
+                if (Prefabs.PopUpText() is string text && text != shown) Debug.Log($"[start] pop-up shows: {shown = text}");
                 var ahead = TimeSpan.FromSeconds((ran + 1) * Time.FrameStep) - clock.Elapsed;
                 if (ahead > TimeSpan.Zero) Thread.Sleep(ahead);
             }
