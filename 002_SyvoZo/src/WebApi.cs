@@ -136,7 +136,7 @@ public class WebApi
     /// The callback gets (false, null) when no reply arrives, otherwise (result == 1, Data); the
     /// same flag is returned.
     /// </summary>
-    public async Task<bool> GetTheSimpleDataFromWeb(string t_ProjectCode, string t_Command, string t_sendData, UnityAction<bool, string> t_callBack)
+    public async Task<bool> GetTheSimpleDataFromWeb(string t_ProjectCode, string t_Command, string t_sendData, UnityAction<bool, string> t_callBack = null)
     {
         StringBuilder beginStr = new StringBuilder("{'Token': '11','ProjectCode': '");
         beginStr.Append(t_ProjectCode);

@@ -22,14 +22,14 @@ namespace SyvoZo
     [Serializable]
     public class NetBindEvent
     {
-        public NetSessionEvent onSession;
-        public UnityEvent onConnect;
+        public NetSessionEvent onSession = new NetSessionEvent();
+        public UnityEvent onConnect = new UnityEvent();
         /// <summary>
         /// 断开连接回调
         /// </summary>
-        public UnityEvent onClose;
-        public NetErrorEvent onError;
-        public NetLoadingEvent onLoading;
+        public UnityEvent onClose = new UnityEvent();
+        public NetErrorEvent onError = new NetErrorEvent();
+        public NetLoadingEvent onLoading = new NetLoadingEvent();
         public bool isOpenBox = true;
         /// <summary>
         /// Clear also sets isOpenBox back to true, so after Close server errors go to onError again
@@ -231,6 +231,8 @@ namespace SyvoZo
                 mClient = null;
             }
 
+            // made on this (the main) thread before the socket's thread can post to it first
+            _ = ThreadSynchronizationContext.Instance;
             //初始化连接
             mClient = new UnityClient(mIp, mPart);
             // Listeners are attached before Connect so the connected event cannot fire unseen.
@@ -357,7 +359,7 @@ namespace SyvoZo
                 return false;
             }
             CurTimer = 0;
-            this.Send<JObject>("Echo", null, "SystemBase");
+            this.Send<JObject>("Echo", null, project: "SystemBase");
             return true;
         }
 
@@ -437,8 +439,9 @@ namespace SyvoZo
         /// </summary>
         void OnClientClosedEvent(object sender, EventArgs e)
         {
+            // the link stays on, so Reconnect brings it back
             mState = State.ConnectClose;
-            PushEvent(Close);
+            PushEvent(() => mBind?.onClose?.Invoke());
         }
         /// <summary>
         /// 连接成功
@@ -734,8 +737,7 @@ namespace SyvoZo
             {
                 request.Callback(request);
             });
-            // With a callback, the request stays in mRequests, so this count includes it.
-            mBind?.onLoading?.Invoke(mRequests.Count != 0);
+            RemoveRequest(guid);
         }
         void CheckSendData(string command, string guid, string data)
         {

@@ -33,7 +33,7 @@ namespace SyvoZo
             else
             {
                 data = default;
-                return true;
+                return false;
             }
         }
 

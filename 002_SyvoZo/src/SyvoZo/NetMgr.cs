@@ -77,8 +77,11 @@ namespace SyvoZo
                 // The file is written once, when this object is destroyed, and only if writing is
                 // still enabled at that moment.
                 if (mWriteCacheData)
-                    this.OnDestroyAsObservable().Where(_ => mWriteCacheData).Subscribe(
-                        _ => File.WriteAllText(cacheFilePath, JsonConvert.SerializeObject(mCacheDictionary)));
+                    this.OnDestroyAsObservable().Where(_ => mWriteCacheData).Subscribe(_ =>
+                    {
+                        Directory.CreateDirectory(Path.GetDirectoryName(cacheFilePath));
+                        File.WriteAllText(cacheFilePath, JsonConvert.SerializeObject(mCacheDictionary));
+                    });
             }
         }
         public void CacheData(string command, string data)
@@ -227,7 +230,7 @@ namespace SyvoZo
 
                 var jsonStr = JsonConvert.SerializeObject(new b<string, string,string>(Move.SessionId, "2","Close"));
                 Debug.Log("关闭订阅运动数据:"+Move.SessionId);
-                Main.Send("GetAllMoveData", jsonStr,projectType);
+                Main.Send("GetAllMoveData", jsonStr, project: projectType);
             });
         }
         private void Reconnect()
