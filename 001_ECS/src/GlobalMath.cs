@@ -250,7 +250,7 @@ public static class GlobalMath
     /// <param name="position">修改的位置</param>
     /// <param name="bitValue">修改为s值</param>
     /// <returns>新的Int</returns>
-    public static int ModifyBit(int number, int position, int bitValue)
+    public static int ModifyBit(this int number, int position, int bitValue)
     {
         return bitValue != 0 ? number | (1 << position) : number & ~(1 << position);
     }
@@ -271,7 +271,7 @@ public static class GlobalMath
     /// True when every bit set in the target is also set in the value; a target of 0 always
     /// matches.
     /// </summary>
-    public static bool IsMatchByBit(int t_waitCheckInt, int t_targetInt)
+    public static bool IsMatchByBit(this int t_waitCheckInt, int t_targetInt)
     {
         return (t_waitCheckInt & t_targetInt) == t_targetInt;
     }
