@@ -46,7 +46,7 @@ public class PLCDataChild : MonoBehaviour, IController
         {
             // Selects through the toggle click so the group deselects the others and OnValueChange
             // broadcasts this row's data.
-            toggl.Event_Click();
+            toggl.Event_Click(null);
         }
         else
         {

@@ -124,7 +124,7 @@ public class PLCPathEditor : MonoBehaviour,IController
                         iPInput.SetData(pLCData.IP);
                         if (pLCData.state == 1)
                         {
-                            use.isOn = true;
+                            this.use.isOn = true;
                         }
                         else
                         {

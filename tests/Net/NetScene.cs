@@ -1,0 +1,31 @@
+using System.IO;
+using System.Reflection;
+using SyvoZo;
+using UnityEngine;
+
+namespace Tests.Net
+{
+    /// <summary>The scene's part for the network: a NetMgr object with the values its inspector holds. Disposing it
+    /// ends the scene, so the links close from this side before a test's server goes.</summary>
+    sealed class NetScene : System.IDisposable
+    {
+        public void Dispose() => EngineHost.Reset();
+
+        public static NetScene Make(bool moveOn = true, bool writeCache = false, bool readCache = false, string dataPath = null)
+        {
+            EngineHost.Reset();
+            Application.dataPath = dataPath ?? Path.Combine(Path.GetTempPath(), "net-" + Path.GetRandomFileName());
+            var go = new GameObject("NetMgr");
+            go.SetActive(false);
+            var mgr = go.AddComponent<NetMgr>();
+            Set(Get(mgr, "mMove"), "mIsOn", moveOn);
+            Set(mgr, "mWriteCacheData", writeCache);
+            mgr.ReadCacheData = readCache;
+            go.SetActive(true);
+            return new NetScene();
+        }
+
+        static object Get(object o, string field) => o.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(o);
+        static void Set(object o, string field, object value) => o.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(o, value);
+    }
+}
