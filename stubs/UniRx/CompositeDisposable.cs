@@ -9,16 +9,8 @@ namespace UniRx
     {
         readonly System.Reactive.Disposables.CompositeDisposable inner = new System.Reactive.Disposables.CompositeDisposable();
 
-        public CompositeDisposable() { }
-
-        public CompositeDisposable(params IDisposable[] disposables)
-        {
-            foreach (var d in disposables) inner.Add(d);
-        }
-
         public int Count => inner.Count;
         public bool IsReadOnly => false;
-        public bool IsDisposed => inner.IsDisposed;
 
         // After Dispose, an added item is disposed at once.
         public void Add(IDisposable item) => inner.Add(item);

@@ -16,19 +16,7 @@ namespace UniRx
             return disposable;
         }
 
-        public static T AddTo<T>(this T disposable, GameObject gameObject) where T : IDisposable
-        {
-            if (gameObject == null)
-            {
-                disposable.Dispose();
-                return disposable;
-            }
-            var trigger = gameObject.GetComponent<ObservableDestroyTrigger>();
-            if (trigger == null) trigger = gameObject.AddComponent<ObservableDestroyTrigger>();
-            trigger.AddDisposableOnDestroy(disposable);
-            return disposable;
-        }
-
+        // Disposed when the component's object is destroyed (at once if it is gone already).
         public static T AddTo<T>(this T disposable, Component gameObjectComponent) where T : IDisposable
         {
             if (gameObjectComponent == null)
@@ -36,7 +24,11 @@ namespace UniRx
                 disposable.Dispose();
                 return disposable;
             }
-            return AddTo(disposable, gameObjectComponent.gameObject);
+            var gameObject = gameObjectComponent.gameObject;
+            var trigger = gameObject.GetComponent<ObservableDestroyTrigger>();
+            if (trigger == null) trigger = gameObject.AddComponent<ObservableDestroyTrigger>();
+            trigger.AddDisposableOnDestroy(disposable);
+            return disposable;
         }
     }
 }
