@@ -64,6 +64,20 @@ namespace UnityEngine
             return c;
         }
 
+        public static void RGBToHSV(Color rgbColor, out float H, out float S, out float V)
+        {
+            float max = Math.Max(rgbColor.r, Math.Max(rgbColor.g, rgbColor.b));
+            float delta = max - Math.Min(rgbColor.r, Math.Min(rgbColor.g, rgbColor.b));
+            V = max;
+            S = max > 0f ? delta / max : 0f;
+            if (delta == 0f) { H = 0f; return; }
+            if (max == rgbColor.r) H = (rgbColor.g - rgbColor.b) / delta;
+            else if (max == rgbColor.g) H = 2f + (rgbColor.b - rgbColor.r) / delta;
+            else H = 4f + (rgbColor.r - rgbColor.g) / delta;
+            H /= 6f;
+            if (H < 0f) H += 1f;
+        }
+
         public static Color operator +(Color a, Color b) => new Color(a.r + b.r, a.g + b.g, a.b + b.b, a.a + b.a);
         public static Color operator -(Color a, Color b) => new Color(a.r - b.r, a.g - b.g, a.b - b.b, a.a - b.a);
 
