@@ -61,7 +61,7 @@ namespace SyvoZo
         }
 
         /// <summary>
-        /// Shows the text, which is also what its tooltip shows when the text is cut short.
+        /// Shows the full value in the text.
         /// </summary>
         public static void Set_Tooltip(this TMP_Text self, string content)
         {
