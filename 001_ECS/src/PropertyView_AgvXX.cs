@@ -6,6 +6,7 @@ using UniRx;
 using MainInterfaceUI;
 using TMPro;
 using UnityEngine;
+using SyvoZo;
 using UnityEngine.UI;
 
 /// <summary>

@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using TMPro;
 using UniRx;
 using UnityEngine;
+using SyvoZo;
 using UnityEngine.UI;
 using static EnhancedUI.EnhancedScroller.EnhancedScroller;
 

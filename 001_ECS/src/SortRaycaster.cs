@@ -169,7 +169,7 @@ public class SortRaycaster
                 }
                 else
                 {
-                    InvokeEvent(clickEventTrigger, EventTriggerType.PointerUp);
+                    InvokeEvent(clickEventTrigger, EventTriggerType.PointerClick);
                 }
             }
             else if (_isDraging)

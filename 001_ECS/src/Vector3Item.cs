@@ -1,5 +1,6 @@
 using System;
 using UnityEngine;
+using SyvoZo;
 using UnityEngine.UI;
 
 /// <summary>
