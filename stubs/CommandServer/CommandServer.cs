@@ -129,6 +129,7 @@ namespace StandIns
 
         public void Dispose()
         {
+            if (!_listener.IsListening) return;
             _listener.Stop();
             _listener.Close();
         }

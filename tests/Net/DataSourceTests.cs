@@ -1,0 +1,125 @@
+using System.Collections.Generic;
+using System.Linq;
+using System.Threading.Tasks;
+using StandIns;
+using SyvoZo;
+using TMPro;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+namespace Tests.Net
+{
+    /// <summary>Job 1: data sources, PLCs, blocks and points added, changed, deleted and listed through NetMgr.WebApi.</summary>
+    public class DataSourceTests
+    {
+        static T Done<T>(Task<T> task)
+        {
+            Assert.True(EngineHost.RunUntil(() => task.IsCompleted));
+            return task.Result;
+        }
+
+        [Fact]
+        public void TheViewsKeepTheirRecordsOnTheCommandServerAndPageThePoints()
+        {
+            using var server = new CommandServer();
+            using var scene = NetScene.Make();
+            NetMgr.BindWebApiNetConfig(server.Url);
+            Singleton<PoolsManager>.Instance.Initlaztion();
+            var api = NetMgr.WebApi;
+            // the server's tables of controller brands and CPUs
+            Assert.True(Done(api.GetTheSimpleDataFromWeb("SystemProject", "AddSysPlcBrandAsync", "{'PLCBrandID':'','ProtocolName':'S7'}")));
+            Assert.True(Done(api.GetTheSimpleDataFromWeb("SystemProject", "AddSysPlcBrandAsync", "{'PLCBrandID':'','ProtocolName':'Modbus'}")));
+            Assert.True(Done(api.GetTheSimpleDataFromWeb("SystemProject", "AddSysPlcCpuAsync", "{'CpuTypeID':'','PLCBrandID':'1','CpuName':'S7-1200'}")));
+            var logs = new List<string>();
+            Application.LogCallback onLog = (text, _, _) => logs.Add(text);
+            Application.logMessageReceived += onLog;
+
+            var tabs = Views.Tabs(new GameObject("Tabs").AddComponent<BackGroundColorChange>());
+            var sources = Views.Make<DataSourceView>("DataSourceView");
+            var plcs = Views.Make<PLCPathView>("PLCPathView");
+            var blocks = Views.Make<PLCDataView>("PLCDataView");
+            var points = Views.Make<CollectView>("CollectView");
+            foreach (var view in new Component[] { sources, plcs, blocks, points }) Views.Set(view, "_bgColorChange", tabs);
+            Views.Set(sources, "dataSourcePerfab", Views.Row<DataSourceChild>("DataSourceRow"));
+            Views.Set(plcs, "dataSourcePerfab", Views.Row<PLCPathChild>("PLCRow"));
+            Views.Set(blocks, "dataSourcePerfab", Views.Row<PLCDataChild>("BlockRow"));
+            var pointRows = Enumerable.Range(0, 12).Select(i => Views.Make<CollectChild>("PointRow")).ToList();
+            Views.Set(points, "m_CollectItems", pointRows);
+            EngineHost.Step();
+
+            // a data source: the editor's form, the view's add, the server's id, its row selected and shown
+            sources.OpenNew();
+            var dsEditor = Views.Get<DataSourceEditor>(sources, "editorObj");
+            Views.Get<TMP_InputField>(dsEditor, "dataName").text = "Line 1";
+            Views.Get<TMP_InputField>(dsEditor, "Explain").text = "conveyor PLCs";
+            dsEditor.Save();
+            Assert.True(EngineHost.RunUntil(() => sources.currentDataSources?.Count == 1 && sources.currentDataSource?.DataSourceID != null));
+            Assert.Equal("Line 1", Views.Get<TextMeshProUGUI>(Views.Get<DataSourceShow>(sources, "showObj"), "dataName").text);
+            var listed = Done(api.GetTheListDataFromWeb<Sys_DataSource>("DsName", "Line", "CONTAINS", "SystemProject", "GetSysDsListAsync"));
+            Assert.Equal((sources.currentDataSource.DataSourceID, 1), (listed.Single().DsID, listed.Single().IsUse));
+
+            // a PLC of that source: brands and CPUs come from the server's lists
+            plcs.OpenNew();
+            var plcEditor = Views.Get<PLCPathEditor>(plcs, "editorObj");
+            var brands = Views.Get<TMP_Dropdown>(plcEditor, "plcType");
+            var cpus = Views.Get<TMP_Dropdown>(plcEditor, "cpuType");
+            Assert.True(EngineHost.RunUntil(() => brands.options.Count == 2 && cpus.options.Count == 1));
+            Assert.Equal(new[] { "S7", "Modbus" }, brands.options.Select(o => o.text));
+            Assert.Equal("S7-1200", cpus.options[0].text);
+            brands.value = 1;                                     // Modbus: its CPUs come from the server, none
+            Assert.True(EngineHost.RunUntil(() => cpus.options.Count == 0));
+            brands.value = 0;                                     // S7 again: its CPUs from the editor's cache
+            Assert.Equal(("S7", "S7-1200"), (brands.captionText.text, cpus.captionText.text));
+            var ip = Views.Get<IPInput>(plcEditor, "iPInput");
+            (ip.one.text, ip.two.text, ip.three.text, ip.four.text, ip.five.text) = ("192", "168", "0", "10", "1");
+            Views.Get<TMP_InputField>(plcEditor, "port").text = "102";
+            Views.Get<TMP_InputField>(plcEditor, "explain").text = "PLC A";
+            Views.Get<TMP_InputField>(plcEditor, "AcquisitionInterval").text = "5";
+            plcEditor.Save();
+            Assert.True(EngineHost.RunUntil(() => sources.currentDataSource.values.Count == 1 && plcs.currentPlcPath?.PLCID != null));
+            var plc = Done(api.GetTheListDataFromWeb<Sys_PlcPath>("DsID", sources.currentDataSource.DataSourceID, "=", "SystemProject", "GetSysPlcListAsync")).Single();
+            Assert.Equal(("S7", "S7-1200", "192.168.0.10,1", 102), (plc.PLCBrandID, plc.CpuTypeID, plc.PLCIP, plc.PLCPort));
+
+            // a block of that PLC, then 13 points of the block: 12 to a page
+            blocks.OpenNew();
+            var blockEditor = Views.Get<PLCEditor>(blocks, "editorObj");
+            (Views.Get<TMP_InputField>(blockEditor, "Code").text, Views.Get<TMP_InputField>(blockEditor, "Start").text) = ("1", "0");
+            (Views.Get<TMP_InputField>(blockEditor, "End").text, Views.Get<TMP_InputField>(blockEditor, "DeviceDescription").text) = ("100", "DB1");
+            blockEditor.Save();
+            Assert.True(EngineHost.RunUntil(() => blocks.currentPlcData?.BlockID != null && Views.Get<PLCData>(points, "_currPlcData") != null));
+            for (int i = 0; i < 13; i++)
+            {
+                CollectView.CreateEvent(new CollectData { AttributeCode = "P" + i, DataPath = i.ToString(), ReadQuantity = "2" });
+                int n = i + 1;
+                Assert.True(EngineHost.RunUntil(() => blocks.currentPlcData.collectDatas.Count == n && blocks.currentPlcData.collectDatas[n - 1].PointID != null));
+            }
+            Assert.Equal(12, pointRows.Count(r => r.gameObject.activeSelf));
+            Views.Get<UIPageCtrl>(points, "uI_PageControl").OnNextBtnClick();
+            Assert.Single(pointRows, r => r.gameObject.activeSelf);
+            var kept = Done(api.GetTheListDataFromWeb<Sys_PlcPoint>("BlockID", blocks.currentPlcData.BlockID, "=", "SystemProject", "GetSysPlcPointListAsync", true));
+            Assert.Equal(10, kept.Count);                         // the list command's page of 10
+            Assert.Equal("P12", blocks.currentPlcData.collectDatas[12].AttributeCode);
+
+            // a point deleted, the source renamed
+            CollectView.DeleteDataEvent(blocks.currentPlcData.collectDatas[0]);
+            Assert.True(EngineHost.RunUntil(() => blocks.currentPlcData.collectDatas.Count == 12));
+            Assert.Equal("0", blocks.currentPlcData.collectDatas[0].serialNumber);
+            Assert.Equal(12, Done(api.GetTheListDataFromWeb<Sys_PlcPoint>("BlockID", blocks.currentPlcData.BlockID, "=", "SystemProject", "GetSysPlcPointListAsync")).Count);
+            sources.currentDataSource.DataName = "Line 2";
+            DataSourceView.SaveDataSourceEvent(sources.currentDataSource);
+            Assert.True(EngineHost.RunUntil(() => Done(api.GetTheListDataFromWeb<Sys_DataSource>("DsName", "Line 2", "=", "SystemProject", "GetSysDsListAsync")).Count == 1));
+
+            // with the server gone, an add fails and says so
+            server.Dispose();
+            sources.OpenNew();
+            Views.Get<TMP_InputField>(dsEditor, "dataName").text = "Line 3";
+            Views.Get<TMP_InputField>(dsEditor, "Explain").text = "-";
+            dsEditor.Save();
+            string failed = UIArch.Interface.GetSystem<MultiLanguageSystem>().GeTextData(20034).Content;
+            Assert.True(EngineHost.RunUntil(() => logs.Any(l => l.Contains(failed))));
+            Assert.Single(sources.currentDataSources);
+            Application.logMessageReceived -= onLog;
+        }
+    }
+}
