@@ -6,8 +6,6 @@ namespace UnityEngine.UI
 {
     public class Slider : Selectable
     {
-        public enum Direction { LeftToRight, RightToLeft, BottomToTop, TopToBottom }
-
         [Serializable] public class SliderEvent : UnityEvent<float> { }
 
         [SerializeField] private float m_MinValue;
@@ -16,42 +14,26 @@ namespace UnityEngine.UI
         [SerializeField] protected float m_Value;
         [SerializeField] private SliderEvent m_OnValueChanged = new SliderEvent();
 
-        public RectTransform fillRect { get; set; }
-        public RectTransform handleRect { get; set; }
-        public Direction direction { get; set; } = Direction.LeftToRight;
-
-        public float minValue { get => m_MinValue; set { if (m_MinValue == value) return; m_MinValue = value; Set(m_Value); } }
-        public float maxValue { get => m_MaxValue; set { if (m_MaxValue == value) return; m_MaxValue = value; Set(m_Value); } }
-        public bool wholeNumbers { get => m_WholeNumbers; set { if (m_WholeNumbers == value) return; m_WholeNumbers = value; Set(m_Value); } }
+        // The range a prefab sets; the value stays in it.
+        public float minValue { get => m_MinValue; set { m_MinValue = value; Set(m_Value); } }
+        public float maxValue { get => m_MaxValue; set { m_MaxValue = value; Set(m_Value); } }
+        public bool wholeNumbers { get => m_WholeNumbers; set { m_WholeNumbers = value; Set(m_Value); } }
 
         public virtual float value
         {
-            get => wholeNumbers ? Mathf.Round(m_Value) : m_Value;
+            get => m_WholeNumbers ? Mathf.Round(m_Value) : m_Value;
             set => Set(value);
-        }
-
-        public float normalizedValue
-        {
-            get => Mathf.Approximately(minValue, maxValue) ? 0f : Mathf.InverseLerp(minValue, maxValue, value);
-            set => this.value = Mathf.Lerp(minValue, maxValue, value);
         }
 
         public SliderEvent onValueChanged { get => m_OnValueChanged; set => m_OnValueChanged = value; }
 
-        public virtual void SetValueWithoutNotify(float input) => Set(input, false);
-
-        private float ClampValue(float input)
+        private void Set(float input)
         {
-            float v = Mathf.Clamp(input, minValue, maxValue);
-            return wholeNumbers ? Mathf.Round(v) : v;
-        }
-
-        protected virtual void Set(float input, bool sendCallback = true)
-        {
-            float newValue = ClampValue(input);
-            if (m_Value == newValue) return;
-            m_Value = newValue;
-            if (sendCallback) m_OnValueChanged.Invoke(newValue);
+            float v = Mathf.Clamp(input, m_MinValue, m_MaxValue);
+            if (m_WholeNumbers) v = Mathf.Round(v);
+            if (m_Value == v) return;
+            m_Value = v;
+            m_OnValueChanged.Invoke(v);
         }
     }
 }

@@ -1,18 +1,13 @@
 // Stand-in for UnityEngine.UI.Toggle: isOn raises onValueChanged and keeps its ToggleGroup to one on.
 using System;
 using UnityEngine.Events;
-using UnityEngine.EventSystems;
 
 namespace UnityEngine.UI
 {
-    public class Toggle : Selectable, IPointerClickHandler, ISubmitHandler
+    public class Toggle : Selectable
     {
-        public enum ToggleTransition { None = 0, Fade = 1 }
-
         [Serializable] public class ToggleEvent : UnityEvent<bool> { }
 
-        public ToggleTransition toggleTransition = ToggleTransition.Fade;
-        public Graphic graphic;
         public ToggleEvent onValueChanged = new ToggleEvent();
 
         [SerializeField] private ToggleGroup m_Group;
@@ -50,6 +45,7 @@ namespace UnityEngine.UI
             base.OnDestroy();
         }
 
+        // An active toggle belongs to its group's list; turning it on turns the group's others off.
         private void SetToggleGroup(ToggleGroup newGroup, bool setMemberValue)
         {
             if (m_Group != null) m_Group.UnregisterToggle(this);
@@ -73,19 +69,5 @@ namespace UnityEngine.UI
             }
             if (sendCallback) onValueChanged.Invoke(m_IsOn);
         }
-
-        private void InternalToggle()
-        {
-            if (!IsActive() || !IsInteractable()) return;
-            isOn = !isOn;
-        }
-
-        public virtual void OnPointerClick(PointerEventData eventData)
-        {
-            if (eventData.button != PointerEventData.InputButton.Left) return;
-            InternalToggle();
-        }
-
-        public virtual void OnSubmit(BaseEventData eventData) => InternalToggle();
     }
 }

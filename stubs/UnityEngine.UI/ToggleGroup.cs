@@ -2,7 +2,6 @@
 // allowSwitchOff.
 using System;
 using System.Collections.Generic;
-using System.Linq;
 using UnityEngine.EventSystems;
 
 namespace UnityEngine.UI
@@ -27,7 +26,7 @@ namespace UnityEngine.UI
             base.OnEnable();
         }
 
-        public void NotifyToggleOn(Toggle toggle, bool sendCallback = true)
+        internal void NotifyToggleOn(Toggle toggle, bool sendCallback = true)
         {
             if (toggle == null || !m_Toggles.Contains(toggle))
                 throw new ArgumentException($"Toggle {toggle} is not part of ToggleGroup {this}");
@@ -39,45 +38,26 @@ namespace UnityEngine.UI
             }
         }
 
-        public void UnregisterToggle(Toggle toggle) => m_Toggles.Remove(toggle);
+        internal void UnregisterToggle(Toggle toggle) => m_Toggles.Remove(toggle);
 
-        public void RegisterToggle(Toggle toggle)
+        internal void RegisterToggle(Toggle toggle)
         {
             if (!m_Toggles.Contains(toggle)) m_Toggles.Add(toggle);
         }
 
-        public void EnsureValidState()
+        // One on when switching off is not allowed, and never more than the first one on.
+        internal void EnsureValidState()
         {
             if (!allowSwitchOff && !AnyTogglesOn() && m_Toggles.Count != 0)
             {
                 m_Toggles[0].isOn = true;
                 NotifyToggleOn(m_Toggles[0]);
             }
-            var active = ActiveToggles().ToList();
-            if (active.Count > 1)
-            {
-                Toggle first = active[0];
-                foreach (var t in active)
-                    if (t != first) t.isOn = false;
-            }
-        }
-
-        public bool AnyTogglesOn() => m_Toggles.Find(x => x.isOn) != null;
-
-        public IEnumerable<Toggle> ActiveToggles() => m_Toggles.Where(x => x.isOn);
-
-        public Toggle GetFirstActiveToggle() => ActiveToggles().FirstOrDefault();
-
-        public void SetAllTogglesOff(bool sendCallback = true)
-        {
-            bool old = m_AllowSwitchOff;
-            m_AllowSwitchOff = true;
+            Toggle first = m_Toggles.Find(x => x.isOn);
             foreach (var t in m_Toggles.ToArray())
-            {
-                if (sendCallback) t.isOn = false;
-                else t.SetIsOnWithoutNotify(false);
-            }
-            m_AllowSwitchOff = old;
+                if (t.isOn && t != first) t.isOn = false;
         }
+
+        internal bool AnyTogglesOn() => m_Toggles.Find(x => x.isOn) != null;
     }
 }

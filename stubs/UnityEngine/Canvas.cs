@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.Canvas: render settings kept; nothing is drawn.
+// Stand-in for UnityEngine.Canvas: the render mode and camera kept; nothing is drawn.
 namespace UnityEngine
 {
     public enum RenderMode { ScreenSpaceOverlay = 0, ScreenSpaceCamera = 1, WorldSpace = 2 }
@@ -8,25 +8,8 @@ namespace UnityEngine
     {
         public RenderMode renderMode { get; set; } = RenderMode.ScreenSpaceOverlay;
         public Camera worldCamera { get; set; }
-        public float planeDistance { get; set; } = 100f;
-        public float scaleFactor { get; set; } = 1f;
-        public float referencePixelsPerUnit { get; set; } = 100f;
-        public bool pixelPerfect { get; set; }
-        public bool overrideSorting { get; set; }
-        public int sortingOrder { get; set; }
-        public int sortingLayerID { get; set; }
-        public string sortingLayerName { get; set; } = "Default";
 
-        public bool isRootCanvas
-        {
-            get
-            {
-                for (Transform t = transform.parent; t != null; t = t.parent)
-                    if (t.GetComponent<Canvas>() != null) return false;
-                return true;
-            }
-        }
-
+        // The outermost canvas above (or this one).
         public Canvas rootCanvas
         {
             get
@@ -39,16 +22,6 @@ namespace UnityEngine
                 }
                 return root;
             }
-        }
-
-        public static void ForceUpdateCanvases() { }
-
-        static Material s_DefaultMaterial;
-
-        public static Material GetDefaultCanvasMaterial()
-        {
-            if (s_DefaultMaterial == null) s_DefaultMaterial = new Material(Shader.Find("UI/Default"));
-            return s_DefaultMaterial;
         }
     }
 }

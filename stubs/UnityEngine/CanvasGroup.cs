@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.CanvasGroup: alpha and the interaction flags kept (Selectable reads interactable).
+// Stand-in for UnityEngine.CanvasGroup: alpha and the interaction flags kept.
 namespace UnityEngine
 {
     public sealed class CanvasGroup : Behaviour
@@ -7,6 +7,5 @@ namespace UnityEngine
         public float alpha { get => m_Alpha; set => m_Alpha = Mathf.Clamp01(value); }
         public bool interactable { get; set; } = true;
         public bool blocksRaycasts { get; set; } = true;
-        public bool ignoreParentGroups { get; set; }
     }
 }

@@ -69,45 +69,6 @@ namespace UnityEngine
         public Vector2 pivot { get => m_Pivot; set { Vector2 a = anchoredPosition; m_Pivot = value; anchoredPosition = a; } }
         public Vector2 sizeDelta { get => m_SizeDelta; set => m_SizeDelta = value; }
 
-        public Vector2 offsetMin
-        {
-            get => anchoredPosition - Vector2.Scale(m_SizeDelta, m_Pivot);
-            set
-            {
-                Vector2 offset = value - offsetMin;
-                Vector2 a = anchoredPosition;
-                m_SizeDelta -= offset;
-                anchoredPosition = a + Vector2.Scale(offset, Vector2.one - m_Pivot);
-            }
-        }
-
-        public Vector2 offsetMax
-        {
-            get => anchoredPosition + Vector2.Scale(m_SizeDelta, Vector2.one - m_Pivot);
-            set
-            {
-                Vector2 offset = value - offsetMax;
-                Vector2 a = anchoredPosition;
-                m_SizeDelta += offset;
-                anchoredPosition = a + Vector2.Scale(offset, m_Pivot);
-            }
-        }
-
-        public void GetLocalCorners(Vector3[] fourCornersArray)
-        {
-            Rect r = rect;
-            fourCornersArray[0] = new Vector3(r.xMin, r.yMin, 0f);
-            fourCornersArray[1] = new Vector3(r.xMin, r.yMax, 0f);
-            fourCornersArray[2] = new Vector3(r.xMax, r.yMax, 0f);
-            fourCornersArray[3] = new Vector3(r.xMax, r.yMin, 0f);
-        }
-
-        public void GetWorldCorners(Vector3[] fourCornersArray)
-        {
-            GetLocalCorners(fourCornersArray);
-            for (int i = 0; i < 4; i++) fourCornersArray[i] = TransformPoint(fourCornersArray[i]);
-        }
-
         public void SetSizeWithCurrentAnchors(Axis axis, float size)
         {
             int i = (int)axis;
@@ -128,7 +89,5 @@ namespace UnityEngine
             a[i] = end ? -inset - size * (1f - m_Pivot[i]) : inset + size * m_Pivot[i];
             anchoredPosition = a;
         }
-
-        public void ForceUpdateRectTransforms() { }
     }
 }
