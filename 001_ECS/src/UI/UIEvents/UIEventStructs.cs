@@ -24,4 +24,18 @@ namespace UI.UIEvents
     {
         public string Uid;
     }
+
+    /// <summary>The model editor panel shows its first-run guide.</summary>
+    public struct ModelInterfacePanelShowGuideEvent
+    {
+    }
+
+    public struct OnPlayAllPathStartEvent
+    {
+    }
+
+    /// <summary>Another view took the selection; the motion-path list lets go of its own.</summary>
+    public struct CheckSimMoveViewSelectState
+    {
+    }
 }
