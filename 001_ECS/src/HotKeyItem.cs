@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using DG.Tweening;
 using EditorMode;
+using SyvoZo;
 using TMPro;
 using UnityEngine;
 using UnityEngine.Events;

@@ -1,3 +1,4 @@
+using SyvoZo;
 using UnityEngine;
 
 public class UIHelpOperationView : MonoBehaviour, SyvoZo.IController
