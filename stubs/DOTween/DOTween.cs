@@ -42,7 +42,7 @@ namespace DG.Tweening
             var found = new List<Tween>();
             if (targetOrId == null) return found;
             foreach (var t in tweens)
-                if (t.active && t.sequenceParent == null && (targetOrId.Equals(t.id) || ReferenceEquals(targetOrId, t.target)))
+                if (t.active && t.sequenceParent == null && (ReferenceEquals(targetOrId, t.target) || (t.id != null && t.id.Equals(targetOrId))))
                     found.Add(t);
             return found;
         }
