@@ -16,7 +16,6 @@ namespace UnityEngine
     {
         internal AssetBundleRequest(Object asset) { this.asset = asset; Complete(); }
         public Object asset { get; }
-        public Object[] allAssets => asset != null ? new[] { asset } : new Object[0];
     }
 
     public sealed class AssetBundle : Object
@@ -68,23 +67,14 @@ namespace UnityEngine
         }
 
         public AssetBundleRequest LoadAssetAsync<T>(string name) where T : Object => new AssetBundleRequest(LoadAsset<T>(name));
-        public AssetBundleRequest LoadAssetAsync(string name, System.Type type) => new AssetBundleRequest(LoadAsset(name, type));
 
         /// <summary>The objects of the host's asset table.</summary>
         public Object[] LoadAllAssets() => m_Unloaded ? new Object[0] : EngineHost.Assets.Values.Where(o => o != null).ToArray();
-        public T[] LoadAllAssets<T>() where T : Object => LoadAllAssets().OfType<T>().ToArray();
-        public string[] GetAllAssetNames() => m_Unloaded ? new string[0] : EngineHost.Assets.Keys.ToArray();
 
         public void Unload(bool unloadAllLoadedObjects)
         {
             m_Unloaded = true;
             if (m_Path != null) s_Open.Remove(m_Path);
-        }
-
-        public static void UnloadAllAssetBundles(bool unloadAllObjects)
-        {
-            foreach (var b in s_Open.Values.ToArray()) if (b != null) b.Unload(unloadAllObjects);
-            s_Open.Clear();
         }
     }
 }

@@ -29,7 +29,6 @@ namespace UnityEngine
 
         /// <summary>The enabled cameras of active objects.</summary>
         public static Camera[] allCameras => Object.FindObjectsOfType<Camera>().Where(c => c.isActiveAndEnabled).ToArray();
-        public static int allCamerasCount => allCameras.Length;
 
         public Rect pixelRect
         {
@@ -64,8 +63,6 @@ namespace UnityEngine
             set => m_Aspect = value;
         }
 
-        public void ResetAspect() => m_Aspect = null;
-
         public Matrix4x4 projectionMatrix
         {
             get
@@ -81,11 +78,8 @@ namespace UnityEngine
             set => m_Projection = value;
         }
 
-        public void ResetProjectionMatrix() => m_Projection = null;
-
         /// <summary>World to view space: the camera's unscaled transform, inverted, with z flipped.</summary>
         public Matrix4x4 worldToCameraMatrix => Matrix4x4.Scale(new Vector3(1f, 1f, -1f)) * Matrix4x4.TRS(transform.position, transform.rotation, Vector3.one).inverse;
-        public Matrix4x4 cameraToWorldMatrix => worldToCameraMatrix.inverse;
 
         public Vector3 WorldToViewportPoint(Vector3 position)
         {

@@ -8,9 +8,6 @@ namespace UnityEngine
         public bool enabled { get; set; } = true;
         public bool isTrigger { get; set; }
 
-        /// <summary>World-space axis-aligned bounds of the shape.</summary>
-        public virtual Bounds bounds => new Bounds(transform.position, Vector3.zero);
-
         // Shape queries; direction is normalized, results in world units.
         internal virtual bool RaycastShape(Vector3 origin, Vector3 direction, float maxDistance, out float distance, out Vector3 normal)
         {
@@ -42,15 +39,6 @@ namespace UnityEngine
                     q += a * Mathf.Clamp(Vector3.Dot(d, a), -half[i], half[i]);
                 }
                 return q;
-            }
-
-            public Bounds Aabb()
-            {
-                Vector3 e = new Vector3(
-                    half.x * Mathf.Abs(ax.x) + half.y * Mathf.Abs(ay.x) + half.z * Mathf.Abs(az.x),
-                    half.x * Mathf.Abs(ax.y) + half.y * Mathf.Abs(ay.y) + half.z * Mathf.Abs(az.y),
-                    half.x * Mathf.Abs(ax.z) + half.y * Mathf.Abs(ay.z) + half.z * Mathf.Abs(az.z));
-                return new Bounds(center, e * 2f);
             }
 
             // Slab test; a ray starting inside misses, as in Unity.
@@ -135,8 +123,6 @@ namespace UnityEngine
             return new Box(transform.TransformPoint(center), transform.rotation, Vector3.Scale(size * 0.5f, s));
         }
 
-        public override Bounds bounds => WorldBox().Aabb();
-
         internal override bool RaycastShape(Vector3 origin, Vector3 direction, float maxDistance, out float distance, out Vector3 normal)
             => WorldBox().Raycast(origin, direction, maxDistance, out distance, out normal);
 
@@ -155,8 +141,6 @@ namespace UnityEngine
             c = transform.TransformPoint(center);
             r = radius * Mathf.Max(Mathf.Abs(s.x), Mathf.Max(Mathf.Abs(s.y), Mathf.Abs(s.z)));
         }
-
-        public override Bounds bounds { get { World(out var c, out var r); return new Bounds(c, Vector3.one * (2f * r)); } }
 
         // A ray starting inside misses, as in Unity.
         internal override bool RaycastShape(Vector3 origin, Vector3 direction, float maxDistance, out float distance, out Vector3 normal)
@@ -192,21 +176,6 @@ namespace UnityEngine
     {
         public Mesh sharedMesh { get; set; }
         public bool convex { get; set; }
-
-        public override Bounds bounds
-        {
-            get
-            {
-                if (sharedMesh == null) return base.bounds;
-                Bounds local = sharedMesh.bounds;
-                Matrix4x4 m = transform.localToWorldMatrix;
-                Vector3 mn = local.min, mx = local.max;
-                Bounds b = new Bounds(m.MultiplyPoint3x4(mn), Vector3.zero);
-                for (int i = 1; i < 8; i++)
-                    b.Encapsulate(m.MultiplyPoint3x4(new Vector3((i & 1) != 0 ? mx.x : mn.x, (i & 2) != 0 ? mx.y : mn.y, (i & 4) != 0 ? mx.z : mn.z)));
-                return b;
-            }
-        }
 
         // Calls f with each triangle in world space until it returns true.
         bool AnyTriangle(Func<Vector3, Vector3, Vector3, bool> f)

@@ -69,7 +69,7 @@ namespace UnityEngine
             m.SetVertices(v);
             m.SetNormals(n);
             m.SetUVs(0, uv);
-            m.SetTriangles(t, 0);
+            m.SetTriangles(t.ToArray(), 0);
             return m;
         }
     }

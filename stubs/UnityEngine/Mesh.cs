@@ -17,23 +17,18 @@ namespace UnityEngine
     {
         Vector3[] m_Vertices = new Vector3[0];
         Vector3[] m_Normals = new Vector3[0];
-        Vector4[] m_Tangents = new Vector4[0];
         Vector2[] m_UV = new Vector2[0];
-        Vector2[] m_UV2 = new Vector2[0];
         Color[] m_Colors = new Color[0];
         readonly List<(int[] indices, MeshTopology topology)> m_SubMeshes = new List<(int[], MeshTopology)> { (new int[0], MeshTopology.Triangles) };
 
         public Mesh() { }
 
         public Bounds bounds { get; set; }
-        public bool isReadable { get; private set; } = true;
         public int vertexCount => m_Vertices.Length;
 
         public Vector3[] vertices { get => (Vector3[])m_Vertices.Clone(); set => m_Vertices = (Vector3[])(value ?? new Vector3[0]).Clone(); }
         public Vector3[] normals { get => (Vector3[])m_Normals.Clone(); set => m_Normals = (Vector3[])(value ?? new Vector3[0]).Clone(); }
-        public Vector4[] tangents { get => (Vector4[])m_Tangents.Clone(); set => m_Tangents = (Vector4[])(value ?? new Vector4[0]).Clone(); }
         public Vector2[] uv { get => (Vector2[])m_UV.Clone(); set => m_UV = (Vector2[])(value ?? new Vector2[0]).Clone(); }
-        public Vector2[] uv2 { get => (Vector2[])m_UV2.Clone(); set => m_UV2 = (Vector2[])(value ?? new Vector2[0]).Clone(); }
         public Color[] colors { get => (Color[])m_Colors.Clone(); set => m_Colors = (Color[])(value ?? new Color[0]).Clone(); }
 
         /// <summary>All sub-meshes' triangles; setting it makes one sub-mesh and recalculates the bounds, as Unity does.</summary>
@@ -62,19 +57,12 @@ namespace UnityEngine
         public void SetVertices(Vector3[] inVertices) => vertices = inVertices;
         public void GetVertices(List<Vector3> outVertices) { outVertices.Clear(); outVertices.AddRange(m_Vertices); }
         public void SetNormals(List<Vector3> inNormals) => normals = inNormals.ToArray();
-        public void SetColors(List<Color> inColors) => colors = inColors.ToArray();
 
-        public void SetUVs(int channel, List<Vector2> uvs) => SetUVs(channel, uvs.ToArray());
-        public void SetUVs(int channel, Vector2[] uvs)
-        {
-            if (channel == 0) uv = uvs;
-            else if (channel == 1) uv2 = uvs;
-        }
+        /// <summary>Channel 0 is uv; the other channels are not kept (nothing is drawn).</summary>
+        public void SetUVs(int channel, List<Vector2> uvs) { if (channel == 0) uv = uvs.ToArray(); }
 
         public void SetTriangles(int[] triangles, int submesh, bool calculateBounds = true, int baseVertex = 0)
             => SetIndices(triangles, MeshTopology.Triangles, submesh, calculateBounds, baseVertex);
-        public void SetTriangles(List<int> triangles, int submesh, bool calculateBounds = true, int baseVertex = 0)
-            => SetTriangles(triangles.ToArray(), submesh, calculateBounds, baseVertex);
 
         public void SetIndices(int[] indices, MeshTopology topology, int submesh, bool calculateBounds = true, int baseVertex = 0)
         {
@@ -88,12 +76,10 @@ namespace UnityEngine
         public int[] GetIndices(int submesh) => (int[])m_SubMeshes[submesh].indices.Clone();
         public int[] GetTriangles(int submesh) => m_SubMeshes[submesh].topology == MeshTopology.Triangles ? GetIndices(submesh) : new int[0];
         public void GetTriangles(List<int> triangles, int submesh) { triangles.Clear(); triangles.AddRange(GetTriangles(submesh)); }
-        public MeshTopology GetTopology(int submesh) => m_SubMeshes[submesh].topology;
 
         public void Clear(bool keepVertexLayout = true)
         {
-            m_Vertices = new Vector3[0]; m_Normals = new Vector3[0]; m_Tangents = new Vector4[0];
-            m_UV = new Vector2[0]; m_UV2 = new Vector2[0]; m_Colors = new Color[0];
+            m_Vertices = new Vector3[0]; m_Normals = new Vector3[0]; m_UV = new Vector2[0]; m_Colors = new Color[0];
             m_SubMeshes.Clear();
             m_SubMeshes.Add((new int[0], MeshTopology.Triangles));
             bounds = default;
@@ -127,10 +113,8 @@ namespace UnityEngine
             m_Normals = n;
         }
 
-        public void RecalculateTangents() { }
         public void MarkDynamic() { }
-        public void Optimize() { }
-        public void UploadMeshData(bool markNoLongerReadable) { if (markNoLongerReadable) isReadable = false; }
+        public void UploadMeshData(bool markNoLongerReadable) { }
 
         /// <summary>Appends the instances' meshes, moved by their matrices; one sub-mesh, or one per instance.</summary>
         public void CombineMeshes(CombineInstance[] combine, bool mergeSubMeshes = true, bool useMatrices = true, bool hasLightmapData = false)

@@ -35,10 +35,8 @@ namespace UnityEngine
         public int antiAliasing { get; set; } = 1;
         public RenderTextureDescriptor descriptor => new RenderTextureDescriptor(m_Width, m_Height, format, depth) { msaaSamples = antiAliasing };
 
-        public bool IsCreated() => created;
-        bool created;
-        public bool Create() => created = true;
-        public void Release() => created = false;
+        public bool Create() => true;
+        public void Release() { }
 
         public static RenderTexture GetTemporary(int width, int height, int depthBuffer = 0, RenderTextureFormat format = RenderTextureFormat.Default)
             => GetTemporary(new RenderTextureDescriptor(width, height, format, depthBuffer));

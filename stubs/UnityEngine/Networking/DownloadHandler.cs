@@ -9,8 +9,7 @@ namespace UnityEngine.Networking
         byte[] m_Data;
         internal DownloadHandler() { }
 
-        public bool isDone { get; private set; }
-        public string error { get; private set; }
+        internal string error { get; private set; }
         public byte[] data => m_Data;
         public string text => m_Data == null ? null : new UTF8Encoding(false).GetString(m_Data).TrimStart('\uFEFF');
 
@@ -19,7 +18,6 @@ namespace UnityEngine.Networking
         {
             m_Data = body;
             error = Decode(body);
-            isDone = true;
             return error == null;
         }
 
@@ -30,7 +28,6 @@ namespace UnityEngine.Networking
     public sealed class DownloadHandlerBuffer : DownloadHandler
     {
         public DownloadHandlerBuffer() { }
-        public static string GetContent(UnityWebRequest www) => www.downloadHandler?.text;
     }
 
     public sealed class DownloadHandlerTexture : DownloadHandler

@@ -38,7 +38,6 @@ namespace UnityEngine.Networking
         }
 
         public string url { get; set; }
-        public Uri uri { get => url == null ? null : new Uri(url, UriKind.RelativeOrAbsolute); set => url = value?.OriginalString; }
         public string method { get; set; }
         public UploadHandler uploadHandler { get; set; }
         public DownloadHandler downloadHandler { get; set; }
@@ -49,9 +48,6 @@ namespace UnityEngine.Networking
         public string error { get; private set; }
         public long responseCode { get; private set; }
         public bool isDone { get; private set; }
-        public float downloadProgress => isDone ? 1f : 0f;
-        public float uploadProgress => isDone ? 1f : 0f;
-        public ulong downloadedBytes => (ulong)(downloadHandler?.data?.Length ?? 0);
 
         public static UnityWebRequest Get(string uri) => new UnityWebRequest(uri, kHttpVerbGET, new DownloadHandlerBuffer(), null);
         public static UnityWebRequest Delete(string uri) => new UnityWebRequest(uri, kHttpVerbDELETE);
@@ -69,7 +65,6 @@ namespace UnityEngine.Networking
         public static UnityWebRequest Put(string uri, string bodyData) => Put(uri, Encoding.UTF8.GetBytes(bodyData ?? ""));
 
         public void SetRequestHeader(string name, string value) => m_Headers[name] = value;
-        public string GetRequestHeader(string name) => m_Headers.TryGetValue(name, out var v) ? v : "";
 
         /// <summary>Starts the request; the operation completes (on the thread of the caller's SynchronizationContext) once the answer is in.</summary>
         public UnityWebRequestAsyncOperation SendWebRequest()
@@ -87,8 +82,6 @@ namespace UnityEngine.Networking
             });
             return m_Operation;
         }
-
-        public void Abort() => m_Cancel?.Cancel();
 
         public void Dispose()
         {

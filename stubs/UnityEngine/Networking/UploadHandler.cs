@@ -9,7 +9,6 @@ namespace UnityEngine.Networking
         internal UploadHandler() { }
         public byte[] data => m_Data;
         public string contentType { get; set; }
-        public float progress { get; internal set; }
         public void Dispose() { }
     }
 

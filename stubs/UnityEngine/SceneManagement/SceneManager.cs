@@ -10,8 +10,6 @@ namespace UnityEngine.SceneManagement
     {
         public string name { get; internal set; }
         public int buildIndex { get; internal set; }
-        public bool isLoaded => true;
-        public bool IsValid() => true;
     }
 
     public static class SceneManager
@@ -20,7 +18,6 @@ namespace UnityEngine.SceneManagement
 
         static SceneManager() { EngineHost.Resetting += () => s_Active = new Scene { name = "Main", buildIndex = 0 }; }
 
-        public static int sceneCount => 1;
         public static Scene GetActiveScene() => s_Active;
 
         public static void LoadScene(string sceneName, LoadSceneMode mode = LoadSceneMode.Single) => Switch(sceneName, -1, mode);
