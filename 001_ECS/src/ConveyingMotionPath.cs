@@ -107,6 +107,14 @@ public class ConveyingMotionPath
         _PathModels.Add(t_equipment);
     }
 
+    /// <summary>
+    /// 路径末端的模型：没有出口接口，接口下标为 -1
+    /// </summary>
+    public void Call_AddNewModel(BaseEquipment t_equipment)
+    {
+        Call_AddNewModel(t_equipment, null, -1);
+    }
+
     public void Call_AddNewModel(BaseEquipment t_equipment, Transform t_linkInterface, int t_indexOfIntreface)
     {
         _PathModels.Add(t_equipment);

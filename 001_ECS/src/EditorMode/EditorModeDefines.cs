@@ -57,5 +57,6 @@ namespace EditorMode.UI
         BottonAligned = 11,
         HorizontallyArrange = 12,
         VerticallyArrange = 13,
+        ToolCamraControl = 14,
     }
 }

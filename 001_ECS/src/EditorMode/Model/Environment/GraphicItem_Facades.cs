@@ -108,7 +108,7 @@ namespace EditorMode.Model.Environment
             {
                 _boxPoint[0] = TransformWorldPos2ScreenPos(_graphicData._DrawPoses_WS[i]);
                 _drawPoses_Temp[i] = _boxPoint[0] - _graphicTool._UiCanvasSize_Half;
-                if(GlobalConfig.GetPlayMode == PlayModeType.Edit)
+                if(GlobalConfig.GetPlayMode == PlayMode.Editor)
                     Add_LengthArrow(_drawPoses_Temp[i]);
             }
 
@@ -338,7 +338,7 @@ namespace EditorMode.Model.Environment
             if (_graphicData._DrawPoses_WS == null)
                 _graphicData._DrawPoses_WS = new List<Vector3>(4);
 
-            if (GlobalConfig.GetPlayMode == PlayModeType.Edit)
+            if (GlobalConfig.GetPlayMode == PlayMode.Editor)
                 Initialized_LengthArrow();
 
             // Each item gets its own wall object and its own material copy, so per-item changes do
@@ -673,7 +673,7 @@ namespace EditorMode.Model.Environment
             // side. For example, with thickness 24, _ScreenToWorld 0.01 and side -1: 24 * 0.01 /
             // 0.01 * -1 = -24, which puts the offset on the other side of the outline.
             _WallThicknessSS = _graphicData._ThicknessWS * 0.01f / _graphicTool._ScreenToWorld * _graphicData._DirOfSwell;
-            if (GlobalConfig.GetPlayMode == PlayModeType.Edit)
+            if (GlobalConfig.GetPlayMode == PlayMode.Editor)
                 UpdateTheAll_LengthArrow();
 
 

@@ -124,7 +124,7 @@ namespace EditorMode.UI.TopTools
 
                 if (t_isContain == false)
                 {
-                    if (t_switchModel._ModelType == ModelTypeEnum.Model)
+                    if (t_switchModel._ModelType == ModelType.model)
                     {
                         _modelManager.AddTheSelectedModel(t_switchModel);
                     }
@@ -138,7 +138,7 @@ namespace EditorMode.UI.TopTools
             {
                 // Without Ctrl the selection becomes just the clicked item, and the other kind's
                 // selection is cleared.
-                if (t_switchModel._ModelType == ModelTypeEnum.Model)
+                if (t_switchModel._ModelType == ModelType.model)
                 {
                     _equipmentManager.ResetTheSelectedModels();
 
