@@ -39,6 +39,8 @@ public static class GlobalData
     public static string userId;
     // 版本
     public static string version = "1.1.1-beta";
+    // 产品编号 (the product the login server licenses, as LoginPanel sends it)
+    public static string prodid = "zhvr001";
     /// <summary>
     /// Numeric data-format version, separate from the display version string.
     /// </summary>
