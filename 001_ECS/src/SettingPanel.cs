@@ -30,10 +30,15 @@ public class SettingPanel : BasePanel, IController
     List<HotKeyItem> hotKeyItems = new List<HotKeyItem>();
     public static readonly HotKeyManager hotKeyManager = new HotKeyManager();
 
+    private void Awake()
+    {
+        // Inactive children are included so rows on hidden tabs still get loaded and saved. Collected
+        // here, as the panel stack enters a new panel before its Start.
+        hotKeyItems = transform.GetComponentsInChildren<HotKeyItem>(true).ToList();
+    }
+
     private void Start()
     {
-        // Inactive children are included so rows on hidden tabs still get loaded and saved.
-        hotKeyItems = transform.GetComponentsInChildren<HotKeyItem>(true).ToList();
         keySpeedSlider.OnValueChangedAsObservable().Subscribe(
             (x) =>
             {
@@ -91,7 +96,7 @@ public class SettingPanel : BasePanel, IController
                 string resetMsg2 = Architecture<UIArch>.Interface.GetSystem<MultiLanguageSystem>().GeTextData(30001)
                     .Content; //已重置
                 this.SendMsgTipCom(resetMsg2);
-            }));
+            }, null));
         });
 
         hotKeyItems.ForEach(
@@ -150,7 +155,7 @@ public class SettingPanel : BasePanel, IController
             PlayerPrefs.Save();
 
             this.SendMsgTipCom(20006);
-        }));
+        }, null));
     }
 
     /// <summary>
