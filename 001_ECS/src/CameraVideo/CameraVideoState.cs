@@ -3,6 +3,7 @@ namespace CameraVideo
     public enum CameraVideoState
     {
         Idle = 0,
+        None = Idle,
         Changed = 1,
         Recording = 2,
         PausedRecording = 3,

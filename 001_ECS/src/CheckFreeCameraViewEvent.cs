@@ -1,0 +1,7 @@
+namespace UI.UIEvents
+{
+    /// <summary>A camera path was selected; the free-camera window closes.</summary>
+    public struct CheckFreeCameraViewEvent
+    {
+    }
+}
