@@ -8,6 +8,7 @@ using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Text;
+using System.Threading;
 using System.Threading.Tasks;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
@@ -31,8 +32,10 @@ namespace StandIns
 
         public int Port { get; }
 
+        readonly List<JObject> _received = new List<JObject>();
+
         /// <summary>Every package the server received, in order.</summary>
-        public List<JObject> Received { get; } = new List<JObject>();
+        public JObject[] Received { get { lock (_sessions) return _received.ToArray(); } }
 
         /// <summary>Starts on a free port of 127.0.0.1.</summary>
         public DataCenterServer()
@@ -48,7 +51,20 @@ namespace StandIns
         /// <summary>Drops a connection from the server's side, as a restart of the centre does.</summary>
         public void Drop(string sessionId)
         {
-            lock (_sessions) _sessions.FirstOrDefault(s => s.Id == sessionId)?.Client.Close();
+            lock (_sessions)
+            {
+                var session = _sessions.FirstOrDefault(s => s.Id == sessionId);
+                if (session == null) return;
+                _sessions.Remove(session);
+                Close(session);
+            }
+        }
+
+        // shut down first: a read blocked on the socket ends then
+        static void Close(Session session)
+        {
+            try { session.Client.Client.Shutdown(SocketShutdown.Both); } catch (Exception) { }
+            session.Client.Close();
         }
 
         async Task Accept()
@@ -58,15 +74,22 @@ namespace StandIns
                 TcpClient client;
                 try { client = await _listener.AcceptTcpClientAsync(); }
                 catch (Exception) { return; }
-                var stream = client.GetStream();
-                var session = new Session { Client = client, Writer = new StreamWriter(stream, new UTF8Encoding(false)) { AutoFlush = true, NewLine = "\n" } };
+                Session session;
+                StreamReader reader;
+                try
+                {
+                    var stream = client.GetStream();
+                    session = new Session { Client = client, Writer = new StreamWriter(stream, new UTF8Encoding(false)) { AutoFlush = true, NewLine = "\n" } };
+                    reader = new StreamReader(stream, Encoding.UTF8);
+                }
+                catch (Exception) { client.Close(); continue; }   // the client went at once
                 lock (_sessions)
                 {
                     session.Id = "S" + ++_lastSession;
                     _sessions.Add(session);
                 }
                 Push(session, "GetSessionID", session.Id);
-                _ = Task.Run(() => Read(session, new StreamReader(stream, Encoding.UTF8)));
+                new Thread(() => Read(session, reader)) { IsBackground = true, Name = "DataCenter " + session.Id }.Start();
             }
         }
 
@@ -82,14 +105,14 @@ namespace StandIns
                     catch (JsonException) { continue; }
                     lock (_sessions)
                     {
-                        Received.Add(package);
+                        _received.Add(package);
                         Handle(session, package);
                     }
                 }
             }
             catch (Exception) { }
             lock (_sessions) _sessions.Remove(session);
-            session.Client.Close();
+            Close(session);
         }
 
         void Handle(Session from, JObject package)
@@ -137,7 +160,7 @@ namespace StandIns
         public void Dispose()
         {
             _listener.Stop();
-            lock (_sessions) foreach (var s in _sessions) s.Client.Close();
+            lock (_sessions) foreach (var s in _sessions) Close(s);
         }
     }
 }

@@ -19,8 +19,8 @@ namespace Tests.Net
             NetMgr.BindMainNetConfig("127.0.0.1", server.Port, "P");
             NetMgr.BindMoveNetConfig("127.0.0.1", server.Port, "P");
             var run = NetMgr.Run();
-            Assert.True(EngineHost.RunUntil(() => run.IsCompleted));
-            Assert.True(run.Result);
+            Assert.True(NetScene.Until(() => run.IsCompleted));
+            Assert.True(run.Result, "connected: " + NetMgr.Main.NetState);
         }
 
         [Fact]
@@ -29,12 +29,14 @@ namespace Tests.Net
             using var server = new DataCenterServer();
             using var scene = NetScene.Make();
             Start(server);
-            Assert.True(EngineHost.RunUntil(() => NetMgr.Move.NetState == NetClient.State.Connected && NetMgr.Move.SessionId == "S2"));
+            Assert.True(NetScene.Until(() => NetMgr.Move.NetState == NetClient.State.Connected && NetMgr.Move.SessionId == "S2"),
+                $"motion link: {NetMgr.Move.NetState} {NetMgr.Move.SessionId}, quit: {EngineHost.QuitRequested}");
 
             // a send arrives and a call gets it back
             NetMgr.Main.Send("DevState", new JObject { ["id"] = 7 }, project: "P");
+            Assert.True(NetScene.Until(() => server.Received.Any(p => (string)p["Command"] == "DevState")));
             var call = NetMgr.Move.Call("DevState", "");
-            Assert.True(EngineHost.RunUntil(() => call.IsCompleted));
+            Assert.True(NetScene.Until(() => call.IsCompleted));
             Assert.True(call.Result.Analysis(out JObject state));
             Assert.Equal(7, (int)state["id"]);
 
@@ -42,13 +44,13 @@ namespace Tests.Net
             var pushed = new List<(string data, int thread)>();
             NetMgr.Move.Subscribe("DevState", d => pushed.Add((d, Thread.CurrentThread.ManagedThreadId)));
             NetMgr.Main.Send("DevState", new JObject { ["id"] = 8 }, project: "P");
-            Assert.True(EngineHost.RunUntil(() => pushed.Count == 1));
+            Assert.True(NetScene.Until(() => pushed.Count == 1));
             Assert.Equal(8, (int)JObject.Parse(pushed[0].data)["id"]);
             Assert.Equal(EngineHost.MainThreadId, pushed[0].thread);
 
             // the heartbeat goes every 3 s on the main link, for the project SystemBase
-            Assert.True(EngineHost.RunUntil(() => server.Received.ToList().Any(p => (string)p["Command"] == "Echo"), 400));
-            var echo = server.Received.ToList().First(p => (string)p["Command"] == "Echo");
+            Assert.True(NetScene.Until(() => server.Received.Any(p => (string)p["Command"] == "Echo"), 400));
+            var echo = server.Received.First(p => (string)p["Command"] == "Echo");
             Assert.Equal("SystemBase", (string)echo["Project"]);
             Assert.Equal("sessionID", (string)echo["SessionId"]);
         }
@@ -59,20 +61,20 @@ namespace Tests.Net
             using var server = new DataCenterServer();
             using var scene = NetScene.Make();
             Start(server);
-            Assert.True(EngineHost.RunUntil(() => NetMgr.Move.SessionId == "S2"));
+            Assert.True(NetScene.Until(() => NetMgr.Move.SessionId == "S2"));
             int closed = 0;
             NetMgr.Move.Bind.onClose.AddListener(() => closed++);
 
             server.Drop("S2");
-            Assert.True(EngineHost.RunUntil(() => closed == 1));
+            Assert.True(NetScene.Until(() => closed == 1));
             // the main link tells the centre to stop the dropped session's motion data
-            Assert.True(EngineHost.RunUntil(() => server.Received.ToList().Any(p => (string)p["Command"] == "GetAllMoveData")));
-            var off = server.Received.ToList().First(p => (string)p["Command"] == "GetAllMoveData");
+            Assert.True(NetScene.Until(() => server.Received.Any(p => (string)p["Command"] == "GetAllMoveData")));
+            var off = server.Received.First(p => (string)p["Command"] == "GetAllMoveData");
             Assert.Equal("P", (string)off["Project"]);
             Assert.Equal("sessionID", (string)off["SessionId"]);
             Assert.Equal(new JObject { ["Item1"] = "S2", ["Item2"] = "2", ["Item3"] = "Close" }.ToString(), JObject.Parse((string)off["Data"]).ToString());
 
-            Assert.True(EngineHost.RunUntil(() => NetMgr.Move.SessionId == "S3", 600));
+            Assert.True(NetScene.Until(() => NetMgr.Move.SessionId == "S3", 600));
             Assert.Equal(NetClient.State.Connected, NetMgr.Move.NetState);
         }
 
@@ -82,16 +84,16 @@ namespace Tests.Net
             using var server = new DataCenterServer();
             using var scene = NetScene.Make(moveOn: false);
             Start(server);
-            Assert.True(EngineHost.RunUntil(() => server.Sessions.Length == 1));
+            Assert.True(NetScene.Until(() => server.Sessions.Length == 1));
             int closed = 0;
             NetMgr.Main.Bind.onClose.AddListener(() => closed++);
 
             server.Drop("S1");
-            Assert.True(EngineHost.RunUntil(() => closed == 1));
+            Assert.True(NetScene.Until(() => closed == 1));
             int frame = Time.frameCount;
-            Assert.True(EngineHost.RunUntil(() => NetMgr.Main.NetState == NetClient.State.Connected, 600));
+            Assert.True(NetScene.Until(() => NetMgr.Main.NetState == NetClient.State.Connected, 600), "main link: " + NetMgr.Main.NetState);
             Assert.InRange(Time.frameCount - frame, 170, 400);   // 3 s at 60 frames a second, then the connect
-            Assert.Equal(new[] { "S2" }, server.Sessions);
+            Assert.True(NetScene.Until(() => server.Sessions.SequenceEqual(new[] { "S2" })), string.Join(",", server.Sessions));   // the dropped session is gone
         }
 
         [Fact]
@@ -104,11 +106,11 @@ namespace Tests.Net
                 using var scene = NetScene.Make(moveOn: false);
                 NetMgr.BindMainNetConfig("127.0.0.1", ((IPEndPoint)silent.LocalEndpoint).Port, "P");
                 var run = NetMgr.Run();
-                Assert.True(EngineHost.RunUntil(() => run.IsCompleted));
+                Assert.True(NetScene.Until(() => run.IsCompleted));
                 Assert.True(run.Result);
 
                 var call = NetMgr.Main.Call("GetX", "", overTime: 1);
-                Assert.True(EngineHost.RunUntil(() => call.IsCompleted, 1200));
+                Assert.True(NetScene.Until(() => call.IsCompleted, 2000));
                 Assert.Equal(NetRequest.State.OverTime, call.Result.mState);
                 Assert.False(call.Result.Analysis(out JObject _, out string why));
                 Assert.Equal("请求超时", why);
@@ -121,7 +123,7 @@ namespace Tests.Net
             var errors = new List<string>();
             NetMgr.Main.Bind.onError.AddListener(errors.Add);
             var unknown = NetMgr.Main.Call("GetNothing", "");
-            Assert.True(EngineHost.RunUntil(() => unknown.IsCompleted));
+            Assert.True(NetScene.Until(() => unknown.IsCompleted));
             Assert.False(unknown.Result.Analysis(out JObject _, out string msg));
             Assert.Equal("没有数据: GetNothing", msg);
             Assert.Equal(new[] { "GetNothing:没有数据: GetNothing" }, errors);
@@ -138,7 +140,7 @@ namespace Tests.Net
             NetMgr.Main.Bind.onLoading.AddListener(loading.Add);
             JObject got = null;
             NetMgr.Main.Call("GetX", "", r => r.Analysis(out got));
-            Assert.True(EngineHost.RunUntil(() => got != null));
+            Assert.True(NetScene.Until(() => got != null));
             Assert.Equal(1, (int)got["a"]);
             Assert.Equal(new[] { true, false }, loading);   // no request is left pending
         }
@@ -154,7 +156,7 @@ namespace Tests.Net
                 Start(server);
                 NetMgr.Main.Send("GetX", "{\"a\":1}", project: "P");
                 var call = NetMgr.Main.Call("GetX", "");
-                Assert.True(EngineHost.RunUntil(() => call.IsCompleted));
+                Assert.True(NetScene.Until(() => call.IsCompleted));
                 EngineHost.Reset();   // the cache is written when the NetMgr goes
             }
             Assert.Equal("{\"GetX\":\"{\\\"a\\\":1}\"}", File.ReadAllText(Path.Combine(dataPath, "NetCache", "NetCache.json")));

@@ -25,6 +25,19 @@ namespace Tests.Net
             return new NetScene();
         }
 
+        /// <summary>Runs frames until done holds, at most one every 2 ms: a link's connect wait counts frames, and the
+        /// socket on its own thread needs real time to answer.</summary>
+        public static bool Until(System.Func<bool> done, int frames = 600)
+        {
+            for (int i = 0; i < frames; i++)
+            {
+                if (done()) return true;
+                System.Threading.Thread.Sleep(2);
+                EngineHost.Step();
+            }
+            return done();
+        }
+
         static object Get(object o, string field) => o.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(o);
         static void Set(object o, string field, object value) => o.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(o, value);
     }

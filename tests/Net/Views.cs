@@ -48,7 +48,7 @@ namespace Tests.Net
 
         public static T Child<T>(Component parent, string name) where T : Component
         {
-            var go = typeof(T) == typeof(RectTransform) ? new GameObject(name, typeof(RectTransform)) : new GameObject(name);
+            var go = new GameObject(name, typeof(RectTransform));
             go.transform.SetParent(parent.transform, false);
             return go.GetComponent<T>() ?? go.AddComponent<T>();
         }
@@ -81,7 +81,14 @@ namespace Tests.Net
             return tabs;
         }
 
-        public static T Get<T>(object o, string field) => (T)o.GetType().GetField(field, Any).GetValue(o);
-        public static void Set(object o, string field, object value) => o.GetType().GetField(field, Any).SetValue(o, value);
+        public static T Get<T>(object o, string field) => (T)Field(o, field).GetValue(o);
+        public static void Set(object o, string field, object value) => Field(o, field).SetValue(o, value);
+
+        static FieldInfo Field(object o, string name)
+        {
+            for (var t = o.GetType(); t != null; t = t.BaseType)
+                if (t.GetField(name, Any | BindingFlags.DeclaredOnly) is FieldInfo f) return f;
+            return null;
+        }
     }
 }

@@ -72,6 +72,14 @@ namespace SerDataCenter.Client
         {
             mClosing = true;
             IsConnected = false;
+            try
+            {
+                // ends the read blocked on the socket, and tells the centre at once
+                mTcp?.Client?.Shutdown(SocketShutdown.Both);
+            }
+            catch (Exception)
+            {
+            }
             mTcp?.Close();
         }
 
