@@ -13,7 +13,7 @@ public class AnalogAlarm
 
     public void RemoveEvent()
     {
-        GameMode.Instance.TenSecond += Analog;
+        GameMode.Instance.TenSecond -= Analog;
     }
 
     public void Analog()

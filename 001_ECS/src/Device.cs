@@ -1,5 +1,4 @@
 using System;
-using EnhancedScroller.Demo.TableSelectionDemo;
 using RenderHeads.Media.AVProMovieCapture;
 using UniRx;
 using UnityEngine;
