@@ -94,11 +94,8 @@ namespace EditorMode.UI
                     break;
                 //绘制
                 case 2:
-                    // Type 2 sets the count to 3 but only writes slot 1, so slot 2 keeps whatever
-                    // was written by an earlier default case, or null if no default call came
-                    // before.
                     _uiBases_Update[1] = _LeftToolBarControl;
-                    _uiBases_Update_Num = 3;
+                    _uiBases_Update_Num = 2;
                     break;
                 //绘制
                 case 3:

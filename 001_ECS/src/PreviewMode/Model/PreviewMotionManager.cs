@@ -59,9 +59,8 @@ namespace PreviewMode.Model
                     }
                 }
             }
-            // Index 0 is bound here, which is not necessarily the path chosen above; a path
-            // shorter than two models is refused with a warning.
-            Call_PlayTheMotionPath(0);
+            // A path shorter than two models is refused with a warning.
+            Call_PlayTheMotionPath(_motionPaths.IndexOf(_currSelectedMotionPath));
             // Zero lets the first goods spawn on the very first tick, since Time.time is already
             // past it.
             _timeBirthGoods = 0;
@@ -109,9 +108,9 @@ namespace PreviewMode.Model
 
                     _currSelectedMotionPath._PathModels[0]._EquipmentMotion.Call_IntoGoodsToTheEquipment(null, t_goods);
                     // _birthSpeed reads as goods per minute: at 30 the next spawn is 60 / 30 = 2
-                    // seconds later. A zero speed pushes the spawn time to infinity for float
-                    // division, stopping spawning.
-                    _timeBirthGoods = Time.time + 60 / _currSelectedMotionPath._birthSpeed;
+                    // seconds later. A zero speed pushes the spawn time to infinity, stopping
+                    // spawning.
+                    _timeBirthGoods = Time.time + 60f / _currSelectedMotionPath._birthSpeed;
                 }
             }
         }

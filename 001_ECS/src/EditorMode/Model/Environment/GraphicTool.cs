@@ -79,6 +79,7 @@ namespace EditorMode.Model.Environment
         }
         public void OnEnterUI()
         {
+            if (_editorUIObj == null) OnInitializedTheBuildUI();
             if (GlobalConfig.GetPlayMode == PlayMode.Editor) Singleton<EventManager>.Instance.TriggerEvent(EventManager.EventEnum.RequestSwitchCamera, CameraType.EditorModeCamera);
             _DrawGizmos.UpdateUIVertexQuad(_mouseSightIndex, true);
             _graphicItem = null;
@@ -113,12 +114,10 @@ namespace EditorMode.Model.Environment
         public void OnExitUI()
         {
             _AlignedLine.OnDisDrawlignedLine();
-            // An item still being drawn is discarded on exit. It is removed by its _GraphicIndex,
-            // which matches its list position only while no earlier item has been removed from the
-            // list.
+            // An item still being drawn is discarded on exit.
             if (_isDrawing)
             {
-                _graphics.RemoveAt(_graphicItem._GraphicIndex);
+                _graphics.Remove(_graphicItem);
                 _graphicItem.DestroyImmediateGraphicItem();
                 _isDrawing = false;
             }
@@ -157,7 +156,7 @@ namespace EditorMode.Model.Environment
         {
             if (Input.GetKeyDown(KeyCode.Delete))
             {
-                if (_graphicItem != null) DeleteTheGraphicItem(_graphicItem._GraphicIndex);
+                if (_graphicItem != null) DeleteTheGraphicItem(_graphics.IndexOf(_graphicItem));
             }
         }
         private void UpdateGraphicTool_DrawGraphic()

@@ -58,6 +58,14 @@ namespace EditorMode.UI.LeftTools {
             _currSelectedOptionIndex = -1;
         }
 
+        public override void OnUpdateUI() {
+            base.OnUpdateUI();
+
+            if(_currLeftSecondTool != null) {
+                _currLeftSecondTool.OnUpdateUI();
+            }
+        }
+
         public override void Call_OnClickTwoLevelMenuBtn(int t_index) {
             if(_currLeftSecondTool != null) {
                 // Clicking the already open menu is ignored, so its tool is not exited and

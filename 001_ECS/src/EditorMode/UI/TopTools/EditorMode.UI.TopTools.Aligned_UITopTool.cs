@@ -55,14 +55,13 @@ namespace EditorMode.UI.TopTools
             {
                 _boundaryPosOfModel = GetTheBoundaryPos(t_moldes[0]);
                 t_firstTransform = t_moldes[0].selfObj.transform;
-                return;
             }
             else
             {
                 return;
             }
             
-            Vector3 t_sumOfModelsPos = t_equipments[0].selfObj.transform.position;
+            Vector3 t_sumOfModelsPos = t_firstTransform.position;
             for (var i = 1; i < t_equipments.Count; i++)
             {
                 // The equipment is unbound from its interfaces before moving, so the links do not
@@ -75,7 +74,8 @@ namespace EditorMode.UI.TopTools
                 t_sumOfModelsPos += t_equipments[i].selfObj.transform.position;
             }
       
-            for (var i = 1; i < t_moldes.Count; i++)
+            // Models are all aligned unless the first of them is the reference.
+            for (var i = t_equipments.Count > 0 ? 0 : 1; i < t_moldes.Count; i++)
             {
                 t_moldes[i].selfObj.transform.position += (_boundaryPosOfModel - GetTheBoundaryPos(t_moldes[i])) * GetTheAlignetDir();
                 t_sumOfModelsPos += t_moldes[i].selfObj.transform.position;

@@ -360,7 +360,9 @@ namespace EditorMode.UI.LeftTools.SecondLevel_Motion
             if (_interfacesDir[t_btnIndex] == null)
             {
                 _motionPaths[_currSelectedMotionPathIndex].Call_AddNewModel(_tempEquipment);
+                // The walk goes on from the matched unit; this direction has no link to follow.
                 LoopAddTheModelToMotionPath(_dragMoveManager._implictMatchFunc._MatchEquipment);
+                return;
             }
             else if (_equipmentManager.IsTheSameModel(_interfacesDir[t_btnIndex].selfModel, _tempEquipment))
             {

@@ -26,6 +26,12 @@ namespace EditorMode.UI.LeftTools.SecondTools
             // items. OnExitUI shows it again.
             _modelPageControl._ContentObj.parent.parent.gameObject.SetActive(false);
             _secondLevelTool._ToolBarControl._UIManager.Call_SwitchMenuUpdateMode(2);
+            _graphicTool.OnEnterUI();
+        }
+
+        public override void OnUpdateUI()
+        {
+            _graphicTool.OnUpdateUI();
         }
 
         public override void OnExitUI()
