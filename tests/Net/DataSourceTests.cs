@@ -13,12 +13,6 @@ namespace Tests.Net
     /// <summary>Job 1: data sources, PLCs, blocks and points added, changed, deleted and listed through NetMgr.WebApi.</summary>
     public class DataSourceTests
     {
-        static T Done<T>(Task<T> task)
-        {
-            Assert.True(EngineHost.RunUntil(() => task.IsCompleted));
-            return task.Result;
-        }
-
         [Fact]
         public void TheViewsKeepTheirRecordsOnTheCommandServerAndPageThePoints()
         {
@@ -28,9 +22,9 @@ namespace Tests.Net
             Singleton<PoolsManager>.Instance.Initlaztion();
             var api = NetMgr.WebApi;
             // the server's tables of controller brands and CPUs
-            Assert.True(Done(api.GetTheSimpleDataFromWeb("SystemProject", "AddSysPlcBrandAsync", "{'PLCBrandID':'','ProtocolName':'S7'}")));
-            Assert.True(Done(api.GetTheSimpleDataFromWeb("SystemProject", "AddSysPlcBrandAsync", "{'PLCBrandID':'','ProtocolName':'Modbus'}")));
-            Assert.True(Done(api.GetTheSimpleDataFromWeb("SystemProject", "AddSysPlcCpuAsync", "{'CpuTypeID':'','PLCBrandID':'1','CpuName':'S7-1200'}")));
+            Assert.True(NetScene.Done(api.GetTheSimpleDataFromWeb("SystemProject", "AddSysPlcBrandAsync", "{'PLCBrandID':'','ProtocolName':'S7'}")));
+            Assert.True(NetScene.Done(api.GetTheSimpleDataFromWeb("SystemProject", "AddSysPlcBrandAsync", "{'PLCBrandID':'','ProtocolName':'Modbus'}")));
+            Assert.True(NetScene.Done(api.GetTheSimpleDataFromWeb("SystemProject", "AddSysPlcCpuAsync", "{'CpuTypeID':'','PLCBrandID':'1','CpuName':'S7-1200'}")));
             var logs = new List<string>();
             Application.LogCallback onLog = (text, _, _) => logs.Add(text);
             Application.logMessageReceived += onLog;
@@ -56,7 +50,7 @@ namespace Tests.Net
             dsEditor.Save();
             Assert.True(EngineHost.RunUntil(() => sources.currentDataSources?.Count == 1 && sources.currentDataSource?.DataSourceID != null));
             Assert.Equal("Line 1", Views.Get<TextMeshProUGUI>(Views.Get<DataSourceShow>(sources, "showObj"), "dataName").text);
-            var listed = Done(api.GetTheListDataFromWeb<Sys_DataSource>("DsName", "Line", "CONTAINS", "SystemProject", "GetSysDsListAsync"));
+            var listed = NetScene.Done(api.GetTheListDataFromWeb<Sys_DataSource>("DsName", "Line", "CONTAINS", "SystemProject", "GetSysDsListAsync"));
             Assert.Equal((sources.currentDataSource.DataSourceID, 1), (listed.Single().DsID, listed.Single().IsUse));
 
             // a PLC of that source: brands and CPUs come from the server's lists
@@ -78,7 +72,7 @@ namespace Tests.Net
             Views.Get<TMP_InputField>(plcEditor, "AcquisitionInterval").text = "5";
             plcEditor.Save();
             Assert.True(EngineHost.RunUntil(() => sources.currentDataSource.values.Count == 1 && plcs.currentPlcPath?.PLCID != null));
-            var plc = Done(api.GetTheListDataFromWeb<Sys_PlcPath>("DsID", sources.currentDataSource.DataSourceID, "=", "SystemProject", "GetSysPlcListAsync")).Single();
+            var plc = NetScene.Done(api.GetTheListDataFromWeb<Sys_PlcPath>("DsID", sources.currentDataSource.DataSourceID, "=", "SystemProject", "GetSysPlcListAsync")).Single();
             Assert.Equal(("S7", "S7-1200", "192.168.0.10,1", 102), (plc.PLCBrandID, plc.CpuTypeID, plc.PLCIP, plc.PLCPort));
 
             // a block of that PLC, then 13 points of the block: 12 to a page
@@ -97,7 +91,7 @@ namespace Tests.Net
             Assert.Equal(12, pointRows.Count(r => r.gameObject.activeSelf));
             Views.Get<UIPageCtrl>(points, "uI_PageControl").OnNextBtnClick();
             Assert.Single(pointRows, r => r.gameObject.activeSelf);
-            var kept = Done(api.GetTheListDataFromWeb<Sys_PlcPoint>("BlockID", blocks.currentPlcData.BlockID, "=", "SystemProject", "GetSysPlcPointListAsync", true));
+            var kept = NetScene.Done(api.GetTheListDataFromWeb<Sys_PlcPoint>("BlockID", blocks.currentPlcData.BlockID, "=", "SystemProject", "GetSysPlcPointListAsync", true));
             Assert.Equal(10, kept.Count);                         // the list command's page of 10
             Assert.Equal("P12", blocks.currentPlcData.collectDatas[12].AttributeCode);
 
@@ -105,10 +99,10 @@ namespace Tests.Net
             CollectView.DeleteDataEvent(blocks.currentPlcData.collectDatas[0]);
             Assert.True(EngineHost.RunUntil(() => blocks.currentPlcData.collectDatas.Count == 12));
             Assert.Equal("0", blocks.currentPlcData.collectDatas[0].serialNumber);
-            Assert.Equal(12, Done(api.GetTheListDataFromWeb<Sys_PlcPoint>("BlockID", blocks.currentPlcData.BlockID, "=", "SystemProject", "GetSysPlcPointListAsync")).Count);
+            Assert.Equal(12, NetScene.Done(api.GetTheListDataFromWeb<Sys_PlcPoint>("BlockID", blocks.currentPlcData.BlockID, "=", "SystemProject", "GetSysPlcPointListAsync")).Count);
             sources.currentDataSource.DataName = "Line 2";
             DataSourceView.SaveDataSourceEvent(sources.currentDataSource);
-            Assert.True(EngineHost.RunUntil(() => Done(api.GetTheListDataFromWeb<Sys_DataSource>("DsName", "Line 2", "=", "SystemProject", "GetSysDsListAsync")).Count == 1));
+            Assert.True(EngineHost.RunUntil(() => NetScene.Done(api.GetTheListDataFromWeb<Sys_DataSource>("DsName", "Line 2", "=", "SystemProject", "GetSysDsListAsync")).Count == 1));
 
             // with the server gone, an add fails and says so
             server.Dispose();

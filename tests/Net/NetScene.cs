@@ -38,6 +38,13 @@ namespace Tests.Net
             return done();
         }
 
+        /// <summary>Runs frames until the task is done; its result.</summary>
+        public static T Done<T>(System.Threading.Tasks.Task<T> task)
+        {
+            Xunit.Assert.True(EngineHost.RunUntil(() => task.IsCompleted));
+            return task.Result;
+        }
+
         static object Get(object o, string field) => o.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(o);
         static void Set(object o, string field, object value) => o.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(o, value);
     }
