@@ -82,9 +82,15 @@ namespace Tests.Net
             (Views.Get<TMP_InputField>(blockEditor, "End").text, Views.Get<TMP_InputField>(blockEditor, "DeviceDescription").text) = ("100", "DB1");
             blockEditor.Save();
             Assert.True(EngineHost.RunUntil(() => blocks.currentPlcData?.BlockID != null && Views.Get<PLCData>(points, "_currPlcData") != null));
+            var pointEditor = Views.Get<CreateCollection>(points, "createCollection");
             for (int i = 0; i < 13; i++)
             {
-                CollectView.CreateEvent(new CollectData { AttributeCode = "P" + i, DataPath = i.ToString(), ReadQuantity = "2" });
+                points.OpenNew();
+                Views.Get<TMP_InputField>(pointEditor, "deviceID").text = "D1";
+                Views.Get<TMP_InputField>(pointEditor, "attributeNumber").text = "P" + i;
+                Views.Get<TMP_InputField>(pointEditor, "dataPath").text = i.ToString();
+                Views.Get<TMP_InputField>(pointEditor, "readQuantity").text = "2";
+                pointEditor.Save();
                 int n = i + 1;
                 Assert.True(EngineHost.RunUntil(() => blocks.currentPlcData.collectDatas.Count == n && blocks.currentPlcData.collectDatas[n - 1].PointID != null));
             }
