@@ -48,6 +48,21 @@ namespace EnhancedUI.EnhancedScroller
         private readonly Dictionary<EnhancedScrollerCellView, EnhancedScrollerCellView> _prefabOf =
             new Dictionary<EnhancedScrollerCellView, EnhancedScrollerCellView>();
         private Transform _container;
+        private UnityEngine.UI.LayoutElement _lastPadder;
+
+        /// <summary>The padder after the last cell (inactive until a caller sizes it).</summary>
+        public UnityEngine.UI.LayoutElement LastPadder
+        {
+            get
+            {
+                if (_lastPadder != null) return _lastPadder;
+                EnsureContainer();
+                var padder = new GameObject("Last Padder");
+                padder.transform.SetParent(_container, false);
+                padder.SetActive(false);
+                return _lastPadder = padder.AddComponent<UnityEngine.UI.LayoutElement>();
+            }
+        }
         /// <summary>Distance from the start of the list to the start of the viewport.</summary>
         public float ScrollPosition
         {

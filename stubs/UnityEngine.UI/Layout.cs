@@ -11,6 +11,11 @@ namespace UnityEngine.UI
     [RequireComponent(typeof(RectTransform))]
     public class ContentSizeFitter : EventSystems.UIBehaviour { }
 
+    public class LayoutElement : EventSystems.UIBehaviour
+    {
+        public float minHeight;
+    }
+
     public static class LayoutRebuilder
     {
         public static void ForceRebuildLayoutImmediate(RectTransform layoutRoot) { }
