@@ -194,5 +194,45 @@ namespace Tests.Legacy
             Assert.Equal("Scene0", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
             NoErrors();
         }
+
+        [Fact]
+        public void AnExtensibleConveyorStretchesFromItsRowAndTheRowLocksOnceBothEndsAreLinked()
+        {
+            Fresh();
+            var data = Equipment("伸缩输送线", "DoubleInterfaceExtensionEquipment", "LineInterfaceEquipmentMotion", new Vector3(1, 0.5f, 4),
+                new Vector3Int(0, 0, 1), (new Vector3(0, 0, -2), 180), (new Vector3(0, 0, 2), 0));    // its first interface at the back
+            var middle = new GameObject("Middle").transform;
+            middle.SetParent(data.transform, false);
+            middle.localScale = new Vector3(1, 1, 2);
+            data._ExtensionObj = middle;
+            data._RepeatedLength = 2;
+            Conveyor("辊道机");
+            var scene = Started();
+            var equipments = scene.Main._EquipmentManager;
+            var stretch = equipments.Call_CloneTheEquipment("伸缩输送线");
+            Use<ClickSelection_UITopTool>(scene);
+            Pointer(stretch.selfObj, EventTriggerType.PointerClick);
+            Assert.Equal(new[] { "尺寸", "长(cm) 400", "宽(cm) 100", "高(cm) 50", "运行速度 4 m/s" }, Rows(scene));
+
+            var length = scene.Main._UIManager._RightToolBarControl.GetComponentInChildren<SimpleTitleInput_UIEditorItem>().GetComponentInChildren<TMP_InputField>();
+            length.onSelect.Invoke(length.text);
+            length.text = "600";
+            Assert.Equal(6f, stretch.Size.z);
+            Assert.Equal(4f, stretch.selfObj.transform.Find("Middle").localScale.z);                // only the middle stretches, the ends stay 1
+            DragMoveTests.AssertNear(new Vector3(0, 0, -3), stretch.interfaces[0].interfaceTrans.position);
+            DragMoveTests.AssertNear(new Vector3(0, 0, 3), stretch.interfaces[1].interfaceTrans.position);
+            length.text = "300";                                                                    // shorter than it was made: refused
+            Assert.Equal(6f, stretch.Size.z);
+            Assert.Equal(new[] { 1000, 500, 6000 }, stretch.GetTheConfigDataFromTheModel().Skip(7).Take(3));
+
+            equipments.Call_CloneTheEquipment("辊道机").selfObj.transform.position = new Vector3(0, 0, 4);
+            equipments.Call_CloneTheEquipment("辊道机").selfObj.transform.position = new Vector3(0, 0, -4);
+            Singleton<ModelInterfaceManager>.Instance.AutoLinkInterface();
+            EngineHost.Run(2);                                                                      // the panel refreshes each fixed step
+            Assert.Equal(new[] { "尺寸", "长(cm) 600", "宽(cm) 100", "高(cm) 50", "运行速度 4 m/s" }, Rows(scene));
+            Assert.False(length.transform.parent.gameObject.activeSelf);                            // the editable row gave way to a text row
+            Assert.Empty(scene.Main._UIManager._RightToolBarControl.GetComponentsInChildren<SimpleTitleInput_UIEditorItem>());
+            NoErrors();
+        }
     }
 }
