@@ -38,6 +38,10 @@ namespace Tests.Net
             Views.Set(sources, "dataSourcePerfab", Views.Row<DataSourceChild>("DataSourceRow"));
             Views.Set(plcs, "dataSourcePerfab", Views.Row<PLCPathChild>("PLCRow"));
             Views.Set(blocks, "dataSourcePerfab", Views.Row<PLCDataChild>("BlockRow"));
+            // the point editor lists the same attribute models as the page
+            var pointForm = Views.Get<CreateCollection>(points, "createCollection");
+            Object.DestroyImmediate(pointForm._PlcAttributeModelView.gameObject);
+            pointForm._PlcAttributeModelView = Views.Get<PLCAttributeModelView>(points, "_plcAttributeModelView");
             var pointRows = Enumerable.Range(0, 12).Select(i => Views.Make<CollectChild>("PointRow")).ToList();
             Views.Set(points, "m_CollectItems", pointRows);
             EngineHost.Step();
@@ -82,15 +86,14 @@ namespace Tests.Net
             (Views.Get<TMP_InputField>(blockEditor, "End").text, Views.Get<TMP_InputField>(blockEditor, "DeviceDescription").text) = ("100", "DB1");
             blockEditor.Save();
             Assert.True(EngineHost.RunUntil(() => blocks.currentPlcData?.BlockID != null && Views.Get<PLCData>(points, "_currPlcData") != null));
-            var pointEditor = Views.Get<CreateCollection>(points, "createCollection");
             for (int i = 0; i < 13; i++)
             {
                 points.OpenNew();
-                Views.Get<TMP_InputField>(pointEditor, "deviceID").text = "D1";
-                Views.Get<TMP_InputField>(pointEditor, "attributeNumber").text = "P" + i;
-                Views.Get<TMP_InputField>(pointEditor, "dataPath").text = i.ToString();
-                Views.Get<TMP_InputField>(pointEditor, "readQuantity").text = "2";
-                pointEditor.Save();
+                Views.Get<TMP_InputField>(pointForm, "deviceID").text = "D1";
+                Views.Get<TMP_InputField>(pointForm, "attributeNumber").text = "P" + i;
+                Views.Get<TMP_InputField>(pointForm, "dataPath").text = i.ToString();
+                Views.Get<TMP_InputField>(pointForm, "readQuantity").text = "2";
+                pointForm.Save();
                 int n = i + 1;
                 Assert.True(EngineHost.RunUntil(() => blocks.currentPlcData.collectDatas.Count == n && blocks.currentPlcData.collectDatas[n - 1].PointID != null));
             }
@@ -100,6 +103,32 @@ namespace Tests.Net
             var kept = NetScene.Done(api.GetTheListDataFromWeb<Sys_PlcPoint>("BlockID", blocks.currentPlcData.BlockID, "=", "SystemProject", "GetSysPlcPointListAsync", true));
             Assert.Equal(10, kept.Count);                         // the list command's page of 10
             Assert.Equal("P12", blocks.currentPlcData.collectDatas[12].AttributeCode);
+
+            // an attribute model (equipment type + attribute names): one add per name, then an edit that drops one
+            points.OpenThePlCAttributeModePage();
+            var models = Views.Get<PLCAttributeModelView>(points, "_plcAttributeModelView");
+            Views.Set(models, "_PLCEquipmentPerfab", Views.Row<PLCAttributeModelChild>("ModelRow"));
+            models.OpenNew();
+            var modelEditor = Views.Get<PLCAttributeModelEditor>(models, "editorObj");
+            Views.Get<TMP_Dropdown>(modelEditor, "_equipmentType").captionText.text = "辊道机";
+            modelEditor.Event_CreateNewAttribute();
+            modelEditor.Event_CreateNewAttribute();
+            var names = Views.Get<List<PLCAttributeItemChild>>(modelEditor, "_attributeItems");
+            (names[0]._InputField.text, names[1]._InputField.text) = ("速度", "报警");
+            modelEditor.Event_Canfire();
+            Assert.True(EngineHost.RunUntil(() => models.currentPLCModeDataList.Count == 1));
+            Assert.Equal(new[] { "速度", "报警" }, models.currentPLCModeDataList[0]._AttributeItems);
+            List<Sys_PlcAttribute> Attributes() => NetScene.Done(api.GetTheListDataFromWeb<Sys_PlcAttribute>("SysDeviceTypeID", "辊道", "CONTAINS", "SystemProject", "GetSysPlcAttributeListAsync"));
+            Assert.Equal(models.currentPLCModeDataList[0]._AttributeItemsID, Attributes().Select(a => a.PLCAttrID));
+            models.OpenEditor();
+            names[1]._RemoveBtn.onClick.Invoke();
+            Views.Get<TMP_Dropdown>(modelEditor, "_equipmentType").captionText.text = "辊道机A";
+            modelEditor.Event_Canfire();
+            Assert.True(EngineHost.RunUntil(() => Attributes().Count == 1));
+            Assert.Equal(("辊道机A", "速度"), (Attributes()[0].SysDeviceTypeID, Attributes()[0].PLCAttrName));
+            models.RemoveData();
+            Assert.True(EngineHost.RunUntil(() => Attributes().Count == 0));
+            Assert.Empty(models.currentPLCModeDataList);
 
             // a point deleted, the source renamed
             CollectView.DeleteDataEvent(blocks.currentPlcData.collectDatas[0]);

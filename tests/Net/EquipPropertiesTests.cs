@@ -18,7 +18,7 @@ namespace Tests.Net
         {
             using var scene = NetScene.Make();
             Singleton<PoolsManager>.Instance.Initlaztion();
-            var plcTypes = Views.Make<PLCAttributeModelView>("PLCAttributeModelView");
+            var plcTypes = Tests.Framework.Prefabs.Make<PLCAttributeModelView>("PLCAttributeModelView");   // only its list is read
             plcTypes.currentPLCModeDataList = new List<PLCAttributeModeData>
             {
                 new PLCAttributeModeData { _EquipmentName = "辊道机PLC", _AttributeItems = new List<string> { "速度", "报警" }, _AttributeItemsID = new List<string> { "1", "2" } },
