@@ -530,6 +530,14 @@ public class CameraVideoPropertyView : MonoBehaviour, IEnhancedScrollerDelegate 
         return result;
     }
 
+    /// <summary>
+    /// Every row of waypoints has the fixed height of the path list's rows.
+    /// </summary>
+    public float GetCellViewSize(EnhancedScroller scroller, int dataIndex)
+    {
+        return 24;
+    }
+
     public EnhancedScrollerCellView GetCellView(EnhancedScroller scroller, int dataIndex, int cellIndex)
     {
         var cellView = scroller.GetCellView(mCellViewPrefab) as CameraPointCell;

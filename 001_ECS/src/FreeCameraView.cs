@@ -133,7 +133,7 @@ public class FreeCameraView : AbstractPopWindow
     {
         if (CameraAni.Instance.mCameraVideoState.Value == CameraRecordingType.Recording)
         {
-            CameraAni.Instance.PausedRecordingFreeCamera();
+            CameraAni.Instance.PausedRecordingFreeCamera(true);
         }
     }
 

@@ -1,6 +1,7 @@
 using System;
 using ECS;
 using Newtonsoft.Json;
+using Server;
 using UniRx;
 using UnityEngine;
 

@@ -132,7 +132,7 @@ namespace CameraVideo
                         JsonConvert.DeserializeObject<CameraVideoData>(File.ReadAllText(fileInfo.FullName));
                     // Only files belonging to the current scene are kept. A loaded path always
                     // starts unselected and Idle.
-                    if (cameraData != null && !m_CameraDataDic.ContainsKey(fileInfo.FullName) &&
+                    if (cameraData != null && !m_CameraDataDic.ContainsKey(cameraData.uid) &&
                         cameraData.ProjName.Equals(GlobalConfig.SceneName.Value))
                     {
                         cameraData._Selected.Value = false;

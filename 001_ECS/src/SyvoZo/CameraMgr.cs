@@ -764,10 +764,6 @@ namespace SyvoZo
             switch (rx.flag)
             {
                 case MouseFlag.Left:
-                    if (_LookTarget != null)
-                    {
-                        _LookTarget = null;
-                    }
                     if (Main.orthographic)
                     {
                         ScreenMove(rx.dragDelta, Time.deltaTime);
@@ -1100,8 +1096,8 @@ namespace SyvoZo
             // If the camera is at or past the area edge and the drag pushes further out, it is
             // pulled to the nearest point of the area and the orbit is skipped for this frame.
             bool isOverY = (delta.y > 0 && pos.y <= AreaMin.y) || (delta.y < 0 && pos.y >= AreaMax.y);
-            bool isOverX = (delta.x < 0 && pos.x <= AreaMin.x || pos.z <= AreaMin.z) ||
-                            (delta.x > 0 && pos.x >= AreaMax.x || pos.z >= AreaMax.z);
+            bool isOverX = (delta.x < 0 && (pos.x <= AreaMin.x || pos.z <= AreaMin.z)) ||
+                            (delta.x > 0 && (pos.x >= AreaMax.x || pos.z >= AreaMax.z));
             if (isOverY || isOverX)
             {
                 pos = _AreaBounds.ClosestPoint(pos);

@@ -164,7 +164,7 @@ namespace SyvoZo
 
                 }
             }
-            if (isChose)
+            else
             {
                 RaycastHit hit;
                 if (UnityEngine.Physics.Raycast(Camera.main.ScreenPointToRay(Input.mousePosition),out hit))
@@ -177,6 +177,7 @@ namespace SyvoZo
                     {
                         if (Input.GetMouseButtonDown(0)&&time<maxTime)
                         {
+                            DoubleClickDeviceEvent?.Invoke(device.mBaseModel.uid);
                             CameraMgr.Instance.JumpTarget(device.mBaseModel.selfObj.transform, LookView, 8f);
                             return;
                         }
