@@ -9,7 +9,11 @@ namespace Tests.Net
     /// ends the scene, so the links close from this side before a test's server goes.</summary>
     sealed class NetScene : System.IDisposable
     {
-        public void Dispose() => EngineHost.Reset();
+        public void Dispose()
+        {
+            EngineHost.Reset();
+            Application.dataPath = null;   // back to the default under the persistent data path
+        }
 
         public static NetScene Make(bool moveOn = true, bool writeCache = false, bool readCache = false, string dataPath = null)
         {
