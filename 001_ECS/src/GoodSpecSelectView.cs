@@ -96,7 +96,7 @@ public class GoodSpecSelectView : MonoBehaviour, IEnhancedScrollerDelegate, ICon
             cellView.Show();
 
             // in this example, we just pass the data to our cell's view which will update its UI
-            cellView.SetData(_models, dataIndex, OnClickRowCellView);
+            cellView.SetData(_models, dataIndex * _mNumberOfCellsPerRow, OnClickRowCellView);
         }
 
         return cellView;
