@@ -735,9 +735,9 @@ namespace SyvoZo
 
             PushEvent(() =>
             {
+                RemoveRequest(guid);
                 request.Callback(request);
             });
-            RemoveRequest(guid);
         }
         void CheckSendData(string command, string guid, string data)
         {
