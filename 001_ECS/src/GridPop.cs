@@ -28,7 +28,7 @@ public class GridPop : AbstractPopWindow, IController
 
     public void UpdateUI(int width, int height)
     {
-        gridContent.SetData(GridPopHelper.gridDatas, width, height);
+        gridContent.FillData(GridPopHelper.gridDatas, width, height);
     }
 
     public void ClosePop()
