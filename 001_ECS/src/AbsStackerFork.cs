@@ -1,5 +1,5 @@
 using System;
-using ECS.MotionSimulationSystem;
+using static ECS.MotionSimulationSystem;
 using UnityEngine;
 using DG.Tweening;
 /// <summary>

@@ -1,6 +1,6 @@
 using UnityEngine;
 using DG.Tweening;
-using ECS.MotionSimulationSystem;
+using static ECS.MotionSimulationSystem;
 using System;
 
 /// <summary>

@@ -1,5 +1,5 @@
 using System;
-using ECS.AnimatorSystem;
+using static ECS.AnimatorSystem;
 
 /// <summary>
 /// Common base for every device task; the task center keys its queues by DevRealCode and finds

@@ -1,5 +1,5 @@
 using System;
-using ECS.AnimatorSystem;
+using static ECS.AnimatorSystem;
 using UnityEngine;
 
 /// <summary>

@@ -437,7 +437,7 @@ public class GridMap
             // 外接提升机：按朝向面对的工作台侧作为单个转板口。
             SetTiShengJiTransfer(lie + dir.x, hang + dir.y);
         }
-        tiShengComponent.SetTiShengJiType(IsEmbeddedTiShengJi((lie, hang)) ? TiShengJiType.Nei : TiShengJiType.Wai);
+        tiShengComponent.SetTiShengJiType(IsEmbeddedTiShengJi((lie, hang)) ? TiShengJiType.Embedded : TiShengJiType.External);
         tiShengComponent.SetGridMap(this);
         DicExtends.Set(tiShenjiMap,(lie, hang), tiShengComponent, false);
         liftTaskLedger.RegisterLift((lie, hang));
@@ -2422,7 +2422,7 @@ public class GridMap
                 RollbackOutboundGoods(context);
             }
         }
-        runtimeState.CancelPath(pathName);
+        runtimeState.CancelPath(pathName, null);
     }
 
     private void RollbackOutboundGoods(SxWarehouseTaskContext context)

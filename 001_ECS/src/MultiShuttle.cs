@@ -1,10 +1,9 @@
 using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
-using AnimatorSystem;
 using DG.Tweening;
 using ECS;
-using ECS.AnimatorSystem;
+using static ECS.AnimatorSystem;
 using SyvoZo;
 using UnityEngine;
 using UniRx;

@@ -6,7 +6,6 @@ using static UIArch;
 using System.IO.Ports;
 using System;
 using SyvoZo;
-using AltaLor.Warehouse;
 
 /// <summary>
 /// Buffer station on one lift level: queues pallets, slides the current one to its in or out spot,

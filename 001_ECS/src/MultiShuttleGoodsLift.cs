@@ -1126,9 +1126,9 @@ public class MultiShuttleGoodsLift : MonoBehaviour, IController
     public Dictionary<string, MotionSimulationSystem.MotionPathInfo> mGoodsMotionPathInfo =
         new Dictionary<string, MotionSimulationSystem.MotionPathInfo>();
 
-    public MotionSimulationFuncs.MultiShuttleShelvesMotion
+    public ECS.MotionSimulationFuncs.MultiShuttleShelvesMotion
         mMultiDirGalderexShelvesMotion =
-            new MotionSimulationFuncs.MultiShuttleShelvesMotion();
+            new ECS.MotionSimulationFuncs.MultiShuttleShelvesMotion();
 
     public List<MultiShuttleBufferStation> mBufferStationList = new List<MultiShuttleBufferStation>();
 

@@ -128,7 +128,7 @@ public class MultiShuttleTaskCenterSystem : MonoBehaviour, IController
     /// <summary>
     /// 添加子母车任务
     /// </summary>
-    public void AddMultiShuttleTask(StackerTaskNode getNode, StackerTaskNode putNode, string devRealCode, MultiShuttleGoodsLift lift, Pallet pallet, StorageModel hasStorageModel, StorageModel emptyStorageModel, string taskNo, TaskTypeEnum taskTypeEnum, string pathName, int track, int dir, int layer, AnimatorSystem.GoodsInfo goodsInfo)
+    public void AddMultiShuttleTask(StackerTaskNode getNode, StackerTaskNode putNode, string devRealCode, MultiShuttleGoodsLift lift, Pallet pallet, StorageModel hasStorageModel, StorageModel emptyStorageModel, string taskNo, TaskTypeEnum taskTypeEnum, string pathName, int track, int dir, int layer, AnimatorSystem.GoodsInfo goodsInfo = null)
     {
         var taskInfo = new MultiShuttleTaskInfo
         {

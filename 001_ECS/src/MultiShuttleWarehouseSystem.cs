@@ -6,15 +6,14 @@ using System.Reflection;
 using System.Threading;
 using System.Threading.Tasks;
 using ECS;
-using ECS.AnimatorSystem;
-using ECS.MotionSimulationSystem;
-using ECS.VariableRgvShelves_DefComponent;
+using static ECS.AnimatorSystem;
+using static ECS.MotionSimulationSystem;
+using static ECS.VariableRgvShelves_DefComponent;
 using SyvoZo;
 using UniRx;
 using Unity.VisualScripting;
 using UnityEngine;
 using Debug = UnityEngine.Debug;
-using MU3DFunc = ECS.MotionSimulationFuncs.MU3DFunc;
 using Random = UnityEngine.Random;
 
 public class MultiShuttleWarehouseSystem : MonoSingleton<MultiShuttleWarehouseSystem>

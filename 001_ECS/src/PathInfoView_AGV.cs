@@ -1,11 +1,7 @@
 using ECS;
-using EnhancedScroller;
 using EnhancedUI.EnhancedScroller;
-using E_AGV_Dock_Method = ECS.MotionSimulationSystem.E_AGV_Dock_Method;
 using MotionPathInfo = ECS.MotionSimulationSystem.MotionPathInfo;
-using MotionPathType = ECS.MotionSimulationSystem.MotionPathType;
 using MotionSimulationSystem = ECS.MotionSimulationSystem;
-using SimEntityType = ECS.MotionSimulationSystem.SimEntityType;
  
  
  

@@ -8,7 +8,7 @@ public sealed class SxInboundReservation
     public (int, int) entryPos;
     public int targetLayer;
     public (int, int) areaPos;
-    public (int, int) goodsPos;
+    public (int x, int y) goodsPos;
     /// <summary>
     /// Time the reservation was made, in whatever clock the caller passes in.
     /// </summary>

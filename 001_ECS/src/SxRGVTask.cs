@@ -8,7 +8,7 @@ using UnityEngine;
 public class SxRGVTask : IEquatable<SxRGVTask>
 {
     public (int,int) startPos;
-    public (int, int) endPos;
+    public (int x, int y) endPos;
     public GameObject goods;
     public System.Action startFunction;
     public string t_PathName;

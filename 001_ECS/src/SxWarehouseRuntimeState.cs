@@ -118,7 +118,7 @@ public sealed class SxWarehouseRuntimeState
                 : SxWarehouseTaskPhase.WaitingLift,
             context.direction == SxWarehouseTaskDirection.Inbound
                 ? SxWarehouseGoodsOwner.Grid
-                : SxWarehouseGoodsOwner.Lift,
+                : SxWarehouseGoodsOwner.TiShengJi,
             "PlanBound");
     }
 

@@ -2,8 +2,8 @@ using SyvoZo;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
-using ECS.AnimatorSystem;
-using ECS.MotionSimulationSystem;
+using static ECS.AnimatorSystem;
+using static ECS.MotionSimulationSystem;
 using UniRx;
 using UnityEngine;
 

@@ -9,7 +9,7 @@ public class TiShengJiTask
     public int startFloorHeight;
     public int endFloorHeight;
     public GameObject goods;
-    public (int, int) targetPos;
+    public (int x, int y) targetPos;
     public (int, int) takeGoodsPos;
     public System.Action endFunction;
     public System.Action startFunction;

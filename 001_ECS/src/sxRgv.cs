@@ -69,7 +69,7 @@ public class sxRgv : MonoBehaviour
         DebugHomePosition("Init");
     }
 
-    public (int, int) GetPos()
+    public (int x, int y) GetPos()
     {
         return pos;
     }

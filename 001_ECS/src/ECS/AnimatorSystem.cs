@@ -1,4 +1,3 @@
-using CSVReader;
 using ECS.MotionSimulationFuncs;
 using System.Collections.Generic;
 using System.Data;
@@ -35,6 +34,13 @@ namespace ECS
 
         public class GoodsInfo
         {
+            /// <summary>
+            /// Values of _goodsDir: the index into _size (z, x, y) of the goods' length along the move.
+            /// </summary>
+            public static class GoodsDir
+            {
+                public const byte TheZAxisDirIsPostive = 0;
+            }
             public UnityEngine.Transform _GoodsObj;
             public int _IndexOfPath;
             //货物移动的朝向(世界坐标系)(默认值，应该是refPath的头节点与第二个节点的朝向)；

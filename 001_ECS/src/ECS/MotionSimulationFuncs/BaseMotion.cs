@@ -1,5 +1,4 @@
 using ECS.MotionSimulationFuncs;
-using Saner;
 using System.Collections.Generic;
 using UnityEngine;
 

@@ -109,7 +109,7 @@ namespace ECS.MotionSimulationFuncs
         public override void Call_RemoveTheMotionPath(MotionSimulationSystem.MotionPathInfo t_motionInfo)
         {
             int _index = 0;
-            if (this.GetTheMotionPathIndex(t_motionInfo._PathName.Value,out _index))
+            if (this.GetTheMotionPathIndex(t_motionInfo._PathName.Value, ref _index))
             {
                 Animators.CircularRGV_Animator _animator = null;
                 int _nearAheadIndex = 0;
@@ -209,7 +209,7 @@ namespace ECS.MotionSimulationFuncs
         public override void Call_IntoGoodsToTheEquipment(string t_pathName, AnimatorSystem.GoodsInfo t_goods)
         {
             int _index = 0;
-            if (GetTheMotionPathIndex(t_pathName, out _index))
+            if (GetTheMotionPathIndex(t_pathName, ref _index))
             {
                 t_goods._IndexOfPath = _index;
                 t_goods._moveDir = _dockObj.right;
@@ -289,11 +289,11 @@ namespace ECS.MotionSimulationFuncs
 
                     // _loopIndex is reused as the output index here. The earlier loop value is
                     // discarded.
-                    this.GetTheMotionPathIndex(t_pathName, out _loopIndex);
+                    this.GetTheMotionPathIndex(t_pathName, ref _loopIndex);
                     return _waitReceiveGoodsStateQueue[_loopIndex];
                 }
 
-                this.GetTheMotionPathIndex(t_pathName, out _loopIndex);
+                this.GetTheMotionPathIndex(t_pathName, ref _loopIndex);
                 return _waitReceiveGoodsStateQueue[_loopIndex];
             }
 
@@ -369,9 +369,10 @@ namespace ECS.MotionSimulationFuncs
         {
             for (int i = 0;i < _waitReceiveGoodsQueue.Count;i++)
             {
-                _pathName = _waitReceiveGoodsQueue[i];
+                aoe = _waitReceiveGoodsQueue[i];
+                int t_index = 0;
 
-                if (this.GetTheMotionPathIndex(_pathName, out int t_index))
+                if (this.GetTheMotionPathIndex(aoe, ref t_index))
                 {
                     MotionSimulationSystem.MotionPathInfo _motionInfo = null;
                     _motionInfo = _motionPathInfos[t_index];
@@ -386,7 +387,7 @@ namespace ECS.MotionSimulationFuncs
                     if (t_rgv > -1 &&
                         _rgvAnimators[t_rgv].IsThePathName(""))
                     {
-                        _rgvAnimators[t_rgv].SetTheAnimatorTask(t_pos, _pathName,
+                        _rgvAnimators[t_rgv].SetTheAnimatorTask(t_pos, aoe,
                                     _dockObj.GetChild(t_rgv), t_rgv,
                                     _rgvSpeed, _moveSpeed, CallBack_FinishMoving);
                         _rgvAnimators[t_rgv].SetTheDeliveGoodsMotion(_motion);

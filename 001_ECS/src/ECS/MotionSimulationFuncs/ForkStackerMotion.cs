@@ -1,7 +1,6 @@
 using UnityEngine;
 using DG.Tweening;
 using System.Collections.Generic;
-using Saner;
 using System;
 using UnityEngine.Events;
 using UnityEngine.Rendering;

@@ -1,8 +1,5 @@
 using UnityEngine;
-using S_UnityUtil.Scripts.Manager;
-using Saner.Server;
 using UnityEngine.Pool;
-using ECS.Core;
 using static ECS.MotionSimulationSystem;
 
 namespace ECS.MotionSimulationFuncs

@@ -1,8 +1,6 @@
 using UnityEngine;
-using MathExtension;
 using System.Collections.Generic;
 using System;
-using TaskExtension;
 using UniRx;
 
 namespace ECS.MotionSimulationFuncs
@@ -133,10 +131,10 @@ namespace ECS.MotionSimulationFuncs
                 }
             }
 
-            int tempIndex;
+            int tempIndex = 0;
             // _motionPathInfos and _pathInfos share one index, so both entries are removed
             // together.
-            if (GetTheMotionPathIndex(t_motionInfo._PathName.Value, out tempIndex))
+            if (GetTheMotionPathIndex(t_motionInfo._PathName.Value, ref tempIndex))
             {
                 _motionPathInfos.RemoveAt(tempIndex);
                 _pathInfos.RemoveAt(tempIndex);
@@ -154,9 +152,9 @@ namespace ECS.MotionSimulationFuncs
         /// </summary>
         public override void Call_IntoGoodsToTheEquipment(string t_pathName, GoodsInfo t_goods)
         {
-            int tempIndex;
+            int tempIndex = 0;
             // 如果是托盘直接回收
-            if (GetTheMotionPathIndex(t_pathName, out tempIndex))
+            if (GetTheMotionPathIndex(t_pathName, ref tempIndex))
             {
                 var strGoodName = _motionPathInfos[tempIndex]._GoodsName;
                 // Single pallet types are returned to the pool straight away, not passed along,
@@ -205,8 +203,8 @@ namespace ECS.MotionSimulationFuncs
             }
 
             // 如果传过来的是托盘 直接可投入
-            int tempIndex;
-            if (GetTheMotionPathIndex(t_pathName, out tempIndex))
+            int tempIndex = 0;
+            if (GetTheMotionPathIndex(t_pathName, ref tempIndex))
             {
                 // Pallets and pallet stacks are accepted at once without queueing, but only on a
                 // bound path.
@@ -331,10 +329,10 @@ namespace ECS.MotionSimulationFuncs
             _loopIndex = 0;
             while (_loopIndex < _waitReceiveGoodsQueue.Count)
             {
-                int waitIndex;
+                int waitIndex = 0;
                 aoe = _waitReceiveGoodsQueue[_loopIndex];
 
-                if (GetTheMotionPathIndex(aoe, out waitIndex))
+                if (GetTheMotionPathIndex(aoe, ref waitIndex))
                 {
                     Vector3 taskTargetPos;
                     MotionPathInfo t_motionInfo = _motionPathInfos[waitIndex];
@@ -460,10 +458,10 @@ namespace ECS.MotionSimulationFuncs
         protected void CallBack_MaDuo_Complet(string t_pathName, GameObject t_goodsObj)
         {
             //获取任务完成
-            int tempIndex;
+            int tempIndex = 0;
             // Assumes the path is still bound; the return value is ignored and a missing path
             // would read stale data.
-            GetTheMotionPathIndex(t_pathName, out tempIndex);
+            GetTheMotionPathIndex(t_pathName, ref tempIndex);
             MotionPathInfo t_motionInfo = _motionPathInfos[tempIndex];
             PathPointInfo t_pointInfo = _pathInfos[tempIndex];
             BaseMotion t_nextMotion = _animatorSystem.Call_GetTheTargetMotion(t_motionInfo._PathEntityIDs[t_pointInfo._IndexInThePath + 1]);
@@ -504,8 +502,8 @@ namespace ECS.MotionSimulationFuncs
             }
 
             // 根据索引获取路径信息
-            int tempIndex;
-            GetTheMotionPathIndex(t_pathName, out tempIndex);
+            int tempIndex = 0;
+            GetTheMotionPathIndex(t_pathName, ref tempIndex);
             MotionPathInfo t_motionInfo = _motionPathInfos[tempIndex];
             PathPointInfo t_pointInfo = _pathInfos[tempIndex];
             //获取取出物料的上一台设备
@@ -522,9 +520,9 @@ namespace ECS.MotionSimulationFuncs
             // e.g. z 120 at scale 1 gives 1.2.
             t_goodsObj._size = new float[]{defaultSize.z * 0.01f * t_goodsObj._GoodsObj.localScale.z, defaultSize.x * 0.01f * t_goodsObj._GoodsObj.localScale.x, defaultSize.y * 0.01f * t_goodsObj._GoodsObj.localScale.y};
 
-            int tempIndex;
+            int tempIndex = 0;
             // Uses aoe, the current task, instead of t_pathName to find the route.
-            if(GetTheMotionPathIndex(aoe,out tempIndex))
+            if(GetTheMotionPathIndex(aoe, ref tempIndex))
             {
                 MotionPathInfo t_motionInfo = _motionPathInfos[tempIndex];
                 PathPointInfo t_pointInfo = _pathInfos[tempIndex];
@@ -541,8 +539,8 @@ namespace ECS.MotionSimulationFuncs
         /// </summary>
         protected void CallBack_ChaiDuo_Complet(string t_pathName, GameObject t_goodsObj)
         {
-            int tempIndex;
-            GetTheMotionPathIndex(t_pathName, out tempIndex);
+            int tempIndex = 0;
+            GetTheMotionPathIndex(t_pathName, ref tempIndex);
             GoodsInfo tempGoodsInfo = new GoodsInfo();
             tempGoodsInfo._GoodsObj = t_goodsObj.transform;
             tempGoodsInfo._goodsDir = _goodsInfos[0]._goodsDir;

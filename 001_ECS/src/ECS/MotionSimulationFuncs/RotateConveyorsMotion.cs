@@ -1,12 +1,8 @@
 using DG.Tweening.Core.Easing;
-using Itinerary;
 using ECS;
-using MathExtension;
 using Newtonsoft.Json;
 using System;
 using System.CodeDom;
-using Std.Models;
-using TaskExtension;
 using UnityEngine;
 using UniRx;
 
@@ -305,8 +301,8 @@ namespace ECS.MotionSimulationFuncs
                 }else if (_animatorFunc == UpdateTheRunning_Null)
                 {
                     //获取这个路径
-                    int tempIndex;
-                    if(!GetTheMotionPathIndex(t_pathName,out tempIndex))
+                    int tempIndex = 0;
+                    if(!GetTheMotionPathIndex(t_pathName, ref tempIndex))
                     {
                         SepLog.Log(LogCategory.Error, "未找到要交货的指定路径");
                         return false;

@@ -1,4 +1,3 @@
-using Saner.AggregatedKnowledge;
 using System.Collections.Generic;
 using UnityEngine;
 using System.Linq;

@@ -1,12 +1,10 @@
 namespace ECS.MotionSimulationFuncs
 {
     using ECS;
-    using ECS.Components;
     using System.Collections.Generic;
     using PathName = System.String;
     using UnityEngine;
     using System;
-    using FrameWork.ECSFramework;
     using UniRx;
     using static AnimatorSystem;
 

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
-using ECS.BackAttachData;
 namespace ECS.MotionSimulationFuncs.Animators
 {
     public class BaseAGV_Animator : AnimatorBase
@@ -85,7 +84,7 @@ namespace ECS.MotionSimulationFuncs.Animators
             return _pathName;
         }
 
-        public virtual (float, float) GetLengthAndTurningRadOfTheAGV()
+        public virtual (float carLength, float turningRad) GetLengthAndTurningRadOfTheAGV()
         {
             return (_selfComponent.GetTheModelsSize().z, _roundRadius);
         }

@@ -1,5 +1,4 @@
 using System;
-using Saner;
 using UnityEngine;
 
 namespace ECS.MotionSimulationFuncs.Animators
@@ -7,6 +6,13 @@ namespace ECS.MotionSimulationFuncs.Animators
     //环形RGV系统
     public class CircularRGV_Animator : RGV_Animator
     {
+        /// <summary>
+        /// Values of _AnimatorLevel: PATH while the cart carries goods along the track.
+        /// </summary>
+        public enum STATE
+        {
+            PATH = 1,
+        }
         protected BaseMotion _nextMotion;
         protected Transform _dockObj;
         protected Transform _goodsRoot;
@@ -195,7 +201,7 @@ namespace ECS.MotionSimulationFuncs.Animators
         /// <param name="pullingSpeed"></param>
         /// <param name="callBack"></param>
         public override void SetTheAnimatorTask(Vector3 t_targetPos, string t_pathName, Transform t_deviceObj,
-	        int t_deviceIndex, float t_moveSpeed, float t_pullingSpeed, Action<string> t_callBack)
+	        int t_deviceIndex, float t_moveSpeed, float t_pullingSpeed, Action<string> t_callBack = null)
         {
 	        _deviceObj = t_deviceObj;
 	        _targetPos = t_targetPos;

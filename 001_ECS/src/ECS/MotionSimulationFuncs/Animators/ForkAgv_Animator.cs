@@ -1,9 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
-using static ResourceManagerSystem;
 using static ECS.AnimatorSystem;
-using ECS.MotionSimulationFuncs.TransFuncs;
-using SimulationData;
 
 namespace ECS.MotionSimulationFuncs.Animators
 {

@@ -1,4 +1,3 @@
-using ECS.QueryKits;
 using System;
 using System.Collections.Generic;
 using UnityEngine;

@@ -1,5 +1,4 @@
 using System;
-using Saner;
 using UnityEngine;
 
 namespace ECS.MotionSimulationFuncs.Animators

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using Saner;
 
 namespace ECS.MotionSimulationFuncs.Animators
 {
@@ -9,6 +8,13 @@ namespace ECS.MotionSimulationFuncs.Animators
     /// </summary>
     public class RgvAnimatorMgr : Singleton<RgvAnimatorMgr>
     {
+        /// <summary>
+        /// Kind passed to GetOneRgvAnimator.
+        /// </summary>
+        public enum RGV_TYPE
+        {
+            环形RGV = 0,
+        }
         private List<ReciprocateRGV_Animator> _recRgvAnimators;
         private List<CircularRGV_Animator> _cirRgvAnimators;
 

@@ -1,0 +1,9 @@
+using System;
+
+/// <summary>
+/// Base of the device models whose values the views subscribe to.
+/// </summary>
+[Serializable]
+public class SubscribeModel
+{
+}
