@@ -1,5 +1,4 @@
 using ECS;
-using EnhancedScroller;
 using EnhancedUI.EnhancedScroller;
 using TMPro;
 using UnityEngine;
