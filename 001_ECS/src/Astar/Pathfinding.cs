@@ -102,6 +102,8 @@ namespace Astar
             }
 
       
+            startNode.gCost = 0;
+            startNode.parent = null;
             openSet.Add(startNode);
             currFindingNum = 0;
             while (openSet.Count > 0 && currFindingNum < MaxFindingNum)
@@ -203,6 +205,8 @@ namespace Astar
             }
 
 
+            startNode.gCost = 0;
+            startNode.parent = null;
             openSet.Add(startNode);
             currFindingNum = 0;
             while (openSet.Count > 0 && currFindingNum < MaxFindingNum)

@@ -402,11 +402,11 @@ namespace ECS
                             {
                                 var l_birthInfo = new BirthInfoOfPath()
                                 {
-                                    _PathType = t_newMotionPath._PathType,
+                                    _PathType = l_motionPathInfo._PathType,
                                     _BirthTime = UnityEngine.Time.time,
-                                    _DeltaTime = t_newMotionPath._LoadingHZ,
+                                    _DeltaTime = l_motionPathInfo._LoadingHZ,
                                     _EntityID = l_headerESID,
-                                    _MotionPath = t_newMotionPath
+                                    _MotionPath = l_motionPathInfo
                                 };
 
                                 _birthInfoOfPath.Add(l_birthInfo);

@@ -34,11 +34,10 @@ namespace ECS.MotionSimulationFuncs.Animators
             }
 
             BaseAGV_Animator newAnimator = null;
-            // Only forkAGV and manualForklift are handled; any other type leaves newAnimator null
-            // and the next line throws.
+            // A type without an animator of its own drives as a fork AGV.
             switch (t_type)
             {
-                case AGV_Type.forkAGV:
+                default:
                     newAnimator = new ForkAgv_Animator();
                     break;
                 case AGV_Type.manualForklift:
