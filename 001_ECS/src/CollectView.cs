@@ -364,9 +364,6 @@ public class CollectView : MonoBehaviour, IController
         }
 
         uI_PageControl.Init(_currPlcData.collectDatas.Count, 12);
-        // Draws the whole list into the pool first; OnPageChange then shows only the current page.
-        // The full list must fit the pool.
-        SetData(_currPlcData.collectDatas);
         // If the last item on the last page was deleted, the start index can equal Count. The page
         // then draws empty rather than being skipped.
         OnPageChange(_currPage);

@@ -79,14 +79,14 @@ namespace Tests.Net
             var plc = NetScene.Done(api.GetTheListDataFromWeb<Sys_PlcPath>("DsID", sources.currentDataSource.DataSourceID, "=", "SystemProject", "GetSysPlcListAsync")).Single();
             Assert.Equal(("S7", "S7-1200", "192.168.0.10,1", 102), (plc.PLCBrandID, plc.CpuTypeID, plc.PLCIP, plc.PLCPort));
 
-            // a block of that PLC, then 13 points of the block: 12 to a page
+            // a block of that PLC, then 14 points of the block: 12 to a page
             blocks.OpenNew();
             var blockEditor = Views.Get<PLCEditor>(blocks, "editorObj");
             (Views.Get<TMP_InputField>(blockEditor, "Code").text, Views.Get<TMP_InputField>(blockEditor, "Start").text) = ("1", "0");
             (Views.Get<TMP_InputField>(blockEditor, "End").text, Views.Get<TMP_InputField>(blockEditor, "DeviceDescription").text) = ("100", "DB1");
             blockEditor.Save();
             Assert.True(EngineHost.RunUntil(() => blocks.currentPlcData?.BlockID != null && Views.Get<PLCData>(points, "_currPlcData") != null));
-            for (int i = 0; i < 13; i++)
+            for (int i = 0; i < 14; i++)
             {
                 points.OpenNew();
                 Views.Get<TMP_InputField>(pointForm, "deviceID").text = "D1";
@@ -99,7 +99,7 @@ namespace Tests.Net
             }
             Assert.Equal(12, pointRows.Count(r => r.gameObject.activeSelf));
             Views.Get<UIPageCtrl>(points, "uI_PageControl").OnNextBtnClick();
-            Assert.Single(pointRows, r => r.gameObject.activeSelf);
+            Assert.Equal(2, pointRows.Count(r => r.gameObject.activeSelf));
             var kept = NetScene.Done(api.GetTheListDataFromWeb<Sys_PlcPoint>("BlockID", blocks.currentPlcData.BlockID, "=", "SystemProject", "GetSysPlcPointListAsync", true));
             Assert.Equal(10, kept.Count);                         // the list command's page of 10
             Assert.Equal("P12", blocks.currentPlcData.collectDatas[12].AttributeCode);
@@ -130,11 +130,12 @@ namespace Tests.Net
             Assert.True(EngineHost.RunUntil(() => Attributes().Count == 0));
             Assert.Empty(models.currentPLCModeDataList);
 
-            // a point deleted, the source renamed
+            // a point deleted: the rest renumbered, the second page redrawn; then the source renamed
             CollectView.DeleteDataEvent(blocks.currentPlcData.collectDatas[0]);
-            Assert.True(EngineHost.RunUntil(() => blocks.currentPlcData.collectDatas.Count == 12));
+            Assert.True(EngineHost.RunUntil(() => blocks.currentPlcData.collectDatas.Count == 13));
             Assert.Equal("0", blocks.currentPlcData.collectDatas[0].serialNumber);
-            Assert.Equal(12, NetScene.Done(api.GetTheListDataFromWeb<Sys_PlcPoint>("BlockID", blocks.currentPlcData.BlockID, "=", "SystemProject", "GetSysPlcPointListAsync")).Count);
+            Assert.Single(pointRows, r => r.gameObject.activeSelf);
+            Assert.Equal(13, NetScene.Done(api.GetTheListDataFromWeb<Sys_PlcPoint>("BlockID", blocks.currentPlcData.BlockID, "=", "SystemProject", "GetSysPlcPointListAsync")).Count);
             sources.currentDataSource.DataName = "Line 2";
             DataSourceView.SaveDataSourceEvent(sources.currentDataSource);
             Assert.True(EngineHost.RunUntil(() => NetScene.Done(api.GetTheListDataFromWeb<Sys_DataSource>("DsName", "Line 2", "=", "SystemProject", "GetSysDsListAsync")).Count == 1));
