@@ -1,4 +1,4 @@
-using StatesManager;
+using static StatesManager;
 using System;
 using System.Collections.Generic;
 using TMPro;
