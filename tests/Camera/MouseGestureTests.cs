@@ -4,7 +4,7 @@ using Tests.Framework;
 using UnityEngine;
 using Xunit;
 
-namespace Tests.Camera
+namespace Tests.Cameras
 {
     /// <summary>Job 4's rules: MouseCoder tells click, double click, hold, drag and wheel apart by their timings.</summary>
     public class MouseGestureTests
