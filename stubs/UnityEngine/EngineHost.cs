@@ -78,7 +78,7 @@ namespace UnityEngine
             {
                 if (type.IsAbstract) return null;
                 var go = Prefab(null).Named(AssetName(key));
-                return go.AddComponent(type);
+                return go.GetComponent(type) ?? go.AddComponent(type);
             }
             if (type.IsAbstract || !typeof(Object).IsAssignableFrom(type)) return null;
             var obj = typeof(ScriptableObject).IsAssignableFrom(type)

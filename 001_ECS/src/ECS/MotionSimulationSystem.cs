@@ -321,7 +321,7 @@ namespace ECS
             }
             Singleton<StatesManager>.Instance.Call_EnterTheTargetState(StatesManager.E_StateType.State_ClickSelected);
 
-            if (this._selectedMotion._PathType == E_PathType.输送线)
+            if (this._selectedMotion != null)
             {
                 if (this._selectedMotion._PathPointIDs.Count == 0)
                 {

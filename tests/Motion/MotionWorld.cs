@@ -1,0 +1,110 @@
+using System.Collections.Generic;
+using System.IO;
+using ECS;
+using UnityEngine;
+
+namespace Tests.Motion
+{
+    /// <summary>
+    /// The scene as GameGizmos.Start leaves it for the motion jobs: tables, pools, the ECS systems in
+    /// their order, the states; the frames drive the states as GameGizmos.Update does. Models come
+    /// from the asset table, with the parts their code looks up.
+    /// </summary>
+    static class MotionWorld
+    {
+        /// <summary>Does GameGizmos' per-frame part (its Start would also open the login panel).</summary>
+        class Driver : MonoBehaviour
+        {
+            void Update() => Singleton<StatesManager>.Instance.OnUpdateState();
+            void FixedUpdate() => Singleton<StatesManager>.Instance.OnFixedUpdateState();
+        }
+
+        public static readonly List<string> Logs = new List<string>();
+
+        public static void Boot()
+        {
+            EngineHost.Reset();
+            Logs.Clear();
+            Application.logMessageReceived -= OnLog;
+            Application.logMessageReceived += OnLog;
+            Application.persistentDataPath = Path.Combine(Path.GetTempPath(), "motion-" + Path.GetRandomFileName());
+            Directory.CreateDirectory(Application.persistentDataPath);
+            var camera = new GameObject("Main Camera").AddComponent<Camera>();
+            camera.tag = "MainCamera";
+            var gizmos = new GameObject("GameGizmos").AddComponent<GameGizmos>();
+            gizmos.enabled = false;
+            gizmos.MainCamera = camera;
+            gizmos.GraphicTool = new GameObject("GraphicTool").AddComponent<EditorMode.Model.Environment.GraphicTool>();
+            gizmos.GraphicTool._DrawGizmos = gizmos.GraphicTool.gameObject.AddComponent<DrawGraphic>();
+            gizmos.GraphicTool._DrawGizmos.InitializedGraphic();
+            gizmos.TransformGizmos = new GameObject("TransformGizmos").AddComponent<TransformGizmos>();
+            Singleton<CsvReader>.Instance.OnFirstInitialized();
+            Singleton<PoolsManager>.Instance.Initlaztion();
+            Coordinator.Instance.Initialized();
+            Coordinator.Instance.RegisterSystem<InteractionsSystem>();
+            Coordinator.Instance.RegisterSystem<AdsorptionSystem>();
+            Coordinator.Instance.RegisterSystem<MotionSimulationSystem>();
+            Coordinator.Instance.RegisterSystem<AnimatorSystem>();
+            Coordinator.Instance.RegisterSystem<DeformationSystem>();
+            Coordinator.Instance.RegisterSystem<AppearanceSystem>();
+            Singleton<StatesManager>.Instance.OnInitialized();
+            new GameObject("Driver").AddComponent<Driver>();
+            // the arrow quad on interfaces, the numbered path-point marker
+            EngineHost.Prefab("Model/面片").AddComponent<MeshRenderer>();
+            var marker = EngineHost.Prefab("Model/路径点标注");
+            new GameObject("Number").AddComponent<TMPro.TextMeshPro>().transform.SetParent(marker.transform, false);
+        }
+
+        static void OnLog(string text, string stack, LogType type) => Logs.Add(text);
+
+        public static MotionSimulationSystem Paths => Coordinator.Instance.GetSystem<MotionSimulationSystem>();
+        public static AnimatorSystem Animator => Coordinator.Instance.GetSystem<AnimatorSystem>();
+
+        /// <summary>
+        /// A model for table row <paramref name="tableID"/>: a box in the main colour whose "接口" child holds
+        /// <paramref name="interfaces"/> interfaces (local position, facing), as the adsorption table reads them.
+        /// </summary>
+        public static Entity Place(string tableID, Vector3 pos, float yaw, params (Vector3 at, Vector3 facing)[] interfaces)
+        {
+            var name = ModelName(tableID);
+            if (!EngineHost.Assets.ContainsKey(name))
+            {
+                var model = EngineHost.Prefab(name);
+                model.AddComponent<BoxCollider>();
+                model.AddComponent<MeshRenderer>().sharedMaterial = new Material(Shader.Find("Standard")) { name = "主色" };
+                var root = new GameObject("接口").transform;
+                root.SetParent(model.transform, false);
+                for (int i = 0; i < interfaces.Length; i++)
+                {
+                    var point = new GameObject(i.ToString()).transform;
+                    point.SetParent(root, false);
+                    point.localPosition = interfaces[i].at;
+                    point.localRotation = Quaternion.LookRotation(interfaces[i].facing);
+                }
+            }
+            var entity = Coordinator.Instance.CreateAndInitializedEntity(Vector3.zero, GlobalData.MaxEntity, tableID, name);
+            Trans(entity).SetTheModelsPos(pos);
+            Trans(entity).EulerAngles.Value = new Vector3Int(0, Mathf.RoundToInt(yaw), 0);
+            return entity;
+        }
+
+        /// <summary>A straight conveyor: input interface at the back, output at the front (2 m long).</summary>
+        public static Entity Conveyor(Vector3 pos, float yaw = 0, string tableID = "8") =>
+            Place(tableID, pos, yaw, (new Vector3(0, 0, -1), Vector3.back), (new Vector3(0, 0, 1), Vector3.forward));
+
+        /// <summary>Links output interface <paramref name="fromInterface"/> of a to input <paramref name="toInterface"/> of b, as a snap does.</summary>
+        public static void Link(Entity a, int fromInterface, Entity b, int toInterface)
+        {
+            var ads = Coordinator.Instance.GetSystem<AdsorptionSystem>();
+            ads.entitys[a.ID]._InterfaceLinkedID[fromInterface] = b.ID;
+            ads.entitys[b.ID]._InterfaceLinkedID[toInterface] = a.ID;
+        }
+
+        public static TransformComponent Trans(Entity e) => Coordinator.Instance.GetComponent<TransformComponent>(e);
+
+        public static string ModelName(string tableID) =>
+            Singleton<CsvReader>.Instance.ReadCsvFile(CsvReader.TableType.Models).Rows.Find(tableID)["NAME"].ToString();
+
+        public static string Text(int id) => UIArch.Interface.GetSystem<MultiLanguageSystem>().GeTextData(id).Content;
+    }
+}
