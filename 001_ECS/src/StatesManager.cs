@@ -156,6 +156,9 @@ public class StatesManager : Singleton<StatesManager>
         [InspectorName("隐藏选中")] State_HideEntitys,
         [InspectorName("隐藏其他")] State_HideOtherEntitys,
         [InspectorName("激活所有实体")] State_ActivateAllEntitys,
+        [InspectorName("实体复制")] Entity_Replication,
+        [InspectorName("实体层复制")] Entity_Layer_Copy,
+        [InspectorName("灯光复制")] Light_Copy,
     }
     /// <summary>
     /// 进入对应的状态
