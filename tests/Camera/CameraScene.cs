@@ -1,11 +1,10 @@
 using System.IO;
 using System.Reflection;
 using CameraVideo;
-using ECS;
-using EditorMode.Model.Environment;
 using RenderHeads.Media.AVProMovieCapture;
 using Tests.Files;
 using Tests.Framework;
+using Tests.Motion;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
@@ -13,9 +12,8 @@ using UnityEngine.UI;
 namespace Tests.Cameras
 {
     /// <summary>
-    /// The editor scene as GameGizmos.Start leaves it (tables, pools, the ECS systems, the states, the camera
-    /// paths read from a fresh ProjectDatas/CameraVideo/), with the main camera carrying CameraAni and its capture.
-    /// The per-frame state updates of GameGizmos are not run: the camera jobs run on tweens and timers.
+    /// The editor scene of the motion tests (as GameGizmos.Start leaves it), with the gizmo's handles, the main
+    /// camera carrying CameraAni and its capture, and the camera paths read from a fresh ProjectDatas/CameraVideo/.
     /// </summary>
     static class CameraScene
     {
@@ -23,41 +21,20 @@ namespace Tests.Cameras
 
         public static CameraAni Boot()
         {
-            EngineHost.Reset();
             Singleton<EventManager>.Instance.RemoveAllListeners();
-            Application.persistentDataPath = Path.Combine(Path.GetTempPath(), "camera-" + Path.GetRandomFileName());
+            MotionWorld.Boot();
+            foreach (var handle in new[] { "Move", "Rotate", "Scale" })                       // the gizmo's three handle sets
+                new GameObject(handle).transform.SetParent(GameGizmos.Instance.TransformGizmos.transform, false);
             GlobalData._CameraVideoPath = Path.Combine(Application.persistentDataPath, "ProjectDatas", "CameraVideo") + "/";
             Directory.CreateDirectory(PathFolder);
             GlobalConfig.SceneName.Value = "一号库";
-            new GameObject("EventSystem").AddComponent<UnityEngine.EventSystems.EventSystem>();
 
-            var camera = new GameObject("Main Camera").AddComponent<UnityEngine.Camera>();
-            camera.tag = "MainCamera";
-            var capture = camera.gameObject.AddComponent<CaptureFromCamera>();
+            var camera = GameGizmos.Instance.MainCamera.gameObject;
+            var capture = camera.AddComponent<CaptureFromCamera>();
             capture.OutputFolderPath = Path.Combine(Application.persistentDataPath, "Captures");
-            var ani = camera.gameObject.AddComponent<CameraAni>();
+            var ani = camera.AddComponent<CameraAni>();
             Set(ani, "mCaptureFromCamera", capture);
-            Set(ani, "mCameraSelector", camera.gameObject.AddComponent<CameraSelector>());
-            var gizmos = new GameObject("GameGizmos").AddComponent<GameGizmos>();
-            gizmos.enabled = false;
-            gizmos.MainCamera = camera;
-            gizmos.TransformGizmos = new GameObject("TransformGizmos").AddComponent<TransformGizmos>();
-            foreach (var handle in new[] { "Move", "Rotate", "Scale" })                       // the gizmo's three handle sets
-                new GameObject(handle).transform.SetParent(gizmos.TransformGizmos.transform, false);
-            gizmos.GraphicTool = new GameObject("GraphicTool", typeof(RectTransform)).AddComponent<GraphicTool>();
-            gizmos.GraphicTool._DrawGizmos = new GameObject("DrawGizmos", typeof(RectTransform)).AddComponent<DrawGraphic>();
-            gizmos.GraphicTool._DrawGizmos.InitializedGraphic();          // the box-selection outline is drawn there
-
-            Singleton<CsvReader>.Instance.OnFirstInitialized();
-            Singleton<PoolsManager>.Instance.Initlaztion();
-            Coordinator.Instance.Initialized();
-            Coordinator.Instance.RegisterSystem<InteractionsSystem>();
-            Coordinator.Instance.RegisterSystem<AdsorptionSystem>();
-            Coordinator.Instance.RegisterSystem<MotionSimulationSystem>();
-            Coordinator.Instance.RegisterSystem<AnimatorSystem>();
-            Coordinator.Instance.RegisterSystem<DeformationSystem>();
-            Coordinator.Instance.RegisterSystem<AppearanceSystem>();
-            Singleton<StatesManager>.Instance.OnInitialized();
+            Set(ani, "mCameraSelector", camera.AddComponent<CameraSelector>());
             Singleton<OperationHistoryMgr>.Instance.Initialized();
             Set(typeof(CameraVideoSystem), "_interactionsSystem", null);     // a new scene: new systems, nothing chosen
             Set(typeof(CameraVideoSystem), "currentUid", null);
