@@ -138,10 +138,10 @@ public class FBXModelSystem
     public static void DeleteGroup(string groupName)
     {
         // Files are deleted before the rows are removed, because the rows are still needed to find
-        // the paths. modePath is passed as it is stored, which is relative to the models folder.
+        // the paths. modePath is stored relative to the models folder, iconPath in full.
         foreach (var item in FBXModelList.Where(x => x.subClass == groupName).ToList())
         {
-            FileUtil.DeleteFile(item.modePath);
+            FileUtil.DeleteFile(GlobalData._CustomModelsPath + item.modePath);
             if (!string.IsNullOrEmpty(item.iconPath))
             {
                 FileUtil.DeleteFile(item.iconPath);

@@ -58,6 +58,14 @@ public class GroupChild : MonoBehaviour, IController
 
         mCount=count;
         nameInput.text = groupName;
+        // Editing the name renames the group in the catalogue; the view then rebuilds its rows.
+        nameInput.onEndEdit.RemoveAllListeners();
+        nameInput.onEndEdit.AddListener(newName =>
+        {
+            if (string.IsNullOrEmpty(newName) || newName == groupName) return;
+            FBXModelSystem.ChangeGroupName(groupName, newName);
+            InitList();
+        });
     }
 
     public void Up()

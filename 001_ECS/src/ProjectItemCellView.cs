@@ -91,9 +91,8 @@ public class ProjectItemCellView : EnhancedScrollerCellView,IController
 
         if (projectData.scenetDatas.Count > 0)
         {
-            // Ascending order puts the earliest ChangeTime first, so this picks the oldest changed
-            // scene's image.
-            var lastChangedSceneImgUrl = projectData.scenetDatas.OrderBy(item => item.ChangeTime).FirstOrDefault()?.ImagePath;
+            // The image of the last changed scene that has one.
+            var lastChangedSceneImgUrl = ProjectSystem.GetProjectImg(projectData);
 
             if (!string.IsNullOrEmpty(lastChangedSceneImgUrl))
             {

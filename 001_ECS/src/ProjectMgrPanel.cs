@@ -208,6 +208,14 @@ public class ProjectMgrPanel : BasePanel,IEnhancedScrollerDelegate, IController
     }
 
     /// <summary>
+    /// 单元视图尺寸：单元预制体的高度
+    /// </summary>
+    public float GetCellViewSize(EnhancedScroller scroller, int dataIndex)
+    {
+        return mItemCellView.GetComponent<RectTransform>().rect.height;
+    }
+
+    /// <summary>
     /// 获取CellView单元视图
     /// </summary>
     public EnhancedScrollerCellView GetCellView(EnhancedScroller scroller, int dataIndex, int cellIndex)

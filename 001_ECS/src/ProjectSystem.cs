@@ -17,7 +17,7 @@ public class ProjectData
     public DateTime LastTime;
     public DateTime CreateTime;
 }
-public class ProjectSystem
+public static class ProjectSystem
 {
     private static List<ProjectData> projectDatas = new List<ProjectData>();
 
@@ -245,7 +245,7 @@ public class ProjectSystem
     /// </summary>
     /// <param name="sceneData"></param>
     /// <returns></returns>
-    public static string GetSceneName(SceneData sceneData)
+    public static string GetSceneName(this SceneData sceneData)
     {
         if (sceneData == null || string.IsNullOrEmpty(sceneData.ScenePath))
         {

@@ -159,11 +159,11 @@ public class SaveSceneWindow : MonoSingleton<SaveSceneWindow>, IController, ICan
             else
             {
 
-                // Renaming in overwrite mode removes the history entry of the old scene name
-                // before saving under the new one.
+                // Renaming in overwrite mode deletes the old scene file before saving under the
+                // new name.
                 if (nameInput.text != GlobalConfig.SceneName.Value)
                 {
-                    var pathFileName = Path.Combine(GlobalConfig.CurrentProject.ProjectPath,GlobalConfig.SceneName.Value);
+                    var pathFileName = Path.Combine(GlobalConfig.CurrentProject.ProjectPath,GlobalConfig.SceneName.Value + ".zh");
                     Singleton<OperationHistoryMgr>.Instance.RemoveTheTargetFile(pathFileName);
                 }
                 var hasSave = false;

@@ -152,6 +152,14 @@ public class SceneMgrPanel : MonoBehaviour,IEnhancedScrollerDelegate,IController
     }
 
     /// <summary>
+    /// 单元视图尺寸：行预制体的高度
+    /// </summary>
+    public float GetCellViewSize(EnhancedScroller scroller, int dataIndex)
+    {
+        return mSceneCellViewPrefab.GetComponent<RectTransform>().rect.height;
+    }
+
+    /// <summary>
     /// 获取CellView单元视图
     /// </summary>
     public EnhancedScrollerCellView GetCellView(EnhancedScroller scroller, int dataIndex, int cellIndex)

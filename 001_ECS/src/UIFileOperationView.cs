@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using SyvoZo;
 using UnityEngine;
 using UnityEngine.UI;
 

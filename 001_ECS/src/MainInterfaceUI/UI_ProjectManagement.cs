@@ -393,7 +393,7 @@ namespace MainInterfaceUI
                                 {
                                     DataSave.projectIndex = uipage.GetProjectID(currentNumber, group.childCount, num);
 
-                                    PreviewMode(DataSave.projectIndex);
+                                    PreviewMode(num);
                                     Debug.Log("点击完毕：" + indexNum + b[indexNum].isOn);
                                     b[indexNum].isOn = false;
                                 }
@@ -686,8 +686,6 @@ namespace MainInterfaceUI
                 childIndex = index;
                 uiSelect.ShowSliderInformation = group.GetChild(index).GetChild(0).Find(currentOptionsButton).gameObject;
                 int pindex = uipage.GetProjectID(currentNumber, group.childCount, index);
-                // ChangeData later reads projectIndex as a slot number and converts it again with
-                // GetProjectID.
                 DataSave.projectIndex = pindex;
                 if (data.Count < pindex)
                 {
@@ -706,9 +704,8 @@ namespace MainInterfaceUI
         private void ChangeData(int index)
         {
             List<ProjectManagementInterfaceData> alls = DataSave.projectManagementInterfaceDatas;
-            // Treats DataSave.projectIndex as a slot on the current page and maps it to a data
-            // index.
-            int indeX = uipage.GetProjectID(currentNumber, group.childCount, DataSave.projectIndex);
+            // Maps the slot whose picker was opened to a data index on the current page.
+            int indeX = uipage.GetProjectID(currentNumber, group.childCount, childIndex);
             switch (currentOptionsButton)
             {
                 case "ApplicationScenario":
