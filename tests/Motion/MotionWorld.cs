@@ -29,6 +29,12 @@ namespace Tests.Motion
             Application.logMessageReceived += OnLog;
             Application.persistentDataPath = Path.Combine(Path.GetTempPath(), "motion-" + Path.GetRandomFileName());
             Directory.CreateDirectory(Application.persistentDataPath);
+            new GameObject("EventSystem").AddComponent<UnityEngine.EventSystems.EventSystem>();
+            // the hotkeys the states read each frame, registered as GameEntry does
+            var keys = ScriptableObject.CreateInstance<EditorMode.HotkeyMapAsset>();
+            JsonUtility.FromJsonOverwrite(File.ReadAllText(Path.Combine(Application.streamingAssetsPath, "HotKeyMaps.json")), keys);
+            EngineHost.Assets["热键配置"] = keys;
+            if (UIArch.Interface.GetModel<EditorMode.HotKeyManager>() == null) UIArch.Interface.RegisterModel(new EditorMode.HotKeyManager());
             var camera = new GameObject("Main Camera").AddComponent<Camera>();
             camera.tag = "MainCamera";
             var gizmos = new GameObject("GameGizmos").AddComponent<GameGizmos>();
@@ -39,6 +45,8 @@ namespace Tests.Motion
             gizmos.GraphicTool._DrawGizmos.InitializedGraphic();
             gizmos.TransformGizmos = new GameObject("TransformGizmos").AddComponent<TransformGizmos>();
             Singleton<CsvReader>.Instance.OnFirstInitialized();
+            // the pools are process-wide and their root went with the last scene: they start again
+            Singleton<PoolsManager>.Instance.poolDic = null;
             Singleton<PoolsManager>.Instance.Initlaztion();
             Coordinator.Instance.Initialized();
             Coordinator.Instance.RegisterSystem<InteractionsSystem>();
@@ -98,6 +106,16 @@ namespace Tests.Motion
             var ads = Coordinator.Instance.GetSystem<AdsorptionSystem>();
             ads.entitys[a.ID]._InterfaceLinkedID[fromInterface] = b.ID;
             ads.entitys[b.ID]._InterfaceLinkedID[toInterface] = a.ID;
+        }
+
+        /// <summary>A path made as its view makes one: created, devices clicked in order, saved.</summary>
+        public static MotionSimulationSystem.MotionPathInfo MakePath(string name, MotionSimulationSystem.E_PathType type, params Entity[] devices)
+        {
+            var path = Paths.CreateTheNewMotion(type, name);
+            Paths.EditorTheMotionPath(name);
+            foreach (var device in devices) Paths.Call_ClickTheEntity(Trans(device));
+            Paths.ExitTheEditorStateOfMotionPath(true);
+            return path;
         }
 
         public static TransformComponent Trans(Entity e) => Coordinator.Instance.GetComponent<TransformComponent>(e);
