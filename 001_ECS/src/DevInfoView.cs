@@ -1,6 +1,7 @@
 using UnityEngine.UI;
 using UnityEngine;
 using SyvoZo;
+using UI.DataViews;
 
 /// <summary>
 /// Property panel for the selected device. It keeps one property view per device type and shows
