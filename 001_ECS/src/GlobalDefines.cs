@@ -66,6 +66,8 @@ public enum ModelType
     model = 0,
     equipment = 1,
     goods = 2,
+    ModelType_InterfaceModule = 3,
+    Ceiling = 4,
 }
 
 public enum PosType
