@@ -69,28 +69,53 @@ namespace Tests.Motion
         public static AnimatorSystem Animator => Coordinator.Instance.GetSystem<AnimatorSystem>();
 
         /// <summary>
-        /// A model for table row <paramref name="tableID"/>: a box in the main colour whose "接口" child holds
-        /// <paramref name="interfaces"/> interfaces (local position, facing), as the adsorption table reads them.
+        /// The model of table row <paramref name="tableID"/> in the asset table: a box in the main colour
+        /// with an empty "接口" child (the interfaces) and the named <paramref name="parts"/> (a/b/c for nested ones).
+        /// </summary>
+        public static GameObject Model(string tableID, params string[] parts)
+        {
+            var name = ModelName(tableID);
+            if (!EngineHost.Assets.TryGetValue(name, out var asset))
+            {
+                var created = EngineHost.Prefab(name);
+                created.AddComponent<BoxCollider>();
+                created.AddComponent<MeshRenderer>().sharedMaterial = new Material(Shader.Find("Standard")) { name = "主色" };
+                new GameObject("接口").transform.SetParent(created.transform, false);
+                asset = created;
+            }
+            var model = (GameObject)asset;
+            foreach (var part in parts)
+            {
+                var parent = model.transform;
+                foreach (var step in part.Split('/'))
+                {
+                    var child = parent.Find(step);
+                    if (child == null)
+                    {
+                        child = new GameObject(step).transform;
+                        child.SetParent(parent, false);
+                    }
+                    parent = child;
+                }
+            }
+            return model;
+        }
+
+        /// <summary>
+        /// An entity of table row <paramref name="tableID"/>; its model's "接口" child gets
+        /// <paramref name="interfaces"/> (local position, facing) the first time, as the adsorption table reads them.
         /// </summary>
         public static Entity Place(string tableID, Vector3 pos, float yaw, params (Vector3 at, Vector3 facing)[] interfaces)
         {
-            var name = ModelName(tableID);
-            if (!EngineHost.Assets.ContainsKey(name))
+            var root = Model(tableID).transform.Find("接口");
+            for (int i = root.childCount; i < interfaces.Length; i++)
             {
-                var model = EngineHost.Prefab(name);
-                model.AddComponent<BoxCollider>();
-                model.AddComponent<MeshRenderer>().sharedMaterial = new Material(Shader.Find("Standard")) { name = "主色" };
-                var root = new GameObject("接口").transform;
-                root.SetParent(model.transform, false);
-                for (int i = 0; i < interfaces.Length; i++)
-                {
-                    var point = new GameObject(i.ToString()).transform;
-                    point.SetParent(root, false);
-                    point.localPosition = interfaces[i].at;
-                    point.localRotation = Quaternion.LookRotation(interfaces[i].facing);
-                }
+                var point = new GameObject(i.ToString()).transform;
+                point.SetParent(root, false);
+                point.localPosition = interfaces[i].at;
+                point.localRotation = Quaternion.LookRotation(interfaces[i].facing);
             }
-            var entity = Coordinator.Instance.CreateAndInitializedEntity(Vector3.zero, GlobalData.MaxEntity, tableID, name);
+            var entity = Coordinator.Instance.CreateAndInitializedEntity(Vector3.zero, GlobalData.MaxEntity, tableID, ModelName(tableID));
             Trans(entity).SetTheModelsPos(pos);
             Trans(entity).EulerAngles.Value = new Vector3Int(0, Mathf.RoundToInt(yaw), 0);
             return entity;
