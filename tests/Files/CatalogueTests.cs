@@ -119,6 +119,7 @@ namespace Tests.Files
             finally
             {
                 (LoadDataToDataSave.defaultPath, GlobalData._ScenePath) = (defaultPath, scenePath);
+                GlobalConfig.SceneName.Value = "";
             }
         }
     }

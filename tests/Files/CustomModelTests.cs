@@ -7,6 +7,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 using Tests.Framework;
+using Tests.Motion;
 
 namespace Tests.Files
 {
@@ -34,14 +35,13 @@ namespace Tests.Files
         [Fact]
         public void ModelsAreImportedGroupedMovedAndDeletedThroughTheCsvCatalogue()
         {
-            EngineHost.Reset();
+            MotionWorld.Boot();                                                    // the editor, whose entities a deleted model takes with it
             var models = GlobalData._CustomModelsPath;
             var tmp = Path.Combine(Path.GetTempPath(), "models-" + Path.GetRandomFileName());
             GlobalData._CustomModelsPath = tmp + "/CustomModels/";
             try
             {
                 var box = Prefabs.Place(Prefabs.Make<MsgBoxWindow>("MsgBox"));
-                Editor.Start();
                 var import = Pop<ImportFbxPop>();
 
                 void Import(string file, string name, string icon)
@@ -80,16 +80,16 @@ namespace Tests.Files
 
                 // deleted from its settings; the catalogue read back at the next start
                 settings.Init(FBXModelSystem.GetData(1002));
-                //settings.Delete();
+                settings.Delete();
                 FBXModelSystem.OnInit();
-                Assert.Equal(new[] { ("椅子", "未分组"), ("转椅", "办公"), ("货架", "未分组") }, FBXModelSystem.GetModelList().Select(m => (m.modelName, m.subClass)));
+                Assert.Equal(new[] { ("椅子", "未分组"), ("转椅", "办公") }, FBXModelSystem.GetModelList().Select(m => (m.modelName, m.subClass)));
 
                 // deleting the group deletes its models' files after confirming
                 var icon = FBXModelSystem.GetData(1001).iconPath;
                 groups.OnInit();
                 groups.Get<System.Collections.Generic.List<GroupChild>>("groupChildren").Single().Delete();
                 box.Get<Button>("confirmBtn").onClick.Invoke();
-                Assert.Equal(new[] { "椅子", "货架" }, FBXModelSystem.GetModelList().Select(m => m.modelName));
+                Assert.Equal(new[] { "椅子" }, FBXModelSystem.GetModelList().Select(m => m.modelName));
                 Assert.False(System.IO.File.Exists(GlobalData._CustomModelsPath + "chair1.fbx"));
                 Assert.False(System.IO.File.Exists(icon));
 

@@ -1,0 +1,201 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using ECS;
+using UnityEngine;
+using Xunit;
+using Tests.Motion;
+
+namespace Tests.Files
+{
+    /// <summary>Jobs 1 and 2: a scene saved to its .zh file with a thumbnail and read back; a new scene; the reader's version dispatch.</summary>
+    public class SceneTests
+    {
+        /// <summary>Every model kind the entity table names whose parts a load can rebuild here (the parent-child and multi-shuttle racks run their warehouses on load).</summary>
+        static readonly string[] Kinds = { "1", "8", "17", "34", "35", "39", "60", "83", "200", "48", "65" };
+
+        static BinaryFileManager Files => Singleton<BinaryFileManager>.Instance;
+        static Dictionary<uint, TransformComponent> Entities => Coordinator.Instance.GetSystem<InteractionsSystem>().Entities;
+        static T Of<T>(string table) where T : BaseComponent => Coordinator.Instance.GetComponent<T>(Entities.Values.First(e => e.Owner.ModelTableID == table).Owner);
+
+        /// <summary>The editor scene with its undo history, and each kind's model holding the parts its components look up.</summary>
+        static void Editor()
+        {
+            MotionWorld.Boot();
+            Singleton<OperationHistoryMgr>.Instance.Initialized();                        // GameGizmos.Start does this last
+            Material Main() => new Material(Shader.Find("Standard")) { name = "主色" };
+            GameObject Node(Transform parent, string name)
+            {
+                var node = new GameObject(name);
+                node.transform.SetParent(parent, false);
+                return node;
+            }
+            foreach (var kind in Kinds)
+            {
+                var model = EngineHost.Prefab(MotionWorld.ModelName(kind));
+                model.AddComponent<BoxCollider>();
+                model.AddComponent<MeshRenderer>().sharedMaterial = Main();
+                var interfaces = Node(model.transform, "接口").transform;
+                if (kind == "8")                                                   // a 2 m conveyor, in at the back, out at the front
+                    foreach (var z in new[] { -1, 1 })
+                    {
+                        var point = Node(interfaces, "i").transform;
+                        point.localPosition = new Vector3(0, 0, z);
+                        point.localRotation = Quaternion.LookRotation(new Vector3(0, 0, z));
+                    }
+                if (kind == "83" || kind == "48" || kind == "60")                 // the area slab
+                {
+                    var slab = Node(model.transform, "面");
+                    slab.AddComponent<MeshRenderer>().sharedMaterial = Main();
+                    slab.transform.SetAsFirstSibling();
+                }
+                if (kind == "17") Node(Node(model.transform, "载货台").transform, "台面");
+                if (kind == "34")
+                    foreach (var part in new[] { "主轨道", "次轨道", "连接竖梁", "立柱", "存货点", "小车根节点", "库内提升机", "托盘架" })
+                    {
+                        var root = Node(model.transform, part);
+                        if (part == "主轨道") root.AddComponent<BoxCollider>();
+                        Node(root.transform, part + "0").AddComponent<MeshRenderer>().sharedMaterial = Main();
+                    }
+            }
+            EngineHost.Prefab("四向穿梭车").AddComponent<sxRgv>();
+        }
+
+        [Fact]
+        public void ASavedSceneIsReadBackAsTheSameEntitiesLinksPathAndColour()
+        {
+            Editor();
+            new GameObject("CameraAni").AddComponent<CameraAni>();
+            var project = Path.Combine(Path.GetTempPath(), "scenes-" + Path.GetRandomFileName());
+            Directory.CreateDirectory(project);
+            foreach (var kind in Kinds) MotionWorld.Place(kind, new Vector3(int.Parse(kind) * 0.5f, 0.25f, -1.5f), 90);
+            Of<ForkStacker_DefComponent>("1")._TrackLength.Value = 3100;
+            Of<ForkStacker_DefComponent>("1")._EnableTopTrack.Value = false;
+            Of<AnimatorComponent>("1").Speeds[0] = 250;
+            var hidden = Entities.Values.Single(e => e.Owner.ModelTableID == "200");            // hidden as the hide state does
+            hidden.CanInteractions = false;
+            hidden.Owner.ModelTrans.gameObject.SetActive(false);
+            Entities.Values.Single(e => e.Owner.ModelTableID == "65").CanInteractions = false;                          // frozen
+            var a = MotionWorld.Conveyor(new Vector3(0, 0, 5));
+            var b = MotionWorld.Conveyor(new Vector3(0, 0, 7));
+            MotionWorld.Link(a, 1, b, 0);
+            MotionWorld.MakePath("一号线", MotionSimulationSystem.E_PathType.输送线, a, b);
+            Coordinator.Instance.GetSystem<AppearanceSystem>().SetTheGlobalColorOfSystem(new Color(0.2f, 0.4f, 0.6f, 1f));
+            var saved = Entities.Values.Select(t => (t.Owner.ID, t.Owner.ModelTableID, t.Position.Value, t.EulerAngles.Value, t.Size.Value)).ToList();
+
+            Assert.True(ProjectSystem.SaveSceneData(project, "一号库"));
+            var file = File.ReadAllBytes(Path.Combine(project, "一号库.zh"));
+            Assert.Equal(32u, BitConverter.ToUInt32(file, 0));
+            Assert.Equal(saved.Count, BitConverter.ToInt32(file, 16));                       // after the version and the colour
+            Assert.Equal(new byte[] { 0x89, (byte)'P', (byte)'N', (byte)'G' }, File.ReadAllBytes(Path.Combine(project, "一号库.png")).Take(4));
+            Assert.False(GlobalData.isChanged);
+
+            Editor();                                                                      // the next start opens it
+            Assert.True(Files.ReadTheScenesDataByBin(Path.Combine(project, "一号库.zh")));
+            Assert.Equal("一号库", GlobalConfig.SceneName.Value);
+            Assert.Equal(PlayMode.Editor, GlobalConfig.GetPlayMode);
+            Assert.Equal(saved, Entities.Values.Select(t => (t.Owner.ID, t.Owner.ModelTableID, t.Position.Value, t.EulerAngles.Value, t.Size.Value)));
+            Assert.Equal((3100, false, 250), (Of<ForkStacker_DefComponent>("1")._TrackLength.Value, Of<ForkStacker_DefComponent>("1")._EnableTopTrack.Value, Of<AnimatorComponent>("1").Speeds[0]));
+            Assert.False(Entities.Values.Single(e => e.Owner.ModelTableID == "200").Owner.ModelTrans.gameObject.activeSelf);
+            Assert.False(Entities.Values.Single(e => e.Owner.ModelTableID == "65").CanInteractions);
+            Assert.Equal(b.ID, Coordinator.Instance.GetSystem<AdsorptionSystem>().entitys[a.ID]._InterfaceLinkedID[1]);
+            var path = MotionWorld.Paths._MotionInfos.Single();
+            Assert.Equal("一号线", path._PathName.Value);
+            Assert.Equal(new[] { a.ID, b.ID }, path._PathEntityIDs);
+            Assert.Equal(new Color(0.2f, 0.4f, 0.6f, 1f), Coordinator.Instance.GetSystem<AppearanceSystem>().GetTheGlobalColorOfSystem().Value);
+
+            Assert.True(Files.SaveSceneDataToBin(project, "again.zh"));                     // every record reads back as written
+            Assert.Equal(file, File.ReadAllBytes(Path.Combine(project, "again.zh")));
+        }
+
+        [Fact]
+        public void AMissingFileLoadsNothingAndANewSceneStartsEmptyUnderItsDefaultName()
+        {
+            Editor();
+            var scenes = GlobalData._ScenePath;
+            GlobalData._ScenePath = Path.Combine(Path.GetTempPath(), "scenes-" + Path.GetRandomFileName()) + "/";
+            try
+            {
+                MotionWorld.Conveyor(Vector3.zero);
+                GlobalConfig.SceneName.Value = "一号库";
+                Assert.False(Files.ReadTheScenesDataByBin(Path.Combine(GlobalData._ScenePath, "不存在.zh")));
+                Assert.Single(Entities);                                                  // nothing loaded, nothing cleared
+                Assert.Equal("一号库", GlobalConfig.SceneName.Value);
+
+                Directory.CreateDirectory(GlobalData._ScenePath);
+                File.WriteAllBytes(GlobalData._ScenePath + "二号库", new byte[0]);
+                Assert.False(Files.CreateTheNewScene("二号库"));                          // a file of that name is there already
+                Assert.Single(Entities);
+
+                GlobalData.isChanged = true;
+                Assert.True(Files.CreateTheNewScene(""));
+                Assert.Empty(Entities);
+                Assert.Matches("^未命名[0-9]{3}$", GlobalConfig.SceneName.Value);
+                Assert.Equal(PlayMode.Editor, GlobalConfig.GetPlayMode);
+                Assert.False(GlobalData.isChanged);
+            }
+            finally
+            {
+                GlobalData._ScenePath = scenes;
+            }
+        }
+
+        /// <summary>The same scene in the older layouts: before version 20 without the colour, before 30 with each entity's links in its record.</summary>
+        static byte[] AsVersion(byte[] v32, uint version)
+        {
+            int count = BitConverter.ToInt32(v32, 16), pos = 20;
+            var records = new List<byte[]>();
+            for (int i = 0; i < count; i++)
+            {
+                int end = BitConverter.ToInt32(v32, pos);
+                records.Add(v32[(pos + 4)..end]);
+                pos = end;
+            }
+            var links = new Dictionary<uint, byte[]>();
+            int linked = BitConverter.ToInt32(v32, pos);
+            for (pos += 4; linked-- > 0; pos += 8 + 4 * BitConverter.ToInt32(v32, pos + 4))
+                links[BitConverter.ToUInt32(v32, pos)] = v32[(pos + 4)..(pos + 8 + 4 * BitConverter.ToInt32(v32, pos + 4))];
+            var old = new List<byte>(BitConverter.GetBytes(version));
+            if (version >= 20) old.AddRange(v32[4..16]);
+            old.AddRange(BitConverter.GetBytes(count));
+            foreach (var record in records)
+            {
+                var own = links.TryGetValue(BitConverter.ToUInt32(record, 0), out var l) ? new byte[] { 1 }.Concat(l).ToArray() : new byte[] { 0 };
+                old.AddRange(BitConverter.GetBytes(old.Count + 4 + record.Length + own.Length));
+                old.AddRange(record);
+                old.AddRange(own);
+            }
+            old.AddRange(v32[pos..]);
+            return old.ToArray();
+        }
+
+        [Theory]
+        [InlineData(10u, false)]
+        [InlineData(25u, true)]
+        [InlineData(32u, true)]
+        public void EachVersionIsReadInItsOwnLayout(uint version, bool hasColour)
+        {
+            Editor();
+            var dir = Path.Combine(Path.GetTempPath(), "versions-" + Path.GetRandomFileName());
+            var a = MotionWorld.Conveyor(new Vector3(0, 0, 5));
+            var b = MotionWorld.Conveyor(new Vector3(0, 0, 7));
+            MotionWorld.Link(a, 1, b, 0);
+            MotionWorld.MakePath("一号线", MotionSimulationSystem.E_PathType.输送线, a, b);
+            Coordinator.Instance.GetSystem<AppearanceSystem>().SetTheGlobalColorOfSystem(new Color(0.2f, 0.4f, 0.6f, 1f));
+            Assert.True(Files.SaveSceneDataToBin(dir, "v32.zh"));
+            var file = Path.Combine(dir, "v" + version + ".zh");
+            if (version < 30) File.WriteAllBytes(file, AsVersion(File.ReadAllBytes(Path.Combine(dir, "v32.zh")), version));
+
+            Editor();
+            var colour = Coordinator.Instance.GetSystem<AppearanceSystem>().GetTheGlobalColorOfSystem().Value;
+            Assert.True(Files.ReadTheScenesDataByBin(file));
+            Assert.Equal(new[] { a.ID, b.ID }, Entities.Keys);
+            Assert.Equal(new Vector3Int(0, 0, 700), Entities[b.ID].Position.Value);
+            Assert.Equal(b.ID, Coordinator.Instance.GetSystem<AdsorptionSystem>().entitys[a.ID]._InterfaceLinkedID[1]);
+            Assert.Equal(a.ID, Coordinator.Instance.GetSystem<AdsorptionSystem>().entitys[b.ID]._InterfaceLinkedID[0]);
+            Assert.Equal(new[] { a.ID, b.ID }, MotionWorld.Paths._MotionInfos.Single()._PathEntityIDs);
+            Assert.Equal(hasColour ? new Color(0.2f, 0.4f, 0.6f, 1f) : colour, Coordinator.Instance.GetSystem<AppearanceSystem>().GetTheGlobalColorOfSystem().Value);
+        }
+    }
+}
