@@ -15,6 +15,7 @@ namespace Tests.Screens
             Fresh.Scene();
             var ui = UIArch.Interface.GetSystem<UISystem>();
             ui.PanelStack.Clear();
+            ui.mUIPanel?.Clear();                                                   // panels of earlier scenes are gone
             var permissionPrefab = Prefabs.Make<PermissionPanel>("PermissionPanel");
             Prefabs.Fill(permissionPrefab.GetComponentInChildren<MaskView>(true));
             Prefabs.Make<InventoryPanel>("InventoryPanel");
