@@ -53,11 +53,26 @@ namespace Tests.Net
             mode.NoChoseEquip("辊道机002");
             Assert.Equal(11, device.mBaseModel.selfObj.layer);
 
+            // the lists follow: the error list names each device, a device's row shows its state as it changes
+            var errors = Views.Make<ErrorListView>("ErrorList");
+            Views.Set(errors, "prefab", Prefabs.Make<ErrorCell>("ErrorCell").gameObject);
+            Views.Set(errors, "content", Views.Child<RectTransform>(errors, "Content"));
+            errors.SetData(mode.mDeviceMap.Values.ToList());
+            Assert.Equal(new[] { "辊道机001", "辊道机002", "辊道机003" },
+                errors.GetComponentsInChildren<ErrorCell>().Select(c => Views.Get<TMPro.TextMeshProUGUI>(c, "Name").text));
+            var row = Views.Make<CellChild>("DeviceRow");
+            string clicked = null;
+            row.SetData(uid => clicked = uid, "辊道机002", 0);
+            Assert.Equal("报警", Views.Get<TMPro.TextMeshProUGUI>(row, "mStateName").text);
+            Views.Get<Button>(row, "button").onClick.Invoke();
+            Assert.Equal("辊道机002", clicked);
+
             // the alarm cleared: layer 8, the tag green again
             device.QuitError();
             device.state.Value = DevStatus.Normal;
             Assert.All(device.mBaseModel.selfObj.GetComponentsInChildren<Transform>(), t => Assert.Equal(8, t.gameObject.layer));
             Assert.Same(Views.Get<Sprite>(device.DevTag, "greenSpt"), badge.sprite);
+            Assert.Equal("Normal", Views.Get<TMPro.TextMeshProUGUI>(row, "mStateName").text);
 
             // the simulated alarms run on the ten-second tick until removed
             var alarm = new AnalogAlarm();
