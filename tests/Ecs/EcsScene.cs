@@ -47,9 +47,17 @@ namespace Tests.Ecs
             EngineHost.Step();
         }
 
-        /// <summary>Resources UIRoot (with the drawing tool GameGizmos asks for), LoginPanel, the hotkeys GameEntry registers, the arrow quad.</summary>
+        /// <summary>A persistent data folder of its own; the hotkeys GameEntry registers; Resources UIRoot (with the drawing tool GameGizmos asks for), LoginPanel, the arrow quad.</summary>
         static void FirstScenePrefabs()
         {
+            Application.persistentDataPath = Path.Combine(Path.GetTempPath(), "ecs-" + Path.GetRandomFileName());
+            Directory.CreateDirectory(Application.persistentDataPath);
+            var keys = ScriptableObject.CreateInstance<EditorMode.HotkeyMapAsset>();
+            JsonUtility.FromJsonOverwrite(File.ReadAllText(Path.Combine(Application.streamingAssetsPath, "HotKeyMaps.json")), keys);
+            EngineHost.Assets["热键配置"] = keys;
+            var hotkeys = UIArch.Interface.GetModel<EditorMode.HotKeyManager>();
+            if (hotkeys == null) UIArch.Interface.RegisterModel(new EditorMode.HotKeyManager());
+            else hotkeys.Init();
             var uiRoot = EngineHost.Prefab("UIRoot");
             uiRoot.AddComponent<Canvas>();
             var tool = new GameObject("GraphicTool");
@@ -57,10 +65,6 @@ namespace Tests.Ecs
             Tests.Framework.Prefabs.Fill(tool.AddComponent<EditorMode.Model.Environment.GraphicTool>());
             Tests.Framework.Prefabs.Make<LoginPanel>("LoginPanel");
             UIArch.Interface.GetSystem<UISystem>().PanelStack.Clear();
-            var keys = ScriptableObject.CreateInstance<EditorMode.HotkeyMapAsset>();
-            JsonUtility.FromJsonOverwrite(File.ReadAllText(Path.Combine(Application.streamingAssetsPath, "HotKeyMaps.json")), keys);
-            EngineHost.Assets["热键配置"] = keys;
-            if (UIArch.Interface.GetModel<EditorMode.HotKeyManager>() == null) UIArch.Interface.RegisterModel(new EditorMode.HotKeyManager());
             // Resources "Model/面片": the arrow quad laid on a model with a move direction
             EngineHost.Prefab("Model/面片").AddComponent<MeshRenderer>();
         }
@@ -71,6 +75,7 @@ namespace Tests.Ecs
             var gizmo = new GameObject("TransformGizmos").AddComponent<TransformGizmos>();
             var axes = new GameObject("Axes");
             axes.transform.SetParent(gizmo.transform, false);
+            axes.SetActive(false);                               // shown while something is selected
             var z = new GameObject("Z") { layer = LayerMask.NameToLayer("Axis") };
             z.transform.SetParent(axes.transform, false);
             z.AddComponent<BoxCollider>().size = new Vector3(0.4f, 0.4f, 3);

@@ -36,5 +36,60 @@ namespace Tests.Ecs
             Assert.False(Adsorption.IsContainsTheEntity(entity.ID) || Deformation.IsContainsTheEntity(entity.ID) || Appearance.IsContainsTheEntity(entity.ID));
             Assert.Null(Coordinator.Instance.GetComponent<TransformComponent>(entity));
         }
+            [Fact]
+        public void ClickCtrlClickSelectAllAndBoxSelectChangeTheSelectionItsLayerAndThePropertyEvents()
+        {
+            Start();
+            Conveyor();
+            var a = Place("8", "直线输送线", new Vector3(0, 0, 0));
+            var b = Place("8", "直线输送线", new Vector3(4, 0, 0));
+            var c = Place("8", "直线输送线", new Vector3(-4, 0, 8));
+            var opened = new System.Collections.Generic.List<object>();
+            int closed = 0;
+            EventManager.Instance.Register(EventManager.EventEnum.OpenThePropertyUI, o => opened.Add(o));
+            EventManager.Instance.Register(EventManager.EventEnum.CloseThePropertyUI, o => closed++);
+            int outline = LayerMask.NameToLayer("Outline"), model = LayerMask.NameToLayer("Model");
+            States.Call_EnterTheTargetState(StatesManager.E_StateType.State_ClickSelected);
+
+            Click(Vector3.zero);
+            Assert.Equal(new[] { a.ID }, Interactions.selectedEntities.Keys);
+            Assert.Equal(outline, a.ModelTrans.gameObject.layer);
+            Assert.Same(a, opened.Single());
+
+            Input.SetKey(KeyCode.LeftControl, true);
+            Click(new Vector3(4, 0, 0));
+            Assert.Equal(new[] { a.ID, b.ID }, Interactions.selectedEntities.Keys.OrderBy(id => id));
+            Assert.Equal(1, closed);
+            Click(Vector3.zero);
+            Assert.Equal(new[] { b.ID }, Interactions.selectedEntities.Keys);
+            Assert.Equal(model, a.ModelTrans.gameObject.layer);
+
+            Input.SetKey(KeyCode.A, true);                        // Ctrl+A, the shipped 文件_全选 hotkey
+            EngineHost.Step();
+            Input.SetKey(KeyCode.A, false);
+            Input.SetKey(KeyCode.LeftControl, false);
+            Assert.Equal(3, Interactions.selectedEntities.Count);
+            Assert.All(new[] { a, b, c }, e => Assert.Equal(outline, e.ModelTrans.gameObject.layer));
+
+            States.Call_ExitTheTargetState(StatesManager.E_StateType.State_ClickSelected);
+            States.Call_EnterTheTargetState(StatesManager.E_StateType.State_BoxSelected);
+            Mouse(new Vector3(-2, 0, 3), false);                 // empty floor
+            Mouse(new Vector3(-2, 0, 3), false);
+            Mouse(new Vector3(-2, 0, 3), true);
+            Mouse(new Vector3(0, 0, -1), true);
+            Mouse(new Vector3(6, 0, -3), true);
+            Mouse(new Vector3(6, 0, -3), false);
+            Assert.Equal(new[] { a.ID, b.ID }, Interactions.selectedEntities.Keys.OrderBy(id => id));
+            Assert.Equal(model, c.ModelTrans.gameObject.layer);
+        }
+
+        /// <summary>A left click over <paramref name="at"/>: hover (the fixed steps pick the model), press, release.</summary>
+        static void Click(Vector3 at)
+        {
+            Mouse(at, false);
+            Mouse(at, false);
+            Mouse(at, true);
+            Mouse(at, false);
+        }
     }
 }
