@@ -1,0 +1,43 @@
+using System.Collections.Generic;
+using MainInterfaceUI;
+using Tests.Framework;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+namespace Tests.Screens
+{
+    /// <summary>The title bar's window buttons, found by their names.</summary>
+    public class TitleBarTests
+    {
+        [Fact]
+        public void FullScreenTogglesTheWindowAndPassesOnTheUIScale()
+        {
+            Fresh.Scene();
+            Screen.width = 1600;
+            var ui = UIArch.Interface.GetSystem<UISystem>();
+            ui.OpenSystem().Wait();
+            ui.UiRoot.transform.localScale = new Vector3(0.5f, 0.5f, 0.5f);
+            var scales = new List<object>();
+            Singleton<EventManager>.Instance.Register(EventManager.EventEnum.ChangeResolvingPower, scales.Add);
+            var prefab = Prefabs.Make<UIAppSettingBtns>("Title");
+            foreach (var name in new[] { "Minimize", "FullScreen", "Exit" })
+                new GameObject(name).AddComponent<Button>().transform.SetParent(prefab.buttonsGroup.transform, false);
+            var title = Prefabs.Place(prefab);
+            var fullScreen = title.buttonsGroup.transform.Find("FullScreen").GetComponent<Button>();
+
+            fullScreen.onClick.Invoke();                                        // to a window half the screen wide
+            Assert.Equal((800, 450), (Game.Utility.general.ResolutionPrefs.GetResolutionWidth(), Game.Utility.general.ResolutionPrefs.GetResolutionHeight()));
+            Assert.Empty(scales);
+            EngineHost.Run(15);                                                 // the scale is read 0.2 s later
+            Assert.Equal(new Vector3(0.5f, 0.5f, 0.5f), (Vector3)Assert.Single(scales));
+            Assert.Equal(new Vector3(0.5f, 0.5f, 0.5f), GlobalData.UICanvasScale);
+
+            fullScreen.onClick.Invoke();                                        // and back to full screen at that size
+            EngineHost.Run(15);
+            Assert.Equal(800, Screen.width);
+            Assert.True(Screen.fullScreen);
+            Assert.Equal(2, scales.Count);
+        }
+    }
+}
