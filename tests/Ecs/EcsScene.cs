@@ -69,7 +69,7 @@ namespace Tests.Ecs
             EngineHost.Prefab("Model/面片").AddComponent<MeshRenderer>();
         }
 
-        /// <summary>The scene's transform gizmo: under child 0 the move axis along +z, on the Axis layer.</summary>
+        /// <summary>The scene's transform gizmo: under child 0 the move axis along +z, on the Axis layer; children 1 and 2 the rotate and scale axes.</summary>
         static TransformGizmos TransformGizmo()
         {
             var gizmo = new GameObject("TransformGizmos").AddComponent<TransformGizmos>();
@@ -80,6 +80,12 @@ namespace Tests.Ecs
             z.transform.SetParent(axes.transform, false);
             z.AddComponent<BoxCollider>().size = new Vector3(0.4f, 0.4f, 3);
             z.AddComponent<AxisItem>();
+            foreach (var name in new[] { "RotateAxes", "ScaleAxes" })   // children 1 and 2, as the drag rotate/scale states use them
+            {
+                var more = new GameObject(name);
+                more.transform.SetParent(gizmo.transform, false);
+                more.SetActive(false);
+            }
             return gizmo;
         }
 

@@ -83,6 +83,31 @@ namespace Tests.Ecs
             Assert.Equal(model, c.ModelTrans.gameObject.layer);
         }
 
+        [Fact]
+        public void DraggingAConveyorOnTheMoveAxisSnapsItsOutputOntoTheNextInputAndLinksThem()
+        {
+            Start();
+            Conveyor();
+            var a = Place("8", "直线输送线", new Vector3(0, 0, 0));
+            var b = Place("8", "直线输送线", new Vector3(0, 0, 4.5f));   // its input at z = 3.5
+            States.Call_EnterTheTargetState(StatesManager.E_StateType.State_DragMove);
+            Click(Vector3.zero);
+            Assert.Equal(new[] { a.ID }, Interactions.selectedEntities.Keys);
+
+            // grab the move axis beside the model and pull it 2.4 m along +z: the output (z 3.4) comes
+            // within the snap reach of b's input and lands on it
+            var grab = new Vector3(0, 0, 1.2f);
+            Mouse(grab, false);
+            Mouse(grab, false);
+            Mouse(grab, true);
+            for (float z = 1.3f; z <= 3.6f; z += 0.1f) Mouse(new Vector3(0, 0, z), true);
+            Mouse(new Vector3(0, 0, 3.6f), false);
+
+            Assert.Equal(new Vector3Int(0, 0, 250), Trans(a).Position.Value);
+            Assert.Equal(b.ID, Adsorption.entitys[a.ID]._InterfaceLinkedID[1]);
+            Assert.Equal(a.ID, Adsorption.entitys[b.ID]._InterfaceLinkedID[0]);
+        }
+
         /// <summary>A left click over <paramref name="at"/>: hover (the fixed steps pick the model), press, release.</summary>
         static void Click(Vector3 at)
         {
