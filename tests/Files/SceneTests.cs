@@ -84,7 +84,18 @@ namespace Tests.Files
             Coordinator.Instance.GetSystem<AppearanceSystem>().SetTheGlobalColorOfSystem(new Color(0.2f, 0.4f, 0.6f, 1f));
             var saved = Entities.Values.Select(t => (t.Owner.ID, t.Owner.ModelTableID, t.Position.Value, t.EulerAngles.Value, t.Size.Value)).ToList();
 
-            Assert.True(ProjectSystem.SaveSceneData(project, "一号库"));
+            // saved as a new scene of the project from the save window
+            GlobalConfig.CurrentProject = new ProjectData { ProjectPath = project };
+            var go = new GameObject("SaveSceneWindow");
+            go.SetActive(false);
+            var window = go.AddComponent<SaveSceneWindow>();
+            Tests.Framework.Prefabs.Fill(window);
+            go.SetActive(true);
+            window.OpenWindow(null, null);
+            window.Get<UnityEngine.UI.Toggle>("newTog").isOn = true;
+            window.Get<TMPro.TMP_InputField>("nameInput").text = "一号库";
+            window.Get<UnityEngine.UI.Button>("confirmBtn").onClick.Invoke();
+            Assert.False(window.Get<GameObject>("errorMsgObj").activeSelf);
             var file = File.ReadAllBytes(Path.Combine(project, "一号库.zh"));
             Assert.Equal(32u, BitConverter.ToUInt32(file, 0));
             Assert.Equal(saved.Count, BitConverter.ToInt32(file, 16));                       // after the version and the colour
