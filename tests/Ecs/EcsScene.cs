@@ -26,6 +26,7 @@ namespace Tests.Ecs
         public static void Start()
         {
             EngineHost.Reset();
+            Singleton<PoolsManager>.Instance.poolDic = null;     // a process-wide singleton: its roots went with the last scene
             GlobalData._OperationPath = Path.Combine(Path.GetTempPath(), "ecs-" + Path.GetRandomFileName()) + "/";
             GlobalConfig.GetPlayMode = PlayMode.Editor;
             FirstScenePrefabs();
