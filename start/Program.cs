@@ -2,7 +2,6 @@
 using System;
 using Stopwatch = System.Diagnostics.Stopwatch;
 using System.IO;
-using System.Reflection;
 using System.Threading;
 using UnityEngine;
 
@@ -22,47 +21,24 @@ namespace Start
             Application.logMessageReceivedThreaded += (_, _, type) => { if (type == LogType.Error || type == LogType.Exception) Interlocked.Increment(ref errors); };
             EngineHost.InstallContext();
             Debug.Log($"[start] streaming assets: {Application.streamingAssetsPath}; persistent data: {Application.persistentDataPath}");
-            using var loginServer = Prefabs.Prepare();
 
-            // the first scene's root objects, as far as their classes are in the build; as a scene loads,
-            // all of them exist before the first Awake
-            var scene = new[]
-            {
-                Root("Main Camera", "UnityEngine.Camera"),
-                Root("EventSystem", "UnityEngine.EventSystems.EventSystem", "UnityEngine.EventSystems.StandaloneInputModule"),
-                Root("GameEntry", "GameEntry"),
-                Root("GameGizmos", "GameGizmos"),
-            };
-            scene[0].tag = "MainCamera";
+            // the first scene: its root objects all exist before the first Awake
+            var (loginServer, scene) = FirstScene.Load();
+            using var _ = loginServer;
             foreach (var go in scene) go.SetActive(true);
 
             // frames at the player's pace (1/60 s), so work on other threads keeps up as it would
             var clock = Stopwatch.StartNew();
             int ran = 0;
-            string shown = null;
             for (; ran < frames && !EngineHost.QuitRequested; ran++)
             {
                 EngineHost.Step();
-                if (Prefabs.PopUpText() is string text && text != shown) Debug.Log($"[start] pop-up shows: {shown = text}");
                 var ahead = TimeSpan.FromSeconds((ran + 1) * Time.FrameStep) - clock.Elapsed;
                 if (ahead > TimeSpan.Zero) Thread.Sleep(ahead);
             }
             if (!EngineHost.QuitRequested) Application.Quit();
             Debug.Log($"[start] {ran} frames run, {errors} errors logged");
             return 0;
-        }
-
-        static GameObject Root(string name, params string[] types)
-        {
-            var go = new GameObject(name);
-            go.SetActive(false);
-            foreach (var t in types)
-            {
-                var type = typeof(GameObject).Assembly.GetType(t) ?? Assembly.Load("Program").GetType(t);
-                if (type != null) go.AddComponent(type);
-                else Debug.Log($"[start] {t} is not in the build yet");
-            }
-            return go;
         }
     }
 }

@@ -1,0 +1,143 @@
+// The start's part of the first scene and the build's assets: the scene's root objects the code evidently needs, and the
+// prefabs and Resources assets it loads, made as blank placeholders (art is not shipped) that carry the classes and
+// widgets their code looks up; and the login server the code reaches, on this machine.
+using System;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using EditorMode;
+using EditorMode.Model.Environment;
+using MainInterfaceUI;
+using TMPro;
+using UnityEngine;
+using UnityEngine.Events;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
+
+namespace Start
+{
+    static class FirstScene
+    {
+        /// <summary>Puts the build's assets in the asset table, points the login host at the stand-in, and makes the
+        /// scene's root objects, inactive, as a loading scene has them before the first Awake.</summary>
+        public static (IDisposable loginServer, GameObject[] roots) Load()
+        {
+            var login = new StandIns.LoginServer();
+            EngineHost.HostMap["api.example:8041"] = login.Address;
+            Debug.Log($"[start] login server stand-in on {login.Address}");
+
+            // Resources "热键配置": the hotkey defaults, shipped as StreamingAssets/HotKeyMaps.json
+            var hotkeys = ScriptableObject.CreateInstance<HotkeyMapAsset>();
+            JsonUtility.FromJsonOverwrite(File.ReadAllText(Path.Combine(Application.streamingAssetsPath, "HotKeyMaps.json")), hotkeys);
+            EngineHost.Assets["热键配置"] = hotkeys;
+            // Resources "UIRoot": the canvas with the drawing tool, the tips and the message box; "LoginPanel"; "Model/面片"
+            var uiRoot = EngineHost.Prefab("UIRoot");
+            uiRoot.AddComponent<Canvas>();
+            Child<GraphicTool>(uiRoot, "GraphicTool");
+            Child<SyvoZo.NotificatioManager>(uiRoot, "Notification");
+            Child<MsgBoxWindow>(uiRoot, "MsgBoxWindow");
+            Fill(EngineHost.Prefab("LoginPanel").AddComponent<LoginPanel>());
+            EngineHost.Prefab("Model/面片").AddComponent<MeshRenderer>();
+
+            var camera = Root("Main Camera");
+            camera.AddComponent<Camera>();
+            camera.tag = "MainCamera";
+            camera.transform.position = new Vector3(0, 20, 0);
+            camera.transform.rotation = Quaternion.Euler(90, 0, 0);
+            var events = Root("EventSystem");
+            events.AddComponent<EventSystem>();
+            var floor = Root("Floor");
+            floor.layer = LayerMask.NameToLayer("Floor");
+            floor.AddComponent<BoxCollider>().size = new Vector3(200, 0.01f, 200);
+            var popUps = Root("PopWindows").AddComponent<UI_PopWindowsControl>();
+            popUps.doubleSelectionWindow = PopUp(popUps.transform);
+            var gizmo = TransformGizmo();
+            var entry = Root("GameEntry");
+            entry.AddComponent<GameEntry>();
+            var gizmos = Root("GameGizmos");
+            gizmos.AddComponent<GameGizmos>().TransformGizmos = gizmo;
+            return (login, new[] { camera, events, floor, popUps.gameObject, gizmo.gameObject, entry, gizmos });
+        }
+
+        static GameObject Root(string name)
+        {
+            var go = new GameObject(name);
+            go.SetActive(false);
+            return go;
+        }
+
+        static T Child<T>(GameObject parent, string name) where T : Component
+        {
+            var child = new GameObject(name);
+            child.transform.SetParent(parent.transform, false);
+            var component = child.AddComponent<T>();
+            Fill(component);
+            return component;
+        }
+
+        // the shared pop-up SepLog writes to: its text goes to the log too, so the run shows what it says
+        static UI_DoubleSelectionWindow PopUp(Transform parent)
+        {
+            var window = new GameObject("DoubleSelectionWindow");
+            window.transform.SetParent(parent, false);
+            var popUp = window.AddComponent<UI_DoubleSelectionWindow>();
+            popUp.info = new GameObject("Info").AddComponent<LoggedText>();
+            popUp.info.transform.SetParent(window.transform, false);
+            Fill(popUp);
+            foreach (var name in new[] { "Confirm", "Cancel" })
+                new GameObject(name, typeof(Button)).transform.SetParent(popUp.buttonGroup.transform, false);
+            return popUp;
+        }
+
+        class LoggedText : TextMeshProUGUI
+        {
+            public override string text { get => base.text; set { base.text = value; Debug.Log($"[start] pop-up shows: {value}"); } }
+        }
+
+        // the scene's transform gizmo: under child 0 the move axis, children 1 and 2 the rotate and scale axes
+        static TransformGizmos TransformGizmo()
+        {
+            var gizmo = Root("TransformGizmos").AddComponent<TransformGizmos>();
+            var axes = new GameObject("Axes");
+            axes.transform.SetParent(gizmo.transform, false);
+            axes.SetActive(false);
+            var z = new GameObject("Z") { layer = LayerMask.NameToLayer("Axis") };
+            z.transform.SetParent(axes.transform, false);
+            z.AddComponent<BoxCollider>().size = new Vector3(0.4f, 0.4f, 3);
+            z.AddComponent<AxisItem>();
+            foreach (var name in new[] { "RotateAxes", "ScaleAxes" })
+            {
+                var more = new GameObject(name);
+                more.transform.SetParent(gizmo.transform, false);
+                more.SetActive(false);
+            }
+            return gizmo;
+        }
+
+        // each unset widget field (GameObject, component, UnityEvent) gets a blank one, as a prefab's widgets would be
+        static void Fill(Component screen)
+        {
+            for (var type = screen.GetType(); type != null && type != typeof(MonoBehaviour); type = type.BaseType)
+            {
+                foreach (var field in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                {
+                    if (field.GetValue(screen) != null || !(field.IsPublic || field.IsDefined(typeof(SerializeField)))) continue;
+                    var fieldType = field.FieldType;
+                    if (typeof(UnityEventBase).IsAssignableFrom(fieldType) && !fieldType.IsAbstract)
+                    {
+                        field.SetValue(screen, Activator.CreateInstance(fieldType));
+                        continue;
+                    }
+                    bool widget = typeof(Component).IsAssignableFrom(fieldType) && !typeof(Transform).IsAssignableFrom(fieldType);
+                    if (fieldType != typeof(GameObject) && !widget) continue;
+                    var child = new GameObject(field.Name);
+                    child.transform.SetParent(screen.transform, false);
+                    field.SetValue(screen, widget ? child.AddComponent(Concrete(fieldType)) : child);
+                }
+            }
+        }
+
+        // an abstract widget type (TMP_Text) gets the first concrete one of its library
+        static Type Concrete(Type type) => !type.IsAbstract ? type : type.Assembly.GetTypes().First(t => !t.IsAbstract && type.IsAssignableFrom(t));
+    }
+}
