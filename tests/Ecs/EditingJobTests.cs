@@ -108,6 +108,33 @@ namespace Tests.Ecs
             Assert.Equal(a.ID, Adsorption.entitys[b.ID]._InterfaceLinkedID[0]);
         }
 
+        [Fact]
+        public void ResizingThroughTheDeformationHandlersScalesStretchesAndRebuildsTheModels()
+        {
+            Start();
+            Model("立柱", new (Vector3, Vector3)[0]);
+            var pillar = Place("3", "立柱", Vector3.zero);
+            Interactions.OnEvent_MouseClick(Trans(pillar));           // as a click does: the handler is bound to it
+            Trans(pillar).Size.Value = new Vector3Int(100, 200, 100);  // as the size field of the property view sets it
+            Assert.Equal(new Vector3(1, 2, 1), pillar.ModelTrans.localScale);
+            Assert.Equal(100, Trans(pillar).Position.Value.y);
+
+            var conveyor = Conveyor();
+            conveyor.transform.Find("接口").gameObject.AddComponent<BoxCollider>();
+            var rollers = new GameObject("滚筒").transform;
+            rollers.SetParent(conveyor.transform, false);
+            new GameObject("滚筒1").AddComponent<MeshRenderer>().transform.SetParent(rollers, false);
+            new GameObject("左上竖梁").transform.SetParent(conveyor.transform, false);
+            var line = Place("8", "直线输送线", new Vector3(5, 0, 0));
+            Interactions.OnEvent_MouseClick(Trans(line));
+            Trans(line).Size.Value = new Vector3Int(100, 70, 300);    // 2 m → 3 m long
+            var ports = line.ModelTrans.Find("接口");
+            Assert.Equal(new Vector3(0, 0, -1.5f), ports.GetChild(0).localPosition);
+            Assert.Equal(new Vector3(0, 0, 1.5f), ports.GetChild(1).localPosition);
+            Assert.Equal(18, line.ModelTrans.Find("滚筒").childCount); // one roller every 0.16 m
+            Assert.Equal(2f, line.ModelTrans.Find("左上竖梁").localScale.z, 3);
+        }
+
         /// <summary>A left click over <paramref name="at"/>: hover (the fixed steps pick the model), press, release.</summary>
         static void Click(Vector3 at)
         {
