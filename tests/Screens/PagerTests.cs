@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using MainInterfaceUI;
 using TMPro;
@@ -95,6 +96,55 @@ namespace Tests.Screens
 
             pager.UpdatePage(3, 2, 25);
             Assert.Equal(3, pager.pageGroup.GetComponentsInChildren<Toggle>(true).Count(t => t.gameObject.activeSelf));
+        }
+
+        [Fact]
+        public void AListWindowShowsThePagersPageAndActsOnTheEntryInTheClickedSlot()
+        {
+            EngineHost.Reset();
+            LoadDataToDataSave.defaultPath = Path.Combine(Path.GetTempPath(), "ui-" + Path.GetRandomFileName()) + "/";
+            Directory.CreateDirectory(LoadDataToDataSave.defaultPath);             // the catalogue's folder, as loading it leaves it
+            var project = new ProjectManagementInterfaceData("0001", "一号库");
+            for (var i = 1; i <= 12; i++) project.interfaces.Add(new InterfaceManagementData(i.ToString("0000"), "界面" + i));
+            project.UseInformation = new UseSceneAndInterface { interfaces = project.interfaces.ToList() };   // all published
+            DataSave.projectManagementInterfaceDatas = new List<ProjectManagementInterfaceData> { project };
+            DataSave.projectIndex = 0;
+
+            var list = new GameObject("Interfaces", typeof(RectTransform)).AddComponent<UI_InterfaceManagementInt>();
+            Tests.Framework.Prefabs.Fill(list);
+            list.uiPage = MakePager();
+            list.group = new GameObject("Group", typeof(RectTransform)).transform;
+            list.group.SetParent(list.transform, false);
+            for (var slot = 0; slot < 5; slot++)                                  // five rows a page
+            {
+                var row = new GameObject("Row" + slot, typeof(RectTransform));
+                row.transform.SetParent(list.group, false);
+                new GameObject("Name").AddComponent<TextMeshProUGUI>().transform.SetParent(row.transform, false);
+                var buttons = new GameObject("Buttons").transform;
+                buttons.SetParent(row.transform, false);
+                foreach (var name in new[] { "Editor", "Preview", "Apply" })
+                {
+                    var button = new GameObject(name).AddComponent<Button>();
+                    button.transform.SetParent(buttons, false);
+                    new GameObject("Text").AddComponent<TextMeshProUGUI>().transform.SetParent(button.transform, false);
+                }
+            }
+            string Shown() => string.Join(",", Enumerable.Range(0, 5).Select(i => list.group.GetChild(i))
+                .Where(r => r.gameObject.activeSelf).Select(r => r.Find("Name").GetComponent<TMP_Text>().text.Split('：')[1]));
+
+            list.OpenWindow();
+            Assert.Equal("1 2 3", Labels(list.uiPage));
+            Assert.Equal("界面1,界面2,界面3,界面4,界面5", Shown());
+            Named(list.uiPage, "Next").onClick.Invoke();
+            Named(list.uiPage, "Next").onClick.Invoke();
+            Assert.Equal("界面11,界面12", Shown());                                 // the last page's rows only
+
+            var apply = list.group.GetChild(1).Find("Buttons/Apply").GetComponent<Button>();
+            apply.onClick.Invoke();                                                // use the interface in the second row
+            Assert.Equal("0012", project.UseInformation.useInterface.ID);
+            Assert.False(apply.interactable);
+            Assert.Equal("已使用", apply.GetComponentInChildren<TMP_Text>().text);
+            Assert.Contains("\"0012\"", File.ReadAllText(LoadDataToDataSave.defaultPath + "PrjectManage.json"));
         }
 
         [Fact]

@@ -259,8 +259,7 @@ namespace MainInterfaceUI
 
 
         /// <summary>
-        /// data[index] uses the slot index directly, not firstIndex + index. On pages after the
-        /// first, that differs from the scene in the clicked slot.
+        /// index is the slot on the current page; the entry used is the one shown in that slot.
         /// </summary>
         private void OnClickApply(int index)
         {
@@ -268,7 +267,7 @@ namespace MainInterfaceUI
 
             if (DataSave.projectManagementInterfaceDatas[DataSave.projectIndex]?.UseInformation != null)
             {
-                DataSave.projectManagementInterfaceDatas[DataSave.projectIndex].UseInformation.useInterface = data[index];
+                DataSave.projectManagementInterfaceDatas[DataSave.projectIndex].UseInformation.useInterface = data[uiPage.GetProjectID(nowPage, group.childCount, index)];
             }
 
             LoadDataToDataSave.ins.SaveprojectManagementInterfaceDatas();

@@ -246,9 +246,8 @@ namespace MainInterfaceUI {
             // GetData makes sure data is the project's scene list before indexing.
             GetData();
             if ((DataSave.projectManagementInterfaceDatas[DataSave.projectIndex]?.UseInformation != null)) {
-                // data[index] uses the slot position on the page, not the page-adjusted scene
-                // index.
-                DataSave.projectManagementInterfaceDatas[DataSave.projectIndex].UseInformation.useScene = data[index];
+                // The slot on the page is turned into the scene's index, as the other buttons do.
+                DataSave.projectManagementInterfaceDatas[DataSave.projectIndex].UseInformation.useScene = data[uiPage.GetProjectID(nowPage, group.childCount, index)];
             }
             LoadDataToDataSave.ins.SaveprojectManagementInterfaceDatas();
             ShowUI();
