@@ -133,6 +133,27 @@ namespace Tests.Ecs
             Assert.Equal(new Vector3(0, 0, 1.5f), ports.GetChild(1).localPosition);
             Assert.Equal(18, line.ModelTrans.Find("滚筒").childCount); // one roller every 0.16 m
             Assert.Equal(2f, line.ModelTrans.Find("左上竖梁").localScale.z, 3);
+
+            // the stacker shelf (row 35): the templates its handler copies, and the stacker it adds per aisle
+            var shelf = Model("堆垛机货架", new[] { (new Vector3(0, 0, -6), Vector3.back) },
+                "立柱根节点/立柱", "顶部竖向固定杆/杆", "顶部横向固定杆/杆", "横杆根节点/横杆", "竖杆根节点/竖杆", "存货点", "提升机根节点");
+            foreach (var template in new[] { "立柱根节点/立柱", "顶部竖向固定杆/杆", "顶部横向固定杆/杆", "横杆根节点/横杆", "竖杆根节点/竖杆" })
+                shelf.transform.Find(template).gameObject.AddComponent<MeshRenderer>();
+            shelf.transform.Find("存货点").gameObject.AddComponent<BoxCollider>();
+            Model("堆垛机", new (Vector3, Vector3)[0], "地轨", "天轨", "地轨端头-A", "地轨端头-B", "底座-前", "底座-中", "底座-后",
+                "顶座-前", "顶座-中", "顶座-后", "立柱-1", "立柱-2", "动力部分", "载货台/前护栏", "载货台/上护栏", "载货台/后护栏",
+                "载货台/底板", "载货台/前外货叉", "载货台/后外货叉", "载货台/前中货叉", "载货台/后中货叉", "载货台/前内货叉", "载货台/后内货叉");
+            var rack = Place("35", "堆垛机货架", new Vector3(-10, 0, 0));
+            Interactions.OnEvent_MouseClick(Trans(rack));
+            var levels = Coordinator.Instance.GetComponent<CommonShelves_DefComponent>(rack);
+            levels.levelNumber.Value = 5;                              // as the shelf's property view sets it
+            levels.rowsNumber.Value = 4;
+            var stackers = rack.ModelTrans.Find("提升机根节点");
+            Assert.Equal(new Vector3Int(500, 1025, 1040), Trans(rack).Size.Value);    // 5 levels of 1.9 m on 0.75 m legs, 4 rows of 2.6 m
+            Assert.Equal(20, rack.ModelTrans.Find("立柱根节点").childCount);            // (rows + 1) × 4 pillars for the one aisle
+            Assert.Equal(1, stackers.childCount);
+            // the stacker's track runs the shelf's length plus its run-outs (10.73 m), from the 27 m of its model
+            Assert.Equal(1 + (10.4f + 10.73f - 27f) / 26.67f, stackers.GetChild(0).Find("地轨").localScale.z, 3);
         }
 
         /// <summary>A left click over <paramref name="at"/>: hover (the fixed steps pick the model), press, release.</summary>
