@@ -301,7 +301,7 @@ public class SimulatedMoveView : MonoBehaviour,IEnhancedScrollerDelegate,IContro
 
         // The previous path's _Selected flag is cleared by hand after the system selects the new
         // one, so only one path shows as selected.
-        if (_curSelectPathInfo != null)
+        if (_curSelectPathInfo != null && _curSelectPathInfo != cellView.CurModel)
         {
             _curSelectPathInfo._Selected.Value = false;
         }
