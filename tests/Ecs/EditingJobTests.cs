@@ -1,3 +1,4 @@
+using System.IO;
 using System.Linq;
 using ECS;
 using UnityEngine;
@@ -155,6 +156,35 @@ namespace Tests.Ecs
             // the stacker's track runs the shelf's length plus its run-outs (10.73 m), from the 27 m of its model
             Assert.Equal(1 + (10.4f + 10.73f - 27f) / 26.67f, stackers.GetChild(0).Find("地轨").localScale.z, 3);
         }
+
+        [Fact]
+        public void TheMainColourAndAModelsColourGoIntoTheSceneFileAndComeBack()
+        {
+            Start();
+            Conveyor();
+            var e = Place("8", "直线输送线", new Vector3(0, 0, 0));
+            var f = Place("8", "直线输送线", new Vector3(3, 0, 0));
+            Color blue = new Color(0.1f, 0.3f, 0.9f, 1), red = new Color(0.9f, 0.1f, 0.1f, 1);
+            Appearance.SetTheMainColorOfAllEntity(blue);               // the main colour field of the editor panel
+            Interactions.OnEvent_MouseClick(Trans(e));
+            Appearance.SetTheColorOfEntity(e, red, 0);                 // the colour row of the property view
+            Assert.Equal(red, PartColour(e));
+            Assert.Equal(blue, PartColour(f));
+
+            var folder = Path.Combine(Path.GetTempPath(), "ecs-scene-" + Path.GetRandomFileName());
+            Assert.True(BinaryFileManager.Instance.SaveSceneDataToBin(folder, "colours.zh"));
+            BinaryFileManager.Instance.ClearTheSceneDatas();
+            Assert.NotEqual(blue, Appearance.GetTheGlobalColorOfSystem().Value);
+            Assert.True(BinaryFileManager.Instance.ReadTheScenesDataByBin(Path.Combine(folder, "colours.zh")));
+
+            Assert.Equal(blue, Appearance.GetTheGlobalColorOfSystem().Value);
+            var loaded = Interactions.Entities.Values.OrderBy(t => t.Position.Value.x).Select(t => t.Owner).ToArray();
+            Assert.Equal(2, loaded.Length);
+            Assert.Equal(red, PartColour(loaded[0]));
+            Assert.Equal(blue, PartColour(loaded[1]));
+        }
+
+        static Color PartColour(Entity e) => Coordinator.Instance.GetComponent<AppearanceComponent>(e)._PartsMats[0].GetColor("_AlbedoColor");
 
         /// <summary>A left click over <paramref name="at"/>: hover (the fixed steps pick the model), press, release.</summary>
         static void Click(Vector3 at)
