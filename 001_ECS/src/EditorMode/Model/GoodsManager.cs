@@ -182,10 +182,10 @@ namespace EditorMode.Model
 
         private void OnInitializedGoodsTableData( )
         {
-            _tableData = new string[Singleton<CsvReader>.Instance.modelTable.Columns.Count];
+            _tableData = new string[Singleton<CsvReader>.Instance.ReadCsvFile(CsvReader.TableType.Models).Columns.Count];
             // Rows are cached once here; later table changes are not seen, and an index beyond the
             // row count throws.
-            r_DataRows = Singleton<CsvReader>.Instance.modelTable.Select("TYPE = 'goods'");
+            r_DataRows = Singleton<CsvReader>.Instance.ReadCsvFile(CsvReader.TableType.Models).Select("TYPE = 'goods'");
         }
 
         private void ReadTheGoodsTable( int t_goodsIndex )

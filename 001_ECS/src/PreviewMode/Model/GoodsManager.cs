@@ -156,8 +156,8 @@ namespace PreviewMode.Model
         private void OnInitializedGoodsTableData()
         {
             // The CsvReader model table must be loaded before OnInitialized runs.
-            _tableData = new string[Singleton<CsvReader>.Instance.modelTable.Columns.Count];
-            r_DataRows = Singleton<CsvReader>.Instance.modelTable.Select("TYPE = 'goods'");
+            _tableData = new string[Singleton<CsvReader>.Instance.ReadCsvFile(CsvReader.TableType.Models).Columns.Count];
+            r_DataRows = Singleton<CsvReader>.Instance.ReadCsvFile(CsvReader.TableType.Models).Select("TYPE = 'goods'");
         }
 
         private void ReadTheGoodsTable(int t_goodsIndex)

@@ -10,7 +10,7 @@ namespace EditorMode.UI.LeftTools.SecondTools
             base.OnInitializedUI(t);
             _modelType = new[] {"输送类", "搬运类", "货架"};
             // One slot for each column of the model table, filled later for a row.
-            _tableData = new string[Singleton<CsvReader>.Instance.modelTable.Columns.Count];
+            _tableData = new string[Singleton<CsvReader>.Instance.ReadCsvFile(CsvReader.TableType.Models).Columns.Count];
         }
 
         public override void OnEnterUI(UIItem_ImageText t_uiItem)

@@ -35,7 +35,7 @@ namespace EditorMode.UI.LeftTools.SecondTools
 
             // Sized once to the table's column count so a drag can copy a whole row without
             // reallocating.
-            _tableData = new string[Singleton<CsvReader>.Instance.modelTable.Columns.Count];
+            _tableData = new string[Singleton<CsvReader>.Instance.ReadCsvFile(CsvReader.TableType.Models).Columns.Count];
             _currThreeBtnNum = 0;
         }
 
@@ -71,7 +71,7 @@ namespace EditorMode.UI.LeftTools.SecondTools
             string selectedType = GetTheSelectedTypeOfTableData(t_selectedIndex);
             // The filter string is a DataTable.Select expression; a type with no rows yields an
             // empty menu.
-            r_DataRows = Singleton<CsvReader>.Instance.modelTable.Select(selectedType);
+            r_DataRows = Singleton<CsvReader>.Instance.ReadCsvFile(CsvReader.TableType.Models).Select(selectedType);
             _currThreeBtnNum = r_DataRows.Length;
             string[] t_btnNames = new string[r_DataRows.Length];
             for (int i = 0; i < r_DataRows.Length; i++)
