@@ -48,7 +48,7 @@ namespace Tests.Ecs
             EngineHost.Step();
         }
 
-        /// <summary>A persistent data folder of its own; the hotkeys GameEntry registers; Resources UIRoot (with the drawing tool GameGizmos asks for), LoginPanel, the arrow quad.</summary>
+        /// <summary>A persistent data folder of its own; the hotkeys GameEntry registers; Resources UIRoot (with the drawing tool GameGizmos asks for and the message box), LoginPanel, the arrow quad.</summary>
         static void FirstScenePrefabs()
         {
             Application.persistentDataPath = Path.Combine(Path.GetTempPath(), "ecs-" + Path.GetRandomFileName());
@@ -64,6 +64,9 @@ namespace Tests.Ecs
             var tool = new GameObject("GraphicTool");
             tool.transform.SetParent(uiRoot.transform, false);
             Tests.Framework.Prefabs.Fill(tool.AddComponent<EditorMode.Model.Environment.GraphicTool>());
+            var box = new GameObject("MsgBoxWindow");
+            box.transform.SetParent(uiRoot.transform, false);
+            Tests.Framework.Prefabs.Fill(box.AddComponent<MsgBoxWindow>());
             Tests.Framework.Prefabs.Make<LoginPanel>("LoginPanel");
             UIArch.Interface.GetSystem<UISystem>().PanelStack.Clear();
             // Resources "Model/面片": the arrow quad laid on a model with a move direction

@@ -186,6 +186,73 @@ namespace Tests.Ecs
 
         static Color PartColour(Entity e) => Coordinator.Instance.GetComponent<AppearanceComponent>(e)._PartsMats[0].GetColor("_AlbedoColor");
 
+        [Fact]
+        public void AlignCopyFreezeHideShowAndDeleteWithItsConfirmWorkOnTheSelection()
+        {
+            Start();
+            Conveyor();
+            var a = Place("8", "直线输送线", new Vector3(5, 0, 0));
+            var b = Place("8", "直线输送线", new Vector3(2, 1, 3));
+            var c = Place("8", "直线输送线", new Vector3(8, 3, 6));
+            var all = new[] { a, b, c };
+            Interactions.SelectAllEntity();
+
+            Apply(StatesManager.E_StateType.State_RightAlign);
+            Assert.All(all, e => Assert.Equal(800, Trans(e).Position.Value.x));
+            Trans(b).SetTheModelsPos(new Vector3(3, 1, 3));
+            Apply(StatesManager.E_StateType.State_LeftAlign);
+            Assert.All(all, e => Assert.Equal(300, Trans(e).Position.Value.x));
+            Apply(StatesManager.E_StateType.State_CenterAlign);         // heights: the middle of -0.35 … 3.35
+            Assert.All(all, e => Assert.Equal(new Vector3Int(300, 150, Trans(e).Position.Value.z), Trans(e).Position.Value));
+
+            Apply(StatesManager.E_StateType.State_Copy);
+            Assert.Equal(6, Interactions.Entities.Count);
+            Assert.Equal(3, Interactions.selectedEntities.Count);
+            Assert.All(Interactions.selectedEntities.Values, t => Assert.Contains(all, e => Trans(e).Position.Value + new Vector3Int(100, 0, 100) == t.Position.Value));
+            var copies = Interactions.selectedEntities.Values.Select(t => t.Owner).ToArray();
+
+            Interactions.ReplaceAllEntityFromSelected(a);
+            Apply(StatesManager.E_StateType.State_Freeze);
+            Assert.False(Trans(a).CanInteractions);
+            Assert.Empty(Interactions.selectedEntities);
+            Apply(StatesManager.E_StateType.State_Unfreeze);
+            Assert.True(Trans(a).CanInteractions);
+
+            Interactions.ReplaceAllEntityFromSelected(b);
+            Apply(StatesManager.E_StateType.State_HideEntitys);
+            Assert.False(b.ModelTrans.gameObject.activeSelf);
+            Interactions.ReplaceAllEntityFromSelected(c);
+            Apply(StatesManager.E_StateType.State_HideOtherEntitys);
+            Assert.Equal(new[] { c }, Interactions.Entities.Values.Where(t => t.Owner.ModelTrans.gameObject.activeSelf).Select(t => t.Owner));
+            Apply(StatesManager.E_StateType.State_ActivateAllEntitys);
+            Assert.All(Interactions.Entities.Values, t => Assert.True(t.Owner.ModelTrans.gameObject.activeSelf && t.CanInteractions));
+
+            // a model on a path asks first; the confirm takes it off the path and deletes it
+            var marker = EngineHost.Prefab("Model/路径点标注");                 // the numbered path-point marker
+            new GameObject("Number").AddComponent<TMPro.TextMeshPro>().transform.SetParent(marker.transform, false);
+            var paths = Coordinator.Instance.GetSystem<MotionSimulationSystem>();
+            paths.CreateTheNewMotion(MotionSimulationSystem.E_PathType.输送线, "P1");
+            paths.EditorTheMotionPath("P1");
+            paths.Call_ClickTheEntity(Trans(copies[0]));
+            paths.ExitTheEditorStateOfMotionPath(true);
+            Assert.True(paths.Call_WhetherTheEntityIsInTheMotionPath(copies[0].ID));
+            Interactions.ReplaceAllEntityFromSelected(copies[0]);
+            Apply(StatesManager.E_StateType.State_Delete);
+            Assert.Equal(6, Interactions.Entities.Count);
+            var confirm = (UnityEngine.UI.Button)typeof(MsgBoxWindow).GetField("confirmBtn", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(MsgBoxWindow.Instance);
+            confirm.onClick.Invoke();
+            Assert.Equal(5, Interactions.Entities.Count);
+            Assert.DoesNotContain(copies[0].ID, Interactions.Entities.Keys);
+            Assert.False(paths.Call_WhetherTheEntityIsInTheMotionPath(copies[0].ID));
+        }
+
+        /// <summary>A state that acts on entry, entered and left as the toolbar and hotkeys do.</summary>
+        static void Apply(StatesManager.E_StateType state)
+        {
+            Assert.True(States.Call_EnterTheTargetState(state));
+            States.Call_ExitTheTargetState(state);
+        }
+
         /// <summary>A left click over <paramref name="at"/>: hover (the fixed steps pick the model), press, release.</summary>
         static void Click(Vector3 at)
         {
