@@ -246,6 +246,36 @@ namespace Tests.Ecs
             Assert.False(paths.Call_WhetherTheEntityIsInTheMotionPath(copies[0].ID));
         }
 
+        [Fact]
+        public void UndoAndRedoReplayAlignCopyAndDeleteFromTheStepFiles()
+        {
+            Start();
+            Conveyor();
+            var a = Place("8", "直线输送线", new Vector3(5, 0, 0));
+            var b = Place("8", "直线输送线", new Vector3(2, 0, 3));
+            Interactions.SelectAllEntity();
+            Apply(StatesManager.E_StateType.State_LeftAlign);
+            Apply(StatesManager.E_StateType.State_Copy);
+            Apply(StatesManager.E_StateType.State_Delete);             // the two copies, selected after copying
+            Assert.Equal(2, Interactions.Entities.Count);
+            var history = OperationHistoryMgr.Instance;
+
+            Assert.True(history.DoLastStepOperation());                 // the delete: the copies are back
+            Assert.Equal(4, Interactions.Entities.Count);
+            Assert.True(history.DoLastStepOperation());                 // the copy
+            Assert.Equal(2, Interactions.Entities.Count);
+            history.DoLastStepOperation();                              // the align
+            Assert.Equal(500, Trans(a).Position.Value.x);
+            Assert.Equal(200, Trans(b).Position.Value.x);
+
+            Assert.True(history.DoNextStepOperation());                 // align again
+            Assert.Equal(200, Trans(a).Position.Value.x);
+            Assert.True(history.DoNextStepOperation());                 // copy again
+            Assert.Equal(4, Interactions.Entities.Count);
+            history.DoNextStepOperation();                              // delete again
+            Assert.Equal(2, Interactions.Entities.Count);
+        }
+
         /// <summary>A state that acts on entry, entered and left as the toolbar and hotkeys do.</summary>
         static void Apply(StatesManager.E_StateType state)
         {
