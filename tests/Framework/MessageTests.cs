@@ -16,27 +16,16 @@ namespace Tests.Framework
             public IArchitecture GetArchitecture() => UIArch.Interface;
         }
 
-        static UI_PopWindowsControl PopUps()
-        {
-            var control = new GameObject("PopWindows").AddComponent<UI_PopWindowsControl>();
-            var window = Prefabs.Place(Prefabs.Make<UI_DoubleSelectionWindow>("DoubleSelectionWindow"));
-            window.transform.SetParent(control.transform, false);
-            new GameObject("Confirm").AddComponent<Button>().transform.SetParent(window.buttonGroup.transform, false);
-            new GameObject("Cancel").AddComponent<Button>().transform.SetParent(window.buttonGroup.transform, false);
-            control.doubleSelectionWindow = window;
-            return control;
-        }
-
         [Fact]
         public void TipsBoxesAndPopUpsShowTheirTextAndRunTheChosenAction()
         {
             EngineHost.Reset();
             var logs = new List<string>();
             Application.LogCallback onLog = (text, _, _) => logs.Add(text);
-            Application.logMessageReceived += onLog;
+            Application.logMessageReceivedThreaded += onLog;
             var toast = Prefabs.Place(Prefabs.Make<NotificatioManager>("Notification"));
             var box = Prefabs.Place(Prefabs.Make<MsgBoxWindow>("MsgBox"));
-            var popUps = PopUps();
+            var popUps = Prefabs.PopUps();
             var sender = new Sender();
             int confirmed = 0, cancelled = 0;
 
@@ -67,7 +56,7 @@ namespace Tests.Framework
             window.buttonGroup.GetComponentsInChildren<Button>()[1].onClick.Invoke();
             Assert.Equal((1, 1), (confirmed, cancelled));
             Assert.False(window.gameObject.activeSelf);
-            Application.logMessageReceived -= onLog;
+            Application.logMessageReceivedThreaded -= onLog;
         }
 
         static Button Button(MsgBoxWindow box, string field) =>

@@ -46,6 +46,18 @@ namespace Tests.Framework
         // an abstract widget type (TMP_Text) gets the first concrete one of its library
         static Type Concrete(Type type) => !type.IsAbstract ? type : type.Assembly.GetTypes().First(t => !t.IsAbstract && type.IsAssignableFrom(t));
 
+        /// <summary>The scene's shared pop-up control with its two-button window, as SepLog and the screens use it.</summary>
+        public static MainInterfaceUI.UI_PopWindowsControl PopUps()
+        {
+            var control = new GameObject("PopWindows").AddComponent<MainInterfaceUI.UI_PopWindowsControl>();
+            var window = Place(Make<MainInterfaceUI.UI_DoubleSelectionWindow>("DoubleSelectionWindow"));
+            window.transform.SetParent(control.transform, false);
+            new GameObject("Confirm").AddComponent<UnityEngine.UI.Button>().transform.SetParent(window.buttonGroup.transform, false);
+            new GameObject("Cancel").AddComponent<UnityEngine.UI.Button>().transform.SetParent(window.buttonGroup.transform, false);
+            control.doubleSelectionWindow = window;
+            return control;
+        }
+
         /// <summary>The scene copy of a prefab made by Make.</summary>
         public static T Place<T>(T prefab) where T : Component => UnityEngine.Object.Instantiate(prefab);
     }
