@@ -21,6 +21,21 @@ namespace Tests.Screens
             return prefab;
         }
 
+        /// <summary>The straight conveyor's art: a body in the main colour and two interfaces.</summary>
+        internal static void ConveyorArt()
+        {
+            var model = EngineHost.Prefab("直线输送线");
+            model.AddComponent<BoxCollider>();
+            var part = new GameObject("Body");
+            part.transform.SetParent(model.transform, false);
+            part.AddComponent<MeshFilter>();
+            part.AddComponent<MeshRenderer>().sharedMaterial = new Material(Shader.Find("Standard")) { name = "主色" };
+            var ports = new GameObject("接口").transform;
+            ports.SetParent(model.transform, false);
+            new GameObject("0").transform.SetParent(ports, false);
+            new GameObject("1").transform.SetParent(ports, false);
+        }
+
         internal static UI_ModelSelection MakePalette()
         {
             var palette = new GameObject("ModelSelection", typeof(RectTransform)).AddComponent<UI_ModelSelection>();
@@ -54,16 +69,7 @@ namespace Tests.Screens
             Assert.False(group.Find("输送设备_P").gameObject.activeSelf);
             group.Find("输送设备_T").GetComponent<Toggle>().isOn = true;
 
-            var model = EngineHost.Prefab("直线输送线");                                // the conveyor's art: a body in the main colour, two interfaces
-            model.AddComponent<BoxCollider>();
-            var part = new GameObject("Body");
-            part.transform.SetParent(model.transform, false);
-            part.AddComponent<MeshFilter>();
-            part.AddComponent<MeshRenderer>().sharedMaterial = new Material(Shader.Find("Standard")) { name = "主色" };
-            var ports = new GameObject("接口").transform;
-            ports.SetParent(model.transform, false);
-            new GameObject("0").transform.SetParent(ports, false);
-            new GameObject("1").transform.SetParent(ports, false);
+            ConveyorArt();
 
             var belt = group.Find("输送设备_P/8");
             Assert.Equal("直线输送线", belt.GetComponentInChildren<TMP_Text>().text);
@@ -164,16 +170,7 @@ namespace Tests.Screens
                 var conveyors = view.Scroller.GetComponentsInChildren<UIModelSelectHeadView>().Single(h => h.TargetTypeModel.RootName == "输送设备");
                 conveyors.OnSelected();
                 var belt = view.Scroller.GetComponentsInChildren<UIModelSelectRowCellView>().First(r => r.container.activeSelf && r.TargetModel.ID == 8);
-                var model = EngineHost.Prefab("直线输送线");
-                model.AddComponent<BoxCollider>();
-                var part = new GameObject("Body");
-                part.transform.SetParent(model.transform, false);
-                part.AddComponent<MeshFilter>();
-                part.AddComponent<MeshRenderer>().sharedMaterial = new Material(Shader.Find("Standard")) { name = "主色" };
-                var ports = new GameObject("接口").transform;
-                ports.SetParent(model.transform, false);
-                new GameObject("0").transform.SetParent(ports, false);
-                new GameObject("1").transform.SetParent(ports, false);
+                ModelPaletteTests.ConveyorArt();
                 belt.OnSelected();                                                              // choosing a model enters the create state
                 Assert.True(Singleton<StatesManager>.Instance.Call_TheStateIsRunning(StatesManager.E_StateType.State_CreateModel));
                 Input.SetMouseButton(0, true);
