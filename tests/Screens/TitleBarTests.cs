@@ -39,5 +39,21 @@ namespace Tests.Screens
             Assert.True(Screen.fullScreen);
             Assert.Equal(2, scales.Count);
         }
+    
+        [Fact]
+        public void ExitAsksBeforeQuitting()
+        {
+            Fresh.Scene();
+            var box = Prefabs.Place(Prefabs.Make<MsgBoxWindow>("MsgBox"));
+            var prefab = Prefabs.Make<UIAppSettingBtns>("Title");
+            new GameObject("Exit").AddComponent<Button>().transform.SetParent(prefab.buttonsGroup.transform, false);
+            var title = Prefabs.Place(prefab);
+
+            title.buttonsGroup.transform.Find("Exit").GetComponent<Button>().onClick.Invoke();
+            Assert.Equal("确定退出程序吗？", box.GetComponentInChildren<TMPro.TextMeshProUGUI>(true).text);
+            Assert.False(EngineHost.QuitRequested);
+            box.transform.Find("confirmBtn").GetComponent<Button>().onClick.Invoke();
+            Assert.True(EngineHost.QuitRequested);
+        }
     }
 }
