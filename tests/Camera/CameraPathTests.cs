@@ -89,18 +89,19 @@ namespace Tests.Cameras
             CameraScene.Boot();
             var logs = new List<string>();
             Application.LogCallback onLog = (text, _, _) => logs.Add(text);
+            var scene = GlobalConfig.SceneName.Value;                          // the open scene's name
             string PathJson(string uid, string scene, params int[] nextTimes) => JsonConvert.SerializeObject(new CameraVideoData
             {
                 uid = uid, ProjName = scene,
                 CameraDataList = nextTimes.Select((t, i) => new CameraData { Position = new Vector3Int(100 * i, 200, 0), NextTime = t }).ToList(),
             });
-            File.WriteAllText(CameraScene.PathFolder + "a.json", PathJson("a", "一号库", 3, 4, 5));
-            File.WriteAllText(CameraScene.PathFolder + "a-copy.json", PathJson("a", "一号库", 3, 4, 5));
-            File.WriteAllText(CameraScene.PathFolder + "b.json", PathJson("b", "二号库", 3));
+            File.WriteAllText(CameraScene.PathFolder + "a.json", PathJson("a", scene, 3, 4, 5));
+            File.WriteAllText(CameraScene.PathFolder + "a-copy.json", PathJson("a", scene, 3, 4, 5));
+            File.WriteAllText(CameraScene.PathFolder + "b.json", PathJson("b", scene + "-另一个", 3));
             File.WriteAllText(CameraScene.PathFolder + "c.json", "{ not json");
-            Application.logMessageReceived += onLog;
+            Application.logMessageReceivedThreaded += onLog;
             CameraVideoSystem.OnLoadProject();
-            Application.logMessageReceived -= onLog;
+            Application.logMessageReceivedThreaded -= onLog;
 
             Assert.Equal(new[] { "a" }, CameraVideoSystem.GetList());
             Assert.Equal(12, CameraVideoSystem.GetAllTime("a"));

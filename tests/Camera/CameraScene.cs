@@ -34,7 +34,6 @@ namespace Tests.Cameras
                 new GameObject(handle).transform.SetParent(GameGizmos.Instance.TransformGizmos.transform, false);
             GlobalData._CameraVideoPath = Path.Combine(Application.persistentDataPath, "ProjectDatas", "CameraVideo") + "/";
             Directory.CreateDirectory(PathFolder);
-            GlobalConfig.SceneName.Value = "一号库";
 
             var camera = GameGizmos.Instance.MainCamera.gameObject;
             var capture = camera.AddComponent<CaptureFromCamera>();
