@@ -676,7 +676,9 @@ public class GridMap
         var node = nodesMap[targetLayer];
         var fromGrid = node[fromPos.x, fromPos.y];
         var transferGrid = node[transferPos.x, transferPos.y];
-        if (transferGrid == null || transferGrid.type == GridType.TiShengJi || transferGrid.type == GridType.HuoJia)
+        // The target may be a lift's transfer cell or a storage slot (a shelf cell) that goods are
+        // carried to; only a lift cell itself is never driven into.
+        if (transferGrid == null || transferGrid.type == GridType.TiShengJi)
         {
             return false;
         }
