@@ -158,6 +158,13 @@ namespace Tests.Screens
                 Assert.True(In<Toggle>(panel, "EditorTog").isOn);
                 Assert.True(In<Transform>(panel, "devInfoView").gameObject.activeSelf);
 
+                var face = new GameObject("面片");                                     // a placed model's direction plane
+                face.transform.SetParent(MotionWorld.Conveyor(Vector3.zero).ModelTrans, false);
+                title.OnClickActivePlaneTog(false);                                    // the planes toggle
+                Assert.False(face.activeSelf);
+                title.OnClickActivePlaneTog(true);
+                Assert.True(face.activeSelf);
+
                 var switched = new List<object>();
                 Singleton<EventManager>.Instance.Register(EventManager.EventEnum.RequestSwitchCamera, switched.Add);
                 In<UICameraChangeView>(panel, "CameraViews").OnBtnClick(1);             // the top view
