@@ -73,6 +73,9 @@ namespace Tests.Screens
             Child<Image>(control.boolSelectPF.transform, "BoolSelect/Background/Checkmark");
             Child<Image>(control.boolSelectPF.transform, "BoolSelect/Background/Checkmark2");
             control.selectPF = Row<UI_SelectSelect>("SelectRow");
+            Child<Button>(control.selectPF.transform, "Button");
+            Child<RectTransform>(control.selectPF.transform, "Button/OpenPos");
+            Child<TextMeshProUGUI>(control.selectPF.transform, "Button/Text");
             return control;
         }
 
@@ -135,6 +138,42 @@ namespace Tests.Screens
             Assert.Same(control.windowGroup, window1.transform.parent);
             Assert.Equal(new[] { "坐标", "X坐标" }, Rows(window1));
             Assert.Same(input, window1.GetComponentInChildren<UI_InputSelect>());
+        }
+    
+        [Fact]
+        public void TheDemoPanelEditsAnObjectThroughTheBuiltRows()
+        {
+            EngineHost.Reset();
+            var control = MakeBuilder();
+            var cube = new GameObject("Cube");
+            cube.AddComponent<MeshRenderer>().material = new Material(Shader.Find("Standard"));
+            var demo = new GameObject("SelectTest").AddComponent<SelectTest>();
+            demo.obj = cube.transform;
+            demo.uiControl = control;
+            EngineHost.Step();
+
+            demo.OpenWindow();                                                     // odd clicks build the panel
+            var window1 = control.windowData["窗口1"].obj;
+            Assert.Equal(new[] { "坐标", "坐标X", "坐标Y", "坐标Z" }, Rows(window1));
+            var x = window1.GetComponentsInChildren<UI_InputSelect>()[1];
+            Assert.True(x.inputFieldNoUnit.gameObject.activeSelf);                  // no unit given: the plain field
+            Assert.False(x.inputField.gameObject.activeSelf);
+            x.inputFieldNoUnit.GetComponent<EventTrigger>().OnSelect(new BaseEventData(EventSystem.current));
+            x.inputFieldNoUnit.text = "4.5";
+            x.inputFieldNoUnit.onEndEdit.Invoke("4.5");
+            Assert.Equal(4.5f, cube.transform.position.x);
+
+            cube.transform.position = new Vector3(4.5f, 2f, 0f);
+            demo.UpdateData();                                                     // the object's values pushed back in
+            Assert.Equal("2", window1.GetComponentsInChildren<UI_InputSelect>()[2].inputField.text);
+
+            var window2 = control.windowData["窗口2"].obj;
+            Assert.Equal(new[] { "名称", "显示" }, Rows(window2));                   // the group made last
+            window2.GetComponentInChildren<UI_BoolSelect>().transform.Find("BoolSelect").GetComponent<Button>().onClick.Invoke();
+            Assert.False(cube.activeSelf);
+
+            demo.OpenWindow();                                                     // even clicks take it down
+            Assert.Equal(0, control.windowGroup.childCount);
         }
     }
 }

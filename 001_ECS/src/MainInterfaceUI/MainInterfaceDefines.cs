@@ -16,5 +16,8 @@ namespace MainInterfaceUI
         selesctType = 2,
         boolType = 3,
         colorType = 4,
+        // Older names of the input row, as SelectTest asks for it.
+        inputField = inputType,
+        numType = inputType,
     }
 }
