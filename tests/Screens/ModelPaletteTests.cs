@@ -160,8 +160,10 @@ namespace Tests.Screens
                 Assert.Equal(roots, Shown(view));                                               // folded: the categories only
 
                 var custom = view.Scroller.GetComponentsInChildren<UIModelSelectHeadView>().Last();
+                Assert.Equal("自定义模型库", custom.transform.Find("mNameText").GetComponent<TMPro.TMP_Text>().text);   // by its language ID
                 custom.OnSelected();                                                            // unfold the custom library
                 Assert.Equal(roots.Concat(new[] { "未分组" }), Shown(view));
+                Assert.Equal("未分组", view.Scroller.GetComponentsInChildren<UIModelSelectHeadView>().Last().transform.Find("mNameText").GetComponent<TMPro.TMP_Text>().text);
                 var chair = view.Scroller.GetComponentsInChildren<UIModelSelectRowCellView>().Single(r => r.container.activeSelf);
                 Assert.Equal("椅子", chair.TargetModel.modelName);
                 custom.OnSelected();                                                            // and fold it again
