@@ -701,7 +701,7 @@ public class RoboticTray : MonoBehaviour
 
         // Each tray reloads the slot table from the streaming-assets CSV. The row order sets both
         // the stacking order and the unstacking order, because the last row is picked first.
-        roboicTrayDatas = CsvUtility.Read<RoboicTrayData>(System.IO.Path.Combine(Application.streamingAssetsPath,"Configs\\Pallet\\RoboicTrayData.csv"));
+        roboicTrayDatas = CsvUtility.Read<RoboicTrayData>(System.IO.Path.Combine(Application.streamingAssetsPath,"Configs/Pallet/RoboicTrayData.csv"));
 
         if(mPalletMap == null)
         {

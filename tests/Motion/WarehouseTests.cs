@@ -67,5 +67,23 @@ namespace Tests.Motion
             Assert.False(grid.nodesMap[2][2, 8].isGoods);
             Assert.Equal(lift.transform.Find("载货台").position.y, goods.position.y, 1);
         }
+
+        [Fact]
+        public void ARoboticArmsTrayStacksGoodsOnItsSlotsUntilFull()
+        {
+            Boot();
+            var tray = new GameObject("托盘位").AddComponent<RoboticTray>();
+            tray.Init();                                                         // the slots from Configs/Pallet/RoboicTrayData.csv
+            tray.SetPalletType("木托盘-料箱垛", "料箱");
+            var placed = new List<Vector3>();
+            while (!tray.Finish && placed.Count < 20)
+            {
+                placed.Add(tray.transform.InverseTransformPoint(tray.GetGoodsPosition()));
+                tray.AttachGoods(new GameObject("料箱"));
+            }
+            Assert.Equal(8, placed.Count);                                       // two layers of four
+            Assert.Equal(8, placed.Distinct().Count());
+            Assert.Equal(4, placed.Count(p => p.y < 0.3f));
+        }
     }
 }
