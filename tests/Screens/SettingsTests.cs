@@ -120,6 +120,12 @@ namespace Tests.Screens
                 Assert.Equal("", RowText(panel, HotKey.主视图_后移动));
                 Assert.Contains(logs, l => l.Contains("热键冲突") && l.Contains("删除"));
                 Assert.Empty(SettingPanel.hotKeyManager.HotKeyMaps[HotKey.主视图_后移动].currentKeyCodes);
+
+                var box = Prefabs.Place(Prefabs.Make<MsgBoxWindow>("MsgBox"));
+                Btn(panel, "saveBtn").onClick.Invoke();                             // saved: the key moves to 删除
+                Btn(box, "confirmBtn").onClick.Invoke();
+                Assert.Equal(new[] { KeyCode.S }, HotKeyManager.InstanceMain.HotKeyMaps[HotKey.删除].currentKeyCodes);
+                Assert.Empty(HotKeyManager.InstanceMain.HotKeyMaps[HotKey.主视图_后移动].currentKeyCodes);
             }
             finally
             {

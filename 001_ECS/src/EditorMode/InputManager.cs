@@ -295,14 +295,15 @@ namespace EditorMode
 
             //判断是不是有 和别的键位重复的
             var result = CheckHotKeyRepeat(key, hotKeyCodes.ToHashSet());
-            // With force set, a clash is reported as success but no keys are written, and the
-            // other hotkey keeps its keys.
+            // With force set, a clash is overridden: the keys are written and the other hotkey is
+            // reported as overridden.
             if (result.Item1)
             {
                 if (force)
                 {
                     if (result.Item3 != null)
                     {
+                        value.currentKeyCodes = hotKeyCodes;
                         return (true, $"热键 {result.Item3.displayName} 已被覆盖！");
                     }
                 }
