@@ -73,7 +73,7 @@ namespace Tests.Ecs
             EngineHost.Prefab("Model/面片").AddComponent<MeshRenderer>();
         }
 
-        /// <summary>The scene's transform gizmo: under child 0 the move axis along +z, on the Axis layer; children 1 and 2 the rotate and scale axes.</summary>
+        /// <summary>The scene's transform gizmo: under child 0 the move axis along +z, under child 1 the ring about the vertical (Axis layer), child 2 the scale axes.</summary>
         static TransformGizmos TransformGizmo()
         {
             var gizmo = new GameObject("TransformGizmos").AddComponent<TransformGizmos>();
@@ -84,12 +84,16 @@ namespace Tests.Ecs
             z.transform.SetParent(axes.transform, false);
             z.AddComponent<BoxCollider>().size = new Vector3(0.4f, 0.4f, 3);
             z.AddComponent<AxisItem>();
-            foreach (var name in new[] { "RotateAxes", "ScaleAxes" })   // children 1 and 2, as the drag rotate/scale states use them
-            {
-                var more = new GameObject(name);
-                more.transform.SetParent(gizmo.transform, false);
-                more.SetActive(false);
-            }
+            var rotate = new GameObject("RotateAxes");                 // child 1: the ring about the vertical
+            rotate.transform.SetParent(gizmo.transform, false);
+            rotate.SetActive(false);
+            var ring = new GameObject("Y") { layer = LayerMask.NameToLayer("Axis") };
+            ring.transform.SetParent(rotate.transform, false);
+            ring.AddComponent<BoxCollider>().size = new Vector3(5, 0.1f, 5);
+            ring.AddComponent<RotateAxisItem>();
+            var scale = new GameObject("ScaleAxes");                   // child 2, shown for imported models only
+            scale.transform.SetParent(gizmo.transform, false);
+            scale.SetActive(false);
             return gizmo;
         }
 

@@ -85,7 +85,7 @@ namespace Tests.Ecs
         }
 
         [Fact]
-        public void DraggingAConveyorOnTheMoveAxisSnapsItsOutputOntoTheNextInputAndLinksThem()
+        public void DraggingOnTheMoveAxisSnapsAConveyorOntoTheNextAndTheRingTurnsOne()
         {
             Start();
             Conveyor();
@@ -107,6 +107,20 @@ namespace Tests.Ecs
             Assert.Equal(new Vector3Int(0, 0, 250), Trans(a).Position.Value);
             Assert.Equal(b.ID, Adsorption.entitys[a.ID]._InterfaceLinkedID[1]);
             Assert.Equal(a.ID, Adsorption.entitys[b.ID]._InterfaceLinkedID[0]);
+
+            // the ring turns a model about its centre in notches of 10°, from +x round towards -z
+            var c = Place("8", "直线输送线", new Vector3(10, 0, 0));
+            States.Call_ExitTheTargetState(StatesManager.E_StateType.State_DragMove);
+            States.Call_EnterTheTargetState(StatesManager.E_StateType.State_DragRotate);
+            Click(new Vector3(10, 0, 0));
+            Mouse(new Vector3(12, 0, 0), false);
+            Mouse(new Vector3(12, 0, 0), false);
+            Mouse(new Vector3(12, 0, 0), true);
+            for (int deg = 12; deg <= 120; deg += 12)                    // the drag begins at 12°; each 12° step turns it one 10° notch
+                Mouse(new Vector3(10, 0, 0) + Quaternion.Euler(0, deg, 0) * Vector3.right * 2, true);
+            Mouse(new Vector3(10, 0, 0) + Quaternion.Euler(0, 120, 0) * Vector3.right * 2, false);
+            Assert.Equal(new Vector3Int(0, 90, 0), Trans(c).EulerAngles.Value);
+            Assert.Equal(new Vector3Int(1000, 0, 0), Trans(c).Position.Value);
         }
 
         [Fact]
