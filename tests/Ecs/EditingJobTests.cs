@@ -290,6 +290,44 @@ namespace Tests.Ecs
             Assert.Equal(2, Interactions.Entities.Count);
         }
 
+        [Fact]
+        public void UndoAndRedoReplayCreateMoveAndFreeze()
+        {
+            Start();
+            Conveyor();
+            Input.mousePosition = Screen(new Vector3(3, 0, 4));
+            States.Call_EnterTheTargetState(StatesManager.E_StateType.State_CreateModel, "8", "直线输送线");
+            Mouse(new Vector3(3, 0, 4), true);
+            Mouse(new Vector3(3, 0, 4), false);
+            States.Call_ExitTheTargetState(StatesManager.E_StateType.State_CreateModel);
+            var id = Interactions.Entities.Keys.Single();
+            States.Call_EnterTheTargetState(StatesManager.E_StateType.State_DragMove);
+            var grab = new Vector3(3, 0, 5.2f);                          // the move axis, beside the new model
+            Mouse(grab, false);
+            Mouse(grab, false);
+            Mouse(grab, true);
+            for (float z = 5.3f; z <= 6.25f; z += 0.1f) Mouse(new Vector3(3, 0, z), true);
+            Mouse(new Vector3(3, 0, 6.2f), false);
+            var moved = Interactions.Entities[id].Position.Value;
+            Assert.Equal(490, moved.z);                                    // the drag starts 0.1 m in, at the first step over 3 px
+            Apply(StatesManager.E_StateType.State_Freeze);
+            var history = OperationHistoryMgr.Instance;
+
+            history.DoLastStepOperation();
+            Assert.True(Interactions.Entities[id].CanInteractions);
+            history.DoLastStepOperation();
+            Assert.Equal(new Vector3Int(300, 0, 400), Interactions.Entities[id].Position.Value);
+            history.DoLastStepOperation();
+            Assert.Empty(Interactions.Entities);
+
+            history.DoNextStepOperation();
+            Assert.Equal(new Vector3Int(300, 0, 400), Interactions.Entities[id].Position.Value);
+            history.DoNextStepOperation();
+            Assert.Equal(moved, Interactions.Entities[id].Position.Value);
+            history.DoNextStepOperation();
+            Assert.False(Interactions.Entities[id].CanInteractions);
+        }
+
         /// <summary>A state that acts on entry, entered and left as the toolbar and hotkeys do.</summary>
         static void Apply(StatesManager.E_StateType state)
         {
