@@ -53,6 +53,22 @@ namespace Tests.Motion
         }
 
         [Fact]
+        public void AnAgvWhoseWayHomeIsOneGridCellDeliversAndDrivesStraightHome()
+        {
+            Boot();
+            var pickUp = Conveyor(new Vector3(0, 0, 0), 0, "20");
+            Model("15", "提升结构", "载货台").transform.Find("提升结构").gameObject.AddComponent<BoxCollider>();
+            var agv = Place("15", new Vector3(0, 0, 11), 0);                       // home in the cell it delivers from
+            var stop = Conveyor(new Vector3(0, 0, 14), 0, "18");
+            MakePath("A1", E_PathType.AGV, pickUp, agv, stop)._LoadingHZ = 100;
+            Assert.True(Paths.PlayTheMotionPath("A1"));
+
+            Assert.True(RunUntil(() => Goods().Count == 1, 2));
+            Assert.True(RunUntil(() => Goods().Count == 0, 60));                   // handed to the stop, hidden at its end
+            Assert.True(RunUntil(() => Vector3.Distance(agv.ModelTrans.position, new Vector3(0, 0, 11)) < 0.3f, 10));
+        }
+
+        [Fact]
         public void ALinearRgvFetchesGoodsAtOneSideAndPutsThemOffAtTheOther()
         {
             Boot();

@@ -1158,21 +1158,29 @@ namespace ECS.MotionSimulationFuncs
                 allpos.Add(path[i].worldPosition);
             }
 
-            Vector3 sideNormal = (allpos[1] - allpos[0]);
-            Vector3 orgPosInAGV = startPoint - allpos[0];
-            // The dot product uses the raw, unnormalized segment. Above 0.98 the first leg counts
-            // as running along the AGV's forward axis.
-            if (Mathf.Abs(Vector3.Dot(sideNormal, modelTrans.forward)) > 0.98f)
+            if (allpos.Count == 1)
             {
                 allpos[0] = startPoint;
-                sideNormal = Vector3.Dot(orgPosInAGV, modelTrans.right) * modelTrans.right;
-                allpos[1] += sideNormal;
+                allpos.Add(_deliveryDefaultPos);
             }
             else
             {
-                allpos[0] = startPoint;
-                sideNormal = Vector3.Dot(orgPosInAGV, modelTrans.forward) * modelTrans.forward;
-                allpos[1] += sideNormal;
+                Vector3 sideNormal = (allpos[1] - allpos[0]);
+                Vector3 orgPosInAGV = startPoint - allpos[0];
+                // The dot product uses the raw, unnormalized segment. Above 0.98 the first leg counts
+                // as running along the AGV's forward axis.
+                if (Mathf.Abs(Vector3.Dot(sideNormal, modelTrans.forward)) > 0.98f)
+                {
+                    allpos[0] = startPoint;
+                    sideNormal = Vector3.Dot(orgPosInAGV, modelTrans.right) * modelTrans.right;
+                    allpos[1] += sideNormal;
+                }
+                else
+                {
+                    allpos[0] = startPoint;
+                    sideNormal = Vector3.Dot(orgPosInAGV, modelTrans.forward) * modelTrans.forward;
+                    allpos[1] += sideNormal;
+                }
             }
 
             _agvAnimator.SetTheWorkPath(allpos);
