@@ -36,7 +36,20 @@ namespace EnhancedUI.EnhancedScroller
 
         public CellViewWillRecycleDelegate cellViewWillRecycle;
 
-        public IEnhancedScrollerDelegate Delegate { get; set; }
+        private IEnhancedScrollerDelegate _delegate;
+        private bool _reloadPending;
+
+        /// <summary>Setting the delegate loads the list on the next frame (callers set it and never reload).</summary>
+        public IEnhancedScrollerDelegate Delegate
+        {
+            get => _delegate;
+            set { _delegate = value; _reloadPending = true; }
+        }
+
+        private void Update()
+        {
+            if (_reloadPending) ReloadData();
+        }
 
         private readonly List<float> _offsets = new List<float>();
         private readonly List<float> _sizes = new List<float>();
@@ -89,6 +102,7 @@ namespace EnhancedUI.EnhancedScroller
         /// <summary>Asks the delegate for the cells again and shows those in view, at the given fraction of the scroll size.</summary>
         public void ReloadData(float scrollPositionFactor = 0)
         {
+            _reloadPending = false;
             RecycleAllCells();
             _offsets.Clear();
             _sizes.Clear();
