@@ -133,6 +133,14 @@ namespace Tests.Motion
             ads.entitys[b.ID]._InterfaceLinkedID[toInterface] = a.ID;
         }
 
+        /// <summary>Links interface <paramref name="fromInterface"/> of a device to a shelf's edge, as that snap does (the shelf adds the link).</summary>
+        public static void LinkToShelf(Entity device, int fromInterface, Entity shelf)
+        {
+            var ads = Coordinator.Instance.GetSystem<AdsorptionSystem>();
+            ads.entitys[device.ID]._InterfaceLinkedID[fromInterface] = shelf.ID;
+            ads.entitys[shelf.ID]._InterfaceLinkedID.Add(device.ID);
+        }
+
         /// <summary>A path made as its view makes one: created, devices clicked in order, saved.</summary>
         public static MotionSimulationSystem.MotionPathInfo MakePath(string name, MotionSimulationSystem.E_PathType type, params Entity[] devices)
         {

@@ -69,6 +69,61 @@ namespace Tests.Motion
         }
 
         [Fact]
+        public void AStackerShelfsCranesStoreGoodsFromOneConveyorAndFetchGoodsForAnother()
+        {
+            Boot();
+            // the shelf's templates and the crane it adds per aisle (row 1's model), as the asset table gives them
+            var art = Model("35", "立柱根节点/立柱", "顶部竖向固定杆/杆", "顶部横向固定杆/杆", "横杆根节点/横杆", "竖杆根节点/竖杆", "存货点", "提升机根节点");
+            foreach (var template in new[] { "立柱根节点/立柱", "顶部竖向固定杆/杆", "顶部横向固定杆/杆", "横杆根节点/横杆", "竖杆根节点/竖杆" })
+                art.transform.Find(template).gameObject.AddComponent<MeshRenderer>();
+            art.transform.Find("存货点").gameObject.AddComponent<BoxCollider>();
+            Model("1", "地轨", "天轨", "地轨端头-A", "地轨端头-B", "底座-前", "底座-中", "底座-后", "顶座-前", "顶座-中", "顶座-后", "立柱-1", "立柱-2",
+                "动力部分", "载货台/前护栏", "载货台/上护栏", "载货台/后护栏", "载货台/底板", "载货台/前外货叉", "载货台/后外货叉", "载货台/前中货叉",
+                "载货台/后中货叉", "载货台/前内货叉", "载货台/后内货叉");
+            var rack = Place("35", new Vector3(0, 3, 0), 0, (new Vector3(0, 0, -6), Vector3.back));   // 6 m high, on the floor
+            Coordinator.Instance.GetSystem<InteractionsSystem>().OnEvent_MouseClick(Trans(rack));
+            var shelf = Coordinator.Instance.GetComponent<CommonShelves_DefComponent>(rack);
+            shelf.levelNumber.Value = 4;                                         // as its property view sets them
+            shelf.aisleNumber.Value = 2;
+            shelf.rowsNumber.Value = 3;
+            shelf.goodsRetentionRate.Value = 50;
+            Coordinator.Instance.GetSystem<InteractionsSystem>().RemoveAllEntityFromSelected();
+            var store = rack.ModelTrans.Find("存货点");
+            Assert.Equal(48, store.childCount);                                 // half of 2 aisles × 2 sides × 3 rows × 4 levels
+            Assert.Equal(2, rack.ModelTrans.Find("提升机根节点").childCount);     // a crane per aisle
+
+            var feed = Conveyor(new Vector3(-0.63f, 0, -5));                     // at aisle 0's front, carrying in
+            var take = Conveyor(new Vector3(0.63f, 0, -5), 180);                 // at aisle 1's front, carrying away
+            LinkToShelf(feed, 1, rack);
+            LinkToShelf(take, 0, rack);
+            MakePath("IN", MotionSimulationSystem.E_PathType.输送线, feed, rack)._LoadingHZ = 100;
+            MakePath("OUT", MotionSimulationSystem.E_PathType.输送线, rack, take)._LoadingHZ = 100;
+            Assert.True(Paths.PlayTheMotionPath("IN"));
+            Assert.True(Paths.PlayTheMotionPath("OUT"));
+            Assert.IsType<ECS.MotionSimulationFuncs.StackerShelvesMotions>(Animator.MotionOfEntities[rack.ID]);
+            var aisles = new[] { store.GetChild(0), store.GetChild(1) };          // the goods regrouped per aisle
+            Assert.All(aisles, a => Assert.Equal(24, a.childCount));
+
+            Transform fetched = null;
+            var lastSeen = Vector3.zero;
+            for (int f = 0; f < 60 * 25; f++)
+            {
+                EngineHost.Step();
+                fetched ??= Object.FindObjectsOfType<Transform>().FirstOrDefault(t => t.name == "塑料托盘-料箱垛" && t.gameObject.activeInHierarchy && !t.IsChildOf(store));
+                if (fetched != null && fetched.gameObject.activeInHierarchy) lastSeen = fetched.position;
+            }
+            Assert.Equal(25, aisles[0].childCount);                             // the conveyor's goods, set down in aisle 0's left rack
+            var stored = aisles[0].GetChild(24);
+            Assert.Equal("木托盘", stored.name);
+            Assert.Equal(-3.23f, stored.position.x, 1);
+            Assert.InRange(stored.position.z, -3.9f, 3.9f);
+            Assert.Equal(23, aisles[1].childCount);                             // one fetched from aisle 1, handed to the conveyor and hidden at its end
+            Assert.False(fetched.gameObject.activeInHierarchy);
+            Assert.Equal(0.63f, lastSeen.x, 2);
+            Assert.True(lastSeen.z < -4.5f);
+        }
+
+        [Fact]
         public void ARoboticArmsTrayStacksGoodsOnItsSlotsUntilFull()
         {
             Boot();
