@@ -3,61 +3,22 @@
 // the add, update, delete and list commands from them, filtered and paged as asked.
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
-using System.Text;
 using System.Text.RegularExpressions;
-using System.Threading.Tasks;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 
 namespace StandIns
 {
-    public sealed class CommandServer : IDisposable
+    public sealed class CommandServer : LocalHttpServer
     {
         static readonly Regex s_Edit = new Regex("^(Add|Update|Delete)(\\w+)Async$");
         static readonly Regex s_List = new Regex("^Get(\\w+)ListAsync$");
 
-        readonly HttpListener _listener = new HttpListener();
         readonly Dictionary<string, List<JObject>> _tables = new Dictionary<string, List<JObject>>();
         int _lastId;
 
-        /// <summary>The URL the requests go to: "http://127.0.0.1:port/".</summary>
-        public string Url { get; }
-
-        /// <summary>Starts on a free port of 127.0.0.1.</summary>
-        public CommandServer()
-        {
-            var probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-            probe.Stop();
-            Url = $"http://127.0.0.1:{port}/";
-            _listener.Prefixes.Add(Url);
-            _listener.Start();
-            Task.Run(Serve);
-        }
-
-        async Task Serve()
-        {
-            while (_listener.IsListening)
-            {
-                HttpListenerContext context;
-                try { context = await _listener.GetContextAsync(); }
-                catch (Exception) { return; }
-                string body = new StreamReader(context.Request.InputStream, Encoding.UTF8).ReadToEnd();
-                JObject answer;
-                lock (_tables) answer = Answer(body);
-                byte[] bytes = Encoding.UTF8.GetBytes(answer.ToString(Formatting.None));
-                context.Response.ContentType = "application/json;charset=UTF-8";
-                context.Response.OutputStream.Write(bytes, 0, bytes.Length);
-                context.Response.Close();
-            }
-        }
-
-        JObject Answer(string body)
+        protected override JObject Answer(string path, string body)
         {
             JObject request;
             try { request = JObject.Parse(body); }
@@ -126,12 +87,5 @@ namespace StandIns
         }
 
         static JObject Reply(int result, string message, string data = "") => new JObject { ["result"] = result, ["Msg"] = message, ["Data"] = data };
-
-        public void Dispose()
-        {
-            if (!_listener.IsListening) return;
-            _listener.Stop();
-            _listener.Close();
-        }
     }
 }

@@ -2,54 +2,16 @@
 // version check from its product table and refuses every login, activation, free trial and SMS code.
 using System;
 using System.Collections.Generic;
-using System.IO;
-using System.Net;
-using System.Net.Sockets;
-using System.Text;
-using System.Threading.Tasks;
 using Newtonsoft.Json.Linq;
 
 namespace StandIns
 {
-    public sealed class LoginServer : IDisposable
+    public sealed class LoginServer : LocalHttpServer
     {
         /// <summary>Latest version of each product, by product id.</summary>
         public static Dictionary<string, string> ProductVersions { get; } = new Dictionary<string, string> { ["zhvr001"] = "1.1.1-beta" };
 
-        readonly HttpListener _listener = new HttpListener();
-
-        /// <summary>"127.0.0.1:port" of the running server.</summary>
-        public string Address { get; }
-
-        /// <summary>Starts on a free port of 127.0.0.1.</summary>
-        public LoginServer()
-        {
-            var probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-            probe.Stop();
-            Address = "127.0.0.1:" + port;
-            _listener.Prefixes.Add($"http://{Address}/");
-            _listener.Start();
-            Task.Run(Serve);
-        }
-
-        async Task Serve()
-        {
-            while (_listener.IsListening)
-            {
-                HttpListenerContext context;
-                try { context = await _listener.GetContextAsync(); }
-                catch (Exception) { return; }
-                string body = new StreamReader(context.Request.InputStream, Encoding.UTF8).ReadToEnd();
-                byte[] answer = Encoding.UTF8.GetBytes(Answer(context.Request.Url.AbsolutePath.ToLowerInvariant(), body).ToString());
-                context.Response.ContentType = "application/json";
-                context.Response.OutputStream.Write(answer, 0, answer.Length);
-                context.Response.Close();
-            }
-        }
-
-        static JObject Answer(string path, string body)
+        protected override JObject Answer(string path, string body)
         {
             JObject request;
             try { request = JObject.Parse(body); } catch (Exception) { request = new JObject(); }
@@ -74,11 +36,5 @@ namespace StandIns
         }
 
         static JObject Refuse(string message) => new JObject { ["Result"] = 0, ["Msg"] = message };
-
-        public void Dispose()
-        {
-            _listener.Stop();
-            _listener.Close();
-        }
     }
 }

@@ -38,5 +38,12 @@ namespace UnityEngine
             Screen.height = height;
             fullScreenMode = fullscreenMode;
         }
+
+        /// <summary>A new player's window (EngineHost.Reset).</summary>
+        internal static void Reset()
+        {
+            width = 1920; height = 1080; dpi = 96f;
+            fullScreenMode = FullScreenMode.FullScreenWindow;
+        }
     }
 }

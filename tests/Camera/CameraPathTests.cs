@@ -15,7 +15,7 @@ namespace Tests.Cameras
     /// <summary>Job 1: camera flight paths: key points added and removed, played on the loop, saved and read back, deleted.</summary>
     public class CameraPathTests
     {
-        [Fact(Skip = CameraScene.Texts)]
+        [Fact]
         public void APathIsBuiltPlayedSavedReadBackAndDeletedFromItsViews()
         {
             var camera = CameraScene.Boot().transform;

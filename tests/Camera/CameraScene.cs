@@ -17,13 +17,6 @@ namespace Tests.Cameras
     /// </summary>
     static class CameraScene
     {
-        /// <summary>
-        /// Why the job tests of paths and recording wait: the views' tips and confirm boxes look up texts that the
-        /// shipped language tables lack (20005-20007, 20042, 20043, 20045-20048, 20051-20055, 4023); drop the skips
-        /// once the tables hold them.
-        /// </summary>
-        public const string Texts = "the camera views' texts are not in the language tables yet";
-
         public static string PathFolder => GlobalData._CameraVideoPath;
 
         public static CameraAni Boot()

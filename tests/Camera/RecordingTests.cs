@@ -12,7 +12,7 @@ namespace Tests.Cameras
     /// <summary>Job 2: a path and the free camera recorded (start, pause, resume, stop) through the capture, the MP4 saved where chosen; the thumbnail.</summary>
     public class RecordingTests
     {
-        [Fact(Skip = CameraScene.Texts)]
+        [Fact]
         public void RecordingsPauseResumeAndTheirMoviesGoWhereChosen()
         {
             var ani = CameraScene.Boot();
