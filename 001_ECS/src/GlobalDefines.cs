@@ -74,8 +74,8 @@ public enum PosType
 {
     Out = 0,
     In = 1,
-    LeftPos = 2,
-    RightPos = 3,
+    LeftPos = Out,
+    RightPos = In,
     左 = LeftPos,
     右 = RightPos,
 }

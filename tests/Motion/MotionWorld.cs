@@ -63,6 +63,23 @@ namespace Tests.Motion
             new GameObject("Number").AddComponent<TMPro.TextMeshPro>().transform.SetParent(marker.transform, false);
         }
 
+        /// <summary>
+        /// Runs frames until done() holds or the seconds of game time pass, at most <paramref name="speedUp"/> times
+        /// faster than the clock: the warehouse cars wait on Task.Delay, which the host's frames at 60 a second pace.
+        /// </summary>
+        public static bool RunPaced(System.Func<bool> done, float seconds, float speedUp = 10)
+        {
+            var clock = System.Diagnostics.Stopwatch.StartNew();
+            float start = Time.time;
+            while (Time.time - start < seconds)
+            {
+                if (done()) return true;
+                while ((Time.time - start) > speedUp * clock.Elapsed.TotalSeconds) System.Threading.Thread.Sleep(1);
+                EngineHost.Step();
+            }
+            return done();
+        }
+
         static void OnLog(string text, string stack, LogType type) => Logs.Add(text);
 
         public static MotionSimulationSystem Paths => Coordinator.Instance.GetSystem<MotionSimulationSystem>();

@@ -7,6 +7,14 @@ using static Tests.Motion.MotionWorld;
 
 namespace Tests.Motion
 {
+    sealed class Vec3Comparer : IEqualityComparer<Vector3>
+    {
+        readonly float _tolerance;
+        public Vec3Comparer(float tolerance) => _tolerance = tolerance;
+        public bool Equals(Vector3 a, Vector3 b) => Vector3.Distance(a, b) <= _tolerance;
+        public int GetHashCode(Vector3 v) => 0;
+    }
+
     /// <summary>Job 4: the warehouse systems store and fetch goods with their cars and lifts.</summary>
     public class WarehouseTests
     {
@@ -97,7 +105,7 @@ namespace Tests.Motion
             LinkToShelf(feed, 1, rack);
             LinkToShelf(take, 0, rack);
             MakePath("IN", MotionSimulationSystem.E_PathType.输送线, feed, rack)._LoadingHZ = 100;
-            MakePath("OUT", MotionSimulationSystem.E_PathType.输送线, rack, take)._LoadingHZ = 100;
+            MakePath("OUT", MotionSimulationSystem.E_PathType.输送线, rack, take)._LoadingHZ = 8;
             Assert.True(Paths.PlayTheMotionPath("IN"));
             Assert.True(Paths.PlayTheMotionPath("OUT"));
             Assert.IsType<ECS.MotionSimulationFuncs.StackerShelvesMotions>(Animator.MotionOfEntities[rack.ID]);
@@ -121,6 +129,105 @@ namespace Tests.Motion
             Assert.False(fetched.gameObject.activeInHierarchy);
             Assert.Equal(0.63f, lastSeen.x, 2);
             Assert.True(lastSeen.z < -4.5f);
+        }
+
+        /// <summary>A pooled part the shelves ask the asset table for by name: a box with the named children (a/b for nested ones).</summary>
+        static GameObject Part(string key, params string[] children)
+        {
+            var part = EngineHost.Prefab(key);
+            part.AddComponent<MeshRenderer>();
+            foreach (var child in children)
+            {
+                var parent = part.transform;
+                foreach (var step in child.Split('/'))
+                {
+                    var next = parent.Find(step) ?? new GameObject(step).transform;
+                    next.SetParent(parent, false);
+                    parent = next;
+                }
+            }
+            return part;
+        }
+
+        /// <summary>The model of table row <paramref name="tableID"/> with its part roots, each holding a template with a renderer.</summary>
+        static GameObject Shelf(string tableID, params string[] templates)
+        {
+            var model = Model(tableID, templates);
+            foreach (var template in templates.Where(t => t.Contains('/')))
+                model.transform.Find(template).gameObject.AddComponent<MeshRenderer>();
+            model.transform.Find("主轨道").gameObject.AddComponent<BoxCollider>();
+            return model;
+        }
+
+        /// <summary>
+        /// Plays an inbound path (feed → shelves) and an outbound one (shelves → take) and runs until a stored pallet
+        /// has been handed to the outbound conveyor and hidden at its end, and the feed's first goods sit in a slot.
+        /// </summary>
+        static (Transform fetched, Vector3 lastSeen, Transform stored) InAndOut(Entity rack, Entity feed, Entity take, Transform store,
+            System.Func<Transform, bool> isStored, float seconds)
+        {
+            MakePath("IN", MotionSimulationSystem.E_PathType.输送线, feed, rack)._LoadingHZ = 8;
+            MakePath("OUT", MotionSimulationSystem.E_PathType.输送线, rack, take)._LoadingHZ = 8;
+            Assert.True(Paths.PlayTheMotionPath("IN"));
+            Assert.True(Paths.PlayTheMotionPath("OUT"));
+            Transform fetched = null, fed = null;
+            var lastSeen = Vector3.zero;
+            var stored = store.Cast<Transform>().ToHashSet();
+            RunPaced(() =>
+            {
+                fed ??= Object.FindObjectsOfType<Transform>().FirstOrDefault(t => t.name == "木托盘" && t.gameObject.activeInHierarchy);
+                fetched ??= stored.FirstOrDefault(t => t.parent != store);
+                if (fetched != null && fetched.gameObject.activeInHierarchy) lastSeen = fetched.position;
+                return fetched != null && !fetched.gameObject.activeInHierarchy && fed != null && isStored(fed);
+            }, seconds, 25);
+            return (fetched, lastSeen, fed);
+        }
+
+        static int Filled(Dictionary<string, List<Stack<StorageModel>>> stacks)
+        {
+            try { return stacks.Values.Sum(s => s[1].Count); }
+            catch (System.InvalidOperationException) { return -1; }            // being rebuilt
+        }
+
+        [Fact]
+        public void AMultiShuttleShelfsCarStoresConveyorGoodsAndFetchesStoredGoodsThroughItsLiftsAndBufferStations()
+        {
+            Boot();
+            Random.InitState(1);
+            Shelf("68", "主轨道/轨道", "立柱/立柱", "存货点", "小车根节点", "载货托板/托板", "缓存台/缓存台/边框1", "缓存台/缓存台/边框2",
+                "缓存台/缓存台/65滚筒", "多穿库提升机", "小车换层提升机", "端头架/梁");
+            Part("边框1"); Part("边框2"); Part("65滚筒"); Part("料箱");
+            Part("多穿库提升机", "载货台");                                      // the goods lifts' carrier
+            Part("小车换层提升机", "载货台");                                    // the car lift's
+            Part("库内穿梭车", "外叉", "内叉/左", "内叉/右");                     // the car and its forks
+            // the shelf's two interfaces, at its goods lifts
+            var rack = Place("68", Vector3.zero, 0, (new Vector3(-1.2f, 0, -4.54f), Vector3.back), (new Vector3(1.2f, 0, -4.54f), Vector3.back));
+            Coordinator.Instance.GetSystem<InteractionsSystem>().OnEvent_MouseClick(Trans(rack));  // entering its deformation builds it
+            Coordinator.Instance.GetComponent<MultiRgvShelves_DefComponent>(rack).goodsRetentionRate.Value = 50;   // as its property view sets it
+            Coordinator.Instance.GetSystem<InteractionsSystem>().RemoveAllEntityFromSelected();
+            var model = rack.ModelTrans;
+            var shelves = model.GetComponent<MultiShuttleWarehouseSystem>();
+            var devices = model.GetComponent<WarehouseDevModels>();
+            RunPaced(() => Filled(shelves.mStorageDic) == 54, 10);             // the slot stacks are worked out on a worker thread
+            Assert.Equal(new[] { "库内穿梭车-0-0" }, devices.GetDevsByName("库内穿梭车").Select(d => d.RealCode));   // a car for the aisle's ground level
+            Assert.Equal(2, devices.GetDevsByName("货物提升机").Count);
+            Assert.Single(devices.GetDevsByName("换层提升机"));
+            Assert.Equal(6, devices.GetDevsByName("暂存台").Count);                                      // a buffer station a level and side
+            Assert.Equal(54, shelves.mStorageDic.Count);                                                 // 2 sides × 9 ranks × 3 levels
+            Assert.Equal(54, model.Find("存货点").childCount);                                            // half the 108 slots
+
+            var feed = Conveyor(new Vector3(-1.2f, 0, -5.54f));
+            var take = Conveyor(new Vector3(1.2f, 0, -5.54f), 180);
+            LinkToShelf(feed, 1, rack);
+            LinkToShelf(take, 0, rack);
+            var (fetched, lastSeen, fed) = InAndOut(rack, feed, take, model.Find("存货点"),
+                goods => shelves.mStorageDic.Values.Any(s => s[1].Any(slot => slot.goods == goods)), 240);
+            Assert.NotNull(fetched);
+            Assert.False(fetched.gameObject.activeInHierarchy);                  // fetched, lowered by lift 0-1 and hidden at the conveyor's end
+            Assert.Equal(1.2f, lastSeen.x, 1);
+            Assert.True(lastSeen.z < -4.5f);
+            var slot = shelves.mStorageDic.Values.SelectMany(s => s[1]).Single(m => m.goods == fed);   // the feed's goods, stored
+            Assert.Equal(shelves._goodsPosDictRule[slot.address], shelves._goodsRoot.InverseTransformPoint(fed.position), new Vec3Comparer(0.01f));
         }
 
         [Fact]
