@@ -3,14 +3,13 @@
 // widgets their code looks up; and the login server the code reaches, on this machine.
 using System;
 using System.IO;
-using System.Linq;
 using System.Reflection;
 using EditorMode;
 using EditorMode.Model.Environment;
 using MainInterfaceUI;
+using RenderHeads.Media.AVProMovieCapture;
 using TMPro;
 using UnityEngine;
-using UnityEngine.Events;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
 
@@ -36,7 +35,7 @@ namespace Start
             Child<GraphicTool>(uiRoot, "GraphicTool");
             Child<SyvoZo.NotificatioManager>(uiRoot, "Notification");
             Child<MsgBoxWindow>(uiRoot, "MsgBoxWindow");
-            Fill(EngineHost.Prefab("LoginPanel").AddComponent<LoginPanel>());
+            EngineHost.FillWidgets(EngineHost.Prefab("LoginPanel").AddComponent<LoginPanel>());
             EngineHost.Prefab("Model/面片").AddComponent<MeshRenderer>();
 
             var camera = Root("Main Camera");
@@ -44,6 +43,10 @@ namespace Start
             camera.tag = "MainCamera";
             camera.transform.position = new Vector3(0, 20, 0);
             camera.transform.rotation = Quaternion.Euler(90, 0, 0);
+            // the camera's path player and its recorder, with the capture and camera picker it drives
+            var cameraAni = camera.AddComponent<CameraAni>();
+            Set(cameraAni, "mCaptureFromCamera", camera.AddComponent<CaptureFromCamera>());
+            Set(cameraAni, "mCameraSelector", camera.AddComponent<CameraSelector>());
             var events = Root("EventSystem");
             events.AddComponent<EventSystem>();
             var floor = Root("Floor");
@@ -59,6 +62,9 @@ namespace Start
             return (login, new[] { camera, events, floor, popUps.gameObject, gizmo.gameObject, entry, gizmos });
         }
 
+        static void Set(Component component, string field, object value) =>
+            component.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(component, value);
+
         static GameObject Root(string name)
         {
             var go = new GameObject(name);
@@ -71,7 +77,7 @@ namespace Start
             var child = new GameObject(name);
             child.transform.SetParent(parent.transform, false);
             var component = child.AddComponent<T>();
-            Fill(component);
+            EngineHost.FillWidgets(component);
             return component;
         }
 
@@ -83,7 +89,7 @@ namespace Start
             var popUp = window.AddComponent<UI_DoubleSelectionWindow>();
             popUp.info = new GameObject("Info").AddComponent<LoggedText>();
             popUp.info.transform.SetParent(window.transform, false);
-            Fill(popUp);
+            EngineHost.FillWidgets(popUp);
             foreach (var name in new[] { "Confirm", "Cancel" })
                 new GameObject(name, typeof(Button)).transform.SetParent(popUp.buttonGroup.transform, false);
             return popUp;
@@ -113,31 +119,5 @@ namespace Start
             }
             return gizmo;
         }
-
-        // each unset widget field (GameObject, component, UnityEvent) gets a blank one, as a prefab's widgets would be
-        static void Fill(Component screen)
-        {
-            for (var type = screen.GetType(); type != null && type != typeof(MonoBehaviour); type = type.BaseType)
-            {
-                foreach (var field in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-                {
-                    if (field.GetValue(screen) != null || !(field.IsPublic || field.IsDefined(typeof(SerializeField)))) continue;
-                    var fieldType = field.FieldType;
-                    if (typeof(UnityEventBase).IsAssignableFrom(fieldType) && !fieldType.IsAbstract)
-                    {
-                        field.SetValue(screen, Activator.CreateInstance(fieldType));
-                        continue;
-                    }
-                    bool widget = typeof(Component).IsAssignableFrom(fieldType) && !typeof(Transform).IsAssignableFrom(fieldType);
-                    if (fieldType != typeof(GameObject) && !widget) continue;
-                    var child = new GameObject(field.Name);
-                    child.transform.SetParent(screen.transform, false);
-                    field.SetValue(screen, widget ? child.AddComponent(Concrete(fieldType)) : child);
-                }
-            }
-        }
-
-        // an abstract widget type (TMP_Text) gets the first concrete one of its library
-        static Type Concrete(Type type) => !type.IsAbstract ? type : type.Assembly.GetTypes().First(t => !t.IsAbstract && type.IsAssignableFrom(t));
     }
 }

@@ -661,6 +661,7 @@ public class GALDEREXGoodsHoist : MonoBehaviour, IController
         // calls for this model.
         mCurTakeOrPutModel.isPutting = true;
         if (CurPallet == null) return;
+        var pallet = CurPallet;
         
         if (CurPallet != null)
         {
@@ -759,8 +760,8 @@ public class GALDEREXGoodsHoist : MonoBehaviour, IController
                     StationPos = stationPos,
                     SpeedVec = new Vector3(_warehouseSystem._shelvesDefComponent.ParentCarMaxSpeed.Value * 1f / 100,_warehouseSystem._shelvesDefComponent.ChildCarMaxSpeed.Value * 1f / 100, animatorComp.Speeds[1]*1f/100 ),
                 };
-                 _taskCenterSystem.AddZMCTask(fromNode, toNode, devModel.RealCode,this, CurPallet, null,null,
-                     CurModel.RealCode + "-" + mCurTakeOrPutModel.floor.ToString() + "_" + CurPallet.name, TaskTypeEnum.入库,
+                 _taskCenterSystem.AddZMCTask(fromNode, toNode, devModel.RealCode,this, pallet, null,null,
+                     CurModel.RealCode + "-" + mCurTakeOrPutModel.floor.ToString() + "_" + pallet.name, TaskTypeEnum.入库,
                      mCurTakeOrPutModel.pathName, trackNum, toFork, fromFloor,mCurTakeOrPutModel.goodsInfo);
             });
         }

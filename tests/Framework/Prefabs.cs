@@ -1,15 +1,10 @@
-using System;
-using System.Linq;
-using System.Reflection;
 using UnityEngine;
-using UnityEngine.Events;
 
 namespace Tests.Framework
 {
     /// <summary>
-    /// Does a prefab's part through the asset table: a prefab root carrying the screen's class, each of
-    /// its unset widget fields (GameObject or component) filled with a blank child of that type, and
-    /// its unset UnityEvents created, as Unity's serializer leaves them.
+    /// Does a prefab's part through the asset table: a prefab root carrying the screen's class, its unset
+    /// widget fields filled as Unity's serializer leaves them (EngineHost.FillWidgets).
     /// </summary>
     static class Prefabs
     {
@@ -21,30 +16,7 @@ namespace Tests.Framework
             return screen;
         }
 
-        public static void Fill(Component screen)
-        {
-            for (var type = screen.GetType(); type != null && type != typeof(MonoBehaviour); type = type.BaseType)
-            {
-                foreach (var field in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-                {
-                    if (field.GetValue(screen) != null || !(field.IsPublic || field.IsDefined(typeof(SerializeField)))) continue;
-                    var child = new GameObject(field.Name);
-                    child.transform.SetParent(screen.transform, false);
-                    if (field.FieldType == typeof(GameObject)) field.SetValue(screen, child);
-                    else if (typeof(Component).IsAssignableFrom(field.FieldType) && !typeof(Transform).IsAssignableFrom(field.FieldType))
-                        field.SetValue(screen, child.AddComponent(Concrete(field.FieldType)));
-                    else if (typeof(UnityEventBase).IsAssignableFrom(field.FieldType) && !field.FieldType.IsAbstract)
-                    {
-                        UnityEngine.Object.DestroyImmediate(child);
-                        field.SetValue(screen, Activator.CreateInstance(field.FieldType));
-                    }
-                    else UnityEngine.Object.DestroyImmediate(child);
-                }
-            }
-        }
-
-        // an abstract widget type (TMP_Text) gets the first concrete one of its library
-        static Type Concrete(Type type) => !type.IsAbstract ? type : type.Assembly.GetTypes().First(t => !t.IsAbstract && type.IsAssignableFrom(t));
+        public static void Fill(Component screen) => EngineHost.FillWidgets(screen);
 
         /// <summary>The scene's shared pop-up control with its two-button window, as SepLog and the screens use it.</summary>
         public static MainInterfaceUI.UI_PopWindowsControl PopUps()

@@ -43,6 +43,7 @@ namespace Tests.Legacy
                 File.Copy(file, Path.Combine(module, Path.GetFileName(file)));
             File.WriteAllBytes(Path.Combine(module, "models"), new byte[0]);
             AssetLoader.Instance.base2Assets.Remove("Scence1");
+            Tests.Framework.Fresh.HotKeyDefaults();                   // Resources "热键配置", which GameEntry's hotkeys read
             new GameObject("GameEntry").AddComponent<GameEntry>();
             new GameObject("PoolRoot");
             Singleton<PoolsManager>.Instance.Initlaztion();        // GameGizmos.Start does these

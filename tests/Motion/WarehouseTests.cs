@@ -180,6 +180,7 @@ namespace Tests.Motion
                 if (fetched != null && fetched.gameObject.activeInHierarchy) lastSeen = fetched.position;
                 return fetched != null && !fetched.gameObject.activeInHierarchy && fed != null && isStored(fed);
             }, seconds, 25);
+            EngineHost.Run(60);                                                 // the stored goods are set down
             return (fetched, lastSeen, fed);
         }
 
@@ -203,12 +204,13 @@ namespace Tests.Motion
             // the shelf's two interfaces, at its goods lifts
             var rack = Place("68", Vector3.zero, 0, (new Vector3(-1.2f, 0, -4.54f), Vector3.back), (new Vector3(1.2f, 0, -4.54f), Vector3.back));
             Coordinator.Instance.GetSystem<InteractionsSystem>().OnEvent_MouseClick(Trans(rack));  // entering its deformation builds it
+            Assert.True(RunPaced(() => rack.ModelTrans.GetComponent<MultiShuttleWarehouseSystem>().mStorageDic.Count == 54, 10));  // its empty slots, before the user fills them
             Coordinator.Instance.GetComponent<MultiRgvShelves_DefComponent>(rack).goodsRetentionRate.Value = 50;   // as its property view sets it
             Coordinator.Instance.GetSystem<InteractionsSystem>().RemoveAllEntityFromSelected();
             var model = rack.ModelTrans;
             var shelves = model.GetComponent<MultiShuttleWarehouseSystem>();
             var devices = model.GetComponent<WarehouseDevModels>();
-            RunPaced(() => Filled(shelves.mStorageDic) == 54, 10);             // the slot stacks are worked out on a worker thread
+            Assert.True(RunPaced(() => Filled(shelves.mStorageDic) == 54, 10));  // the slot stacks are worked out on a worker thread
             Assert.Equal(new[] { "库内穿梭车-0-0" }, devices.GetDevsByName("库内穿梭车").Select(d => d.RealCode));   // a car for the aisle's ground level
             Assert.Equal(2, devices.GetDevsByName("货物提升机").Count);
             Assert.Single(devices.GetDevsByName("换层提升机"));
@@ -228,6 +230,47 @@ namespace Tests.Motion
             Assert.True(lastSeen.z < -4.5f);
             var slot = shelves.mStorageDic.Values.SelectMany(s => s[1]).Single(m => m.goods == fed);   // the feed's goods, stored
             Assert.Equal(shelves._goodsPosDictRule[slot.address], shelves._goodsRoot.InverseTransformPoint(fed.position), new Vec3Comparer(0.01f));
+        }
+
+        [Fact]
+        public void AParentChildCarShelfsCarStoresConveyorGoodsAndFetchesStoredGoodsThroughItsHoists()
+        {
+            Boot();
+            Random.InitState(1);
+            Shelf("66", "主轨道/轨道", "连接竖梁/梁", "立柱/立柱", "存货点", "小车根节点", "托盘架/架", "库内提升机", "小车换层提升机");
+            Part("方杆"); Part("107滚筒"); Part("链式托架"); Part("塑料托盘-料箱垛");
+            Part("库内提升机", "载货台");
+            Part("小车换层提升机", "载货台");
+            Part("子母车", "载货台", "顶升", "子车");                             // the parent car, its jack and its child car
+            var rack = Place("66", Vector3.zero, 0);
+            Coordinator.Instance.GetSystem<InteractionsSystem>().OnEvent_MouseClick(Trans(rack));  // one level, 3 rows, 1 + 7 columns
+            Coordinator.Instance.GetComponent<VariableRgvShelves_DefComponent>(rack).goodsRetentionRate.Value = 50;
+            Coordinator.Instance.GetSystem<InteractionsSystem>().RemoveAllEntityFromSelected();
+            var model = rack.ModelTrans;
+            var shelves = model.GetComponent<GALDEREXSystem>();
+            var devices = model.GetComponent<WarehouseDevModels>();
+            RunPaced(() => devices.GetDevsByName("子母车").Count == 1, 10);
+            Assert.Equal(new Vector3Int(1260, 215, 450), Trans(rack).Size.Value);  // 8 columns of 1.4 m and the aisle, 3 rows of 1.5 m
+            Assert.Equal(new[] { "子母车-0-0" }, devices.GetDevsByName("子母车").Select(d => d.RealCode));
+            Assert.Equal(new[] { "0-0", "0-1" }, devices.GetDevsByName("货物提升机").Select(d => d.RealCode).OrderBy(c => c));
+            Assert.Single(devices.GetDevsByName("换层提升机"));
+            Assert.Equal(6, shelves.mStorageDic.Count);                                                  // 2 sides × 3 rows
+            Assert.Equal(12, Filled(shelves.mStorageDic));                                               // half the 24 slots
+            var doors = model.Find("接口");
+            Assert.Equal(2, doors.childCount);                                                           // an interface a hoist
+
+            var feed = Conveyor(doors.GetChild(0).position + new Vector3(0, 0.33f, -1));
+            var take = Conveyor(doors.GetChild(1).position + new Vector3(0, 0.33f, -1), 180);
+            Link(feed, 1, rack, 0);
+            Link(rack, 1, take, 0);
+            var (fetched, lastSeen, fed) = InAndOut(rack, feed, take, model.Find("存货点"),
+                goods => shelves.mStorageDic.Values.Any(s => s[1].Any(slot => slot.goods == goods)), 240);
+            Assert.NotNull(fetched);
+            Assert.False(fetched.gameObject.activeInHierarchy);                  // fetched by the child car, handed out by hoist 0-1, hidden at the conveyor's end
+            Assert.Equal(doors.GetChild(1).position.x, lastSeen.x, 1);
+            Assert.True(lastSeen.z < doors.GetChild(1).position.z);
+            var slot = shelves.mStorageDic.Values.SelectMany(s => s[1]).Single(m => m.goods == fed);   // the feed's goods, taken from hoist 0-0 and stored
+            Assert.Equal(slot.pos, shelves._goodsRoot.InverseTransformPoint(fed.position), new Vec3Comparer(0.01f));
         }
 
         [Fact]

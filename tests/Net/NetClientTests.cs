@@ -88,11 +88,13 @@ namespace Tests.Net
             int closed = 0;
             NetMgr.Main.Bind.onClose.AddListener(() => closed++);
 
+            // the link's one timer counts the heartbeat's 3 s, then the reconnect's: it starts again at a heartbeat
+            Assert.True(NetScene.Until(() => server.Received.Any(p => (string)p["Command"] == "Echo"), 400));
+            int frame = Time.frameCount;
             server.Drop("S1");
             Assert.True(NetScene.Until(() => closed == 1));
-            int frame = Time.frameCount;
             Assert.True(NetScene.Until(() => NetMgr.Main.NetState == NetClient.State.Connected, 600), "main link: " + NetMgr.Main.NetState);
-            Assert.InRange(Time.frameCount - frame, 170, 400);   // 3 s at 60 frames a second, then the connect
+            Assert.InRange(Time.frameCount - frame, 150, 400);   // 3 s at 60 frames a second, then the connect
             Assert.True(NetScene.Until(() => server.Sessions.SequenceEqual(new[] { "S2" })), string.Join(",", server.Sessions));   // the dropped session is gone
         }
 

@@ -36,7 +36,7 @@ namespace Tests.Net
             for (int i = 0; i < frames; i++)
             {
                 if (done()) return true;
-                System.Threading.Thread.Sleep(2);
+                System.Threading.Thread.Sleep(5);
                 EngineHost.Step();
             }
             return done();
