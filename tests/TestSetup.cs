@@ -1,17 +1,27 @@
+using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using System.Runtime.CompilerServices;
 using UnityEngine;
 
-// The engine stand-in is one process-wide scene, so test classes run one after another.
+// The engine stand-in is one process-wide scene, so test classes run one after another, in the order of their names
+// (on every machine the same).
 [assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
+[assembly: Xunit.TestCollectionOrderer("Tests.ByName", "Tests")]
 
 namespace Tests
 {
+    public class ByName : Xunit.ITestCollectionOrderer
+    {
+        public IEnumerable<Xunit.Abstractions.ITestCollection> OrderTestCollections(IEnumerable<Xunit.Abstractions.ITestCollection> collections) =>
+            collections.OrderBy(c => c.DisplayName, System.StringComparer.Ordinal);
+    }
+
     /// <summary>
     /// A reset engine is a new player, as a new process starts it: the UI architecture (made once a process, holding
-    /// the events the last scene's views registered) is made anew on its next use, and GlobalData's settings (paths,
-    /// the UI scale, the signed-in user) are back at their first values.
+    /// the events the last scene's views registered) is made anew on its next use, GlobalData's settings (paths,
+    /// the UI scale, the signed-in user) are back at their first values, no event handler is registered yet and the
+    /// camera paths' system holds none of the last scene's paths.
     /// </summary>
     static class NewPlayer
     {
@@ -24,6 +34,14 @@ namespace Tests
         {
             typeof(SyvoZo.Architecture<UIArch>).GetField("mArchitecture", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
             foreach (var (field, value) in s_GlobalData) field.SetValue(null, value);
+            Singleton<EventManager>.Instance.RemoveAllListeners();           // the last scene's handlers go with it
+            foreach (var field in typeof(CameraVideo.CameraVideoSystem).GetFields(BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Static))
+            {
+                var value = field.GetValue(null);
+                if (value is System.Collections.IDictionary table) table.Clear();
+                else if (value is UniRx.CompositeDisposable handles) handles.Clear();
+                else if (!field.IsLiteral) field.SetValue(null, field.FieldType.IsValueType ? System.Activator.CreateInstance(field.FieldType) : null);
+            }
         };
     }
 }

@@ -23,8 +23,6 @@ namespace Tests.Legacy
             {
                 if (type == LogType.Error || type == LogType.Exception) Errors.Add(text + "\n" + stack);
             };
-            // the legacy managers' event handlers go with their scene, so later scenes don't call into it
-            EngineHost.Resetting += () => Singleton<EventManager>.Instance.RemoveAllListeners();
         }
 
         /// <summary>
