@@ -9,7 +9,7 @@ using E_PathType = ECS.MotionSimulationSystem.E_PathType;
 
 namespace Tests.Motion
 {
-    /// <summary>Job 3: an AGV fetches goods over the A* grid; an RGV carries them along its track.</summary>
+    /// <summary>Job 3: an AGV fetches goods over the A* grid; a linear or circular RGV carries them along its track.</summary>
     public class AgvRgvTests
     {
         static List<Transform> Goods() =>
@@ -103,6 +103,39 @@ namespace Tests.Motion
         {
             var animator = ECS.MotionSimulationFuncs.Animators.AGVAnimatorsMgr.Instance.GetOneRgvAnimator(ECS.MotionSimulationFuncs.Animators.AGV_Type.jackUpAGV);
             Assert.IsType<ECS.MotionSimulationFuncs.Animators.ForkAgv_Animator>(animator);
+        }
+
+        [Fact]
+        public void ACircularRgvCarriesGoodsRoundItsLoopToTheConveyorOnTheOtherSide()
+        {
+            Boot();
+            Model("16", "载货台/车0/辅色占位");                                   // the deck carries the car, the car holds the goods
+            var rgv = Place("16", Vector3.zero, 0,                                 // 3.5 m x 25 m: the car runs a loop of radius 1 with 22 m straights
+                (new Vector3(-1.75f, 0, 2), Vector3.left), (new Vector3(1.75f, 0, 2), Vector3.right),
+                (new Vector3(-1.75f, 0, -2), Vector3.left), (new Vector3(1.75f, 0, -2), Vector3.right));
+            var a = Conveyor(new Vector3(-2.75f, 0, 2), 90);                       // feeds the left straight
+            var b = Conveyor(new Vector3(2.75f, 0, 2), 90);                        // takes goods off the right straight
+            Link(a, 1, rgv, 0);
+            Link(rgv, 1, b, 0);
+            var path = MakePath("C1", E_PathType.输送线, a, rgv, b);
+            Assert.Equal(new[] { a.ID, rgv.ID, b.ID }, path._PathEntityIDs);
+            path._LoadingHZ = 100;
+            EngineHost.Step();                                                     // played from a running scene: the car's step takes the frame's time
+            Assert.True(Paths.PlayTheMotionPath("C1"));
+            Assert.IsType<CircularRgvMotion>(Animator.MotionOfEntities[rgv.ID]);
+            var car = rgv.ModelTrans.Find("载货台").GetChild(0);
+
+            Assert.True(RunUntil(() => car.position.z > 1.99f, 6));                // the car drives up the left straight to the feeder
+            Assert.Equal(-1f, car.position.x, 2);
+            Assert.True(RunUntil(() => Goods().Single().position.x > -1.01f, 5)); // the goods slide onto it
+            var seen = new List<Vector3>();
+            Assert.True(RunUntil(() => car.position.x > 0.99f && car.position.z < 2.01f, 60, seen)); // round the far bend, down the right straight
+            Assert.Equal(12f, seen.Max(p => p.z), 1);                              // the bend's apex: 11 m half straight + radius 1
+            Assert.Equal(car.position, Goods().Single().position);
+            Assert.True(RunUntil(() => Goods().Count == 0, 10, seen));             // put off to b and hidden at its end
+            Assert.Equal(2.75f, seen.Last().x, 1);
+            Assert.Equal(2f, seen.Last().z, 1);
+            Assert.Equal(new Vector3(1, 0, 2), car.position);                      // the car waits where it put them off
         }
     }
 }

@@ -105,9 +105,9 @@ namespace ECS
             int.TryParse(t_tableID, out customModelID);
             bool isCustomModel =false;
 
-            // IDs above MaxEntity are treated as user-imported models, which get only a
-            // TransformComponent and a scale from their model data.
-            if (customModelID > GlobalData.MaxEntity)
+            // IDs from MaxEntity up (FBXModelSystem numbers imports from 1000) are user-imported
+            // models, which get only a TransformComponent and a scale from their model data.
+            if (customModelID >= GlobalData.MaxEntity)
             {
                 objTrans = Singleton<PoolsManager>.Instance.GetObjFromCustomModels(t_entityName, null);
                 

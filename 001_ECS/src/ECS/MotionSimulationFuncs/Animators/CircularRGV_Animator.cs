@@ -7,11 +7,11 @@ namespace ECS.MotionSimulationFuncs.Animators
     public class CircularRGV_Animator : RGV_Animator
     {
         /// <summary>
-        /// Values of _AnimatorLevel: PATH while the cart carries goods along the track.
+        /// Values of _AnimatorLevel: PATH while the cart puts its goods off to the path's next device.
         /// </summary>
         public enum STATE
         {
-            PATH = 1,
+            PATH = 2,
         }
         protected BaseMotion _nextMotion;
         protected Transform _dockObj;
