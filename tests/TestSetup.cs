@@ -4,17 +4,21 @@ using System.Reflection;
 using System.Runtime.CompilerServices;
 using UnityEngine;
 
-// The engine stand-in is one process-wide scene, so test classes run one after another, in the order of their names
-// (on every machine the same).
+// The engine stand-in is one process-wide scene, so test classes run one after another, they and their tests in the
+// order of their names (on every machine the same).
 [assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
 [assembly: Xunit.TestCollectionOrderer("Tests.ByName", "Tests")]
+[assembly: Xunit.TestCaseOrderer("Tests.ByName", "Tests")]
 
 namespace Tests
 {
-    public class ByName : Xunit.ITestCollectionOrderer
+    public class ByName : Xunit.ITestCollectionOrderer, Xunit.Sdk.ITestCaseOrderer
     {
         public IEnumerable<Xunit.Abstractions.ITestCollection> OrderTestCollections(IEnumerable<Xunit.Abstractions.ITestCollection> collections) =>
             collections.OrderBy(c => c.DisplayName, System.StringComparer.Ordinal);
+
+        public IEnumerable<T> OrderTestCases<T>(IEnumerable<T> cases) where T : Xunit.Abstractions.ITestCase =>
+            cases.OrderBy(c => c.DisplayName, System.StringComparer.Ordinal);
     }
 
     /// <summary>

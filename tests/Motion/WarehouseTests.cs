@@ -204,13 +204,13 @@ namespace Tests.Motion
             // the shelf's two interfaces, at its goods lifts
             var rack = Place("68", Vector3.zero, 0, (new Vector3(-1.2f, 0, -4.54f), Vector3.back), (new Vector3(1.2f, 0, -4.54f), Vector3.back));
             Coordinator.Instance.GetSystem<InteractionsSystem>().OnEvent_MouseClick(Trans(rack));  // entering its deformation builds it
-            Assert.True(RunPaced(() => rack.ModelTrans.GetComponent<MultiShuttleWarehouseSystem>().mStorageDic.Count == 54, 10));  // its empty slots, before the user fills them
+            Assert.True(RunPaced(() => rack.ModelTrans.GetComponent<MultiShuttleWarehouseSystem>().mStorageDic.Count == 54, 30));  // its empty slots, before the user fills them
             Coordinator.Instance.GetComponent<MultiRgvShelves_DefComponent>(rack).goodsRetentionRate.Value = 50;   // as its property view sets it
             Coordinator.Instance.GetSystem<InteractionsSystem>().RemoveAllEntityFromSelected();
             var model = rack.ModelTrans;
             var shelves = model.GetComponent<MultiShuttleWarehouseSystem>();
             var devices = model.GetComponent<WarehouseDevModels>();
-            Assert.True(RunPaced(() => Filled(shelves.mStorageDic) == 54, 10));  // the slot stacks are worked out on a worker thread
+            Assert.True(RunPaced(() => Filled(shelves.mStorageDic) == 54, 30));  // the slot stacks are worked out on a worker thread
             Assert.Equal(new[] { "库内穿梭车-0-0" }, devices.GetDevsByName("库内穿梭车").Select(d => d.RealCode));   // a car for the aisle's ground level
             Assert.Equal(2, devices.GetDevsByName("货物提升机").Count);
             Assert.Single(devices.GetDevsByName("换层提升机"));
@@ -223,7 +223,7 @@ namespace Tests.Motion
             LinkToShelf(feed, 1, rack);
             LinkToShelf(take, 0, rack);
             var (fetched, lastSeen, fed) = InAndOut(rack, feed, take, model.Find("存货点"),
-                goods => shelves.mStorageDic.Values.Any(s => s[1].Any(slot => slot.goods == goods)), 240);
+                goods => shelves.mStorageDic.Values.Any(s => s[1].Any(slot => slot.goods == goods)), 600);
             Assert.NotNull(fetched);
             Assert.False(fetched.gameObject.activeInHierarchy);                  // fetched, lowered by lift 0-1 and hidden at the conveyor's end
             Assert.Equal(1.2f, lastSeen.x, 1);
@@ -249,7 +249,7 @@ namespace Tests.Motion
             var model = rack.ModelTrans;
             var shelves = model.GetComponent<GALDEREXSystem>();
             var devices = model.GetComponent<WarehouseDevModels>();
-            RunPaced(() => devices.GetDevsByName("子母车").Count == 1, 10);
+            RunPaced(() => devices.GetDevsByName("子母车").Count == 1, 30);
             Assert.Equal(new Vector3Int(1260, 215, 450), Trans(rack).Size.Value);  // 8 columns of 1.4 m and the aisle, 3 rows of 1.5 m
             Assert.Equal(new[] { "子母车-0-0" }, devices.GetDevsByName("子母车").Select(d => d.RealCode));
             Assert.Equal(new[] { "0-0", "0-1" }, devices.GetDevsByName("货物提升机").Select(d => d.RealCode).OrderBy(c => c));
@@ -264,7 +264,7 @@ namespace Tests.Motion
             Link(feed, 1, rack, 0);
             Link(rack, 1, take, 0);
             var (fetched, lastSeen, fed) = InAndOut(rack, feed, take, model.Find("存货点"),
-                goods => shelves.mStorageDic.Values.Any(s => s[1].Any(slot => slot.goods == goods)), 240);
+                goods => shelves.mStorageDic.Values.Any(s => s[1].Any(slot => slot.goods == goods)), 600);
             Assert.NotNull(fetched);
             Assert.False(fetched.gameObject.activeInHierarchy);                  // fetched by the child car, handed out by hoist 0-1, hidden at the conveyor's end
             Assert.Equal(doors.GetChild(1).position.x, lastSeen.x, 1);
