@@ -24,8 +24,8 @@ namespace Tests
     /// <summary>
     /// A reset engine is a new player, as a new process starts it: the UI architecture (made once a process, holding
     /// the events the last scene's views registered) is made anew on its next use, GlobalData's settings (paths,
-    /// the UI scale, the signed-in user) are back at their first values, no event handler is registered yet and the
-    /// camera paths' system holds none of the last scene's paths.
+    /// the UI scale, the signed-in user) are back at their first values, no event handler is registered yet, the pools
+    /// start again and the camera paths' system holds none of the last scene's paths.
     /// </summary>
     static class NewPlayer
     {
@@ -39,6 +39,7 @@ namespace Tests
             typeof(SyvoZo.Architecture<UIArch>).GetField("mArchitecture", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
             foreach (var (field, value) in s_GlobalData) field.SetValue(null, value);
             Singleton<EventManager>.Instance.RemoveAllListeners();           // the last scene's handlers go with it
+            Singleton<PoolsManager>.Instance.poolDic = null;                 // the pools' root went with the scene: they start again
             foreach (var field in typeof(CameraVideo.CameraVideoSystem).GetFields(BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Static))
             {
                 var value = field.GetValue(null);

@@ -21,7 +21,6 @@ namespace Tests.Cameras
 
         public static CameraAni Boot()
         {
-            Singleton<EventManager>.Instance.RemoveAllListeners();
             MotionWorld.Boot();
             foreach (var handle in new[] { "Move", "Rotate", "Scale" })                       // the gizmo's three handle sets
                 new GameObject(handle).transform.SetParent(GameGizmos.Instance.TransformGizmos.transform, false);
@@ -35,8 +34,6 @@ namespace Tests.Cameras
             Set(ani, "mCaptureFromCamera", capture);
             Set(ani, "mCameraSelector", camera.AddComponent<CameraSelector>());
             Singleton<OperationHistoryMgr>.Instance.Initialized();
-            Set(typeof(CameraVideoSystem), "_interactionsSystem", null);     // a new scene: new systems, nothing chosen
-            Set(typeof(CameraVideoSystem), "currentUid", null);
             CameraVideoSystem.OnInit();
             CameraVideoSystem.OnLoadProject();
             EngineHost.Step();

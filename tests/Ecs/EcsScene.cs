@@ -26,7 +26,6 @@ namespace Tests.Ecs
         public static void Start()
         {
             EngineHost.Reset();
-            Singleton<PoolsManager>.Instance.poolDic = null;     // a process-wide singleton: its roots went with the last scene
             GlobalData._OperationPath = Path.Combine(Path.GetTempPath(), "ecs-" + Path.GetRandomFileName()) + "/";
             GlobalConfig.GetPlayMode = PlayMode.Editor;
             FirstScenePrefabs();
@@ -53,9 +52,7 @@ namespace Tests.Ecs
         {
             Application.persistentDataPath = Path.Combine(Path.GetTempPath(), "ecs-" + Path.GetRandomFileName());
             Directory.CreateDirectory(Application.persistentDataPath);
-            var keys = ScriptableObject.CreateInstance<EditorMode.HotkeyMapAsset>();
-            JsonUtility.FromJsonOverwrite(File.ReadAllText(Path.Combine(Application.streamingAssetsPath, "HotKeyMaps.json")), keys);
-            EngineHost.Assets["热键配置"] = keys;
+            Tests.Framework.Fresh.HotKeyDefaults();
             var hotkeys = UIArch.Interface.GetModel<EditorMode.HotKeyManager>();
             if (hotkeys == null) UIArch.Interface.RegisterModel(new EditorMode.HotKeyManager());
             else hotkeys.Init();

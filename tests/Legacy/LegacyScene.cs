@@ -33,7 +33,6 @@ namespace Tests.Legacy
         {
             EngineHost.Reset();
             Errors.Clear();
-            Singleton<EventManager>.Instance.RemoveAllListeners();
             Application.persistentDataPath = Path.Combine(Path.GetTempPath(), "legacy-" + Path.GetRandomFileName());
             var module = Path.Combine(Application.persistentDataPath, "Scence1");
             Directory.CreateDirectory(module);

@@ -31,9 +31,7 @@ namespace Tests.Motion
             Directory.CreateDirectory(Application.persistentDataPath);
             new GameObject("EventSystem").AddComponent<UnityEngine.EventSystems.EventSystem>();
             // the hotkeys the states read each frame, registered as GameEntry does
-            var keys = ScriptableObject.CreateInstance<EditorMode.HotkeyMapAsset>();
-            JsonUtility.FromJsonOverwrite(File.ReadAllText(Path.Combine(Application.streamingAssetsPath, "HotKeyMaps.json")), keys);
-            EngineHost.Assets["热键配置"] = keys;
+            Tests.Framework.Fresh.HotKeyDefaults();
             if (UIArch.Interface.GetModel<EditorMode.HotKeyManager>() == null) UIArch.Interface.RegisterModel(new EditorMode.HotKeyManager());
             var camera = new GameObject("Main Camera").AddComponent<Camera>();
             camera.tag = "MainCamera";
@@ -45,8 +43,6 @@ namespace Tests.Motion
             gizmos.GraphicTool._DrawGizmos.InitializedGraphic();
             gizmos.TransformGizmos = new GameObject("TransformGizmos").AddComponent<TransformGizmos>();
             Singleton<CsvReader>.Instance.OnFirstInitialized();
-            // the pools are process-wide and their root went with the last scene: they start again
-            Singleton<PoolsManager>.Instance.poolDic = null;
             Singleton<PoolsManager>.Instance.Initlaztion();
             Coordinator.Instance.Initialized();
             Coordinator.Instance.RegisterSystem<InteractionsSystem>();

@@ -103,85 +103,76 @@ namespace Tests.Screens
         [Fact]
         public void ThePanelOpensOnANewSceneAndItsButtonsReachModesPlaybackCamerasSaveAndSettings()
         {
-            try
-            {
-                Singleton<EventManager>.Instance.RemoveAllListeners();                  // the editor's panels listen on the shared event manager
-                MotionWorld.Boot();
-                Widgets.DropDeadHandlers();
-                Application.persistentDataPath = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "screens-" + System.IO.Path.GetRandomFileName());
-                System.IO.Directory.CreateDirectory(Application.persistentDataPath);
-                PlayerPrefs.DeleteAll();
-                Singleton<OperationHistoryMgr>.Instance.Initialized();
-                GameGizmos.Instance.MainCamera.gameObject.AddComponent<CameraAni>();    // the free camera's recorder sits on the main camera
-                foreach (var handle in new[] { "Move", "Rotate", "Scale" })                 // the gizmo's handle sets, which the move state shows
-                    new GameObject(handle).transform.SetParent(GameGizmos.Instance.TransformGizmos.transform, false);
-                GlobalConfig.SceneName.Value = "";
-                GlobalData.isChanged = false;
-                GlobalConfig.GetPlayMode = PlayMode.Editor;
-                MakePanel();
-                var ui = UIArch.Interface.GetSystem<UISystem>();
-                ui.PanelStack.Clear();
-                ui.mUIPanel?.Clear();                                                   // panels of earlier scenes are gone
-                ui.OpenSystem().Wait();
-                var save = Prefabs.Place(Prefabs.Make<SaveSceneWindow>("SaveSceneWindow"));
+            MotionWorld.Boot();
+            Application.persistentDataPath = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "screens-" + System.IO.Path.GetRandomFileName());
+            System.IO.Directory.CreateDirectory(Application.persistentDataPath);
+            PlayerPrefs.DeleteAll();
+            Singleton<OperationHistoryMgr>.Instance.Initialized();
+            GameGizmos.Instance.MainCamera.gameObject.AddComponent<CameraAni>();    // the free camera's recorder sits on the main camera
+            foreach (var handle in new[] { "Move", "Rotate", "Scale" })                 // the gizmo's handle sets, which the move state shows
+                new GameObject(handle).transform.SetParent(GameGizmos.Instance.TransformGizmos.transform, false);
+            GlobalConfig.SceneName.Value = "";
+            GlobalData.isChanged = false;
+            GlobalConfig.GetPlayMode = PlayMode.Editor;
+            MakePanel();
+            var ui = UIArch.Interface.GetSystem<UISystem>();
+            ui.PanelStack.Clear();
+            ui.mUIPanel?.Clear();                                                   // panels of earlier scenes are gone
+            ui.OpenSystem().Wait();
+            var save = Prefabs.Place(Prefabs.Make<SaveSceneWindow>("SaveSceneWindow"));
 
-                ui.PushPanel<UIModelInterfacePanel>().Wait();                          // as the scene list opens a new scene
-                var panel = ui.GetPanel<UIModelInterfacePanel>();
-                EngineHost.Step();
-                Assert.StartsWith("未命名", GlobalConfig.SceneName.Value);              // a new scene gets a name
-                Assert.Equal(GlobalConfig.SceneName.Value, In<TextMeshProUGUI>(panel, "targetSceneNameText").text);
-                EngineHost.Run(40);                                                    // the first-run guide after half a second
-                Assert.True(In<Transform>(panel, "mGuideController").gameObject.activeSelf);
-                Assert.True(PlayerPrefs.HasKey("saner zhiHua guide key"));
+            ui.PushPanel<UIModelInterfacePanel>().Wait();                          // as the scene list opens a new scene
+            var panel = ui.GetPanel<UIModelInterfacePanel>();
+            EngineHost.Step();
+            Assert.StartsWith("未命名", GlobalConfig.SceneName.Value);              // a new scene gets a name
+            Assert.Equal(GlobalConfig.SceneName.Value, In<TextMeshProUGUI>(panel, "targetSceneNameText").text);
+            EngineHost.Run(40);                                                    // the first-run guide after half a second
+            Assert.True(In<Transform>(panel, "mGuideController").gameObject.activeSelf);
+            Assert.True(PlayerPrefs.HasKey("saner zhiHua guide key"));
 
-                var title = panel.GetComponentInChildren<TitleBtnGroup>(true);
-                title.OnClickSaveBtn();                                                // save opens the save window
-                Assert.Equal(1, save.GetComponentInChildren<CanvasGroup>(true).alpha);
+            var title = panel.GetComponentInChildren<TitleBtnGroup>(true);
+            title.OnClickSaveBtn();                                                // save opens the save window
+            Assert.Equal(1, save.GetComponentInChildren<CanvasGroup>(true).alpha);
 
-                In<Toggle>(panel, "SimPathEditorTog").isOn = true;                     // path editing
-                Assert.Equal(PlayMode.AnimatorEditor, GlobalConfig.GetPlayMode);
-                Assert.True(In<Transform>(panel, "pathInfoView").gameObject.activeSelf);
-                Assert.False(In<Transform>(panel, "devInfoView").gameObject.activeSelf);
-                Assert.True(title.transform.Find("PlayPathBtn").gameObject.activeSelf);
-                Assert.False(title.transform.Find("SaveBtn").gameObject.activeSelf);
+            In<Toggle>(panel, "SimPathEditorTog").isOn = true;                     // path editing
+            Assert.Equal(PlayMode.AnimatorEditor, GlobalConfig.GetPlayMode);
+            Assert.True(In<Transform>(panel, "pathInfoView").gameObject.activeSelf);
+            Assert.False(In<Transform>(panel, "devInfoView").gameObject.activeSelf);
+            Assert.True(title.transform.Find("PlayPathBtn").gameObject.activeSelf);
+            Assert.False(title.transform.Find("SaveBtn").gameObject.activeSelf);
 
-                var paths = Coordinator.Instance.GetSystem<MotionSimulationSystem>();
-                var play = title.transform.Find("PlayPathBtn").GetComponent<Button>();
-                title.OnClickPlayAllPathBtn(play);                                     // play all
-                Assert.True(paths.IsPlayAllThePath);
-                Assert.True(play.transform.Find("Select").gameObject.activeSelf);
-                title.OnClickPlayAllPathBtn(play);                                     // stop all
-                Assert.False(paths.IsPlayAllThePath);
+            var paths = Coordinator.Instance.GetSystem<MotionSimulationSystem>();
+            var play = title.transform.Find("PlayPathBtn").GetComponent<Button>();
+            title.OnClickPlayAllPathBtn(play);                                     // play all
+            Assert.True(paths.IsPlayAllThePath);
+            Assert.True(play.transform.Find("Select").gameObject.activeSelf);
+            title.OnClickPlayAllPathBtn(play);                                     // stop all
+            Assert.False(paths.IsPlayAllThePath);
 
-                title.OnClickExitPathEditorBtn();                                      // back to scene editing
-                Assert.Equal(PlayMode.Editor, GlobalConfig.GetPlayMode);
-                Assert.True(In<Toggle>(panel, "EditorTog").isOn);
-                Assert.True(In<Transform>(panel, "devInfoView").gameObject.activeSelf);
+            title.OnClickExitPathEditorBtn();                                      // back to scene editing
+            Assert.Equal(PlayMode.Editor, GlobalConfig.GetPlayMode);
+            Assert.True(In<Toggle>(panel, "EditorTog").isOn);
+            Assert.True(In<Transform>(panel, "devInfoView").gameObject.activeSelf);
 
-                var face = new GameObject("面片");                                     // a placed model's direction plane
-                face.transform.SetParent(MotionWorld.Conveyor(Vector3.zero).ModelTrans, false);
-                title.OnClickActivePlaneTog(false);                                    // the planes toggle
-                Assert.False(face.activeSelf);
-                title.OnClickActivePlaneTog(true);
-                Assert.True(face.activeSelf);
+            var face = new GameObject("面片");                                     // a placed model's direction plane
+            face.transform.SetParent(MotionWorld.Conveyor(Vector3.zero).ModelTrans, false);
+            title.OnClickActivePlaneTog(false);                                    // the planes toggle
+            Assert.False(face.activeSelf);
+            title.OnClickActivePlaneTog(true);
+            Assert.True(face.activeSelf);
 
-                var switched = new List<object>();
-                Singleton<EventManager>.Instance.Register(EventManager.EventEnum.RequestSwitchCamera, switched.Add);
-                In<UICameraChangeView>(panel, "CameraViews").OnBtnClick(1);             // the top view
-                Assert.Equal(1, (int)switched.Last());
+            var switched = new List<object>();
+            Singleton<EventManager>.Instance.Register(EventManager.EventEnum.RequestSwitchCamera, switched.Add);
+            In<UICameraChangeView>(panel, "CameraViews").OnBtnClick(1);             // the top view
+            Assert.Equal(1, (int)switched.Last());
 
-                In<UIOpoitionOperationView>(panel, "Options").OnClickSettingBtn();    // settings above the panel
-                Assert.Same(ui.GetPanel<SettingPanel>(), ui.PanelStack.Last());
-                ui.PopTopPanel();
+            In<UIOpoitionOperationView>(panel, "Options").OnClickSettingBtn();    // settings above the panel
+            Assert.Same(ui.GetPanel<SettingPanel>(), ui.PanelStack.Last());
+            ui.PopTopPanel();
 
-                title.OnClickBackBtn();                                                // nothing changed: straight back
-                Assert.DoesNotContain(panel, ui.PanelStack);
-                Assert.False(panel.gameObject.activeSelf);
-            }
-            finally
-            {
-                Singleton<EventManager>.Instance.RemoveAllListeners();
-            }
+            title.OnClickBackBtn();                                                // nothing changed: straight back
+            Assert.DoesNotContain(panel, ui.PanelStack);
+            Assert.False(panel.gameObject.activeSelf);
         }
     }
 }

@@ -140,7 +140,6 @@ namespace Tests.Screens
         public void TheLibraryFoldsCategoriesAndListsTheCustomModels()
         {
             MotionWorld.Boot();
-            Widgets.DropDeadHandlers();
             var models = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "models-" + System.IO.Path.GetRandomFileName()) + "/";
             var shipped = GlobalData._CustomModelsPath;
             GlobalData._CustomModelsPath = models;

@@ -72,47 +72,39 @@ namespace Tests.Screens
         [Fact]
         public void TheMenuOpensOnARightClickWithItemsEnabledByTheSelectionAndAnItemEntersItsState()
         {
-            try
-            {
-                Singleton<EventManager>.Instance.RemoveAllListeners();                  // the editor's panels listen on the shared event manager
-                MotionWorld.Boot();
-                Singleton<OperationHistoryMgr>.Instance.Initialized();
-                var (menu, tools) = MakeMenu();
-                Assert.Equal(8, menu.toggleGroup.childCount);
-                Assert.False(menu.selectWindow.gameObject.activeSelf);
+            MotionWorld.Boot();
+            Singleton<OperationHistoryMgr>.Instance.Initialized();
+            var (menu, tools) = MakeMenu();
+            Assert.Equal(8, menu.toggleGroup.childCount);
+            Assert.False(menu.selectWindow.gameObject.activeSelf);
 
-                RightClick();                                                          // nothing selected
-                Assert.True(menu.selectWindow.gameObject.activeSelf);
-                Assert.False(Item(menu, "锁定").interactable);                          // needs a selection
-                Assert.True(Item(menu, "解锁").interactable);
-                Assert.False(Item(menu, "平移").interactable);                          // mirrors the left list's move tool
-                Assert.False(Item(menu, "尺寸调整").interactable);                      // items made from the first take its count
+            RightClick();                                                          // nothing selected
+            Assert.True(menu.selectWindow.gameObject.activeSelf);
+            Assert.False(Item(menu, "锁定").interactable);                          // needs a selection
+            Assert.True(Item(menu, "解锁").interactable);
+            Assert.False(Item(menu, "平移").interactable);                          // mirrors the left list's move tool
+            Assert.False(Item(menu, "尺寸调整").interactable);                      // items made from the first take its count
 
-                var a = MotionWorld.Conveyor(new Vector3(0, 0, 0));
-                var b = MotionWorld.Conveyor(new Vector3(5, 0, 0));
-                var interactions = Coordinator.Instance.GetSystem<InteractionsSystem>();
-                interactions.AddEntityToSelected(new[] { a, b });
-                RightClick();
-                Assert.True(Item(menu, "锁定").interactable);
-                Assert.True(Item(menu, "平移").interactable);
-                Assert.True(Item(menu, "尺寸调整").interactable);
+            var a = MotionWorld.Conveyor(new Vector3(0, 0, 0));
+            var b = MotionWorld.Conveyor(new Vector3(5, 0, 0));
+            var interactions = Coordinator.Instance.GetSystem<InteractionsSystem>();
+            interactions.AddEntityToSelected(new[] { a, b });
+            RightClick();
+            Assert.True(Item(menu, "锁定").interactable);
+            Assert.True(Item(menu, "平移").interactable);
+            Assert.True(Item(menu, "尺寸调整").interactable);
 
-                Item(menu, "锁定").onClick.Invoke();                                   // lock: entered and left at once
-                Assert.False(menu.selectWindow.gameObject.activeSelf);
-                Assert.False(MotionWorld.Trans(a).CanInteractions);
-                Assert.False(MotionWorld.Trans(b).CanInteractions);
-                Assert.Empty(interactions.selectedEntities);
-                Assert.False(Singleton<StatesManager>.Instance.Call_TheStateIsRunning(StatesManager.E_StateType.State_Freeze));
+            Item(menu, "锁定").onClick.Invoke();                                   // lock: entered and left at once
+            Assert.False(menu.selectWindow.gameObject.activeSelf);
+            Assert.False(MotionWorld.Trans(a).CanInteractions);
+            Assert.False(MotionWorld.Trans(b).CanInteractions);
+            Assert.Empty(interactions.selectedEntities);
+            Assert.False(Singleton<StatesManager>.Instance.Call_TheStateIsRunning(StatesManager.E_StateType.State_Freeze));
 
-                interactions.AddEntityToSelected(new[] { a });
-                RightClick();
-                Item(menu, "平移").onClick.Invoke();                                   // a linked item switches the left tool on
-                Assert.True(tools.toggleActions["PingYi"].thisToggleToggle.isOn);
-            }
-            finally
-            {
-                Singleton<EventManager>.Instance.RemoveAllListeners();
-            }
+            interactions.AddEntityToSelected(new[] { a });
+            RightClick();
+            Item(menu, "平移").onClick.Invoke();                                   // a linked item switches the left tool on
+            Assert.True(tools.toggleActions["PingYi"].thisToggleToggle.isOn);
         }
 
         [Theory]

@@ -88,8 +88,6 @@ namespace Tests.Screens
         public void TheTitleBarShowsOnePageAtATimeAndTheDevicePageExpandsATypeToItsDevices()
         {
             Fresh.Scene();
-            Singleton<EventManager>.Instance.RemoveAllListeners();
-            Widgets.DropDeadHandlers();
             var ui = UIArch.Interface.GetSystem<UISystem>();
             ui.PanelStack.Clear();
             ui.mUIPanel?.Clear();                                                   // panels of earlier scenes are gone

@@ -19,23 +19,5 @@ namespace Tests.Screens
             }
             return widget;
         }
-
-        /// <summary>
-        /// Drops the architecture's event handlers of screens an earlier test destroyed: the screens register
-        /// for the scene's lifetime and never unregister, and this process keeps one architecture.
-        /// </summary>
-        public static void DropDeadHandlers()
-        {
-            var events = typeof(SyvoZo.Architecture<UIArch>).GetField("mTypeEventSystem", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(UIArch.Interface);
-            var table = (System.Collections.Generic.Dictionary<System.Type, System.Delegate>)typeof(SyvoZo.TypeEventSystem)
-                .GetField("mEvents", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(events);
-            foreach (var type in new System.Collections.Generic.List<System.Type>(table.Keys))
-            {
-                System.Delegate kept = null;
-                foreach (var handler in table[type]?.GetInvocationList() ?? new System.Delegate[0])
-                    if (!(handler.Target is Object owner) || owner != null) kept = System.Delegate.Combine(kept, handler);
-                table[type] = kept;
-            }
-        }
     }
 }
