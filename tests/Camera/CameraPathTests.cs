@@ -3,7 +3,6 @@ using System.IO;
 using System.Linq;
 using CameraVideo;
 using Newtonsoft.Json;
-using Tests.Files;
 using Tests.Framework;
 using TMPro;
 using UI.UIEvents;

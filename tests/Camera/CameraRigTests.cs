@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using SyvoZo;
-using Tests.Files;
 using Tests.Framework;
 using UnityEngine;
 using Xunit;

@@ -1,8 +1,6 @@
 using System.IO;
-using System.Reflection;
 using CameraVideo;
 using RenderHeads.Media.AVProMovieCapture;
-using Tests.Files;
 using Tests.Framework;
 using Tests.Motion;
 using TMPro;
@@ -31,8 +29,8 @@ namespace Tests.Cameras
             var capture = camera.AddComponent<CaptureFromCamera>();
             capture.OutputFolderPath = Path.Combine(Application.persistentDataPath, "Captures");
             var ani = camera.AddComponent<CameraAni>();
-            Set(ani, "mCaptureFromCamera", capture);
-            Set(ani, "mCameraSelector", camera.AddComponent<CameraSelector>());
+            ani.Set("mCaptureFromCamera", capture);
+            ani.Set("mCameraSelector", camera.AddComponent<CameraSelector>());
             Singleton<OperationHistoryMgr>.Instance.Initialized();
             CameraVideoSystem.OnInit();
             CameraVideoSystem.OnLoadProject();
@@ -69,11 +67,5 @@ namespace Tests.Cameras
 
         public static void Confirm(MsgBoxWindow box) => box.Get<Button>("confirmBtn").onClick.Invoke();
 
-        public static void Set(object target, string field, object value)
-        {
-            var type = target as System.Type ?? target.GetType();
-            type.GetField(field, BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic)
-                .SetValue(target is System.Type ? null : target, value);
-        }
     }
 }

@@ -1,7 +1,6 @@
 using System.IO;
 using CameraVideo;
 using Crosstales.FB;
-using Tests.Files;
 using Tests.Framework;
 using TMPro;
 using UnityEngine;

@@ -253,7 +253,7 @@ namespace Tests.Ecs
             Interactions.ReplaceAllEntityFromSelected(copies[0]);
             Apply(StatesManager.E_StateType.State_Delete);
             Assert.Equal(6, Interactions.Entities.Count);
-            var confirm = (UnityEngine.UI.Button)typeof(MsgBoxWindow).GetField("confirmBtn", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(MsgBoxWindow.Instance);
+            var confirm = MsgBoxWindow.Instance.Get<UnityEngine.UI.Button>("confirmBtn");
             confirm.onClick.Invoke();
             Assert.Equal(5, Interactions.Entities.Count);
             Assert.DoesNotContain(copies[0].ID, Interactions.Entities.Keys);

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Reflection;
 using SyvoZo;
 using TMPro;
 using UnityEngine;
@@ -12,13 +11,6 @@ namespace Tests.Framework
     /// <summary>Job 2: behind no dongle, the login screen checks the version and every way in is refused with the server's word.</summary>
     public class LoginGateTests
     {
-        static T Field<T>(LoginPanel panel, string name)
-        {
-            for (var type = panel.GetType(); type != null; type = type.BaseType)
-                if (type.GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly) is FieldInfo field)
-                    return (T)field.GetValue(panel);
-            throw new MissingFieldException(name);
-        }
 
         static LoginPanel OpenLogin()
         {
@@ -29,7 +21,7 @@ namespace Tests.Framework
             ui.PushPanel<LoginPanel>().Wait();
             var login = ui.GetPanel<LoginPanel>();
             foreach (var hidden in new[] { "loading", "mask", "versionPop", "CheckNet", "ActivePop", "FreeUsePop", "zhanghaoObj" })
-                Field<GameObject>(login, hidden).SetActive(false);   // the prefab has these closed; the answers open them
+                login.Get<GameObject>(hidden).SetActive(false);   // the prefab has these closed; the answers open them
             return login;
         }
 
@@ -46,28 +38,28 @@ namespace Tests.Framework
                 Assert.StartsWith("未找到加密锁", dongle);
 
                 var login = OpenLogin();                              // no dongle: the version check, then the form
-                Assert.True(EngineHost.RunUntil(() => Field<GameObject>(login, "zhanghaoObj").activeSelf));
-                Assert.False(Field<GameObject>(login, "versionPop").activeSelf);   // the server's version is this one
-                Assert.False(Field<GameObject>(login, "CheckNet").activeSelf);
+                Assert.True(EngineHost.RunUntil(() => login.Get<GameObject>("zhanghaoObj").activeSelf));
+                Assert.False(login.Get<GameObject>("versionPop").activeSelf);   // the server's version is this one
+                Assert.False(login.Get<GameObject>("CheckNet").activeSelf);
 
-                Field<TMP_InputField>(login, "mInputFieldUserName").text = "planner01";
-                Field<TMP_InputField>(login, "mInputFieldPassword").text = "secret-9";
+                login.Get<TMP_InputField>("mInputFieldUserName").text = "planner01";
+                login.Get<TMP_InputField>("mInputFieldPassword").text = "secret-9";
                 login.Login();
                 Assert.True(EngineHost.RunUntil(() => tips.Exists(t => t.StartsWith("[Bottom] 账号或密码错误"))));
-                Assert.False(Field<GameObject>(login, "loading").activeSelf);
+                Assert.False(login.Get<GameObject>("loading").activeSelf);
                 Assert.Null(GlobalData.Token);
 
-                Field<TMP_InputField>(login, "textInput").text = "ABCD1234EFGH5678";
+                login.Get<TMP_InputField>("textInput").text = "ABCD1234EFGH5678";
                 login.ActivateAccountBtn();
                 Assert.True(EngineHost.RunUntil(() => tips.Contains("[Bottom] 激活码无效")));
                 login.GetFreeClick();                                 // the account named at login asks for a trial
                 Assert.True(EngineHost.RunUntil(() => tips.Contains("[IN] 试用申请未通过")));
-                Assert.True(Field<GameObject>(login, "FreeUsePop").activeSelf);
-                Field<TMP_InputField>(login, "phoneNumber").text = "13800138000";
+                Assert.True(login.Get<GameObject>("FreeUsePop").activeSelf);
+                login.Get<TMP_InputField>("phoneNumber").text = "13800138000";
                 login.SendSMS();
                 Assert.True(EngineHost.RunUntil(() => tips.Contains("[Bottom] 验证码发送失败")));
 
-                Field<Button>(login, "mBtnLogin").onClick.Invoke();   // the screen's own fixed password check
+                login.Get<Button>("mBtnLogin").onClick.Invoke();   // the screen's own fixed password check
                 Assert.Contains("[Bottom] 密码错误", tips);
                 Assert.DoesNotContain(UIArch.Interface.GetSystem<UISystem>().PanelStack, p => p is ProjectMgrPanel);
             }
@@ -85,14 +77,14 @@ namespace Tests.Framework
             {
                 var login = OpenLogin();
                 login.Login();                                        // empty account
-                Field<TMP_InputField>(login, "textInput").text = "SHORT";
+                login.Get<TMP_InputField>("textInput").text = "SHORT";
                 login.ActivateAccountBtn();
-                Field<TMP_InputField>(login, "phoneNumber").text = "1380013800";
+                login.Get<TMP_InputField>("phoneNumber").text = "1380013800";
                 login.SendSMS();
                 GlobalData.Loginname = null;
                 login.GetFreeClick();
                 Assert.Equal(new[] { "[IN] 账号或密码不能为空", "[Bottom] 激活码应为16位", "[Bottom] 手机号格式不正确", "[Bottom] 请先输入账号登录" }, tips);
-                Assert.False(Field<GameObject>(login, "loading").activeSelf);
+                Assert.False(login.Get<GameObject>("loading").activeSelf);
             }
             finally { Application.logMessageReceivedThreaded -= onLog; }
         }
@@ -102,21 +94,21 @@ namespace Tests.Framework
         {
             Fresh.Scene();
             var login = OpenLogin();
-            Field<Toggle>(login, "isAuto").isOn = true;
-            Field<TMP_InputField>(login, "mInputFieldUserName").text = "planner01";
-            Field<TMP_InputField>(login, "mInputFieldPassword").text = "secret-9";
+            login.Get<Toggle>("isAuto").isOn = true;
+            login.Get<TMP_InputField>("mInputFieldUserName").text = "planner01";
+            login.Get<TMP_InputField>("mInputFieldPassword").text = "secret-9";
             login.WriteConfig();                                      // as a passed login does
             Assert.Equal(DES.DESEncrypt("secret-9", "CHANGEME", "CHANGEME"), PlayerPrefs.GetString("ZHPassword"));
             Assert.NotEqual("secret-9", PlayerPrefs.GetString("ZHPassword"));
 
             EngineHost.Reset();                                       // the next start
             var next = OpenLogin();
-            Assert.Equal("planner01", Field<TMP_InputField>(next, "mInputFieldUserName").text);
-            Assert.Equal("secret-9", Field<TMP_InputField>(next, "mInputFieldPassword").text);
-            Assert.True(Field<Toggle>(next, "isAuto").isOn);
+            Assert.Equal("planner01", next.Get<TMP_InputField>("mInputFieldUserName").text);
+            Assert.Equal("secret-9", next.Get<TMP_InputField>("mInputFieldPassword").text);
+            Assert.True(next.Get<Toggle>("isAuto").isOn);
             next.SetIsAutoFalse(false);
             EngineHost.Reset();
-            Assert.Equal("", Field<TMP_InputField>(OpenLogin(), "mInputFieldPassword").text);
+            Assert.Equal("", OpenLogin().Get<TMP_InputField>("mInputFieldPassword").text);
         }
     }
 }

@@ -60,6 +60,6 @@ namespace Tests.Framework
         }
 
         static Button Button(MsgBoxWindow box, string field) =>
-            (Button)typeof(MsgBoxWindow).GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(box);
+            box.Get<Button>(field);
     }
 }

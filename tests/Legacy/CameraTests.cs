@@ -56,11 +56,11 @@ namespace Tests.Legacy
                 image.rectTransform.sizeDelta = new Vector2(240, 135);
                 return image;
             }
-            tool.GetType().GetField("smallScreenImg", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(tool, Window("Small1"));
-            tool.GetType().GetField("smallScreenImg2", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(tool, Window("Small2"));
-            tool.GetType().GetField("fullScreenImg", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(tool, Window("Full"));
+            tool.Set("smallScreenImg", Window("Small1"));
+            tool.Set("smallScreenImg2", Window("Small2"));
+            tool.Set("fullScreenImg", Window("Full"));
             Node<Image>(Node<Button>(tool.transform, "Slide").transform, "Icon");
-            tool.GetType().GetField("ctrlBtnParent", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(tool, new GameObject("Buttons"));
+            tool.Set("ctrlBtnParent", new GameObject("Buttons"));
             tool.sceneGizmos_RImg = Node<RawImage>(tool.transform, "Gizmos");
             tool.Aim_MainCamera = Node<Button>(tool.transform, "AimMain");
             tool.Aim_AllCamera = Node<Button>(tool.transform, "AimAll");
@@ -70,11 +70,10 @@ namespace Tests.Legacy
         }
 
         static int Caption(RawImage window) =>
-            (int)typeof(LanguageItem).GetField("ID", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
-                .GetValue(window.transform.parent.GetComponentInChildren<LanguageItem>());
+            window.transform.parent.GetComponentInChildren<LanguageItem>().Get<int>("ID");
 
         static RawImage Image(ViewWinTool tool, string name) =>
-            (RawImage)tool.GetType().GetField(name, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(tool);
+            tool.Get<RawImage>(name);
 
         [Fact]
         public void TheViewsSwapSlideAndAimTheMainCamera()

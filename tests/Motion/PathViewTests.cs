@@ -31,8 +31,6 @@ namespace Tests.Motion
             return ui;
         }
 
-        static T Field<T>(object owner, string name) =>
-            (T)owner.GetType().GetField(name, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public).GetValue(owner);
 
         /// <summary>A label "NameText" beside the widget, as the property rows have.</summary>
         static void Label(Component widget) =>
@@ -42,7 +40,7 @@ namespace Tests.Motion
         {
             var input = new GameObject("InputField (TMP)").AddComponent<TMP_InputField>();
             input.transform.SetParent(node.transform, false);
-            typeof(Vector3ItemNode).GetField("_inputField", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).SetValue(node, input);
+            node.Set("_inputField", input);
             Label(node);
             return node;
         }
@@ -58,35 +56,35 @@ namespace Tests.Motion
             Prefabs.Fill(view);
             var cell = EngineHost.Prefab("SimulatedMoveCell").AddComponent<SimulatedMoveCellView>();
             Prefabs.Fill(cell);
-            typeof(SimulatedMoveView).GetField("cellViewPrefab", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).SetValue(view, cell);
-            var add = Field<AddSimPathView>(view, "addSimPathView");
+            view.Set("cellViewPrefab", cell);
+            var add = view.Get<AddSimPathView>("addSimPathView");
             Prefabs.Fill(add);
-            Field<TMP_Dropdown>(add, "goodsTypeDropdown").AddOptions(new System.Collections.Generic.List<string> { "输送线", "AGV" });
+            add.Get<TMP_Dropdown>("goodsTypeDropdown").AddOptions(new System.Collections.Generic.List<string> { "输送线", "AGV" });
 
-            var controller = Field<PathInfoViewController>(view, "pathInfoView");
+            var controller = view.Get<PathInfoViewController>("pathInfoView");
             Prefabs.Fill(controller);
             var info = Ui<PathInfoView>(controller.transform, "PathInfoView");
             var agvInfo = Ui<PathInfoView_AGV>(controller.transform, "PathInfoView_AGV");
-            typeof(PathInfoViewController).GetField("pathInfoView", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).SetValue(controller, info);
-            typeof(PathInfoViewController).GetField("pathInfoModelAGV", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).SetValue(controller, agvInfo);
+            controller.Set("pathInfoView", info);
+            controller.Set("pathInfoModelAGV", agvInfo);
             foreach (var page in new Component[] { info, agvInfo })
             {
-                Label(Field<TMP_InputField>(page, "nameInputField"));
+                Label(page.Get<TMP_InputField>("nameInputField"));
                 new GameObject("TogTitleText").AddComponent<TextMeshProUGUI>().transform.SetParent(page.transform, false);
             }
-            new GameObject("NameText").AddComponent<TextMeshProUGUI>().transform.SetParent(Field<TMP_Dropdown>(info, "goodTypeDropdown").transform, false);
-            Stepper(Field<Vector3ItemNode>(info, "speedNode"));
-            Stepper(Field<Vector3ItemNode>(info, "goodRateNode"));
-            var pallets = Field<ChosePalletTypeView>(info, "chosePalletTypeView");
+            new GameObject("NameText").AddComponent<TextMeshProUGUI>().transform.SetParent(info.Get<TMP_Dropdown>("goodTypeDropdown").transform, false);
+            Stepper(info.Get<Vector3ItemNode>("speedNode"));
+            Stepper(info.Get<Vector3ItemNode>("goodRateNode"));
+            var pallets = info.Get<ChosePalletTypeView>("chosePalletTypeView");
             Prefabs.Fill(pallets);
-            var sizes = Field<Vector3Item>(pallets, "vector3Item");
+            var sizes = pallets.Get<Vector3Item>("vector3Item");
             foreach (var axis in new[] { "XItem", "YItem", "ZItem" })
                 Stepper(Ui<Vector3ItemNode>(sizes.transform, axis)).gameObject.SetActive(true);
-            Prefabs.Fill(Field<PalletScrollController>(pallets, "mPalletScrollController"));
+            Prefabs.Fill(pallets.Get<PalletScrollController>("mPalletScrollController"));
 
             foreach (var t in root.GetComponentsInChildren<Transform>(true)) t.gameObject.SetActive(true);
             foreach (var page in new Component[] { info, agvInfo })
-                Field<GameObject>(page, "editorBtnParent").SetActive(false);          // save and cancel show while editing only
+                page.Get<GameObject>("editorBtnParent").SetActive(false);          // save and cancel show while editing only
             view.OnEnter(true);
             return view;
         }
@@ -101,13 +99,13 @@ namespace Tests.Motion
             var b = Conveyor(new Vector3(0, 0, 2));
             Link(a, 1, b, 0);
             var view = Page();
-            var add = Field<AddSimPathView>(view, "addSimPathView");
-            var controller = Field<PathInfoViewController>(view, "pathInfoView");
+            var add = view.Get<AddSimPathView>("addSimPathView");
+            var controller = view.Get<PathInfoViewController>("pathInfoView");
             Prefabs.Fill(controller);
-            var info = Field<PathInfoView>(controller, "pathInfoView");
+            var info = controller.Get<PathInfoView>("pathInfoView");
 
             view.OnClickAddNewPathBtn();                                       // the add form: name and kind
-            Field<TMP_InputField>(add, "nameInput").text = "一号线";
+            add.Get<TMP_InputField>("nameInput").text = "一号线";
             add.SaveSku();
             var path = Assert.Single(Paths._MotionInfos);
             Assert.Equal(E_PathType.输送线, path._PathType);
@@ -116,9 +114,9 @@ namespace Tests.Motion
             Paths.Call_ClickTheEntity(Trans(a));
             Paths.Call_ClickTheEntity(Trans(b));
 
-            Field<Vector3ItemNode>(info, "goodRateNode").SetData("4");          // goods every 4 s
-            Field<Toggle>(info, "noTog").isOn = true;                          // goods stay at the end
-            Field<PalletScrollController>(Field<ChosePalletTypeView>(info, "chosePalletTypeView"), "mPalletScrollController")
+            info.Get<Vector3ItemNode>("goodRateNode").SetData("4");          // goods every 4 s
+            info.Get<Toggle>("noTog").isOn = true;                          // goods stay at the end
+            info.Get<ChosePalletTypeView>("chosePalletTypeView").Get<PalletScrollController>("mPalletScrollController")
                 .SetChoseName("塑料托盘");                                     // a pallet picked in the chooser
             info.OnClickSaveBtn();
             Assert.False(path._Editor.Value);
@@ -130,10 +128,10 @@ namespace Tests.Motion
 
             view.Scroller.ReloadData();
             var row = Row(view, 0);
-            Assert.Equal("一号线", Field<TextMeshProUGUI>(row, "nameText").text);
+            Assert.Equal("一号线", row.Get<TextMeshProUGUI>("nameText").text);
             row.OnPlayBtnClick();
             Assert.True(path._Playing.Value);
-            Assert.True(Field<GameObject>(row, "stopBtn").activeSelf);
+            Assert.True(row.Get<GameObject>("stopBtn").activeSelf);
             row.OnStopBtnClick();
             Assert.False(path._Playing.Value);
 

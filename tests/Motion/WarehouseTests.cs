@@ -40,7 +40,7 @@ namespace Tests.Motion
             {
                 var go = new GameObject(part);
                 go.transform.SetParent(car.transform, false);
-                typeof(sxRgv).GetField(part).SetValue(cart, go);
+                cart.Set(part, go);
             }
             var shelf = new RgvShelves_DefComponent { liftingPoses = new List<Vector3Int>() };
             var goodsRoot = new GameObject("货物").transform;

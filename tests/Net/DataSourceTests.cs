@@ -34,34 +34,34 @@ namespace Tests.Net
             var plcs = Views.Make<PLCPathView>("PLCPathView");
             var blocks = Views.Make<PLCDataView>("PLCDataView");
             var points = Views.Make<CollectView>("CollectView");
-            foreach (var view in new Component[] { sources, plcs, blocks, points }) Views.Set(view, "_bgColorChange", tabs);
-            Views.Set(sources, "dataSourcePerfab", Views.Row<DataSourceChild>("DataSourceRow"));
-            Views.Set(plcs, "dataSourcePerfab", Views.Row<PLCPathChild>("PLCRow"));
-            Views.Set(blocks, "dataSourcePerfab", Views.Row<PLCDataChild>("BlockRow"));
+            foreach (var view in new Component[] { sources, plcs, blocks, points }) view.Set("_bgColorChange", tabs);
+            sources.Set("dataSourcePerfab", Views.Row<DataSourceChild>("DataSourceRow"));
+            plcs.Set("dataSourcePerfab", Views.Row<PLCPathChild>("PLCRow"));
+            blocks.Set("dataSourcePerfab", Views.Row<PLCDataChild>("BlockRow"));
             // the point editor lists the same attribute models as the page
-            var pointForm = Views.Get<CreateCollection>(points, "createCollection");
+            var pointForm = points.Get<CreateCollection>("createCollection");
             Object.DestroyImmediate(pointForm._PlcAttributeModelView.gameObject);
-            pointForm._PlcAttributeModelView = Views.Get<PLCAttributeModelView>(points, "_plcAttributeModelView");
+            pointForm._PlcAttributeModelView = points.Get<PLCAttributeModelView>("_plcAttributeModelView");
             var pointRows = Enumerable.Range(0, 12).Select(i => Views.Make<CollectChild>("PointRow")).ToList();
-            Views.Set(points, "m_CollectItems", pointRows);
+            points.Set("m_CollectItems", pointRows);
             EngineHost.Step();
 
             // a data source: the editor's form, the view's add, the server's id, its row selected and shown
             sources.OpenNew();
-            var dsEditor = Views.Get<DataSourceEditor>(sources, "editorObj");
-            Views.Get<TMP_InputField>(dsEditor, "dataName").text = "Line 1";
-            Views.Get<TMP_InputField>(dsEditor, "Explain").text = "conveyor PLCs";
+            var dsEditor = sources.Get<DataSourceEditor>("editorObj");
+            dsEditor.Get<TMP_InputField>("dataName").text = "Line 1";
+            dsEditor.Get<TMP_InputField>("Explain").text = "conveyor PLCs";
             dsEditor.Save();
             Assert.True(EngineHost.RunUntil(() => sources.currentDataSources?.Count == 1 && sources.currentDataSource?.DataSourceID != null));
-            Assert.Equal("Line 1", Views.Get<TextMeshProUGUI>(Views.Get<DataSourceShow>(sources, "showObj"), "dataName").text);
+            Assert.Equal("Line 1", sources.Get<DataSourceShow>("showObj").Get<TextMeshProUGUI>("dataName").text);
             var listed = NetScene.Done(api.GetTheListDataFromWeb<Sys_DataSource>("DsName", "Line", "CONTAINS", "SystemProject", "GetSysDsListAsync"));
             Assert.Equal((sources.currentDataSource.DataSourceID, 1), (listed.Single().DsID, listed.Single().IsUse));
 
             // a PLC of that source: brands and CPUs come from the server's lists
             plcs.OpenNew();
-            var plcEditor = Views.Get<PLCPathEditor>(plcs, "editorObj");
-            var brands = Views.Get<TMP_Dropdown>(plcEditor, "plcType");
-            var cpus = Views.Get<TMP_Dropdown>(plcEditor, "cpuType");
+            var plcEditor = plcs.Get<PLCPathEditor>("editorObj");
+            var brands = plcEditor.Get<TMP_Dropdown>("plcType");
+            var cpus = plcEditor.Get<TMP_Dropdown>("cpuType");
             Assert.True(EngineHost.RunUntil(() => brands.options.Count == 2 && cpus.options.Count == 1));
             Assert.Equal(new[] { "S7", "Modbus" }, brands.options.Select(o => o.text));
             Assert.Equal("S7-1200", cpus.options[0].text);
@@ -69,11 +69,11 @@ namespace Tests.Net
             Assert.True(EngineHost.RunUntil(() => cpus.options.Count == 0));
             brands.value = 0;                                     // S7 again: its CPUs from the editor's cache
             Assert.Equal(("S7", "S7-1200"), (brands.captionText.text, cpus.captionText.text));
-            var ip = Views.Get<IPInput>(plcEditor, "iPInput");
+            var ip = plcEditor.Get<IPInput>("iPInput");
             (ip.one.text, ip.two.text, ip.three.text, ip.four.text, ip.five.text) = ("192", "168", "0", "10", "1");
-            Views.Get<TMP_InputField>(plcEditor, "port").text = "102";
-            Views.Get<TMP_InputField>(plcEditor, "explain").text = "PLC A";
-            Views.Get<TMP_InputField>(plcEditor, "AcquisitionInterval").text = "5";
+            plcEditor.Get<TMP_InputField>("port").text = "102";
+            plcEditor.Get<TMP_InputField>("explain").text = "PLC A";
+            plcEditor.Get<TMP_InputField>("AcquisitionInterval").text = "5";
             plcEditor.Save();
             Assert.True(EngineHost.RunUntil(() => sources.currentDataSource.values.Count == 1 && plcs.currentPlcPath?.PLCID != null));
             var plc = NetScene.Done(api.GetTheListDataFromWeb<Sys_PlcPath>("DsID", sources.currentDataSource.DataSourceID, "=", "SystemProject", "GetSysPlcListAsync")).Single();
@@ -81,24 +81,24 @@ namespace Tests.Net
 
             // a block of that PLC, then 14 points of the block: 12 to a page
             blocks.OpenNew();
-            var blockEditor = Views.Get<PLCEditor>(blocks, "editorObj");
-            (Views.Get<TMP_InputField>(blockEditor, "Code").text, Views.Get<TMP_InputField>(blockEditor, "Start").text) = ("1", "0");
-            (Views.Get<TMP_InputField>(blockEditor, "End").text, Views.Get<TMP_InputField>(blockEditor, "DeviceDescription").text) = ("100", "DB1");
+            var blockEditor = blocks.Get<PLCEditor>("editorObj");
+            (blockEditor.Get<TMP_InputField>("Code").text, blockEditor.Get<TMP_InputField>("Start").text) = ("1", "0");
+            (blockEditor.Get<TMP_InputField>("End").text, blockEditor.Get<TMP_InputField>("DeviceDescription").text) = ("100", "DB1");
             blockEditor.Save();
-            Assert.True(EngineHost.RunUntil(() => blocks.currentPlcData?.BlockID != null && Views.Get<PLCData>(points, "_currPlcData") != null));
+            Assert.True(EngineHost.RunUntil(() => blocks.currentPlcData?.BlockID != null && points.Get<PLCData>("_currPlcData") != null));
             for (int i = 0; i < 14; i++)
             {
                 points.OpenNew();
-                Views.Get<TMP_InputField>(pointForm, "deviceID").text = "D1";
-                Views.Get<TMP_InputField>(pointForm, "attributeNumber").text = "P" + i;
-                Views.Get<TMP_InputField>(pointForm, "dataPath").text = i.ToString();
-                Views.Get<TMP_InputField>(pointForm, "readQuantity").text = "2";
+                pointForm.Get<TMP_InputField>("deviceID").text = "D1";
+                pointForm.Get<TMP_InputField>("attributeNumber").text = "P" + i;
+                pointForm.Get<TMP_InputField>("dataPath").text = i.ToString();
+                pointForm.Get<TMP_InputField>("readQuantity").text = "2";
                 pointForm.Save();
                 int n = i + 1;
                 Assert.True(EngineHost.RunUntil(() => blocks.currentPlcData.collectDatas.Count == n && blocks.currentPlcData.collectDatas[n - 1].PointID != null));
             }
             Assert.Equal(12, pointRows.Count(r => r.gameObject.activeSelf));
-            Views.Get<UIPageCtrl>(points, "uI_PageControl").OnNextBtnClick();
+            points.Get<UIPageCtrl>("uI_PageControl").OnNextBtnClick();
             Assert.Equal(2, pointRows.Count(r => r.gameObject.activeSelf));
             var kept = NetScene.Done(api.GetTheListDataFromWeb<Sys_PlcPoint>("BlockID", blocks.currentPlcData.BlockID, "=", "SystemProject", "GetSysPlcPointListAsync", true));
             Assert.Equal(10, kept.Count);                         // the list command's page of 10
@@ -106,14 +106,14 @@ namespace Tests.Net
 
             // an attribute model (equipment type + attribute names): one add per name, then an edit that drops one
             points.OpenThePlCAttributeModePage();
-            var models = Views.Get<PLCAttributeModelView>(points, "_plcAttributeModelView");
-            Views.Set(models, "_PLCEquipmentPerfab", Views.Row<PLCAttributeModelChild>("ModelRow"));
+            var models = points.Get<PLCAttributeModelView>("_plcAttributeModelView");
+            models.Set("_PLCEquipmentPerfab", Views.Row<PLCAttributeModelChild>("ModelRow"));
             models.OpenNew();
-            var modelEditor = Views.Get<PLCAttributeModelEditor>(models, "editorObj");
-            Views.Get<TMP_Dropdown>(modelEditor, "_equipmentType").captionText.text = "辊道机";
+            var modelEditor = models.Get<PLCAttributeModelEditor>("editorObj");
+            modelEditor.Get<TMP_Dropdown>("_equipmentType").captionText.text = "辊道机";
             modelEditor.Event_CreateNewAttribute();
             modelEditor.Event_CreateNewAttribute();
-            var names = Views.Get<List<PLCAttributeItemChild>>(modelEditor, "_attributeItems");
+            var names = modelEditor.Get<List<PLCAttributeItemChild>>("_attributeItems");
             (names[0]._InputField.text, names[1]._InputField.text) = ("速度", "报警");
             modelEditor.Event_Canfire();
             Assert.True(EngineHost.RunUntil(() => models.currentPLCModeDataList.Count == 1));
@@ -122,7 +122,7 @@ namespace Tests.Net
             Assert.Equal(models.currentPLCModeDataList[0]._AttributeItemsID, Attributes().Select(a => a.PLCAttrID));
             models.OpenEditor();
             names[1]._RemoveBtn.onClick.Invoke();
-            Views.Get<TMP_Dropdown>(modelEditor, "_equipmentType").captionText.text = "辊道机A";
+            modelEditor.Get<TMP_Dropdown>("_equipmentType").captionText.text = "辊道机A";
             modelEditor.Event_Canfire();
             Assert.True(EngineHost.RunUntil(() => Attributes().Count == 1));
             Assert.Equal(("辊道机A", "速度"), (Attributes()[0].SysDeviceTypeID, Attributes()[0].PLCAttrName));
@@ -143,8 +143,8 @@ namespace Tests.Net
             // with the server gone, an add fails and says so
             server.Dispose();
             sources.OpenNew();
-            Views.Get<TMP_InputField>(dsEditor, "dataName").text = "Line 3";
-            Views.Get<TMP_InputField>(dsEditor, "Explain").text = "-";
+            dsEditor.Get<TMP_InputField>("dataName").text = "Line 3";
+            dsEditor.Get<TMP_InputField>("Explain").text = "-";
             dsEditor.Save();
             string failed = UIArch.Interface.GetSystem<MultiLanguageSystem>().GeTextData(20034).Content;
             Assert.True(EngineHost.RunUntil(() => logs.Any(l => l.Contains(failed))));

@@ -24,7 +24,7 @@ namespace Tests.Net
             foreach (var w in new Component[] { page._ModelType_DropDown, page._PLCEquipType_DropDown, page._ConfirmBtnText, page._CancelBtnText })
                 Nest(w.gameObject, page.transform);
             page._ButtonItemInstance = Toggle<Toggle_Custom>("EquipTypeButton").transform;
-            Views.Set(page, "_adapScrollViewMgr", Scroll(Views.Get<AdapScrollViewMgr>(page, "_adapScrollViewMgr")));
+            page.Set("_adapScrollViewMgr", Scroll(page.Get<AdapScrollViewMgr>("_adapScrollViewMgr")));
             Panel(page._BasicConfigControl, plcTypes);
             Panel(page._CustomConfigControl, plcTypes);
             var custom = page._CustomConfigControl;
@@ -50,7 +50,7 @@ namespace Tests.Net
             panel._DecodeDataItemInstance = row.transform;
             panel._DecodeDataRoot = Views.Child<RectTransform>(Views.Child<RectTransform>(panel, "DecodeBox"), "DecodeRoot");
             panel._AttributeRoot = Views.Child<RectTransform>(panel, "AttributeRoot");
-            Views.Set(panel, "_adapScrollViewMgr", Scroll(Views.Get<AdapScrollViewMgr>(panel, "_adapScrollViewMgr")));
+            panel.Set("_adapScrollViewMgr", Scroll(panel.Get<AdapScrollViewMgr>("_adapScrollViewMgr")));
             var widgets = panel.GetType().GetFields().Select(f => f.GetValue(panel)).OfType<Component>()
                 .Where(c => c.transform.parent == panel.transform && !(c is ToggleGroup_Custom)).ToList();
             foreach (var w in widgets)

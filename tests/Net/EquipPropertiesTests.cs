@@ -11,7 +11,7 @@ namespace Tests.Net
     public class EquipPropertiesTests
     {
         static List<EquipPropertiesMgr.St_AttributeParameter> Types(EquipPropertiesMgr page) =>
-            Views.Get<List<EquipPropertiesMgr.St_AttributeParameter>>(page, "_attributeParameters");
+            page.Get<List<EquipPropertiesMgr.St_AttributeParameter>>("_attributeParameters");
 
         [Fact]
         public void AnEquipmentTypeGetsItsControllerAttributesAndDecodeTablesConfirmedOrCancelled()

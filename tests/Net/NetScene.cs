@@ -1,5 +1,4 @@
 using System.IO;
-using System.Reflection;
 using SyvoZo;
 using UnityEngine;
 
@@ -22,8 +21,8 @@ namespace Tests.Net
             var go = new GameObject("NetMgr");
             go.SetActive(false);
             var mgr = go.AddComponent<NetMgr>();
-            Set(Get(mgr, "mMove"), "mIsOn", moveOn);
-            Set(mgr, "mWriteCacheData", writeCache);
+            mgr.Get<object>("mMove").Set("mIsOn", moveOn);
+            mgr.Set("mWriteCacheData", writeCache);
             mgr.ReadCacheData = readCache;
             go.SetActive(true);
             return new NetScene();
@@ -49,7 +48,5 @@ namespace Tests.Net
             return task.Result;
         }
 
-        static object Get(object o, string field) => o.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(o);
-        static void Set(object o, string field, object value) => o.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(o, value);
     }
 }

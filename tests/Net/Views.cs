@@ -80,15 +80,5 @@ namespace Tests.Net
             }
             return tabs;
         }
-
-        public static T Get<T>(object o, string field) => (T)Field(o, field).GetValue(o);
-        public static void Set(object o, string field, object value) => Field(o, field).SetValue(o, value);
-
-        static FieldInfo Field(object o, string name)
-        {
-            for (var t = o.GetType(); t != null; t = t.BaseType)
-                if (t.GetField(name, Any | BindingFlags.DeclaredOnly) is FieldInfo f) return f;
-            return null;
-        }
     }
 }

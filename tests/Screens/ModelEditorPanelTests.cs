@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
 using ECS;
 using EditorMode.UI.Tools;
 using MainInterfaceUI;
@@ -16,8 +15,6 @@ namespace Tests.Screens
     /// <summary>Job 4: the model editor's main panel opens on a scene and its buttons reach save, play all, stop all, camera views, modes and settings.</summary>
     public class ModelEditorPanelTests
     {
-        static void Set(object owner, string field, object value) =>
-            owner.GetType().GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).SetValue(owner, value);
 
         static T Node<T>(Transform parent, string name) where T : Component
         {
@@ -46,10 +43,10 @@ namespace Tests.Screens
             {
                 var frame = Node<RectTransform>(tool.transform, window);
                 Node<TextMeshProUGUI>(frame, "Caption");
-                Set(tool, window, Node<RawImage>(frame, "Image"));
+                tool.Set(window, Node<RawImage>(frame, "Image"));
             }
             Node<Image>(Node<Button>(tool.transform, "Slide").transform, "Icon");
-            Set(tool, "ctrlBtnParent", new GameObject("Buttons"));
+            tool.Set("ctrlBtnParent", new GameObject("Buttons"));
             tool.sceneGizmos_RImg = Node<RawImage>(tool.transform, "Gizmos");
             tool.Aim_MainCamera = Node<Button>(tool.transform, "AimMain");
             tool.Aim_AllCamera = Node<Button>(tool.transform, "AimAll");
@@ -64,31 +61,31 @@ namespace Tests.Screens
             var prefab = EngineHost.Prefab("UIModelInterfacePanel");
             prefab.AddComponent<RectTransform>();
             var panel = prefab.AddComponent<UIModelInterfacePanel>();
-            Set(panel, "viewWinTool", Views());
-            Set(panel, "toggleGroupControl", tools);
-            Set(panel, "uiRightClickPopUpWindow", menu);
+            panel.Set("viewWinTool", Views());
+            panel.Set("toggleGroupControl", tools);
+            panel.Set("uiRightClickPopUpWindow", menu);
             foreach (var side in new[] { "mLeftWindowParent", "mRightWindowParent" })
-                Set(panel, side, Node<RectTransform>(prefab.transform, side));
+                panel.Set(side, Node<RectTransform>(prefab.transform, side));
             foreach (var button in new[] { "mLeftClickChouBtn", "mRightClickChouBtn" })
             {
                 var chouTi = Node<Button>(prefab.transform, button).gameObject.AddComponent<ChouTiBtnClick>();
                 Prefabs.Fill(chouTi);
-                Set(panel, button, chouTi);
+                panel.Set(button, chouTi);
             }
             var guide = Node<UI.Panels.UIModelInterfacePanel.GuideController>(prefab.transform, "mGuideController");
-            Set(guide, "mGuideSteps", new List<GameObject> { Node<RectTransform>(guide.transform, "Step1").gameObject, Node<RectTransform>(guide.transform, "Step2").gameObject });
+            guide.Set("mGuideSteps", new List<GameObject> { Node<RectTransform>(guide.transform, "Step1").gameObject, Node<RectTransform>(guide.transform, "Step2").gameObject });
             guide.gameObject.SetActive(false);
-            Set(panel, "mGuideController", guide);
+            panel.Set("mGuideController", guide);
 
             var title = Node<TitleBtnGroup>(prefab.transform, "titleBtnGroup");
             Prefabs.Fill(title);
-            Set(title, "editorBtnList", new List<GameObject> { Node<Button>(title.transform, "SaveBtn").gameObject });
+            title.Set("editorBtnList", new List<GameObject> { Node<Button>(title.transform, "SaveBtn").gameObject });
             var play = Node<Button>(title.transform, "PlayPathBtn");
             Node<RectTransform>(play.transform, "Normal");
             Node<RectTransform>(play.transform, "Select").gameObject.SetActive(false);
-            Set(title, "pathEditorBtnList", new List<GameObject> { play.gameObject, Node<Toggle>(title.transform, "AddCamera").gameObject });
+            title.Set("pathEditorBtnList", new List<GameObject> { play.gameObject, Node<Toggle>(title.transform, "AddCamera").gameObject });
             Prefabs.Fill(title.ColorPickerTrigger);
-            Set(panel, "titleBtnGroup", title);
+            panel.Set("titleBtnGroup", title);
 
             Node<Toggle>(prefab.transform, "EditorTog");
             Node<Toggle>(prefab.transform, "SimPathEditorTog");

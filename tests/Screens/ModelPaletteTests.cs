@@ -94,8 +94,6 @@ namespace Tests.Screens
     /// <summary>Job 3: the model library's tree (categories, sub-classes, rows of three) with the custom models.</summary>
     public class ModelLibraryTreeTests
     {
-        static void Set(object owner, string field, object value) =>
-            owner.GetType().GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic).SetValue(owner, value);
 
         /// <summary>The library's prefab: a tall scroller, a header cell and a row of three model cells.</summary>
         static UIModelSelectScrollView MakeLibrary()
@@ -109,7 +107,7 @@ namespace Tests.Screens
             head.transform.SetParent(prefab.transform, false);
             Tests.Framework.Prefabs.Fill(head);
             head.gameObject.SetActive(false);
-            Set(view, "mHeaderView", head);
+            view.Set("mHeaderView", head);
 
             var item = new GameObject("Item", typeof(RectTransform)).AddComponent<UIModelSelectCellView>();
             item.transform.SetParent(prefab.transform, false);
@@ -120,11 +118,11 @@ namespace Tests.Screens
                 cell.AddComponent<Button>();
                 var row = cell.AddComponent<UIModelSelectRowCellView>();
                 Tests.Framework.Prefabs.Fill(row);
-                Set(row, "content", row.container.transform);
+                row.Set("content", row.container.transform);
                 return row;
             }).ToArray();
             item.gameObject.SetActive(false);
-            Set(view, "mItemView", item);
+            view.Set("mItemView", item);
             return Object.Instantiate(view);
         }
 

@@ -41,7 +41,7 @@ namespace Tests.Screens
                 ["mSuoFangBtn"] = Tool(tools.transform, "SuoFang", 1, StatesManager.E_StateType.State_DragScale),
             };
             foreach (var pair in set)
-                typeof(ToggleGroupControl).GetField(pair.Key, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).SetValue(tools, pair.Value);
+                tools.Set(pair.Key, pair.Value);
             tools.toggles = new List<GroubToggleSave> { new GroubToggleSave { groupName = "编辑", toggles = new List<ToggleData> { move, delete } } };
             tools.OnInit();
 

@@ -1,5 +1,4 @@
 using System.Linq;
-using System.Reflection;
 using EditorMode;
 using Tests.Framework;
 using TMPro;
@@ -22,7 +21,7 @@ namespace Tests.Screens
                 text.transform.SetParent(panel.transform, false);
                 return text;
             }).ToArray();
-            typeof(SettingPanel).GetField("keySpeedText", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(panel, texts);
+            panel.Set("keySpeedText", texts);
             foreach (var key in rows)
             {
                 var row = new GameObject(key.ToString()).AddComponent<HotKeyItem>();

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
 using EnhancedScrollerDemos.ExpandingCells;
 using EnhancedUI.EnhancedScroller;
 using MainInterfaceUI;
@@ -16,8 +15,6 @@ namespace Tests.Screens
     /// <summary>Job 8: the preview's title bar switches its six pages one at a time; the device page lists the devices by type.</summary>
     public class TitlePanelTests
     {
-        static void Set(object owner, string field, object value) =>
-            owner.GetType().GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).SetValue(owner, value);
 
         /// <summary>The preview scene: the main camera, the input hub, the camera rig, and devices of two types in the device map.</summary>
         static void PreviewScene()
@@ -45,13 +42,13 @@ namespace Tests.Screens
                 equipment._Equipments.Add(device);
             }
             var mode = new GameObject("GameMode").AddComponent<GameMode>();
-            Set(mode, "_EquipmentManager", equipment);
-            Set(mode, "_ModelManager", models);
+            mode.Set("_EquipmentManager", equipment);
+            mode.Set("_ModelManager", models);
             mode.FixedMap();
             var rig = new GameObject("CameraMgr").AddComponent<CameraMgr>();
             rig.mInput = input;
-            Set(rig, "_DefaultTarget", equipment._Equipments[0].selfObj.transform);
-            Set(rig, "_DefaultDistance", 20f);
+            rig.Set("_DefaultTarget", equipment._Equipments[0].selfObj.transform);
+            rig.Set("_DefaultDistance", 20f);
         }
 
         /// <summary>A page as its prefab has it, placed in the scene under its own name, where it registers itself.</summary>
@@ -73,14 +70,14 @@ namespace Tests.Screens
             var child = EngineHost.Prefab("DeviceChild").AddComponent<CellChild>();
             Prefabs.Fill(child);
             var row = EngineHost.Prefab("DeviceRow").AddComponent<DeviceCellView>();
-            Set(row, "childPrefab", child);
+            row.Set("childPrefab", child);
             Prefabs.Fill(row);
             var rows = new GameObject("Rows", typeof(RectTransform));
             rows.transform.SetParent(row.transform, false);
-            Set(row, "content", rows.transform);
+            row.Set("content", rows.transform);
             list.cellViewPrefab = row;
             Object.DestroyImmediate(page.transform.Find("deviceListVision2").gameObject);   // the blank one the page was made with
-            Set(page, "deviceListVision2", list);
+            page.Set("deviceListVision2", list);
             return list;
         }
 

@@ -1,4 +1,3 @@
-using System.Reflection;
 using UnityEngine;
 
 namespace Tests.Screens
@@ -12,11 +11,7 @@ namespace Tests.Screens
             if (old != null) Object.DestroyImmediate(old.gameObject);
             var widget = new GameObject(field, typeof(RectTransform)).AddComponent<T>();
             widget.transform.SetParent(screen.transform, false);
-            for (var type = screen.GetType(); type != null; type = type.BaseType)
-            {
-                var info = type.GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
-                if (info != null) { info.SetValue(screen, widget); break; }
-            }
+            screen.Set(field, widget);
             return widget;
         }
     }

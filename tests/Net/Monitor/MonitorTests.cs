@@ -28,9 +28,9 @@ namespace Tests.Net
             var modeObject = new GameObject("GameMode");
             modeObject.SetActive(false);
             var mode = modeObject.AddComponent<GameMode>();
-            Views.Set(mode, "_EquipmentManager", equipments);
-            Views.Set(mode, "_ModelManager", models);
-            Views.Set(mode, "devTag", tag.gameObject);
+            mode.Set("_EquipmentManager", equipments);
+            mode.Set("_ModelManager", models);
+            mode.Set("devTag", tag.gameObject);
             modeObject.SetActive(true);
             EngineHost.Step();
             for (int i = 0; i < 3; i++) equipments.Call_CreateTheModel("辊道机");
@@ -41,11 +41,11 @@ namespace Tests.Net
             Assert.Equal(new[] { "辊道机" }, mode.devType);
             var device = mode.GetDevice("辊道机002");
             Assert.Equal("辊道机002", device.mBaseModel.selfObj.name);
-            var badge = Views.Get<Image>(device.DevTag, "image");
+            var badge = device.DevTag.Get<Image>("image");
 
             // an alarm: the tag turns red, the model and its parts go to layer 11; chosen, 9; deselected, back to 11
             device.state.Value = DevStatus.报警;
-            Assert.Same(Views.Get<Sprite>(device.DevTag, "redSpt"), badge.sprite);
+            Assert.Same(device.DevTag.Get<Sprite>("redSpt"), badge.sprite);
             device.Error();
             Assert.All(device.mBaseModel.selfObj.GetComponentsInChildren<Transform>(), t => Assert.Equal(11, t.gameObject.layer));
             mode.OnChoseEquip("辊道机002");
@@ -55,24 +55,24 @@ namespace Tests.Net
 
             // the lists follow: the error list names each device, a device's row shows its state as it changes
             var errors = Views.Make<ErrorListView>("ErrorList");
-            Views.Set(errors, "prefab", Prefabs.Make<ErrorCell>("ErrorCell").gameObject);
-            Views.Set(errors, "content", Views.Child<RectTransform>(errors, "Content"));
+            errors.Set("prefab", Prefabs.Make<ErrorCell>("ErrorCell").gameObject);
+            errors.Set("content", Views.Child<RectTransform>(errors, "Content"));
             errors.SetData(mode.mDeviceMap.Values.ToList());
             Assert.Equal(new[] { "辊道机001", "辊道机002", "辊道机003" },
-                errors.GetComponentsInChildren<ErrorCell>().Select(c => Views.Get<TMPro.TextMeshProUGUI>(c, "Name").text));
+                errors.GetComponentsInChildren<ErrorCell>().Select(c => c.Get<TMPro.TextMeshProUGUI>("Name").text));
             var row = Views.Make<CellChild>("DeviceRow");
             string clicked = null;
             row.SetData(uid => clicked = uid, "辊道机002", 0);
-            Assert.Equal("报警", Views.Get<TMPro.TextMeshProUGUI>(row, "mStateName").text);
-            Views.Get<Button>(row, "button").onClick.Invoke();
+            Assert.Equal("报警", row.Get<TMPro.TextMeshProUGUI>("mStateName").text);
+            row.Get<Button>("button").onClick.Invoke();
             Assert.Equal("辊道机002", clicked);
 
             // the alarm cleared: layer 8, the tag green again
             device.QuitError();
             device.state.Value = DevStatus.Normal;
             Assert.All(device.mBaseModel.selfObj.GetComponentsInChildren<Transform>(), t => Assert.Equal(8, t.gameObject.layer));
-            Assert.Same(Views.Get<Sprite>(device.DevTag, "greenSpt"), badge.sprite);
-            Assert.Equal("Normal", Views.Get<TMPro.TextMeshProUGUI>(row, "mStateName").text);
+            Assert.Same(device.DevTag.Get<Sprite>("greenSpt"), badge.sprite);
+            Assert.Equal("Normal", row.Get<TMPro.TextMeshProUGUI>("mStateName").text);
 
             // the simulated alarms run on the ten-second tick until removed
             var alarm = new AnalogAlarm();

@@ -1,6 +1,6 @@
 using System.Reflection;
 
-namespace Tests.Files
+namespace Tests
 {
     /// <summary>A component's serialized private fields, as a prefab or a scene would hold them.</summary>
     static class Fields
