@@ -18,37 +18,9 @@ namespace Tests.Cameras
         static (CameraMgr rig, InputMgr input, UnityEngine.Camera camera) Scene()
         {
             EngineHost.Reset();
-            var camera = new GameObject("Main Camera").AddComponent<UnityEngine.Camera>();
-            camera.tag = "MainCamera";
-            var hub = EngineHost.Prefab("InputMgr").AddComponent<InputMgr>();
-            hub.mMouse.onClick = new MouseCoder.MouseClickEvent();                 // as the scene serializes them
-            hub.mMouse.onScroll = new MouseCoder.MouseScrollEvent();
-            var input = Prefabs.Place(hub);
-
-            var equipment = new GameObject("Equipments").AddComponent<PreviewMode.Model.EquipmentManager>();
-            equipment.OnInitialized(null);
-            var models = new GameObject("Models").AddComponent<PreviewMode.Model.ModelManager>();
-            models.OnInitialized(null);
-            var root = new GameObject("辊道机");
-            root.transform.position = Device;
-            var body = new GameObject("body").AddComponent<BoxCollider>();
-            body.transform.SetParent(root.transform, false);
-            var data = root.AddComponent<EquipmentData>();
-            data._Name = "辊道机";
-            data._DefaultSize = Vector3.one;
-            data._InterfaceObjs = new Transform[0];
-            var conveyor = new BaseEquipment { _EquipmentMotion = new BaseEquipmentMotion() };
-            conveyor.Initialized(equipment, root, data);
-            equipment._Equipments.Add(conveyor);
-            var mode = new GameObject("GameMode").AddComponent<GameMode>();
-            mode.Set("_EquipmentManager", equipment);
-            mode.Set("_ModelManager", models);
-            mode.FixedMap();
-
-            var rig = new GameObject("CameraMgr").AddComponent<CameraMgr>();
-            rig.mInput = input;
-            rig.Set("_DefaultTarget", root.transform);
-            rig.Set("_DefaultDistance", 20f);
+            var (rig, input, camera) = PreviewScene.Make(("辊道机", Device));
+            var root = rig.Get<Transform>("_DefaultTarget");
+            new GameObject("body").AddComponent<BoxCollider>().transform.SetParent(root, false);
             rig._Euler_45 = new Vector3(45, 0, 0);
             rig._AreaBounds = new Bounds(Vector3.zero, Vector3.one * 200);
             foreach (var (prefs, bind) in new (string, System.Action<CameraMgr, PrefsSO_FloatRange>)[]

@@ -30,6 +30,22 @@ namespace Tests.Framework
             return control;
         }
 
+        /// <summary>The child at <paramref name="path"/> (a/b/c for nested ones) under <paramref name="root"/>, made where missing.</summary>
+        public static Transform Child(Transform root, string path)
+        {
+            foreach (var step in path.Split('/'))
+            {
+                var next = root.Find(step);
+                if (next == null)
+                {
+                    next = new GameObject(step).transform;
+                    next.SetParent(root, false);
+                }
+                root = next;
+            }
+            return root;
+        }
+
         /// <summary>The scene copy of a prefab made by Make.</summary>
         public static T Place<T>(T prefab) where T : Component => UnityEngine.Object.Instantiate(prefab);
     }

@@ -97,20 +97,7 @@ namespace Tests.Motion
                 asset = created;
             }
             var model = (GameObject)asset;
-            foreach (var part in parts)
-            {
-                var parent = model.transform;
-                foreach (var step in part.Split('/'))
-                {
-                    var child = parent.Find(step);
-                    if (child == null)
-                    {
-                        child = new GameObject(step).transform;
-                        child.SetParent(parent, false);
-                    }
-                    parent = child;
-                }
-            }
+            foreach (var part in parts) Tests.Framework.Prefabs.Child(model.transform, part);
             return model;
         }
 

@@ -136,16 +136,7 @@ namespace Tests.Motion
         {
             var part = EngineHost.Prefab(key);
             part.AddComponent<MeshRenderer>();
-            foreach (var child in children)
-            {
-                var parent = part.transform;
-                foreach (var step in child.Split('/'))
-                {
-                    var next = parent.Find(step) ?? new GameObject(step).transform;
-                    next.SetParent(parent, false);
-                    parent = next;
-                }
-            }
+            foreach (var child in children) Tests.Framework.Prefabs.Child(part.transform, child);
             return part;
         }
 

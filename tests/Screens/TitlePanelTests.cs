@@ -16,41 +16,6 @@ namespace Tests.Screens
     public class TitlePanelTests
     {
 
-        /// <summary>The preview scene: the main camera, the input hub, the camera rig, and devices of two types in the device map.</summary>
-        static void PreviewScene()
-        {
-            var camera = new GameObject("Main Camera").AddComponent<Camera>();
-            camera.tag = "MainCamera";
-            var hub = EngineHost.Prefab("InputMgr").AddComponent<InputMgr>();
-            hub.mMouse.onClick = new MouseCoder.MouseClickEvent();
-            hub.mMouse.onScroll = new MouseCoder.MouseScrollEvent();
-            var input = Prefabs.Place(hub);
-            var equipment = new GameObject("Equipments").AddComponent<PreviewMode.Model.EquipmentManager>();
-            equipment.OnInitialized(null);
-            var models = new GameObject("Models").AddComponent<PreviewMode.Model.ModelManager>();
-            models.OnInitialized(null);
-            foreach (var (name, x) in new[] { ("辊道机", 0f), ("辊道机", 3f), ("提升机", 6f) })
-            {
-                var root = new GameObject(name);
-                root.transform.position = new Vector3(x, 0, 0);
-                var data = root.AddComponent<EquipmentData>();
-                data._Name = name;
-                data._DefaultSize = Vector3.one;
-                data._InterfaceObjs = new Transform[0];
-                var device = new BaseEquipment { _EquipmentMotion = new BaseEquipmentMotion() };
-                device.Initialized(equipment, root, data);
-                equipment._Equipments.Add(device);
-            }
-            var mode = new GameObject("GameMode").AddComponent<GameMode>();
-            mode.Set("_EquipmentManager", equipment);
-            mode.Set("_ModelManager", models);
-            mode.FixedMap();
-            var rig = new GameObject("CameraMgr").AddComponent<CameraMgr>();
-            rig.mInput = input;
-            rig.Set("_DefaultTarget", equipment._Equipments[0].selfObj.transform);
-            rig.Set("_DefaultDistance", 20f);
-        }
-
         /// <summary>A page as its prefab has it, placed in the scene under its own name, where it registers itself.</summary>
         static T Page<T>(Transform root) where T : BasePanel
         {
@@ -91,7 +56,7 @@ namespace Tests.Screens
             DataSave.projectManagementInterfaceDatas = new List<ProjectManagementInterfaceData> { new ProjectManagementInterfaceData("0001", "一号库") };
             DataSave.projectIndex = 0;
             ui.SetUserName("zhang", "pw");
-            PreviewScene();
+            PreviewScene.Make(("辊道机", Vector3.zero), ("辊道机", new Vector3(3, 0, 0)), ("提升机", new Vector3(6, 0, 0)));   // devices of two types
             var root = new GameObject("UI", typeof(RectTransform)).transform;
             var main = Page<MainPanel>(root);
             foreach (var view in new Component[] { main.GetComponentInChildren<ErrorListView>(true), main.GetComponentInChildren<MonitorView>(true), main.GetComponentInChildren<DePopWindow>(true) })
