@@ -1,6 +1,6 @@
 // The start's part of the first scene and the build's assets: the scene's root objects the code evidently needs, and the
 // prefabs and Resources assets it loads, made as blank placeholders (art is not shipped) that carry the classes and
-// widgets their code looks up; and the login server the code reaches, on this machine.
+// widgets their code looks up (the prefabs in start/Prefabs, the models in start/Models).
 using System;
 using System.IO;
 using System.Reflection;
@@ -17,68 +17,49 @@ namespace Start
 {
     static class FirstScene
     {
-        /// <summary>Puts the build's assets in the asset table, points the login host at the stand-in, and makes the
-        /// scene's root objects, inactive, as a loading scene has them before the first Awake.</summary>
-        public static (IDisposable loginServer, GameObject[] roots) Load()
+        /// <summary>Puts the build's assets in the asset table and makes the scene's root objects, inactive, as a loading
+        /// scene has them before the first Awake.</summary>
+        public static GameObject[] Load()
         {
-            var login = new StandIns.LoginServer();
-            EngineHost.HostMap["api.example:8041"] = login.Address;
-            Debug.Log($"[start] login server stand-in on {login.Address}");
-
             // Resources "热键配置": the hotkey defaults, shipped as StreamingAssets/HotKeyMaps.json
             var hotkeys = ScriptableObject.CreateInstance<HotkeyMapAsset>();
             JsonUtility.FromJsonOverwrite(File.ReadAllText(Path.Combine(Application.streamingAssetsPath, "HotKeyMaps.json")), hotkeys);
             EngineHost.Assets["热键配置"] = hotkeys;
-            // Resources "UIRoot": the canvas with the drawing tool, the tips and the message box; "LoginPanel"; "Model/面片"
+            // Resources "UIRoot": the canvas with the drawing tool, the tips and the message box; "Model/面片"; then the prefabs
             var uiRoot = EngineHost.Prefab("UIRoot");
             uiRoot.AddComponent<Canvas>();
-            Child<GraphicTool>(uiRoot, "GraphicTool");
-            Child<SyvoZo.NotificatioManager>(uiRoot, "Notification");
-            Child<MsgBoxWindow>(uiRoot, "MsgBoxWindow");
-            EngineHost.FillWidgets(EngineHost.Prefab("LoginPanel").AddComponent<LoginPanel>());
+            Build.Child<GraphicTool>(uiRoot, "GraphicTool");
+            Build.Child<SyvoZo.NotificatioManager>(uiRoot, "Notification");
+            Build.Child<MsgBoxWindow>(uiRoot, "MsgBoxWindow");
             EngineHost.Prefab("Model/面片").AddComponent<MeshRenderer>();
+            LoginPrefabs.Add();
+            ProjectPrefabs.Add();
+            EditorPanelPrefabs.Add();
+            EditorParts.Add();
+            ModelArt.Add();
 
-            var camera = Root("Main Camera");
+            var camera = Build.Root("Main Camera");
             camera.AddComponent<Camera>();
             camera.tag = "MainCamera";
             camera.transform.position = new Vector3(0, 20, 0);
             camera.transform.rotation = Quaternion.Euler(90, 0, 0);
             // the camera's path player and its recorder, with the capture and camera picker it drives
             var cameraAni = camera.AddComponent<CameraAni>();
-            Set(cameraAni, "mCaptureFromCamera", camera.AddComponent<CaptureFromCamera>());
-            Set(cameraAni, "mCameraSelector", camera.AddComponent<CameraSelector>());
-            var events = Root("EventSystem");
+            Build.Set(cameraAni, "mCaptureFromCamera", camera.AddComponent<CaptureFromCamera>());
+            Build.Set(cameraAni, "mCameraSelector", camera.AddComponent<CameraSelector>());
+            var events = Build.Root("EventSystem");
             events.AddComponent<EventSystem>();
-            var floor = Root("Floor");
+            var floor = Build.Root("Floor");
             floor.layer = LayerMask.NameToLayer("Floor");
             floor.AddComponent<BoxCollider>().size = new Vector3(200, 0.01f, 200);
-            var popUps = Root("PopWindows").AddComponent<UI_PopWindowsControl>();
+            var popUps = Build.Root("PopWindows").AddComponent<UI_PopWindowsControl>();
             popUps.doubleSelectionWindow = PopUp(popUps.transform);
             var gizmo = TransformGizmo();
-            var entry = Root("GameEntry");
+            var entry = Build.Root("GameEntry");
             entry.AddComponent<GameEntry>();
-            var gizmos = Root("GameGizmos");
+            var gizmos = Build.Root("GameGizmos");
             gizmos.AddComponent<GameGizmos>().TransformGizmos = gizmo;
-            return (login, new[] { camera, events, floor, popUps.gameObject, gizmo.gameObject, entry, gizmos });
-        }
-
-        static void Set(Component component, string field, object value) =>
-            component.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(component, value);
-
-        static GameObject Root(string name)
-        {
-            var go = new GameObject(name);
-            go.SetActive(false);
-            return go;
-        }
-
-        static T Child<T>(GameObject parent, string name) where T : Component
-        {
-            var child = new GameObject(name);
-            child.transform.SetParent(parent.transform, false);
-            var component = child.AddComponent<T>();
-            EngineHost.FillWidgets(component);
-            return component;
+            return new[] { camera, events, floor, popUps.gameObject, gizmo.gameObject, entry, gizmos };
         }
 
         // the shared pop-up SepLog writes to: its text goes to the log too, so the run shows what it says
@@ -103,7 +84,7 @@ namespace Start
         // the scene's transform gizmo: under child 0 the move axis, children 1 and 2 the rotate and scale axes
         static TransformGizmos TransformGizmo()
         {
-            var gizmo = Root("TransformGizmos").AddComponent<TransformGizmos>();
+            var gizmo = Build.Root("TransformGizmos").AddComponent<TransformGizmos>();
             var axes = new GameObject("Axes");
             axes.transform.SetParent(gizmo.transform, false);
             axes.SetActive(false);

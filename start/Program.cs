@@ -23,8 +23,10 @@ namespace Start
             Debug.Log($"[start] streaming assets: {Application.streamingAssetsPath}; persistent data: {Application.persistentDataPath}");
 
             // the first scene: its root objects all exist before the first Awake
-            var (loginServer, scene) = FirstScene.Load();
-            using var _ = loginServer;
+            using var login = new StandIns.LoginServer();
+            EngineHost.HostMap["api.example:8041"] = login.Address;
+            Debug.Log($"[start] login server stand-in on {login.Address}");
+            var scene = FirstScene.Load();
             foreach (var go in scene) go.SetActive(true);
 
             // frames at the player's pace (1/60 s), so work on other threads keeps up as it would

@@ -12,7 +12,7 @@ namespace Tests.Ecs
         [Fact]
         public void DraggingTheScaleHandleStretchesAnImportedModelAlongItsAxisOnly()
         {
-            Start();
+            EcsScene.Start();
             var models = GlobalData._CustomModelsPath;
             GlobalData._CustomModelsPath = Path.Combine(Path.GetTempPath(), "models-" + Path.GetRandomFileName()) + "/";
             try

@@ -12,7 +12,7 @@ namespace Tests.Ecs
         [Fact]
         public void SystemsTakeAnEntityOnlyWhileItsSignatureHoldsTheirBitsAndAMissingRowReturnsThePooledEntity()
         {
-            Start();
+            EcsScene.Start();
             Conveyor();
             Model("摄像机", new (Vector3, Vector3)[0]);
             var camera = Place("65", "摄像机", Vector3.zero);             // a transform only
@@ -38,7 +38,7 @@ namespace Tests.Ecs
         [InlineData(0.3f, 1.2f, false)]  // close in plan but 1.2 m higher
         public void InterfacesSnapWithinTheirSquaredReachAndHeight(float gap, float height, bool snaps)
         {
-            Start();
+            EcsScene.Start();
             Conveyor();
             var a = Place("8", "直线输送线", Vector3.zero);                    // output at z 1
             var b = Place("8", "直线输送线", new Vector3(0, height, 2 + gap)); // input at z 1 + gap
@@ -55,7 +55,7 @@ namespace Tests.Ecs
         [Fact]
         public void TheHistoryKeepsTheLastFiveStepsAndDropsTheOldest()
         {
-            Start();
+            EcsScene.Start();
             Conveyor();
             var a = Place("8", "直线输送线", Vector3.zero);
             Interactions.ReplaceAllEntityFromSelected(a);

@@ -14,7 +14,7 @@ namespace Tests.Ecs
         [Fact]
         public void CreatingAConveyorFromTheCatalogueGivesTheTablesComponentsAndDeletingFreesIt()
         {
-            Start();
+            EcsScene.Start();
             Conveyor();
             Input.mousePosition = Screen(new Vector3(3, 0, 4));
             Assert.True(States.Call_EnterTheTargetState(StatesManager.E_StateType.State_CreateModel, "8", "直线输送线"));
@@ -40,7 +40,7 @@ namespace Tests.Ecs
             [Fact]
         public void ClickCtrlClickSelectAllAndBoxSelectChangeTheSelectionItsLayerAndThePropertyEvents()
         {
-            Start();
+            EcsScene.Start();
             Conveyor();
             var a = Place("8", "直线输送线", new Vector3(0, 0, 0));
             var b = Place("8", "直线输送线", new Vector3(4, 0, 0));
@@ -87,7 +87,7 @@ namespace Tests.Ecs
         [Fact]
         public void DraggingOnTheMoveAxisSnapsAConveyorOntoTheNextAndTheRingTurnsOne()
         {
-            Start();
+            EcsScene.Start();
             Conveyor();
             var a = Place("8", "直线输送线", new Vector3(0, 0, 0));
             var b = Place("8", "直线输送线", new Vector3(0, 0, 4.5f));   // its input at z = 3.5
@@ -126,7 +126,7 @@ namespace Tests.Ecs
         [Fact]
         public void ResizingThroughTheDeformationHandlersScalesStretchesAndRebuildsTheModels()
         {
-            Start();
+            EcsScene.Start();
             Model("立柱", new (Vector3, Vector3)[0]);
             var pillar = Place("3", "立柱", Vector3.zero);
             Interactions.OnEvent_MouseClick(Trans(pillar));           // as a click does: the handler is bound to it
@@ -174,7 +174,7 @@ namespace Tests.Ecs
         [Fact]
         public void TheMainColourAndAModelsColourGoIntoTheSceneFileAndComeBack()
         {
-            Start();
+            EcsScene.Start();
             Conveyor();
             var e = Place("8", "直线输送线", new Vector3(0, 0, 0));
             var f = Place("8", "直线输送线", new Vector3(3, 0, 0));
@@ -203,7 +203,7 @@ namespace Tests.Ecs
         [Fact]
         public void AlignCopyFreezeHideShowAndDeleteWithItsConfirmWorkOnTheSelection()
         {
-            Start();
+            EcsScene.Start();
             Conveyor();
             var a = Place("8", "直线输送线", new Vector3(5, 0, 0));
             var b = Place("8", "直线输送线", new Vector3(2, 1, 3));
@@ -263,7 +263,7 @@ namespace Tests.Ecs
         [Fact]
         public void UndoAndRedoReplayAlignCopyAndDeleteFromTheStepFiles()
         {
-            Start();
+            EcsScene.Start();
             Conveyor();
             var a = Place("8", "直线输送线", new Vector3(5, 0, 0));
             var b = Place("8", "直线输送线", new Vector3(2, 0, 3));
@@ -293,7 +293,7 @@ namespace Tests.Ecs
         [Fact]
         public void UndoAndRedoReplayCreateMoveAndFreeze()
         {
-            Start();
+            EcsScene.Start();
             Conveyor();
             Input.mousePosition = Screen(new Vector3(3, 0, 4));
             States.Call_EnterTheTargetState(StatesManager.E_StateType.State_CreateModel, "8", "直线输送线");

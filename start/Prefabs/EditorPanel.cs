@@ -1,0 +1,13 @@
+// The editor panel's prefab (UIModelInterfacePanel) and the pop-ups and panels it opens, as the build holds them.
+using UnityEngine;
+
+namespace Start
+{
+    static class EditorPanelPrefabs
+    {
+        /// <summary>Puts these prefabs in the asset table.</summary>
+        public static void Add()
+        {
+        }
+    }
+}
