@@ -36,6 +36,7 @@ namespace Start
             ProjectPrefabs.Add();
             EditorPanelPrefabs.Add();
             EditorParts.Add();
+            EditorPages.Add();
             ModelArt.Add();
 
             var camera = Build.Root("Main Camera");

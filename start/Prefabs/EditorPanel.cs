@@ -8,6 +8,9 @@ namespace Start
         /// <summary>Puts these prefabs in the asset table.</summary>
         public static void Add()
         {
+            var panel = EngineHost.Prefab("UIModelInterfacePanel");
+            EditorParts.Build(panel);
+            EditorPages.Build(panel);
         }
     }
 }

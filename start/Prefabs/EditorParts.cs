@@ -1,4 +1,4 @@
-// The editor panel's parts, as the build holds them: the model library, the property area and the pages.
+// The editor panel's parts, as the build holds them: the model library, the property area, the goods specs.
 // Build(panel) puts them under the editor panel prefab; Add() keeps the ones loaded on their own in the asset table.
 using UnityEngine;
 
