@@ -27,6 +27,21 @@ namespace Tests.Files
         }
 
         [Fact]
+        public void BehindTheLoginTheProjectManagerOpensOverTheLoginPanel()
+        {
+            Player.Start();
+            var cameras = new System.Collections.Generic.List<object>();
+            Singleton<EventManager>.Instance.Register(EventManager.EventEnum.RequestSwitchCamera, cameras.Add);
+            var version = Player.Top.transform.Find("Version").gameObject;
+            Assert.True(version.activeSelf);
+            UIArch.Interface.SendCommand(new LoginucceedCommand());
+            Assert.Equal(new[] { typeof(LoginPanel), typeof(ProjectMgrPanel) }, Player.UI.PanelStack.Select(p => p.GetType()));
+            Assert.True(Player.Top.gameObject.activeSelf);
+            Assert.Equal(new object[] { 1 }, cameras);                    // the top view
+            Assert.False(version.activeSelf);                             // LoginSuccessEvent hides the login's version label
+        }
+
+        [Fact]
         public void ProjectsAndTheirScenesAreCreatedListedSortedRenamedCopiedAndDeleted()
         {
             EngineHost.Reset();

@@ -12,17 +12,14 @@ namespace Tests.Framework
         [Fact]
         public void StartLoadsTheLaunchModuleAndComesUpToTheLoginPanel()
         {
-            Tests.Ecs.EcsScene.Start();                              // the first scene, until GameGizmos.Start is through
-            var ui = UIArch.Interface.GetSystem<UISystem>();
-            Assert.IsType<LoginPanel>(ui.PanelStack.Single());
-            Assert.True(ui.GetPanel<LoginPanel>().gameObject.activeSelf);
-            Assert.Same(ui.UiRoot.transform, ui.GetPanel<LoginPanel>().transform.parent);
+            Player.Start();
+            Assert.IsType<LoginPanel>(Player.UI.PanelStack.Single());
+            Assert.True(Player.Top.gameObject.activeSelf);
+            Assert.Same(Player.UI.UiRoot.transform, Player.Top.transform.parent);
             Assert.NotNull(Coordinator.Instance.GetSystem<AppearanceSystem>());
             Assert.NotNull(Singleton<PoolsManager>.Instance.modelRootObj);
 
-            var popUp = (UI_DoubleSelectionWindow)Prefabs.PopUps().doubleSelectionWindow;
-            AssetLoader.Instance.base2Assets.Remove("Scence1");        // loaded once a process, as a player starts once
-            new GameObject("GameEntry").AddComponent<GameEntry>();
+            var popUp = (UI_DoubleSelectionWindow)GameObject.Find("PopWindows").GetComponent<UI_PopWindowsControl>().doubleSelectionWindow;
             Assert.Equal("启动成功，可以进入主逻辑了！", popUp.info.text);
             Assert.Equal(3, AssetLoader.Instance.base2Assets["Scence1"].Count);
             Assert.True(AssetLoader.Instance.Generate<ShaderVariantCollection>("Scence1", "Shaders", "SepShader_S_StandardGrid.shadervariants").isWarmedUp);
