@@ -18,23 +18,38 @@ namespace Tests
         public static UISystem UI => UIArch.Interface.GetSystem<UISystem>();
         public static BasePanel Top => UI.PanelStack.LastOrDefault();
 
-        /// <summary>The first scene, up to the login panel's form (shown once the version check answers); a persistent data
-        /// folder of its own, holding the projects and scenes.</summary>
+        /// <summary>A new user's first start: the first scene up to the login panel, its version check answered; a
+        /// persistent data folder of its own, holding the projects and scenes.</summary>
         public static void Start()
         {
+            Application.persistentDataPath = Path.Combine(Path.GetTempPath(), "player-" + Path.GetRandomFileName());
+            Restart();
+        }
+
+        /// <summary>The same user starts the program again: what the last run kept (settings, projects) is there.</summary>
+        public static void Restart()
+        {
+            var data = Application.persistentDataPath;
             EngineHost.Reset();
             // what a process makes once: the UI system with its panel stack, the launch module's assets and open bundles
             typeof(UISystem).GetField("instance", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
             foreach (var asset in AssetLoader.Instance.base2Assets.Values.SelectMany(assets => assets.Values))
                 foreach (var bundle in asset.dependencies.Append(asset.bundleRef)) bundle.bundle?.Unload(true);
             AssetLoader.Instance.base2Assets.Clear();
-            Application.persistentDataPath = Path.Combine(Path.GetTempPath(), "player-" + Path.GetRandomFileName());
-            Directory.CreateDirectory(Application.persistentDataPath);
-            PlayerPrefs.DeleteAll();
-            GlobalData._ProjectPath = Path.Combine(Application.persistentDataPath, "Project") + "/";
-            GlobalData._ScenePath = Path.Combine(Application.persistentDataPath, "Scenes") + "/";
-            foreach (var root in global::Start.FirstScene.Load()) root.SetActive(true);
-            Assert.True(EngineHost.RunUntil(() => Top is LoginPanel && Top.transform.Find("zhanghaoObj").gameObject.activeSelf), "the first scene did not come up to the login form");
+            Application.persistentDataPath = data;
+            Directory.CreateDirectory(data);
+            GlobalData._ProjectPath = Path.Combine(data, "Project") + "/";
+            GlobalData._ScenePath = Path.Combine(data, "Scenes") + "/";
+            bool answered = false;                                       // the version check logs the server's answer
+            Application.LogCallback onLog = (text, _, _) => answered |= text.Contains("Versioncode");
+            Application.logMessageReceivedThreaded += onLog;
+            try
+            {
+                foreach (var root in global::Start.FirstScene.Load()) root.SetActive(true);
+                Assert.True(EngineHost.RunUntil(() => Top is LoginPanel && answered), "the first scene did not come up to the login panel's version check");
+            }
+            finally { Application.logMessageReceivedThreaded -= onLog; }
+            EngineHost.Step();                                           // the panel's parts have started
         }
 
         /// <summary>The first scene, then what a successful login runs (LoginucceedCommand): the project manager.</summary>

@@ -20,9 +20,9 @@ namespace Start
             Button(root, "MinimizeBtn", panel.Minimize);
             Widget<Version>(root, "Version").gameObject.AddComponent<TextMeshProUGUI>();
 
-            // the two ways in, one tab each: the account form and the phone form; both shown by the version check
+            // the two ways in, one tab each: the account form (up at the start, so Tab goes through its fields) and the phone form
             var tabs = root.AddComponent<ToggleGroup>();
-            var account = Hidden(root, "zhanghaoObj");
+            var account = Node(root, "zhanghaoObj");
             var phone = Hidden(root, "shoujiLoginObj");
             Tab(root, "ZhangHaoTog", tabs, panel.ZhangHaoOpen).SetIsOnWithoutNotify(true);
             Tab(root, "ShoujiTog", tabs, panel.ShoujiLoginOpen);
@@ -62,18 +62,20 @@ namespace Start
         }
 
         /// <summary>A child carrying the widget T, as the editor adds one.</summary>
-        internal static T Widget<T>(GameObject parent, string name) where T : Component
+        internal static T Widget<T>(GameObject parent, string name) where T : Component => Node(parent, name).AddComponent<T>();
+
+        /// <summary>A child object.</summary>
+        internal static GameObject Node(GameObject parent, string name)
         {
             var child = new GameObject(name);
             child.transform.SetParent(parent.transform, false);
-            return child.AddComponent<T>();
+            return child;
         }
 
         /// <summary>A child object that starts hidden.</summary>
         internal static GameObject Hidden(GameObject parent, string name)
         {
-            var child = new GameObject(name);
-            child.transform.SetParent(parent.transform, false);
+            var child = Node(parent, name);
             child.SetActive(false);
             return child;
         }

@@ -11,12 +11,12 @@ namespace Tests.Framework
         [Fact]
         public void RestoreSavesTheResolutionThatTheNextStartReads()
         {
-            Fresh.Scene();
+            Player.Start();
             Screen.width = 1600;
             Assert.False(ResolutionPrefs.IsSaveResolution());
             Assert.Equal(16f / 9, AppSetting.LoadSetting().AspectRatio);
 
-            var window = new AppSettingUtility();
+            var window = UIArch.Interface.GetUtility<AppSettingUtility>();
             window.OnClickRestore();                                 // to a window half the screen's width, 16:9
             Assert.True(ResolutionPrefs.IsSaveResolution());
             Assert.Equal((800, 450), (ResolutionPrefs.GetResolutionWidth(), ResolutionPrefs.GetResolutionHeight()));

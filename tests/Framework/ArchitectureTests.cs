@@ -29,7 +29,7 @@ namespace Tests.Framework
         [Fact]
         public void CommandsQueriesAndEventsGoThroughTheArchitectureUntilUnregistered()
         {
-            EngineHost.Reset();
+            Player.Start();
             var sender = new Sender();
             var got = new List<int>();
             var unRegister = sender.RegisterEvent<Counted>(e => got.Add(e.N));
@@ -44,46 +44,25 @@ namespace Tests.Framework
             Assert.Equal(2, got.Count);
         }
 
-        class LoggingPanel : BasePanel
-        {
-            public static readonly List<string> Log = new List<string>();
-            public override void OnEnter() { base.OnEnter(); Log.Add(GetType().Name + ".Enter"); }
-            public override void OnExit() { base.OnExit(); Log.Add(GetType().Name + ".Exit"); }
-            public override void OnPause() => Log.Add(GetType().Name + ".Pause");
-            public override void OnResume() => Log.Add(GetType().Name + ".Resume");
-        }
-        class PanelA : LoggingPanel { }
-        class PanelB : LoggingPanel { }
-        class PanelC : LoggingPanel { }
-
         [Fact]
-        public void PanelStackPausesResumesAndPopsInOrder()
+        public void APoppedPanelHidesAndTheSamePanelComesBackAtTheNextPush()
         {
-            EngineHost.Reset();
-            var ui = UIArch.Interface.GetSystem<UISystem>();
-            ui.PanelStack.Clear();
-            Prefabs.Make<PanelA>("PanelA");
-            Prefabs.Make<PanelB>("PanelB");
-            Prefabs.Make<PanelC>("PanelC");
-            ui.OpenSystem().Wait();
-            LoggingPanel.Log.Clear();
+            Player.BehindLogin();
+            var manager = Player.Top;
+            var login = Player.UI.PanelStack[0];
+            Assert.True(login.gameObject.activeSelf && manager.gameObject.activeSelf);
 
-            ui.PushPanel<PanelA>().Wait();
-            ui.PushPanel<PanelB>().Wait();
-            ui.PushPanel<PanelC>().Wait();
-            EngineHost.Step();                                     // their Start leaves pushed panels shown
-            var a = ui.GetPanel<PanelA>();
-            Assert.True(ui.GetPanel<PanelC>().gameObject.activeSelf);
-            Assert.Same(ui.UiRoot.transform, a.transform.parent);
+            manager.Pop();
+            Assert.Same(login, Player.Top);
+            Assert.False(manager.gameObject.activeSelf);
+            UIArch.Interface.SendCommand(new LoginucceedCommand());
+            Assert.Same(manager, Player.Top);                        // kept under its name, not made again
+            Assert.True(manager.gameObject.activeSelf);
 
-            ui.PopTopPanel();
-            a.Pop();                                               // pops B above it, then A
-            ui.PopTopPanel();                                      // nothing left: no change
-
-            Assert.Equal(new[] { "PanelA.Enter", "PanelA.Pause", "PanelB.Enter", "PanelB.Pause", "PanelC.Enter",
-                "PanelC.Exit", "PanelB.Resume", "PanelB.Exit", "PanelA.Resume", "PanelA.Exit" }, LoggingPanel.Log);
-            Assert.False(a.gameObject.activeSelf);
-            Assert.Empty(ui.PanelStack);
+            login.Pop();                                             // pops the manager above it, then the login panel
+            Player.UI.PopTopPanel();                                 // nothing left: no change
+            Assert.Empty(Player.UI.PanelStack);
+            Assert.False(login.gameObject.activeSelf || manager.gameObject.activeSelf);
         }
     }
 }

@@ -10,7 +10,7 @@ namespace Tests.Framework
         [Fact]
         public void ClonedPrefabIsReleasedWithItsBundlesOnceItsInstancesAreGone()
         {
-            Fresh.Scene();
+            EngineHost.Reset();
             var shipped = Application.streamingAssetsPath;
             var module = Path.Combine(Path.GetTempPath(), "fw-" + Path.GetRandomFileName());
             Application.streamingAssetsPath = module;

@@ -12,10 +12,8 @@ namespace Tests.Framework
         [Fact]
         public void RebindIsCheckedSavedAndReadBack()
         {
-            var persistent = Fresh.Scene();
-            Fresh.HotKeyDefaults();
-            var manager = new HotKeyManager();
-            UIArch.Interface.RegisterModel(manager);                // as GameEntry registers it: Init loads the maps
+            Player.Start();                                          // GameEntry registers the manager: Init loads the maps
+            var manager = UIArch.Interface.GetModel<HotKeyManager>();
             Assert.Equal("LeftControl + S", manager.HotKeyMaps[HotKey.文件_保存].GetCurrentKeyCodeString());
 
             var clash = manager.SetHotKey(HotKey.复制, new List<KeyCode> { KeyCode.LeftControl, KeyCode.S });
@@ -23,12 +21,10 @@ namespace Tests.Framework
             Assert.Equal("LeftControl + C", manager.HotKeyMaps[HotKey.复制].GetCurrentKeyCodeString());
             Assert.True(manager.SetHotKey(HotKey.复制, new List<KeyCode> { KeyCode.LeftControl, KeyCode.D }).Item1);
             manager.SaveAllHotKeysToLocal();
-            Assert.Contains("[306,100]", File.ReadAllText(Path.Combine(persistent, "HotKeyMaps.json")));   // LeftControl, D
+            Assert.Contains("[306,100]", File.ReadAllText(Path.Combine(Application.persistentDataPath, "HotKeyMaps.json")));   // LeftControl, D
 
-            EngineHost.Reset();                                      // the next start
-            Fresh.HotKeyDefaults();
-            var next = new HotKeyManager();
-            next.Init();
+            Player.Restart();                                        // the next start
+            var next = UIArch.Interface.GetModel<HotKeyManager>();
             Assert.Equal("LeftControl + D", next.HotKeyMaps[HotKey.复制].GetCurrentKeyCodeString());
             Assert.Equal("Delete", next.HotKeyMaps[HotKey.删除].GetCurrentKeyCodeString());
 

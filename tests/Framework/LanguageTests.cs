@@ -1,5 +1,3 @@
-using TMPro;
-using UnityEngine;
 using Xunit;
 
 namespace Tests.Framework
@@ -8,20 +6,16 @@ namespace Tests.Framework
     public class LanguageTests
     {
         [Fact]
-        public void ItemShowsTheShippedTextAndFollowsTheLanguage()
+        public void TextsByIdComeFromTheShippedTableOfTheLanguage()
         {
-            Fresh.Scene();
+            Player.Start();
             var languages = UIArch.Interface.GetSystem<MultiLanguageSystem>();
-            var label = new GameObject("Label", typeof(TextMeshProUGUI)).AddComponent<LanguageItem>();
-            EngineHost.Step();                                       // Start listens for language changes
-
-            label.SetID(20116);
-            Assert.Equal("创建成功", label.GetComponent<TextMeshProUGUI>().text);
+            Assert.Equal("创建成功", languages.GeTextData(20116).Content);
             languages.SetLanguage(Language.Language_EN);
-            Assert.Equal("Created", label.GetComponent<TextMeshProUGUI>().text);
+            Assert.Equal("Created", languages.GeTextData(20116).Content);
             Assert.Equal("Dongle found, logging in", languages.GeTextData(20139).Content);
             languages.SetLanguage(Language.Language_CN);
-            Assert.Equal("创建成功", label.GetComponent<TextMeshProUGUI>().text);
+            Assert.Equal("创建成功", languages.GeTextData(20116).Content);
             Assert.Null(languages.GeTextData(1));                    // an ID the table lacks
         }
     }

@@ -1,8 +1,7 @@
 using System;
 using System.Collections.Generic;
-using SyvoZo;
-using TMPro;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Xunit;
 
@@ -11,104 +10,127 @@ namespace Tests.Framework
     /// <summary>Job 2: behind no dongle, the login screen checks the version and every way in is refused with the server's word.</summary>
     public class LoginGateTests
     {
-
-        static LoginPanel OpenLogin()
+        /// <summary>The tips shown from now on (the notification logs each as "[style] text").</summary>
+        sealed class Tips : IDisposable
         {
-            Prefabs.Make<LoginPanel>("LoginPanel");
-            var ui = UIArch.Interface.GetSystem<UISystem>();
-            ui.PanelStack.Clear();
-            ui.OpenSystem().Wait();
-            ui.PushPanel<LoginPanel>().Wait();
-            var login = ui.GetPanel<LoginPanel>();
-            foreach (var hidden in new[] { "loading", "mask", "versionPop", "CheckNet", "ActivePop", "FreeUsePop", "zhanghaoObj" })
-                login.Get<GameObject>(hidden).SetActive(false);   // the prefab has these closed; the answers open them
-            return login;
+            public readonly List<string> Seen = new List<string>();
+            public Tips() => Application.logMessageReceivedThreaded += OnLog;
+            void OnLog(string text, string _, LogType __) { if (text.StartsWith("[")) lock (Seen) Seen.Add(text); }
+            public void Dispose() => Application.logMessageReceivedThreaded -= OnLog;
+            public void WaitFor(string tip) => Assert.True(EngineHost.RunUntil(() => { lock (Seen) return Seen.Exists(t => t.StartsWith(tip)); }), "no tip " + tip);
         }
+
+        static GameObject Shown(string path) => Player.Top.transform.Find(path).gameObject;
 
         [Fact]
         public void EveryWayInIsRefusedWithTheServersMessage()
         {
-            Fresh.Scene();
-            var tips = new List<string>();
-            Application.LogCallback onLog = (text, _, _) => { if (text.StartsWith("[")) tips.Add(text); };
-            Application.logMessageReceivedThreaded += onLog;
+            using var tips = new Tips();
+            Player.Start();                                              // no dongle: the version check, then the account form
+            Assert.False(DogleJudge.TryGetDogle(out var dongle, JungeCondition.DogCode));
+            Assert.StartsWith("未找到加密锁", dongle);
+            Assert.True(Shown("zhanghaoObj").activeSelf);
+            foreach (var closed in new[] { "shoujiLoginObj", "versionPop", "CheckNet", "mask", "loading", "ActivePop", "FreeUsePop" })
+                Assert.False(Shown(closed).activeSelf, closed);          // the server's version is this one
+
+            Player.Type("zhanghaoObj/UserName", "planner01");
+            Player.Type("zhanghaoObj/Password", "secret-9");
+            Player.Press("zhanghaoObj/LoginBtn");
+            Assert.True(Shown("loading").activeSelf);
+            tips.WaitFor("[Bottom] 账号或密码错误");
+            Assert.False(Shown("loading").activeSelf);
+            Assert.Null(GlobalData.Token);
+
+            ((LoginPanel)Player.Top).LoginComplete(0, "");              // the server's answer for an account not yet activated
+            Assert.True(Shown("ActivePop").activeSelf && Shown("mask").activeSelf);
+            Player.Type("ActivePop/ActiveCode", "ABCD1234EFGH5678");
+            Player.Press("ActivePop/ActiveBtn");
+            tips.WaitFor("[Bottom] 激活码无效");
+            Player.Press("ActivePop/FreeUseBtn");                        // the account named at login asks for a trial
+            tips.WaitFor("[IN] 试用申请未通过");
+            Assert.True(Shown("FreeUsePop").activeSelf);
+            Assert.False(Shown("ActivePop").activeSelf);
+            Player.Press("FreeUsePop/CloseBtn");
+            Assert.False(Shown("FreeUsePop").activeSelf || Shown("mask").activeSelf);
+
+            Player.Find<Toggle>("ShoujiTog").isOn = true;                // the phone tab
+            Assert.True(Shown("shoujiLoginObj").activeSelf);
+            Assert.False(Shown("zhanghaoObj").activeSelf);
+            Player.Type("shoujiLoginObj/PhoneNumber", "13800138000");
+            Player.Press("shoujiLoginObj/SendMsgBtn");
+            tips.WaitFor("[Bottom] 验证码发送失败");
+            Assert.True(Player.Find<Button>("shoujiLoginObj/SendMsgBtn").interactable);
+
+            tips.Seen.Clear();
+            Player.Press("mBtnLogin");                                   // the screen's own fixed password check
+            Assert.Equal(new[] { "[Bottom] 密码错误" }, tips.Seen);
+            Assert.DoesNotContain(Player.UI.PanelStack, p => p is ProjectMgrPanel);
+        }
+
+        [Fact]
+        public void ANewerVersionOnTheServerOpensTheUpdatePopUp()
+        {
+            StandIns.LoginServer.ProductVersions["zhvr001"] = "1.1.2";
             try
             {
-                Assert.False(DogleJudge.TryGetDogle(out var dongle, JungeCondition.DogCode));
-                Assert.StartsWith("未找到加密锁", dongle);
-
-                var login = OpenLogin();                              // no dongle: the version check, then the form
-                Assert.True(EngineHost.RunUntil(() => login.Get<GameObject>("zhanghaoObj").activeSelf));
-                Assert.False(login.Get<GameObject>("versionPop").activeSelf);   // the server's version is this one
-                Assert.False(login.Get<GameObject>("CheckNet").activeSelf);
-
-                login.Get<TMP_InputField>("mInputFieldUserName").text = "planner01";
-                login.Get<TMP_InputField>("mInputFieldPassword").text = "secret-9";
-                login.Login();
-                Assert.True(EngineHost.RunUntil(() => tips.Exists(t => t.StartsWith("[Bottom] 账号或密码错误"))));
-                Assert.False(login.Get<GameObject>("loading").activeSelf);
-                Assert.Null(GlobalData.Token);
-
-                login.Get<TMP_InputField>("textInput").text = "ABCD1234EFGH5678";
-                login.ActivateAccountBtn();
-                Assert.True(EngineHost.RunUntil(() => tips.Contains("[Bottom] 激活码无效")));
-                login.GetFreeClick();                                 // the account named at login asks for a trial
-                Assert.True(EngineHost.RunUntil(() => tips.Contains("[IN] 试用申请未通过")));
-                Assert.True(login.Get<GameObject>("FreeUsePop").activeSelf);
-                login.Get<TMP_InputField>("phoneNumber").text = "13800138000";
-                login.SendSMS();
-                Assert.True(EngineHost.RunUntil(() => tips.Contains("[Bottom] 验证码发送失败")));
-
-                login.Get<Button>("mBtnLogin").onClick.Invoke();   // the screen's own fixed password check
-                Assert.Contains("[Bottom] 密码错误", tips);
-                Assert.DoesNotContain(UIArch.Interface.GetSystem<UISystem>().PanelStack, p => p is ProjectMgrPanel);
+                Player.Start();
+                Assert.True(Shown("versionPop").activeSelf && Shown("mask").activeSelf);
             }
-            finally { Application.logMessageReceivedThreaded -= onLog; }
+            finally { StandIns.LoginServer.ProductVersions["zhvr001"] = GlobalData.version; }
         }
 
         [Fact]
         public void FormChecksRefuseBeforeAskingTheServer()
         {
-            Fresh.Scene();
-            var tips = new List<string>();
-            Application.LogCallback onLog = (text, _, _) => { if (text.StartsWith("[")) tips.Add(text); };
-            Application.logMessageReceivedThreaded += onLog;
-            try
+            Player.Start();
+            using var tips = new Tips();
+            Player.Press("zhanghaoObj/LoginBtn");                        // empty account
+            ((LoginPanel)Player.Top).LoginComplete(0, "");              // the activation pop-up, as the server opens it
+            Player.Type("ActivePop/ActiveCode", "SHORT");
+            Player.Press("ActivePop/ActiveBtn");
+            Player.Press("ActivePop/FreeUseBtn");                        // no account named yet
+            Player.Press("ActivePop/CloseBtn");
+            Player.Find<Toggle>("ShoujiTog").isOn = true;
+            Player.Type("shoujiLoginObj/PhoneNumber", "1380013800");
+            Player.Press("shoujiLoginObj/SendMsgBtn");
+            Player.Press("shoujiLoginObj/LoginBtn");                     // no code
+            Assert.Equal(new[] { "[IN] 账号或密码不能为空", "[Bottom] 激活码应为16位", "[Bottom] 请先输入账号登录", "[Bottom] 手机号格式不正确", "[Bottom] 手机号或验证码不能为空" }, tips.Seen);
+            Assert.False(Shown("loading").activeSelf || Shown("mask").activeSelf);
+        }
+
+        [Fact]
+        public void TabTakesTheFocusFromTheAccountToThePassword()
+        {
+            Player.Start();
+            foreach (var field in new[] { "zhanghaoObj/UserName", "zhanghaoObj/Password" })
             {
-                var login = OpenLogin();
-                login.Login();                                        // empty account
-                login.Get<TMP_InputField>("textInput").text = "SHORT";
-                login.ActivateAccountBtn();
-                login.Get<TMP_InputField>("phoneNumber").text = "1380013800";
-                login.SendSMS();
-                GlobalData.Loginname = null;
-                login.GetFreeClick();
-                Assert.Equal(new[] { "[IN] 账号或密码不能为空", "[Bottom] 激活码应为16位", "[Bottom] 手机号格式不正确", "[Bottom] 请先输入账号登录" }, tips);
-                Assert.False(login.Get<GameObject>("loading").activeSelf);
+                Input.SetKey(KeyCode.Tab, true);
+                EngineHost.Step();
+                Input.SetKey(KeyCode.Tab, false);
+                EngineHost.Step();
+                Assert.Same(Shown(field), EventSystem.current.currentSelectedGameObject);
+                Assert.True(Player.Find<TMPro.TMP_InputField>(field).isFocused, field);
             }
-            finally { Application.logMessageReceivedThreaded -= onLog; }
         }
 
         [Fact]
         public void RememberedPasswordIsKeptEncryptedAndFilledAtTheNextStart()
         {
-            Fresh.Scene();
-            var login = OpenLogin();
-            login.Get<Toggle>("isAuto").isOn = true;
-            login.Get<TMP_InputField>("mInputFieldUserName").text = "planner01";
-            login.Get<TMP_InputField>("mInputFieldPassword").text = "secret-9";
-            login.WriteConfig();                                      // as a passed login does
+            Player.Start();
+            Player.Find<Toggle>("zhanghaoObj/isAuto").isOn = true;
+            Player.Type("zhanghaoObj/UserName", "planner01");
+            Player.Type("zhanghaoObj/Password", "secret-9");
+            ((LoginPanel)Player.Top).WriteConfig();                      // what a passed login stores (the gate passes none here)
             Assert.Equal(DES.DESEncrypt("secret-9", "CHANGEME", "CHANGEME"), PlayerPrefs.GetString("ZHPassword"));
             Assert.NotEqual("secret-9", PlayerPrefs.GetString("ZHPassword"));
 
-            EngineHost.Reset();                                       // the next start
-            var next = OpenLogin();
-            Assert.Equal("planner01", next.Get<TMP_InputField>("mInputFieldUserName").text);
-            Assert.Equal("secret-9", next.Get<TMP_InputField>("mInputFieldPassword").text);
-            Assert.True(next.Get<Toggle>("isAuto").isOn);
-            next.SetIsAutoFalse(false);
-            EngineHost.Reset();
-            Assert.Equal("", OpenLogin().Get<TMP_InputField>("mInputFieldPassword").text);
+            Player.Restart();                                            // the next start fills the form
+            Assert.Equal("planner01", Player.Find<TMPro.TMP_InputField>("zhanghaoObj/UserName").text);
+            Assert.Equal("secret-9", Player.Find<TMPro.TMP_InputField>("zhanghaoObj/Password").text);
+            Assert.True(Player.Find<Toggle>("zhanghaoObj/isAuto").isOn);
+            Player.Find<Toggle>("zhanghaoObj/isAuto").isOn = false;      // unticked, it is forgotten
+            Player.Restart();
+            Assert.Equal("", Player.Find<TMPro.TMP_InputField>("zhanghaoObj/Password").text);
         }
     }
 }

@@ -19,13 +19,13 @@ namespace Tests.Framework
         [Fact]
         public void TipsBoxesAndPopUpsShowTheirTextAndRunTheChosenAction()
         {
-            EngineHost.Reset();
+            Player.Start();
             var logs = new List<string>();
             Application.LogCallback onLog = (text, _, _) => logs.Add(text);
             Application.logMessageReceivedThreaded += onLog;
-            var toast = Prefabs.Place(Prefabs.Make<NotificatioManager>("Notification"));
-            var box = Prefabs.Place(Prefabs.Make<MsgBoxWindow>("MsgBox"));
-            var popUps = Prefabs.PopUps();
+            var toast = Player.UI.UiRoot.GetComponentInChildren<NotificatioManager>(true);
+            var box = Player.UI.UiRoot.GetComponentInChildren<MsgBoxWindow>(true);
+            var popUps = GameObject.Find("PopWindows").GetComponent<UI_PopWindowsControl>();
             var sender = new Sender();
             int confirmed = 0, cancelled = 0;
 
