@@ -1,3 +1,5 @@
+using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using TMPro;
@@ -73,25 +75,40 @@ namespace Tests
             EngineHost.Step();                                           // the new scene is made after the push
         }
 
-        /// <summary>The widget at the path under the top panel.</summary>
-        public static T Find<T>(string path) where T : Component
+        /// <summary>The widget at the path under the top panel (or under the given part of it).</summary>
+        public static T Find<T>(string path, Component under = null) where T : Component
         {
-            var found = Top.transform.Find(path);
-            Assert.True(found != null, $"{Top.name} has no {path}");
+            var root = (under ?? Top).transform;
+            var found = root.Find(path);
+            Assert.True(found != null, $"{root.name} has no {path}");
             return found.GetComponent<T>();
         }
 
-        /// <summary>Presses the button at the path under the top panel.</summary>
-        public static void Press(string path) => Find<Button>(path).onClick.Invoke();
+        /// <summary>Presses the button at the path.</summary>
+        public static void Press(string path, Component under = null) => Find<Button>(path, under).onClick.Invoke();
 
-        /// <summary>Types into the input field at the path under the top panel, then leaves it, ending the edit.</summary>
-        public static void Type(string path, string text)
+        /// <summary>Clicks the object at the path (a click on something that is not a button).</summary>
+        public static void Click(string path, Component under = null) =>
+            ExecuteEvents.Execute<IPointerClickHandler>(Find<Transform>(path, under).gameObject, new PointerEventData(EventSystem.current), (h, e) => h.OnPointerClick((PointerEventData)e));
+
+        /// <summary>Types into the input field at the path, then leaves it, ending the edit.</summary>
+        public static void Type(string path, string text, Component under = null)
         {
-            var field = Find<TMP_InputField>(path);
+            var field = Find<TMP_InputField>(path, under);
             EventSystem.current.SetSelectedGameObject(field.gameObject);
             Assert.True(field.isFocused, $"{path} took no focus");
             field.text = text;
             EventSystem.current.SetSelectedGameObject(null);
         }
+    }
+
+    /// <summary>The tips shown from its making on (the notification logs each as "[style] text").</summary>
+    sealed class Tips : IDisposable
+    {
+        public readonly List<string> Seen = new List<string>();
+        public Tips() => Application.logMessageReceivedThreaded += OnLog;
+        void OnLog(string text, string _, LogType __) { if (text.StartsWith("[") && !text.StartsWith("[start]")) lock (Seen) Seen.Add(text); }
+        public void Dispose() => Application.logMessageReceivedThreaded -= OnLog;
+        public void WaitFor(string tip) => Assert.True(EngineHost.RunUntil(() => { lock (Seen) return Seen.Exists(t => t.StartsWith(tip)); }), "no tip " + tip);
     }
 }

@@ -1,135 +1,147 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using EnhancedUI.EnhancedScroller;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
-using Tests.Framework;
 
 namespace Tests.Files
 {
-    /// <summary>Job 3: projects created, listed with their scenes and images, sorted, renamed, copied into and deleted.</summary>
-    public class ProjectTests
+    /// <summary>The project manager behind the login: projects added, listed, sorted, searched, renamed, deleted and opened.</summary>
+    public class ProjectTests : IDisposable
     {
-        /// <summary>A UI prefab the scroller copies: inactive, so only its copies wake.</summary>
-        static T Prefab<T>(string name, Transform parent = null) where T : Component
+        readonly Tips tips = new Tips();
+        public void Dispose() => tips.Dispose();
+
+        /// <summary>Behind the login, with the given projects added through the new-project window.</summary>
+        void Manager(params string[] projects)
         {
-            var go = new GameObject(name, typeof(RectTransform));
-            go.transform.SetParent(parent);
-            go.SetActive(parent != null);
-            var view = go.AddComponent<T>();
-            Prefabs.Fill(view);
-            foreach (var editor in new[] { "mChangeNameEditor", "mTargetEditor" })     // the scene slot's editor panels
-                if (view is SceneRowCellView) view.Set(editor, new GameObject(editor).transform);
-            return view;
+            Player.BehindLogin();
+            foreach (var project in projects) Add(project);
+            tips.Seen.Clear();
         }
+
+        static void Add(string project)
+        {
+            Player.Press("AddProjectBtn");
+            if (project != null) Player.Type("NewProjectAddWindow/NameInput", project);
+            Player.Press("NewProjectAddWindow/SaveBtn");
+        }
+
+        static ProjectItemCellView[] Rows => Player.Top.GetComponentsInChildren<ProjectItemCellView>();
+        static ProjectItemCellView Row(string project) => Rows.Single(row => row.ProjectData.ProjectName == project);
+        static string Text(string path, Component under) => Player.Find<TextMeshProUGUI>(path, under).text;
+        static bool Shown(string path) => Player.Find<Transform>(path).gameObject.activeSelf;
+
+        /// <summary>The message box's button (the project manager asks before it deletes).</summary>
+        static void Answer(string button) => Player.Press("MsgBoxWindow/" + button, Player.UI.UiRoot.transform);
 
         [Fact]
         public void BehindTheLoginTheProjectManagerOpensOverTheLoginPanel()
         {
             Player.Start();
-            var cameras = new System.Collections.Generic.List<object>();
+            var cameras = new List<object>();
             Singleton<EventManager>.Instance.Register(EventManager.EventEnum.RequestSwitchCamera, cameras.Add);
             var version = Player.Top.transform.Find("Version").gameObject;
             Assert.True(version.activeSelf);
             UIArch.Interface.SendCommand(new LoginucceedCommand());
             Assert.Equal(new[] { typeof(LoginPanel), typeof(ProjectMgrPanel) }, Player.UI.PanelStack.Select(p => p.GetType()));
             Assert.True(Player.Top.gameObject.activeSelf);
+            Assert.False(Shown("NewProjectAddWindow") || Shown("SceneMgrPanel"));
             Assert.Equal(new object[] { 1 }, cameras);                    // the top view
             Assert.False(version.activeSelf);                             // LoginSuccessEvent hides the login's version label
         }
 
         [Fact]
-        public void ProjectsAndTheirScenesAreCreatedListedSortedRenamedCopiedAndDeleted()
+        public void ANewProjectIsListedWithNoScenesAndATakenNameIsRefused()
         {
-            EngineHost.Reset();
-            var projects = GlobalData._ProjectPath;
-            GlobalData._ProjectPath = Path.Combine(Path.GetTempPath(), "projects-" + Path.GetRandomFileName()) + "/";
-            try
-            {
-                var box = Prefabs.Place(Prefabs.Make<MsgBoxWindow>("MsgBox"));
-                // the project list panel with its row prefab, new-project window and scene grid (one row of two scenes)
-                var row = Prefab<ProjectItemCellView>("ProjectItem");
-                var sceneRow = Prefab<SceneCellView>("SceneRow");
-                sceneRow.Set("mSceneRowCellViews", new[] { Prefab<SceneRowCellView>("scene0", sceneRow.transform), Prefab<SceneRowCellView>("scene1", sceneRow.transform) });
-                var go = new GameObject("ProjectMgrPanel");
-                go.SetActive(false);
-                var panel = go.AddComponent<ProjectMgrPanel>();
-                panel.Set("mItemCellView", row);
-                Prefabs.Fill(panel);
-                var scenes = panel.Get<SceneMgrPanel>("mSceneMgrPanel");
-                scenes.Set("mSceneCellViewPrefab", sceneRow);
-                Prefabs.Fill(scenes);
-                Prefabs.Fill(panel.Get<NewProjectAddWindow>("mNewProjectAddWindow"));
-                foreach (var flag in new[] { "mCreateTimeSort", "mEditTimeSort" }) Prefabs.Fill(panel.Get<SortFlag>(flag));
-                go.SetActive(true);
-                panel.OnEnter();
+            Manager();
+            Add("仓库A");
+            Assert.False(Shown("NewProjectAddWindow"));
+            Assert.True(Directory.Exists(GlobalData._ProjectPath + "仓库A"));
+            var row = Row("仓库A");
+            Assert.Equal("仓库A", Text("Name", row));
+            Assert.Equal("场景数：0", Text("Count", row));
 
-                var add = panel.Get<NewProjectAddWindow>("mNewProjectAddWindow");
-                foreach (var name in new[] { "仓库A", "仓库B", "仓库A" })
-                {
-                    panel.OnClickAddNewProject();
-                    add.OnNameInputEndEdit(name);
-                    add.OnSaveBtnClick();
-                }
-                Assert.True(add.gameObject.activeSelf);                    // the second 仓库A clashes and the window stays open
-                Assert.Equal(new[] { "仓库A", "仓库B" }, Directory.GetDirectories(GlobalData._ProjectPath).Select(Path.GetFileName).OrderBy(n => n));
+            Add("仓库A");                                                 // taken: the window stays open with the name
+            Assert.True(Shown("NewProjectAddWindow"));
+            Player.Press("NewProjectAddWindow/CancelBtn");
+            Assert.Equal("", Player.Find<TMP_InputField>("NewProjectAddWindow/NameInput").text);
+            Assert.Equal(new[] { "[IN] 创建成功", "[Bottom] 名称已存在" }, tips.Seen);
+            Assert.Single(Rows);
+        }
 
-                // two scenes in 仓库A, one with its thumbnail; 仓库A edited last
-                var a = GlobalData._ProjectPath + "仓库A/";
-                File.WriteAllBytes(a + "一号库.zh", new byte[] { 32, 0, 0, 0 });
-                File.WriteAllBytes(a + "一号库.png", new byte[0]);
-                File.WriteAllBytes(a + "二号库.zh", new byte[] { 32, 0, 0, 0 });
-                Directory.SetLastWriteTime(GlobalData._ProjectPath + "仓库B", DateTime.Now.AddHours(-1));
-                Directory.SetLastWriteTime(a, DateTime.Now);
+        [Fact]
+        public void AnEmptyNameCreatesNothing()
+        {
+            Manager();
+            Add(null);
+            Assert.StartsWith("[Bottom] ", Assert.Single(tips.Seen));          // 20070
+            Assert.True(Shown("NewProjectAddWindow"));
+            Assert.Empty(Rows);
+        }
 
-                string Shown(int i) => ((ProjectItemCellView)panel.Get<EnhancedScroller>("mScroller").GetCellViewAtDataIndex(i)).ProjectData.ProjectName;
-                panel.OnSearchInputEndEdit("");
-                panel.OnClickEditorTimeSortFlag();                         // the first click sorts newest first
-                Assert.Equal(new[] { "仓库A", "仓库B" }, new[] { Shown(0), Shown(1) });
-                panel.OnClickEditorTimeSortFlag();
-                Assert.Equal(new[] { "仓库B", "仓库A" }, new[] { Shown(0), Shown(1) });
-                panel.OnSearchInputEndEdit("库A");
-                Assert.Equal(1, panel.GetNumberOfCells(null));
+        [Fact]
+        public void ClickingARowsNameRenamesTheProjectAndATakenNameIsRefused()
+        {
+            Manager("仓库A", "仓库B");
+            var row = Row("仓库B");
+            Player.Click("Name", row);
+            var input = Player.Find<TMP_InputField>("ChangeNameInput", row);
+            Assert.True(input.isFocused);
+            Assert.Equal("仓库B", ((TextMeshProUGUI)input.placeholder).text);
+            Player.Type("ChangeNameInput", "仓库C", row);
+            Assert.Equal("仓库C", Text("Name", row));
+            Assert.False(input.gameObject.activeSelf);
+            Assert.Equal(new[] { "仓库A", "仓库C" }, Directory.GetDirectories(GlobalData._ProjectPath).Select(Path.GetFileName).OrderBy(n => n));
 
-                // 仓库A's scenes: the one with an image gives the project its thumbnail
-                var cellA = (ProjectItemCellView)panel.Get<EnhancedScroller>("mScroller").GetCellViewAtDataIndex(0);
-                Assert.Equal(a + "一号库.png", ProjectSystem.GetProjectImg(cellA.ProjectData));
-                cellA.OnClickSceneMgrBtn();
-                var slots = ((SceneCellView)scenes.Get<EnhancedScroller>("mScroller").GetCellViewAtDataIndex(0)).Get<SceneRowCellView[]>("mSceneRowCellViews");
-                var one = slots.Select(s => s.Get<SceneData>("mCurModel")).Single(s => s.GetSceneName() == "一号库");
-                var slotOne = slots.Single(s => s.Get<SceneData>("mCurModel") == one);
+            Player.Click("Name", row);
+            Player.Type("ChangeNameInput", "仓库A", row);                 // taken
+            Player.Click("Name", row);
+            Player.Type("ChangeNameInput", "", row);                      // empty: nothing asked
+            Assert.Equal("仓库C", Text("Name", row));
+            Assert.Equal(new[] { "[Tips] 重命名成功", "[OutlineRed] 项目名称已存在" }, tips.Seen);
+        }
 
-                slotOne.OnChangeNameBtnClick();                            // rename the scene: its image moves with it
-                slotOne.Get<TMP_InputField>("mChangeNameInput").text = "三号库";
-                slotOne.OnChangeNameConfirmBtnClick();
-                Assert.Equal(new[] { "三号库.png", "三号库.zh", "二号库.zh" }, Directory.GetFiles(a).Select(Path.GetFileName).OrderBy(n => n));
-                slotOne.OnChangeNameBtnClick();                            // a taken name is refused
-                slotOne.Get<TMP_InputField>("mChangeNameInput").text = "二号库";
-                slotOne.OnChangeNameConfirmBtnClick();
-                Assert.Equal("三号库", one.GetSceneName());
+        [Fact]
+        public void AProjectIsDeletedOnlyOnceTheUserConfirms()
+        {
+            Manager("仓库A", "仓库B");
+            Player.Press("DelBtn", Row("仓库A"));
+            Assert.Equal("确定删除该项目吗？", Player.UI.UiRoot.GetComponentInChildren<MsgBoxWindow>(true).GetComponentInChildren<TextMeshProUGUI>(true).text);
+            Answer("cancelBtn");
+            Assert.True(Directory.Exists(GlobalData._ProjectPath + "仓库A"));
+            Player.Press("DelBtn", Row("仓库A"));
+            Answer("confirmBtn");
+            Assert.False(Directory.Exists(GlobalData._ProjectPath + "仓库A"));
+            Assert.Equal(new[] { "仓库B" }, Rows.Select(r => r.ProjectData.ProjectName));
+            Assert.Equal(new[] { "[Tips] 删除成功" }, tips.Seen);
+        }
 
-                // a scene file copied in under a taken name gets a time suffix
-                Assert.True(ProjectSystem.CopySceneFile(a + "二号库.zh", a + "三号库.zh"));
-                Assert.Single(Directory.GetFiles(a, "三号库_??????????????.zh"));
+        [Fact]
+        public void TheListIsSortedByItsHeadersAndFilteredByTheSearch()
+        {
+            Manager("仓库A", "仓库B", "货架C");
+            Directory.SetLastWriteTime(GlobalData._ProjectPath + "仓库A", DateTime.Now.AddHours(-2));
+            Directory.SetLastWriteTime(GlobalData._ProjectPath + "仓库B", DateTime.Now);
+            Directory.SetLastWriteTime(GlobalData._ProjectPath + "货架C", DateTime.Now.AddHours(-1));
+            Player.Type("SearchInput", "");                               // the list read again
+            string[] Listed() => Rows.OrderBy(r => r.dataIndex).Select(r => r.ProjectData.ProjectName).ToArray();
 
-                // rename 仓库B from its row, then delete it after confirming
-                panel.OnSearchInputEndEdit("");
-                var cellB = (ProjectItemCellView)panel.Get<EnhancedScroller>("mScroller").GetCellViewAtDataIndex(1);
-                cellB.Get<TMP_InputField>("mChangeNameInput").onEndEdit.Invoke("仓库C");
-                Assert.True(Directory.Exists(GlobalData._ProjectPath + "仓库C"));
-                cellB.OnClickDelBtn();
-                Assert.True(Directory.Exists(GlobalData._ProjectPath + "仓库C"));   // not before the box is confirmed
-                box.Get<Button>("confirmBtn").onClick.Invoke();
-                Assert.Equal(new[] { "仓库A" }, ProjectSystem.GetProjectDatas().Select(p => p.ProjectName));
-                Assert.Equal(1, panel.GetNumberOfCells(null));
-            }
-            finally
-            {
-                GlobalData._ProjectPath = projects;
-            }
+            Player.Press("EditTimeSort");                                 // the first press: newest first
+            Assert.Equal(new[] { "仓库B", "货架C", "仓库A" }, Listed());
+            Assert.True(Player.Find<Toggle>("EditTimeSort/Down").isOn);
+            Player.Press("EditTimeSort");
+            Assert.Equal(new[] { "仓库A", "货架C", "仓库B" }, Listed());
+            Assert.True(Player.Find<Toggle>("EditTimeSort/Up").isOn);
+            Assert.False(Player.Find<Toggle>("EditTimeSort/Down").isOn);
+
+            Player.Type("SearchInput", "仓库");
+            Assert.Equal(new[] { "仓库A", "仓库B" }, Listed().OrderBy(n => n));
+            Player.Press("CreateTimeSort");
+            Assert.Equal(2, Listed().Length);                              // sorting keeps the search
         }
     }
 }

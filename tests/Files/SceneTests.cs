@@ -4,14 +4,103 @@ using System.IO;
 using System.Linq;
 using ECS;
 using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 using Tests.Motion;
 
 namespace Tests.Files
 {
-    /// <summary>Jobs 1 and 2: a scene saved to its .zh file with a thumbnail and read back; a new scene; the reader's version dispatch.</summary>
-    public class SceneTests
+    /// <summary>The scene manager of a project: its scenes listed, searched, renamed and deleted; a scene saved to its .zh
+    /// file with a thumbnail and read back; a new scene; the reader's version dispatch.</summary>
+    public class SceneTests : IDisposable
     {
+        readonly Tips tips = new Tips();
+        public void Dispose() => tips.Dispose();
+
+        /// <summary>Behind the login, a new project 仓库A holding the scenes a last run saved (one with its image), its
+        /// scene manager opened from its row.</summary>
+        SceneMgrPanel SceneManager(params string[] scenes)
+        {
+            Player.BehindLogin();
+            Player.Press("AddProjectBtn");
+            Player.Type("NewProjectAddWindow/NameInput", "仓库A");
+            Player.Press("NewProjectAddWindow/SaveBtn");
+            var project = GlobalData._ProjectPath + "仓库A/";
+            for (int i = 0; i < scenes.Length; i++)
+            {
+                File.WriteAllBytes(project + scenes[i] + ".zh", new byte[] { 32, 0, 0, 0 });
+                File.SetLastWriteTime(project + scenes[i] + ".zh", DateTime.Now.AddMinutes(i - scenes.Length));
+            }
+            File.WriteAllBytes(project + scenes[0] + ".png", new Texture2D(4, 2).EncodeToPNG());
+            Player.Type("SearchInput", "");                               // the list read again
+            var row = Player.Top.GetComponentInChildren<ProjectItemCellView>();
+            Assert.Equal($"场景数：{scenes.Length}", Player.Find<TMPro.TextMeshProUGUI>("Count", row).text);
+            Player.Press("SceneMgrBtn", row);
+            Assert.True(EngineHost.RunUntil(() => Player.Find<Image>("Thumbnail", row).sprite != null), "the project's thumbnail did not load");
+            tips.Seen.Clear();
+            return Player.Find<SceneMgrPanel>("SceneMgrPanel");
+        }
+
+        static SceneRowCellView[] Slots(SceneMgrPanel scenes) =>
+            scenes.GetComponentsInChildren<SceneRowCellView>().OrderBy(s => s.GetComponentInParent<SceneCellView>().dataIndex).ToArray();
+        static SceneRowCellView Slot(SceneMgrPanel scenes, string name) => Slots(scenes).Single(s => s.transform.Find("Name").GetComponent<TMPro.TextMeshProUGUI>().text == name);
+
+        [Fact]
+        public void AProjectsRowOpensItsScenesFiveToARowOldestFirst()
+        {
+            var scenes = SceneManager("一号库", "二号库", "三号库", "四号库", "五号库", "六号库");
+            Assert.True(scenes.gameObject.activeSelf);
+            Assert.Equal(2, scenes.GetComponentsInChildren<SceneCellView>().Length);
+            Assert.Equal(new[] { "一号库", "二号库", "三号库", "四号库", "五号库", "六号库" },
+                Slots(scenes).Select(s => s.transform.Find("Name").GetComponent<TMPro.TextMeshProUGUI>().text));
+            Assert.Equal(4, Player.Find<Image>("Thumbnail", Player.Top.GetComponentInChildren<ProjectItemCellView>()).sprite.texture.width);   // the scene's image
+
+            Player.Type("SceneMgrPanel/SearchInput", "二");
+            Assert.Equal("二号库", Slots(scenes).Single().transform.Find("Name").GetComponent<TMPro.TextMeshProUGUI>().text);
+            Player.Press("SceneMgrPanel/CloseBtn");
+            Assert.False(scenes.gameObject.activeSelf);
+        }
+
+        [Fact]
+        public void ASceneIsRenamedWithItsImageAndATakenOrEmptyNameIsRefused()
+        {
+            var scenes = SceneManager("一号库", "二号库");
+            var slot = Slot(scenes, "一号库");
+            Player.Press("ChangeNameBtn", slot);
+            Assert.True(Player.Find<Transform>("ChangeNameEditor", slot).gameObject.activeSelf);
+            Assert.Equal("一号库", Player.Find<TMPro.TMP_InputField>("ChangeNameEditor/ChangeNameInput", slot).text);
+            Player.Type("ChangeNameEditor/ChangeNameInput", "三号库", slot);
+            Player.Press("ChangeNameEditor/ConfirmBtn", slot);
+            Assert.False(Player.Find<Transform>("ChangeNameEditor", slot).gameObject.activeSelf);
+            Assert.Equal("三号库", slot.transform.Find("Name").GetComponent<TMPro.TextMeshProUGUI>().text);
+            var project = GlobalData._ProjectPath + "仓库A";
+            Assert.Equal(new[] { "三号库.png", "三号库.zh", "二号库.zh" }, Directory.GetFiles(project).Select(Path.GetFileName).OrderBy(n => n));
+
+            foreach (var name in new[] { "二号库", "" })
+            {
+                Player.Press("ChangeNameBtn", slot);
+                Player.Type("ChangeNameEditor/ChangeNameInput", name, slot);
+                Player.Press("ChangeNameEditor/ConfirmBtn", slot);
+            }
+            Player.Press("ChangeNameBtn", slot);
+            Player.Press("ChangeNameEditor/CancelBtn", slot);
+            Assert.Equal(new[] { "[Tips] 重命名成功", "[OutlineRed] 场景名称已存在", "[OutlineRed] 名称不能为空" }, tips.Seen);
+            Assert.Equal(3, Directory.GetFiles(project).Length);
+        }
+
+        [Fact]
+        public void ASceneIsDeletedWithItsImageOnceTheUserConfirms()
+        {
+            var scenes = SceneManager("一号库", "二号库");
+            Player.Press("DelBtn", Slot(scenes, "一号库"));
+            var box = Player.UI.UiRoot.GetComponentInChildren<MsgBoxWindow>(true);
+            Assert.Equal("确定删除该场景吗？", box.GetComponentInChildren<TMPro.TextMeshProUGUI>(true).text);
+            Player.Press("confirmBtn", box);
+            Assert.Equal(new[] { "二号库.zh" }, Directory.GetFiles(GlobalData._ProjectPath + "仓库A").Select(Path.GetFileName));
+            Assert.Equal("二号库", Slots(scenes).Single().transform.Find("Name").GetComponent<TMPro.TextMeshProUGUI>().text);
+            Assert.Contains("[Tips] 删除成功", tips.Seen);
+        }
+
         /// <summary>Every model kind the entity table names whose parts a load can rebuild here (the parent-child and multi-shuttle racks run their warehouses on load).</summary>
         static readonly string[] Kinds = { "1", "8", "17", "34", "35", "39", "60", "83", "200", "48", "65" };
 

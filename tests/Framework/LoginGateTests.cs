@@ -10,16 +10,6 @@ namespace Tests.Framework
     /// <summary>Job 2: behind no dongle, the login screen checks the version and every way in is refused with the server's word.</summary>
     public class LoginGateTests
     {
-        /// <summary>The tips shown from now on (the notification logs each as "[style] text").</summary>
-        sealed class Tips : IDisposable
-        {
-            public readonly List<string> Seen = new List<string>();
-            public Tips() => Application.logMessageReceivedThreaded += OnLog;
-            void OnLog(string text, string _, LogType __) { if (text.StartsWith("[")) lock (Seen) Seen.Add(text); }
-            public void Dispose() => Application.logMessageReceivedThreaded -= OnLog;
-            public void WaitFor(string tip) => Assert.True(EngineHost.RunUntil(() => { lock (Seen) return Seen.Exists(t => t.StartsWith(tip)); }), "no tip " + tip);
-        }
-
         static GameObject Shown(string path) => Player.Top.transform.Find(path).gameObject;
 
         [Fact]
