@@ -155,7 +155,7 @@ public class UIModelSelectHeadView : EnhancedScrollerCellView
 
     private void OnEndEdit(string value)
     {
-
+        GetComponentInParent<UIModelSelectScrollView>(true).Search(value);
     }
 
     /// <summary>

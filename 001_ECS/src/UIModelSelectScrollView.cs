@@ -51,6 +51,12 @@ public class UIModelSelectScrollView : MonoBehaviour, IEnhancedScrollerDelegate,
 
     private UIModelSelectRowCellView mTargetRowCellView;
 
+    /// <summary>
+    /// The search field's text: only the models whose names hold it are listed, with their headers
+    /// open; an empty text lists them all, folded.
+    /// </summary>
+    private string mSearchText = string.Empty;
+
     void Start()
     {
         mSelectItems = mResloader.LoadSync<SpriteAtlas>("SelectItems");
@@ -93,7 +99,7 @@ public class UIModelSelectScrollView : MonoBehaviour, IEnhancedScrollerDelegate,
         else
             AnalysisModeEX.modelButtonData.Remove("自定义模型库");
 
-        foreach (var modelRootKV in AnalysisModeEX.modelButtonData)
+        foreach (var modelRootKV in AnalysisModeEX.modelButtonData.Where(row => row.Value.Any(IsListed)))
         {
             var modelRoot = modelRootKV.Value;
             mData.Add(new ModelButtonData()
@@ -107,9 +113,9 @@ public class UIModelSelectScrollView : MonoBehaviour, IEnhancedScrollerDelegate,
             var modelSubClassDict = new Dictionary<string, List<ModelButtonData>>();
             foreach (var item in modelRoot)
             {
-                // ID 65 is left out here and in the second pass, so the index arithmetic stays
-                // aligned.
-                if (item.ID == 65) continue;
+                // ID 65 and the models the search leaves out are left out here and in the second
+                // pass, so the index arithmetic stays aligned.
+                if (!IsListed(item)) continue;
                 if (!modelSubClassDict.ContainsKey(item.subClass))
                     modelSubClassDict.Add(item.subClass, new List<ModelButtonData>());
                 modelSubClassDict[item.subClass].Add(item);
@@ -141,7 +147,8 @@ public class UIModelSelectScrollView : MonoBehaviour, IEnhancedScrollerDelegate,
         // index walks through mData in step with the first pass: +1 for each category root, +1 for
         // each sub-class header, then the number of models in each row.
         var index = 0;
-        foreach (var row in AnalysisModeEX.modelButtonData)
+        var searching = mSearchText.Length > 0;
+        foreach (var row in AnalysisModeEX.modelButtonData.Where(row => row.Value.Any(IsListed)))
         {
             mCellViewTypeList.Add(new CellViewTypeModel
             {
@@ -150,6 +157,7 @@ public class UIModelSelectScrollView : MonoBehaviour, IEnhancedScrollerDelegate,
                 StartIndex = index,
                 RootName = row.Key,
                 IsShow = true,
+                TreeIsOpen = new BoolReactiveProperty(searching),
                 Key = index
             });
             index++;
@@ -157,7 +165,7 @@ public class UIModelSelectScrollView : MonoBehaviour, IEnhancedScrollerDelegate,
             var modelSubClassDict = new Dictionary<string, List<ModelButtonData>>();
             foreach (var item in row.Value)
             {
-                if (item.ID == 65) continue;//排除场景
+                if (!IsListed(item)) continue;//排除场景
                 if (!modelSubClassDict.ContainsKey(item.subClass))
                     modelSubClassDict.Add(item.subClass, new List<ModelButtonData>());
                 modelSubClassDict[item.subClass].Add(item);
@@ -173,6 +181,8 @@ public class UIModelSelectScrollView : MonoBehaviour, IEnhancedScrollerDelegate,
                     StartIndex = index,
                     RootName = row.Key,
                     SubClass = modelKey,
+                    IsShow = searching,
+                    TreeIsOpen = new BoolReactiveProperty(searching),
                     Key = index
                 });
                 index++;
@@ -189,6 +199,7 @@ public class UIModelSelectScrollView : MonoBehaviour, IEnhancedScrollerDelegate,
                         StartIndex = index,
                         RootName = row.Key,
                         SubClass = modelKey,
+                        IsShow = searching,
                         Key = index
                     });
                     if (i == rowCellNums - 1)
@@ -204,6 +215,21 @@ public class UIModelSelectScrollView : MonoBehaviour, IEnhancedScrollerDelegate,
 
             }
         }
+    }
+
+    private bool IsListed(ModelButtonData item) => item.ID != 65 && item.modelName.Contains(mSearchText);
+
+    /// <summary>
+    /// Lists the models whose names hold the text (all of them for an empty text).
+    /// </summary>
+    public void Search(string text)
+    {
+        // Every header cell hears the search field, so a repeated text is already listed.
+        if (text == mSearchText)
+            return;
+        mSearchText = text;
+        InitDataSource();
+        Scroller.ReloadData();
     }
 
     private void HeadCellViewSelected(UIModelSelectHeadView cellView)
