@@ -31,6 +31,7 @@ namespace Start
             Build.Child<GraphicTool>(uiRoot, "GraphicTool");
             Build.Child<SyvoZo.NotificatioManager>(uiRoot, "Notification");
             Build.Child<MsgBoxWindow>(uiRoot, "MsgBoxWindow");
+            EditorPanelPrefabs.SaveWindow(uiRoot);
             EngineHost.Prefab("Model/面片").AddComponent<MeshRenderer>();
             LoginPrefabs.Add();
             ProjectPrefabs.Add();
@@ -39,20 +40,28 @@ namespace Start
             EditorPages.Add();
             ModelArt.Add();
 
-            var camera = Build.Root("Main Camera");
-            camera.AddComponent<Camera>();
+            // the camera rig the editor's views show: the top and left views, the main camera, the axis gizmo's camera
+            var cameras = Build.Root("CameraControl");
+            Camera(cameras, "Ortho_Camera", new Vector3(0, 50, 0), new Vector3(90, 0, 0)).orthographic = true;
+            Camera(cameras, "Ortho_Camera_Left", new Vector3(-50, 0, 0), new Vector3(0, 90, 0)).orthographic = true;
+            var camera = Camera(cameras, "Main Camera", new Vector3(0, 20, 0), new Vector3(90, 0, 0)).gameObject;
             camera.tag = "MainCamera";
-            camera.transform.position = new Vector3(0, 20, 0);
-            camera.transform.rotation = Quaternion.Euler(90, 0, 0);
             // the camera's path player and its recorder, with the capture and camera picker it drives
             var cameraAni = camera.AddComponent<CameraAni>();
             Build.Set(cameraAni, "mCaptureFromCamera", camera.AddComponent<CaptureFromCamera>());
             Build.Set(cameraAni, "mCameraSelector", camera.AddComponent<CameraSelector>());
+            Camera(cameras, "Camera", Vector3.zero, Vector3.zero);
+            var axes = Build.Root("SceneGizmos");
+            foreach (var axis in new[] { "Quad X", "Quad Y", "Quad Z" })
+                new GameObject(axis).transform.SetParent(axes.transform, false);
             var events = Build.Root("EventSystem");
             events.AddComponent<EventSystem>();
             var floor = Build.Root("Floor");
             floor.layer = LayerMask.NameToLayer("Floor");
             floor.AddComponent<BoxCollider>().size = new Vector3(200, 0.01f, 200);
+            // the grids the top and left views show, whose line width the views set
+            foreach (var grid in new[] { "Floor_Or_XZ", "Floor_Or_YZ" })
+                Build.Child<MeshRenderer>(floor, grid).sharedMaterial = new Material(Shader.Find("Standard"));
             var popUps = Build.Root("PopWindows").AddComponent<UI_PopWindowsControl>();
             popUps.doubleSelectionWindow = PopUp(popUps.transform);
             var gizmo = TransformGizmo();
@@ -60,7 +69,14 @@ namespace Start
             entry.AddComponent<GameEntry>();
             var gizmos = Build.Root("GameGizmos");
             gizmos.AddComponent<GameGizmos>().TransformGizmos = gizmo;
-            return new[] { camera, events, floor, popUps.gameObject, gizmo.gameObject, entry, gizmos };
+            return new[] { cameras, axes, events, floor, popUps.gameObject, gizmo.gameObject, entry, gizmos };
+        }
+
+        static Camera Camera(GameObject rig, string name, Vector3 position, Vector3 euler)
+        {
+            var camera = Build.Child<Camera>(rig, name);
+            camera.transform.SetPositionAndRotation(position, Quaternion.Euler(euler));
+            return camera;
         }
 
         // the shared pop-up SepLog writes to: its text goes to the log too, so the run shows what it says
@@ -82,24 +98,25 @@ namespace Start
             public override string text { get => base.text; set { base.text = value; Debug.Log($"[start] pop-up shows: {value}"); } }
         }
 
-        // the scene's transform gizmo: under child 0 the move axis, children 1 and 2 the rotate and scale axes
+        // the scene's transform gizmo: its handle sets, each shown by its state (child 0 move, 1 rotate, 2 scale), one handle each
         static TransformGizmos TransformGizmo()
         {
             var gizmo = Build.Root("TransformGizmos").AddComponent<TransformGizmos>();
-            var axes = new GameObject("Axes");
-            axes.transform.SetParent(gizmo.transform, false);
-            axes.SetActive(false);
-            var z = new GameObject("Z") { layer = LayerMask.NameToLayer("Axis") };
-            z.transform.SetParent(axes.transform, false);
-            z.AddComponent<BoxCollider>().size = new Vector3(0.4f, 0.4f, 3);
-            z.AddComponent<AxisItem>();
-            foreach (var name in new[] { "RotateAxes", "ScaleAxes" })
-            {
-                var more = new GameObject(name);
-                more.transform.SetParent(gizmo.transform, false);
-                more.SetActive(false);
-            }
+            Handle<AxisItem>(gizmo, "Move", new Vector3(0.4f, 0.4f, 3));
+            Handle<RotateAxisItem>(gizmo, "Rotate", new Vector3(5, 0.1f, 5));
+            Handle<ScaleAxisItem>(gizmo, "Scale", Vector3.one * 0.3f)._scaleDir = Vector3.forward;
             return gizmo;
+        }
+
+        static T Handle<T>(TransformGizmos gizmo, string set, Vector3 size) where T : AxisItem
+        {
+            var handles = new GameObject(set);
+            handles.transform.SetParent(gizmo.transform, false);
+            handles.SetActive(false);
+            var handle = new GameObject("Z") { layer = LayerMask.NameToLayer("Axis") };
+            handle.transform.SetParent(handles.transform, false);
+            handle.AddComponent<BoxCollider>().size = size;
+            return handle.AddComponent<T>();
         }
     }
 }
