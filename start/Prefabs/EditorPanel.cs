@@ -1,6 +1,6 @@
 // The editor panel's prefab (UIModelInterfacePanel) and the pop-ups and panels it opens, as the build holds them.
 // The frame first (title bar, tool bar, views, right-click menu, guide, the left and right window parents
-// "LeftWindowParent" / "RightWindowParent"), then the parts and pages put under it by their own builders.
+// "LeftWindow" / "RightWindow"), then the parts and pages put under it by their own builders.
 using System;
 using System.Collections.Generic;
 using EditorMode;
@@ -22,7 +22,7 @@ namespace Start
             var panel = prefab.AddComponent<UIModelInterfacePanel>();
             foreach (var (side, open) in new (string, UnityEngine.Events.UnityAction)[] { ("Left", panel.OnClickShouSuoBtn), ("Right", panel.OnClickShouSuoBtn_Right) })
             {
-                var parent = Build.Ui<RectTransform>(prefab, side + "WindowParent");
+                var parent = Build.Ui<RectTransform>(prefab, side + "Window");
                 parent.sizeDelta = new Vector2(320, 900);
                 Build.Set(panel, $"m{side}WindowParent", parent);
                 var drawer = Build.Ui<Button>(parent.gameObject, side + "DrawerBtn");
