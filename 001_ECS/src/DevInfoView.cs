@@ -32,8 +32,10 @@ public class DevInfoView : MonoBehaviour
         if (curPropertyView is null)
             curPropertyView = transform.FindComponent_BFS<PropertyView>("PropertyView");
         // The general view is registered first and is used as the default in OpenPropertyView.
-        // Unlike the typed views it is not hidden here, so it is the one the panel starts with.
+        // Unlike the typed views it is not hidden here, so it is the one the panel starts with. Like
+        // them it is initialised while shown: a hidden view finds none of its type, name and ID rows.
         mPropertyContainer.Register(curPropertyView);
+        curPropertyView.OnInitUI();
         //立体库货架的属性视图
         var stackerShelfView = transform.FindComponent_BFS<PropertyView_StackerShelf>("PropertyView-StackerShelf");
         mPropertyContainer.Register(stackerShelfView);
@@ -300,8 +302,8 @@ public class DevInfoView : MonoBehaviour
                 break;
         }
 
-        // The typed views are initialised in Awake, but the general view is not. This check makes
-        // sure whichever view is picked gets OnInitUI once before UpdateUI fills it.
+        // Every view is initialised in Awake; this check makes sure whichever view is picked gets
+        // OnInitUI once before UpdateUI fills it.
         if (!curPropertyView.isInit)
             curPropertyView.OnInitUI();
         // Fill the view with the entity's data first, then show it, so the panel never appears

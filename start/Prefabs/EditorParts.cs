@@ -1,8 +1,11 @@
 // The editor panel's parts, as the build holds them: the model library, the property area, the goods specs.
 // Build(panel) puts them under the editor panel prefab; Add() keeps the ones loaded on their own in the asset table.
+using System;
 using System.Linq;
+using Assets.SimpleColorPicker.Scripts;
 using EnhancedUI.EnhancedScroller;
 using TMPro;
+using UI.DataViews;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -13,12 +16,14 @@ namespace Start
         /// <summary>Puts these prefabs in the asset table.</summary>
         public static void Add()
         {
+            ColorPickerWindow();
         }
 
         /// <summary>Puts the parts under the editor panel's prefab and sets the panel's fields that point at them.</summary>
         public static void Build(GameObject panel)
         {
             ModelLibrary(Window(panel, "LeftWindow"));
+            Set(panel.GetComponent<UIModelInterfacePanel>() ?? panel.AddComponent<UIModelInterfacePanel>(), "devInfoView", DevInfo(Window(panel, "RightWindow")));
         }
 
         static void Set(Component component, string field, object value) => Start.Build.Set(component, field, value);
@@ -28,11 +33,33 @@ namespace Start
             panel.transform.Find(name)?.gameObject ?? Part<Transform>(panel, name).gameObject;
 
         // a child carrying T, its serialized fields left for the caller to set before Fill
-        static T Part<T>(GameObject parent, string name) where T : Component
+        static T Part<T>(GameObject parent, string name) where T : Component => (T)Part(parent, name, typeof(T));
+
+        static Component Part(GameObject parent, string name, Type type)
         {
             var child = new GameObject(name);
             child.transform.SetParent(parent.transform, false);
-            return child.GetComponent<T>() ?? child.AddComponent<T>();
+            return child.GetComponent(type) ?? child.AddComponent(type);
+        }
+
+        /// <summary>Gives a part's unset serialized fields what the serializer leaves there, and the program's own parts among
+        /// them theirs in turn: a size row its three steppers, a stepper its input field, a pallet row its three pallets; a
+        /// scroller's cell template is hidden.</summary>
+        internal static T Fill<T>(T part) where T : Component
+        {
+            if (part is Vector3Item)
+                foreach (var axis in new[] { "XItem", "YItem", "ZItem" }) Fill(Part<Vector3ItemNode>(part.gameObject, axis));
+            if (part is Vector3ItemNode) Set(part, "_inputField", Part<TMP_InputField>(part.gameObject, "InputField (TMP)"));
+            if (part is PalletCellView)
+                Set(part, "palletCellChildren", Enumerable.Range(0, 3)
+                    .Select(i => Fill(Part<Toggle>(part.gameObject, "Pallet" + i).gameObject.AddComponent<PalletCellChild>())).ToList());
+            if (part is EnhancedScrollerCellView) part.gameObject.SetActive(false);
+            var made = part.transform.childCount;
+            EngineHost.FillWidgets(part);
+            for (var i = made; i < part.transform.childCount; i++)
+                foreach (var own in part.transform.GetChild(i).GetComponents<MonoBehaviour>())
+                    if (own.GetType().Assembly == typeof(PropertyView).Assembly) Fill(own);
+            return part;
         }
 
         /// <summary>The model library: the search field over a scroller of class headers and rows of three models, its cells
@@ -63,6 +90,92 @@ namespace Start
             item.gameObject.SetActive(false);
             Set(library, "mHeaderView", head);
             Set(library, "mItemView", item);
+        }
+
+        // the property views DevInfoView looks up by name, each with its type
+        static readonly (string name, Type type)[] s_PropertyViews =
+        {
+            ("PropertyView", typeof(PropertyView)), ("PropertyView-StackerShelf", typeof(PropertyView_StackerShelf)),
+            ("PropertyView-Hoist", typeof(PropertyView_Hoist)), ("PropertyView_Stacker", typeof(PropertyView_Stacker)),
+            ("PropertyView-CSC", typeof(PropertyView_CSC)), ("PropertyView_AGV", typeof(PropertyView_Agv)),
+            ("PropertyView_Agv工作区", typeof(PropertyView_AgvWorkArea)), ("PropertyView-AGV休息", typeof(PropertyView_AgvXX)),
+            ("PropertyView_GroundShelf", typeof(PropertyView_GroundShelf)), ("PropertyView-平库货架", typeof(PropertyView_StorefrontShelf)),
+            ("PropertyView_缠膜", typeof(PropertyView_CM)), ("PropertyView-旋转", typeof(PropertyView_XZ)),
+            ("PropertyView_环穿", typeof(PropertyView_HCRGV)), ("PropertyView_码分", typeof(PropertyView_MF)),
+            ("PropertyView_FBXMODEL", typeof(PropertyView_Fbx)), ("PropertyView_temp", typeof(PropertView_Temp)),
+            ("PropertyView_jxb", typeof(PropertyView_Jxb)), ("PropertyView_落地机", typeof(PropertView_LDJ)),
+            ("PropertyView-转弯辊道机", typeof(PropertView_TurnRoller)), ("PropertyView-四向车库", typeof(PropertyView_FourWayShuttle)),
+            ("PropertyView-子母车库", typeof(PropertyView_ParentChildShuttle)), ("PropertyView-多穿车库", typeof(PropertyView_MultilayerGarage)),
+            ("PropertyView_ScrewElevator", typeof(PropertView_ScrewElevator)), ("PropertyView-calnovo", typeof(PropertyView_calnovo)),
+            ("PropertyView-CTU", typeof(PropertyView_CTU)), ("PropertyView_NoSpeed", typeof(PropertyView_NoSpeed)),
+            ("PropertyView_不能修改宽度", typeof(PropertyView_NoWidth)), ("PropertyView_宽度改厚度", typeof(PropertyView_KGH)),
+            ("PropertyView_NoHight", typeof(PropertyView_NoHight)),
+        };
+
+        // the rows the typed views look up by name, and the fields they go in
+        static readonly (Type view, string name, Type type, string field)[] s_NamedRows =
+        {
+            (typeof(PropertyView_CSC), "RGVSizeItem", typeof(Vector3Item), "_rgvSizeItem"),
+            (typeof(PropertyView_HCRGV), "RGVSizeItem", typeof(Vector3Item), "_rgvSizeItem"),
+            (typeof(PropertyView_Stacker), "StackerSizeItem", typeof(Vector3Item), "stackerSizeItem"),
+            (typeof(PropertyView_Stacker), "ShowRailTog", typeof(SyvoZo.SerToggle), "mShowRailTog"),
+            (typeof(PropertyView_Stacker), "HideRailTog", typeof(SyvoZo.SerToggle), "mHideRailTog"),
+        };
+
+        /// <summary>The property area: the property tab's toggle and one property view per kind of device, the general one
+        /// shown, the others hidden by DevInfoView.</summary>
+        static DevInfoView DevInfo(GameObject parent)
+        {
+            var info = Part<DevInfoView>(parent, "DevInfoView");
+            var tab = Part<Toggle>(info.gameObject, "PropertyTog");
+            tab.SetIsOnWithoutNotify(true);
+            tab.onValueChanged.AddPersistentListener(info.OnOpenPropertyTogValueChange);
+            Set(info, "propertyToggle", tab);
+            foreach (var (name, type) in s_PropertyViews)
+            {
+                var view = (PropertyView)Part(info.gameObject, name, type);
+                Part<TextMeshProUGUI>(Part<Transform>(view.gameObject, "TypeItem").gameObject, "Text");
+                Part<TMP_InputField>(Part<Transform>(view.gameObject, "NameItem").gameObject, "InputField");
+                Part<TMP_InputField>(Part<Transform>(view.gameObject, "IDItem").gameObject, "InputField");
+                foreach (var row in new[] { "PosItem", "SizeItem", "RotateItem", "ScaleItem" }) Fill(Part<Vector3Item>(view.gameObject, row));
+                var speeds = Part<Transform>(view.gameObject, "SpeedProperty").gameObject;
+                foreach (var (row, field) in new[] { ("SpeedItem", "transportGoodSpeedNode"), ("devSpeedItem1", "devSpeedNode1"), ("devSpeedItem2", "devSpeedNode2") })
+                    Set(view, field, Fill(Part<Vector3ItemNode>(Part<Transform>(speeds, row).gameObject, "XItem")));
+                Set(view, "colorProperty", Fill(Part<ColorProperty>(view.gameObject, "ColorProperty")));
+                foreach (var row in s_NamedRows.Where(r => r.view == type)) Set(view, row.field, Fill(Part(view.gameObject, row.name, row.type)));
+                Fill(view);
+            }
+            return info;
+        }
+
+        /// <summary>The colour picker pushed as a pop-up: hue and alpha sliders with their number fields, and the handle of
+        /// the saturation and value pad drawn into a blank texture.</summary>
+        static void ColorPickerWindow()
+        {
+            var prefab = EngineHost.Prefab("ColorPickerView");
+            var picker = prefab.AddComponent<ColorPicker>();
+            prefab.AddComponent<ColorPickerView>();
+            picker.Texture = new Texture2D(16, 16);
+            picker.H = ColorSlider(picker, "H", 360);
+            picker.A = ColorSlider(picker, "A", 255);
+            var pad = Part<RectTransform>(prefab, "Pad");
+            pad.sizeDelta = new Vector2(160, 160);
+            var handle = Part<ColorJoystick>(pad.gameObject, "Handle");
+            handle.ColorPicker = picker;
+            handle.RectTransform = pad;
+            handle.Center = Part<Image>(handle.gameObject, "Center");
+        }
+
+        static ColorSlider ColorSlider(ColorPicker picker, string name, int maxValue)
+        {
+            var slider = Part<ColorSlider>(picker.gameObject, name);
+            slider.ColorPicker = picker;
+            slider.MaxValue = maxValue;
+            slider.Slider = Part<Slider>(slider.gameObject, "Slider");
+            slider.Slider.onValueChanged.AddPersistentListener(slider.OnValueChanged);
+            slider.InputField = Part<TMP_InputField>(slider.gameObject, "InputField");
+            slider.InputField.onEndEdit.AddPersistentListener(slider.OnValueChanged);
+            return slider;
         }
     }
 }

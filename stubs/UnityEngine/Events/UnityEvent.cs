@@ -22,7 +22,10 @@ namespace UnityEngine.Events
             public Object target;
             public string methodName;
             public int argCount;
+            public string signature;    // the parameter types, which tell overloads apart
         }
+
+        static string Signature(MethodInfo method) => string.Join(",", method.GetParameters().Select(p => p.ParameterType.FullName));
 
         protected void AddDelegate(Delegate call) { if (call != null) listeners.Add(call); }
 
@@ -36,7 +39,7 @@ namespace UnityEngine.Events
 
         /// <summary>What the editor's UnityEventTools.AddPersistentListener does: wires a public method of a Unity object.</summary>
         protected void AddPersistent(Delegate call) =>
-            m_PersistentCalls.Add(new PersistentCall { target = (Object)call.Target, methodName = call.Method.Name, argCount = call.Method.GetParameters().Length });
+            m_PersistentCalls.Add(new PersistentCall { target = (Object)call.Target, methodName = call.Method.Name, argCount = call.Method.GetParameters().Length, signature = Signature(call.Method) });
 
         public int GetPersistentEventCount() => m_PersistentCalls.Count;
         public Object GetPersistentTarget(int index) => m_PersistentCalls[index].target;
@@ -49,7 +52,7 @@ namespace UnityEngine.Events
             {
                 if (!Object.IsAlive(call.target)) continue;
                 var method = call.target.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)
-                    .First(m => m.Name == call.methodName && m.GetParameters().Length == call.argCount);
+                    .First(m => m.Name == call.methodName && Signature(m) == call.signature);
                 try { method.Invoke(call.target, args.Take(call.argCount).ToArray()); }
                 catch (TargetInvocationException e) { ExceptionDispatchInfo.Capture(e.InnerException).Throw(); }
             }
