@@ -25,7 +25,9 @@ public class AddSkuView : MonoBehaviour, IController
         if (model == null)
         {
             nameInput.text = string.Empty;
-            sizeItem.ClearUI();
+            // UpdateUI gives the size fields their listeners and starts a new spec at 0,0,0, not at
+            // the last spec's size.
+            sizeItem.UpdateUI(Vector3.zero);
 
             return;
         }

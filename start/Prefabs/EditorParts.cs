@@ -17,6 +17,8 @@ namespace Start
         public static void Add()
         {
             ColorPickerWindow();
+            GridWindow();
+            GroupWindow();
         }
 
         /// <summary>Puts the parts under the editor panel's prefab and sets the panel's fields that point at them.</summary>
@@ -127,10 +129,16 @@ namespace Start
         static DevInfoView DevInfo(GameObject parent)
         {
             var info = Part<DevInfoView>(parent, "DevInfoView");
-            var tab = Part<Toggle>(info.gameObject, "PropertyTog");
+            var tabs = Part<ToggleGroup>(info.gameObject, "Tabs");
+            var tab = Part<Toggle>(tabs.gameObject, "PropertyTog");
             tab.SetIsOnWithoutNotify(true);
+            tab.group = tabs;
             tab.onValueChanged.AddPersistentListener(info.OnOpenPropertyTogValueChange);
             Set(info, "propertyToggle", tab);
+            var specs = GoodSpecs(info.gameObject);
+            var specsTab = Part<Toggle>(tabs.gameObject, "GoodSpecTog");
+            specsTab.group = tabs;
+            specsTab.onValueChanged.AddPersistentListener(specs.OpenGoodSpecView);
             foreach (var (name, type) in s_PropertyViews)
             {
                 var view = (PropertyView)Part(info.gameObject, name, type);
@@ -146,6 +154,30 @@ namespace Start
                 Fill(view);
             }
             return info;
+        }
+
+        /// <summary>The goods specs, hidden until their tab shows them: the add button over a scroller of rows of three specs
+        /// (each with its edit and delete buttons), and the hidden form with the name, the size and the save button.</summary>
+        static GoodSpecSelectView GoodSpecs(GameObject parent)
+        {
+            var specs = Part<GoodSpecSelectView>(parent, "GoodSpecView");
+            specs.Scroller = specs.gameObject.AddComponent<EnhancedScroller>();
+            Part<Button>(specs.gameObject, "AddBtn").onClick.AddPersistentListener(specs.OnClickOpenSkuView);
+            var row = Part<GoodSpecCellView>(specs.gameObject, "SpecRow");
+            row.rowCellViews = Enumerable.Range(0, 3).Select(i =>
+            {
+                var cell = Fill(Part<GoodSpecRowCellView>(row.gameObject, "Spec" + i));
+                Part<Button>(cell.gameObject, "EditBtn").onClick.AddPersistentListener(cell.OnEditBtnClick);
+                Part<Button>(cell.gameObject, "DeleteBtn").onClick.AddPersistentListener(cell.OnDeleteBtnClick);
+                return cell;
+            }).ToArray();
+            Set(specs, "cellViewPrefab", Fill(row));
+            var form = Fill(Part<AddSkuView>(specs.gameObject, "AddSkuView"));
+            Part<Button>(form.gameObject, "SaveBtn").onClick.AddPersistentListener(form.SaveSku);
+            form.gameObject.SetActive(false);
+            Set(specs, "mAddGoodSpecView", form);
+            specs.gameObject.SetActive(false);
+            return specs;
         }
 
         /// <summary>The colour picker pushed as a pop-up: hue and alpha sliders with their number fields, and the handle of
@@ -176,6 +208,34 @@ namespace Start
             slider.InputField = Part<TMP_InputField>(slider.gameObject, "InputField");
             slider.InputField.onEndEdit.AddPersistentListener(slider.OnValueChanged);
             return slider;
+        }
+
+        /// <summary>The four-way shuttle shelf's grid pop-up: its grid, the save and close buttons.</summary>
+        static void GridWindow()
+        {
+            var pop = EngineHost.Prefab("GridPop").AddComponent<GridPop>();
+            EngineHost.FillWidgets(pop);
+            Part<Button>(pop.gameObject, "SaveBtn").onClick.AddPersistentListener(pop.Save);
+            Part<Button>(pop.gameObject, "CloseBtn").onClick.AddPersistentListener(pop.ClosePop);
+        }
+
+        /// <summary>The custom models' groups pop-up: the sliding window with the rows' parent, the hidden row template (the
+        /// name field, the up, down and delete buttons), the no-group tip, the add and confirm buttons.</summary>
+        static void GroupWindow()
+        {
+            var view = EngineHost.Prefab("GroupView").AddComponent<GroupView>();
+            var window = Part<RectTransform>(view.gameObject, "Window").gameObject.AddComponent<PopWindow>();
+            Set(view, "popWindow", window);
+            Set(view, "content", Part<RectTransform>(window.gameObject, "Content"));
+            var row = Fill(Part<GroupChild>(view.gameObject, "GroupRow"));
+            row.transform.Find("up").GetComponent<Button>().onClick.AddPersistentListener(row.Up);
+            row.transform.Find("down").GetComponent<Button>().onClick.AddPersistentListener(row.Down);
+            row.transform.Find("delete").GetComponent<Button>().onClick.AddPersistentListener(row.Delete);
+            row.gameObject.SetActive(false);
+            Set(view, "groupChildPrefab", row);
+            EngineHost.FillWidgets(view);
+            Part<Button>(window.gameObject, "AddBtn").onClick.AddPersistentListener(view.AddGroup);
+            Part<Button>(window.gameObject, "ConfirmBtn").onClick.AddPersistentListener(view.OnConfirm);
         }
     }
 }
