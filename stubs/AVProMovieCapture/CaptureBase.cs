@@ -14,7 +14,7 @@ namespace RenderHeads.Media.AVProMovieCapture
             SD_640x480
         }
 
-        /// <summary>Folder of the movie files; empty means "Captures" under the persistent data path.</summary>
+        /// <summary>Folder of the movie files; empty means "Captures" under the working directory.</summary>
         public string OutputFolderPath = "";
 
         public string FilenamePrefix = "MovieCapture";
@@ -33,7 +33,7 @@ namespace RenderHeads.Media.AVProMovieCapture
         {
             if (_capturing) return false;
             var folder = string.IsNullOrEmpty(OutputFolderPath)
-                ? Path.Combine(Application.persistentDataPath, "Captures")
+                ? Path.Combine(Environment.CurrentDirectory, "Captures")
                 : OutputFolderPath;
             var name = FilenamePrefix + (FrameSize.Length > 0 ? "_" + FrameSize : "") + "_" +
                        DateTime.Now.ToString("yyyy-MM-dd_HH-mm-ss") + "." + FilenameExtension;

@@ -1,4 +1,6 @@
-// Stand-in for TriLib: there is no model importer here, so every load gives null and reports the reason to onError.
+// Stand-in for TriLib: there is no model importer here, so an existing file loads as a blank model (an empty root named
+// after the file, as missing art is) handed on through onLoad, onMaterialsLoad and the context; a missing file reports
+// its error to onError and gives null.
 using System;
 using System.IO;
 using UnityEngine;
@@ -13,15 +15,21 @@ namespace TriLibCore
             AssetLoaderOptions assetLoaderOptions = null, object customContextData = null, bool haltTask = false,
             Action<AssetLoaderContext> onPreLoad = null, bool isZipFile = false)
         {
-            return Fail(File.Exists(path) ? NoImporter(path) : new FileNotFoundException("File not found.", path),
-                customContextData, onError);
+            var context = LoadModelFromFileNoThread(path, onError, wrapperGameObject, assetLoaderOptions, customContextData);
+            if (context == null) return null;
+            onLoad?.Invoke(context);
+            onMaterialsLoad?.Invoke(context);
+            return context;
         }
 
         public static AssetLoaderContext LoadModelFromFileNoThread(string path, Action<IContextualizedError> onError = null,
             GameObject wrapperGameObject = null, AssetLoaderOptions assetLoaderOptions = null, object customContextData = null)
         {
-            return Fail(File.Exists(path) ? NoImporter(path) : new FileNotFoundException("File not found.", path),
-                customContextData, onError);
+            if (!File.Exists(path))
+                return Fail(new FileNotFoundException("File not found.", path), customContextData, onError);
+            var root = new GameObject(Path.GetFileNameWithoutExtension(path));
+            if (wrapperGameObject != null) root.transform.SetParent(wrapperGameObject.transform, false);
+            return new AssetLoaderContext { RootGameObject = root, Options = assetLoaderOptions, CustomData = customContextData };
         }
 
         public static AssetLoaderContext LoadModelFromStream(Stream stream, string filename = null, string fileExtension = null,
@@ -30,11 +38,9 @@ namespace TriLibCore
             GameObject wrapperGameObject = null, AssetLoaderOptions assetLoaderOptions = null, object customContextData = null,
             bool haltTask = false, Action<AssetLoaderContext> onPreLoad = null)
         {
-            return Fail(NoImporter(filename ?? fileExtension), customContextData, onError);
+            return Fail(new NotSupportedException("No model importer in this build: " + (filename ?? fileExtension)),
+                customContextData, onError);
         }
-
-        private static Exception NoImporter(string name) =>
-            new NotSupportedException("No model importer in this build: " + name);
 
         private static AssetLoaderContext Fail(Exception exception, object customContextData, Action<IContextualizedError> onError)
         {
