@@ -12,9 +12,29 @@ namespace Start
 {
     static class EditorPages
     {
+        /// <summary>The host of the command server that the data source panel's client is set to; EngineHost.HostMap points
+        /// it at a server on this machine.</summary>
+        internal const string CommandHost = "commands.example:8041";
+
         /// <summary>Puts these prefabs in the asset table.</summary>
         public static void Add()
         {
+            // the data source panel (PushPanel<DataSourcePanel>): the data source pages and the equipment attribute page,
+            // each behind its tab, and the client of the command server that keeps their records
+            var prefab = EngineHost.Prefab("DataSourcePanel");
+            var panel = prefab.AddComponent<DataSourcePanel>();
+            var net = Part<NetMgr>(prefab, "NetMgr");
+            var api = new WebApi();
+            api.SetRequestUrl($"http://{CommandHost}/apis/Command");
+            Start.Build.Set(net, "mWebApi", api);
+            var tabs = Part<SwitchDataSourcePanelControl>(prefab, "_SwitchDataSourcePanelControl");
+            tabs._DataSourceToggle = CustomToggle(tabs.gameObject, "_DataSourceToggle");
+            tabs._EquipPropsToggle = CustomToggle(tabs.gameObject, "_EquipPropsToggle");
+            tabs._DataSourceObj = new GameObject("_DataSourceObj");
+            tabs._DataSourceObj.transform.SetParent(tabs.transform, false);
+            var models = DataPages(tabs._DataSourceObj);
+            tabs._EquipPropsMgr = EquipPage(tabs.gameObject, models);
+            panel._SwitchDataSourcePanelControl = tabs;
         }
 
         /// <summary>Puts the parts under the editor panel's prefab and sets the panel's fields that point at them.</summary>
@@ -147,6 +167,239 @@ namespace Start
             return view;
         }
 
+        // ---------------- the data source panel ----------------
+
+        // the data source page: data sources, their PLCs, the PLCs' blocks and the blocks' points, each a list with a pane
+        // that shows the chosen record and a form that edits it, under the four tabs that mark the page in use; the
+        // points' page opens the attribute models (returned), which the equipment page lists too
+        static PLCAttributeModelView DataPages(GameObject parent)
+        {
+            var tabs = Start.Build.Child<BackGroundColorChange>(parent, "Tabs");
+            tabs._PageBGs = new Image[4];
+            tabs._PageIcons = new Image[4];
+            tabs._PageIconFonts = new TextMeshProUGUI[4];
+            for (int i = 0; i < 4; i++)
+            {
+                tabs._PageBGs[i] = Start.Build.Child<Image>(tabs.gameObject, "Tab" + i);
+                tabs._PageIcons[i] = Start.Build.Child<Image>(tabs._PageBGs[i].gameObject, "Icon");
+                tabs._PageIconFonts[i] = Start.Build.Child<TextMeshProUGUI>(tabs._PageBGs[i].gameObject, "Font");
+            }
+            var sources = ListView<DataSourceChild, DataSourceView>(Part<DataSourceView>(parent, "DataSourceView"), "dataSourcePerfab", tabs);
+            Button(sources.gameObject, "AddBtn", sources.OpenNew);
+            Shown(sources, sources.RemoveData);
+            var plcs = ListView<PLCPathChild, PLCPathView>(Part<PLCPathView>(parent, "PLCPathView"), "dataSourcePerfab", tabs);
+            Wire(plcs, "_addNewPlcPathObj", plcs.OpenNew);
+            Shown(plcs);
+            var blocks = ListView<PLCDataChild, PLCDataView>(Part<PLCDataView>(parent, "PLCDataView"), "dataSourcePerfab", tabs);
+            Wire(blocks, "_addNewPlcDataObj", blocks.OpenNew);
+            Shown(blocks);
+            return Points(parent, tabs);
+        }
+
+        // a list of records: its rows (custom toggles in their group, from a row prefab), its scroll view, the empty pane,
+        // the pane that shows the chosen record and the form that edits it, both hidden until asked for
+        static T ListView<TRow, T>(T view, string rowField, BackGroundColorChange tabs = null) where T : Component where TRow : Component
+        {
+            if (tabs != null) Start.Build.Set(view, "_bgColorChange", tabs);
+            var rows = Part<ToggleGroup_Custom>(view.gameObject, "Content");
+            Start.Build.Set(view, "toggleGroup", rows);
+            Start.Build.Set(view, "contentParent", rows.transform);
+            var row = Row<TRow>(view.name + "Row");
+            row.gameObject.AddComponent<Image>();
+            row.gameObject.AddComponent<Toggle_Custom>()._text = Start.Build.Child<TextMeshProUGUI>(row.gameObject, "Label");
+            Start.Build.Set(view, rowField, row);
+            Screen(view);
+            Get<Component>(view, "editorObj").gameObject.SetActive(false);
+            Get<Component>(view, "showObj").gameObject.SetActive(false);
+            return view;
+        }
+
+        // a record's pane with its edit and delete buttons (the data source's pane leaves its delete to the list), and the
+        // record's form with its save and cancel buttons and its in-use and not-in-use toggles, one of the two on
+        static void Shown(Component view, UnityAction delete = null)
+        {
+            var shown = Get<Component>(view, "showObj");
+            Button(shown.gameObject, "EditBtn", Handler(shown, "Editor"));
+            Button(shown.gameObject, "DelBtn", delete ?? Handler(shown, "Delete"));
+            Form(Get<Component>(view, "editorObj"));
+        }
+
+        static void Form(Component form)
+        {
+            Button(form.gameObject, "SaveBtn", Handler(form, "Save"));
+            Button(form.gameObject, "CancelBtn", Handler(form, "Cancel"));
+            var group = form.gameObject.AddComponent<ToggleGroup>();
+            foreach (var toggle in form.GetComponentsInChildren<Toggle>(true)) toggle.group = group;
+        }
+
+        // the points' page: twelve rows a page with their edit and delete buttons, the pager, the add and attribute model
+        // buttons (shown once a block is chosen), and behind a mask the point form and the attribute models
+        static PLCAttributeModelView Points(GameObject parent, BackGroundColorChange tabs)
+        {
+            var points = Part<CollectView>(parent, "CollectView");
+            Start.Build.Set(points, "_bgColorChange", tabs);
+            var rows = Part<RectTransform>(points.gameObject, "Rows");
+            var items = Enumerable.Range(0, 12).Select(i =>
+            {
+                var item = Start.Build.Child<CollectChild>(rows.gameObject, "Point" + i);
+                Start.Build.Child<Button>(item.gameObject, "Editor");
+                Start.Build.Child<Button>(item.gameObject, "Delete");
+                return item;
+            }).ToList();
+            Start.Build.Set(points, "m_CollectItems", items);
+            var mask = new GameObject("mask");
+            mask.transform.SetParent(points.transform, false);
+            mask.SetActive(false);
+            Start.Build.Set(points, "mask", mask);
+            var models = AttributeModels(mask);
+            var form = Part<CreateCollection>(mask, "createCollection", false);
+            form._PlcAttributeModelView = models;
+            Screen(form);
+            Form(form);
+            Start.Build.Set(points, "createCollection", form);
+            Start.Build.Set(points, "_plcAttributeModelView", models);
+            Screen(points);
+            var tools = Get<GameObject>(points, "_toolBtnRoot");
+            Button(tools, "AddBtn", points.OpenNew);
+            Button(tools, "ModelBtn", points.OpenThePlCAttributeModePage);
+            var pager = Get<SyvoZo.UIPageCtrl>(points, "uI_PageControl");
+            Button(pager.gameObject, "FirstBtn", pager.OnFirstBtnClick);
+            Button(pager.gameObject, "PreBtn", pager.OnPreBtnClick);
+            Button(pager.gameObject, "NextBtn", pager.OnNextBtnClick);
+            Button(pager.gameObject, "LastBtn", pager.OnLastBtnClick);
+            return models;
+        }
+
+        // the attribute models: the list of equipment types, the pane with a type's attribute names, the form that names a
+        // type and its attributes row by row (each row its number, name field and remove button), the page's close button
+        static PLCAttributeModelView AttributeModels(GameObject mask)
+        {
+            var models = Part<PLCAttributeModelView>(mask, "_plcAttributeModelView", false);
+            var shown = Part<PLCAttributeModeShow>(models.gameObject, "showObj");
+            Start.Build.Set(shown, "_contentRoot", Part<RectTransform>(shown.gameObject, "Names"));
+            Start.Build.Set(shown, "_textPrefab", Row<TextMeshProUGUI>("Name"));
+            Start.Build.Set(models, "showObj", shown);
+            var form = Part<PLCAttributeModelEditor>(models.gameObject, "editorObj");
+            Start.Build.Set(form, "_contentRoot", Part<RectTransform>(form.gameObject, "Attributes"));
+            Start.Build.Set(form, "_attributePrefab", Row<PLCAttributeItemChild>("Attribute"));
+            Start.Build.Set(models, "editorObj", form);
+            ListView<PLCAttributeModelChild, PLCAttributeModelView>(models, "_PLCEquipmentPerfab");
+            Screen(shown);
+            Screen(form);
+            Get<TMP_Dropdown>(form, "_equipmentType").options = new List<TMP_Dropdown.OptionData> { new("辊道机"), new("链式机") };
+            Button(form.gameObject, "AddBtn", form.Event_CreateNewAttribute);
+            Button(form.gameObject, "SaveBtn", form.Event_Canfire);
+            Button(form.gameObject, "CancelBtn", form.Event_Cancel);
+            Button(shown.gameObject, "EditBtn", shown.Editor);
+            Button(shown.gameObject, "DelBtn", shown.Delete);
+            Wire(models, "_addNewPlcModeObj", models.OpenNew);
+            Button(models.gameObject, "CloseBtn", models.Event_ClosePage);
+            return models;
+        }
+
+        // the equipment attribute page: the equipment types as toggles with their add button, a type's model and PLC type,
+        // its standard and custom attributes, confirm and cancel; hidden until its tab is chosen
+        static EquipPropertiesMgr EquipPage(GameObject parent, PLCAttributeModelView models)
+        {
+            var page = Part<EquipPropertiesMgr>(parent, "_EquipPropsMgr", false);
+            page._PlcAttributeModelView = models;
+            page._EquipTypeRoot = Part<RectTransform>(page.gameObject, "EquipTypeRoot");
+            page._ButtonItemInstance = Dressed(Asset("EquipTypeButton").AddComponent<Toggle_Custom>()).transform;
+            page._BasicConfigControl = Attributes<BasicConfigControl>(page.gameObject, "_BasicConfigControl", models);
+            var custom = Attributes<CustomConfigControl>(page.gameObject, "_CustomConfigControl", models);
+            var editable = Dressed(Asset("EditorToggle").AddComponent<ToggleEditor_Custom>());
+            editable._editorBtn = Start.Build.Child<Button>(editable.gameObject, "Edit");
+            editable._RemoveBtn = Start.Build.Child<Button>(editable.gameObject, "Remove");
+            custom._EditorToggleObj = editable.transform;
+            EngineHost.FillWidgets(custom._EditorPageMask);
+            page._CustomConfigControl = custom;
+            Screen(page);
+            page._ModelType_DropDown.options = new List<TMP_Dropdown.OptionData> { new("输送机"), new("货架") };
+            page._PLCEquipType_DropDown.options = new List<TMP_Dropdown.OptionData> { new("无") };
+            Nest(page, page._ModelType_DropDown, page._PLCEquipType_DropDown);
+            page._AddTheNewEquipType.onClick.AddPersistentListener(page.Event_ClickAddNewEquipmentType);
+            Nest(page, page._ConfirmBtnText, page._CancelBtnText);
+            page._ConfirmBtnText.transform.parent.gameObject.AddComponent<Button>().onClick.AddPersistentListener(page.Event_ClickConfirmBtn);
+            page._CancelBtnText.transform.parent.gameObject.AddComponent<Button>().onClick.AddPersistentListener(page.Event_ClickCancelBtn);
+            return page;
+        }
+
+        // an attribute panel: its widgets each in a box in a row (the panel shows and hides those), the fixed-type switches
+        // with their labels, ten bit-level tabs, the decode rows' prefab and box, the attribute toggles' root
+        static T Attributes<T>(GameObject page, string name, PLCAttributeModelView models) where T : BasicConfigControl
+        {
+            var panel = Part<T>(page, name);
+            panel._PlcAttributeModelView = models;
+            panel._AttributeRoot = Part<RectTransform>(panel.gameObject, "AttributeRoot");
+            panel._DecodeDataRoot = Part<RectTransform>(Part<RectTransform>(panel.gameObject, "DecodeBox").gameObject, "DecodeRoot");
+            var row = Asset("DecodeRow");
+            row.AddComponent<RectTransform>();
+            EngineHost.FillWidgets(row.AddComponent<DecodeDataItemUI>());
+            panel._DecodeDataItemInstance = row.transform;
+            var widgets = Enumerable.Range(0, panel.transform.childCount).Select(panel.transform.GetChild).ToList();
+            Screen(panel);
+            panel._TransType_DropDown.options = new List<TMP_Dropdown.OptionData> { new("无"), new("整体"), new("按位分解") };
+            panel._AttributeTrans_DropDown.options = new List<TMP_Dropdown.OptionData> { new("无") };
+            foreach (var image in new[] { panel._FixedType_Off, panel._FixedType_On }) Start.Build.Child<TextMeshProUGUI>(image.gameObject, "Label");
+            for (int i = 0; i < 10; i++) CustomToggle(panel._ToggleGroup.gameObject, "Bit" + i);
+            var made = Enumerable.Range(0, panel.transform.childCount).Select(panel.transform.GetChild)
+                .Where(t => !widgets.Contains(t) && t != panel._ToggleGroup.transform).Select(t => t.GetComponents<Component>().Last()).ToArray();
+            foreach (var button in made.OfType<Button>()) button.image = button.gameObject.AddComponent<Image>();
+            Nest(panel, made);
+            return panel;
+        }
+
+        // widgets each in a box in a row of the view, as the panels show and hide widget.parent (and .parent.parent)
+        static void Nest(Component view, params Component[] widgets)
+        {
+            foreach (var widget in widgets)
+            {
+                var row = Part<RectTransform>(view.gameObject, widget.name + "Row");
+                var box = Part<RectTransform>(row.gameObject, widget.name + "Box");
+                widget.gameObject.AddComponent<RectTransform>();
+                widget.transform.SetParent(box, false);
+            }
+        }
+
+        // a custom toggle: its image and label (it takes the image itself when first set up)
+        static Toggle_Custom CustomToggle(GameObject parent, string name) => Dressed(Part<Toggle_Custom>(parent, name));
+
+        static T Dressed<T>(T toggle) where T : Toggle_Custom
+        {
+            if (toggle.GetComponent<Image>() == null) toggle.gameObject.AddComponent<Image>();
+            toggle._text = Start.Build.Child<TextMeshProUGUI>(toggle.gameObject, "Label");
+            return toggle;
+        }
+
+        // a view as its prefab holds it: each serialized widget it was not given a blank child (FillWidgets), a dropdown
+        // with its caption, a custom toggle with its image and label, a scroll view with its content and item, and the
+        // views it holds filled likewise
+        static void Screen(Component view)
+        {
+            var given = Enumerable.Range(0, view.transform.childCount).Select(view.transform.GetChild).ToList();
+            EngineHost.FillWidgets(view);
+            foreach (var child in Enumerable.Range(0, view.transform.childCount).Select(view.transform.GetChild).Except(given).ToList())
+                switch (child.GetComponents<Component>().Last())
+                {
+                    case TMP_Dropdown dropdown:
+                        dropdown.captionText = Start.Build.Child<TextMeshProUGUI>(dropdown.gameObject, "Caption");
+                        break;
+                    case Toggle_Custom toggle:
+                        Dressed(toggle);
+                        break;
+                    case AdapScrollViewMgr scroll:
+                        scroll.gameObject.AddComponent<RectTransform>();
+                        scroll._Content = Part<RectTransform>(scroll.gameObject, "Content");
+                        scroll._InstanceObj = Asset("Item");
+                        scroll._InstanceObj.AddComponent<RectTransform>();
+                        EngineHost.FillWidgets(scroll);
+                        break;
+                    case MonoBehaviour part when part.GetType().Assembly == typeof(DataSourcePanel).Assembly:
+                        Screen(part);
+                        break;
+                }
+        }
+
         // ---------------- helpers ----------------
 
         static T Get<T>(Component component, string field)
@@ -168,12 +421,18 @@ namespace Start
             return child.AddComponent<T>();
         }
 
-        // a list row: a prefab of its own (an asset the list's field holds, not in the table) carrying T, its widgets filled
-        static T Row<T>(string name) where T : Component
+        // a prefab of its own: an asset that a view's field holds, not in the table
+        static GameObject Asset(string name)
         {
             var prefab = EngineHost.Prefab(null);
             prefab.name = name;
-            var row = prefab.AddComponent<T>();
+            return prefab;
+        }
+
+        // a list row: such a prefab carrying T, its widgets filled
+        static T Row<T>(string name) where T : Component
+        {
+            var row = Asset(name).AddComponent<T>();
             EngineHost.FillWidgets(row);
             return row;
         }
