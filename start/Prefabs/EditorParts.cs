@@ -1,6 +1,13 @@
 // The editor panel's parts, as the build holds them: the model library, the property area, the goods specs.
 // Build(panel) puts them under the editor panel prefab; Add() keeps the ones loaded on their own in the asset table.
+using System;
+using System.Linq;
+using Assets.SimpleColorPicker.Scripts;
+using EnhancedUI.EnhancedScroller;
+using TMPro;
+using UI.DataViews;
 using UnityEngine;
+using UnityEngine.UI;
 
 namespace Start
 {
@@ -9,11 +16,226 @@ namespace Start
         /// <summary>Puts these prefabs in the asset table.</summary>
         public static void Add()
         {
+            ColorPickerWindow();
+            GridWindow();
+            GroupWindow();
         }
 
         /// <summary>Puts the parts under the editor panel's prefab and sets the panel's fields that point at them.</summary>
         public static void Build(GameObject panel)
         {
+            ModelLibrary(Window(panel, "LeftWindow"));
+            Set(panel.GetComponent<UIModelInterfacePanel>() ?? panel.AddComponent<UIModelInterfacePanel>(), "devInfoView", DevInfo(Window(panel, "RightWindow")));
+        }
+
+        static void Set(Component component, string field, object value) => Start.Build.Set(component, field, value);
+
+        // a window of the frame by its name (made here while the frame has none)
+        static GameObject Window(GameObject panel, string name) =>
+            panel.transform.Find(name)?.gameObject ?? Part<Transform>(panel, name).gameObject;
+
+        // a child carrying T, its serialized fields left for the caller to set before Fill
+        static T Part<T>(GameObject parent, string name) where T : Component => (T)Part(parent, name, typeof(T));
+
+        static Component Part(GameObject parent, string name, Type type)
+        {
+            var child = new GameObject(name);
+            child.transform.SetParent(parent.transform, false);
+            return child.GetComponent(type) ?? child.AddComponent(type);
+        }
+
+        /// <summary>Gives a part's unset serialized fields what the serializer leaves there, and the program's own parts among
+        /// them theirs in turn: a size row its three steppers, a stepper its input field, a pallet row its three pallets; a
+        /// scroller's cell template is hidden.</summary>
+        internal static T Fill<T>(T part) where T : Component
+        {
+            if (part is Vector3Item)
+                foreach (var axis in new[] { "XItem", "YItem", "ZItem" }) Fill(Part<Vector3ItemNode>(part.gameObject, axis));
+            if (part is Vector3ItemNode) Set(part, "_inputField", Part<TMP_InputField>(part.gameObject, "InputField (TMP)"));
+            if (part is PalletCellView)
+                Set(part, "palletCellChildren", Enumerable.Range(0, 3)
+                    .Select(i => Fill(Part<Toggle>(part.gameObject, "Pallet" + i).gameObject.AddComponent<PalletCellChild>())).ToList());
+            if (part is EnhancedScrollerCellView) part.gameObject.SetActive(false);
+            var made = part.transform.childCount;
+            EngineHost.FillWidgets(part);
+            for (var i = made; i < part.transform.childCount; i++)
+                foreach (var own in part.transform.GetChild(i).GetComponents<MonoBehaviour>())
+                    if (own.GetType().Assembly == typeof(PropertyView).Assembly) Fill(own);
+            return part;
+        }
+
+        /// <summary>The model library: the search field over a scroller of class headers and rows of three models, its cells
+        /// copied from the two hidden templates.</summary>
+        static void ModelLibrary(GameObject parent)
+        {
+            var library = Part<UIModelSelectScrollView>(parent, "ModelLibrary");
+            library.Scroller = library.gameObject.AddComponent<EnhancedScroller>();
+            var search = Part<TMP_InputField>(library.gameObject, "SearchInput");
+
+            var head = Part<UIModelSelectHeadView>(library.gameObject, "HeadCell");
+            Set(head, "mInputField", search);
+            EngineHost.FillWidgets(head);
+            head.gameObject.AddComponent<Button>().onClick.AddPersistentListener(head.OnSelected);
+            head.gameObject.SetActive(false);
+
+            var item = Part<UIModelSelectCellView>(library.gameObject, "ItemCell");
+            item.rowCellViews = Enumerable.Range(0, 3).Select(i =>
+            {
+                var button = Part<Button>(item.gameObject, "Model" + i);
+                var row = button.gameObject.AddComponent<UIModelSelectRowCellView>();
+                row.Btn = button;
+                EngineHost.FillWidgets(row);
+                Set(row, "content", row.container.transform);
+                row.transform.Find("mCanSetting").gameObject.AddComponent<Button>().onClick.AddPersistentListener(row.OnClickSetting);
+                return row;
+            }).ToArray();
+            item.gameObject.SetActive(false);
+            Set(library, "mHeaderView", head);
+            Set(library, "mItemView", item);
+        }
+
+        // the property views DevInfoView looks up by name, each with its type
+        static readonly (string name, Type type)[] s_PropertyViews =
+        {
+            ("PropertyView", typeof(PropertyView)), ("PropertyView-StackerShelf", typeof(PropertyView_StackerShelf)),
+            ("PropertyView-Hoist", typeof(PropertyView_Hoist)), ("PropertyView_Stacker", typeof(PropertyView_Stacker)),
+            ("PropertyView-CSC", typeof(PropertyView_CSC)), ("PropertyView_AGV", typeof(PropertyView_Agv)),
+            ("PropertyView_Agv工作区", typeof(PropertyView_AgvWorkArea)), ("PropertyView-AGV休息", typeof(PropertyView_AgvXX)),
+            ("PropertyView_GroundShelf", typeof(PropertyView_GroundShelf)), ("PropertyView-平库货架", typeof(PropertyView_StorefrontShelf)),
+            ("PropertyView_缠膜", typeof(PropertyView_CM)), ("PropertyView-旋转", typeof(PropertyView_XZ)),
+            ("PropertyView_环穿", typeof(PropertyView_HCRGV)), ("PropertyView_码分", typeof(PropertyView_MF)),
+            ("PropertyView_FBXMODEL", typeof(PropertyView_Fbx)), ("PropertyView_temp", typeof(PropertView_Temp)),
+            ("PropertyView_jxb", typeof(PropertyView_Jxb)), ("PropertyView_落地机", typeof(PropertView_LDJ)),
+            ("PropertyView-转弯辊道机", typeof(PropertView_TurnRoller)), ("PropertyView-四向车库", typeof(PropertyView_FourWayShuttle)),
+            ("PropertyView-子母车库", typeof(PropertyView_ParentChildShuttle)), ("PropertyView-多穿车库", typeof(PropertyView_MultilayerGarage)),
+            ("PropertyView_ScrewElevator", typeof(PropertView_ScrewElevator)), ("PropertyView-calnovo", typeof(PropertyView_calnovo)),
+            ("PropertyView-CTU", typeof(PropertyView_CTU)), ("PropertyView_NoSpeed", typeof(PropertyView_NoSpeed)),
+            ("PropertyView_不能修改宽度", typeof(PropertyView_NoWidth)), ("PropertyView_宽度改厚度", typeof(PropertyView_KGH)),
+            ("PropertyView_NoHight", typeof(PropertyView_NoHight)),
+        };
+
+        // the rows the typed views look up by name, and the fields they go in
+        static readonly (Type view, string name, Type type, string field)[] s_NamedRows =
+        {
+            (typeof(PropertyView_CSC), "RGVSizeItem", typeof(Vector3Item), "_rgvSizeItem"),
+            (typeof(PropertyView_HCRGV), "RGVSizeItem", typeof(Vector3Item), "_rgvSizeItem"),
+            (typeof(PropertyView_Stacker), "StackerSizeItem", typeof(Vector3Item), "stackerSizeItem"),
+            (typeof(PropertyView_Stacker), "ShowRailTog", typeof(SyvoZo.SerToggle), "mShowRailTog"),
+            (typeof(PropertyView_Stacker), "HideRailTog", typeof(SyvoZo.SerToggle), "mHideRailTog"),
+        };
+
+        /// <summary>The property area: the property tab's toggle and one property view per kind of device, the general one
+        /// shown, the others hidden by DevInfoView.</summary>
+        static DevInfoView DevInfo(GameObject parent)
+        {
+            var info = Part<DevInfoView>(parent, "DevInfoView");
+            var tabs = Part<ToggleGroup>(info.gameObject, "Tabs");
+            var tab = Part<Toggle>(tabs.gameObject, "PropertyTog");
+            tab.SetIsOnWithoutNotify(true);
+            tab.group = tabs;
+            tab.onValueChanged.AddPersistentListener(info.OnOpenPropertyTogValueChange);
+            Set(info, "propertyToggle", tab);
+            var specs = GoodSpecs(info.gameObject);
+            var specsTab = Part<Toggle>(tabs.gameObject, "GoodSpecTog");
+            specsTab.group = tabs;
+            specsTab.onValueChanged.AddPersistentListener(specs.OpenGoodSpecView);
+            foreach (var (name, type) in s_PropertyViews)
+            {
+                var view = (PropertyView)Part(info.gameObject, name, type);
+                Part<TextMeshProUGUI>(Part<Transform>(view.gameObject, "TypeItem").gameObject, "Text");
+                Part<TMP_InputField>(Part<Transform>(view.gameObject, "NameItem").gameObject, "InputField");
+                Part<TMP_InputField>(Part<Transform>(view.gameObject, "IDItem").gameObject, "InputField");
+                foreach (var row in new[] { "PosItem", "SizeItem", "RotateItem", "ScaleItem" }) Fill(Part<Vector3Item>(view.gameObject, row));
+                var speeds = Part<Transform>(view.gameObject, "SpeedProperty").gameObject;
+                foreach (var (row, field) in new[] { ("SpeedItem", "transportGoodSpeedNode"), ("devSpeedItem1", "devSpeedNode1"), ("devSpeedItem2", "devSpeedNode2") })
+                    Set(view, field, Fill(Part<Vector3ItemNode>(Part<Transform>(speeds, row).gameObject, "XItem")));
+                Set(view, "colorProperty", Fill(Part<ColorProperty>(view.gameObject, "ColorProperty")));
+                foreach (var row in s_NamedRows.Where(r => r.view == type)) Set(view, row.field, Fill(Part(view.gameObject, row.name, row.type)));
+                Fill(view);
+            }
+            return info;
+        }
+
+        /// <summary>The goods specs, hidden until their tab shows them: the add button over a scroller of rows of three specs
+        /// (each with its edit and delete buttons), and the hidden form with the name, the size and the save button.</summary>
+        static GoodSpecSelectView GoodSpecs(GameObject parent)
+        {
+            var specs = Part<GoodSpecSelectView>(parent, "GoodSpecView");
+            specs.Scroller = specs.gameObject.AddComponent<EnhancedScroller>();
+            Part<Button>(specs.gameObject, "AddBtn").onClick.AddPersistentListener(specs.OnClickOpenSkuView);
+            var row = Part<GoodSpecCellView>(specs.gameObject, "SpecRow");
+            row.rowCellViews = Enumerable.Range(0, 3).Select(i =>
+            {
+                var cell = Fill(Part<GoodSpecRowCellView>(row.gameObject, "Spec" + i));
+                Part<Button>(cell.gameObject, "EditBtn").onClick.AddPersistentListener(cell.OnEditBtnClick);
+                Part<Button>(cell.gameObject, "DeleteBtn").onClick.AddPersistentListener(cell.OnDeleteBtnClick);
+                return cell;
+            }).ToArray();
+            Set(specs, "cellViewPrefab", Fill(row));
+            var form = Fill(Part<AddSkuView>(specs.gameObject, "AddSkuView"));
+            Part<Button>(form.gameObject, "SaveBtn").onClick.AddPersistentListener(form.SaveSku);
+            form.gameObject.SetActive(false);
+            Set(specs, "mAddGoodSpecView", form);
+            specs.gameObject.SetActive(false);
+            return specs;
+        }
+
+        /// <summary>The colour picker pushed as a pop-up: hue and alpha sliders with their number fields, and the handle of
+        /// the saturation and value pad drawn into a blank texture.</summary>
+        static void ColorPickerWindow()
+        {
+            var prefab = EngineHost.Prefab("ColorPickerView");
+            var picker = prefab.AddComponent<ColorPicker>();
+            prefab.AddComponent<ColorPickerView>();
+            picker.Texture = new Texture2D(16, 16);
+            picker.H = ColorSlider(picker, "H", 360);
+            picker.A = ColorSlider(picker, "A", 255);
+            var pad = Part<RectTransform>(prefab, "Pad");
+            pad.sizeDelta = new Vector2(160, 160);
+            var handle = Part<ColorJoystick>(pad.gameObject, "Handle");
+            handle.ColorPicker = picker;
+            handle.RectTransform = pad;
+            handle.Center = Part<Image>(handle.gameObject, "Center");
+        }
+
+        static ColorSlider ColorSlider(ColorPicker picker, string name, int maxValue)
+        {
+            var slider = Part<ColorSlider>(picker.gameObject, name);
+            slider.ColorPicker = picker;
+            slider.MaxValue = maxValue;
+            slider.Slider = Part<Slider>(slider.gameObject, "Slider");
+            slider.Slider.onValueChanged.AddPersistentListener(slider.OnValueChanged);
+            slider.InputField = Part<TMP_InputField>(slider.gameObject, "InputField");
+            slider.InputField.onEndEdit.AddPersistentListener(slider.OnValueChanged);
+            return slider;
+        }
+
+        /// <summary>The four-way shuttle shelf's grid pop-up: its grid, the save and close buttons.</summary>
+        static void GridWindow()
+        {
+            var pop = EngineHost.Prefab("GridPop").AddComponent<GridPop>();
+            EngineHost.FillWidgets(pop);
+            Part<Button>(pop.gameObject, "SaveBtn").onClick.AddPersistentListener(pop.Save);
+            Part<Button>(pop.gameObject, "CloseBtn").onClick.AddPersistentListener(pop.ClosePop);
+        }
+
+        /// <summary>The custom models' groups pop-up: the sliding window with the rows' parent, the hidden row template (the
+        /// name field, the up, down and delete buttons), the no-group tip, the add and confirm buttons.</summary>
+        static void GroupWindow()
+        {
+            var view = EngineHost.Prefab("GroupView").AddComponent<GroupView>();
+            var window = Part<RectTransform>(view.gameObject, "Window").gameObject.AddComponent<PopWindow>();
+            Set(view, "popWindow", window);
+            Set(view, "content", Part<RectTransform>(window.gameObject, "Content"));
+            var row = Fill(Part<GroupChild>(view.gameObject, "GroupRow"));
+            row.transform.Find("up").GetComponent<Button>().onClick.AddPersistentListener(row.Up);
+            row.transform.Find("down").GetComponent<Button>().onClick.AddPersistentListener(row.Down);
+            row.transform.Find("delete").GetComponent<Button>().onClick.AddPersistentListener(row.Delete);
+            row.gameObject.SetActive(false);
+            Set(view, "groupChildPrefab", row);
+            EngineHost.FillWidgets(view);
+            Part<Button>(window.gameObject, "AddBtn").onClick.AddPersistentListener(view.AddGroup);
+            Part<Button>(window.gameObject, "ConfirmBtn").onClick.AddPersistentListener(view.OnConfirm);
         }
     }
 }
