@@ -101,6 +101,42 @@ namespace Tests.Files
             Assert.Contains("[Tips] 删除成功", tips.Seen);
         }
 
+        [Fact]
+        public void ANewSceneOpensTheEditorOnAnEmptyUnnamedSceneOfTheProject()
+        {
+            Player.OpenEditor("仓库A");
+            Assert.Equal(new[] { typeof(LoginPanel), typeof(ProjectMgrPanel), typeof(UIModelInterfacePanel) }, Player.UI.PanelStack.Select(p => p.GetType()));
+            Assert.Equal("仓库A", GlobalConfig.CurrentProject.ProjectName);
+            Assert.Matches("^未命名[0-9]{3,5}$", GlobalConfig.SceneName.Value);
+            Assert.Empty(Entities);
+            Assert.Equal(PlayMode.Editor, GlobalConfig.GetPlayMode);
+        }
+
+        [Fact]
+        public void ASceneSavedInTheEditorIsListedAndItsSlotOpensItAsSaved()
+        {
+            Player.OpenEditor("仓库A");
+            Player.Press("TitleBar/ColorPicker/mOpenColorPickBtn");      // the scene's colour
+            Player.Find<Slider>("H/Slider", Player.UI.UiRoot.GetComponentInChildren<ColorPickerView>()).value = 200;
+            var colour = Coordinator.Instance.GetSystem<AppearanceSystem>().GetTheGlobalColorOfSystem().Value;
+            Player.Press("TitleBar/SaveBtn");
+            var window = Player.UI.UiRoot.GetComponentInChildren<SaveSceneWindow>();
+            Player.Find<Toggle>("newTog", window).isOn = true;
+            Player.Find<TMPro.TMP_InputField>("nameInput", window).text = "一号库";
+            Player.Press("confirmBtn", window);
+            Assert.Equal(new[] { "一号库.png", "一号库.zh" }, Directory.GetFiles(GlobalData._ProjectPath + "仓库A").Select(Path.GetFileName).OrderBy(n => n));
+
+            Player.Press("TitleBar/BackBtn");                             // the project manager again, the scene listed
+            Assert.IsType<ProjectMgrPanel>(Player.Top);
+            Assert.NotEqual(colour, Coordinator.Instance.GetSystem<AppearanceSystem>().GetTheGlobalColorOfSystem().Value);
+            var scenes = Player.Find<SceneMgrPanel>("SceneMgrPanel");
+            Assert.True(scenes.gameObject.activeSelf);
+            Player.Press("Thumbnail", Slot(scenes, "一号库"));
+            Assert.IsType<UIModelInterfacePanel>(Player.Top);
+            Assert.Equal("一号库", GlobalConfig.SceneName.Value);
+            Assert.Equal(colour, Coordinator.Instance.GetSystem<AppearanceSystem>().GetTheGlobalColorOfSystem().Value);
+        }
+
         /// <summary>Every model kind the entity table names whose parts a load can rebuild here (the parent-child and multi-shuttle racks run their warehouses on load).</summary>
         static readonly string[] Kinds = { "1", "8", "17", "34", "35", "39", "60", "83", "200", "48", "65" };
 
