@@ -89,6 +89,18 @@ namespace Tests.Framework
         }
 
         [Fact]
+        public void QuittingAsksFirst()
+        {
+            Player.Start();
+            Player.Press("QuitBtn");
+            var box = Player.UI.UiRoot.GetComponentInChildren<MsgBoxWindow>();
+            Assert.Equal("确定退出程序吗？", box.GetComponentInChildren<TMPro.TextMeshProUGUI>().text);
+            Assert.False(EngineHost.QuitRequested);
+            Player.Press("confirmBtn", box);
+            Assert.True(EngineHost.QuitRequested);
+        }
+
+        [Fact]
         public void TabTakesTheFocusFromTheAccountToThePassword()
         {
             Player.Start();
