@@ -25,13 +25,13 @@ namespace Start
             var hotkeys = ScriptableObject.CreateInstance<HotkeyMapAsset>();
             JsonUtility.FromJsonOverwrite(File.ReadAllText(Path.Combine(Application.streamingAssetsPath, "HotKeyMaps.json")), hotkeys);
             EngineHost.Assets["热键配置"] = hotkeys;
-            // Resources "UIRoot": the canvas with the drawing tool, the tips and the message box; "Model/面片"; then the prefabs
+            // Resources "UIRoot": the canvas with the drawing tool, the tips, the message box and the editor panel's pop-ups; "Model/面片"; then the prefabs
             var uiRoot = EngineHost.Prefab("UIRoot");
             uiRoot.AddComponent<Canvas>();
             Build.Child<GraphicTool>(uiRoot, "GraphicTool");
             Build.Child<SyvoZo.NotificatioManager>(uiRoot, "Notification");
             Build.Child<MsgBoxWindow>(uiRoot, "MsgBoxWindow");
-            EditorPanelPrefabs.SaveWindow(uiRoot);
+            EditorPanelPrefabs.PopUps(uiRoot);
             EngineHost.Prefab("Model/面片").AddComponent<MeshRenderer>();
             LoginPrefabs.Add();
             ProjectPrefabs.Add();

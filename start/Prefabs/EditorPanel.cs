@@ -54,13 +54,19 @@ namespace Start
 
             Settings();
             FreeCamera();
-            ImportPop();
-            FbxSettings();
-            Groups();
         }
 
-        /// <summary>Resources "UIRoot"'s save window, which ShowSaveSceneWidowCom finds in the scene: shut (alpha 0) until opened.</summary>
-        public static void SaveWindow(GameObject uiRoot)
+        /// <summary>Resources "UIRoot"'s windows that the panel opens: the save window, which ShowSaveSceneWidowCom finds in the
+        /// scene, shut (alpha 0) until opened; the pop-ups that slide in (started, so their panels can move at once), out of view.</summary>
+        public static void PopUps(GameObject uiRoot)
+        {
+            SaveWindow(uiRoot);
+            ImportPop(uiRoot);
+            FbxSettings(uiRoot);
+            Groups(uiRoot);
+        }
+
+        static void SaveWindow(GameObject uiRoot)
         {
             var window = Build.Ui<SaveSceneWindow>(uiRoot, "SaveSceneWindow");
             var shut = window.gameObject.AddComponent<CanvasGroup>();
@@ -262,10 +268,10 @@ namespace Start
             EngineHost.FillWidgets(view);
         }
 
-        // Resources "ImportFbxPop": name, group, icon, the units (mm first), its sliding panel
-        static void ImportPop()
+        // the import pop-up: name, group, icon, the units (mm first), its sliding panel
+        static void ImportPop(GameObject uiRoot)
         {
-            var pop = EngineHost.Prefab("ImportFbxPop").AddComponent<ImportFbxPop>();
+            var pop = Build.Ui<ImportFbxPop>(uiRoot, "ImportFbxPop");
             var units = pop.gameObject.AddComponent<ToggleGroup>();
             foreach (var (name, unit) in new (string, UnityEngine.Events.UnityAction<bool>)[] { ("MM", pop.ChangeMM), ("CM", pop.ChangeCM), ("M", pop.ChangeM) })
             {
@@ -279,19 +285,19 @@ namespace Start
             Buttons(pop.gameObject, ("IconBtn", pop.SelectIcon), ("ConfirmBtn", pop.Comfirm), ("CloseBtn", pop.ClosePop));
         }
 
-        // Resources "FbxSettingView": an imported model's group, icon, delete, its sliding panel
-        static void FbxSettings()
+        // an imported model's settings: its group, icon, delete, its sliding panel
+        static void FbxSettings(GameObject uiRoot)
         {
-            var view = EngineHost.Prefab("FbxSettingView").AddComponent<FbxSettingView>();
+            var view = Build.Ui<FbxSettingView>(uiRoot, "FbxSettingView");
             Build.Set(view, "popWindow", SlidingPanel(view.gameObject));
             EngineHost.FillWidgets(view);
             Buttons(view.gameObject, ("IconBtn", view.SelectIcon), ("ConfirmBtn", view.OnConfirm), ("DeleteBtn", view.OnClickDelete), ("CloseBtn", view.Close));
         }
 
-        // Resources "GroupView": the groups of imported models, a row each copied from the row kept in it (hidden), its sliding panel
-        static void Groups()
+        // the groups of imported models: a row each copied from the row kept in it (hidden), its sliding panel
+        static void Groups(GameObject uiRoot)
         {
-            var view = EngineHost.Prefab("GroupView").AddComponent<GroupView>();
+            var view = Build.Ui<GroupView>(uiRoot, "GroupView");
             var panel = SlidingPanel(view.gameObject);
             Build.Set(view, "popWindow", panel);
             Build.Set(view, "content", Build.Ui<RectTransform>(view.gameObject, "Content"));
@@ -305,6 +311,14 @@ namespace Start
             Buttons(view.gameObject, ("AddBtn", view.AddGroup), ("ConfirmBtn", view.OnConfirm), ("CloseBtn", panel.OnExit));
         }
 
-        static PopWindow SlidingPanel(GameObject pop) => Build.Ui<PopWindow>(pop, "Panel");
+        // a pop-up's panel, below the screen until it slides in
+        static PopWindow SlidingPanel(GameObject pop)
+        {
+            var panel = Build.Ui<PopWindow>(pop, "Panel");
+            var below = new Vector3(0, -1080, 0);
+            Build.Set(panel, "startPos", below);
+            ((RectTransform)panel.transform).anchoredPosition = below;
+            return panel;
+        }
     }
 }
