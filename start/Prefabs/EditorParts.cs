@@ -18,7 +18,6 @@ namespace Start
         {
             ColorPickerWindow();
             GridWindow();
-            GroupWindow();
         }
 
         /// <summary>Puts the parts under the editor panel's prefab and sets the panel's fields that point at them.</summary>
@@ -217,25 +216,6 @@ namespace Start
             EngineHost.FillWidgets(pop);
             Part<Button>(pop.gameObject, "SaveBtn").onClick.AddPersistentListener(pop.Save);
             Part<Button>(pop.gameObject, "CloseBtn").onClick.AddPersistentListener(pop.ClosePop);
-        }
-
-        /// <summary>The custom models' groups pop-up: the sliding window with the rows' parent, the hidden row template (the
-        /// name field, the up, down and delete buttons), the no-group tip, the add and confirm buttons.</summary>
-        static void GroupWindow()
-        {
-            var view = EngineHost.Prefab("GroupView").AddComponent<GroupView>();
-            var window = Part<RectTransform>(view.gameObject, "Window").gameObject.AddComponent<PopWindow>();
-            Set(view, "popWindow", window);
-            Set(view, "content", Part<RectTransform>(window.gameObject, "Content"));
-            var row = Fill(Part<GroupChild>(view.gameObject, "GroupRow"));
-            row.transform.Find("up").GetComponent<Button>().onClick.AddPersistentListener(row.Up);
-            row.transform.Find("down").GetComponent<Button>().onClick.AddPersistentListener(row.Down);
-            row.transform.Find("delete").GetComponent<Button>().onClick.AddPersistentListener(row.Delete);
-            row.gameObject.SetActive(false);
-            Set(view, "groupChildPrefab", row);
-            EngineHost.FillWidgets(view);
-            Part<Button>(window.gameObject, "AddBtn").onClick.AddPersistentListener(view.AddGroup);
-            Part<Button>(window.gameObject, "ConfirmBtn").onClick.AddPersistentListener(view.OnConfirm);
         }
     }
 }
