@@ -50,7 +50,7 @@ namespace Start
         {
             if (part is Vector3Item)
                 foreach (var axis in new[] { "XItem", "YItem", "ZItem" }) Fill(Part<Vector3ItemNode>(part.gameObject, axis));
-            if (part is Vector3ItemNode) Set(part, "_inputField", Part<TMP_InputField>(part.gameObject, "InputField (TMP)"));
+            if (part is Vector3ItemNode) Set(part, "_inputField", Input(part.gameObject, "InputField (TMP)"));
             if (part is PalletCellView)
                 Set(part, "palletCellChildren", Enumerable.Range(0, 3)
                     .Select(i => Fill(Part<Toggle>(part.gameObject, "Pallet" + i).gameObject.AddComponent<PalletCellChild>())).ToList());
@@ -59,8 +59,18 @@ namespace Start
             EngineHost.FillWidgets(part);
             for (var i = made; i < part.transform.childCount; i++)
                 foreach (var own in part.transform.GetChild(i).GetComponents<MonoBehaviour>())
-                    if (own.GetType().Assembly == typeof(PropertyView).Assembly) Fill(own);
+                    if (own is TMP_InputField input) Text(input);
+                    else if (own.GetType().Assembly == typeof(PropertyView).Assembly) Fill(own);
             return part;
+        }
+
+        // an input field with the text it shows, which it needs to take focus
+        static TMP_InputField Input(GameObject parent, string name) => Text(Part<TMP_InputField>(parent, name));
+
+        static TMP_InputField Text(TMP_InputField input)
+        {
+            input.textComponent = Part<TextMeshProUGUI>(input.gameObject, "Text");
+            return input;
         }
 
         /// <summary>The model library: the search field over a scroller of class headers and rows of three models, its cells
@@ -69,7 +79,7 @@ namespace Start
         {
             var library = Part<UIModelSelectScrollView>(parent, "ModelLibrary");
             library.Scroller = library.gameObject.AddComponent<EnhancedScroller>();
-            var search = Part<TMP_InputField>(library.gameObject, "SearchInput");
+            var search = Input(library.gameObject, "SearchInput");
 
             var head = Part<UIModelSelectHeadView>(library.gameObject, "HeadCell");
             Set(head, "mInputField", search);
@@ -142,8 +152,8 @@ namespace Start
             {
                 var view = (PropertyView)Part(info.gameObject, name, type);
                 Part<TextMeshProUGUI>(Part<Transform>(view.gameObject, "TypeItem").gameObject, "Text");
-                Part<TMP_InputField>(Part<Transform>(view.gameObject, "NameItem").gameObject, "InputField");
-                Part<TMP_InputField>(Part<Transform>(view.gameObject, "IDItem").gameObject, "InputField");
+                Input(Part<Transform>(view.gameObject, "NameItem").gameObject, "InputField");
+                Input(Part<Transform>(view.gameObject, "IDItem").gameObject, "InputField");
                 foreach (var row in new[] { "PosItem", "SizeItem", "RotateItem", "ScaleItem" }) Fill(Part<Vector3Item>(view.gameObject, row));
                 var speeds = Part<Transform>(view.gameObject, "SpeedProperty").gameObject;
                 foreach (var (row, field) in new[] { ("SpeedItem", "transportGoodSpeedNode"), ("devSpeedItem1", "devSpeedNode1"), ("devSpeedItem2", "devSpeedNode2") })
@@ -204,7 +214,7 @@ namespace Start
             slider.MaxValue = maxValue;
             slider.Slider = Part<Slider>(slider.gameObject, "Slider");
             slider.Slider.onValueChanged.AddPersistentListener(slider.OnValueChanged);
-            slider.InputField = Part<TMP_InputField>(slider.gameObject, "InputField");
+            slider.InputField = Input(slider.gameObject, "InputField");
             slider.InputField.onEndEdit.AddPersistentListener(slider.OnValueChanged);
             return slider;
         }
