@@ -784,14 +784,17 @@ public class MultiShuttle : MonoBehaviour, IController
         {
             return;
         }
+        var removePallet = CurPallet;
+        var taskInfo = mTaskInfo;
         LeftLoadUnit.DOLocalRotateQuaternion(Quaternion.Euler(-180, 0, 0), 0.5f);  //运货托盘抬起左侧
         RightLoadUnit.DOLocalRotateQuaternion(Quaternion.Euler(  0, 0, 0), 0.5f).OnComplete(() => //运货托盘降下右侧
         {
-            CurPallet.transform.SetParent(mPalletDefaultParent);
-            var pos = _warehouseSystem._goodsPosDictRule[mTaskInfo.emptyStorageModel.address];
-            CurPallet.transform.DOLocalMove(pos, 0.5f);
+            removePallet.transform.SetParent(mPalletDefaultParent);
+            // an outbound put leaves the pallet at the buffer station: the task has no slot to move it to
+            if (taskInfo.emptyStorageModel == null) return;
+            var pos = _warehouseSystem._goodsPosDictRule[taskInfo.emptyStorageModel.address];
+            removePallet.transform.DOLocalMove(pos, 0.5f);
         });
-        var removePallet = CurPallet;
         await Task.Delay(1000);
         // If the car's pallet changed during the wait (for example a reset or a new task), the
         // stock update is skipped so it does not land on a different pallet.

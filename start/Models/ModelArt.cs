@@ -1,13 +1,171 @@
 // The build's model prefabs: blank art with the parts, materials, colliders and interface points the code looks up.
+// A model of the table is a box of its row's size in the main colour (主色); "接口" holds its interface points, each
+// facing out of the model; the other parts are named as the deformations, motions and animators find them.
 using UnityEngine;
 
 namespace Start
 {
-    static class ModelArt
+    static partial class ModelArt
     {
         /// <summary>Puts these prefabs in the asset table.</summary>
         public static void Add()
         {
+            Conveyors();
+            Carriers();
+            Shelves();
+            Others();
+            Goods();
+            // Resources "Model/路径点标注": the numbered marker of a path point
+            Part(EngineHost.Prefab("Model/路径点标注").transform, "Number").gameObject.AddComponent<TMPro.TextMeshPro>();
+        }
+
+        // the roller conveyors (rows 8, 18, 20): rollers under 滚筒 (the first one copied as the length grows), legs, feet and
+        // beams moved and stretched with the size, the rear (input) and front (output) interfaces under a collider as long as it
+        static void Conveyors()
+        {
+            foreach (var (name, length) in new[] { ("直线输送线", 2f), ("AGV停靠站", 1.5f), ("取货工位", 1.5f) })
+            {
+                var model = Model(name, new Vector3(1, 0.7f, length), "前左腿", "前右腿", "后左腿", "后右腿", "前左脚", "前右脚", "后左脚",
+                    "后右脚", "前上横梁", "后上横梁", "左上竖梁", "右上竖梁", "前下横梁", "后下横梁");
+                Renderers(model, "滚筒/滚筒1");
+                Ports(model, (new Vector3(0, 0, -length / 2), 180), (new Vector3(0, 0, length / 2), 0))
+                    .gameObject.AddComponent<BoxCollider>().size = new Vector3(1, 0.1f, length);
+            }
+        }
+
+        // the carriers: the AGVs (the mast, whose collider gives the fork's height, and the carriage); the linear and the
+        // circular RGV: their tracks, their interfaces on both sides, their cars on the deck (载货台), a car being a box of
+        // 25 slices with rollers or a chain plate, the circular one's car holding the goods (辅色占位)
+        static void Carriers()
+        {
+            foreach (var name in new[] { "AGV小车", "叉式agv", "辊道AGV", "链式AGV", "潜伏式AGV", "箱式辊道AGV", "搬运AGV" })
+                Model(name, new Vector3(1, 2, 1.8f), "提升结构", "载货台").transform.Find("提升结构").gameObject.AddComponent<BoxCollider>();
+            RollerCar(EngineHost.Prefab("辊道穿梭车"));
+            Car(EngineHost.Prefab("链式穿梭车"));
+
+            var linear = Model("水平平移车", new Vector3(1.5f, 0.5f, 15), "往复式穿梭车轨道01", "往复式穿梭车轨道02", "往复式穿梭车轨道端头01",
+                "往复式穿梭车轨道端头02", "往复式穿梭车轨道端头03", "往复式穿梭车轨道端头04");
+            Ports(linear, (new Vector3(-0.75f, 0, -6.5f), -90), (new Vector3(-0.75f, 0, 6.5f), -90), (new Vector3(0.75f, 0, -6.5f), 90),
+                (new Vector3(0.75f, 0, 6.5f), 90));
+            RollerCar(Part(linear.transform, "载货台/辊道穿梭车").gameObject);
+
+            var circular = Model("环形穿梭车", new Vector3(3.5f, 0.9f, 25), "左外轨道", "左内轨道", "右外轨道", "右内轨道");
+            foreach (var track in new[] { "前外轨道", "前内轨道", "后外轨道", "后内轨道" })
+                Part(circular.transform, track).gameObject.AddComponent<MeshFilter>().sharedMesh = new Mesh();
+            Ports(circular, (new Vector3(-1.75f, 0, 2), -90), (new Vector3(1.75f, 0, 2), 90), (new Vector3(-1.75f, 0, -2), -90),
+                (new Vector3(1.75f, 0, -2), 90));
+            Part(RollerCar(Part(circular.transform, "载货台/辊道穿梭车").gameObject).transform, "辅色占位");
+        }
+
+        /// <summary>An RGV's car: its collider, its 25 slices (corners, edges, faces) moved and stretched with its size.</summary>
+        static GameObject Car(GameObject car)
+        {
+            car.AddComponent<BoxCollider>();
+            foreach (var slice in new[] { "前左下", "前右下", "后左下", "后右下", "前左上", "前右上", "后左上", "后右上", "前左中", "前右中", "后左中",
+                "后右中", "前上边", "前下边", "左上边", "左下边", "右上边", "右下边", "后上边", "后下边", "前中面", "后中面", "左中面", "右中面" })
+                Part(car.transform, slice);
+            Renderers(car, "上中面");
+            return car;
+        }
+
+        /// <summary>A car with rollers, the first one copied as it widens.</summary>
+        static GameObject RollerCar(GameObject car)
+        {
+            Renderers(Car(car), "滚筒/滚筒1");
+            return car;
+        }
+
+        // the shelves: each holds its part templates (copied as it grows, a mesh each), the root its goods are stored under
+        // (存货点, its collider spanning them) and the roots of the devices it adds; the interfaces it builds itself
+        static void Shelves()
+        {
+            // stacker shelves (row 35): pillars, beams and top bars; a stacker crane (row 1) per aisle, its tracks, bases,
+            // pillars and carriage with guards and forks stretched with the shelf
+            var stacker = Model("堆垛机货架", "存货点", "提升机根节点", "接口");
+            Renderers(stacker, "立柱根节点/立柱", "顶部竖向固定杆/杆", "顶部横向固定杆/杆", "横杆根节点/横杆", "竖杆根节点/竖杆");
+            stacker.transform.Find("存货点").gameObject.AddComponent<BoxCollider>();
+            Model("堆垛机", new Vector3(1.5f, 10, 3), "地轨", "天轨", "地轨端头-A", "地轨端头-B", "底座-前", "底座-中", "底座-后", "顶座-前", "顶座-中",
+                "顶座-后", "立柱-1", "立柱-2", "动力部分", "爬篓", "载货台/前护栏", "载货台/上护栏", "载货台/后护栏", "载货台/底板", "载货台/前外货叉",
+                "载货台/后外货叉", "载货台/前中货叉", "载货台/后中货叉", "载货台/前内货叉", "载货台/后内货叉");
+
+            // multi-shuttle shelves (row 68): tracks, pillars, pallet boards, buffer stations, end frames; goods lifts and
+            // car lifts with their carriers, the cars with their forks; its interfaces, two an aisle at its goods lifts,
+            // face out of its front as the first one does
+            var multi = Model("多穿货架", "存货点", "小车根节点", "多穿库提升机", "小车换层提升机");
+            Renderers(multi, "主轨道/轨道", "立柱/立柱", "载货托板/托板", "缓存台/缓存台/边框1", "缓存台/缓存台/边框2", "缓存台/缓存台/65滚筒", "端头架/梁");
+            multi.transform.Find("主轨道").gameObject.AddComponent<BoxCollider>();
+            Ports(multi, (new Vector3(-1.2f, 0, -4.54f), 180), (new Vector3(1.2f, 0, -4.54f), 180));
+            foreach (var part in new[] { "边框1", "边框2", "65滚筒", "方杆", "107滚筒", "链式托架" })
+                EngineHost.Prefab(part).AddComponent<MeshRenderer>();
+            Part(EngineHost.Prefab("多穿库提升机").transform, "载货台");
+            Part(EngineHost.Prefab("小车换层提升机").transform, "载货台");
+            var car = EngineHost.Prefab("库内穿梭车").transform;
+            foreach (var fork in new[] { "外叉", "内叉/左", "内叉/右" }) Part(car, fork);
+
+            // parent-child car shelves (row 66): tracks, beams, pillars, pallet racks; hoists in the shelf and car lifts
+            // with their carriers; the parent car with its carrier, its jack and its child car
+            var parentChild = Model("子母车货架", "存货点", "小车根节点", "库内提升机", "小车换层提升机", "接口");
+            Renderers(parentChild, "主轨道/轨道", "连接竖梁/梁", "立柱/立柱", "托盘架/架");
+            parentChild.transform.Find("主轨道").gameObject.AddComponent<BoxCollider>();
+            Part(EngineHost.Prefab("库内提升机").transform, "载货台");
+            var parentCar = EngineHost.Prefab("子母车").transform;
+            foreach (var part in new[] { "载货台", "顶升", "子车" }) Part(parentCar, part);
+        }
+
+        static void Others()
+        {
+        }
+
+        // the goods the paths carry and the shelves store, and their pallets
+        static void Goods()
+        {
+            foreach (var name in new[] { "木托盘", "塑料托盘", "钢托盘", "标准托盘", "塑料托盘-料箱垛", "料箱", "潜伏式AGV货架", "潜伏式AGV站台" })
+                EngineHost.Prefab(name).AddComponent<MeshRenderer>();
+        }
+
+        /// <summary>A model of the table under its NAME: a box of <paramref name="size"/> (m) in the main colour, with the named parts.</summary>
+        static GameObject Model(string name, Vector3 size, params string[] parts)
+        {
+            var model = Model(name, parts);
+            model.AddComponent<BoxCollider>().size = size;
+            return model;
+        }
+
+        /// <summary>A model in the main colour whose collider is one of its parts, sized by its deformation.</summary>
+        static GameObject Model(string name, params string[] parts)
+        {
+            var model = EngineHost.Prefab(name);
+            model.AddComponent<MeshRenderer>().sharedMaterial = new Material(Shader.Find("Standard")) { name = "主色" };
+            foreach (var part in parts) Part(model.transform, part);
+            return model;
+        }
+
+        /// <summary>The part at <paramref name="path"/> (a/b for nested ones) under root, made where missing.</summary>
+        static Transform Part(Transform root, string path)
+        {
+            foreach (var step in path.Split('/'))
+                root = root.Find(step) ?? Build.Child<Transform>(root.gameObject, step);
+            return root;
+        }
+
+        /// <summary>Parts with a mesh (templates the code copies, parts it colours).</summary>
+        static void Renderers(GameObject model, params string[] parts)
+        {
+            foreach (var part in parts) Part(model.transform, part).gameObject.AddComponent<MeshRenderer>();
+        }
+
+        /// <summary>The interface points under "接口": where each is and which way it faces (degrees about the vertical, 0 = +z).</summary>
+        static Transform Ports(GameObject model, params (Vector3 at, float yaw)[] points)
+        {
+            var root = Part(model.transform, "接口");
+            foreach (var (at, yaw) in points)
+            {
+                var point = new GameObject("接口").transform;
+                point.SetParent(root, false);
+                point.localPosition = at;
+                point.localRotation = Quaternion.Euler(0, yaw, 0);
+            }
+            return root;
         }
     }
 }
