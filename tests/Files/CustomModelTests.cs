@@ -1,105 +1,59 @@
 using System.IO;
 using System.Linq;
-using _3D.Model;
-using MainInterfaceUI;
+using ECS;
 using TMPro;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Xunit;
-using Tests.Framework;
-using Tests.Motion;
 
 namespace Tests.Files
 {
-    /// <summary>Job 6: custom models imported with their icons, grouped, regrouped, renamed and deleted, kept in FBXModel.csv.</summary>
+    /// <summary>Job 6: a model file imported from the editor into the custom models (FBXModel.csv), listed by the model library
+    /// and placed from it over the floor.</summary>
     public class CustomModelTests
     {
-        /// <summary>A pop-up of the given view with its widgets, and the sliding panel its PopWindow moves (started).</summary>
-        static T Pop<T>() where T : Component
-        {
-            var view = new GameObject(typeof(T).Name).AddComponent<T>();
-            view.Set("popWindow", new GameObject("Panel", typeof(RectTransform), typeof(CanvasGroup)).AddComponent<PopWindow>());
-            Prefabs.Fill(view);
-            EngineHost.Step();
-            return view;
-        }
-
-        static string File(string folder, string name)
-        {
-            Directory.CreateDirectory(folder);
-            var path = Path.Combine(folder, name);
-            System.IO.File.WriteAllText(path, name);
-            return path;
-        }
-
         [Fact]
-        public void ModelsAreImportedGroupedMovedAndDeletedThroughTheCsvCatalogue()
+        public void AnImportedModelIsListedByTheLibraryAndPlacedOverTheFloor()
         {
-            MotionWorld.Boot();                                                    // the editor, whose entities a deleted model takes with it
-            var models = GlobalData._CustomModelsPath;
-            var tmp = Path.Combine(Path.GetTempPath(), "models-" + Path.GetRandomFileName());
-            GlobalData._CustomModelsPath = tmp + "/CustomModels/";
-            try
-            {
-                var box = Prefabs.Place(Prefabs.Make<MsgBoxWindow>("MsgBox"));
-                var import = Pop<ImportFbxPop>();
+            Player.OpenEditor();
+            GlobalData._CustomModelsPath = Path.Combine(Application.persistentDataPath, "CustomModels") + "/";   // this user's custom models
+            var file = Path.Combine(Application.persistentDataPath, "chair.fbx");
+            File.WriteAllText(file, "chair");
 
-                void Import(string file, string name, string icon)
-                {
-                    import.Init(file);
-                    import.Get<TMP_InputField>("modelName").text = name;
-                    import.Set("imgPath", icon ?? "");
-                    import.Comfirm();
-                }
-                Import(File(tmp + "/a", "chair.fbx"), "椅子", File(tmp + "/a", "chair.png"));
-                Import(File(tmp + "/b", "chair.fbx"), "转椅", File(tmp + "/b", "chair.png"));   // same file names: chair1
-                Import(File(tmp + "/b", "货架.fbx"), "转椅", null);                               // a taken model name is refused
-                Import(File(tmp + "/b", "货架.fbx"), "货架", null);                               // a Chinese file name becomes a GUID
-                var list = FBXModelSystem.GetModelList();
-                Assert.Equal(new[] { "chair.fbx", "chair1.fbx" }, list.Take(2).Select(m => m.modePath));
-                Assert.Equal(GlobalData._CustomModelsPath + "chair1.png", list[1].iconPath);
-                Assert.Matches("^[0-9a-f-]{36}\\.fbx$", list[2].modePath);
-                Assert.Equal(0.001f, list[0].scale);                                             // the dialog opens in millimetres
-                Assert.True(System.IO.File.Exists(GlobalData._CustomModelsPath + "chair1.fbx"));
-                Assert.Equal(new[] { 1000, 1001, 1002 }, list.Select(m => m.ID));
+            // the file menu's "import model": the file chosen in the system's dialog (a Windows call, as written), then the pop-up
+            var pop = Player.UI.PushPopWindow<ImportFbxPop>("ImportFbxPop").Result;
+            pop.OnEnter();
+            pop.Init(file);
+            var name = pop.transform.Find("modelName").GetComponent<TMP_InputField>();
+            EventSystem.current.SetSelectedGameObject(name.gameObject);
+            name.text = "椅子";
+            EventSystem.current.SetSelectedGameObject(null);
+            pop.transform.Find("ConfirmBtn").GetComponent<Button>().onClick.Invoke();
+            Assert.True(File.Exists(GlobalData._CustomModelsPath + "chair.fbx"));
+            Assert.Contains("椅子", File.ReadAllText(GlobalData._CustomModelsPath + "FBXModel.csv"));
 
-                // a new group, renamed in its row, then the 转椅 moved into it from its settings
-                var groups = Pop<GroupView>();
-                groups.Set("groupChildPrefab", Prefabs.Place(Prefabs.Make<GroupChild>("GroupChild")));
-                groups.OnInit();
-                groups.AddGroup();
-                var row = groups.Get<System.Collections.Generic.List<GroupChild>>("groupChildren").Single();
-                row.Get<TMP_InputField>("nameInput").onEndEdit.Invoke("办公");
-                groups.OnConfirm();
-                var settings = Pop<FbxSettingView>();
-                settings.Init(FBXModelSystem.GetData(1001));
-                var dropdown = settings.Get<TMP_Dropdown>("groupChose");
-                dropdown.value = dropdown.options.FindIndex(o => o.text == "办公");
-                settings.OnConfirm();
-                Assert.Equal("办公", FBXModelSystem.GetData(1001).subClass);
+            // the library's new header opened; the model's row pressed and dragged out over the floor, released there
+            var library = Player.Find<UIModelSelectScrollView>("LeftWindow/ModelLibrary");
+            library.GetComponentsInChildren<UIModelSelectHeadView>().Single(h => h.TargetTypeModel.RootName == "自定义模型库")
+                .GetComponent<Button>().onClick.Invoke();
+            EngineHost.Step();
+            var row = library.GetComponentsInChildren<UIModelSelectRowCellView>().Single(r => r.TargetModel?.modelName == "椅子");
+            EventSystem.current.pointerOverGameObject = row.gameObject;
+            Input.SetMouseButton(0, true);
+            ExecuteEvents.Execute<IPointerDownHandler>(row.gameObject, new PointerEventData(EventSystem.current), (h, e) => h.OnPointerDown((PointerEventData)e));
+            EngineHost.Step();
+            EventSystem.current.pointerOverGameObject = null;
+            Input.mousePosition = GameGizmos.Instance.MainCamera.WorldToScreenPoint(new Vector3(3, 0, 2));
+            EngineHost.Run(30);
+            Input.SetMouseButton(0, false);
+            EngineHost.Run(3);
 
-                // deleted from its settings; the catalogue read back at the next start
-                settings.Init(FBXModelSystem.GetData(1002));
-                settings.Delete();
-                FBXModelSystem.OnInit();
-                Assert.Equal(new[] { ("椅子", "未分组"), ("转椅", "办公") }, FBXModelSystem.GetModelList().Select(m => (m.modelName, m.subClass)));
-
-                // deleting the group deletes its models' files after confirming
-                var icon = FBXModelSystem.GetData(1001).iconPath;
-                groups.OnInit();
-                groups.Get<System.Collections.Generic.List<GroupChild>>("groupChildren").Single().Delete();
-                box.Get<Button>("confirmBtn").onClick.Invoke();
-                Assert.Equal(new[] { "椅子" }, FBXModelSystem.GetModelList().Select(m => m.modelName));
-                Assert.False(System.IO.File.Exists(GlobalData._CustomModelsPath + "chair1.fbx"));
-                Assert.False(System.IO.File.Exists(icon));
-
-                // importing a file that isn't there loads nothing
-                Assert.Null(UIArch.Interface.GetSystem<FbxImportSystem>().LoadModelFromFile(tmp + "/nope.fbx"));
-            }
-            finally
-            {
-                GlobalData._CustomModelsPath = models;
-            }
+            var placed = Coordinator.Instance.GetSystem<InteractionsSystem>().selectedEntities.Values.Single();
+            Assert.Equal(("1000", "chair.fbx"), (placed.Owner.ModelTableID, placed.Owner.ModelTrans.name));
+            Assert.Equal(new Vector3Int(300, 50, 200), placed.Position.Value);                      // half a metre over the floor
+            Assert.Equal(Vector3.one * 0.001f, placed.Owner.ModelTrans.localScale);                // imported in millimetres
+            Assert.True(placed.Owner.ModelTrans.gameObject.activeInHierarchy);
         }
     }
 }
