@@ -24,7 +24,10 @@ namespace UnityEngine.Events
             public int argCount;
             public bool fixedArgument;
             public object argument;
+            public string signature;    // the parameter types, which tell overloads apart
         }
+
+        static string Signature(MethodInfo method) => string.Join(",", method.GetParameters().Select(p => p.ParameterType.FullName));
 
         protected void AddDelegate(Delegate call) { if (call != null) listeners.Add(call); }
 
@@ -38,11 +41,11 @@ namespace UnityEngine.Events
 
         /// <summary>What the editor's UnityEventTools.AddPersistentListener does: wires a public method of a Unity object.</summary>
         protected void AddPersistent(Delegate call) =>
-            m_PersistentCalls.Add(new PersistentCall { target = (Object)call.Target, methodName = call.Method.Name, argCount = call.Method.GetParameters().Length });
+            m_PersistentCalls.Add(new PersistentCall { target = (Object)call.Target, methodName = call.Method.Name, argCount = call.Method.GetParameters().Length, signature = Signature(call.Method) });
 
         /// <summary>What UnityEventTools.AddIntPersistentListener / AddObjectPersistentListener do: the method is called with the argument given here.</summary>
         public void AddPersistentListener<A>(UnityAction<A> call, A argument) =>
-            m_PersistentCalls.Add(new PersistentCall { target = (Object)call.Target, methodName = call.Method.Name, argCount = 1, fixedArgument = true, argument = argument });
+            m_PersistentCalls.Add(new PersistentCall { target = (Object)call.Target, methodName = call.Method.Name, argCount = 1, fixedArgument = true, argument = argument, signature = Signature(call.Method) });
 
         public int GetPersistentEventCount() => m_PersistentCalls.Count;
         public Object GetPersistentTarget(int index) => m_PersistentCalls[index].target;
@@ -55,7 +58,7 @@ namespace UnityEngine.Events
             {
                 if (!Object.IsAlive(call.target)) continue;
                 var method = call.target.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)
-                    .First(m => m.Name == call.methodName && m.GetParameters().Length == call.argCount);
+                    .First(m => m.Name == call.methodName && Signature(m) == call.signature);
                 try { method.Invoke(call.target, call.fixedArgument ? new[] { call.argument } : args.Take(call.argCount).ToArray()); }
                 catch (TargetInvocationException e) { ExceptionDispatchInfo.Capture(e.InnerException).Throw(); }
             }
