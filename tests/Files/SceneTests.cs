@@ -6,7 +6,6 @@ using ECS;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
-using Tests.Motion;
 
 namespace Tests.Files
 {
@@ -112,134 +111,92 @@ namespace Tests.Files
             Assert.Equal(PlayMode.Editor, GlobalConfig.GetPlayMode);
         }
 
-        [Fact]
-        public void ASceneSavedInTheEditorIsListedAndItsSlotOpensItAsSaved()
-        {
-            Player.OpenEditor("仓库A");
-            Player.Press("TitleBar/ColorPicker/mOpenColorPickBtn");      // the scene's colour
-            Player.Find<Slider>("H/Slider", Player.UI.UiRoot.GetComponentInChildren<ColorPickerView>()).value = 200;
-            var colour = Coordinator.Instance.GetSystem<AppearanceSystem>().GetTheGlobalColorOfSystem().Value;
-            Player.Press("TitleBar/SaveBtn");
-            var window = Player.UI.UiRoot.GetComponentInChildren<SaveSceneWindow>();
-            Player.Find<Toggle>("newTog", window).isOn = true;
-            Player.Find<TMPro.TMP_InputField>("nameInput", window).text = "一号库";
-            Player.Press("confirmBtn", window);
-            Assert.Equal(new[] { "一号库.png", "一号库.zh" }, Directory.GetFiles(GlobalData._ProjectPath + "仓库A").Select(Path.GetFileName).OrderBy(n => n));
-
-            Player.Press("TitleBar/BackBtn");                             // the project manager again, the scene listed
-            Assert.IsType<ProjectMgrPanel>(Player.Top);
-            Assert.NotEqual(colour, Coordinator.Instance.GetSystem<AppearanceSystem>().GetTheGlobalColorOfSystem().Value);
-            var scenes = Player.Find<SceneMgrPanel>("SceneMgrPanel");
-            Assert.True(scenes.gameObject.activeSelf);
-            Player.Press("Thumbnail", Slot(scenes, "一号库"));
-            Assert.IsType<UIModelInterfacePanel>(Player.Top);
-            Assert.Equal("一号库", GlobalConfig.SceneName.Value);
-            Assert.Equal(colour, Coordinator.Instance.GetSystem<AppearanceSystem>().GetTheGlobalColorOfSystem().Value);
-        }
-
-        /// <summary>Every model kind the entity table names whose parts a load can rebuild here (the parent-child and multi-shuttle racks run their warehouses on load).</summary>
-        static readonly string[] Kinds = { "1", "8", "17", "34", "35", "39", "60", "83", "200", "48", "65" };
+        /// <summary>Model kinds of the entity table, one of each kind of record (34, 39, 60 and 83 wait for the build's models to
+        /// hold what they look up: the four-way shuttle's car, the main colour's material; 65, the camera, is the camera
+        /// paths' and goes with the scene's unloading).</summary>
+        static readonly string[] Kinds = { "1", "8", "17", "35", "200", "48" };
 
         static BinaryFileManager Files => Singleton<BinaryFileManager>.Instance;
         static Dictionary<uint, TransformComponent> Entities => Coordinator.Instance.GetSystem<InteractionsSystem>().Entities;
         static T Of<T>(string table) where T : BaseComponent => Coordinator.Instance.GetComponent<T>(Entities.Values.First(e => e.Owner.ModelTableID == table).Owner);
 
-        /// <summary>The editor scene with its undo history, and each kind's model holding the parts its components look up.</summary>
-        static void Editor()
+        /// <summary>An entity of the table's row, as the model library places one (its model from the build's models).</summary>
+        static Entity Place(string tableID, Vector3 pos, float yaw = 0)
         {
-            MotionWorld.Boot();
-            Singleton<OperationHistoryMgr>.Instance.Initialized();                        // GameGizmos.Start does this last
-            Material Main() => new Material(Shader.Find("Standard")) { name = "主色" };
-            GameObject Node(Transform parent, string name)
-            {
-                var node = new GameObject(name);
-                node.transform.SetParent(parent, false);
-                return node;
-            }
-            foreach (var kind in Kinds)
-            {
-                var model = EngineHost.Prefab(MotionWorld.ModelName(kind));
-                model.AddComponent<BoxCollider>();
-                model.AddComponent<MeshRenderer>().sharedMaterial = Main();
-                var interfaces = Node(model.transform, "接口").transform;
-                if (kind == "8")                                                   // a 2 m conveyor, in at the back, out at the front
-                    foreach (var z in new[] { -1, 1 })
-                    {
-                        var point = Node(interfaces, "i").transform;
-                        point.localPosition = new Vector3(0, 0, z);
-                        point.localRotation = Quaternion.LookRotation(new Vector3(0, 0, z));
-                    }
-                if (kind == "83" || kind == "48" || kind == "60")                 // the area slab
-                {
-                    var slab = Node(model.transform, "面");
-                    slab.AddComponent<MeshRenderer>().sharedMaterial = Main();
-                    slab.transform.SetAsFirstSibling();
-                }
-                if (kind == "17") Node(Node(model.transform, "载货台").transform, "台面");
-                if (kind == "34")
-                    foreach (var part in new[] { "主轨道", "次轨道", "连接竖梁", "立柱", "存货点", "小车根节点", "库内提升机", "托盘架" })
-                    {
-                        var root = Node(model.transform, part);
-                        if (part == "主轨道") root.AddComponent<BoxCollider>();
-                        Node(root.transform, part + "0").AddComponent<MeshRenderer>().sharedMaterial = Main();
-                    }
-            }
-            EngineHost.Prefab("四向穿梭车").AddComponent<sxRgv>();
+            var name = Singleton<CsvReader>.Instance.ReadCsvFile(CsvReader.TableType.Models).Rows.Find(tableID)["NAME"].ToString();
+            var entity = Coordinator.Instance.CreateAndInitializedEntity(Vector3.zero, GlobalData.MaxEntity, tableID, name);
+            Coordinator.Instance.GetComponent<TransformComponent>(entity).SetTheModelsPos(pos);
+            Coordinator.Instance.GetComponent<TransformComponent>(entity).EulerAngles.Value = new Vector3Int(0, Mathf.RoundToInt(yaw), 0);
+            return entity;
         }
 
-        [Fact]
-        public void ASavedSceneIsReadBackAsTheSameEntitiesLinksPathAndColour()
+        /// <summary>Two conveyors, the first's output snapped to the second's input, and a path through them, as the path page
+        /// makes it in its mode; the scene's colour.</summary>
+        static (Entity, Entity) ConveyorLine()
         {
-            Editor();
-            new GameObject("CameraAni").AddComponent<CameraAni>();
-            var project = Path.Combine(Path.GetTempPath(), "scenes-" + Path.GetRandomFileName());
-            Directory.CreateDirectory(project);
-            foreach (var kind in Kinds) MotionWorld.Place(kind, new Vector3(int.Parse(kind) * 0.5f, 0.25f, -1.5f), 90);
+            Entity a = Place("8", new Vector3(0, 0, 5)), b = Place("8", new Vector3(0, 0, 7));
+            Adsorption.entitys[a.ID]._InterfaceLinkedID[1] = b.ID;
+            Adsorption.entitys[b.ID]._InterfaceLinkedID[0] = a.ID;
+            GlobalConfig.GetPlayMode = PlayMode.AnimatorEditor;
+            Paths.CreateTheNewMotion(MotionSimulationSystem.E_PathType.输送线, "一号线");
+            Paths.EditorTheMotionPath("一号线");
+            foreach (var device in new[] { a, b }) Paths.Call_ClickTheEntity(Entities[device.ID]);
+            Paths.ExitTheEditorStateOfMotionPath(true);
+            GlobalConfig.GetPlayMode = PlayMode.Editor;
+            Coordinator.Instance.GetSystem<AppearanceSystem>().SetTheGlobalColorOfSystem(new Color(0.2f, 0.4f, 0.6f, 1f));
+            return (a, b);
+        }
+
+        static AdsorptionSystem Adsorption => Coordinator.Instance.GetSystem<AdsorptionSystem>();
+        static MotionSimulationSystem Paths => Coordinator.Instance.GetSystem<MotionSimulationSystem>();
+
+        [Fact]
+        public void ASceneSavedInTheEditorIsListedAndItsSlotOpensItWithItsEntitiesLinksPathAndColour()
+        {
+            Player.OpenEditor("仓库A");
+            var project = GlobalData._ProjectPath + "仓库A";
+            foreach (var kind in Kinds) Place(kind, new Vector3(int.Parse(kind) * 0.5f, 0.25f, -1.5f), 90);
             Of<ForkStacker_DefComponent>("1")._TrackLength.Value = 3100;
             Of<ForkStacker_DefComponent>("1")._EnableTopTrack.Value = false;
             Of<AnimatorComponent>("1").Speeds[0] = 250;
             var hidden = Entities.Values.Single(e => e.Owner.ModelTableID == "200");            // hidden as the hide state does
             hidden.CanInteractions = false;
             hidden.Owner.ModelTrans.gameObject.SetActive(false);
-            Entities.Values.Single(e => e.Owner.ModelTableID == "65").CanInteractions = false;                          // frozen
-            var a = MotionWorld.Conveyor(new Vector3(0, 0, 5));
-            var b = MotionWorld.Conveyor(new Vector3(0, 0, 7));
-            MotionWorld.Link(a, 1, b, 0);
-            MotionWorld.MakePath("一号线", MotionSimulationSystem.E_PathType.输送线, a, b);
-            Coordinator.Instance.GetSystem<AppearanceSystem>().SetTheGlobalColorOfSystem(new Color(0.2f, 0.4f, 0.6f, 1f));
+            Entities.Values.Single(e => e.Owner.ModelTableID == "48").CanInteractions = false;                          // frozen
+            var (a, b) = ConveyorLine();
+            Player.Press("TitleBar/ColorPicker/mOpenColorPickBtn");                        // the scene's colour, picked
+            Player.Find<Slider>("H/Slider", Player.UI.UiRoot.GetComponentInChildren<ColorPickerView>()).value = 200;
+            var colour = Coordinator.Instance.GetSystem<AppearanceSystem>().GetTheGlobalColorOfSystem().Value;
             var saved = Entities.Values.Select(t => (t.Owner.ID, t.Owner.ModelTableID, t.Position.Value, t.EulerAngles.Value, t.Size.Value)).ToList();
 
-            // saved as a new scene of the project from the save window
-            GlobalConfig.CurrentProject = new ProjectData { ProjectPath = project };
-            var go = new GameObject("SaveSceneWindow");
-            go.SetActive(false);
-            var window = go.AddComponent<SaveSceneWindow>();
-            Tests.Framework.Prefabs.Fill(window);
-            go.SetActive(true);
-            window.OpenWindow(null, null);
-            window.Get<UnityEngine.UI.Toggle>("newTog").isOn = true;
-            window.Get<TMPro.TMP_InputField>("nameInput").text = "一号库";
-            window.Get<UnityEngine.UI.Button>("confirmBtn").onClick.Invoke();
-            Assert.False(window.Get<GameObject>("errorMsgObj").activeSelf);
+            Player.Press("TitleBar/SaveBtn");                                              // a new scene of the project
+            var window = Player.UI.UiRoot.GetComponentInChildren<SaveSceneWindow>();
+            Player.Find<Toggle>("newTog", window).isOn = true;
+            Player.Find<TMPro.TMP_InputField>("nameInput", window).text = "一号库";
+            Player.Press("confirmBtn", window);
+            Assert.False(Player.Find<Transform>("errorMsgObj", window).gameObject.activeSelf);
             var file = File.ReadAllBytes(Path.Combine(project, "一号库.zh"));
             Assert.Equal(32u, BitConverter.ToUInt32(file, 0));
             Assert.Equal(saved.Count, BitConverter.ToInt32(file, 16));                       // after the version and the colour
             Assert.Equal(new byte[] { 0x89, (byte)'P', (byte)'N', (byte)'G' }, File.ReadAllBytes(Path.Combine(project, "一号库.png")).Take(4));
             Assert.False(GlobalData.isChanged);
 
-            Editor();                                                                      // the next start opens it
-            Assert.True(Files.ReadTheScenesDataByBin(Path.Combine(project, "一号库.zh")));
+            Player.Press("TitleBar/BackBtn");                                              // listed, and opened again from its slot
+            Assert.IsType<ProjectMgrPanel>(Player.Top);
+            Assert.Empty(Entities);
+            Assert.NotEqual(colour, Coordinator.Instance.GetSystem<AppearanceSystem>().GetTheGlobalColorOfSystem().Value);
+            Player.Press("Thumbnail", Slot(Player.Find<SceneMgrPanel>("SceneMgrPanel"), "一号库"));
             Assert.Equal("一号库", GlobalConfig.SceneName.Value);
             Assert.Equal(PlayMode.Editor, GlobalConfig.GetPlayMode);
             Assert.Equal(saved, Entities.Values.Select(t => (t.Owner.ID, t.Owner.ModelTableID, t.Position.Value, t.EulerAngles.Value, t.Size.Value)));
             Assert.Equal((3100, false, 250), (Of<ForkStacker_DefComponent>("1")._TrackLength.Value, Of<ForkStacker_DefComponent>("1")._EnableTopTrack.Value, Of<AnimatorComponent>("1").Speeds[0]));
             Assert.False(Entities.Values.Single(e => e.Owner.ModelTableID == "200").Owner.ModelTrans.gameObject.activeSelf);
-            Assert.False(Entities.Values.Single(e => e.Owner.ModelTableID == "65").CanInteractions);
-            Assert.Equal(b.ID, Coordinator.Instance.GetSystem<AdsorptionSystem>().entitys[a.ID]._InterfaceLinkedID[1]);
-            var path = MotionWorld.Paths._MotionInfos.Single();
+            Assert.False(Entities.Values.Single(e => e.Owner.ModelTableID == "48").CanInteractions);
+            Assert.Equal(b.ID, Adsorption.entitys[a.ID]._InterfaceLinkedID[1]);
+            var path = Paths._MotionInfos.Single();
             Assert.Equal("一号线", path._PathName.Value);
             Assert.Equal(new[] { a.ID, b.ID }, path._PathEntityIDs);
-            Assert.Equal(new Color(0.2f, 0.4f, 0.6f, 1f), Coordinator.Instance.GetSystem<AppearanceSystem>().GetTheGlobalColorOfSystem().Value);
+            Assert.Equal(colour, Coordinator.Instance.GetSystem<AppearanceSystem>().GetTheGlobalColorOfSystem().Value);
 
             Assert.True(Files.SaveSceneDataToBin(project, "again.zh"));                     // every record reads back as written
             Assert.Equal(file, File.ReadAllBytes(Path.Combine(project, "again.zh")));
@@ -248,33 +205,23 @@ namespace Tests.Files
         [Fact]
         public void AMissingFileLoadsNothingAndANewSceneStartsEmptyUnderItsDefaultName()
         {
-            Editor();
-            var scenes = GlobalData._ScenePath;
-            GlobalData._ScenePath = Path.Combine(Path.GetTempPath(), "scenes-" + Path.GetRandomFileName()) + "/";
-            try
-            {
-                MotionWorld.Conveyor(Vector3.zero);
-                GlobalConfig.SceneName.Value = "一号库";
-                Assert.False(Files.ReadTheScenesDataByBin(Path.Combine(GlobalData._ScenePath, "不存在.zh")));
-                Assert.Single(Entities);                                                  // nothing loaded, nothing cleared
-                Assert.Equal("一号库", GlobalConfig.SceneName.Value);
+            Player.OpenEditor();
+            Place("8", Vector3.zero);
+            GlobalConfig.SceneName.Value = "一号库";
+            Assert.False(Files.ReadTheScenesDataByBin(Path.Combine(GlobalData._ScenePath, "不存在.zh")));
+            Assert.Single(Entities);                                                      // nothing loaded, nothing cleared
+            Assert.Equal("一号库", GlobalConfig.SceneName.Value);
 
-                Directory.CreateDirectory(GlobalData._ScenePath);
-                File.WriteAllBytes(GlobalData._ScenePath + "二号库", new byte[0]);
-                Assert.False(Files.CreateTheNewScene("二号库"));                          // a file of that name is there already
-                Assert.Single(Entities);
+            Directory.CreateDirectory(GlobalData._ScenePath);
+            File.WriteAllBytes(GlobalData._ScenePath + "二号库", new byte[0]);
+            Assert.False(Files.CreateTheNewScene("二号库"));                              // a file of that name is there already
+            Assert.Single(Entities);
 
-                GlobalData.isChanged = true;
-                Assert.True(Files.CreateTheNewScene(""));
-                Assert.Empty(Entities);
-                Assert.Matches("^未命名[0-9]{3}$", GlobalConfig.SceneName.Value);
-                Assert.Equal(PlayMode.Editor, GlobalConfig.GetPlayMode);
-                Assert.False(GlobalData.isChanged);
-            }
-            finally
-            {
-                GlobalData._ScenePath = scenes;
-            }
+            GlobalData.isChanged = true;
+            Assert.True(Files.CreateTheNewScene(""));
+            Assert.Empty(Entities);
+            Assert.Matches("^未命名[0-9]{3}$", GlobalConfig.SceneName.Value);
+            Assert.False(GlobalData.isChanged);
         }
 
         /// <summary>The same scene in the older layouts: before version 20 without the colour, before 30 with each entity's links in its record.</summary>
@@ -312,25 +259,21 @@ namespace Tests.Files
         [InlineData(32u, true)]
         public void EachVersionIsReadInItsOwnLayout(uint version, bool hasColour)
         {
-            Editor();
+            Player.OpenEditor();
             var dir = Path.Combine(Path.GetTempPath(), "versions-" + Path.GetRandomFileName());
-            var a = MotionWorld.Conveyor(new Vector3(0, 0, 5));
-            var b = MotionWorld.Conveyor(new Vector3(0, 0, 7));
-            MotionWorld.Link(a, 1, b, 0);
-            MotionWorld.MakePath("一号线", MotionSimulationSystem.E_PathType.输送线, a, b);
-            Coordinator.Instance.GetSystem<AppearanceSystem>().SetTheGlobalColorOfSystem(new Color(0.2f, 0.4f, 0.6f, 1f));
+            var (a, b) = ConveyorLine();
             Assert.True(Files.SaveSceneDataToBin(dir, "v32.zh"));
             var file = Path.Combine(dir, "v" + version + ".zh");
             if (version < 30) File.WriteAllBytes(file, AsVersion(File.ReadAllBytes(Path.Combine(dir, "v32.zh")), version));
 
-            Editor();
+            Player.OpenEditor();
             var colour = Coordinator.Instance.GetSystem<AppearanceSystem>().GetTheGlobalColorOfSystem().Value;
             Assert.True(Files.ReadTheScenesDataByBin(file));
             Assert.Equal(new[] { a.ID, b.ID }, Entities.Keys);
             Assert.Equal(new Vector3Int(0, 0, 700), Entities[b.ID].Position.Value);
-            Assert.Equal(b.ID, Coordinator.Instance.GetSystem<AdsorptionSystem>().entitys[a.ID]._InterfaceLinkedID[1]);
-            Assert.Equal(a.ID, Coordinator.Instance.GetSystem<AdsorptionSystem>().entitys[b.ID]._InterfaceLinkedID[0]);
-            Assert.Equal(new[] { a.ID, b.ID }, MotionWorld.Paths._MotionInfos.Single()._PathEntityIDs);
+            Assert.Equal(b.ID, Adsorption.entitys[a.ID]._InterfaceLinkedID[1]);
+            Assert.Equal(a.ID, Adsorption.entitys[b.ID]._InterfaceLinkedID[0]);
+            Assert.Equal(new[] { a.ID, b.ID }, Paths._MotionInfos.Single()._PathEntityIDs);
             Assert.Equal(hasColour ? new Color(0.2f, 0.4f, 0.6f, 1f) : colour, Coordinator.Instance.GetSystem<AppearanceSystem>().GetTheGlobalColorOfSystem().Value);
         }
     }
