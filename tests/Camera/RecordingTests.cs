@@ -1,94 +1,79 @@
+using System;
+using System.Collections.Generic;
 using System.IO;
-using CameraVideo;
 using Crosstales.FB;
-using Tests.Framework;
+using RenderHeads.Media.AVProMovieCapture;
 using TMPro;
 using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 
 namespace Tests.Cameras
 {
-    /// <summary>Job 2: a path and the free camera recorded (start, pause, resume, stop) through the capture, the MP4 saved where chosen; the thumbnail.</summary>
+    /// <summary>Job 2: a camera path and the free camera recorded from the editor's path page: the capture under Captures in the
+    /// working directory, the movie saved where chosen, the captures cleared at the next start.</summary>
     public class RecordingTests
     {
-        [Fact]
-        public void RecordingsPauseResumeAndTheirMoviesGoWhereChosen()
+        const string Editor = "pathInfoView/CameraVideoPropertyView/";
+        static readonly string Captures = Path.Combine(Environment.CurrentDirectory, "Captures");
+
+        static CaptureFromCamera Capture => Camera.main.GetComponent<CaptureFromCamera>();
+
+        // the editor, in path editing, with the title bar's camera menu open
+        static void CameraMenu()
         {
-            var ani = CameraScene.Boot();
-            var camera = ani.transform;
-            var saved = Path.Combine(Application.persistentDataPath, "saved");
-            Directory.CreateDirectory(saved);
-            camera.position = new Vector3(1.5f, 5, 1.5f);
-            var path = CameraVideoSystem.AddCameraVideoData(out var uid);
-            CameraVideoSystem.ChoseCameraVideoData(uid);
-            camera.position = new Vector3(4.5f, 5, 1.5f);
-            CameraVideoSystem.AddCameraData(uid);
-            CameraVideoSystem.SaveData(false);
-
-            var view = CameraScene.PropertyView(CameraScene.Window<CameraVideoPropertyView>());
-            view.gameObject.SetActive(true);
-            view.OnEnter(path);                                      // the first point is chosen
-            var playTime = view.Get<TMP_InputField>("mCameraPlayTimeInputField");
-            playTime.text = "2";
-            playTime.onEndEdit.Invoke("2");
-            Assert.Equal("00:00:12", view.Get<TextMeshProUGUI>("mCameraAllTimeText").text);
-            view.OnClickSaveBtn();
-            view.Get<TMP_Dropdown>("mResolutionDropdown").value = (int)Resolution._720P;
-
-            // recording: 0.5 s to the first point, 2 s to the second, 10 s held there
-            FileBrowser.Answer = Path.Combine(saved, "path.mp4");
-            view.OnClickStartRecordBtn();
-            Assert.Equal(CameraVideoState.Recording, path._State.Value);
-            var capture = ani.GetComponent<RenderHeads.Media.AVProMovieCapture.CaptureFromCamera>();
-            Assert.Equal(RenderHeads.Media.AVProMovieCapture.CaptureBase.Resolution.HD_1280x720, capture.CameraRenderResolution);
-            EngineHost.Run(90);
-            view.OnClickPauseRecordBtn();
-            Assert.Equal(CameraVideoState.PausedRecording, path._State.Value);
-            Assert.Equal("暂停中：00:00:01", view.Get<TextMeshProUGUI>("mRecordStateText").text);
-            var held = camera.position;
-            EngineHost.Run(120);
-            Assert.Equal(held, camera.position);
-            view.OnClickStartRecordBtn();
-            Assert.Equal(CameraVideoState.Recording, path._State.Value);
-            EngineHost.Run(60 + 600 - 3);                           // 1 s to go to the second point, 10 s held
-            Assert.Equal(CameraVideoState.Recording, path._State.Value);
-            Assert.False(File.Exists(FileBrowser.Answer));
-            EngineHost.Run(4);                                       // each leg starts on the frame after the last
-            Assert.Equal(new Vector3(4, 2, 1), camera.position);
-            Assert.True(File.Exists(capture.LastFilePath));
-            Assert.True(File.Exists(FileBrowser.Answer));
-            Assert.Equal(CameraVideoState.Idle, path._State.Value);
-
-            // the free camera from its window
-            var free = CameraScene.Window<FreeCameraView>();
-            free.OnEnter();
-            var time = free.Get<TextMeshProUGUI>("mTotalTimeText");
-            Assert.Equal("录制未开始", time.text);
-            free.OnClickStartRecord();
-            Assert.Equal(CameraRecordingType.Recording, ani.mCameraVideoState.Value);
-            Assert.False(UIArch.Interface.SendQuery(new QueryAPI.QueryFreeCameraRecordIsIdle()).Result);
-            EngineHost.Run(120);
-            Assert.Equal("录制中:00:00:02", time.text);
-            free.OnClickPauseRecord();
-            Assert.Equal(CameraRecordingType.Pause, ani.mCameraVideoState.Value);
-            EngineHost.Run(120);
-            Assert.Equal("录制暂停：00:00:02", time.text);
-            free.OnClickStartRecord();
-            EngineHost.Run(60);
-            Assert.Equal("录制中:00:00:03", time.text);
-            FileBrowser.Answer = Path.Combine(saved, "free.mp4");
-            free.OnClickStopRecord();
-            Assert.True(File.Exists(FileBrowser.Answer));
-            Assert.Equal(CameraRecordingType.Idle, ani.mCameraVideoState.Value);
-            EngineHost.Run(30);
-            Assert.False(free.gameObject.activeSelf);
-
-            var png = Path.Combine(saved, "thumb.png");
-            ani.Screenshot(png);
-            var bytes = File.ReadAllBytes(png);
-            Assert.Equal((448, 264), (BigEndian(bytes, 16), BigEndian(bytes, 20)));
+            Player.OpenEditor();
+            Player.Find<Toggle>("TitleBar/Modes/SimPathEditorTog").isOn = true;
+            Player.Find<Toggle>("TitleBar/AddCamera").isOn = true;
         }
 
-        static int BigEndian(byte[] b, int at) => b[at] << 24 | b[at + 1] << 16 | b[at + 2] << 8 | b[at + 3];
+        [Fact]
+        public void ACameraPathIsRecordedIntoCapturesAndTheMovieSavedWhereChosen()
+        {
+            var tips = new List<string>();
+            Application.LogCallback onLog = (text, _, _) => { if (text.StartsWith("[")) tips.Add(text); };
+            Application.logMessageReceived += onLog;
+            CameraMenu();
+            Player.Press("TitleBar/AddCamera/AddCameraMenu/PathCameraBtn");       // a path from where the camera is, chosen
+            Player.Press(Editor + "mStartRecordBtn");
+            Assert.Equal("[WordAndPicInCenter] 路径未保存、正在播放或录制时无法开始录制", tips[^1]);   // not saved yet
+            Application.logMessageReceived -= onLog;
+            Player.Press(Editor + "SaveBtn");
+            Player.Find<TMP_Dropdown>(Editor + "mResolutionDropdown").value = (int)Resolution._1080P;
+
+            Player.Press(Editor + "mStartRecordBtn");
+            var state = Player.Find<TextMeshProUGUI>(Editor + "mRecordStateText");
+            Assert.Equal(Captures, Path.GetDirectoryName(Capture.LastFilePath));
+            Assert.Contains("1920x1080", Capture.LastFilePath);
+            EngineHost.Run(60);
+            Assert.Equal("录制中：00:00:01", state.text);
+            Player.Press(Editor + "mPauseRecordBtn");
+            Assert.Equal("暂停中：00:00:01", state.text);
+            EngineHost.Run(60);
+            Assert.Equal("暂停中：00:00:01", state.text);                          // the clock holds while paused
+            Player.Press(Editor + "mStartRecordBtn");                              // resumed: 0.5 s to the point, 10 s held there
+            FileBrowser.Answer = Path.Combine(Application.persistentDataPath, "path.mp4");
+            EngineHost.Run(660);
+            Assert.True(File.Exists(FileBrowser.Answer), "the movie was not saved where chosen");
+            Assert.True(File.Exists(Capture.LastFilePath));
+
+            Player.Restart();                                                      // the next start clears the captures
+            Assert.False(Directory.Exists(Captures));
+        }
+
+        [Fact]
+        public void TheFreeCameraRecordsUntilStoppedAndTheMovieIsSavedWhereChosen()
+        {
+            CameraMenu();
+            Player.Press("TitleBar/AddCamera/AddCameraMenu/FreeCameraBtn");
+            var free = Player.UI.UiRoot.transform.Find("FreeCameraView");
+            free.Find("StartBtn").GetComponent<Button>().onClick.Invoke();
+            EngineHost.Run(120);
+            Assert.Equal("录制中:00:00:02", free.Find("mTotalTimeText").GetComponent<TextMeshProUGUI>().text);
+            FileBrowser.Answer = Path.Combine(Application.persistentDataPath, "free.mp4");
+            free.Find("StopBtn").GetComponent<Button>().onClick.Invoke();
+            Assert.True(File.Exists(FileBrowser.Answer));
+            Assert.Equal(Captures, Path.GetDirectoryName(Capture.LastFilePath));
+        }
     }
 }

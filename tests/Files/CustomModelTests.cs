@@ -35,8 +35,9 @@ namespace Tests.Files
 
             // the library's new header opened; the model's row pressed and dragged out over the floor, released there
             var library = Player.Find<UIModelSelectScrollView>("LeftWindow/ModelLibrary");
-            library.GetComponentsInChildren<UIModelSelectHeadView>().Single(h => h.TargetTypeModel.RootName == "自定义模型库")
-                .GetComponent<Button>().onClick.Invoke();
+            var heads = library.GetComponentsInChildren<UIModelSelectHeadView>();
+            Assert.All(heads, h => Assert.Equal(h.TargetTypeModel.RootName, h.Get<TextMeshProUGUI>("mNameText").text));   // each class by its name
+            heads.Single(h => h.TargetTypeModel.RootName == "自定义模型库").GetComponent<Button>().onClick.Invoke();
             EngineHost.Step();
             var row = library.GetComponentsInChildren<UIModelSelectRowCellView>().Single(r => r.TargetModel?.modelName == "椅子");
             EventSystem.current.pointerOverGameObject = row.gameObject;
