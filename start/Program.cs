@@ -1,7 +1,9 @@
-// The start: does the host's part of Unity's player for the first scene, then runs the stand-in's frame loop.
+// The start: does the host's part of Unity's player for the front end it is asked for (its scene list, its first scene),
+// then runs the stand-in's frame loop.
 using System;
 using Stopwatch = System.Diagnostics.Stopwatch;
 using System.IO;
+using System.Linq;
 using System.Threading;
 using UnityEngine;
 
@@ -9,9 +11,11 @@ namespace Start
 {
     public static class Program
     {
+        /// <summary>args: the number of frames (300 by default) and the front end (FrontEnds: first, menu or login; first by default), in either order.</summary>
         public static int Main(string[] args)
         {
-            int frames = args.Length > 0 && int.TryParse(args[0], out var n) ? n : 300;
+            int frames = args.Select(a => int.TryParse(a, out var n) ? n : -1).FirstOrDefault(n => n >= 0, 300);
+            string frontEnd = args.FirstOrDefault(a => !int.TryParse(a, out _)) ?? FrontEnds.First;
 
             Application.streamingAssetsPath = Path.Combine(Application.RepositoryRoot, "001_ECS", "StreamingAssets");
             Application.persistentDataPath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData, Environment.SpecialFolderOption.Create), "WarehouseEditor");
@@ -22,12 +26,11 @@ namespace Start
             EngineHost.InstallContext();
             Debug.Log($"[start] streaming assets: {Application.streamingAssetsPath}; persistent data: {Application.persistentDataPath}");
 
-            // the first scene: its root objects all exist before the first Awake
+            // the front end's first scene: its root objects all exist before the first Awake
             using var login = new StandIns.LoginServer();
             EngineHost.HostMap["api.example:8041"] = login.Address;
-            Debug.Log($"[start] login server stand-in on {login.Address}");
-            var scene = FirstScene.Load();
-            foreach (var go in scene) go.SetActive(true);
+            Debug.Log($"[start] login server stand-in on {login.Address}; front end: {frontEnd}");
+            FrontEnds.Start(frontEnd);
 
             // frames at the player's pace (1/60 s), so work on other threads keeps up as it would
             var clock = Stopwatch.StartNew();

@@ -12,6 +12,16 @@ public class LoadPanel : BasePanel
     [SerializeField]
     private TextMeshProUGUI process;
     private int processNum;
+
+    /// <summary>
+    /// The preview scene's first page: it registers as every page does, then opens at once.
+    /// </summary>
+    protected override void OnStart()
+    {
+        base.OnStart();
+        OnEnterPanel();
+    }
+
     public override void OnEnterPanel()
     {
         base.OnEnterPanel();

@@ -26,6 +26,8 @@ namespace UnityEngine
 
         internal AssetBundle() { }
 
+        static AssetBundle() => EngineHost.Resetting += () => s_Open.Clear();      // a new player has no bundle open
+
         public static AssetBundle LoadFromFile(string path)
         {
             if (string.IsNullOrEmpty(path) || !File.Exists(path))

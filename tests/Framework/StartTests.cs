@@ -24,7 +24,7 @@ namespace Tests.Framework
             AssetLoader.Instance.base2Assets.Remove("Scence1");        // loaded once a process, as a player starts once
             new GameObject("GameEntry").AddComponent<GameEntry>();
             Assert.Equal("启动成功，可以进入主逻辑了！", popUp.info.text);
-            Assert.Equal(3, AssetLoader.Instance.base2Assets["Scence1"].Count);
+            Assert.Equal(3, AssetLoader.Instance.base2Assets["Scence1"].Keys.Count(k => k.StartsWith("Shaders/")));   // beside the legacy models
             Assert.True(AssetLoader.Instance.Generate<ShaderVariantCollection>("Scence1", "Shaders", "SepShader_S_StandardGrid.shadervariants").isWarmedUp);
             Assert.NotNull(UIArch.Interface.GetModel<EditorMode.HotKeyManager>());
         }

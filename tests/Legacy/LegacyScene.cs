@@ -8,9 +8,8 @@ using UnityEngine.EventSystems;
 namespace Tests.Legacy
 {
     /// <summary>
-    /// The legacy editor's parts as its prefabs and scene make them: prefabs of module Scence1 put in
-    /// the module's catalogue and the asset table, the scene's named objects, and GameEntry, whose
-    /// Awake joins the assembly the managers create the model classes from.
+    /// What tests/Net/Monitor/MonitorTests still builds by hand (its devices should come from the preview scene,
+    /// start/Scenes/PreviewScene): a conveyor prefab of module Scence1, GameEntry, the main camera.
     /// </summary>
     static class LegacyScene
     {
@@ -100,57 +99,5 @@ namespace Tests.Legacy
             Equipment(name, "BaseEquipment", "LineInterfaceEquipmentMotion", new Vector3(1, 0.5f, length), new Vector3Int(0, 0, 1),
                 (new Vector3(0, 0, length / 2), 0), (new Vector3(0, 0, -length / 2), 180));
 
-        /// <summary>A model or goods prefab with its ModelData.</summary>
-        public static ModelData Model(string name, string className, Vector3 size)
-        {
-            var data = Prefab(name).AddComponent<ModelData>();
-            data._Name = name;
-            data._ClassName = className;
-            data._DefaultSize = size;
-            data._Colliders = new Collider[] { data.gameObject.AddComponent<BoxCollider>() };
-            return data;
-        }
-
-        public static T Node<T>(Transform parent, string name) where T : Component
-        {
-            var go = new GameObject(name, typeof(RectTransform));
-            if (parent != null) go.transform.SetParent(parent, false);
-            return typeof(T) == typeof(RectTransform) || typeof(T) == typeof(Transform) ? go.GetComponent<T>() : go.AddComponent<T>();
-        }
-
-        /// <summary>A pointer event on an object, as the event system sends it to the object's EventTrigger.</summary>
-        public static void Pointer(GameObject target, EventTriggerType type)
-        {
-            var trigger = target.GetComponent<EventTrigger>();
-            var data = new PointerEventData(EventSystem.current);
-            switch (type)
-            {
-                case EventTriggerType.PointerClick: trigger.OnPointerClick(data); break;
-                case EventTriggerType.PointerDown: trigger.OnPointerDown(data); break;
-                case EventTriggerType.PointerEnter: trigger.OnPointerEnter(data); break;
-                case EventTriggerType.PointerExit: trigger.OnPointerExit(data); break;
-                case EventTriggerType.BeginDrag: trigger.OnBeginDrag(data); break;
-                case EventTriggerType.Drag: trigger.OnDrag(data); break;
-                case EventTriggerType.EndDrag: trigger.OnEndDrag(data); break;
-            }
-        }
-
-        /// <summary>Runs frames until done holds (false if it never does within max frames).</summary>
-        public static bool Until(Func<bool> done, int max = 3000)
-        {
-            for (int i = 0; i < max; i++)
-            {
-                if (done()) return true;
-                EngineHost.Step();
-            }
-            return done();
-        }
-
-        /// <summary>Nothing logged an error, but for the lines that start with one of known.</summary>
-        public static void NoErrors(params string[] known)
-        {
-            var errors = Errors.Where(e => !known.Any(e.StartsWith)).ToList();
-            Xunit.Assert.True(errors.Count == 0, string.Join("\n", errors));
-        }
     }
 }

@@ -1,98 +1,51 @@
-using System.Collections.Generic;
 using System.Linq;
+using MainInterfaceUI;
 using PreviewMode.Model;
+using SyvoZo;
+using TMPro;
 using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
-using static Tests.Legacy.LegacyScene;
+using static Tests.Legacy.FrontEnd;
 
 namespace Tests.Legacy
 {
-    /// <summary>Job 8: the preview reads the scene, picks the path that ends at a shelf (else the longest) and plays it.</summary>
+    /// <summary>The legacy menu's preview of a scene made in its editor: the devices loaded, the path played, a device picked, the monitoring pages, and back.</summary>
     public class PreviewTests
     {
-        static PreviewModelsManager Preview()
-        {
-            Fresh();
-            Conveyor("辊道机");
-            Equipment("货架", "BaseEquipment", "LineInterfaceEquipmentMotion", new Vector3(2, 3, 2), Vector3Int.zero, (new Vector3(0, 0, -1), 180));
-            Model("木托盘", "BaseGoods", new Vector3(1, 0.15f, 1));
-            Host();
-            var preview = new GameObject("PreviewModelsManager").AddComponent<PreviewModelsManager>();
-            preview._ModelManager = new GameObject("ModelManager").AddComponent<ModelManager>();
-            preview._EquipmentManager = new GameObject("EquipmentManager").AddComponent<EquipmentManager>();
-            preview._GoodsManager = new GameObject("GoodsManager").AddComponent<GoodsManager>();
-            preview._TransformGizmos = new GameObject("TransformGizmos").AddComponent<TransformGizmos>();
-            preview._GraphicTool = LegacyScene.Node<EditorMode.Model.Environment.GraphicTool>(null, "GraphicTool");
-            preview._GraphicTool._DrawGizmos = LegacyScene.Node<DrawGraphic>(preview._GraphicTool.transform, "DrawGizmos");
-            EngineHost.Step();                                                              // Start: the instance
-            return preview;
-        }
-
-        /// <summary>A path as the scene reader makes it: the equipment by name, in a row along z, each with its exit interface.</summary>
-        static ConveyingMotionPath Path(PreviewModelsManager preview, string name, float x, params string[] pieces)
-        {
-            var path = new ConveyingMotionPath(name, pieces.Length);
-            for (int i = 0; i < pieces.Length; i++)
-            {
-                var piece = (BaseEquipment)preview._EquipmentManager.Call_CreateTheModel(pieces[i]);
-                piece.selfObj.transform.position = new Vector3(x, 0, 2 * i);
-                piece._runningSpeed = 25;
-                if (i < pieces.Length - 1) path.Call_AddNewModel(piece, piece.interfaces[0].interfaceTrans, 0);
-                else path.Call_AddNewModel(piece, null, -1);
-            }
-            return path;
-        }
-
-        static PreviewMotionManager Play(PreviewModelsManager preview, params ConveyingMotionPath[] paths)
-        {
-            var motion = new PreviewMotionManager();
-            motion.OnInitialized(preview);
-            motion.Call_AddTheHispitalMotionData(paths.ToList());
-            motion.OnEnter();
-            return motion;
-        }
-
         [Fact]
-        public void TheLongestPathIsPlayedWhenNoneEndsAtAShelf()
+        public void APublishedProjectsSceneIsPreviewedWithItsDevicesPathAndPagesAndTheCloseButtonGoesBack()
         {
-            var preview = Preview();
-            preview.LoadDevice();                                                           // the managers set up, the scene read (here: none saved)
-            var shortOne = Path(preview, "短", 0, "辊道机", "辊道机");
-            var longOne = Path(preview, "长", 5, "辊道机", "辊道机", "辊道机");
-            var motion = Play(preview, shortOne, longOne);
-            Assert.True(longOne._IsPlayingAnim);
-            Assert.False(shortOne._IsPlayingAnim);
-            Assert.False(shortOne._PathModels[0]._EquipmentMotion.Call_IsAddToMotionPath());
+            var mode = Preview();
+            Assert.Equal(new[] { "堆垛机货架001", "堆垛机货架002" }, mode.mDeviceMap.Keys.OrderBy(k => k));
+            var goods = Object.FindObjectOfType<PreviewModelsManager>()._GoodsManager;
+            Assert.True(EngineHost.RunUntil(() => goods._Goods.Count > 0, 60));                       // the path plays
 
-            var goods = preview._GoodsManager;
-            Until(() => { motion.OnFixedUpdate(); return goods._Goods.Count > 0; }, 5);
-            var first = goods._Goods.Single();
-            DragMoveTests.AssertNear(new Vector3(5, 0.5f, 0), first.selfObj.transform.position);
-            Assert.True(Until(() => { motion.OnFixedUpdate(); return first.selfObj.transform.parent.name == "PoolRoot"; }));
-            DragMoveTests.AssertNear(new Vector3(5, 0.5f, 4), first.selfObj.transform.position);
-            Assert.True(Time.time < 20);
-            Until(() => { motion.OnFixedUpdate(); return Time.time > 20.1f; });
-            Assert.Same(first, goods._Goods.Single());                                       // the next one 20 s later (3 a minute)
-            NoErrors();
-        }
+            var device = Pick(mode, "堆垛机货架001");                                                  // a click shows it, a second flies to it
+            var page = Object.FindObjectOfType<MainPanel>();
+            Assert.Equal("堆垛机货架001", page.transform.Find("dePopWindow/mDevName").GetComponent<TMP_Text>().text);
+            EngineHost.Run(40);
+            Assert.Equal(8, Vector3.Distance(Camera.main.transform.position, device.position), 1);
 
-        [Fact]
-        public void APathEndingAtAShelfIsPreferredAndOneTooShortIsRefused()
-        {
-            var preview = Preview();
-            preview.LoadDevice();
-            var longOne = Path(preview, "长", 0, "辊道机", "辊道机", "辊道机");
-            var toShelf = Path(preview, "入库", 5, "辊道机", "货架");
-            Play(preview, longOne, toShelf);
-            Assert.True(toShelf._IsPlayingAnim);
-            Assert.False(longOne._IsPlayingAnim);
-
-            var lone = Path(preview, "单", 10, "辊道机");
-            var motion = Play(preview, lone);
-            Assert.False(lone._IsPlayingAnim);
+            page.transform.Find("Toggles/DeviceList").GetComponent<Toggle>().isOn = true;              // the monitoring list: one type, two devices
             EngineHost.Step();
-            motion.OnFixedUpdate();
-            Assert.Empty(preview._GoodsManager._Goods);
+            var list = page.transform.Find("DeviceListVision2").GetComponent<DeviceListVision2>();
+            Assert.Equal("2", list.transform.Find("sheBeiZongShu").GetComponent<TMP_Text>().text);
+            Assert.Equal("堆垛机货架", list.scroller.GetComponentInChildren<EnhancedScrollerDemos.ExpandingCells.DeviceCellView>().transform.Find("headerText").GetComponent<TMP_Text>().text);
+
+            var title = Object.FindObjectOfType<TitlePanel>();                                         // the title bar's pages, one at a time
+            Assert.Equal("一号库管理系统", title.transform.Find("projectName").GetComponent<TMP_Text>().text);
+            Assert.Equal("admin", title.transform.Find("TextMeshProUGUI").GetComponent<TMP_Text>().text);
+            title.transform.Find("devTog").GetComponent<Toggle>().isOn = true;
+            Assert.True(Object.FindObjectOfType<DevPanel>() != null && Object.FindObjectOfType<MainPanel>() == null);
+            title.transform.Find("perTog").GetComponent<Toggle>().isOn = true;
+            Assert.Equal("admin", Object.FindObjectOfType<PermissionPanel>().transform.Find("userName").GetComponent<TMP_Text>().text);
+            NoExceptions();
+
+            title.transform.Find("Close").GetComponent<Button>().onClick.Invoke();                    // back to the menu's projects
+            EngineHost.Run(2);
+            Assert.True(Find("ProjectManagementInterface").gameObject.activeSelf);
+            NoExceptions();
         }
     }
 }

@@ -28,6 +28,12 @@ namespace EditorMode
 
         void Start()
         {
+            // What GameGizmos.Start sets going in the ECS editor, whose start this scene's GameGizmos keeps off: the
+            // tables, the pools, the camera the tools draw and drop with, the drawing tool.
+            Singleton<CsvReader>.Instance.OnFirstInitialized();
+            Singleton<PoolsManager>.Instance.Initlaztion();
+            GameGizmos.Instance.MainCamera = Camera.main;
+            _UIManager._GraphicTool.OnInitializedUI();
             _DragMoveManager = new DragMoveManager();
             
             _UIManager.OnInitializedUI(this);

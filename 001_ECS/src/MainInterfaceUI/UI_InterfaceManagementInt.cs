@@ -125,7 +125,8 @@ namespace MainInterfaceUI
                     group.GetChild(i).Find("Buttons/Apply").gameObject.SetActive(IsApply(firstIndex+i));
 
 
-                    Button button = group.GetChild(i).Find("Buttons/Apply").GetComponentInChildren<Button>();
+                    // The holder may have just been hidden above, so its button is looked up hidden too.
+                    Button button = group.GetChild(i).Find("Buttons/Apply").GetComponentInChildren<Button>(true);
                     // The button is offered only if the scene's ID is in
                     // UseInformation.interfaces. The scene that is already the useInterface shows
                     // as used and disabled.

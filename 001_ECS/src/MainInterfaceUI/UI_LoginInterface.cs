@@ -32,6 +32,7 @@ namespace MainInterfaceUI
                 // savePath is derived from the user name, so it must be set before the project
                 // window loads data.
                 DataSave.useName = useName.text;
+                UISystem.Instance.SetUserName(useName.text, password.text);   // the account the monitoring pages show
                 DataSave.savePath = LoadDataToDataSave.LoadSavePath(DataSave.useName);
                 UI_Control.ins.OpenWindow("ProjectManagementInterface");
             }

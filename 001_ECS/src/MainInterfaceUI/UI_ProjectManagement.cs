@@ -171,10 +171,9 @@ namespace MainInterfaceUI
             for (int i = 0; i < group.childCount; i++)
             {
                 // Each row is expected to hold a first child with "ApplicationScenario" and
-                // "ApplicationInterface" entries that each contain a Toggle. A different layout
-                // makes this throw.
-                group.GetChild(i).GetChild(0).Find("ApplicationScenario").GetComponentInChildren<Toggle>().isOn = false;
-                group.GetChild(i).GetChild(0).Find("ApplicationInterface").GetComponentInChildren<Toggle>().isOn = false;
+                // "ApplicationInterface" entries that each contain a Toggle; rows ShowUI hid count too.
+                group.GetChild(i).GetChild(0).Find("ApplicationScenario").GetComponentInChildren<Toggle>(true).isOn = false;
+                group.GetChild(i).GetChild(0).Find("ApplicationInterface").GetComponentInChildren<Toggle>(true).isOn = false;
             }
         }
 
@@ -628,20 +627,20 @@ namespace MainInterfaceUI
             SetCreateButtonActive(inpoProjectName.text);
             for (int i = 0; i < group.childCount; i++)
             {
-                AddButtonListener(i, group.GetChild(i).GetChild(0).Find("Buttons").GetComponentsInChildren<Toggle>());
+                AddButtonListener(i, group.GetChild(i).GetChild(0).Find("Buttons").GetComponentsInChildren<Toggle>(true));
             }
 
             // Opening a scene or interface picker is driven by the row's toggle. childNum fixes
             // the slot for each closure.
             for (int i = 0; i < group.childCount; i++)
             {
-                Toggle sceneToggle = group.GetChild(i).GetChild(0).Find("ApplicationScenario").GetComponentInChildren<Toggle>();
+                Toggle sceneToggle = group.GetChild(i).GetChild(0).Find("ApplicationScenario").GetComponentInChildren<Toggle>(true);
                 int childNum = i;
                 sceneToggle.onValueChanged.AddListener((a) =>
                 {
                     OpenSceneSelectWindow(sceneToggle.isOn, childNum);
                 });
-                Toggle interfaceToggle = group.GetChild(i).GetChild(0).Find("ApplicationInterface").GetComponentInChildren<Toggle>();
+                Toggle interfaceToggle = group.GetChild(i).GetChild(0).Find("ApplicationInterface").GetComponentInChildren<Toggle>(true);
                 interfaceToggle.onValueChanged.AddListener((a) =>
                 {
                     OpenInterfaceSelectWindow(interfaceToggle.isOn, childNum);

@@ -1,6 +1,6 @@
 // Stand-in for UnityEngine.Events: UnityEvent keeps its runtime listeners and calls them in order on Invoke.
 // A persistent call (what a prefab or scene wires in the inspector) names an object and its method (with the event's
-// argument or none); it is
+// argument, an int set with it, or none); it is
 // serialized with the event, so Instantiate's copy calls the copied object, and runs before the runtime listeners.
 using System;
 using System.Collections.Generic;
@@ -22,6 +22,8 @@ namespace UnityEngine.Events
             public Object target;
             public string methodName;
             public int argCount;
+            public bool hasArgument;
+            public int argument;
         }
 
         protected void AddDelegate(Delegate call) { if (call != null) listeners.Add(call); }
@@ -38,6 +40,10 @@ namespace UnityEngine.Events
         protected void AddPersistent(Delegate call) =>
             m_PersistentCalls.Add(new PersistentCall { target = (Object)call.Target, methodName = call.Method.Name, argCount = call.Method.GetParameters().Length });
 
+        /// <summary>What UnityEventTools.AddIntPersistentListener does: wires a public method with the int set in the inspector.</summary>
+        public void AddPersistentListener(UnityAction<int> call, int argument) =>
+            m_PersistentCalls.Add(new PersistentCall { target = (Object)call.Target, methodName = call.Method.Name, argCount = 1, hasArgument = true, argument = argument });
+
         public int GetPersistentEventCount() => m_PersistentCalls.Count;
         public Object GetPersistentTarget(int index) => m_PersistentCalls[index].target;
         public string GetPersistentMethodName(int index) => m_PersistentCalls[index].methodName;
@@ -50,7 +56,7 @@ namespace UnityEngine.Events
                 if (!Object.IsAlive(call.target)) continue;
                 var method = call.target.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)
                     .First(m => m.Name == call.methodName && m.GetParameters().Length == call.argCount);
-                try { method.Invoke(call.target, args.Take(call.argCount).ToArray()); }
+                try { method.Invoke(call.target, call.hasArgument ? new object[] { call.argument } : args.Take(call.argCount).ToArray()); }
                 catch (TargetInvocationException e) { ExceptionDispatchInfo.Capture(e.InnerException).Throw(); }
             }
             foreach (var d in Listeners()) runtime(d);

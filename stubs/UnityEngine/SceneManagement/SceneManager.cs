@@ -1,5 +1,9 @@
-// Stand-in for UnityEngine.SceneManagement: the host has one scene. Scenes are art, so loading another one logs it,
-// renames the active scene and keeps every object as it is (nothing is destroyed, nothing is added).
+// Stand-in for UnityEngine.SceneManagement. Scenes are not files here: the running front end's scene list (the build's
+// scenes in build order, set by the start as SceneManager.BuildList) holds a builder for each, which makes the scene's
+// root objects, inactive. Loading one in Single mode ends the last scene's objects (DontDestroyOnLoad ones stay) and
+// activates the new roots, at the end of the frame the load was asked in, as the player swaps scenes between frames.
+// A scene the list does not hold (a name, an index past its end) is logged and nothing changes.
+using System;
 using System.Threading;
 
 namespace UnityEngine.SceneManagement
@@ -16,21 +20,41 @@ namespace UnityEngine.SceneManagement
     {
         static Scene s_Active = new Scene { name = "Main", buildIndex = 0 };
 
-        static SceneManager() { EngineHost.Resetting += () => s_Active = new Scene { name = "Main", buildIndex = 0 }; }
+        /// <summary>The running front end's scenes by build index: each makes its scene's root objects, inactive.</summary>
+        public static Func<GameObject[]>[] BuildList { get; set; }
+
+        static SceneManager() { EngineHost.Resetting += () => { s_Active = new Scene { name = "Main", buildIndex = 0 }; BuildList = null; }; }
 
         public static Scene GetActiveScene() => s_Active;
 
-        public static void LoadScene(string sceneName, LoadSceneMode mode = LoadSceneMode.Single) => Switch(sceneName, -1, mode);
-        public static void LoadScene(int sceneBuildIndex, LoadSceneMode mode = LoadSceneMode.Single) => Switch(null, sceneBuildIndex, mode);
+        public static void LoadScene(string sceneName, LoadSceneMode mode = LoadSceneMode.Single) => Pending(() => Switch(sceneName, -1, mode));
+        public static void LoadScene(int sceneBuildIndex, LoadSceneMode mode = LoadSceneMode.Single) => Pending(() => Switch(null, sceneBuildIndex, mode));
 
-        /// <summary>Switches at once; the operation completes on the next pass of the loop.</summary>
         public static AsyncOperation LoadSceneAsync(string sceneName, LoadSceneMode mode = LoadSceneMode.Single) => Pending(() => Switch(sceneName, -1, mode));
         public static AsyncOperation LoadSceneAsync(int sceneBuildIndex, LoadSceneMode mode = LoadSceneMode.Single) => Pending(() => Switch(null, sceneBuildIndex, mode));
 
-        static void Switch(string name, int index, LoadSceneMode mode)
+        /// <summary>Builds the scene at index of the running front end's list and makes it the active one.</summary>
+        public static void Load(int index)
         {
-            Debug.Log($"SceneManager: scene {(name ?? "#" + index)} ({mode}) is art; the host keeps its one scene and its objects.");
-            s_Active = new Scene { name = name ?? "Scene" + index, buildIndex = index };
+            if (Builder(index) == null) { Debug.LogError($"Scene with build index {index} couldn't be loaded: the running front end has no such scene."); return; }
+            var roots = Builder(index)();
+            s_Active = new Scene { name = "Scene" + index, buildIndex = index };
+            foreach (var root in roots) root.SetActive(true);
+        }
+
+        static Func<GameObject[]> Builder(int index) => BuildList != null && index >= 0 && index < BuildList.Length ? BuildList[index] : null;
+
+        static void Switch(string name, int index, LoadSceneMode loadMode)
+        {
+            if (name != null || Builder(index) == null)
+            {
+                Debug.LogError($"Scene '{name ?? "#" + index}' couldn't be loaded: the running front end has no such scene.");
+                return;
+            }
+            if (loadMode == LoadSceneMode.Single)
+                foreach (var root in EngineHost.RootObjects())
+                    if (!root.m_DontDestroyOnLoad) EngineHost.DestroyNow(root);
+            Load(index);
         }
 
         sealed class SceneLoad : AsyncOperation
@@ -38,13 +62,13 @@ namespace UnityEngine.SceneManagement
             public void Done() => Complete();
         }
 
-        static AsyncOperation Pending(System.Action load)
+        // the swap happens on the loop, after the frame that asked for it; the operation completes with it
+        static AsyncOperation Pending(Action load)
         {
-            load();
             var op = new SceneLoad();
             var context = SynchronizationContext.Current;
-            if (context != null) context.Post(_ => op.Done(), null);
-            else op.Done();
+            if (context == null) { load(); op.Done(); }
+            else context.Post(_ => { load(); op.Done(); }, null);
             return op;
         }
     }

@@ -58,6 +58,12 @@ namespace PreviewMode.Model
         /// </summary>
         public void LoadDevice()
         {
+            // What GameGizmos.Start sets going in the ECS editor, whose start this scene's GameGizmos keeps off: the
+            // tables, the pools, the camera the tools measure with, the drawing tool that reads the factory back.
+            Singleton<CsvReader>.Instance.OnFirstInitialized();
+            Singleton<PoolsManager>.Instance.Initlaztion();
+            GameGizmos.Instance.MainCamera = Camera.main;
+            _GraphicTool.OnInitializedUI();
             _previewMotionManager = new PreviewMotionManager();
             
             // Managers must be initialized before saved data is read into them, and they are
@@ -66,8 +72,6 @@ namespace PreviewMode.Model
             _EquipmentManager.OnInitialized(_TransformGizmos);
             _GoodsManager.OnInitialized(_TransformGizmos);
             _previewMotionManager.OnInitialized(this);
-
-            _GraphicTool._DrawGizmos.InitializedGraphic();
 
             LoaderTheHistoricalData();    //预览模式下读取保存信息
 

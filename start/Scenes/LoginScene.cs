@@ -1,0 +1,44 @@
+// The editor's login scene (build index 0 of the login front end): ProjectManager, whose child 2 is the panel of scene
+// tiles (one copied from the tile prefab per scene file, then the "新建" tile), with its scene and UI tabs and the
+// preview button; GameEntry, which loads module Scence1 for the editor and the preview.
+using EditorMode.UI.LoginScene;
+using TMPro;
+using UnityEngine;
+using UnityEngine.UI;
+using static Start.Nodes;
+
+namespace Start
+{
+    static class LoginScene
+    {
+        public static GameObject[] Load()
+        {
+            var canvas = Canvas();
+            var manager = Node<ProjectManager>(canvas.transform, "ProjectManager");
+            Node<Button>(manager.transform, "Title/Preview").onClick.AddPersistentListener(manager.TestOnEnterPreview);
+            Build.Set(manager, "_sceneMgr", Node<Toggle>(manager.transform, "Tabs/Scenes"));
+            Build.Set(manager, "_uiMgr", Node<Toggle>(manager.transform, "Tabs/UI"));
+            var scenes = Node(manager.transform, "SceneContent");
+            Build.Set(manager, "_sceneContent", scenes.gameObject);
+            Build.Set(manager, "_uiContent", Node(manager.transform, "UIContent").gameObject);
+            manager._NewCreateItem = (RectTransform)Tile(scenes, "New").transform;
+            var tile = EngineHost.Prefab("SceneItem");
+            tile.AddComponent<RectTransform>();
+            Tile(tile.transform, null);
+            manager._SceneItemObj = tile;
+
+            var entry = Build.Root("GameEntry");
+            entry.AddComponent<GameEntry>();
+            var common = Common(new Vector3(0, 10, -10), new Vector3(45, 0, 0));
+            return new[] { common[0], common[1], common[2], canvas, entry };
+        }
+
+        // a tile: a button with its caption as child 0 (the tile prefab is the button itself)
+        static GameObject Tile(Transform parent, string name)
+        {
+            var button = name == null ? parent.gameObject.AddComponent<Button>() : Node<Button>(parent, name);
+            Node<TextMeshProUGUI>(button.transform, "Text");
+            return button.gameObject;
+        }
+    }
+}

@@ -1,0 +1,111 @@
+// The legacy preview and monitoring scene (build index 1 of the menu, 2 of the login scene): PreviewModelsManager with
+// its managers, gizmo and drawing tool; GameMode over the same managers; the input hub and the camera rig aimed at the
+// scene's centre; the pages by name (the loading page, the main page with its device, fault and monitor lists and the
+// device pop-up, the title bar, the device, system, history, permission and inventory pages, the message box); the
+// active PoolRoot. GameGizmos is the ECS editor's entry object: here it only holds the camera (its Start is off).
+using EnhancedScrollerDemos.ExpandingCells;
+using EnhancedUI.EnhancedScroller;
+using PreviewMode.Model;
+using SyvoZo;
+using TMPro;
+using UnityEngine;
+using UnityEngine.UI;
+using static Start.Nodes;
+
+namespace Start
+{
+    static class PreviewScene
+    {
+        public static GameObject[] Load()
+        {
+            var common = Common(new Vector3(0, 20, -20), new Vector3(45, 0, 0));
+            var preview = Build.Root("PreviewModelsManager").AddComponent<PreviewModelsManager>();
+            preview._ModelManager = Node<ModelManager>(preview.transform, "ModelManager");
+            preview._EquipmentManager = Node<EquipmentManager>(preview.transform, "EquipmentManager");
+            preview._GoodsManager = Node<GoodsManager>(preview.transform, "GoodsManager");
+            preview._TransformGizmos = Node<TransformGizmos>(preview.transform, "TransformGizmos");
+            var canvas = Canvas();
+            preview._GraphicTool = EditorScene.DrawingTool(canvas.transform);
+
+            var mode = Build.Root("GameMode").AddComponent<GameMode>();
+            Build.Set(mode, "_ModelManager", preview._ModelManager);
+            Build.Set(mode, "_EquipmentManager", preview._EquipmentManager);
+            Build.Set(mode, "_GoodsManager", preview._GoodsManager);
+            EngineHost.FillWidgets(mode);                                      // the device and monitor tags
+            var input = Build.Root("InputMgr").AddComponent<InputMgr>();
+            input.mMouse.onClick = new MouseCoder.MouseClickEvent();
+            input.mMouse.onScroll = new MouseCoder.MouseScrollEvent();
+            var centre = Build.Root("Center");
+            var rig = Build.Root("CameraMgr").AddComponent<CameraMgr>();
+            rig.mInput = input;
+            Build.Set(rig, "_DefaultTarget", centre.transform);
+            Build.Set(rig, "_DefaultDistance", 20f);
+            rig._Euler_45 = new Vector3(45, 0, 0);
+            rig._AreaBounds = new Bounds(Vector3.zero, Vector3.one * 200);
+            var speed = ScriptableObject.CreateInstance<PrefsSO_FloatRange>();   // the speed settings' asset, at its full speed
+            speed.Set(1);
+            foreach (var setting in new[] { "mPrefsSO_Move", "mPrefsSO_Scroll", "mPrefsSO_TrunX", "mPrefsSO_TrunY" }) Build.Set(rig, setting, speed);
+
+            Node<TextMeshProUGUI>(Screen<LoadPanel>(canvas.transform, nameof(LoadPanel)).transform, "process");
+            var main = Add<MainPanel>(canvas.transform);
+            Build.Set(main, "deviceListVision2", DeviceList(main.transform));
+            Build.Set(main, "errorListView", List<ErrorListView, ErrorCell>(main.transform));
+            Build.Set(main, "monitorView", List<MonitorView, MonitorChild>(main.transform));
+            Build.Set(main, "dePopWindow", Screen<DePopWindow>(main.transform, "dePopWindow"));
+            EngineHost.FillWidgets(main);
+            foreach (var (toggle, handler) in new (string, UnityEngine.Events.UnityAction<bool>)[] { ("DeviceList", main.OpenDeviceListView),
+                         ("ErrorList", main.OpenErrorView), ("MonitorList", main.OpenMonitorView), ("View45", main.OnClick45), ("View90", main.OnClick90),
+                         ("DeviceTags", main.DevTag), ("MonitorTags", main.MonTag) })
+                Node<Toggle>(main.transform, "Toggles/" + toggle).onValueChanged.AddPersistentListener(handler);
+            var title = Screen<TitlePanel>(canvas.transform, nameof(TitlePanel));
+            Node<Button>(title.transform, "Close").onClick.AddPersistentListener(title.CloseBtn);
+            var devices = Add<DevPanel>(canvas.transform);
+            Build.Set(devices, "deviceListVision2", DeviceList(devices.transform));
+            foreach (var page in new[] { typeof(SystemPanel), typeof(HistoricalPanel), typeof(PermissionPanel), typeof(InventoryPanel), typeof(MessagePanel) })
+                EngineHost.FillWidgets(Node(canvas.transform, page.Name).gameObject.AddComponent(page));
+            foreach (var view in canvas.GetComponentsInChildren<MaskView>(true)) EngineHost.FillWidgets(view);
+            // the pop-ups slide or scale their canvas group's rect
+            foreach (var pop in canvas.GetComponentsInChildren<PopWindow>(true)) pop.gameObject.AddComponent<CanvasGroup>();
+            foreach (var pop in canvas.GetComponentsInChildren<ScalePopWindow>(true)) pop.gameObject.AddComponent<RectTransform>();
+
+            var gizmos = Build.Root("GameGizmos");
+            gizmos.AddComponent<GameGizmos>().enabled = false;
+            return new[] { common[0], common[1], common[2], preview.gameObject, canvas, mode.gameObject, input.gameObject, centre, rig.gameObject, gizmos, Build.Root("PoolRoot") };
+        }
+
+        static T Add<T>(Transform parent) where T : Component => Node(parent, typeof(T).Name).gameObject.AddComponent<T>();
+
+        // a row prefab its list copies, with its widgets
+        static T Prefab<T>() where T : Component
+        {
+            var row = EngineHost.Prefab(typeof(T).Name).AddComponent<T>();
+            EngineHost.FillWidgets(row);
+            return row;
+        }
+
+        // a list that slides in: its rows under its content, made from its row prefab
+        static TView List<TView, TRow>(Transform parent) where TView : Component where TRow : Component
+        {
+            var view = Add<TView>(parent);
+            Build.Set(view, "popWindow", view.gameObject.AddComponent<PopWindow>());
+            Build.Set(view, "prefab", Prefab<TRow>().gameObject);
+            EngineHost.FillWidgets(view);
+            return view;
+        }
+
+        // the device list: a scroller of device types, each row opening on its devices
+        static DeviceListVision2 DeviceList(Transform parent)
+        {
+            var list = Add<DeviceListVision2>(parent);
+            list.popWindow = list.gameObject.AddComponent<PopWindow>();
+            list.scroller = Node<EnhancedScroller>(list.transform, "scroller");
+            ((RectTransform)list.scroller.transform).sizeDelta = new Vector2(300, 2000);
+            var row = Prefab<DeviceCellView>();
+            Build.Set(row, "childPrefab", Prefab<CellChild>());
+            Build.Set(row, "content", Node(row.transform, "Rows"));
+            list.cellViewPrefab = row;
+            EngineHost.FillWidgets(list);
+            return list;
+        }
+    }
+}

@@ -1,0 +1,148 @@
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using MainInterfaceUI;
+using UnityEngine;
+using Xunit;
+
+namespace Tests.Legacy
+{
+    /// <summary>
+    /// A legacy front end as its user starts it (start/Scenes/FrontEnds: "menu" or "login"): a new player with its data
+    /// folder (the scene files, the menu's catalogue, PlayerPrefs), the front end's scene 0; a restart keeps the folder.
+    /// Behind the menu's login: what UI_LoginInterface.Login does on success. A test sets only input from there.
+    /// </summary>
+    static class FrontEnd
+    {
+        public static readonly List<string> Errors = new List<string>();
+        static string s_Data;
+
+        static FrontEnd()
+        {
+            Application.logMessageReceived += (text, stack, type) =>
+            {
+                if (type == LogType.Exception) Errors.Add(text + "\n" + stack);
+            };
+            EngineHost.Resetting += () =>                                              // a new player: the menu's and the scenes' settings at their first values
+            {
+                (DataSave.isReturn, DataSave.useName, DataSave.projectIndex, DataSave.projectManagementInterfaceDatas) = (null, null, 0, new List<ProjectManagementInterfaceData>());
+                GlobalConfig.SceneName.Value = "";
+                typeof(GlobalConfig).GetField("currentMode", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, PlayMode.Editor);
+                AssetLoader.Instance.base2Assets.Remove("Scence1");                  // the module is loaded again
+            };
+        }
+
+        public static void Start(string frontEnd, bool restart = false)
+        {
+            EngineHost.Reset();
+            Errors.Clear();
+            if (!restart) s_Data = Path.Combine(Path.GetTempPath(), "legacy-" + Path.GetRandomFileName());
+            Application.persistentDataPath = s_Data;
+            LoadDataToDataSave.defaultPath = s_Data + "/UIData/";
+            GlobalData._ScenePath = s_Data + "/Scenes/";
+            Directory.CreateDirectory(LoadDataToDataSave.defaultPath);
+            global::Start.FrontEnds.Start(frontEnd);
+            EngineHost.Step();
+        }
+
+        /// <summary>The menu, then what a successful login does: the user's save path, the project window.</summary>
+        public static UI_Control BehindLogin(bool restart = false)
+        {
+            Start(global::Start.FrontEnds.Menu, restart);
+            DataSave.useName = "admin";
+            UISystem.Instance.SetUserName(DataSave.useName, "");
+            DataSave.savePath = LoadDataToDataSave.LoadSavePath(DataSave.useName);
+            UI_Control.ins.OpenWindow("ProjectManagementInterface");
+            EngineHost.Step();
+            return UI_Control.ins;
+        }
+
+        /// <summary>Behind the login: a new project, a new scene in it, that scene opened in the editor (menu scene 2).</summary>
+        public static EditorMode.GameMainMgr OpenEditor()
+        {
+            BehindLogin();
+            var list = Find<UI_ProjectManagement>("ProjectManagementInterface/rightInterface/ProjectManagement");
+            list.createProject.onClick.Invoke();
+            list.inpoProjectName.text = "一号库";
+            list.createConfirm.onClick.Invoke();
+            list.group.GetChild(0).Find("Content/Buttons/EditorToggle").GetComponent<UnityEngine.UI.Toggle>().isOn = true;
+            EngineHost.Step();
+            var scenes = Find<UI_ScenarioManagementInt>("ScenarioManagementInterface/rightInterface/ScenarioManagement");
+            scenes.create.onClick.Invoke();
+            scenes.inpoSceneName.text = "入库";
+            scenes.createConfirm.onClick.Invoke();
+            scenes.group.GetChild(0).Find("Buttons/Editor").GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
+            EngineHost.Run(2);
+            return Object.FindObjectOfType<EditorMode.GameMainMgr>();
+        }
+
+        /// <summary>
+        /// Behind the login: a scene made in the editor (two shelves snapped end to end, a path from the first), saved on
+        /// the way back; an interface published; the project previewed (menu scene 1), up to its main page.
+        /// </summary>
+        public static GameMode Preview()
+        {
+            var main = OpenEditor();
+            var (first, _) = EditorTests.TwoPieces(main, new Vector3(0, 0, 2.5f));
+            EditorTests.NewPath(main, first);
+            main._UIManager._TopToolBarControl.transform.Find("Title/Return").GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
+            UI_PopWindowsControl.ins.doubleSelectionWindow.buttonGroup.transform.Find("Confirm").GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
+            EngineHost.Run(2);
+            Find<UI_ScenarioManagementInterface>("ScenarioManagementInterface").allToggle[1].isOn = true;   // the interfaces: publish one
+            var interfaces = Find<UI_InterfaceManagementInt>("ScenarioManagementInterface/rightInterface/InterfaceManagement");
+            interfaces.create.onClick.Invoke();
+            interfaces.inpoInterfaceName.text = "大屏";
+            interfaces.createConfirm.onClick.Invoke();
+            interfaces.group.GetChild(0).Find("Buttons/Editor").GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
+            EngineHost.Step();
+            var functions = Find<UI_FunctionSelectionInterfaceControl>("FunctionSelectionInterface");
+            functions.release.isOn = true;
+            functions.confirmRelease.onClick.Invoke();
+            functions.returnButton.onClick.Invoke();
+            EngineHost.Step();
+            Find<UI_ScenarioManagementInterface>("ScenarioManagementInterface").returnButton.onClick.Invoke();
+            EngineHost.Step();
+            Find("ProjectManagementInterface/rightInterface/ProjectManagement/group/Row0/Content/Buttons/PreviewToggle").GetComponent<UnityEngine.UI.Toggle>().isOn = true;
+            Assert.True(EngineHost.RunUntil(() => Object.FindObjectOfType<LoadPanel>() == null && Object.FindObjectOfType<MainPanel>() != null), "the preview did not come up to its main page");
+            return GameMode.Instance;
+        }
+
+        /// <summary>A device of the preview clicked twice at its near end (the path's goods pass over its middle).</summary>
+        public static Transform Pick(GameMode mode, string uid)
+        {
+            var device = mode.GetDevice(uid).mBaseModel.selfObj.transform;
+            Input.mousePosition = Camera.main.WorldToScreenPoint(device.position + new Vector3(0, 0.25f, -0.9f));
+            EngineHost.Step();
+            foreach (var _ in new[] { 1, 2 })
+            {
+                Input.SetMouseButton(0, true);
+                EngineHost.Step();
+                Input.SetMouseButton(0, false);
+                EngineHost.Run(5);
+            }
+            return device;
+        }
+
+        /// <summary>A pointer event on an object, as the event system sends it to the object's EventTrigger.</summary>
+        public static void Pointer(GameObject target, UnityEngine.EventSystems.EventTriggerType type)
+        {
+            var trigger = target.GetComponent<UnityEngine.EventSystems.EventTrigger>();
+            var data = new UnityEngine.EventSystems.PointerEventData(UnityEngine.EventSystems.EventSystem.current);
+            switch (type)
+            {
+                case UnityEngine.EventSystems.EventTriggerType.PointerClick: trigger.OnPointerClick(data); break;
+                case UnityEngine.EventSystems.EventTriggerType.PointerDown: trigger.OnPointerDown(data); break;
+                case UnityEngine.EventSystems.EventTriggerType.BeginDrag: trigger.OnBeginDrag(data); break;
+                case UnityEngine.EventSystems.EventTriggerType.Drag: trigger.OnDrag(data); break;
+                case UnityEngine.EventSystems.EventTriggerType.EndDrag: trigger.OnEndDrag(data); break;
+            }
+        }
+
+        public static Transform Find(string path) => UI_Control.ins.transform.Find(path);
+
+        public static T Find<T>(string path) where T : Component => Find(path).GetComponent<T>();
+
+        /// <summary>No exception was logged.</summary>
+        public static void NoExceptions() => Assert.True(Errors.Count == 0, string.Join("\n", Errors));
+    }
+}
