@@ -1,6 +1,7 @@
 // The editor's login scene (build index 0 of the login front end): ProjectManager, whose child 2 is the panel of scene
-// tiles (one copied from the tile prefab per scene file, then the "新建" tile), with its scene and UI tabs and the
-// preview button; GameEntry, which loads module Scence1 for the editor and the preview.
+// tiles (one copied from the tile prefab per scene file, then the "新建" tile), with its scene and UI tabs; GameEntry,
+// which loads module Scence1 for the editor. (Its preview, scene 2, is opened by TestOnEnterPreview, a test hook no
+// button calls: the monitoring pages read the menu's project.)
 using EditorMode.UI.LoginScene;
 using TMPro;
 using UnityEngine;
@@ -15,7 +16,7 @@ namespace Start
         {
             var canvas = Canvas();
             var manager = Node<ProjectManager>(canvas.transform, "ProjectManager");
-            Node<Button>(manager.transform, "Title/Preview").onClick.AddPersistentListener(manager.TestOnEnterPreview);
+            Node(manager.transform, "Title");
             Build.Set(manager, "_sceneMgr", Node<Toggle>(manager.transform, "Tabs/Scenes"));
             Build.Set(manager, "_uiMgr", Node<Toggle>(manager.transform, "Tabs/UI"));
             var scenes = Node(manager.transform, "SceneContent");
