@@ -21,7 +21,7 @@ namespace Tests.Framework
 
             var popUp = (UI_DoubleSelectionWindow)GameObject.Find("PopWindows").GetComponent<UI_PopWindowsControl>().doubleSelectionWindow;
             Assert.Equal("启动成功，可以进入主逻辑了！", popUp.info.text);
-            Assert.Equal(3, AssetLoader.Instance.base2Assets["Scence1"].Count);
+            Assert.Equal(3, AssetLoader.Instance.base2Assets["Scence1"].Keys.Count(k => k.StartsWith("Shaders/")));   // beside the legacy models
             Assert.True(AssetLoader.Instance.Generate<ShaderVariantCollection>("Scence1", "Shaders", "SepShader_S_StandardGrid.shadervariants").isWarmedUp);
             Assert.NotNull(UIArch.Interface.GetModel<EditorMode.HotKeyManager>());
         }
