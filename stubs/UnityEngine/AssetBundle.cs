@@ -26,6 +26,9 @@ namespace UnityEngine
 
         internal AssetBundle() { }
 
+        // a reset engine is a new process: no bundle is open
+        static AssetBundle() => EngineHost.Resetting += s_Open.Clear;
+
         public static AssetBundle LoadFromFile(string path)
         {
             if (string.IsNullOrEmpty(path) || !File.Exists(path))
