@@ -81,6 +81,7 @@ public class SettingPanel : BasePanel, IController
                     hotKeyManager.HotKeyMaps.TryGetValue(x.hotKey, out var map);
                     if (null != map)
                     {
+                        x.KeysDown = map.currentKeyCodes.ToHashSet();
                         x.SetText(string.Join(" + ", map.currentKeyCodes));
                     }
                 });
