@@ -1,8 +1,6 @@
-using System.Collections.Generic;
 using System.Linq;
 using ECS;
 using MainInterfaceUI;
-using Tests.Motion;
 using TMPro;
 using UnityEngine;
 using UnityEngine.EventSystems;
@@ -11,100 +9,66 @@ using Xunit;
 
 namespace Tests.Screens
 {
-    /// <summary>Job 6: the right-click menu enables its items by the selection count and the left tool list, and each item enters its state.</summary>
+    /// <summary>Job 6: the editor's right-click menu enables its items by the selection count and the tool bar, and each item enters its state.</summary>
     public class RightClickMenuTests
     {
-        static ToggleData Tool(Transform list, string name, int min, StatesManager.E_StateType state)
-        {
-            var tool = new GameObject(name).AddComponent<Toggle>();
-            tool.transform.SetParent(list, false);
-            new GameObject("Label").AddComponent<TextMeshProUGUI>().transform.SetParent(tool.transform, false);
-            var data = tool.gameObject.AddComponent<ToggleData>();
-            data.min = min;
-            data.inState = state;
-            return data;
-        }
-
-        /// <summary>The editor's left tool list (move, delete, undo, redo, scale) and the right-click menu linked to it.</summary>
-        internal static (UI_RightClickPopUpWindow menu, ToggleGroupControl tools) MakeMenu()
-        {
-            new GameObject("EventSystem").AddComponent<EventSystem>();
-            var tools = new GameObject("Tools", typeof(RectTransform)).AddComponent<ToggleGroupControl>();
-            var move = Tool(tools.transform, "PingYi", 1, StatesManager.E_StateType.State_DragMove);
-            move.isInState = false;                                                // its move gizmo is art this scene lacks
-            var delete = Tool(tools.transform, "ShanChu", 1, StatesManager.E_StateType.State_Delete);
-            delete.isButton = true;
-            var set = new Dictionary<string, ToggleData>
-            {
-                ["mShangYiBuBtn"] = Tool(tools.transform, "ShangYiBu", -1, StatesManager.E_StateType.State_ClickSelected),
-                ["mXiaYiBuBtn"] = Tool(tools.transform, "XiaYiBu", -1, StatesManager.E_StateType.State_ClickSelected),
-                ["mSuoFangBtn"] = Tool(tools.transform, "SuoFang", 1, StatesManager.E_StateType.State_DragScale),
-            };
-            foreach (var pair in set)
-                tools.Set(pair.Key, pair.Value);
-            tools.toggles = new List<GroubToggleSave> { new GroubToggleSave { groupName = "编辑", toggles = new List<ToggleData> { move, delete } } };
-            tools.OnInit();
-
-            var menu = new GameObject("RightClick", typeof(RectTransform)).AddComponent<UI_RightClickPopUpWindow>();
-            menu.selectWindow = new GameObject("Window", typeof(RectTransform)).GetComponent<RectTransform>();
-            menu.selectWindow.SetParent(menu.transform, false);
-            menu.toggleGroup = new GameObject("Items", typeof(RectTransform)).GetComponent<RectTransform>();
-            menu.toggleGroup.SetParent(menu.selectWindow, false);
-            var template = new GameObject("Item", typeof(RectTransform)).AddComponent<Button>();
-            template.transform.SetParent(menu.toggleGroup, false);
-            new GameObject("Label").AddComponent<TextMeshProUGUI>().transform.SetParent(template.transform, false);
-            menu.linkageButton = tools;
-            menu.InitWindows();
-            return (menu, tools);
-        }
-
         static Button Item(UI_RightClickPopUpWindow menu, string text) =>
             menu.toggleGroup.GetComponentsInChildren<Button>(true).Single(b => b.GetComponentInChildren<TMP_Text>(true).text == text);
 
-        static void RightClick()
+        static readonly Vector3 Away = new Vector3(-20, 0, -20);
+
+        static void Click(int button, Vector3 world)
         {
-            Input.SetMouseButton(1, true);
+            Input.mousePosition = GameGizmos.Instance.MainCamera.WorldToScreenPoint(world);
+            Input.SetMouseButton(button, true);
             EngineHost.Step();
-            Input.SetMouseButton(1, false);
+            Input.SetMouseButton(button, false);
             EngineHost.Step();
         }
 
-        [Fact]
-        public void TheMenuOpensOnARightClickWithItemsEnabledByTheSelectionAndAnItemEntersItsState()
+        /// <summary>A straight conveyor picked from the model library's conveying class and put down on the floor at <paramref name="world"/>.</summary>
+        static void Place(Vector3 world)
         {
-            MotionWorld.Boot();
-            Singleton<OperationHistoryMgr>.Instance.Initialized();
-            var (menu, tools) = MakeMenu();
-            Assert.Equal(8, menu.toggleGroup.childCount);
-            Assert.False(menu.selectWindow.gameObject.activeSelf);
+            var library = Player.Find<Transform>("LeftWindow/ModelLibrary");
+            library.GetComponentsInChildren<UIModelSelectHeadView>().First(h => h.TargetTypeModel.RootName == "输送设备").GetComponent<Button>().onClick.Invoke();
+            EngineHost.Step();
+            var row = library.GetComponentsInChildren<UIModelSelectRowCellView>().First(r => r.container.activeSelf && r.TargetModel.modelName == "直线输送线");
+            Input.mousePosition = GameGizmos.Instance.MainCamera.WorldToScreenPoint(world);
+            ExecuteEvents.Execute<IPointerDownHandler>(row.gameObject, new PointerEventData(EventSystem.current), (h, e) => h.OnPointerDown((PointerEventData)e));
+            EngineHost.Run(20);
+            Click(0, world);
+        }
 
-            RightClick();                                                          // nothing selected
+        [Fact]
+        public void TheMenuOpensOnARightClickWithItemsEnabledByTheSelectionAndTheToolBarAndItsItemsReachTheirStates()
+        {
+            Player.OpenEditor();
+            var menu = Player.Find<UI_RightClickPopUpWindow>("RightClickMenu");
+            Assert.False(menu.selectWindow.gameObject.activeSelf);
+            Click(1, Away);                                                             // nothing selected
             Assert.True(menu.selectWindow.gameObject.activeSelf);
-            Assert.False(Item(menu, "锁定").interactable);                          // needs a selection
+            Assert.False(Item(menu, "锁定").interactable);                              // needs a selection
             Assert.True(Item(menu, "解锁").interactable);
-            Assert.False(Item(menu, "平移").interactable);                          // mirrors the left list's move tool
-            Assert.False(Item(menu, "尺寸调整").interactable);                      // items made from the first take its count
-
-            var a = MotionWorld.Conveyor(new Vector3(0, 0, 0));
-            var b = MotionWorld.Conveyor(new Vector3(5, 0, 0));
-            var interactions = Coordinator.Instance.GetSystem<InteractionsSystem>();
-            interactions.AddEntityToSelected(new[] { a, b });
-            RightClick();
-            Assert.True(Item(menu, "锁定").interactable);
-            Assert.True(Item(menu, "平移").interactable);
-            Assert.True(Item(menu, "尺寸调整").interactable);
-
-            Item(menu, "锁定").onClick.Invoke();                                   // lock: entered and left at once
+            Assert.False(Item(menu, "旋转").interactable);                              // follows the tool bar's rotate tool
+            Item(menu, "解锁").onClick.Invoke();
             Assert.False(menu.selectWindow.gameObject.activeSelf);
-            Assert.False(MotionWorld.Trans(a).CanInteractions);
-            Assert.False(MotionWorld.Trans(b).CanInteractions);
+
+            Place(Vector3.zero);                                                        // placed and selected
+            var interactions = Coordinator.Instance.GetSystem<InteractionsSystem>();
+            var conveyor = interactions.selectedEntities.Values.Single();
+            Click(1, Away);
+            Assert.True(Item(menu, "锁定").interactable);
+            Assert.True(Item(menu, "旋转").interactable);
+            Item(menu, "旋转").onClick.Invoke();                                       // switches on the tool bar's tool
+            Assert.True(Player.Find<Toggle>("ToolBar/XuanZhuan").isOn);
+            Assert.True(Singleton<StatesManager>.Instance.Call_TheStateIsRunning(StatesManager.E_StateType.State_DragRotate));
+
+            Click(1, Away);
+            Item(menu, "锁定").onClick.Invoke();                                       // lock: entered and left at once
+            Assert.False(menu.selectWindow.gameObject.activeSelf);
+            Assert.False(conveyor.CanInteractions);
             Assert.Empty(interactions.selectedEntities);
             Assert.False(Singleton<StatesManager>.Instance.Call_TheStateIsRunning(StatesManager.E_StateType.State_Freeze));
-
-            interactions.AddEntityToSelected(new[] { a });
-            RightClick();
-            Item(menu, "平移").onClick.Invoke();                                   // a linked item switches the left tool on
-            Assert.True(tools.toggleActions["PingYi"].thisToggleToggle.isOn);
         }
 
         [Theory]
