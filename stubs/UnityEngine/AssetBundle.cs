@@ -26,8 +26,7 @@ namespace UnityEngine
 
         internal AssetBundle() { }
 
-        // a reset engine is a new process: no bundle is open
-        static AssetBundle() => EngineHost.Resetting += s_Open.Clear;
+        static AssetBundle() => EngineHost.Resetting += () => s_Open.Clear();      // a new player has no bundle open
 
         public static AssetBundle LoadFromFile(string path)
         {
