@@ -97,8 +97,7 @@ namespace Start
             Ports(multi, (new Vector3(-1.2f, 0, -4.54f), 180), (new Vector3(1.2f, 0, -4.54f), 180));
             foreach (var part in new[] { "边框1", "边框2", "65滚筒", "方杆", "107滚筒", "链式托架" })
                 EngineHost.Prefab(part).AddComponent<MeshRenderer>();
-            Part(EngineHost.Prefab("多穿库提升机").transform, "载货台");
-            Part(EngineHost.Prefab("小车换层提升机").transform, "载货台");
+            foreach (var lift in new[] { "多穿库提升机", "小车换层提升机", "库内提升机" }) Lift(lift);
             var car = EngineHost.Prefab("库内穿梭车").transform;
             foreach (var fork in new[] { "外叉", "内叉/左", "内叉/右" }) Part(car, fork);
 
@@ -107,19 +106,55 @@ namespace Start
             var parentChild = Model("子母车货架", "存货点", "小车根节点", "库内提升机", "小车换层提升机", "接口");
             Renderers(parentChild, "主轨道/轨道", "连接竖梁/梁", "立柱/立柱", "托盘架/架");
             parentChild.transform.Find("主轨道").gameObject.AddComponent<BoxCollider>();
-            Part(EngineHost.Prefab("库内提升机").transform, "载货台");
             var parentCar = EngineHost.Prefab("子母车").transform;
             foreach (var part in new[] { "载货台", "顶升", "子车" }) Part(parentCar, part);
+
+            // four-way shuttle grid (row 34): main and cross tracks, beams, pillars, pallet brackets; the lifts its grid
+            // editor places, each adding its interface; a shuttle per track area, its two wheel sets and its jack
+            var fourWay = Model("四向穿梭车货架", "存货点", "小车根节点", "库内提升机", "接口");
+            Renderers(fourWay, "主轨道/轨道", "次轨道/轨道", "连接竖梁/梁", "立柱/立柱", "托盘架/架");
+            fourWay.transform.Find("主轨道").gameObject.AddComponent<BoxCollider>();
+            var shuttle = EngineHost.Prefab("四向穿梭车").AddComponent<sxRgv>();
+            foreach (var wheels in new[] { "x", "z", "ding" }) Build.Set(shuttle, wheels, Part(shuttle.transform, wheels).gameObject);
+        }
+
+        /// <summary>A lift: its carrier (载货台), its legs, beams, tracks and top board stretched with the shelf's height.</summary>
+        static void Lift(string name)
+        {
+            var lift = EngineHost.Prefab(name).transform;
+            foreach (var part in new[] { "载货台", "前左腿", "前右腿", "后左腿", "后右腿", "左下竖梁", "左中竖梁", "左上竖梁", "右下竖梁", "右中竖梁",
+                "右上竖梁", "前下横梁", "后下横梁", "左提升轨道", "右提升轨道", "顶板" })
+                Part(lift, part);
         }
 
         static void Others()
         {
+            // the robotic arm (row 61): its base turns to the goods, two joints reach the end by the IK node (off until a
+            // task starts) for the target it is given, the home target where the end rests
+            var arm = Model("机械手", new Vector3(1.5f, 2, 1.5f)).AddComponent<RoboticArm>();
+            var turn = Part(arm.transform, "底座");
+            turn.localPosition = new Vector3(0, 0.3f, 0);
+            var shoulder = Part(turn, "b1");
+            shoulder.localPosition = new Vector3(0, 1, 0);
+            var elbow = Part(shoulder, "b2");
+            elbow.localPosition = new Vector3(0, 0, 1.2f);
+            var end = Part(elbow, "末端");
+            end.localPosition = new Vector3(0, 0, 1.2f);
+            var home = Part(arm.transform, "原点");
+            home.localPosition = new Vector3(0, 1.3f, 2.4f);
+            var ik = arm.gameObject.AddComponent<HybridInverseKinematicsNode>();
+            (ik.rootNode, ik.endNode, ik.enabled) = (shoulder, end, false);
+            Build.Set(arm, "mIKNode", ik);
+            Build.Set(arm, "orginPos", home.gameObject);
+            foreach (var (field, part) in new[] { ("mEndPoint", end), ("mRoboticTrayPos", end), ("mRoboticTrayEndPos", end), ("root", turn), ("b1", shoulder), ("b2", elbow) })
+                Build.Set(arm, field, part);
         }
 
         // the goods the paths carry and the shelves store, and their pallets
         static void Goods()
         {
-            foreach (var name in new[] { "木托盘", "塑料托盘", "钢托盘", "标准托盘", "塑料托盘-料箱垛", "料箱", "潜伏式AGV货架", "潜伏式AGV站台" })
+            foreach (var name in new[] { "木托盘", "塑料托盘", "钢托盘", "标准托盘", "塑料托盘-料箱垛", "料箱", "潜伏式AGV货架", "潜伏式AGV站台", "纸箱",
+                "木托盘-料箱垛", "木托盘-纸箱垛", "塑料托盘-纸箱垛", "钢托盘-料箱垛", "钢托盘-纸箱垛" })
                 EngineHost.Prefab(name).AddComponent<MeshRenderer>();
         }
 
