@@ -294,6 +294,7 @@ public class PLCPathEditor : MonoBehaviour,IController
                 t_dropDown.options.Add(new TMP_Dropdown.OptionData(t_datas[index].ProtocolName));
             }
         }
+        t_dropDown.RefreshShownValue();
     }
 
     /// <summary>
@@ -329,6 +330,7 @@ public class PLCPathEditor : MonoBehaviour,IController
                 t_dropDown.options.Add(new TMP_Dropdown.OptionData(t_datas[index].CpuName));
             }
         }
+        t_dropDown.RefreshShownValue();
     }
 
     /// <summary>

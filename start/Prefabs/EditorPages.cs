@@ -35,6 +35,7 @@ namespace Start
             var models = DataPages(tabs._DataSourceObj);
             tabs._EquipPropsMgr = EquipPage(tabs.gameObject, models);
             panel._SwitchDataSourcePanelControl = tabs;
+            Typable(prefab);
         }
 
         /// <summary>Puts the parts under the editor panel's prefab and sets the panel's fields that point at them.</summary>
@@ -47,12 +48,12 @@ namespace Start
             var info = PathInfo(page);
             var moves = MotionList(page, info);
             var cameras = CameraList(page, info);
-            var view = panel.GetComponent<UIModelInterfacePanel>() ?? panel.AddComponent<UIModelInterfacePanel>();
-            Start.Build.Set(view, "pathInfoView", page);
+            Start.Build.Set(panel.GetComponent<UIModelInterfacePanel>(), "pathInfoView", page);
             // the panel's path-editing toggle loads both lists as it turns on and lets them go as it turns off
             var pathMode = panel.transform.FindComponent_BFS<Toggle>("SimPathEditorTog");
-            pathMode?.onValueChanged.AddPersistentListener(moves.OnEnter);
-            pathMode?.onValueChanged.AddPersistentListener(cameras.OnEnter);
+            pathMode.onValueChanged.AddPersistentListener(moves.OnEnter);
+            pathMode.onValueChanged.AddPersistentListener(cameras.OnEnter);
+            Typable(page);
         }
 
         // ---------------- the motion page ----------------
@@ -79,9 +80,10 @@ namespace Start
         {
             var controller = Part<PathInfoViewController>(page, "pathInfoView");
             var conveyor = Part<PathInfoView>(controller.gameObject, "pathInfoView", false);
-            Start.Build.Set(conveyor, "speedNode", Stepper(Row(conveyor.gameObject, "SpeedRow"), "speedNode"));
-            Start.Build.Set(conveyor, "goodRateNode", Stepper(Row(conveyor.gameObject, "RateRow"), "goodRateNode"));
-            Start.Build.Set(conveyor, "chosePalletTypeView", PalletChooser(conveyor.gameObject));
+            Start.Build.Set(conveyor, "speedNode", EditorParts.Fill(Part<Vector3ItemNode>(Row(conveyor.gameObject, "SpeedRow"), "speedNode")));
+            Start.Build.Set(conveyor, "goodRateNode", EditorParts.Fill(Part<Vector3ItemNode>(Row(conveyor.gameObject, "RateRow"), "goodRateNode")));
+            // the pallet chooser: the kinds' dropdown, the pallets three to a row as toggles in a group, the pallet's size
+            Start.Build.Set(conveyor, "chosePalletTypeView", EditorParts.Fill(Part<ChosePalletTypeView>(conveyor.gameObject, "chosePalletTypeView")));
             PathView(conveyor);
             Start.Build.Child<TextMeshProUGUI>(Get<TMP_Dropdown>(conveyor, "goodTypeDropdown").gameObject, "NameText");
             var agv = Part<PathInfoView_AGV>(controller.gameObject, "pathInfoModelAGV", false);
@@ -111,22 +113,6 @@ namespace Start
             Button(editing, "CancelBtn", Handler(view, "OnClickCancelBtn"));
         }
 
-        // the pallet chooser: the kinds' dropdown, the pallets three to a row as toggles in a group, the pallet's size
-        internal static ChosePalletTypeView PalletChooser(GameObject parent)
-        {
-            var chooser = Part<ChosePalletTypeView>(parent, "chosePalletTypeView");
-            Start.Build.Set(chooser, "vector3Item", Sizes(chooser.gameObject, "vector3Item"));
-            EngineHost.FillWidgets(chooser);
-            var pallets = Get<PalletScrollController>(chooser, "mPalletScrollController");
-            EngineHost.FillWidgets(pallets);
-            var cell = Row<PalletCellView>("PalletCell");
-            var children = Enumerable.Range(0, 3).Select(i => Start.Build.Child<PalletCellChild>(cell.gameObject, "Pallet" + i)).ToList();
-            foreach (var child in children) child.gameObject.AddComponent<Toggle>();
-            Start.Build.Set(cell, "palletCellChildren", children);
-            pallets.palletCellViewPrefab = cell;
-            return chooser;
-        }
-
         // ---------------- the camera path page ----------------
 
         // the list of camera paths and its row; the chosen path's editor
@@ -146,8 +132,8 @@ namespace Start
         {
             var view = Part<CameraVideoPropertyView>(page, "CameraVideoPropertyView", false);
             var editor = view.gameObject;
-            Start.Build.Set(view, "mPosItem", Sizes(editor, "mPosItem"));
-            Start.Build.Set(view, "mRotateItem", Sizes(editor, "mRotateItem"));
+            Start.Build.Set(view, "mPosItem", EditorParts.Fill(Part<Vector3Item>(editor, "mPosItem")));
+            Start.Build.Set(view, "mRotateItem", EditorParts.Fill(Part<Vector3Item>(editor, "mRotateItem")));
             EngineHost.FillWidgets(view);
             var points = Row<CameraPointCell>("CameraPointCell");
             var cells = Enumerable.Range(0, 5).Select(i => Start.Build.Child<CameraPointRowCell>(points.gameObject, "Point" + i)).ToList();
@@ -335,6 +321,7 @@ namespace Start
             var row = Asset("DecodeRow");
             row.AddComponent<RectTransform>();
             EngineHost.FillWidgets(row.AddComponent<DecodeDataItemUI>());
+            Typable(row);
             panel._DecodeDataItemInstance = row.transform;
             var widgets = Enumerable.Range(0, panel.transform.childCount).Select(panel.transform.GetChild).ToList();
             Screen(panel);
@@ -434,6 +421,7 @@ namespace Start
         {
             var row = Asset(name).AddComponent<T>();
             EngineHost.FillWidgets(row);
+            Typable(row.gameObject);
             return row;
         }
 
@@ -457,6 +445,13 @@ namespace Start
             return row;
         }
 
+        // the input fields' text, which an input field needs to take focus and be typed in
+        static void Typable(GameObject root)
+        {
+            foreach (var input in root.GetComponentsInChildren<TMP_InputField>(true))
+                input.textComponent ??= Start.Build.Child<TextMeshProUGUI>(input.gameObject, "Text");
+        }
+
         // a button wired to its handler, as the prefab wires it
         static Button Button(GameObject parent, string name, UnityAction handler)
         {
@@ -472,22 +467,5 @@ namespace Start
         // a view's public handler by name, for the views of two classes that name theirs alike
         static UnityAction Handler(Component view, string method) =>
             (UnityAction)System.Delegate.CreateDelegate(typeof(UnityAction), view, method);
-
-        // a number field with its input, looked up by name ("InputField (TMP)") and serialized
-        static Vector3ItemNode Stepper(GameObject parent, string name)
-        {
-            var node = Part<Vector3ItemNode>(parent, name);
-            var input = Start.Build.Child<TMP_InputField>(node.gameObject, "InputField (TMP)");
-            Start.Build.Set(node, "_inputField", input);
-            return node;
-        }
-
-        // three number fields, XItem, YItem and ZItem
-        static Vector3Item Sizes(GameObject parent, string name)
-        {
-            var item = Start.Build.Child<Vector3Item>(parent, name);
-            foreach (var axis in new[] { "XItem", "YItem", "ZItem" }) Stepper(Row(item.gameObject, axis + "Row"), axis);
-            return item;
-        }
     }
 }

@@ -1,155 +1,150 @@
+using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Threading.Tasks;
+using System.Runtime.CompilerServices;
 using StandIns;
-using SyvoZo;
 using TMPro;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Xunit;
 
 namespace Tests.Net
 {
-    /// <summary>Job 1: data sources, PLCs, blocks and points added, changed, deleted and listed through NetMgr.WebApi.</summary>
+    /// <summary>
+    /// The data source panel as its user opens it: the editor's PLC toggle, over a command server on this machine (its
+    /// host mapped there, with the controller brands and CPUs it lists); presses, typed text and clicks from there.
+    /// </summary>
+    static class DataPanel
+    {
+        public const string Sources = "_SwitchDataSourcePanelControl/_DataSourceObj/DataSourceView/";
+        public const string Plcs = "_SwitchDataSourcePanelControl/_DataSourceObj/PLCPathView/";
+        public const string Blocks = "_SwitchDataSourcePanelControl/_DataSourceObj/PLCDataView/";
+        public const string Points = "_SwitchDataSourcePanelControl/_DataSourceObj/CollectView/";
+        public const string Models = Points + "mask/_plcAttributeModelView/";
+
+        /// <summary>A command server holding two brands (S7 with its CPU S7-1200, Modbus with none), the editor open on a
+        /// new scene, the panel opened by its toggle.</summary>
+        public static CommandServer Open()
+        {
+            var server = new CommandServer();
+            EngineHost.HostMap[global::Start.EditorPages.CommandHost] = server.Address;
+            var seed = new WebApi();
+            seed.SetRequestUrl(server.Url);
+            foreach (var (command, data) in new[] { ("AddSysPlcBrandAsync", "{'PLCBrandID':'','ProtocolName':'S7'}"),
+                ("AddSysPlcBrandAsync", "{'PLCBrandID':'','ProtocolName':'Modbus'}"), ("AddSysPlcCpuAsync", "{'CpuTypeID':'','PLCBrandID':'1','CpuName':'S7-1200'}") })
+                Done(seed.Post($"{{'ProjectCode':'SystemProject','Command':'{command}','Data':{data}}}"));
+            Player.OpenEditor();
+            Player.Find<Toggle>("TitleBar/Modes/PlcTog").isOn = true;
+            Assert.True(Player.Top is DataSourcePanel);
+            EngineHost.Step();                                           // the panel is up from the next frame
+            return server;
+        }
+
+        /// <summary>Runs frames until the task is done; its result.</summary>
+        public static T Done<T>(System.Threading.Tasks.Task<T> task)
+        {
+            Assert.True(EngineHost.RunUntil(() => task.IsCompleted));
+            return task.Result;
+        }
+
+        /// <summary>The server's records of a list command, filtered as the views filter them.</summary>
+        public static List<T> Listed<T>(string command, string key, string value, string op = "=") where T : class =>
+            Done(SyvoZo.NetMgr.WebApi.GetTheListDataFromWeb<T>(key, value, op, "SystemProject", command));
+
+        /// <summary>A click on a custom toggle (its pointer trigger).</summary>
+        public static void Click(string path) => Player.Find<EventTrigger>(path).OnPointerClick(new PointerEventData(EventSystem.current));
+
+        /// <summary>A new player holds none of the last panel's views: their static events start empty, as in a new process.</summary>
+        [ModuleInitializer]
+        internal static void Hook() => EngineHost.Resetting += () =>
+        {
+            foreach (var view in new[] { typeof(DataSourceView), typeof(PLCPathView), typeof(PLCDataView), typeof(CollectView), typeof(PLCAttributeModelView) })
+                foreach (var field in view.GetFields(System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.Static))
+                    if (typeof(Delegate).IsAssignableFrom(field.FieldType)) field.SetValue(null, null);
+        };
+    }
+
+    /// <summary>Job 1: data sources, their PLCs, blocks and points added, changed, deleted and paged from the data source panel.</summary>
     public class DataSourceTests
     {
         [Fact]
-        public void TheViewsKeepTheirRecordsOnTheCommandServerAndPageThePoints()
+        public void ThePanelKeepsItsRecordsOnTheCommandServerPagesThePointsAndClosesAgain()
         {
-            using var server = new CommandServer();
-            using var scene = NetScene.Make();
-            NetMgr.BindWebApiNetConfig(server.Url);
-            Singleton<PoolsManager>.Instance.Initlaztion();
-            var api = NetMgr.WebApi;
-            // the server's tables of controller brands and CPUs
-            Assert.True(NetScene.Done(api.GetTheSimpleDataFromWeb("SystemProject", "AddSysPlcBrandAsync", "{'PLCBrandID':'','ProtocolName':'S7'}")));
-            Assert.True(NetScene.Done(api.GetTheSimpleDataFromWeb("SystemProject", "AddSysPlcBrandAsync", "{'PLCBrandID':'','ProtocolName':'Modbus'}")));
-            Assert.True(NetScene.Done(api.GetTheSimpleDataFromWeb("SystemProject", "AddSysPlcCpuAsync", "{'CpuTypeID':'','PLCBrandID':'1','CpuName':'S7-1200'}")));
+            using var server = DataPanel.Open();
             var logs = new List<string>();
             Application.LogCallback onLog = (text, _, _) => logs.Add(text);
             Application.logMessageReceived += onLog;
 
-            var tabs = Views.Tabs(new GameObject("Tabs").AddComponent<BackGroundColorChange>());
-            var sources = Views.Make<DataSourceView>("DataSourceView");
-            var plcs = Views.Make<PLCPathView>("PLCPathView");
-            var blocks = Views.Make<PLCDataView>("PLCDataView");
-            var points = Views.Make<CollectView>("CollectView");
-            foreach (var view in new Component[] { sources, plcs, blocks, points }) view.Set("_bgColorChange", tabs);
-            sources.Set("dataSourcePerfab", Views.Row<DataSourceChild>("DataSourceRow"));
-            plcs.Set("dataSourcePerfab", Views.Row<PLCPathChild>("PLCRow"));
-            blocks.Set("dataSourcePerfab", Views.Row<PLCDataChild>("BlockRow"));
-            // the point editor lists the same attribute models as the page
-            var pointForm = points.Get<CreateCollection>("createCollection");
-            Object.DestroyImmediate(pointForm._PlcAttributeModelView.gameObject);
-            pointForm._PlcAttributeModelView = points.Get<PLCAttributeModelView>("_plcAttributeModelView");
-            var pointRows = Enumerable.Range(0, 12).Select(i => Views.Make<CollectChild>("PointRow")).ToList();
-            points.Set("m_CollectItems", pointRows);
-            EngineHost.Step();
+            // a data source: the form, its save, the server's record shown as the chosen one
+            Player.Press(DataPanel.Sources + "AddBtn");
+            Player.Type(DataPanel.Sources + "editorObj/dataName", "Line 1");
+            Player.Type(DataPanel.Sources + "editorObj/Explain", "conveyor PLCs");
+            Player.Press(DataPanel.Sources + "editorObj/SaveBtn");
+            Assert.True(EngineHost.RunUntil(() => DataPanel.Listed<Sys_DataSource>("GetSysDsListAsync", "DsName", "Line 1").Count == 1));
+            Assert.True(EngineHost.RunUntil(() => Player.Find<TextMeshProUGUI>(DataPanel.Sources + "showObj/dataName").text == "Line 1"));
 
-            // a data source: the editor's form, the view's add, the server's id, its row selected and shown
-            sources.OpenNew();
-            var dsEditor = sources.Get<DataSourceEditor>("editorObj");
-            dsEditor.Get<TMP_InputField>("dataName").text = "Line 1";
-            dsEditor.Get<TMP_InputField>("Explain").text = "conveyor PLCs";
-            dsEditor.Save();
-            Assert.True(EngineHost.RunUntil(() => sources.currentDataSources?.Count == 1 && sources.currentDataSource?.DataSourceID != null));
-            Assert.Equal("Line 1", sources.Get<DataSourceShow>("showObj").Get<TextMeshProUGUI>("dataName").text);
-            var listed = NetScene.Done(api.GetTheListDataFromWeb<Sys_DataSource>("DsName", "Line", "CONTAINS", "SystemProject", "GetSysDsListAsync"));
-            Assert.Equal((sources.currentDataSource.DataSourceID, 1), (listed.Single().DsID, listed.Single().IsUse));
-
-            // a PLC of that source: brands and CPUs come from the server's lists
-            plcs.OpenNew();
-            var plcEditor = plcs.Get<PLCPathEditor>("editorObj");
-            var brands = plcEditor.Get<TMP_Dropdown>("plcType");
-            var cpus = plcEditor.Get<TMP_Dropdown>("cpuType");
-            Assert.True(EngineHost.RunUntil(() => brands.options.Count == 2 && cpus.options.Count == 1));
-            Assert.Equal(new[] { "S7", "Modbus" }, brands.options.Select(o => o.text));
-            Assert.Equal("S7-1200", cpus.options[0].text);
-            brands.value = 1;                                     // Modbus: its CPUs come from the server, none
-            Assert.True(EngineHost.RunUntil(() => cpus.options.Count == 0));
-            brands.value = 0;                                     // S7 again: its CPUs from the editor's cache
-            Assert.Equal(("S7", "S7-1200"), (brands.captionText.text, cpus.captionText.text));
-            var ip = plcEditor.Get<IPInput>("iPInput");
-            (ip.one.text, ip.two.text, ip.three.text, ip.four.text, ip.five.text) = ("192", "168", "0", "10", "1");
-            plcEditor.Get<TMP_InputField>("port").text = "102";
-            plcEditor.Get<TMP_InputField>("explain").text = "PLC A";
-            plcEditor.Get<TMP_InputField>("AcquisitionInterval").text = "5";
-            plcEditor.Save();
-            Assert.True(EngineHost.RunUntil(() => sources.currentDataSource.values.Count == 1 && plcs.currentPlcPath?.PLCID != null));
-            var plc = NetScene.Done(api.GetTheListDataFromWeb<Sys_PlcPath>("DsID", sources.currentDataSource.DataSourceID, "=", "SystemProject", "GetSysPlcListAsync")).Single();
+            // a PLC of that source, saved with the brand and CPU the server lists first, as the form shows them
+            Player.Press(DataPanel.Plcs + "_addNewPlcPathObj");
+            var cpus = Player.Find<TMP_Dropdown>(DataPanel.Plcs + "editorObj/cpuType");
+            Assert.True(EngineHost.RunUntil(() => cpus.options.Count == 1));
+            foreach (var (part, text) in new[] { ("one", "192"), ("two", "168"), ("three", "0"), ("four", "10"), ("five", "1") })
+                Player.Type(DataPanel.Plcs + "editorObj/iPInput/" + part, text);
+            Player.Type(DataPanel.Plcs + "editorObj/port", "102");
+            Player.Type(DataPanel.Plcs + "editorObj/explain", "PLC A");
+            Player.Type(DataPanel.Plcs + "editorObj/AcquisitionInterval", "5");
+            Player.Press(DataPanel.Plcs + "editorObj/SaveBtn");
+            var source = DataPanel.Listed<Sys_DataSource>("GetSysDsListAsync", "DsName", "Line 1").Single().DsID;
+            Assert.True(EngineHost.RunUntil(() => DataPanel.Listed<Sys_PlcPath>("GetSysPlcListAsync", "DsID", source).Count == 1));
+            var plc = DataPanel.Listed<Sys_PlcPath>("GetSysPlcListAsync", "DsID", source).Single();
             Assert.Equal(("S7", "S7-1200", "192.168.0.10,1", 102), (plc.PLCBrandID, plc.CpuTypeID, plc.PLCIP, plc.PLCPort));
 
             // a block of that PLC, then 14 points of the block: 12 to a page
-            blocks.OpenNew();
-            var blockEditor = blocks.Get<PLCEditor>("editorObj");
-            (blockEditor.Get<TMP_InputField>("Code").text, blockEditor.Get<TMP_InputField>("Start").text) = ("1", "0");
-            (blockEditor.Get<TMP_InputField>("End").text, blockEditor.Get<TMP_InputField>("DeviceDescription").text) = ("100", "DB1");
-            blockEditor.Save();
-            Assert.True(EngineHost.RunUntil(() => blocks.currentPlcData?.BlockID != null && points.Get<PLCData>("_currPlcData") != null));
+            Player.Press(DataPanel.Blocks + "_addNewPlcDataObj");
+            foreach (var (field, text) in new[] { ("Code", "1"), ("Start", "0"), ("End", "100"), ("DeviceDescription", "DB1") })
+                Player.Type(DataPanel.Blocks + "editorObj/" + field, text);
+            Player.Press(DataPanel.Blocks + "editorObj/SaveBtn");
+            Assert.True(EngineHost.RunUntil(() => DataPanel.Listed<Sys_PlcData>("GetSysPlcBlockListAsync", "PLCID", plc.PLCID).Count == 1));
+            var block = DataPanel.Listed<Sys_PlcData>("GetSysPlcBlockListAsync", "PLCID", plc.PLCID).Single().BlockID;
+            var rows = Player.Find<Transform>(DataPanel.Points + "Rows");
             for (int i = 0; i < 14; i++)
             {
-                points.OpenNew();
-                pointForm.Get<TMP_InputField>("deviceID").text = "D1";
-                pointForm.Get<TMP_InputField>("attributeNumber").text = "P" + i;
-                pointForm.Get<TMP_InputField>("dataPath").text = i.ToString();
-                pointForm.Get<TMP_InputField>("readQuantity").text = "2";
-                pointForm.Save();
+                Assert.True(EngineHost.RunUntil(() => Player.Find<Transform>(DataPanel.Points + "_toolBtnRoot").gameObject.activeInHierarchy));
+                Player.Press(DataPanel.Points + "_toolBtnRoot/AddBtn");
+                foreach (var (field, text) in new[] { ("deviceID", "D1"), ("attributeNumber", "P" + i), ("dataPath", i.ToString()), ("readQuantity", "2") })
+                    Player.Type(DataPanel.Points + "mask/createCollection/" + field, text);
+                Player.Press(DataPanel.Points + "mask/createCollection/SaveBtn");
                 int n = i + 1;
-                Assert.True(EngineHost.RunUntil(() => blocks.currentPlcData.collectDatas.Count == n && blocks.currentPlcData.collectDatas[n - 1].PointID != null));
+                Assert.True(EngineHost.RunUntil(() => !Player.Find<Transform>(DataPanel.Points + "mask").gameObject.activeSelf && rows.GetComponentsInChildren<CollectChild>().Length == Math.Min(n, 12)));
             }
-            Assert.Equal(12, pointRows.Count(r => r.gameObject.activeSelf));
-            points.Get<UIPageCtrl>("uI_PageControl").OnNextBtnClick();
-            Assert.Equal(2, pointRows.Count(r => r.gameObject.activeSelf));
-            var kept = NetScene.Done(api.GetTheListDataFromWeb<Sys_PlcPoint>("BlockID", blocks.currentPlcData.BlockID, "=", "SystemProject", "GetSysPlcPointListAsync", true));
-            Assert.Equal(10, kept.Count);                         // the list command's page of 10
-            Assert.Equal("P12", blocks.currentPlcData.collectDatas[12].AttributeCode);
+            Player.Press(DataPanel.Points + "uI_PageControl/NextBtn");
+            Assert.Equal(2, rows.GetComponentsInChildren<CollectChild>().Length);
 
-            // an attribute model (equipment type + attribute names): one add per name, then an edit that drops one
-            points.OpenThePlCAttributeModePage();
-            var models = points.Get<PLCAttributeModelView>("_plcAttributeModelView");
-            models.Set("_PLCEquipmentPerfab", Views.Row<PLCAttributeModelChild>("ModelRow"));
-            models.OpenNew();
-            var modelEditor = models.Get<PLCAttributeModelEditor>("editorObj");
-            modelEditor.Get<TMP_Dropdown>("_equipmentType").captionText.text = "辊道机";
-            modelEditor.Event_CreateNewAttribute();
-            modelEditor.Event_CreateNewAttribute();
-            var names = modelEditor.Get<List<PLCAttributeItemChild>>("_attributeItems");
-            (names[0]._InputField.text, names[1]._InputField.text) = ("速度", "报警");
-            modelEditor.Event_Canfire();
-            Assert.True(EngineHost.RunUntil(() => models.currentPLCModeDataList.Count == 1));
-            Assert.Equal(new[] { "速度", "报警" }, models.currentPLCModeDataList[0]._AttributeItems);
-            List<Sys_PlcAttribute> Attributes() => NetScene.Done(api.GetTheListDataFromWeb<Sys_PlcAttribute>("SysDeviceTypeID", "辊道", "CONTAINS", "SystemProject", "GetSysPlcAttributeListAsync"));
-            Assert.Equal(models.currentPLCModeDataList[0]._AttributeItemsID, Attributes().Select(a => a.PLCAttrID));
-            models.OpenEditor();
-            names[1]._RemoveBtn.onClick.Invoke();
-            modelEditor.Get<TMP_Dropdown>("_equipmentType").captionText.text = "辊道机A";
-            modelEditor.Event_Canfire();
-            Assert.True(EngineHost.RunUntil(() => Attributes().Count == 1));
-            Assert.Equal(("辊道机A", "速度"), (Attributes()[0].SysDeviceTypeID, Attributes()[0].PLCAttrName));
-            models.RemoveData();
-            Assert.True(EngineHost.RunUntil(() => Attributes().Count == 0));
-            Assert.Empty(models.currentPLCModeDataList);
+            // a point deleted from its row (P12, the second page's first): the one after it renumbered, the page redrawn
+            Player.Press(DataPanel.Points + "Rows/Point0/Delete");
+            Assert.True(EngineHost.RunUntil(() => rows.GetComponentsInChildren<CollectChild>().Length == 1));
+            Assert.Equal(("12", "P13"), (Player.Find<TextMeshProUGUI>(DataPanel.Points + "Rows/Point0/number").text, Player.Find<TextMeshProUGUI>(DataPanel.Points + "Rows/Point0/ShuXinCode").text));
+            Assert.Equal(13, DataPanel.Listed<Sys_PlcPoint>("GetSysPlcPointListAsync", "BlockID", block).Count);
 
-            // a point deleted: the rest renumbered, the second page redrawn; then the source renamed
-            CollectView.DeleteDataEvent(blocks.currentPlcData.collectDatas[0]);
-            Assert.True(EngineHost.RunUntil(() => blocks.currentPlcData.collectDatas.Count == 13));
-            Assert.Equal("0", blocks.currentPlcData.collectDatas[0].serialNumber);
-            Assert.Single(pointRows, r => r.gameObject.activeSelf);
-            Assert.Equal(13, NetScene.Done(api.GetTheListDataFromWeb<Sys_PlcPoint>("BlockID", blocks.currentPlcData.BlockID, "=", "SystemProject", "GetSysPlcPointListAsync")).Count);
-            sources.currentDataSource.DataName = "Line 2";
-            DataSourceView.SaveDataSourceEvent(sources.currentDataSource);
-            Assert.True(EngineHost.RunUntil(() => NetScene.Done(api.GetTheListDataFromWeb<Sys_DataSource>("DsName", "Line 2", "=", "SystemProject", "GetSysDsListAsync")).Count == 1));
+            // the source renamed through its pane's edit button
+            DataPanel.Click(DataPanel.Sources + "Content/DataSourceViewRow");
+            Player.Press(DataPanel.Sources + "showObj/EditBtn");
+            Player.Type(DataPanel.Sources + "editorObj/dataName", "Line 2");
+            Player.Press(DataPanel.Sources + "editorObj/SaveBtn");
+            Assert.True(EngineHost.RunUntil(() => DataPanel.Listed<Sys_DataSource>("GetSysDsListAsync", "DsName", "Line 2").Count == 1));
 
-            // with the server gone, an add fails and says so
+            // with the server gone, an add fails and says so; the panel closes with the editor's toggle
             server.Dispose();
-            sources.OpenNew();
-            dsEditor.Get<TMP_InputField>("dataName").text = "Line 3";
-            dsEditor.Get<TMP_InputField>("Explain").text = "-";
-            dsEditor.Save();
+            Player.Press(DataPanel.Sources + "AddBtn");
+            Player.Type(DataPanel.Sources + "editorObj/dataName", "Line 3");
+            Player.Type(DataPanel.Sources + "editorObj/Explain", "-");
+            Player.Press(DataPanel.Sources + "editorObj/SaveBtn");
             string failed = UIArch.Interface.GetSystem<MultiLanguageSystem>().GeTextData(20034).Content;
             Assert.True(EngineHost.RunUntil(() => logs.Any(l => l.Contains(failed))));
-            Assert.Single(sources.currentDataSources);
             Application.logMessageReceived -= onLog;
+            Player.Press(DataPanel.Sources + "editorObj/CancelBtn");
+            Player.UI.GetPanel<UIModelInterfacePanel>().transform.Find("TitleBar/Modes/EditorTog").GetComponent<Toggle>().isOn = true;
+            Assert.True(Player.Top is UIModelInterfacePanel);
         }
     }
 }

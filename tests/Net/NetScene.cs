@@ -40,13 +40,5 @@ namespace Tests.Net
             }
             return done();
         }
-
-        /// <summary>Runs frames until the task is done; its result.</summary>
-        public static T Done<T>(System.Threading.Tasks.Task<T> task)
-        {
-            Xunit.Assert.True(EngineHost.RunUntil(() => task.IsCompleted));
-            return task.Result;
-        }
-
     }
 }

@@ -8,9 +8,9 @@ using UnityEngine.UI;
 namespace Tests.Net
 {
     /// <summary>
-    /// Does the prefabs' part for the data-source and monitoring screens: each screen's widgets, and the
+    /// Does the prefabs' part for the preview's monitoring screens: each screen's widgets, and the
     /// widgets of the screen parts it holds, made blank; a dropdown gets its caption, a scroll view its
-    /// content box, a list its row prefab (an Image with the custom toggle and the row's class).
+    /// content box.
     /// </summary>
     static class Views
     {
@@ -51,34 +51,6 @@ namespace Tests.Net
             var go = new GameObject(name, typeof(RectTransform));
             go.transform.SetParent(parent.transform, false);
             return go.GetComponent<T>() ?? go.AddComponent<T>();
-        }
-
-        /// <summary>A list row prefab: an Image with the custom toggle (and its label) and the row's class.</summary>
-        public static T Row<T>(string key) where T : Component
-        {
-            var row = EngineHost.Prefab(key);
-            row.AddComponent<RectTransform>();
-            row.AddComponent<Image>();
-            var toggle = row.AddComponent<Toggle_Custom>();
-            var label = new GameObject("Label").AddComponent<TextMeshProUGUI>();
-            label.transform.SetParent(row.transform, false);
-            toggle._text = label;
-            return row.AddComponent<T>();
-        }
-
-        /// <summary>The page tabs' backgrounds that the views highlight by index.</summary>
-        public static BackGroundColorChange Tabs(BackGroundColorChange tabs, int count = 4)
-        {
-            tabs._PageBGs = new Image[count];
-            tabs._PageIcons = new Image[count];
-            tabs._PageIconFonts = new TextMeshProUGUI[count];
-            for (int i = 0; i < count; i++)
-            {
-                tabs._PageBGs[i] = Child<Image>(tabs, "Bg" + i);
-                tabs._PageIcons[i] = Child<Image>(tabs, "Icon" + i);
-                tabs._PageIconFonts[i] = Child<TextMeshProUGUI>(tabs, "Font" + i);
-            }
-            return tabs;
         }
     }
 }
