@@ -18,18 +18,6 @@ namespace Tests.Framework
 
         public static void Fill(Component screen) => EngineHost.FillWidgets(screen);
 
-        /// <summary>The scene's shared pop-up control with its two-button window, as SepLog and the screens use it.</summary>
-        public static MainInterfaceUI.UI_PopWindowsControl PopUps()
-        {
-            var control = new GameObject("PopWindows").AddComponent<MainInterfaceUI.UI_PopWindowsControl>();
-            var window = Place(Make<MainInterfaceUI.UI_DoubleSelectionWindow>("DoubleSelectionWindow"));
-            window.transform.SetParent(control.transform, false);
-            new GameObject("Confirm").AddComponent<UnityEngine.UI.Button>().transform.SetParent(window.buttonGroup.transform, false);
-            new GameObject("Cancel").AddComponent<UnityEngine.UI.Button>().transform.SetParent(window.buttonGroup.transform, false);
-            control.doubleSelectionWindow = window;
-            return control;
-        }
-
         /// <summary>The child at <paramref name="path"/> (a/b/c for nested ones) under <paramref name="root"/>, made where missing.</summary>
         public static Transform Child(Transform root, string path)
         {
