@@ -40,6 +40,7 @@ namespace Tests
             foreach (var (field, value) in s_GlobalData) field.SetValue(null, value);
             Singleton<EventManager>.Instance.RemoveAllListeners();           // the last scene's handlers go with it
             Singleton<PoolsManager>.Instance.poolDic = null;                 // the pools' root went with the scene: they start again
+            FBXModelSystem.isInit = false;                                   // the custom models are read from their catalogue again
             foreach (var field in typeof(CameraVideo.CameraVideoSystem).GetFields(BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Static))
             {
                 var value = field.GetValue(null);

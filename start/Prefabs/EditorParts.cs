@@ -23,15 +23,11 @@ namespace Start
         /// <summary>Puts the parts under the editor panel's prefab and sets the panel's fields that point at them.</summary>
         public static void Build(GameObject panel)
         {
-            ModelLibrary(Window(panel, "LeftWindow"));
-            Set(panel.GetComponent<UIModelInterfacePanel>() ?? panel.AddComponent<UIModelInterfacePanel>(), "devInfoView", DevInfo(Window(panel, "RightWindow")));
+            ModelLibrary(panel.transform.Find("LeftWindow").gameObject);
+            Set(panel.GetComponent<UIModelInterfacePanel>(), "devInfoView", DevInfo(panel.transform.Find("RightWindow").gameObject));
         }
 
         static void Set(Component component, string field, object value) => Start.Build.Set(component, field, value);
-
-        // a window of the frame by its name (made here while the frame has none)
-        static GameObject Window(GameObject panel, string name) =>
-            panel.transform.Find(name)?.gameObject ?? Part<Transform>(panel, name).gameObject;
 
         // a child carrying T, its serialized fields left for the caller to set before Fill
         static T Part<T>(GameObject parent, string name) where T : Component => (T)Part(parent, name, typeof(T));

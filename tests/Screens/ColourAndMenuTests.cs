@@ -1,16 +1,14 @@
 using System.Collections.Generic;
 using System.Linq;
-using Assets.SimpleColorPicker.Scripts;
 using MainInterfaceUI;
 using TMPro;
-using Tests.Framework;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
 namespace Tests.Screens
 {
-    /// <summary>The colour pickers of the property rows and the title bar, and the interface display menu.</summary>
+    /// <summary>The legacy front end's colour rows and their palettes, and its interface display menu.</summary>
     public class ColourAndMenuTests
     {
         /// <summary>The scene's "UIPool" with the shared 40-colour palette and the preset-swatch window in it.</summary>
@@ -113,48 +111,6 @@ namespace Tests.Screens
             Assert.Equal("2", got);
             Assert.Equal(Color.blue, row.colorDisplay.color);
             Assert.Same(presets.pool, presets.transform.parent);
-        }
-
-        [Fact]
-        public void TheTitleColourTriggerOpensThePickerAtItsSwatchAndSlidersReportTheNewColour()
-        {
-            Fresh.Scene();
-            var viewPrefab = EngineHost.Prefab("ColorPickerView");
-            var picker = viewPrefab.AddComponent<ColorPicker>();
-            viewPrefab.AddComponent<ColorPickerView>();
-            picker.H = MakeSlider(viewPrefab, "H", picker);
-            picker.A = MakeSlider(viewPrefab, "A", picker);
-            var ui = UIArch.Interface.GetSystem<UISystem>();
-            ui.OpenSystem().Wait();
-
-            var trigger = Prefabs.Place(Prefabs.Make<ColorPickerTrigger>("TitleColor"));
-            var got = new List<Color>();
-            trigger.RegisterSelectEvent(got.Add);
-            trigger.SetTargetColor(Color.red);
-            trigger.transform.Find("mOpenColorPickBtn").GetComponent<Button>().onClick.Invoke();
-
-            var view = ui.UiRoot.GetComponentInChildren<ColorPickerView>();
-            Assert.True(view.gameObject.activeSelf);
-            var placed = view.GetComponent<ColorPicker>();
-            Assert.Equal(1f, placed.A.Value, 3);                                 // opened at the swatch colour, nothing reported yet
-            Assert.Empty(got);
-
-            placed.H.Slider.value = 1 / 3f;                                      // the hue slider moved to green
-            placed.H.OnValueChanged(1 / 3f);
-            Assert.Equal(Color.green.g, got.Last().g, 3);
-            Assert.Equal(0f, got.Last().r, 3);
-        }
-
-        static ColorSlider MakeSlider(GameObject parent, string name, ColorPicker picker)
-        {
-            var slider = new GameObject(name).AddComponent<ColorSlider>();
-            slider.transform.SetParent(parent.transform, false);
-            slider.Slider = slider.gameObject.AddComponent<Slider>();
-            slider.Slider.maxValue = 1;
-            slider.InputField = slider.gameObject.AddComponent<TMP_InputField>();
-            slider.MaxValue = 255;
-            slider.ColorPicker = picker;
-            return slider;
         }
 
         [Fact]

@@ -22,7 +22,7 @@ namespace Tests.Screens
         }
 
         /// <summary>The straight conveyor's art: a body in the main colour and two interfaces.</summary>
-        internal static void ConveyorArt()
+        static void ConveyorArt()
         {
             var model = EngineHost.Prefab("直线输送线");
             model.AddComponent<BoxCollider>();
@@ -85,104 +85,6 @@ namespace Tests.Screens
             EngineHost.Step();
             Assert.False(belt.GetComponent<Toggle>().isOn);
             Assert.False(Singleton<StatesManager>.Instance.Call_TheStateIsRunning(StatesManager.E_StateType.State_CreateModel));
-        }
-    }
-}
-
-namespace Tests.Screens
-{
-    /// <summary>Job 3: the model library's tree (categories, sub-classes, rows of three) with the custom models.</summary>
-    public class ModelLibraryTreeTests
-    {
-
-        /// <summary>The library's prefab: a tall scroller, a header cell and a row of three model cells.</summary>
-        static UIModelSelectScrollView MakeLibrary()
-        {
-            var prefab = EngineHost.Prefab("ModelLibrary");
-            prefab.AddComponent<RectTransform>().sizeDelta = new Vector2(300, 5000);           // tall enough to show every cell
-            var view = prefab.AddComponent<UIModelSelectScrollView>();
-            view.Scroller = prefab.AddComponent<EnhancedUI.EnhancedScroller.EnhancedScroller>();
-
-            var head = new GameObject("Head", typeof(RectTransform)).AddComponent<UIModelSelectHeadView>();
-            head.transform.SetParent(prefab.transform, false);
-            Tests.Framework.Prefabs.Fill(head);
-            head.gameObject.SetActive(false);
-            view.Set("mHeaderView", head);
-
-            var item = new GameObject("Item", typeof(RectTransform)).AddComponent<UIModelSelectCellView>();
-            item.transform.SetParent(prefab.transform, false);
-            item.rowCellViews = Enumerable.Range(0, 3).Select(i =>
-            {
-                var cell = new GameObject("Cell" + i, typeof(RectTransform));
-                cell.transform.SetParent(item.transform, false);
-                cell.AddComponent<Button>();
-                var row = cell.AddComponent<UIModelSelectRowCellView>();
-                Tests.Framework.Prefabs.Fill(row);
-                row.Set("content", row.container.transform);
-                return row;
-            }).ToArray();
-            item.gameObject.SetActive(false);
-            view.Set("mItemView", item);
-            return Object.Instantiate(view);
-        }
-
-        class Sender : SyvoZo.IController
-        {
-            public SyvoZo.IArchitecture GetArchitecture() => UIArch.Interface;
-        }
-
-        static string[] Shown(UIModelSelectScrollView view) => view.Scroller.GetComponentsInChildren<UIModelSelectHeadView>()
-            .Select(h => h.TargetTypeModel.SubClass ?? h.TargetTypeModel.RootName).ToArray();
-
-        [Fact]
-        public void TheLibraryFoldsCategoriesAndListsTheCustomModels()
-        {
-            MotionWorld.Boot();
-            var models = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "models-" + System.IO.Path.GetRandomFileName()) + "/";
-            var shipped = GlobalData._CustomModelsPath;
-            GlobalData._CustomModelsPath = models;
-            try
-            {
-                FBXModelSystem.isInit = false;
-                FBXModelSystem.OnInit();
-                Assert.True(FBXModelSystem.AddModel(new ModelButtonData { modelName = "椅子", modePath = "chair.fbx", subClass = "未分组" }, out var file, out _));
-                System.IO.File.WriteAllText(models + file, "");
-                FBXModelSystem.isInit = false;
-
-                var view = MakeLibrary();
-                EngineHost.Step();
-                SyvoZo.CanSendCommandExtension.SendCommand(new Sender(), new ComsAPI.ReloadModelSelectScrollViewCom());          // the custom models changed
-                var roots = AnalysisModeEX.modelButtonData.Keys.ToArray();
-                Assert.Equal("自定义模型库", roots.Last());
-                Assert.Equal(roots, Shown(view));                                               // folded: the categories only
-
-                var custom = view.Scroller.GetComponentsInChildren<UIModelSelectHeadView>().Last();
-                Assert.Equal("自定义模型库", custom.transform.Find("mNameText").GetComponent<TMPro.TMP_Text>().text);   // by its language ID
-                custom.OnSelected();                                                            // unfold the custom library
-                Assert.Equal(roots.Concat(new[] { "未分组" }), Shown(view));
-                Assert.Equal("未分组", view.Scroller.GetComponentsInChildren<UIModelSelectHeadView>().Last().transform.Find("mNameText").GetComponent<TMPro.TMP_Text>().text);
-                var chair = view.Scroller.GetComponentsInChildren<UIModelSelectRowCellView>().Single(r => r.container.activeSelf);
-                Assert.Equal("椅子", chair.TargetModel.modelName);
-                custom.OnSelected();                                                            // and fold it again
-                Assert.Equal(roots, Shown(view));
-
-                var conveyors = view.Scroller.GetComponentsInChildren<UIModelSelectHeadView>().Single(h => h.TargetTypeModel.RootName == "输送设备");
-                conveyors.OnSelected();
-                var belt = view.Scroller.GetComponentsInChildren<UIModelSelectRowCellView>().First(r => r.container.activeSelf && r.TargetModel.ID == 8);
-                ModelPaletteTests.ConveyorArt();
-                belt.OnSelected();                                                              // choosing a model enters the create state
-                Assert.True(Singleton<StatesManager>.Instance.Call_TheStateIsRunning(StatesManager.E_StateType.State_CreateModel));
-                Input.SetMouseButton(0, true);
-                EngineHost.Run(20);
-                Input.SetMouseButton(0, false);                                                 // released after the 0.2 s guard: placed
-                EngineHost.Step();
-                Assert.False(Singleton<StatesManager>.Instance.Call_TheStateIsRunning(StatesManager.E_StateType.State_CreateModel));
-            }
-            finally
-            {
-                GlobalData._CustomModelsPath = shipped;
-                FBXModelSystem.isInit = false;
-            }
         }
     }
 }

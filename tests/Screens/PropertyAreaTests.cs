@@ -1,0 +1,93 @@
+using System.Linq;
+using ECS;
+using MainInterfaceUI;
+using TMPro;
+using UnityEngine;
+using Xunit;
+
+namespace Tests.Screens
+{
+    /// <summary>Job 7: the editor's property area shows the selected model's rows and takes typed values: a conveyor's
+    /// (and a colour picked in its colour picker; cleared when nothing is selected), a shelf's grid and pallets.</summary>
+    public class PropertyAreaTests
+    {
+        const string Area = "RightWindow/DevInfoView/";
+
+        // the pointer moved there, then pressed and let go (the scene finds what is under the pointer in its physics steps)
+        static void Click(Vector3 pointer)
+        {
+            Input.mousePosition = pointer;
+            EngineHost.Run(3);
+            Input.SetMouseButton(0, true);
+            EngineHost.Step();
+            Input.SetMouseButton(0, false);
+            EngineHost.Step();
+        }
+
+        static string[] Row(string view, string row) =>
+            Player.Find<Vector3Item>(Area + view + "/" + row).GetComponentsInChildren<TMP_InputField>().Select(f => f.text).ToArray();
+
+        [Fact]
+        public void ASelectedConveyorShowsItsRowsTakesTypedValuesAndAPickedColour()
+        {
+            Player.OpenEditor();
+            var pointer = new Vector3(400, 300);
+            var belt = ModelLibraryTests.Place(8, pointer);
+            Click(pointer);                                                            // selects it
+
+            var view = Player.Find<PropertyView>(Area + "PropertyView");
+            Assert.True(view.gameObject.activeInHierarchy);
+            Assert.Equal("模型类型: 输送设备-直线输送线", Player.Find<TMP_Text>(Area + "PropertyView/TypeItem/Text").text);
+            Assert.Equal("直线输送线", Player.Find<TMP_InputField>(Area + "PropertyView/NameItem/InputField").text);
+            var transform = Coordinator.Instance.GetComponent<TransformComponent>(belt);
+            var size = transform.Size.Value;
+            Assert.Equal(new[] { size.x, size.y, size.z }.Select(v => v.ToString()), Row("PropertyView", "SizeItem"));
+
+            Player.Type(Area + "PropertyView/SizeItem/XItem/InputField (TMP)", "300");
+            Assert.Equal(new Vector3Int(300, size.y, size.z), transform.Size.Value);
+            Player.Type(Area + "PropertyView/NameItem/InputField", "一号线");
+            Assert.Equal("一号线", belt.modelName.Value);
+
+            Player.Press(Area + "PropertyView/ColorProperty/MainColorPickerTrigger/mOpenColorPickBtn");
+            var picker = Player.UI.UiRoot.GetComponentInChildren<ColorPickerView>();
+            var alpha = picker.transform.Find("A/Slider").GetComponent<UnityEngine.UI.Slider>();
+            Assert.Equal(1f, alpha.value);                                             // opened at the model's colour
+            alpha.value = 0.5f;
+            Assert.Equal(0.5f, Coordinator.Instance.GetComponent<AppearanceComponent>(belt)._PartsColors[0].a, 3);
+            Assert.False(picker.gameObject.activeSelf);                                // a picked colour closes it
+            Assert.Equal(0.5f, Player.Find<UnityEngine.UI.Image>(Area + "PropertyView/ColorProperty/MainColorPickerTrigger/TargetColorImg").color.a, 3);
+
+            Click(new Vector3(40, 560));                                               // the empty floor: nothing selected
+            Assert.Equal("模型类型: ", Player.Find<TMP_Text>(Area + "PropertyView/TypeItem/Text").text);
+            Assert.All(Row("PropertyView", "SizeItem"), Assert.Empty);
+        }
+
+        [Fact]
+        public void ASelectedShelfShowsItsGridRowsTakesATypedLevelCountAndOffersItsPallets()
+        {
+            Player.OpenEditor();
+            var pointer = new Vector3(400, 300);
+            var shelf = ModelLibraryTests.Place(35, pointer);
+            Click(pointer);
+
+            const string View = Area + "PropertyView-StackerShelf/";
+            Assert.True(Player.Find<PropertyView>(Area + "PropertyView-StackerShelf").gameObject.activeInHierarchy);
+            Assert.False(Player.Find<PropertyView>(Area + "PropertyView").gameObject.activeSelf);
+            var grid = Coordinator.Instance.GetComponent<CommonShelves_DefComponent>(shelf);
+            Assert.Equal(new[] { grid.gridSize.Value.z, grid.gridSize.Value.x, grid.gridSize.Value.y, grid.levelNumber.Value, grid.rowsNumber.Value },
+                new[] { "CargoLenth", "CargoWidth", "CargoHeight", "CargoLayer", "CargoRow" }.Select(row => int.Parse(Player.Find<TMP_InputField>(View + row).text)));
+            var size = Coordinator.Instance.GetComponent<TransformComponent>(shelf).Size.Value;
+            Assert.Equal(size.z.ToString(), Player.Find<TMP_Text>(View + "mShelfLengthText").text);
+
+            var levels = grid.levelNumber.Value;
+            Player.Type(View + "CargoLayer", (levels + 1).ToString());
+            EngineHost.Run(5);
+            Assert.Equal(levels + 1, grid.levelNumber.Value);
+            Assert.True(Coordinator.Instance.GetComponent<TransformComponent>(shelf).Size.Value.y > size.y);   // rebuilt a level higher
+
+            var pallets = Player.Find<Transform>(View + "mChosePalletTypeView").GetComponentsInChildren<PalletCellChild>().Select(p => p.GetComponentInChildren<TMP_Text>().text);
+            Assert.NotEmpty(pallets);
+            Assert.All(pallets, name => Assert.Equal("物料基础类", AnalysisModeEX.modelButtonData.Single(c => c.Value.Any(m => m.modelName == name)).Key));
+        }
+    }
+}
