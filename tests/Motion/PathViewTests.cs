@@ -1,153 +1,151 @@
 using System.Linq;
 using ECS;
-using EnhancedUI.EnhancedScroller;
-using SyvoZo;
 using TMPro;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Xunit;
-using static Tests.Motion.MotionWorld;
-using E_PathType = ECS.MotionSimulationSystem.E_PathType;
-using Prefabs = Tests.Framework.Prefabs;
 
 namespace Tests.Motion
 {
-    /// <summary>Job 5: the path list and the path property views drive the motion system.</summary>
+    /// <summary>
+    /// The motion page as its user reaches it: the editor on a new scene, devices picked from the model library and put
+    /// down with the mouse, the title bar's path mode; presses, typed text and clicks on the devices from there.
+    /// </summary>
+    static class MotionPage
+    {
+        public const string List = "pathInfoView/SimulatedMoveView/";
+        public const string Conveyor = "pathInfoView/pathInfoView/pathInfoView/";
+        public const string Agv = "pathInfoView/pathInfoView/pathInfoModelAGV/";
+        public const string Row = List + "Scroller/Container/SimulatedMoveCell(Clone)/";
+
+        public static MotionSimulationSystem Paths => Coordinator.Instance.GetSystem<MotionSimulationSystem>();
+
+        /// <summary>The model of table row id dragged from its library row (its class opened) and put down at x, z.</summary>
+        public static Entity Place(int id, float x, float z)
+        {
+            var library = Player.Find<UIModelSelectScrollView>("LeftWindow/ModelLibrary");
+            var row = library.GetComponentsInChildren<UIModelSelectRowCellView>().FirstOrDefault(r => r.TargetModel?.ID == id);
+            if (row == null)
+            {
+                var type = MainInterfaceUI.AnalysisModeEX.modelButtonData.First(kind => kind.Value.Any(m => m.ID == id)).Key;
+                library.GetComponentsInChildren<UIModelSelectHeadView>().First(h => h.TargetTypeModel.RootName == type).GetComponent<Button>().onClick.Invoke();
+                EngineHost.Step();
+                row = library.GetComponentsInChildren<UIModelSelectRowCellView>().First(r => r.TargetModel?.ID == id);
+            }
+            EventSystem.current.pointerOverGameObject = row.gameObject;
+            Input.SetMouseButton(0, true);
+            ExecuteEvents.Execute<IPointerDownHandler>(row.gameObject, new PointerEventData(EventSystem.current), (h, e) => h.OnPointerDown((PointerEventData)e));
+            EngineHost.Step();
+            EventSystem.current.pointerOverGameObject = null;
+            Input.mousePosition = GameGizmos.Instance.MainCamera.WorldToScreenPoint(new Vector3(x, 0, z));
+            EngineHost.Run(30);
+            Input.SetMouseButton(0, false);
+            EngineHost.Run(3);
+            return Coordinator.Instance.GetSystem<InteractionsSystem>().selectedEntities.Values.Single().Owner;
+        }
+
+        /// <summary>A click on the device in the scene.</summary>
+        public static void Click(Entity device)
+        {
+            Input.mousePosition = GameGizmos.Instance.MainCamera.WorldToScreenPoint(device.ModelTrans.position);
+            EngineHost.Step();
+            Input.SetMouseButton(0, true);
+            EngineHost.Step();
+            Input.SetMouseButton(0, false);
+            EngineHost.Step();
+        }
+
+        /// <summary>The path page opened by the title bar's path mode.</summary>
+        public static void Open()
+        {
+            Player.Find<Toggle>("TitleBar/Modes/SimPathEditorTog").isOn = true;
+            EngineHost.Step();
+        }
+
+        /// <summary>A new path named and of the kind chosen, from the list's add form: it opens for editing.</summary>
+        public static MotionSimulationSystem.MotionPathInfo Add(string name, int kind = 0)
+        {
+            Player.Press(List + "AddBtn");
+            Player.Type(List + "addSimPathView/nameInput", name);
+            Player.Find<TMP_Dropdown>(List + "addSimPathView/goodsTypeDropdown").value = kind;
+            Player.Press(List + "addSimPathView/SaveBtn");
+            return Paths._MotionInfos.Last();
+        }
+
+        public static void Confirm() => Player.UI.UiRoot.transform.Find("MsgBoxWindow/confirmBtn").GetComponent<Button>().onClick.Invoke();
+
+        /// <summary>A reset engine is a new process: the last player's launch module leaves no bundle open (a scene that drops
+        /// the module from the loader without unloading it left the next player's GameEntry unable to load it, so no hotkeys
+        /// were registered and the editor's frames threw before any model could be put down).</summary>
+        [System.Runtime.CompilerServices.ModuleInitializer]
+        internal static void Hook() => EngineHost.Resetting += () =>
+        {
+            foreach (var asset in AssetLoader.Instance.base2Assets.Values.SelectMany(assets => assets.Values))
+                foreach (var bundle in asset.dependencies.Append(asset.bundleRef)) bundle.bundle?.Unload(true);
+            AssetLoader.Instance.base2Assets.Clear();
+        };
+    }
+
+    /// <summary>Job 5: motion paths made from the motion page, filled by clicking devices, set up, played, renamed and deleted.</summary>
     public class PathViewTests
     {
-        class Sender : IController
-        {
-            public IArchitecture GetArchitecture() => UIArch.Interface;
-        }
-
-        /// <summary>A widget of type T under parent, its serialized fields filled as its prefab has them.</summary>
-        static T Ui<T>(Transform parent, string name) where T : Component
-        {
-            var go = new GameObject(name, typeof(RectTransform));
-            go.SetActive(false);
-            go.transform.SetParent(parent, false);
-            var ui = go.AddComponent<T>();
-            Prefabs.Fill(ui);
-            return ui;
-        }
-
-
-        /// <summary>A label "NameText" beside the widget, as the property rows have.</summary>
-        static void Label(Component widget) =>
-            new GameObject("NameText").AddComponent<TextMeshProUGUI>().transform.SetParent(widget.transform.parent, false);
-
-        static Vector3ItemNode Stepper(Vector3ItemNode node)
-        {
-            var input = new GameObject("InputField (TMP)").AddComponent<TMP_InputField>();
-            input.transform.SetParent(node.transform, false);
-            node.Set("_inputField", input);
-            Label(node);
-            return node;
-        }
-
-        /// <summary>The motion page as its prefab lays it out: the list, the add form and the two property views.</summary>
-        static SimulatedMoveView Page()
-        {
-            MainInterfaceUI.AnalysisModeEX.UpdateModeButtonData();
-            GameGizmos.Instance.MainCamera.gameObject.AddComponent<CameraAni>();      // the free camera, idle
-            var root = new GameObject("SimulatedMoveView", typeof(RectTransform));
-            root.SetActive(false);
-            var view = root.AddComponent<SimulatedMoveView>();
-            Prefabs.Fill(view);
-            var cell = EngineHost.Prefab("SimulatedMoveCell").AddComponent<SimulatedMoveCellView>();
-            Prefabs.Fill(cell);
-            view.Set("cellViewPrefab", cell);
-            var add = view.Get<AddSimPathView>("addSimPathView");
-            Prefabs.Fill(add);
-            add.Get<TMP_Dropdown>("goodsTypeDropdown").AddOptions(new System.Collections.Generic.List<string> { "输送线", "AGV" });
-
-            var controller = view.Get<PathInfoViewController>("pathInfoView");
-            Prefabs.Fill(controller);
-            var info = Ui<PathInfoView>(controller.transform, "PathInfoView");
-            var agvInfo = Ui<PathInfoView_AGV>(controller.transform, "PathInfoView_AGV");
-            controller.Set("pathInfoView", info);
-            controller.Set("pathInfoModelAGV", agvInfo);
-            foreach (var page in new Component[] { info, agvInfo })
-            {
-                Label(page.Get<TMP_InputField>("nameInputField"));
-                new GameObject("TogTitleText").AddComponent<TextMeshProUGUI>().transform.SetParent(page.transform, false);
-            }
-            new GameObject("NameText").AddComponent<TextMeshProUGUI>().transform.SetParent(info.Get<TMP_Dropdown>("goodTypeDropdown").transform, false);
-            Stepper(info.Get<Vector3ItemNode>("speedNode"));
-            Stepper(info.Get<Vector3ItemNode>("goodRateNode"));
-            var pallets = info.Get<ChosePalletTypeView>("chosePalletTypeView");
-            Prefabs.Fill(pallets);
-            var sizes = pallets.Get<Vector3Item>("vector3Item");
-            foreach (var axis in new[] { "XItem", "YItem", "ZItem" })
-                Stepper(Ui<Vector3ItemNode>(sizes.transform, axis)).gameObject.SetActive(true);
-            Prefabs.Fill(pallets.Get<PalletScrollController>("mPalletScrollController"));
-
-            foreach (var t in root.GetComponentsInChildren<Transform>(true)) t.gameObject.SetActive(true);
-            foreach (var page in new Component[] { info, agvInfo })
-                page.Get<GameObject>("editorBtnParent").SetActive(false);          // save and cancel show while editing only
-            view.OnEnter(true);
-            return view;
-        }
-
-        static SimulatedMoveCellView Row(SimulatedMoveView view, int i) => (SimulatedMoveCellView)view.Scroller.GetCellViewAtDataIndex(i);
-
         [Fact]
-        public void TheListAddsSelectsPlaysAndStopsPathsAndTheGoodsSettingsReachThePath()
+        public void APathIsMadeFilledSetUpPlayedRenamedAndDeletedFromTheMotionPage()
         {
-            Boot();
-            var a = Conveyor(new Vector3(0, 0, 0));
-            var b = Conveyor(new Vector3(0, 0, 2));
-            Link(a, 1, b, 0);
-            var view = Page();
-            var add = view.Get<AddSimPathView>("addSimPathView");
-            var controller = view.Get<PathInfoViewController>("pathInfoView");
-            Prefabs.Fill(controller);
-            var info = controller.Get<PathInfoView>("pathInfoView");
+            Player.OpenEditor();
+            var a = MotionPage.Place(8, 0, 0);
+            var b = MotionPage.Place(8, 0, 2);
+            MotionPage.Open();
+            Assert.True(Player.Find<Transform>("pathInfoView").gameObject.activeInHierarchy);
 
-            view.OnClickAddNewPathBtn();                                       // the add form: name and kind
-            add.Get<TMP_InputField>("nameInput").text = "一号线";
-            add.SaveSku();
-            var path = Assert.Single(Paths._MotionInfos);
-            Assert.Equal(E_PathType.输送线, path._PathType);
-            Assert.True(path._Editor.Value);                                  // a new path opens for editing
-            Assert.Same(path, info.GetCurModel());
-            Paths.Call_ClickTheEntity(Trans(a));
-            Paths.Call_ClickTheEntity(Trans(b));
-
-            info.Get<Vector3ItemNode>("goodRateNode").SetData("4");          // goods every 4 s
-            info.Get<Toggle>("noTog").isOn = true;                          // goods stay at the end
-            info.Get<ChosePalletTypeView>("chosePalletTypeView").Get<PalletScrollController>("mPalletScrollController")
-                .SetChoseName("塑料托盘");                                     // a pallet picked in the chooser
-            info.OnClickSaveBtn();
-            Assert.False(path._Editor.Value);
+            var path = MotionPage.Add("一号线");
+            Assert.Equal(MotionSimulationSystem.E_PathType.输送线, path._PathType);
+            Assert.True(path._Editor.Value);
+            Assert.True(Player.Find<Transform>(MotionPage.Conveyor).gameObject.activeSelf);
+            MotionPage.Click(a);
+            MotionPage.Click(b);
             Assert.Equal(new[] { a.ID, b.ID }, path._PathEntityIDs);
-            Assert.Equal(4, path._LoadingHZ);
-            Assert.False(path._IsHideInEnd);
-            Assert.Equal("塑料托盘", path._GoodsName);
-            Assert.Equal(Paths.GetTheGoodsDefaultSize("塑料托盘"), path._GoodsSize.Value);
 
-            view.Scroller.ReloadData();
-            var row = Row(view, 0);
-            Assert.Equal("一号线", row.Get<TextMeshProUGUI>("nameText").text);
-            row.OnPlayBtnClick();
+            // the goods: every 4 s, kept at the end, on a pallet picked in the chooser
+            Player.Type(MotionPage.Conveyor + "RateRow/goodRateNode/InputField (TMP)", "4");
+            Player.Find<Toggle>(MotionPage.Conveyor + "TogRow/noTog").isOn = true;
+            Player.Find<Transform>(MotionPage.Conveyor + "chosePalletTypeView").GetComponentsInChildren<PalletCellChild>()
+                .Single(p => p.GetComponentInChildren<TextMeshProUGUI>().text == "塑料托盘").GetComponent<Toggle>().isOn = true;
+            Player.Press(MotionPage.Conveyor + "editorBtnParent/SaveBtn");
+            Assert.False(path._Editor.Value);
+            Assert.Equal((4, false, "塑料托盘"), (path._LoadingHZ, path._IsHideInEnd, path._GoodsName));
+            Assert.Equal(MotionPage.Paths.GetTheGoodsDefaultSize("塑料托盘"), path._GoodsSize.Value);
+
+            // played and stopped from its row, then with all paths from the title bar, where a row's stop is refused
+            Assert.Equal("一号线", Player.Find<TextMeshProUGUI>(MotionPage.Row + "nameText").text);
+            Player.Press(MotionPage.Row + "playBtn");
             Assert.True(path._Playing.Value);
-            Assert.True(row.Get<GameObject>("stopBtn").activeSelf);
-            row.OnStopBtnClick();
+            Assert.True(Player.Find<Transform>(MotionPage.Row + "stopBtn").gameObject.activeSelf);
+            Player.Press(MotionPage.Row + "stopBtn");
             Assert.False(path._Playing.Value);
-
-            var sender = new Sender();
-            sender.SendCommand<ComsAPI.PlayAllPathCom>();                       // the title bar's play all
+            Player.Press("TitleBar/PlayPathBtn");
+            Assert.True(path._Playing.Value && MotionPage.Paths.IsPlayAllThePath);
+            Player.Press(MotionPage.Row + "stopBtn");
             Assert.True(path._Playing.Value);
-            Assert.True(Paths.IsPlayAllThePath);
-            row.OnStopBtnClick();                                              // a single stop is refused during play-all
-            Assert.True(path._Playing.Value);
-            sender.SendCommand<ComsAPI.StopAllPathPlayCom>();
-            Assert.False(path._Playing.Value);
-            Assert.False(Paths.IsPlayAllThePath);
+            Player.Press("TitleBar/PlayPathBtn");
+            Assert.False(path._Playing.Value || MotionPage.Paths.IsPlayAllThePath);
 
-            row.OnSelectBtnClick();
+            // renamed: chosen in the list, edited, the new name typed and saved
+            Player.Press(MotionPage.Row.TrimEnd('/'));
             Assert.True(path._Selected.Value);
-            Assert.Same(path, controller.GetCurModel());
+            Player.Press(MotionPage.Conveyor + "editorBtn");
+            Player.Type(MotionPage.Conveyor + "NameRow/nameInputField", "二号线");
+            Player.Press(MotionPage.Conveyor + "editorBtnParent/SaveBtn");
+            Assert.Equal("二号线", path._PathName.Value);
+            Assert.Equal("二号线", Player.Find<TextMeshProUGUI>(MotionPage.Row + "nameText").text);
+
+            // deleted from its row, once confirmed; path mode left again
+            Player.Press(MotionPage.Row + "DelBtn");
+            MotionPage.Confirm();
+            Assert.Empty(MotionPage.Paths._MotionInfos);
+            Player.Press("TitleBar/ExitPathBtn");
+            Assert.False(Player.Find<Transform>("pathInfoView").gameObject.activeInHierarchy);
         }
     }
 }
