@@ -81,7 +81,7 @@ namespace Start
                 Build.Set(window, mode, toggle);
             }
             window.transform.Find("coverTog").GetComponent<Toggle>().isOn = true;
-            EngineHost.FillWidgets(window);
+            Fill(window);
             window.transform.Find("errorMsgObj").gameObject.SetActive(false);
         }
 
@@ -281,7 +281,7 @@ namespace Start
             }
             Build.Set(pop, "mTog", pop.transform.Find("MM").GetComponent<Toggle>());
             Build.Set(pop, "popWindow", SlidingPanel(pop.gameObject));
-            EngineHost.FillWidgets(pop);
+            Fill(pop);
             Buttons(pop.gameObject, ("IconBtn", pop.SelectIcon), ("ConfirmBtn", pop.Comfirm), ("CloseBtn", pop.ClosePop));
         }
 
@@ -302,13 +302,21 @@ namespace Start
             Build.Set(view, "popWindow", panel);
             Build.Set(view, "content", Build.Ui<RectTransform>(view.gameObject, "Content"));
             var row = Build.Ui<GroupChild>(view.gameObject, "GroupChild");
-            EngineHost.FillWidgets(row);
+            Fill(row);
             foreach (var (name, click) in new (string, UnityEngine.Events.UnityAction)[] { ("up", row.Up), ("down", row.Down), ("delete", row.Delete) })
                 row.transform.Find(name).GetComponent<Button>().onClick.AddPersistentListener(click);
             row.gameObject.SetActive(false);
             Build.Set(view, "groupChildPrefab", row);
             EngineHost.FillWidgets(view);
             Buttons(view.gameObject, ("AddBtn", view.AddGroup), ("ConfirmBtn", view.OnConfirm), ("CloseBtn", panel.OnExit));
+        }
+
+        // the unset widgets filled, the input fields with the text they show, which they need to take focus
+        static void Fill(Component view)
+        {
+            EngineHost.FillWidgets(view);
+            foreach (var input in view.GetComponentsInChildren<TMP_InputField>(true))
+                if (input.textComponent == null) input.textComponent = Build.Ui<TextMeshProUGUI>(input.gameObject, "Text");
         }
 
         // a pop-up's panel, below the screen until it slides in

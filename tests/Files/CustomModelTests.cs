@@ -25,10 +25,7 @@ namespace Tests.Files
             var pop = Player.UI.PushPopWindow<ImportFbxPop>("ImportFbxPop").Result;
             pop.OnEnter();
             pop.Init(file);
-            var name = pop.transform.Find("modelName").GetComponent<TMP_InputField>();
-            EventSystem.current.SetSelectedGameObject(name.gameObject);
-            name.text = "椅子";
-            EventSystem.current.SetSelectedGameObject(null);
+            Player.Type("modelName", "椅子", pop);
             pop.transform.Find("ConfirmBtn").GetComponent<Button>().onClick.Invoke();
             Assert.True(File.Exists(GlobalData._CustomModelsPath + "chair.fbx"));
             Assert.Contains("椅子", File.ReadAllText(GlobalData._CustomModelsPath + "FBXModel.csv"));

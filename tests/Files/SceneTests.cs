@@ -172,7 +172,7 @@ namespace Tests.Files
             Player.Press("TitleBar/SaveBtn");                                              // a new scene of the project
             var window = Player.UI.UiRoot.GetComponentInChildren<SaveSceneWindow>();
             Player.Find<Toggle>("newTog", window).isOn = true;
-            Player.Find<TMPro.TMP_InputField>("nameInput", window).text = "一号库";
+            Player.Type("nameInput", "一号库", window);
             Player.Press("confirmBtn", window);
             Assert.False(Player.Find<Transform>("errorMsgObj", window).gameObject.activeSelf);
             var file = File.ReadAllBytes(Path.Combine(project, "一号库.zh"));

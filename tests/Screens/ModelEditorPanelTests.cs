@@ -48,7 +48,7 @@ namespace Tests.Screens
             var save = Object.FindObjectOfType<SaveSceneWindow>();
             Assert.Equal(1, save.GetComponent<CanvasGroup>().alpha);
             save.transform.Find("newTog").GetComponent<Toggle>().isOn = true;           // saved under a new name
-            save.transform.Find("nameInput").GetComponent<TMP_InputField>().text = "一号库";
+            Player.Type("nameInput", "一号库", save);
             save.transform.Find("confirmBtn").GetComponent<Button>().onClick.Invoke();
             Assert.True(File.Exists(Path.Combine(GlobalConfig.CurrentProject.ProjectPath, "一号库.zh")));
             Assert.Equal(0, save.GetComponent<CanvasGroup>().alpha);
