@@ -21,7 +21,7 @@ namespace Tests
         public static BasePanel Top => UI.PanelStack.LastOrDefault();
 
         /// <summary>A new user's first start: the first scene up to the login panel, its version check answered; a
-        /// persistent data folder of its own, holding the projects and scenes.</summary>
+        /// persistent data folder of its own, holding the projects, scenes and custom models.</summary>
         public static void Start()
         {
             Application.persistentDataPath = Path.Combine(Path.GetTempPath(), "player-" + Path.GetRandomFileName());
@@ -33,15 +33,11 @@ namespace Tests
         {
             var data = Application.persistentDataPath;
             EngineHost.Reset();
-            // what a process makes once: the UI system with its panel stack, the launch module's assets and open bundles
-            typeof(UISystem).GetField("instance", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
-            foreach (var asset in AssetLoader.Instance.base2Assets.Values.SelectMany(assets => assets.Values))
-                foreach (var bundle in asset.dependencies.Append(asset.bundleRef)) bundle.bundle?.Unload(true);
-            AssetLoader.Instance.base2Assets.Clear();
             Application.persistentDataPath = data;
             Directory.CreateDirectory(data);
             GlobalData._ProjectPath = Path.Combine(data, "Project") + "/";
             GlobalData._ScenePath = Path.Combine(data, "Scenes") + "/";
+            GlobalData._CustomModelsPath = Path.Combine(data, "CustomModels") + "/";
             bool answered = false;                                       // the version check logs the server's answer
             Application.LogCallback onLog = (text, _, _) => answered |= text.Contains("Versioncode");
             Application.logMessageReceivedThreaded += onLog;

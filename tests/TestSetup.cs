@@ -23,7 +23,8 @@ namespace Tests
 
     /// <summary>
     /// A reset engine is a new player, as a new process starts it: the UI architecture (made once a process, holding
-    /// the events the last scene's views registered) is made anew on its next use, GlobalData's settings (paths,
+    /// the events the last scene's views registered) and the UI system with its panel stack are made anew on their next
+    /// use, the launch module's assets are let go, GlobalData's settings (paths,
     /// the UI scale, the signed-in user) are back at their first values, no event handler is registered yet, the pools
     /// start again and the camera paths' system holds none of the last scene's paths.
     /// </summary>
@@ -37,6 +38,9 @@ namespace Tests
         internal static void Hook() => EngineHost.Resetting += () =>
         {
             typeof(SyvoZo.Architecture<UIArch>).GetField("mArchitecture", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+            typeof(UISystem).GetField("instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+            AssetLoader.Instance.base2Assets.Clear();                        // the launch module's assets (its bundles closed by the stand-in)
+            FBXModelSystem.isInit = false;                                   // the custom models are read again at their first use
             foreach (var (field, value) in s_GlobalData) field.SetValue(null, value);
             Singleton<EventManager>.Instance.RemoveAllListeners();           // the last scene's handlers go with it
             Singleton<PoolsManager>.Instance.poolDic = null;                 // the pools' root went with the scene: they start again

@@ -17,7 +17,6 @@ namespace Tests.Files
         public void AnImportedModelIsListedByTheLibraryAndPlacedOverTheFloor()
         {
             Player.OpenEditor();
-            GlobalData._CustomModelsPath = Path.Combine(Application.persistentDataPath, "CustomModels") + "/";   // this user's custom models
             var file = Path.Combine(Application.persistentDataPath, "chair.fbx");
             File.WriteAllText(file, "chair");
 
