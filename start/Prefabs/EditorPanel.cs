@@ -54,6 +54,7 @@ namespace Start
 
             Settings();
             FreeCamera();
+            VersionMessage();
         }
 
         /// <summary>Resources "UIRoot"'s windows that the panel opens: the save window, which ShowSaveSceneWidowCom finds in the
@@ -161,7 +162,7 @@ namespace Start
             return menu;
         }
 
-        // the title bar: the scene's name, the modes, the file menu, save, the planes, the colour, the path buttons, back,
+        // the title bar: the scene's name, the modes, the file and help menus, save, the planes, the colour, the path buttons, back,
         // the camera views (and the mask over them while a path is edited), the options menu with the settings
         static void TitleBar(GameObject prefab, UIModelInterfacePanel panel)
         {
@@ -181,6 +182,8 @@ namespace Start
             Build.Set(files, "toggle", left.transform.Find("FileTog").GetComponent<Toggle>());
             Buttons(files.gameObject, ("SaveBtn", files.OnClickSaveBtn), ("OpenBtn", files.OnClickOpenBtn), ("NewBtn", files.OnClickNewBtn),
                 ("ImportSceneBtn", files.OnClickImportSceneBtn), ("ExportSceneBtn", files.OnClickExportSceneBtn), ("ImportModelBtn", files.SelectFBXFile), ("ModelGroupsBtn", files.OpenFBXGroup));
+            var help = Menu<UIHelpOperationView>(left, "HelpTog", "HelpMenu");
+            Buttons(help.gameObject, ("ContactBtn", help.ContactUs), ("ManualBtn", help.OpenUserManual), ("VersionBtn", help.OpenVersionMessageAsync));
             Build.Set(title, "arrowShowBtn", Build.Ui<Button>(title.gameObject, "ArrowShowBtn").gameObject);
 
             var save = Build.Ui<Button>(title.gameObject, "SaveBtn");
@@ -266,6 +269,14 @@ namespace Start
             Build.Set(view, "mPlayButton", view.transform.Find("StartBtn").gameObject);
             Build.Set(view, "mPauseButton", view.transform.Find("PauseBtn").gameObject);
             EngineHost.FillWidgets(view);
+        }
+
+        // Resources "VersionMsg", which the help menu opens: the version notes, close
+        static void VersionMessage()
+        {
+            var message = EngineHost.Prefab("VersionMsg").AddComponent<VersionMsg>();
+            Build.Set(message, "txt", Build.Ui<TextMeshProUGUI>(message.gameObject, "Text"));
+            Buttons(message.gameObject, ("CloseBtn", message.Close));
         }
 
         // the import pop-up: name, group, icon, the units (mm first), its sliding panel

@@ -20,10 +20,6 @@ namespace Start
             Button(root, "AddProjectBtn", panel.OnClickAddNewProject);
             Build.Set(panel, "mNewProjectAddWindow", NewProjectWindow(root));
             Build.Set(panel, "mSceneMgrPanel", SceneManager(root));
-
-            var versionMsg = EngineHost.Prefab("VersionMsg").AddComponent<VersionMsg>();
-            Build.Set(versionMsg, "txt", Widget<TMPro.TextMeshProUGUI>(versionMsg.gameObject, "Text"));
-            Button(versionMsg.gameObject, "CloseBtn", versionMsg.Close);
         }
 
         // a project's row: thumbnail, name (a click opens the rename field), dates, scene count, its buttons

@@ -7,7 +7,7 @@ using Xunit;
 
 namespace Tests.Screens
 {
-    /// <summary>Job 4: the model editor's panel opens on a new scene with its camera views, and its title bar saves, switches modes, plays and stops all paths and goes back.</summary>
+    /// <summary>Job 4: the model editor's panel opens on a new scene with its camera views, and its title bar saves, switches modes, plays and stops all paths, shows the version notes and goes back.</summary>
     public class ModelEditorPanelTests
     {
         static bool Shown(string path) => Player.Find<Transform>(path).gameObject.activeSelf;
@@ -75,6 +75,18 @@ namespace Tests.Screens
             Assert.Equal(PlayMode.Editor, GlobalConfig.GetPlayMode);
             Assert.True(Player.Find<Toggle>("TitleBar/Modes/EditorTog").isOn);
             Assert.True(Shown("TitleBar/SaveBtn"));
+        }
+
+        [Fact]
+        public void TheHelpMenuShowsTheVersionNotesUntilClosed()
+        {
+            Player.OpenEditor();
+            Player.Find<Toggle>("TitleBar/LeftBtnGroup/HelpTog").isOn = true;
+            Player.Press("TitleBar/LeftBtnGroup/HelpMenu/VersionBtn");
+            var notes = Player.UI.UiRoot.GetComponentInChildren<VersionMsg>();
+            Assert.StartsWith("版本号：", Player.Find<TMP_Text>("Text", notes).text);
+            Player.Press("CloseBtn", notes);
+            Assert.False(notes.gameObject.activeSelf);
         }
 
         [Fact]
