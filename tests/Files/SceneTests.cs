@@ -10,7 +10,7 @@ using Xunit;
 namespace Tests.Files
 {
     /// <summary>The scene manager of a project: its scenes listed, searched, renamed and deleted; a scene saved to its .zh
-    /// file with a thumbnail and read back; a new scene; the reader's version dispatch.</summary>
+    /// file with a thumbnail and read back; a new scene; a scene file imported; the reader's version dispatch.</summary>
     public class SceneTests : IDisposable
     {
         readonly Tips tips = new Tips();
@@ -222,6 +222,20 @@ namespace Tests.Files
             Assert.Empty(Entities);
             Assert.Matches("^未命名[0-9]{3}$", GlobalConfig.SceneName.Value);
             Assert.False(GlobalData.isChanged);
+        }
+
+        /// <summary>The file menu's scene import copies the chosen file into the project (the file is chosen in the Windows dialog,
+        /// which stays as written, so the copy is tried after it): a taken name gets a time suffix, a missing file is refused.</summary>
+        [Fact]
+        public void ASceneImportedUnderATakenNameIsCopiedBesideItAndAMissingOneIsRefused()
+        {
+            var dir = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "import-" + Path.GetRandomFileName())).FullName;
+            File.WriteAllText(Path.Combine(dir, "一号库.zh"), "old");
+            File.WriteAllText(Path.Combine(dir, "chosen.zh"), "new");
+            Assert.True(ProjectSystem.CopySceneFile(Path.Combine(dir, "chosen.zh"), Path.Combine(dir, "一号库.zh")));
+            Assert.Equal("old", File.ReadAllText(Path.Combine(dir, "一号库.zh")));
+            Assert.Equal("new", File.ReadAllText(Directory.GetFiles(dir, "一号库_??????????????.zh").Single()));
+            Assert.False(ProjectSystem.CopySceneFile(Path.Combine(dir, "none.zh"), Path.Combine(dir, "二号库.zh")));
         }
 
         /// <summary>The same scene in the older layouts: before version 20 without the colour, before 30 with each entity's links in its record.</summary>
