@@ -54,6 +54,7 @@ namespace Start
 
             Settings();
             FreeCamera();
+            VersionMessage();
         }
 
         /// <summary>Resources "UIRoot"'s windows that the panel opens: the save window, which ShowSaveSceneWidowCom finds in the
@@ -81,7 +82,7 @@ namespace Start
                 Build.Set(window, mode, toggle);
             }
             window.transform.Find("coverTog").GetComponent<Toggle>().isOn = true;
-            EngineHost.FillWidgets(window);
+            Fill(window);
             window.transform.Find("errorMsgObj").gameObject.SetActive(false);
         }
 
@@ -161,7 +162,7 @@ namespace Start
             return menu;
         }
 
-        // the title bar: the scene's name, the modes, the file menu, save, the planes, the colour, the path buttons, back,
+        // the title bar: the scene's name, the modes, the file and help menus, save, the planes, the colour, the path buttons, back,
         // the camera views (and the mask over them while a path is edited), the options menu with the settings
         static void TitleBar(GameObject prefab, UIModelInterfacePanel panel)
         {
@@ -181,6 +182,8 @@ namespace Start
             Build.Set(files, "toggle", left.transform.Find("FileTog").GetComponent<Toggle>());
             Buttons(files.gameObject, ("SaveBtn", files.OnClickSaveBtn), ("OpenBtn", files.OnClickOpenBtn), ("NewBtn", files.OnClickNewBtn),
                 ("ImportSceneBtn", files.OnClickImportSceneBtn), ("ExportSceneBtn", files.OnClickExportSceneBtn), ("ImportModelBtn", files.SelectFBXFile), ("ModelGroupsBtn", files.OpenFBXGroup));
+            var help = Menu<UIHelpOperationView>(left, "HelpTog", "HelpMenu");
+            Buttons(help.gameObject, ("ContactBtn", help.ContactUs), ("ManualBtn", help.OpenUserManual), ("VersionBtn", help.OpenVersionMessageAsync));
             Build.Set(title, "arrowShowBtn", Build.Ui<Button>(title.gameObject, "ArrowShowBtn").gameObject);
 
             var save = Build.Ui<Button>(title.gameObject, "SaveBtn");
@@ -268,6 +271,14 @@ namespace Start
             EngineHost.FillWidgets(view);
         }
 
+        // Resources "VersionMsg", which the help menu opens: the version notes, close
+        static void VersionMessage()
+        {
+            var message = EngineHost.Prefab("VersionMsg").AddComponent<VersionMsg>();
+            Build.Set(message, "txt", Build.Ui<TextMeshProUGUI>(message.gameObject, "Text"));
+            Buttons(message.gameObject, ("CloseBtn", message.Close));
+        }
+
         // the import pop-up: name, group, icon, the units (mm first), its sliding panel
         static void ImportPop(GameObject uiRoot)
         {
@@ -281,7 +292,7 @@ namespace Start
             }
             Build.Set(pop, "mTog", pop.transform.Find("MM").GetComponent<Toggle>());
             Build.Set(pop, "popWindow", SlidingPanel(pop.gameObject));
-            EngineHost.FillWidgets(pop);
+            Fill(pop);
             Buttons(pop.gameObject, ("IconBtn", pop.SelectIcon), ("ConfirmBtn", pop.Comfirm), ("CloseBtn", pop.ClosePop));
         }
 
@@ -302,13 +313,21 @@ namespace Start
             Build.Set(view, "popWindow", panel);
             Build.Set(view, "content", Build.Ui<RectTransform>(view.gameObject, "Content"));
             var row = Build.Ui<GroupChild>(view.gameObject, "GroupChild");
-            EngineHost.FillWidgets(row);
+            Fill(row);
             foreach (var (name, click) in new (string, UnityEngine.Events.UnityAction)[] { ("up", row.Up), ("down", row.Down), ("delete", row.Delete) })
                 row.transform.Find(name).GetComponent<Button>().onClick.AddPersistentListener(click);
             row.gameObject.SetActive(false);
             Build.Set(view, "groupChildPrefab", row);
             EngineHost.FillWidgets(view);
             Buttons(view.gameObject, ("AddBtn", view.AddGroup), ("ConfirmBtn", view.OnConfirm), ("CloseBtn", panel.OnExit));
+        }
+
+        // the unset widgets filled, the input fields with the text they show, which they need to take focus
+        static void Fill(Component view)
+        {
+            EngineHost.FillWidgets(view);
+            foreach (var input in view.GetComponentsInChildren<TMP_InputField>(true))
+                if (input.textComponent == null) input.textComponent = Build.Ui<TextMeshProUGUI>(input.gameObject, "Text");
         }
 
         // a pop-up's panel, below the screen until it slides in
