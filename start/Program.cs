@@ -29,7 +29,9 @@ namespace Start
             // the front end's first scene: its root objects all exist before the first Awake
             using var login = new StandIns.LoginServer();
             EngineHost.HostMap["api.example:8041"] = login.Address;
-            Debug.Log($"[start] login server stand-in on {login.Address}; front end: {frontEnd}");
+            using var commands = new StandIns.CommandServer();                  // behind the editor's data source panel
+            EngineHost.HostMap[EditorPages.CommandHost] = commands.Address;
+            Debug.Log($"[start] login server stand-in on {login.Address}, command server stand-in on {commands.Address}; front end: {frontEnd}");
             FrontEnds.Start(frontEnd);
 
             // frames at the player's pace (1/60 s), so work on other threads keeps up as it would
