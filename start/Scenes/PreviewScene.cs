@@ -1,8 +1,8 @@
 // The legacy preview and monitoring scene (build index 1 of the menu, 2 of the login scene): PreviewModelsManager with
-// its managers, gizmo and drawing tool; GameMode over the same managers; the input hub and the camera rig aimed at the
-// scene's centre; the pages by name (the loading page, the main page with its device, fault and monitor lists and the
-// device pop-up, the title bar, the device, system, history, permission and inventory pages, the message box); the
-// active PoolRoot. GameGizmos is the ECS editor's entry object: here it only holds the camera (its Start is off).
+// its managers, gizmo and drawing tool; GameMode over the same managers and the tag it puts over each device; the input
+// hub and the camera rig aimed at the scene's centre; the pages by name (the loading page, the main page with its device,
+// fault and monitor lists and the device pop-up with its close button, the title bar, the device, system, history,
+// permission and inventory pages, the message box); the active PoolRoot. GameGizmos is the ECS editor's entry object: here it only holds the camera (its Start is off).
 using EnhancedScrollerDemos.ExpandingCells;
 using EnhancedUI.EnhancedScroller;
 using PreviewMode.Model;
@@ -31,7 +31,8 @@ namespace Start
             Build.Set(mode, "_ModelManager", preview._ModelManager);
             Build.Set(mode, "_EquipmentManager", preview._EquipmentManager);
             Build.Set(mode, "_GoodsManager", preview._GoodsManager);
-            EngineHost.FillWidgets(mode);                                      // the device and monitor tags
+            Build.Set(mode, "devTag", Prefab<Devtips>(tag => Badge(tag, "greenSpt", "redSpt")).gameObject);   // the tag over each device
+            EngineHost.FillWidgets(mode);
             var input = Build.Root("InputMgr").AddComponent<InputMgr>();
             input.mMouse.onClick = new MouseCoder.MouseClickEvent();
             input.mMouse.onScroll = new MouseCoder.MouseScrollEvent();
@@ -51,7 +52,15 @@ namespace Start
             Build.Set(main, "deviceListVision2", DeviceList(main.transform));
             Build.Set(main, "errorListView", List<ErrorListView, ErrorCell>(main.transform));
             Build.Set(main, "monitorView", List<MonitorView, MonitorChild>(main.transform));
-            Build.Set(main, "dePopWindow", Screen<DePopWindow>(main.transform, "dePopWindow"));
+            var device = Node<DePopWindow>(main.transform, "dePopWindow");
+            var scale = Node<ScalePopWindow>(device.transform, "popWindow");
+            Build.Set(device, "popWindow", scale);
+            Badge(device, "greenSpt", "redSpt");
+            EngineHost.FillWidgets(device);
+            var close = Node<Button>(device.transform, "Close");            // closes the pop-up, clearing the device's alarm look
+            close.onClick.AddPersistentListener(device.OnClose);
+            close.onClick.AddPersistentListener(scale.CloseWindow);
+            Build.Set(main, "dePopWindow", device);
             EngineHost.FillWidgets(main);
             foreach (var (toggle, handler) in new (string, UnityEngine.Events.UnityAction<bool>)[] { ("DeviceList", main.OpenDeviceListView),
                          ("ErrorList", main.OpenErrorView), ("MonitorList", main.OpenMonitorView), ("View45", main.OnClick45), ("View90", main.OnClick90),
@@ -75,12 +84,19 @@ namespace Start
 
         static T Add<T>(Transform parent) where T : Component => Node(parent, typeof(T).Name).gameObject.AddComponent<T>();
 
-        // a row prefab its list copies, with its widgets
-        static T Prefab<T>() where T : Component
+        // a row prefab its list copies: the fields set, then its other widgets
+        static T Prefab<T>(System.Action<T> set = null) where T : Component
         {
             var row = EngineHost.Prefab(typeof(T).Name).AddComponent<T>();
+            set?.Invoke(row);
             EngineHost.FillWidgets(row);
             return row;
+        }
+
+        // the two badges of a state (blank art) in the named sprite fields
+        static void Badge(Component owner, string green, string red)
+        {
+            foreach (var field in new[] { green, red }) Build.Set(owner, field, Sprite.Create(new Texture2D(1, 1) { name = field }, new Rect(0, 0, 1, 1), Vector2.zero));
         }
 
         // a list that slides in: its rows under its content, made from its row prefab
@@ -89,6 +105,7 @@ namespace Start
             var view = Add<TView>(parent);
             Build.Set(view, "popWindow", view.gameObject.AddComponent<PopWindow>());
             Build.Set(view, "prefab", Prefab<TRow>().gameObject);
+            Build.Set(view, "content", Node(view.transform, "Content"));
             EngineHost.FillWidgets(view);
             return view;
         }
@@ -100,10 +117,11 @@ namespace Start
             list.popWindow = list.gameObject.AddComponent<PopWindow>();
             list.scroller = Node<EnhancedScroller>(list.transform, "scroller");
             ((RectTransform)list.scroller.transform).sizeDelta = new Vector2(300, 2000);
-            var row = Prefab<DeviceCellView>();
-            Build.Set(row, "childPrefab", Prefab<CellChild>());
-            Build.Set(row, "content", Node(row.transform, "Rows"));
-            list.cellViewPrefab = row;
+            list.cellViewPrefab = Prefab<DeviceCellView>(row =>
+            {
+                Build.Set(row, "childPrefab", Prefab<CellChild>(child => Badge(child, "greenSprite", "redSprite")));
+                Build.Set(row, "content", Node(row.transform, "Rows"));
+            });
             EngineHost.FillWidgets(list);
             return list;
         }

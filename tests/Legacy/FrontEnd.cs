@@ -104,6 +104,7 @@ namespace Tests.Legacy
             EngineHost.Step();
             Find("ProjectManagementInterface/rightInterface/ProjectManagement/group/Row0/Content/Buttons/PreviewToggle").GetComponent<UnityEngine.UI.Toggle>().isOn = true;
             Assert.True(EngineHost.RunUntil(() => Object.FindObjectOfType<LoadPanel>() == null && Object.FindObjectOfType<MainPanel>() != null), "the preview did not come up to its main page");
+            EngineHost.Step();                                                                         // the page's parts have started
             return GameMode.Instance;
         }
 
