@@ -1,6 +1,7 @@
 // The build's assets that the legacy front ends' scenes load: the hotkey defaults, the module's models (LegacyModels),
-// the editor's Resources prefabs (the left tool bar's buttons and path rows, the right tool bar's rows, the path
-// arrow) and the icons its buttons load by caption (blank textures).
+// the UI system's root (whose message box the menu's title bar asks with), the editor's Resources prefabs (the left tool
+// bar's buttons and path rows, the right tool bar's rows, the path arrow) and the icons its buttons load by caption
+// (blank textures).
 using System.IO;
 using System.Linq;
 using EditorMode.UI.RightTools;
@@ -21,6 +22,11 @@ namespace Start
             JsonUtility.FromJsonOverwrite(File.ReadAllText(Path.Combine(Application.streamingAssetsPath, "HotKeyMaps.json")), hotkeys);
             EngineHost.Assets["热键配置"] = hotkeys;
             LegacyModels.Add();
+            // Resources "UIRoot", which the UI system opens: the canvas with the tips and the message box
+            var uiRoot = EngineHost.Prefab("UIRoot");
+            uiRoot.AddComponent<Canvas>();
+            Build.Child<SyvoZo.NotificatioManager>(uiRoot, "Notification");
+            Build.Child<MsgBoxWindow>(uiRoot, "MsgBoxWindow");
 
             // the left bar's button (an image and its caption) and motion path row (name, play, edit, delete)
             var button = EngineHost.Prefab("UI/LeftToolBar/UI_Image_Text");

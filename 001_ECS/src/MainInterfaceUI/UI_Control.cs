@@ -30,6 +30,9 @@ namespace MainInterfaceUI
 
         void Start()
         {
+            // The UI system that the title's buttons use (its root's scale, its message box), which
+            // nothing else opens in this scene: GameGizmos.Start opens it in the ECS editor.
+            _ = UIArch.Open();
             // Runs before the windows are collected, so the title buttons work on the first screen
             // shown.
             title.GetComponent<UIAppSettingBtns>().Init();
