@@ -45,12 +45,14 @@ namespace Tests.Legacy
             EngineHost.Step();
         }
 
-        /// <summary>The menu, then what a successful login does: the user's save path, the project window.</summary>
+        /// <summary>The menu, then what a successful login does: the user's save path (set to a folder of the player's), the project window.</summary>
         public static UI_Control BehindLogin(bool restart = false)
         {
             Start(global::Start.FrontEnds.Menu, restart);
             DataSave.useName = "admin";
             UISystem.Instance.SetUserName(DataSave.useName, "");
+            Directory.CreateDirectory(LoadDataToDataSave.defaultPath + DataSave.useName);     // the user's save folder (the export path page's setting) in the player's folder
+            LoadDataToDataSave.SaveSavePath(s_Data + "/文件存储/");
             DataSave.savePath = LoadDataToDataSave.LoadSavePath(DataSave.useName);
             UI_Control.ins.OpenWindow("ProjectManagementInterface");
             EngineHost.Step();
