@@ -159,12 +159,12 @@ public class GroupView : AbstractPopWindow, IController
         {
             if (currentMap[currentMap.Keys.ToList()[i]] == index)
             {
-                currentMap.Set(currentMap.Keys.ToList()[i], tempCur1);
+                currentMap.Set(currentMap.Keys.ToList()[i], tempCur1, true);
                 break;
             }
         }
 
-        currentMap.Set(groupName, index);
+        currentMap.Set(groupName, index, true);
 
         // Re-sorting by index makes the rebuilt rows follow the new order.
         var ret = currentMap.OrderBy(x => x.Value).ToDictionary(x => x.Key, x => x.Value);

@@ -10,32 +10,89 @@ using Xunit;
 namespace Tests.Files
 {
     /// <summary>Job 6: a model file imported from the editor into the custom models (FBXModel.csv), listed by the model library
-    /// and placed from it over the floor.</summary>
+    /// and placed from it over the floor; the models grouped from the groups pop-up and their settings, the groups
+    /// reordered, renamed and deleted, a model deleted.</summary>
     public class CustomModelTests
     {
+        /// <summary>The file menu's "import model": the file chosen in the system's dialog (a Windows call, as written), then the pop-up.</summary>
+        static void Import(string file, string name)
+        {
+            file = Path.Combine(Application.persistentDataPath, file);
+            File.WriteAllText(file, name);
+            var pop = Player.UI.PushPopWindow<ImportFbxPop>("ImportFbxPop").Result;
+            pop.OnEnter();
+            pop.Init(file);
+            Player.Type("modelName", name, pop);
+            Player.Press("ConfirmBtn", pop);
+        }
+
+        static UIModelSelectScrollView Library => Player.Find<UIModelSelectScrollView>("LeftWindow/ModelLibrary");
+
+        /// <summary>The library's model buttons that show a model (a row's unused ones are blank).</summary>
+        static UIModelSelectRowCellView[] Models => Library.GetComponentsInChildren<UIModelSelectRowCellView>().Where(r => r.container.activeSelf).ToArray();
+
+        /// <summary>The library's custom header opened: each group's header with the names of the models under it ("group: model model").</summary>
+        static string[] CustomModels()
+        {
+            Library.GetComponentsInChildren<UIModelSelectHeadView>().Single(h => h.TargetTypeModel.RootName == "自定义模型库").GetComponent<Button>().onClick.Invoke();
+            EngineHost.Step();
+            var rows = Models;
+            return Library.GetComponentsInChildren<UIModelSelectHeadView>().Where(h => h.TargetTypeModel.SubClass != null && h.TargetTypeModel.RootName == "自定义模型库")
+                .Select(h => h.TargetTypeModel.SubClass + ": " + string.Join(" ", rows.Where(r => r.TargetModel.subClass == h.TargetTypeModel.SubClass).Select(r => r.TargetModel.modelName))).ToArray();
+        }
+
+        /// <summary>The file menu's groups pop-up.</summary>
+        static GroupView Groups()
+        {
+            Player.Find<Toggle>("TitleBar/LeftBtnGroup/FileTog").isOn = true;
+            Player.Press("TitleBar/LeftBtnGroup/FileMenu/ModelGroupsBtn");
+            return Player.UI.UiRoot.GetComponentInChildren<GroupView>();
+        }
+
+        /// <summary>The groups pop-up's rows in order.</summary>
+        static GroupChild[] Rows(GroupView groups)
+        {
+            EngineHost.Step();                                                   // the last rows are gone
+            return groups.transform.Find("Content").GetComponentsInChildren<GroupChild>();
+        }
+
+        static string[] Names(GroupView groups) => Rows(groups).Select(r => Player.Find<TMP_InputField>("nameInput", r).text).ToArray();
+
+        /// <summary>The model's settings, opened from its row in the library.</summary>
+        static FbxSettingView Settings(string model)
+        {
+            CustomModels();
+            Player.Press("mCanSetting", Models.Single(r => r.TargetModel.modelName == model));
+            return Player.UI.UiRoot.GetComponentInChildren<FbxSettingView>();
+        }
+
+        /// <summary>A new group added from the groups pop-up, the model moved into it from its settings.</summary>
+        static void NewGroupOf(string model)
+        {
+            var groups = Groups();
+            Player.Press("AddBtn", groups);
+            Player.Press("ConfirmBtn", groups);
+            var settings = Settings(model);
+            var chosen = Player.Find<TMP_Dropdown>("groupChose", settings);
+            chosen.value = chosen.options.FindIndex(o => o.text == "新建分组");
+            Player.Press("ConfirmBtn", settings);
+        }
+
+        static void Answer(string button) => Player.Press("MsgBoxWindow/" + button, Player.UI.UiRoot.transform);
+
         [Fact]
         public void AnImportedModelIsListedByTheLibraryAndPlacedOverTheFloor()
         {
             Player.OpenEditor();
-            var file = Path.Combine(Application.persistentDataPath, "chair.fbx");
-            File.WriteAllText(file, "chair");
-
-            // the file menu's "import model": the file chosen in the system's dialog (a Windows call, as written), then the pop-up
-            var pop = Player.UI.PushPopWindow<ImportFbxPop>("ImportFbxPop").Result;
-            pop.OnEnter();
-            pop.Init(file);
-            Player.Type("modelName", "椅子", pop);
-            pop.transform.Find("ConfirmBtn").GetComponent<Button>().onClick.Invoke();
+            Import("chair.fbx", "椅子");
             Assert.True(File.Exists(GlobalData._CustomModelsPath + "chair.fbx"));
             Assert.Contains("椅子", File.ReadAllText(GlobalData._CustomModelsPath + "FBXModel.csv"));
 
             // the library's new header opened; the model's row pressed and dragged out over the floor, released there
-            var library = Player.Find<UIModelSelectScrollView>("LeftWindow/ModelLibrary");
-            var heads = library.GetComponentsInChildren<UIModelSelectHeadView>();
+            var heads = Library.GetComponentsInChildren<UIModelSelectHeadView>();
             Assert.All(heads, h => Assert.Equal(h.TargetTypeModel.RootName, h.Get<TextMeshProUGUI>("mNameText").text));   // each class by its name
-            heads.Single(h => h.TargetTypeModel.RootName == "自定义模型库").GetComponent<Button>().onClick.Invoke();
-            EngineHost.Step();
-            var row = library.GetComponentsInChildren<UIModelSelectRowCellView>().Single(r => r.TargetModel?.modelName == "椅子");
+            Assert.Equal(new[] { "未分组: 椅子" }, CustomModels());
+            var row = Models.Single(r => r.TargetModel.modelName == "椅子");
             EventSystem.current.pointerOverGameObject = row.gameObject;
             Input.SetMouseButton(0, true);
             ExecuteEvents.Execute<IPointerDownHandler>(row.gameObject, new PointerEventData(EventSystem.current), (h, e) => h.OnPointerDown((PointerEventData)e));
@@ -51,6 +108,77 @@ namespace Tests.Files
             Assert.Equal(new Vector3Int(300, 50, 200), placed.Position.Value);                      // half a metre over the floor
             Assert.Equal(Vector3.one * 0.001f, placed.Owner.ModelTrans.localScale);                // imported in millimetres
             Assert.True(placed.Owner.ModelTrans.gameObject.activeInHierarchy);
+        }
+
+        [Fact]
+        public void AModelMovedIntoANewGroupIsListedUnderItsHeader()
+        {
+            Player.OpenEditor();
+            Import("chair.fbx", "椅子");
+            Import("desk.fbx", "桌子");
+            NewGroupOf("椅子");
+            Assert.Equal(new[] { "新建分组: 椅子", "未分组: 桌子" }, CustomModels());
+        }
+
+        [Fact]
+        public void GroupsAreReorderedInThePopUpOnlyOnceConfirmed()
+        {
+            Player.OpenEditor();
+            Import("chair.fbx", "椅子");
+            var groups = Groups();
+            Player.Press("AddBtn", groups);
+            Player.Press("AddBtn", groups);
+            Player.Press("down", Rows(groups)[0]);
+            Assert.Equal(new[] { "新建分组_1", "新建分组" }, Names(groups));
+            Player.Press("CloseBtn", groups);                                    // not confirmed: the order stays
+            Groups();
+            Assert.Equal(new[] { "新建分组", "新建分组_1" }, Names(groups));
+            Player.Press("down", Rows(groups)[0]);
+            Player.Press("ConfirmBtn", groups);
+            Groups();
+            Assert.Equal(new[] { "新建分组_1", "新建分组" }, Names(groups));
+        }
+
+        [Fact]
+        public void AGroupRenamedInItsRowKeepsItsModels()
+        {
+            Player.OpenEditor();
+            Import("chair.fbx", "椅子");
+            NewGroupOf("椅子");
+            var groups = Groups();
+            Player.Type("nameInput", "办公", Rows(groups).Single());
+            Player.Press("ConfirmBtn", groups);
+            Assert.Equal(new[] { "办公: 椅子" }, CustomModels());
+        }
+
+        [Fact]
+        public void AGroupIsDeletedWithItsModelsAndTheirFilesOnceTheUserConfirms()
+        {
+            Player.OpenEditor();
+            Import("chair.fbx", "椅子");
+            Import("desk.fbx", "桌子");
+            NewGroupOf("椅子");
+            var groups = Groups();
+            Player.Press("delete", Rows(groups).Single());
+            Answer("cancelBtn");
+            Assert.Single(Rows(groups));
+            Player.Press("delete", Rows(groups).Single());
+            Answer("confirmBtn");
+            Assert.Empty(Rows(groups));
+            Assert.False(File.Exists(GlobalData._CustomModelsPath + "chair.fbx"));
+            Assert.Equal(new[] { "未分组: 桌子" }, CustomModels());
+        }
+
+        [Fact]
+        public void AModelIsDeletedFromItsSettingsOnceTheUserConfirms()
+        {
+            Player.OpenEditor();
+            Import("chair.fbx", "椅子");
+            Import("desk.fbx", "桌子");
+            Player.Press("DeleteBtn", Settings("椅子"));
+            Answer("confirmBtn");
+            Assert.Equal(new[] { "未分组: 桌子" }, CustomModels());
+            Assert.DoesNotContain("椅子", File.ReadAllText(GlobalData._CustomModelsPath + "FBXModel.csv"));
         }
     }
 }
