@@ -1,3 +1,4 @@
+using System.Buffers.Binary;
 using System.IO;
 using ECS;
 using TMPro;
@@ -51,6 +52,9 @@ namespace Tests.Screens
             Player.Type("nameInput", "一号库", save);
             save.transform.Find("confirmBtn").GetComponent<Button>().onClick.Invoke();
             Assert.True(File.Exists(Path.Combine(GlobalConfig.CurrentProject.ProjectPath, "一号库.zh")));
+            var thumbnail = File.ReadAllBytes(Path.Combine(GlobalConfig.CurrentProject.ProjectPath, "一号库.png"));   // taken by the main camera,
+            Assert.Equal((448, 264), (BinaryPrimitives.ReadInt32BigEndian(thumbnail[16..]), BinaryPrimitives.ReadInt32BigEndian(thumbnail[20..])));
+            Assert.Same(Player.Find<RawImage>("ViewWin/FullScreen").texture, GameGizmos.Instance.MainCamera.targetTexture);   // which shows in its view again
             Assert.Equal(0, save.GetComponent<CanvasGroup>().alpha);
 
             Player.Find<Toggle>("TitleBar/Modes/SimPathEditorTog").isOn = true;         // path editing: the path buttons in place of save
