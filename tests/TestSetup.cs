@@ -40,7 +40,6 @@ namespace Tests
             typeof(SyvoZo.Architecture<UIArch>).GetField("mArchitecture", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
             typeof(UISystem).GetField("instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
             AssetLoader.Instance.base2Assets.Clear();                        // the launch module's assets (its bundles closed by the stand-in)
-            FBXModelSystem.isInit = false;                                   // the custom models are read again at their first use
             foreach (var (field, value) in s_GlobalData) field.SetValue(null, value);
             Singleton<EventManager>.Instance.RemoveAllListeners();           // the last scene's handlers go with it
             Singleton<PoolsManager>.Instance.poolDic = null;                 // the pools' root went with the scene: they start again
