@@ -24,7 +24,7 @@ namespace Tests.Cameras
         [Fact]
         public void ThePickedDeviceIsOrbitedPannedAndZoomed()
         {
-            var device = FrontEnd.Pick(FrontEnd.Preview(), "堆垛机货架001").position;
+            var device = FrontEnd.Pick(FrontEnd.Preview(), "直线输送线001").position;
             EngineHost.Run(40);
             var cam = Camera.main.transform;
             var before = cam.position - device;

@@ -24,7 +24,15 @@ namespace Tests.Legacy
             DragMoveTests.AssertNear(new Vector3(0, 0, 2), second.selfObj.transform.position);   // snapped end to end
             Assert.Same(first.interfaces[0], second.interfaces[1].linkInterface);
 
-            var path = NewPath(main, first);
+            Page(main).GetComponentInChildren<TMP_Dropdown>().value = 1;                         // the catalogue's other lists: 搬运类, the cameras
+            Assert.Equal(new[] { "环形穿梭车", "水平平移车" }, Listed(main).Select(b => b.GetComponentInChildren<TextMeshProUGUI>().text));
+            Menu(main, 0, 2);
+            var camera = Assert.Single(Listed(main));
+            Assert.Equal("摄像机", camera.GetComponentInChildren<TextMeshProUGUI>().text);
+            Drop(camera, new Vector3(3, 0, 0));
+            Assert.Equal("摄像机", Assert.Single(main._ModelManager._Models)._ModelData._Name);
+
+            var path = NewPath(main, first);                                                    // a path through the conveyors
             Assert.Equal(new[] { first, second }, path._PathModels);
             var row = main._MotionPage._ContentObj.GetComponentInChildren<MotionPathUI>();
             Pointer(row.transform.GetChild(1).gameObject, EventTriggerType.PointerDown);         // play
@@ -108,29 +116,37 @@ namespace Tests.Legacy
             Pointer(left.transform.GetChild(1).GetChild(j).gameObject, EventTriggerType.PointerClick);
         }
 
-        /// <summary>The selection tool, then two pieces of the catalogue's shelves dragged onto the floor: at the origin, then at a point.</summary>
+        /// <summary>The selection tool, then two of the catalogue's conveyors (输送类) dragged onto the floor: at the origin, then at a point.</summary>
         internal static (BaseEquipment, BaseEquipment) TwoPieces(GameMainMgr main, Vector3 second)
         {
             Use<ClickSelection_UITopTool>(main);
-            Menu(main, 0, 1);                                                                   // 模型, 设备
-            var page = main._UIManager._LeftToolBarControl.transform.GetChild(0).GetChild(0);
-            var types = page.GetComponentInChildren<TMP_Dropdown>();
-            Assert.Equal(new[] { "输送类", "搬运类", "货架" }, types.options.Select(o => o.text));
-            types.value = 2;
-            var content = page.GetChild(0).GetChild(0);
-            var buttons = Enumerable.Range(0, content.childCount).Select(i => content.GetChild(i)).Where(b => b.gameObject.activeSelf).ToArray();
-            Assert.Equal("堆垛机货架", buttons[1].GetComponentInChildren<TextMeshProUGUI>().text);
-            foreach (var at in new[] { Vector3.zero, second })
-            {
-                Input.mousePosition = Camera.main.WorldToScreenPoint(at + new Vector3(1, 0, 1));
-                Pointer(buttons[1].gameObject, EventTriggerType.BeginDrag);
-                Input.mousePosition = Camera.main.WorldToScreenPoint(at);
-                Pointer(buttons[1].gameObject, EventTriggerType.Drag);
-                Pointer(buttons[1].gameObject, EventTriggerType.Drag);                         // held there a moment
-                Pointer(buttons[1].gameObject, EventTriggerType.EndDrag);
-            }
+            Menu(main, 0, 1);                                                                   // 模型, 设备: its first type shown
+            Assert.Equal(new[] { "输送类", "搬运类", "货架" }, Page(main).GetComponentInChildren<TMP_Dropdown>().options.Select(o => o.text));
+            var buttons = Listed(main);
+            Assert.Equal(new[] { "直线输送线", "AGV停靠站", "取货工位", "出库口" }, buttons.Select(b => b.GetComponentInChildren<TextMeshProUGUI>().text));
+            foreach (var at in new[] { Vector3.zero, second }) Drop(buttons[0], at);
             var pieces = main._EquipmentManager._Equipments;
             return (pieces[0], pieces[1]);
+        }
+
+        static Transform Page(GameMainMgr main) => main._UIManager._LeftToolBarControl.transform.GetChild(0).GetChild(0);
+
+        /// <summary>The buttons the model page lists.</summary>
+        internal static Transform[] Listed(GameMainMgr main)
+        {
+            var content = Page(main).GetChild(0).GetChild(0);
+            return Enumerable.Range(0, content.childCount).Select(i => content.GetChild(i)).Where(b => b.gameObject.activeSelf).ToArray();
+        }
+
+        /// <summary>A catalogue button dragged onto the floor at a point, held there a moment and let go.</summary>
+        internal static void Drop(Transform button, Vector3 at)
+        {
+            Input.mousePosition = Camera.main.WorldToScreenPoint(at + new Vector3(1, 0, 1));
+            Pointer(button.gameObject, EventTriggerType.BeginDrag);
+            Input.mousePosition = Camera.main.WorldToScreenPoint(at);
+            Pointer(button.gameObject, EventTriggerType.Drag);
+            Pointer(button.gameObject, EventTriggerType.Drag);
+            Pointer(button.gameObject, EventTriggerType.EndDrag);
         }
 
         /// <summary>运动规划, 输送线: a new path, edited from its first piece.</summary>

@@ -79,7 +79,7 @@ namespace Tests.Legacy
         }
 
         /// <summary>
-        /// Behind the login: a scene made in the editor (two shelves snapped end to end, a path from the first), saved on
+        /// Behind the login: a scene made in the editor (two conveyors snapped end to end, a path from the first), saved on
         /// the way back; an interface published; the project previewed (menu scene 1), up to its main page.
         /// </summary>
         public static GameMode Preview()

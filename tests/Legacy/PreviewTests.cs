@@ -17,13 +17,13 @@ namespace Tests.Legacy
         public void APublishedProjectsSceneIsPreviewedWithItsDevicesPathAndPagesAndTheCloseButtonGoesBack()
         {
             var mode = Preview();
-            Assert.Equal(new[] { "堆垛机货架001", "堆垛机货架002" }, mode.mDeviceMap.Keys.OrderBy(k => k));
+            Assert.Equal(new[] { "直线输送线001", "直线输送线002" }, mode.mDeviceMap.Keys.OrderBy(k => k));
             var goods = Object.FindObjectOfType<PreviewModelsManager>()._GoodsManager;
             Assert.True(EngineHost.RunUntil(() => goods._Goods.Count > 0, 60));                       // the path plays
 
-            var device = Pick(mode, "堆垛机货架001");                                                  // a click shows it, a second flies to it
+            var device = Pick(mode, "直线输送线001");                                                  // a click shows it, a second flies to it
             var page = Object.FindObjectOfType<MainPanel>();
-            Assert.Equal("堆垛机货架001", page.transform.Find("dePopWindow/mDevName").GetComponent<TMP_Text>().text);
+            Assert.Equal("直线输送线001", page.transform.Find("dePopWindow/mDevName").GetComponent<TMP_Text>().text);
             EngineHost.Run(40);
             Assert.Equal(8, Vector3.Distance(Camera.main.transform.position, device.position), 1);
 
@@ -31,7 +31,7 @@ namespace Tests.Legacy
             EngineHost.Step();
             var list = page.transform.Find("DeviceListVision2").GetComponent<DeviceListVision2>();
             Assert.Equal("2", list.transform.Find("sheBeiZongShu").GetComponent<TMP_Text>().text);
-            Assert.Equal("堆垛机货架", list.scroller.GetComponentInChildren<EnhancedScrollerDemos.ExpandingCells.DeviceCellView>().transform.Find("headerText").GetComponent<TMP_Text>().text);
+            Assert.Equal("直线输送线", list.scroller.GetComponentInChildren<EnhancedScrollerDemos.ExpandingCells.DeviceCellView>().transform.Find("headerText").GetComponent<TMP_Text>().text);
 
             var title = Object.FindObjectOfType<TitlePanel>();                                         // the title bar's pages, one at a time
             Assert.Equal("一号库管理系统", title.transform.Find("projectName").GetComponent<TMP_Text>().text);

@@ -105,7 +105,7 @@ namespace Tests.Screens
 
             var belt = AnalysisModeEX.GetModelButtonDataById("8");
             Assert.Equal("直线输送线", belt.modelName);
-            Assert.Equal("输送线", belt.subClass);
+            Assert.Equal("输送类", belt.subClass);
             Assert.Equal("equipment", belt.modelType);
             Assert.True(belt.CanMove);
             Assert.False(AnalysisModeEX.GetModelButtonDataById("65").CanMove);
