@@ -33,13 +33,18 @@ namespace Start
             }
         }
 
-        // the carriers: the AGVs (the mast, whose collider gives the fork's height, and the carriage); the linear and the
+        // the carriers: the AGVs (the body, clear of the floor where the AGVs look for each other when they turn; the mast,
+        // whose collider gives the fork's height; the carriage); the linear and the
         // circular RGV: their tracks, their interfaces on both sides, their cars on the deck (载货台), a car being a box of
         // 25 slices with rollers or a chain plate, the circular one's car holding the goods (辅色占位)
         static void Carriers()
         {
             foreach (var name in new[] { "AGV小车", "叉式agv", "辊道AGV", "链式AGV", "潜伏式AGV", "箱式辊道AGV", "搬运AGV" })
-                Model(name, new Vector3(1, 2, 1.8f), "提升结构", "载货台").transform.Find("提升结构").gameObject.AddComponent<BoxCollider>();
+            {
+                var agv = Model(name, new Vector3(1, 1.6f, 1.8f), "提升结构", "载货台");
+                agv.GetComponent<BoxCollider>().center = new Vector3(0, 0.2f, 0);
+                agv.transform.Find("提升结构").gameObject.AddComponent<BoxCollider>();
+            }
             RollerCar(EngineHost.Prefab("辊道穿梭车"));
             Car(EngineHost.Prefab("链式穿梭车"));
 
@@ -84,9 +89,7 @@ namespace Start
             var stacker = Model("堆垛机货架", "存货点", "提升机根节点", "接口");
             Renderers(stacker, "立柱根节点/立柱", "顶部竖向固定杆/杆", "顶部横向固定杆/杆", "横杆根节点/横杆", "竖杆根节点/竖杆");
             stacker.transform.Find("存货点").gameObject.AddComponent<BoxCollider>();
-            Model("堆垛机", new Vector3(1.5f, 10, 3), "地轨", "天轨", "地轨端头-A", "地轨端头-B", "底座-前", "底座-中", "底座-后", "顶座-前", "顶座-中",
-                "顶座-后", "立柱-1", "立柱-2", "动力部分", "爬篓", "载货台/前护栏", "载货台/上护栏", "载货台/后护栏", "载货台/底板", "载货台/前外货叉",
-                "载货台/后外货叉", "载货台/前中货叉", "载货台/后中货叉", "载货台/前内货叉", "载货台/后内货叉");
+            Ports(Crane(Model("堆垛机", new Vector3(1.5f, 10, 3))), (new Vector3(0, 0, -1.5f), 180), (new Vector3(0, 0, 1.5f), 0));
 
             // multi-shuttle shelves (row 68): tracks, pillars, pallet boards, buffer stations, end frames; goods lifts and
             // car lifts with their carriers, the cars with their forks; its interfaces, two an aisle at its goods lifts,
@@ -118,6 +121,16 @@ namespace Start
             foreach (var wheels in new[] { "x", "z", "ding" }) Build.Set(shuttle, wheels, Part(shuttle.transform, wheels).gameObject);
         }
 
+        /// <summary>A stacker crane: its tracks, bases, pillars and carriage with guards and forks, stretched with its shelf.</summary>
+        static GameObject Crane(GameObject crane)
+        {
+            foreach (var part in new[] { "地轨", "天轨", "地轨端头-A", "地轨端头-B", "底座-前", "底座-中", "底座-后", "顶座-前", "顶座-中", "顶座-后",
+                "立柱-1", "立柱-2", "动力部分", "爬篓", "载货台/前护栏", "载货台/上护栏", "载货台/后护栏", "载货台/底板", "载货台/前外货叉",
+                "载货台/后外货叉", "载货台/前中货叉", "载货台/后中货叉", "载货台/前内货叉", "载货台/后内货叉" })
+                Part(crane.transform, part);
+            return crane;
+        }
+
         /// <summary>A lift: its carrier (载货台), its legs, beams, tracks and top board stretched with the shelf's height.</summary>
         static void Lift(string name)
         {
@@ -125,29 +138,6 @@ namespace Start
             foreach (var part in new[] { "载货台", "前左腿", "前右腿", "后左腿", "后右腿", "左下竖梁", "左中竖梁", "左上竖梁", "右下竖梁", "右中竖梁",
                 "右上竖梁", "前下横梁", "后下横梁", "左提升轨道", "右提升轨道", "顶板" })
                 Part(lift, part);
-        }
-
-        static void Others()
-        {
-            // the robotic arm (row 61): its base turns to the goods, two joints reach the end by the IK node (off until a
-            // task starts) for the target it is given, the home target where the end rests
-            var arm = Model("机械手", new Vector3(1.5f, 2, 1.5f)).AddComponent<RoboticArm>();
-            var turn = Part(arm.transform, "底座");
-            turn.localPosition = new Vector3(0, 0.3f, 0);
-            var shoulder = Part(turn, "b1");
-            shoulder.localPosition = new Vector3(0, 1, 0);
-            var elbow = Part(shoulder, "b2");
-            elbow.localPosition = new Vector3(0, 0, 1.2f);
-            var end = Part(elbow, "末端");
-            end.localPosition = new Vector3(0, 0, 1.2f);
-            var home = Part(arm.transform, "原点");
-            home.localPosition = new Vector3(0, 1.3f, 2.4f);
-            var ik = arm.gameObject.AddComponent<HybridInverseKinematicsNode>();
-            (ik.rootNode, ik.endNode, ik.enabled) = (shoulder, end, false);
-            Build.Set(arm, "mIKNode", ik);
-            Build.Set(arm, "orginPos", home.gameObject);
-            foreach (var (field, part) in new[] { ("mEndPoint", end), ("mRoboticTrayPos", end), ("mRoboticTrayEndPos", end), ("root", turn), ("b1", shoulder), ("b2", elbow) })
-                Build.Set(arm, field, part);
         }
 
         // the goods the paths carry and the shelves store, and their pallets

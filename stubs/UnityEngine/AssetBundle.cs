@@ -21,6 +21,7 @@ namespace UnityEngine
     public sealed class AssetBundle : Object
     {
         static readonly Dictionary<string, AssetBundle> s_Open = new Dictionary<string, AssetBundle>();
+        static AssetBundle() => EngineHost.Resetting += s_Open.Clear;   // a reset engine is a new process: no bundle is open
         string m_Path;
         bool m_Unloaded;
 

@@ -5,6 +5,10 @@ namespace UnityEngine
 {
     public class Collider : Component
     {
+        // every collider made, so that Physics queries them without walking the scene's objects (the dead are dropped there)
+        internal static readonly System.Collections.Generic.List<Collider> s_Made = new System.Collections.Generic.List<Collider>();
+        public Collider() => s_Made.Add(this);
+
         public bool enabled { get; set; } = true;
         public bool isTrigger { get; set; }
 

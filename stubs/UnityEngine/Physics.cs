@@ -17,7 +17,8 @@ namespace UnityEngine
         static IEnumerable<Collider> Colliders(int layerMask, QueryTriggerInteraction triggers)
         {
             bool hitTriggers = triggers == QueryTriggerInteraction.Collide || (triggers == QueryTriggerInteraction.UseGlobal && queriesHitTriggers);
-            foreach (var c in Object.FindObjectsOfType<Collider>())
+            Collider.s_Made.RemoveAll(c => !Object.IsAlive(c));
+            foreach (var c in Collider.s_Made.ToArray())
             {
                 if (!c.enabled || !c.gameObject.activeInHierarchy) continue;
                 if ((layerMask & (1 << c.gameObject.layer)) == 0) continue;

@@ -59,27 +59,9 @@ namespace Tests.Motion
             new GameObject("Number").AddComponent<TMPro.TextMeshPro>().transform.SetParent(marker.transform, false);
         }
 
-        /// <summary>
-        /// Runs frames until done() holds or the seconds of game time pass, at most <paramref name="speedUp"/> times
-        /// faster than the clock: the warehouse cars wait on Task.Delay, which the host's frames at 60 a second pace.
-        /// </summary>
-        public static bool RunPaced(System.Func<bool> done, float seconds, float speedUp = 10)
-        {
-            var clock = System.Diagnostics.Stopwatch.StartNew();
-            float start = Time.time;
-            while (Time.time - start < seconds)
-            {
-                if (done()) return true;
-                while ((Time.time - start) > speedUp * clock.Elapsed.TotalSeconds) System.Threading.Thread.Sleep(1);
-                EngineHost.Step();
-            }
-            return done();
-        }
-
         static void OnLog(string text, string stack, LogType type) => Logs.Add(text);
 
         public static MotionSimulationSystem Paths => Coordinator.Instance.GetSystem<MotionSimulationSystem>();
-        public static AnimatorSystem Animator => Coordinator.Instance.GetSystem<AnimatorSystem>();
 
         /// <summary>
         /// The model of table row <paramref name="tableID"/> in the asset table: a box in the main colour
@@ -131,14 +113,6 @@ namespace Tests.Motion
             var ads = Coordinator.Instance.GetSystem<AdsorptionSystem>();
             ads.entitys[a.ID]._InterfaceLinkedID[fromInterface] = b.ID;
             ads.entitys[b.ID]._InterfaceLinkedID[toInterface] = a.ID;
-        }
-
-        /// <summary>Links interface <paramref name="fromInterface"/> of a device to a shelf's edge, as that snap does (the shelf adds the link).</summary>
-        public static void LinkToShelf(Entity device, int fromInterface, Entity shelf)
-        {
-            var ads = Coordinator.Instance.GetSystem<AdsorptionSystem>();
-            ads.entitys[device.ID]._InterfaceLinkedID[fromInterface] = shelf.ID;
-            ads.entitys[shelf.ID]._InterfaceLinkedID.Add(device.ID);
         }
 
         /// <summary>A path made as its view makes one: created, devices clicked in order, saved.</summary>

@@ -1,10 +1,9 @@
 using System.Collections.Generic;
 using System.Linq;
-using ECS;
 using ECS.MotionSimulationFuncs;
 using UnityEngine;
 using Xunit;
-using static Tests.Motion.MotionWorld;
+using static Tests.Motion.Layout;
 using E_PathType = ECS.MotionSimulationSystem.E_PathType;
 
 namespace Tests.Motion
@@ -12,20 +11,23 @@ namespace Tests.Motion
     /// <summary>Job 2: a playing conveyor path spawns goods at its head and hands them on device to device.</summary>
     public class PlaybackTests
     {
-        /// <summary>Two linked straight conveyors, 2 m each along +z, on path P1.</summary>
-        static MotionSimulationSystem.MotionPathInfo Line(int loadingHz)
+        /// <summary>Straight conveyors from the library, each released just past the last one's output (2 m along +z),
+        /// where the snap links them; the first <paramref name="length"/> m long through its size.</summary>
+        static ECS.Entity[] Line(int count, int length = 200)
         {
-            Boot();
-            var a = Conveyor(new Vector3(0, 0, 0));
-            var b = Conveyor(new Vector3(0, 0, 2));
-            Link(a, 1, b, 0);
-            var path = MakePath("P1", E_PathType.输送线, a, b);
-            path._LoadingHZ = loadingHz;
-            return path;
+            Player.OpenEditor();
+            var line = new List<ECS.Entity> { Place("8", Vector3.zero) };
+            Click(Vector3.zero);
+            Trans(line[0]).Size.Value = new Vector3Int(100, 70, length);         // as the property area's size sets it
+            for (int i = 1; i < count; i++)
+            {
+                var output = line[i - 1].ModelTrans.Find("接口").GetChild(1).position;
+                line.Add(Place("8", output + new Vector3(0.2f, 0, 1.2f)));
+                Assert.Equal(line[i].ID, Links(line[i - 1])[1]);                // the snap links output to input
+                Assert.Equal(line[i - 1].ID, Links(line[i])[0]);
+            }
+            return line.ToArray();
         }
-
-        static List<Transform> Goods() =>
-            Object.FindObjectsOfType<Transform>().Where(t => t.name == "木托盘" && t.gameObject.activeInHierarchy).ToList();
 
         /// <summary>Runs the frames and returns when goods appeared (the time of the frame).</summary>
         static List<float> Spawns(int frames)
@@ -45,21 +47,24 @@ namespace Tests.Motion
         [Fact]
         public void GoodsSpawnAtTheHeadEveryLoadingPeriodAndTravelAtTheTableSpeedUntilStopped()
         {
-            var path = Line(5);
+            var line = Line(2, 300);
+            Assert.Equal(new Vector3(0, 0, 1.5f), line[0].ModelTrans.Find("接口").GetChild(1).localPosition);   // stretched to 3 m
+            Assert.Equal(new Vector3(0, 0, 2.5f), line[1].ModelTrans.position);                              // snapped to its end
+            var path = MakePath("P1", E_PathType.输送线, line);
+            path._LoadingHZ = 6;
             Assert.True(Paths.PlayTheMotionPath("P1"));
             Assert.All(path._PathEntityIDs, id => Assert.IsType<LinearMotion>(Animator.MotionOfEntities[id]));
 
-            EngineHost.Run(120);                                    // 2 s at the table's 50 cm/s
+            EngineHost.Run(120);                                    // 2 s at the table's 50 cm/s from the head's middle
             var first = Assert.Single(Goods());
             Assert.Equal(1f, first.position.z, 1);
 
-            EngineHost.Run(150);                                    // handed on to the tail, hidden at its middle
+            EngineHost.Run(200);                                    // handed on to the tail, hidden at its middle
             Assert.Empty(Goods());
 
-            var spawns = Spawns(600);
-            Assert.Equal(2, spawns.Count);                          // at 5 s and 10 s
-            Assert.Equal(5f, spawns[0], 0);
-            Assert.Equal(5f, spawns[1] - spawns[0], 1);
+            var spawns = Spawns(720);
+            Assert.Equal(2, spawns.Count);                          // at 6 s and 12 s
+            Assert.Equal(6f, spawns[1] - spawns[0], 1);
 
             Paths.StopPlayTheMotionPath("P1");
             Assert.False(path._Playing.Value);
@@ -71,7 +76,7 @@ namespace Tests.Motion
         [Fact]
         public void ASpawnTheHeadRefusesIsTriedAgainASecondLater()
         {
-            Line(1);                                                // every second, but a conveyor holds one load
+            MakePath("P1", E_PathType.输送线, Line(2))._LoadingHZ = 1;   // every second, but a conveyor holds one load
             Paths.PlayTheMotionPath("P1");
             var spawns = Spawns(600);
             Assert.True(spawns.Count >= 3);
@@ -85,18 +90,13 @@ namespace Tests.Motion
         [Fact]
         public void AHeadInsideAnotherPlayingPathSpawnsForItsOwnPathOnceThatPathStops()
         {
-            Boot();
-            var a = Conveyor(new Vector3(0, 0, 0));
-            var b = Conveyor(new Vector3(0, 0, 2));
-            var c = Conveyor(new Vector3(0, 0, 4));
-            Link(a, 1, b, 0);
-            Link(b, 1, c, 0);
-            var outer = MakePath("P1", E_PathType.输送线, a, b, c);
+            var line = Line(3);
+            var outer = MakePath("P1", E_PathType.输送线, line);
             outer._LoadingHZ = 30;
-            var inner = MakePath("P2", E_PathType.输送线, b, c);
+            var inner = MakePath("P2", E_PathType.输送线, line[1], line[2]);
             inner._LoadingHZ = 3;
             Assert.True(Paths.PlayTheMotionPath("P1"));
-            Assert.True(Paths.PlayTheMotionPath("P2"));             // b is fed by P1: no spawner of its own
+            Assert.True(Paths.PlayTheMotionPath("P2"));             // the middle one is fed by P1: no spawner of its own
             Assert.Single(Spawns(60 * 5));                          // P1's first goods only
 
             Paths.StopPlayTheMotionPath("P1");
@@ -104,7 +104,7 @@ namespace Tests.Motion
             Assert.True(spawns.Count >= 3);                         // P2's own rate, not P1's
             Assert.All(spawns.Zip(spawns.Skip(1), (x, y) => y - x), gap => Assert.Equal(3f, gap, 1));
             EngineHost.Run(60 * 3);
-            Assert.All(Goods(), g => Assert.True(g.position.z > 1.9f));   // they run on P2, from b to c
+            Assert.All(Goods(), g => Assert.True(g.position.z > 1.9f));   // they run on P2, from the middle one on
         }
     }
 }

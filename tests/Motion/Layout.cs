@@ -1,0 +1,114 @@
+using System.Collections.Generic;
+using System.Linq;
+using ECS;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using Xunit;
+using E_PathType = ECS.MotionSimulationSystem.E_PathType;
+
+namespace Tests.Motion
+{
+    /// <summary>
+    /// The user's hands in the editor that Player.OpenEditor opens: a model library row, found by the model's name typed
+    /// into its search field, pressed and dragged out over the floor (turned by the rotate key on the way) and released
+    /// there; clicks on models; a path made as the motion page makes one, in path editing, its devices clicked in order.
+    /// </summary>
+    static class Layout
+    {
+        public static InteractionsSystem Interactions => Coordinator.Instance.GetSystem<InteractionsSystem>();
+        public static AdsorptionSystem Adsorption => Coordinator.Instance.GetSystem<AdsorptionSystem>();
+        public static MotionSimulationSystem Paths => Coordinator.Instance.GetSystem<MotionSimulationSystem>();
+        public static AnimatorSystem Animator => Coordinator.Instance.GetSystem<AnimatorSystem>();
+
+        public static TransformComponent Trans(Entity e) => Coordinator.Instance.GetComponent<TransformComponent>(e);
+
+        public static T Def<T>(Entity e) where T : BaseComponent => Coordinator.Instance.GetComponent<T>(e);
+
+        /// <summary>The entity's interface links (one a fixed interface, then those its snaps added).</summary>
+        public static List<uint> Links(Entity e) => Adsorption.entitys[e.ID]._InterfaceLinkedID;
+
+        /// <summary>The model of table row <paramref name="id"/> from the library, released over the floor at <paramref name="at"/>.</summary>
+        public static Entity Place(string id, Vector3 at, int turns = 0)
+        {
+            var before = Interactions.Entities.Keys.ToHashSet();
+            Player.Type("LeftWindow/ModelLibrary/SearchInput", MainInterfaceUI.AnalysisModeEX.GetModelButtonDataById(id).modelName);
+            EngineHost.Step();
+            var row = Player.Find<UIModelSelectScrollView>("LeftWindow/ModelLibrary").GetComponentsInChildren<UIModelSelectRowCellView>()
+                .First(r => r.TargetModel?.ID.ToString() == id);
+            EventSystem.current.pointerOverGameObject = row.gameObject;
+            Input.SetMouseButton(0, true);
+            ExecuteEvents.Execute<IPointerDownHandler>(row.gameObject, new PointerEventData(EventSystem.current), (h, e) => h.OnPointerDown((PointerEventData)e));
+            EngineHost.Step();
+            EventSystem.current.pointerOverGameObject = null;
+            Input.mousePosition = Screen(at);
+            for (int i = 0; i < turns; i++) Key(KeyCode.R);                   // the rotate key: a quarter turn each
+            EngineHost.Run(20);
+            Input.SetMouseButton(0, false);
+            EngineHost.Run(3);
+            return Interactions.Entities.Values.Single(t => !before.Contains(t.Owner.ID)).Owner;
+        }
+
+        public static Vector3 Screen(Vector3 world) => GameGizmos.Instance.MainCamera.WorldToScreenPoint(world);
+
+        public static void Key(KeyCode key)
+        {
+            Input.SetKey(key, true);
+            EngineHost.Step();
+            Input.SetKey(key, false);
+            EngineHost.Step();
+        }
+
+        /// <summary>One frame with the mouse over <paramref name="world"/> and the left button as given.</summary>
+        public static void Mouse(Vector3 world, bool down)
+        {
+            Input.mousePosition = Screen(world);
+            Input.SetMouseButton(0, down);
+            EngineHost.Step();
+        }
+
+        /// <summary>A left click over <paramref name="world"/>: hover (a physics step picks the model), press, release.</summary>
+        public static void Click(Vector3 world)
+        {
+            Mouse(world, false);
+            Mouse(world, false);
+            Mouse(world, true);
+            Mouse(world, false);
+        }
+
+        /// <summary>
+        /// A path as the motion page makes one: path editing on (the title bar's toggle), a new path of the kind, the
+        /// devices clicked in order, saved.
+        /// </summary>
+        public static MotionSimulationSystem.MotionPathInfo MakePath(string name, E_PathType type, params Entity[] devices)
+        {
+            if (GlobalConfig.GetPlayMode != PlayMode.AnimatorEditor) UIArch.Interface.SendCommand(new ComsAPI.PlayModeChangeCom((int)PlayMode.AnimatorEditor));
+            var path = Paths.CreateTheNewMotion(type, name);
+            Paths.EditorTheMotionPath(name);
+            foreach (var device in devices) Click(device.ModelTrans.position);
+            Paths.ExitTheEditorStateOfMotionPath(true);
+            Assert.Equal(devices.Select(d => d.ID), path._PathPointIDs);
+            return path;
+        }
+
+        /// <summary>The active goods of that name among the models.</summary>
+        public static List<Transform> Goods(string name = "木托盘") =>
+            Singleton<PoolsManager>.Instance.modelRootObj.GetComponentsInChildren<Transform>().Where(t => t.name == name).ToList();
+
+        /// <summary>
+        /// Runs frames until done() holds or the seconds of game time pass, at most <paramref name="speedUp"/> times
+        /// faster than the clock: the warehouse cars wait on Task.Delay, which the host's frames at 60 a second pace.
+        /// </summary>
+        public static bool RunPaced(System.Func<bool> done, float seconds, float speedUp = 10)
+        {
+            var clock = System.Diagnostics.Stopwatch.StartNew();
+            float start = Time.time;
+            while (Time.time - start < seconds)
+            {
+                if (done()) return true;
+                while ((Time.time - start) > speedUp * clock.Elapsed.TotalSeconds) System.Threading.Thread.Sleep(1);
+                EngineHost.Step();
+            }
+            return done();
+        }
+    }
+}
