@@ -21,11 +21,12 @@ namespace UnityEngine
     public sealed class AssetBundle : Object
     {
         static readonly Dictionary<string, AssetBundle> s_Open = new Dictionary<string, AssetBundle>();
-        static AssetBundle() => EngineHost.Resetting += s_Open.Clear;   // a reset engine is a new process: no bundle is open
         string m_Path;
         bool m_Unloaded;
 
         internal AssetBundle() { }
+
+        static AssetBundle() => EngineHost.Resetting += () => s_Open.Clear();      // a new player has no bundle open
 
         public static AssetBundle LoadFromFile(string path)
         {

@@ -43,6 +43,30 @@ namespace Tests.Ecs
         }
 
         [Fact]
+        public void EveryModelOfTheLibraryIsPlacedResizedAndDeletedWithTheModelsCodeFindingItsParts()
+        {
+            Player.OpenEditor();
+            var thrown = new System.Collections.Generic.List<string>();
+            Application.LogCallback onLog = (text, stack, type) =>
+            {
+                var top = stack.Split('\n').FirstOrDefault(l => l.TrimStart().StartsWith("at ")) ?? "";
+                if (type == LogType.Exception && top.TrimStart().StartsWith("at ECS.")) thrown.Add(text + " " + top);   // in the models' code
+            };
+            Application.logMessageReceived += onLog;
+            var rows = MainInterfaceUI.AnalysisModeEX.modelButtonData.Values.SelectMany(m => m).Where(m => m.ID != 65).ToList();   // the camera: from the camera page
+            foreach (var row in rows)
+            {
+                var model = Place(row.ID.ToString(), Vector3.zero);
+                Assert.Equal(row.modelName, model.ModelTrans.name);
+                Trans(model).Size.Value += new Vector3Int(10, 10, 10);   // as the size field of the property area sets it
+                Tool("ShanChu");
+                Assert.Empty(Interactions.Entities);
+            }
+            Application.logMessageReceived -= onLog;
+            Assert.Empty(thrown);
+        }
+
+        [Fact]
         public void ClickCtrlClickSelectAllAndBoxSelectChangeTheSelectionItsLayerAndThePropertyEvents()
         {
             Player.OpenEditor();
