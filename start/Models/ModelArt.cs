@@ -15,8 +15,9 @@ namespace Start
             Shelves();
             Others();
             Goods();
-            // Resources "Model/路径点标注": the numbered marker of a path point
+            // Resources "Model/路径点标注": the numbered marker of a path point; "Model/AreaRing": the ring round a selected arm's reach
             Part(EngineHost.Prefab("Model/路径点标注").transform, "Number").gameObject.AddComponent<TMPro.TextMeshPro>();
+            EngineHost.Prefab("Model/AreaRing").AddComponent<MeshRenderer>();
         }
 
         // the roller conveyors (rows 8, 18, 20): rollers under 滚筒 (the first one copied as the length grows), legs, feet and

@@ -139,14 +139,16 @@ namespace Tests.Motion
         [Fact]
         public void AParentChildCarShelfsCarStoresConveyorGoodsAndFetchesStoredGoodsThroughItsHoists()
         {
-            var rack = Shelf("66", new Vector3(0, 0, 6));                       // one level, 3 rows, 1 + 7 columns
-            Def<VariableRgvShelves_DefComponent>(rack).goodsRetentionRate.Value = 50;
+            var rack = Shelf("66", new Vector3(0, 0, 6));                       // one level, 1 + 7 columns
+            var def = Def<VariableRgvShelves_DefComponent>(rack);
+            def.rowsNumber.Value = 4;                                            // as its property area sets them
+            def.goodsRetentionRate.Value = 50;
             var shelves = rack.ModelTrans.GetComponent<GALDEREXSystem>();
             var devices = rack.ModelTrans.GetComponent<WarehouseDevModels>();
             Assert.True(RunPaced(() => devices.GetDevsByName("子母车").Count == 1, 30));
-            Assert.Equal(new Vector3Int(1260, 215, 450), Trans(rack).Size.Value);  // 8 columns of 1.4 m and the aisle, 3 rows of 1.5 m
+            Assert.Equal(new Vector3Int(1260, 215, 600), Trans(rack).Size.Value);  // 8 columns of 1.4 m and the aisle, 4 rows of 1.5 m
             Assert.Equal(new[] { "0-0", "0-1" }, devices.GetDevsByName("货物提升机").Select(d => d.RealCode).OrderBy(c => c));
-            Assert.True(RunPaced(() => Filled(shelves.mStorageDic) == 12, 30));   // half the 24 slots
+            Assert.True(RunPaced(() => Filled(shelves.mStorageDic) == 16, 30));   // half the 32 slots
             var doors = rack.ModelTrans.Find("接口");
             Assert.Equal(2, doors.childCount);                                   // an interface a hoist
 
