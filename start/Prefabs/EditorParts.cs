@@ -155,8 +155,14 @@ namespace Start
                 foreach (var (row, field) in new[] { ("SpeedItem", "transportGoodSpeedNode"), ("devSpeedItem1", "devSpeedNode1"), ("devSpeedItem2", "devSpeedNode2") })
                     Set(view, field, Fill(Part<Vector3ItemNode>(Part<Transform>(speeds, row).gameObject, "XItem")));
                 Set(view, "colorProperty", Fill(Part<ColorProperty>(view.gameObject, "ColorProperty")));
-                foreach (var row in s_NamedRows.Where(r => r.view == type)) Set(view, row.field, Fill(Part(view.gameObject, row.name, row.type)));
+                foreach (var row in s_NamedRows.Where(r => r.view == type))
+                {
+                    var part = Part(view.gameObject, row.name, row.type);
+                    if (part is Toggle pair) pair.group = view.GetComponent<ToggleGroup>() ?? view.gameObject.AddComponent<ToggleGroup>();   // the rail's show/hide pair
+                    Set(view, row.field, Fill(part));
+                }
                 Fill(view);
+                foreach (var rate in view.GetComponentsInChildren<Slider>(true)) { rate.maxValue = 50; rate.wholeNumbers = true; }   // the goods rate, 0 to 50 %
             }
             return info;
         }

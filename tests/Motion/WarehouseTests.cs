@@ -35,7 +35,6 @@ namespace Tests.Motion
         /// </summary>
         static (Entity feed, Entity take) Conveyors(Entity rack, int feedAt, int takeAt)
         {
-            Interactions.RemoveAllEntityFromSelected();
             var ports = rack.ModelTrans.Find("接口");
             Vector3 Out(int i) => ports.GetChild(i).position + ports.GetChild(i).forward * 1.1f;
             var feed = Place("8", Out(feedAt), ports.GetChild(feedAt).forward.z < 0 ? 0 : 2);
@@ -168,6 +167,7 @@ namespace Tests.Motion
             var rack = Shelf("34", new Vector3(0, 0, 3));
             var def = Def<RgvShelves_DefComponent>(rack);
             def.gridTable.Value = new Vector3Int(8, 2, 6);                       // 8 columns, 2 floors, 6 rows, as its property area sets it
+            def.goodsRetentionRate.Value = 50;                                   // half its slots filled
             Assert.Equal(new Vector3Int(1040, 435, 900), Trans(rack).Size.Value);
             // its grid window: a lift at each end of the main track (column 4 with the border), saved
             var grid = Player.UI.PushPopWindow<GridPop>("GridPop").Result;
@@ -182,7 +182,6 @@ namespace Tests.Motion
 
             var (feed, take) = Conveyors(rack, 0, 1);
             Assert.Equal(new List<uint> { feed.ID, take.ID }, Links(rack));
-            def.goodsRetentionRate.Value = 50;                                   // half its slots filled
             Assert.Equal(28, rack.ModelTrans.Find("存货点").childCount);
             var (fetched, lastSeen, fed) = InAndOut(rack, feed, take, goods => goods.parent == rack.ModelTrans.Find("存货点") && goods.gameObject.activeSelf, 300);
             Assert.IsType<ECS.MotionSimulationFuncs.MultiDirShelvesMotion>(Animator.MotionOfEntities[rack.ID]);

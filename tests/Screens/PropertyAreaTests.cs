@@ -8,7 +8,8 @@ using Xunit;
 namespace Tests.Screens
 {
     /// <summary>Job 7: the editor's property area shows the selected model's rows and takes typed values: a conveyor's
-    /// (and a colour picked in its colour picker; cleared when nothing is selected), a shelf's grid and pallets.</summary>
+    /// (and a colour picked in its colour picker; cleared when nothing is selected), a shelf's grid and pallets, a stacker
+    /// crane's rail pair, a four-way shuttle shelf's goods rate.</summary>
     public class PropertyAreaTests
     {
         const string Area = "RightWindow/DevInfoView/";
@@ -88,6 +89,44 @@ namespace Tests.Screens
             var pallets = Player.Find<Transform>(View + "mChosePalletTypeView").GetComponentsInChildren<PalletCellChild>().Select(p => p.GetComponentInChildren<TMP_Text>().text);
             Assert.NotEmpty(pallets);
             Assert.All(pallets, name => Assert.Equal("物料基础类", AnalysisModeEX.modelButtonData.Single(c => c.Value.Any(m => m.modelName == name)).Key));
+        }
+
+        [Fact]
+        public void AStackerCranesRailTogglesShowAndHideItsTopRailAndReadItBackWhenSelectedAgain()
+        {
+            Player.OpenEditor();
+            var pointer = new Vector3(400, 300);
+            var track = Coordinator.Instance.GetComponent<ForkStacker_DefComponent>(ModelLibraryTests.Place(1, pointer))._EnableTopTrack;
+            Click(pointer);
+
+            const string View = Area + "PropertyView_Stacker/";
+            var show = Player.Find<UnityEngine.UI.Toggle>(View + "ShowRailTog");
+            var hide = Player.Find<UnityEngine.UI.Toggle>(View + "HideRailTog");
+            hide.isOn = true;
+            Assert.False(track.Value);
+            Assert.False(show.isOn);                                                   // one of the pair on
+            show.isOn = true;
+            Assert.True(track.Value);
+            hide.isOn = true;
+            Click(new Vector3(40, 560));
+            Click(pointer);                                                            // selected again: the pair reads the rail hidden
+            Assert.Equal((false, true, false), (show.isOn, hide.isOn, track.Value));
+        }
+
+        [Fact]
+        public void AFourWayShuttleShelfsGoodsRateTakesATypedRateUpToHalf()
+        {
+            Player.OpenEditor();
+            var pointer = new Vector3(400, 300);
+            var shelf = Coordinator.Instance.GetComponent<RgvShelves_DefComponent>(ModelLibraryTests.Place(34, pointer));
+            Click(pointer);
+
+            const string Rate = Area + "PropertyView-四向车库/mGoodCreateInputField";
+            Player.Type(Rate, "30");
+            Assert.Equal(30, shelf.goodsRetentionRate.Value);
+            Assert.Equal(30f, Player.Find<UnityEngine.UI.Slider>(Area + "PropertyView-四向车库/mGoodCreateSlider").value);
+            Player.Type(Rate, "80");
+            Assert.Equal(50, shelf.goodsRetentionRate.Value);
         }
     }
 }
