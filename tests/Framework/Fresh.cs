@@ -14,13 +14,5 @@ namespace Tests.Framework
             PlayerPrefs.DeleteAll();
             return Application.persistentDataPath;
         }
-
-        /// <summary>The hotkey asset the build keeps in Resources as "热键配置", made from the shipped defaults.</summary>
-        public static void HotKeyDefaults()
-        {
-            var asset = ScriptableObject.CreateInstance<EditorMode.HotkeyMapAsset>();
-            JsonUtility.FromJsonOverwrite(File.ReadAllText(Path.Combine(Application.streamingAssetsPath, "HotKeyMaps.json")), asset);
-            EngineHost.Assets["热键配置"] = asset;
-        }
     }
 }

@@ -1,7 +1,6 @@
 using System.Linq;
 using ECS;
 using MainInterfaceUI;
-using Tests.Motion;
 using TMPro;
 using UnityEngine;
 using UnityEngine.EventSystems;
@@ -21,21 +20,6 @@ namespace Tests.Screens
             return prefab;
         }
 
-        /// <summary>The straight conveyor's art: a body in the main colour and two interfaces.</summary>
-        static void ConveyorArt()
-        {
-            var model = EngineHost.Prefab("直线输送线");
-            model.AddComponent<BoxCollider>();
-            var part = new GameObject("Body");
-            part.transform.SetParent(model.transform, false);
-            part.AddComponent<MeshFilter>();
-            part.AddComponent<MeshRenderer>().sharedMaterial = new Material(Shader.Find("Standard")) { name = "主色" };
-            var ports = new GameObject("接口").transform;
-            ports.SetParent(model.transform, false);
-            new GameObject("0").transform.SetParent(ports, false);
-            new GameObject("1").transform.SetParent(ports, false);
-        }
-
         internal static UI_ModelSelection MakePalette()
         {
             var palette = new GameObject("ModelSelection", typeof(RectTransform)).AddComponent<UI_ModelSelection>();
@@ -52,11 +36,10 @@ namespace Tests.Screens
         [Fact]
         public void ThePaletteGroupsModelsByClassificationAndAPressedModelIsCreatedUntilRelease()
         {
-            MotionWorld.Boot();
+            Player.OpenEditor();
             var palette = MakePalette();
             palette.OpenWindow();
 
-            AnalysisModeEX.UpdateModeButtonData();
             var group = palette.group.transform;
             foreach (var kind in AnalysisModeEX.modelButtonData)
             {
@@ -68,8 +51,6 @@ namespace Tests.Screens
             group.Find("输送设备_T").GetComponent<Toggle>().isOn = false;                // a title folds its body
             Assert.False(group.Find("输送设备_P").gameObject.activeSelf);
             group.Find("输送设备_T").GetComponent<Toggle>().isOn = true;
-
-            ConveyorArt();
 
             var belt = group.Find("输送设备_P/8");
             Assert.Equal("直线输送线", belt.GetComponentInChildren<TMP_Text>().text);
