@@ -98,23 +98,35 @@ namespace Start
             public override string text { get => base.text; set { base.text = value; Debug.Log($"[start] pop-up shows: {value}"); } }
         }
 
-        // the scene's transform gizmo: its handle sets, each shown by its state (child 0 move, 1 rotate, 2 scale), one handle each
+        // the scene's transform gizmo: its handle sets, each shown by its state (child 0 move, 1 rotate, 2 scale): the move axes
+        // out from the centre along x, y and z, the ring about the vertical, the scale handles at the axes' ends
         static TransformGizmos TransformGizmo()
         {
             var gizmo = Build.Root("TransformGizmos").AddComponent<TransformGizmos>();
-            Handle<AxisItem>(gizmo, "Move", new Vector3(0.4f, 0.4f, 3));
-            Handle<RotateAxisItem>(gizmo, "Rotate", new Vector3(5, 0.1f, 5));
-            Handle<ScaleAxisItem>(gizmo, "Scale", Vector3.one * 0.3f)._scaleDir = Vector3.forward;
+            Transform move = Set(gizmo, "Move"), rotate = Set(gizmo, "Rotate"), scale = Set(gizmo, "Scale");
+            foreach (var (name, axis) in new[] { ("X", Vector3.right), ("Y", Vector3.up), ("Z", Vector3.forward) })
+            {
+                Handle<AxisItem>(move, name, axis, axis * 0.5f, new Vector3(0.4f, 0.4f, 1));
+                Handle<ScaleAxisItem>(scale, name, axis, axis, Vector3.one * 0.3f)._scaleDir = axis;
+            }
+            Handle<RotateAxisItem>(rotate, "Y", Vector3.forward, Vector3.zero, new Vector3(5, 0.1f, 5));
             return gizmo;
         }
 
-        static T Handle<T>(TransformGizmos gizmo, string set, Vector3 size) where T : AxisItem
+        static Transform Set(TransformGizmos gizmo, string name)
         {
-            var handles = new GameObject(set);
+            var handles = new GameObject(name);
             handles.transform.SetParent(gizmo.transform, false);
             handles.SetActive(false);
-            var handle = new GameObject("Z") { layer = LayerMask.NameToLayer("Axis") };
-            handle.transform.SetParent(handles.transform, false);
+            return handles.transform;
+        }
+
+        // a handle on the Axis layer that its items drag along (forward) or turn about (up)
+        static T Handle<T>(Transform set, string name, Vector3 forward, Vector3 at, Vector3 size) where T : AxisItem
+        {
+            var handle = new GameObject(name) { layer = LayerMask.NameToLayer("Axis") };
+            handle.transform.SetParent(set, false);
+            handle.transform.SetLocalPositionAndRotation(at, Quaternion.FromToRotation(Vector3.forward, forward));
             handle.AddComponent<BoxCollider>().size = size;
             return handle.AddComponent<T>();
         }
