@@ -139,6 +139,52 @@ namespace Tests.Ecs
         }
 
         [Fact]
+        public void TheRotateToolsRingTurnsAModelInNotchesOfTenDegrees()
+        {
+            Player.OpenEditor();
+            var c = Place("8", new Vector3(10, 0, 0));                   // selected as placed
+            Tool("XuanZhuan");
+            Mouse(new Vector3(12, 0, 0), false);                          // the ring 2 m out, from +x round towards -z
+            Mouse(new Vector3(12, 0, 0), false);
+            Mouse(new Vector3(12, 0, 0), true);
+            for (int deg = 12; deg <= 120; deg += 12)                    // the drag begins at 12°; each 12° step turns it one 10° notch
+                Mouse(new Vector3(10, 0, 0) + Quaternion.Euler(0, deg, 0) * Vector3.right * 2, true);
+            Mouse(new Vector3(10, 0, 0) + Quaternion.Euler(0, 120, 0) * Vector3.right * 2, false);
+            Assert.Equal(new Vector3Int(0, 90, 0), Trans(c).EulerAngles.Value);
+            Assert.Equal(new Vector3Int(1000, 0, 0), Trans(c).Position.Value);
+        }
+
+        [Fact]
+        public void TheScaleToolsHandleStretchesAnImportedModelAlongItsAxis()
+        {
+            Player.OpenEditor();
+            var file = Path.Combine(Application.persistentDataPath, "box.fbx");   // the file menu's import: the file chosen, then its pop-up
+            File.WriteAllText(file, "箱子");
+            var import = Player.UI.PushPopWindow<ImportFbxPop>("ImportFbxPop").Result;
+            import.OnEnter();
+            import.Init(file);
+            Player.Type("modelName", "箱子", import);
+            Player.Press("ConfirmBtn", import);
+            var box = Place("1000", Vector3.zero);                      // imported in millimetres, half a metre over the floor
+            Tool("BianJi");                                              // shown for one imported model only
+            EngineHost.Step();                                           // the handles follow the model
+
+            // the x handle stands 1 gizmo unit (3.51 m at this camera) out; pulled 1 m further in 0.25 m steps: the first begins
+            // the drag, each next scales x by 2^(t / (1 + n·t)), t = 0.002 × 12 px pulled × 48 px a metre of the axis = 1.15
+            var grab = GameGizmos.Instance.TransformGizmos.transform.GetChild(2).GetChild(0).position;
+            Mouse(grab, false);
+            Mouse(grab, false);
+            Mouse(grab, true);
+            for (float x = 0.25f; x <= 1f; x += 0.25f) Mouse(grab + new Vector3(x, 0, 0), true);
+            Mouse(grab + Vector3.right, false);
+
+            var scale = Trans(box).Scale.Value;
+            Assert.Equal((1f, 1f), (scale.y, scale.z));
+            Assert.Equal(2.2067f, scale.x, 3);
+            Assert.Equal(new Vector3(scale.x, 1, 1) * 0.001f, box.ModelTrans.localScale);
+        }
+
+        [Fact]
         public void ResizingThroughTheDeformationHandlersScalesStretchesAndRebuildsTheModels()
         {
             Player.OpenEditor();
