@@ -158,13 +158,7 @@ namespace Tests.Ecs
         public void TheScaleToolsHandleStretchesAnImportedModelAlongItsAxis()
         {
             Player.OpenEditor();
-            var file = Path.Combine(Application.persistentDataPath, "box.fbx");   // the file menu's import: the file chosen, then its pop-up
-            File.WriteAllText(file, "箱子");
-            var import = Player.UI.PushPopWindow<ImportFbxPop>("ImportFbxPop").Result;
-            import.OnEnter();
-            import.Init(file);
-            Player.Type("modelName", "箱子", import);
-            Player.Press("ConfirmBtn", import);
+            Tests.Files.CustomModelTests.Import("box.fbx", "箱子");             // the file menu's import: the file chosen, then its pop-up
             var box = Place("1000", Vector3.zero);                      // imported in millimetres, half a metre over the floor
             Tool("BianJi");                                              // shown for one imported model only
             EngineHost.Step();                                           // the handles follow the model

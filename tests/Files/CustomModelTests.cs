@@ -15,7 +15,7 @@ namespace Tests.Files
     public class CustomModelTests
     {
         /// <summary>The file menu's "import model": the file chosen in the system's dialog (a Windows call, as written), then the pop-up.</summary>
-        static void Import(string file, string name)
+        internal static void Import(string file, string name)
         {
             file = Path.Combine(Application.persistentDataPath, file);
             File.WriteAllText(file, name);
