@@ -41,6 +41,9 @@ namespace Tests
             typeof(UISystem).GetField("instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
             AssetLoader.Instance.base2Assets.Clear();                        // the launch module's assets (its bundles closed by the stand-in)
             foreach (var (field, value) in s_GlobalData) field.SetValue(null, value);
+            typeof(GlobalConfig).GetField("currentMode", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, PlayMode.Editor);
+            GlobalConfig.CurrentProject = null;                              // GlobalConfig's first values: the editor, no project or scene
+            GlobalConfig.SceneName = new UniRx.StringReactiveProperty("");
             Singleton<EventManager>.Instance.RemoveAllListeners();           // the last scene's handlers go with it
             Singleton<PoolsManager>.Instance.poolDic = null;                 // the pools' root went with the scene: they start again
             FBXModelSystem.isInit = false;                                   // the custom models are read from their catalogue again
