@@ -1,10 +1,6 @@
 // The start's part of the first scene and the build's assets: the scene's root objects the code evidently needs, and the
 // prefabs and Resources assets it loads, made as blank placeholders (art is not shipped) that carry the classes and
 // widgets their code looks up (the prefabs in start/Prefabs, the models in start/Models).
-using System;
-using System.IO;
-using System.Reflection;
-using EditorMode;
 using EditorMode.Model.Environment;
 using MainInterfaceUI;
 using RenderHeads.Media.AVProMovieCapture;
@@ -21,16 +17,9 @@ namespace Start
         /// scene has them before the first Awake.</summary>
         public static GameObject[] Load()
         {
-            // Resources "热键配置": the hotkey defaults, shipped as StreamingAssets/HotKeyMaps.json
-            var hotkeys = ScriptableObject.CreateInstance<HotkeyMapAsset>();
-            JsonUtility.FromJsonOverwrite(File.ReadAllText(Path.Combine(Application.streamingAssetsPath, "HotKeyMaps.json")), hotkeys);
-            EngineHost.Assets["热键配置"] = hotkeys;
-            // Resources "UIRoot": the canvas with the drawing tool, the tips, the message box and the editor panel's pop-ups; "Model/面片"; then the prefabs
-            var uiRoot = EngineHost.Prefab("UIRoot");
-            uiRoot.AddComponent<Canvas>();
+            // the hotkey defaults; Resources "UIRoot" with the drawing tool and the editor panel's pop-ups too; "Model/面片"; then the prefabs
+            var uiRoot = Build.Resources();
             Build.Child<GraphicTool>(uiRoot, "GraphicTool");
-            Build.Child<SyvoZo.NotificatioManager>(uiRoot, "Notification");
-            Build.Child<MsgBoxWindow>(uiRoot, "MsgBoxWindow");
             EditorPanelPrefabs.PopUps(uiRoot);
             EngineHost.Prefab("Model/面片").AddComponent<MeshRenderer>();
             LoginPrefabs.Add();

@@ -7,6 +7,7 @@ using TMPro;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;
+using static Start.Build;
 
 namespace Start
 {
@@ -389,16 +390,6 @@ namespace Start
 
         // ---------------- helpers ----------------
 
-        static T Get<T>(Component component, string field)
-        {
-            for (var type = component.GetType(); type != null; type = type.BaseType)
-            {
-                var info = type.GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.DeclaredOnly);
-                if (info != null) return (T)info.GetValue(component);
-            }
-            throw new System.MissingFieldException(component.GetType().Name, field);
-        }
-
         // a child carrying T, its widgets left for the caller to set and fill; inactive where the view starts hidden
         static T Part<T>(GameObject parent, string name, bool active = true) where T : Component
         {
@@ -406,14 +397,6 @@ namespace Start
             child.transform.SetParent(parent.transform, false);
             child.SetActive(active);
             return child.AddComponent<T>();
-        }
-
-        // a prefab of its own: an asset that a view's field holds, not in the table
-        static GameObject Asset(string name)
-        {
-            var prefab = EngineHost.Prefab(null);
-            prefab.name = name;
-            return prefab;
         }
 
         // a list row: such a prefab carrying T, its widgets filled
@@ -448,16 +431,7 @@ namespace Start
         // the input fields' text, which an input field needs to take focus and be typed in
         static void Typable(GameObject root)
         {
-            foreach (var input in root.GetComponentsInChildren<TMP_InputField>(true))
-                input.textComponent ??= Start.Build.Child<TextMeshProUGUI>(input.gameObject, "Text");
-        }
-
-        // a button wired to its handler, as the prefab wires it
-        static Button Button(GameObject parent, string name, UnityAction handler)
-        {
-            var button = Start.Build.Child<Button>(parent, name);
-            button.onClick.AddPersistentListener(handler);
-            return button;
+            foreach (var input in root.GetComponentsInChildren<TMP_InputField>(true)) Text(input);
         }
 
         // a GameObject field made a button wired to its handler

@@ -240,8 +240,7 @@ namespace Start
 
         static void Buttons(GameObject parent, params (string name, UnityEngine.Events.UnityAction click)[] buttons)
         {
-            foreach (var (name, click) in buttons)
-                Build.Ui<Button>(parent, name).onClick.AddPersistentListener(click);
+            foreach (var (name, click) in buttons) Build.Button(parent, name, click);
         }
 
         // Resources "SettingPanel": the three speeds with their percents, the buttons, a row per hotkey
@@ -326,8 +325,7 @@ namespace Start
         static void Fill(Component view)
         {
             EngineHost.FillWidgets(view);
-            foreach (var input in view.GetComponentsInChildren<TMP_InputField>(true))
-                if (input.textComponent == null) input.textComponent = Build.Ui<TextMeshProUGUI>(input.gameObject, "Text");
+            foreach (var input in view.GetComponentsInChildren<TMP_InputField>(true)) Build.Text(input);
         }
 
         // a pop-up's panel, below the screen until it slides in

@@ -55,19 +55,13 @@ namespace Start
             EngineHost.FillWidgets(part);
             for (var i = made; i < part.transform.childCount; i++)
                 foreach (var own in part.transform.GetChild(i).GetComponents<MonoBehaviour>())
-                    if (own is TMP_InputField input) Text(input);
+                    if (own is TMP_InputField input) Start.Build.Text(input);
                     else if (own.GetType().Assembly == typeof(PropertyView).Assembly) Fill(own);
             return part;
         }
 
         // an input field with the text it shows, which it needs to take focus
-        static TMP_InputField Input(GameObject parent, string name) => Text(Part<TMP_InputField>(parent, name));
-
-        static TMP_InputField Text(TMP_InputField input)
-        {
-            input.textComponent = Part<TextMeshProUGUI>(input.gameObject, "Text");
-            return input;
-        }
+        static TMP_InputField Input(GameObject parent, string name) => Start.Build.Text(Part<TMP_InputField>(parent, name));
 
         /// <summary>The model library: the search field over a scroller of class headers and rows of three models, its cells
         /// copied from the two hidden templates.</summary>

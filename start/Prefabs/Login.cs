@@ -4,6 +4,7 @@ using TMPro;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;
+using static Start.Build;
 
 namespace Start
 {
@@ -80,19 +81,11 @@ namespace Start
             return child;
         }
 
-        /// <summary>A child button whose click the prefab wires to the handler.</summary>
-        internal static Button Button(GameObject parent, string name, UnityAction handler)
-        {
-            var button = Widget<Button>(parent, name);
-            button.onClick.AddPersistentListener(handler);
-            return button;
-        }
-
         /// <summary>A child input field with its text and placeholder; the prefab wires its end of edit where a handler is given.</summary>
         internal static TMP_InputField Input(GameObject parent, string name, UnityAction<string> endEdit = null)
         {
             var input = Widget<TMP_InputField>(parent, name);
-            input.textComponent = Widget<TextMeshProUGUI>(input.gameObject, "Text");
+            Build.Text(input);
             input.placeholder = Widget<TextMeshProUGUI>(input.gameObject, "Placeholder");
             if (endEdit != null) input.onEndEdit.AddPersistentListener(endEdit);
             return input;

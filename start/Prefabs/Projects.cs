@@ -1,6 +1,7 @@
 // The project and scene manager's prefabs, as the build holds them: the panels, their cells and windows.
 using UnityEngine;
 using UnityEngine.UI;
+using static Start.Build;
 using static Start.LoginPrefabs;
 
 namespace Start
@@ -106,8 +107,7 @@ namespace Start
         // a scroller's cell prefab: out of the scene, sized by its rect
         static GameObject Cell(string name)
         {
-            var root = EngineHost.Prefab(null);
-            root.name = name;
+            var root = Build.Asset(name);
             root.AddComponent<RectTransform>();
             return root;
         }

@@ -121,12 +121,7 @@ namespace Start
             return page;
         }
 
-        public static TMP_InputField Input(Transform parent, string path)
-        {
-            var input = Node<TMP_InputField>(parent, path);
-            input.textComponent = Node<TextMeshProUGUI>(input.transform, "Text");
-            return input;
-        }
+        static TMP_InputField Input(Transform parent, string path) => Build.Text(Node<TMP_InputField>(parent, path));
 
         // the drawing tool: its build type buttons (child 0) and input rows (child 1), the two drawing layers, the length label
         public static GraphicTool DrawingTool(Transform parent)

@@ -17,16 +17,9 @@ namespace Start
     {
         public static void Add()
         {
-            // Resources "热键配置": the hotkey defaults, shipped as StreamingAssets/HotKeyMaps.json
-            var hotkeys = ScriptableObject.CreateInstance<EditorMode.HotkeyMapAsset>();
-            JsonUtility.FromJsonOverwrite(File.ReadAllText(Path.Combine(Application.streamingAssetsPath, "HotKeyMaps.json")), hotkeys);
-            EngineHost.Assets["热键配置"] = hotkeys;
+            // the hotkey defaults and Resources "UIRoot", which the UI system opens
+            Build.Resources();
             LegacyModels.Add();
-            // Resources "UIRoot", which the UI system opens: the canvas with the tips and the message box
-            var uiRoot = EngineHost.Prefab("UIRoot");
-            uiRoot.AddComponent<Canvas>();
-            Build.Child<SyvoZo.NotificatioManager>(uiRoot, "Notification");
-            Build.Child<MsgBoxWindow>(uiRoot, "MsgBoxWindow");
 
             // the left bar's button (an image and its caption) and motion path row (name, play, edit, delete)
             var button = EngineHost.Prefab("UI/LeftToolBar/UI_Image_Text");
@@ -34,7 +27,7 @@ namespace Start
             Node<TextMeshProUGUI>(button.transform, "Text");
             var path = EngineHost.Prefab("UI/LeftToolBar/MotionUI/MotionPathUI");
             path.AddComponent<Image>();
-            EditorScene.Input(path.transform, "Name");
+            Build.Text(Node<TMP_InputField>(path.transform, "Name"));
             Node<Image>(path.transform, "Play");
             Node<Image>(path.transform, "Edit");
             Node<Button>(path.transform, "Delete");
@@ -42,9 +35,9 @@ namespace Start
             // the right bar's rows: a title, a title and a text, a title and an input, and with a unit
             Row<SimpleTitle_UIEditorItem>("SimpleTitle", ItemType.title);
             Node<TextMeshProUGUI>(Row<SimpleTitleText_UIEditorItem>("SimpleTitleText", ItemType.titleText).transform, "Text");
-            EditorScene.Input(Row<SimpleTitleInput_UIEditorItem>("SimpleTitleInput", ItemType.titleInput).transform, "Input");
+            Build.Text(Node<TMP_InputField>(Row<SimpleTitleInput_UIEditorItem>("SimpleTitleInput", ItemType.titleInput).transform, "Input"));
             var withUnit = Row<SimpleTitleInputText_UIEditorItem>("SimpleTitleInputText", ItemType.titleInputText).transform;
-            EditorScene.Input(withUnit, "Input");
+            Build.Text(Node<TMP_InputField>(withUnit, "Input"));
             Node<TextMeshProUGUI>(withUnit, "Unit");
 
             EngineHost.Prefab("Model/Arrow").AddComponent<BoxCollider>();

@@ -1,7 +1,7 @@
 // Stand-in for UnityEngine.Events: UnityEvent keeps its runtime listeners and calls them in order on Invoke.
 // A persistent call (what a prefab or scene wires in the inspector) names an object and its method (with the event's
-// argument, an argument of its own, or none); it is
-// serialized with the event, so Instantiate's copy calls the copied object, and runs before the runtime listeners.
+// argument, an argument of its own, or none); it is serialized with the event, so Instantiate's copy calls the copied
+// object, and runs before the runtime listeners.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -21,7 +21,6 @@ namespace UnityEngine.Events
         {
             public Object target;
             public string methodName;
-            public int argCount;
             public bool fixedArgument;
             public object argument;
             public string signature;    // the parameter types, which tell overloads apart
@@ -40,16 +39,11 @@ namespace UnityEngine.Events
         public void RemoveAllListeners() => listeners.Clear();
 
         /// <summary>What the editor's UnityEventTools.AddPersistentListener does: wires a public method of a Unity object.</summary>
-        protected void AddPersistent(Delegate call) =>
-            m_PersistentCalls.Add(new PersistentCall { target = (Object)call.Target, methodName = call.Method.Name, argCount = call.Method.GetParameters().Length, signature = Signature(call.Method) });
+        protected void AddPersistent(Delegate call, bool fixedArgument = false, object argument = null) =>
+            m_PersistentCalls.Add(new PersistentCall { target = (Object)call.Target, methodName = call.Method.Name, fixedArgument = fixedArgument, argument = argument, signature = Signature(call.Method) });
 
         /// <summary>What UnityEventTools.AddIntPersistentListener / AddObjectPersistentListener do: the method is called with the argument given here.</summary>
-        public void AddPersistentListener<A>(UnityAction<A> call, A argument) =>
-            m_PersistentCalls.Add(new PersistentCall { target = (Object)call.Target, methodName = call.Method.Name, argCount = 1, fixedArgument = true, argument = argument, signature = Signature(call.Method) });
-
-        public int GetPersistentEventCount() => m_PersistentCalls.Count;
-        public Object GetPersistentTarget(int index) => m_PersistentCalls[index].target;
-        public string GetPersistentMethodName(int index) => m_PersistentCalls[index].methodName;
+        public void AddPersistentListener<A>(UnityAction<A> call, A argument) => AddPersistent(call, true, argument);
 
         // the persistent calls, then the runtime listeners; a call whose target is gone is skipped, as Unity does
         protected void Call(Action<Delegate> runtime, params object[] args)
@@ -59,7 +53,7 @@ namespace UnityEngine.Events
                 if (!Object.IsAlive(call.target)) continue;
                 var method = call.target.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)
                     .First(m => m.Name == call.methodName && Signature(m) == call.signature);
-                try { method.Invoke(call.target, call.fixedArgument ? new[] { call.argument } : args.Take(call.argCount).ToArray()); }
+                try { method.Invoke(call.target, call.fixedArgument ? new[] { call.argument } : args.Take(method.GetParameters().Length).ToArray()); }
                 catch (TargetInvocationException e) { ExceptionDispatchInfo.Capture(e.InnerException).Throw(); }
             }
             foreach (var d in Listeners()) runtime(d);

@@ -36,8 +36,9 @@ namespace UnityEngine.SceneManagement
         /// <summary>Builds the scene at index of the running front end's list and makes it the active one.</summary>
         public static void Load(int index)
         {
-            if (Builder(index) == null) { Debug.LogError($"Scene with build index {index} couldn't be loaded: the running front end has no such scene."); return; }
-            var roots = Builder(index)();
+            var build = Builder(index);
+            if (build == null) { Debug.LogError($"Scene with build index {index} couldn't be loaded: the running front end has no such scene."); return; }
+            var roots = build();
             s_Active = new Scene { name = "Scene" + index, buildIndex = index };
             foreach (var root in roots) root.SetActive(true);
         }
