@@ -2,6 +2,7 @@
 // blank prefab for each row of the model table, with the parts the legacy editor and preview look up. Equipment
 // carries EquipmentData (its class, its motion, its size, its body's collider, an interface point at each end, 接口0
 // ahead and 接口1 behind); goods and the other models carry ModelData.
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using UnityEngine;
@@ -13,8 +14,7 @@ namespace Start
         /// <summary>Puts these prefabs in the asset table, under the names the module lists them by.</summary>
         public static void Add()
         {
-            // the table's columns ID, TYPE, NAME, …: the legacy code reads the name in column 2, as here
-            foreach (var row in File.ReadAllLines(Path.Combine(Application.streamingAssetsPath, "Tables", "model.csv")).Skip(1).Select(l => l.Split(',')))
+            foreach (var row in Rows())
             {
                 string name = row[2];
                 var prefab = EngineHost.Prefab(name);
@@ -30,6 +30,10 @@ namespace Start
                 data._InterfaceObjs = new[] { Interface(prefab, 0, 1, 0), Interface(prefab, 1, -1, 180) };
             }
         }
+
+        /// <summary>The model table's rows, columns ID, TYPE, NAME, …: the legacy code reads the name in column 2, as here.</summary>
+        internal static IEnumerable<string[]> Rows() =>
+            File.ReadAllLines(Path.Combine(Application.streamingAssetsPath, "Tables", "model.csv")).Skip(1).Select(l => l.Split(','));
 
         // its collider on its body, a child: the preview finds the device by the name of the collider's parent
         static void Model(ModelData data, string name, string className, Vector3 size)

@@ -2,7 +2,6 @@
 // the UI system's root (whose message box the menu's title bar asks with), the editor's Resources prefabs (the left tool
 // bar's buttons and path rows, the right tool bar's rows, the path arrow) and the icons its buttons load by caption
 // (blank textures).
-using System.IO;
 using System.Linq;
 using EditorMode.UI.RightTools;
 using TMPro;
@@ -44,7 +43,7 @@ namespace Start
 
             // the buttons' icons, Resources "UI\Texture\<caption>": the menus' and the catalogue's
             var captions = new[] { "建筑", "设备", "摄像头", "输送线", "AGV", "数据源", "数据配置", "数据项", "数据转义" }
-                .Concat(File.ReadAllLines(Path.Combine(Application.streamingAssetsPath, "Tables", "model.csv")).Skip(1).Select(l => l.Split(',')[2]));
+                .Concat(LegacyModels.Rows().Select(row => row[2]));
             foreach (var caption in captions) EngineHost.Assets["UI\\Texture\\" + caption] = new Texture2D(8, 8);
         }
 
