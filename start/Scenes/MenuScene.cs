@@ -45,6 +45,7 @@ namespace Start
             functions.uiSelect = Select(functions.transform);
             EngineHost.FillWidgets(functions);
             Screen<UI_InterfaceDisplayControl>(functions.transform, "InterfaceDisplay");
+            foreach (var input in canvas.GetComponentsInChildren<TMP_InputField>(true)) Build.Text(input);   // each field shows its text, so it takes focus
 
             var entry = Build.Root("GameEntry");
             entry.AddComponent<GameEntry>();
