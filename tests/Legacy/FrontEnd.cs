@@ -14,6 +14,9 @@ namespace Tests.Legacy
     /// </summary>
     static class FrontEnd
     {
+        public const string Projects = "ProjectManagementInterface/rightInterface/ProjectManagement";
+        public const string Scenes = "ScenarioManagementInterface/rightInterface/ScenarioManagement";
+        public const string Interfaces = "ScenarioManagementInterface/rightInterface/InterfaceManagement";
         public static readonly List<string> Errors = new List<string>();
         static string s_Data;
 
@@ -45,12 +48,18 @@ namespace Tests.Legacy
             EngineHost.Step();
         }
 
-        /// <summary>The menu, then what a successful login does: the user's save path (set to a folder of the player's), the project window.</summary>
+        /// <summary>The menu, its login typed into and refused (an account the code does not check for), then what a
+        /// successful login does with the typed user: the user's save path (set to a folder of the player's), the project window.</summary>
         public static UI_Control BehindLogin(bool restart = false)
         {
             Start(global::Start.FrontEnds.Menu, restart);
-            DataSave.useName = "admin";
-            UISystem.Instance.SetUserName(DataSave.useName, "");
+            var login = Find<UI_LoginInterface>("LoginInterface");
+            Type("LoginInterface/useName", "admin");
+            Type("LoginInterface/password", "guest");
+            Press("LoginInterface/loginButton");
+            Assert.Equal("用户名或密码不正确！", login.errorPop.GetComponentInChildren<TMPro.TMP_Text>().text);
+            DataSave.useName = login.useName.text;
+            UISystem.Instance.SetUserName(login.useName.text, login.password.text);
             Directory.CreateDirectory(LoadDataToDataSave.defaultPath + DataSave.useName);     // the user's save folder (the export path page's setting) in the player's folder
             LoadDataToDataSave.SaveSavePath(s_Data + "/文件存储/");
             DataSave.savePath = LoadDataToDataSave.LoadSavePath(DataSave.useName);
@@ -63,17 +72,15 @@ namespace Tests.Legacy
         public static EditorMode.GameMainMgr OpenEditor()
         {
             BehindLogin();
-            var list = Find<UI_ProjectManagement>("ProjectManagementInterface/rightInterface/ProjectManagement");
-            list.createProject.onClick.Invoke();
-            list.inpoProjectName.text = "一号库";
-            list.createConfirm.onClick.Invoke();
-            list.group.GetChild(0).Find("Content/Buttons/EditorToggle").GetComponent<UnityEngine.UI.Toggle>().isOn = true;
+            Press(Projects + "/createProject");
+            Type(Projects + "/inpoProjectName", "一号库");
+            Press(Projects + "/createConfirm");
+            Find<UnityEngine.UI.Toggle>(Projects + "/group/Row0/Content/Buttons/EditorToggle").isOn = true;
             EngineHost.Step();
-            var scenes = Find<UI_ScenarioManagementInt>("ScenarioManagementInterface/rightInterface/ScenarioManagement");
-            scenes.create.onClick.Invoke();
-            scenes.inpoSceneName.text = "入库";
-            scenes.createConfirm.onClick.Invoke();
-            scenes.group.GetChild(0).Find("Buttons/Editor").GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
+            Press(Scenes + "/create");
+            Type(Scenes + "/inpoSceneName", "入库");
+            Press(Scenes + "/createConfirm");
+            Press(Scenes + "/group/Card0/Buttons/Editor");
             EngineHost.Run(2);
             return Object.FindObjectOfType<EditorMode.GameMainMgr>();
         }
@@ -91,20 +98,18 @@ namespace Tests.Legacy
             UI_PopWindowsControl.ins.doubleSelectionWindow.buttonGroup.transform.Find("Confirm").GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
             EngineHost.Run(2);
             Find<UI_ScenarioManagementInterface>("ScenarioManagementInterface").allToggle[1].isOn = true;   // the interfaces: publish one
-            var interfaces = Find<UI_InterfaceManagementInt>("ScenarioManagementInterface/rightInterface/InterfaceManagement");
-            interfaces.create.onClick.Invoke();
-            interfaces.inpoInterfaceName.text = "大屏";
-            interfaces.createConfirm.onClick.Invoke();
-            interfaces.group.GetChild(0).Find("Buttons/Editor").GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
+            Press(Interfaces + "/create");
+            Type(Interfaces + "/inpoInterfaceName", "大屏");
+            Press(Interfaces + "/createConfirm");
+            Press(Interfaces + "/group/Card0/Buttons/Editor");
             EngineHost.Step();
-            var functions = Find<UI_FunctionSelectionInterfaceControl>("FunctionSelectionInterface");
-            functions.release.isOn = true;
-            functions.confirmRelease.onClick.Invoke();
-            functions.returnButton.onClick.Invoke();
+            Find<UnityEngine.UI.Toggle>("FunctionSelectionInterface/release").isOn = true;
+            Press("FunctionSelectionInterface/confirmRelease");
+            Press("FunctionSelectionInterface/returnButton");
             EngineHost.Step();
-            Find<UI_ScenarioManagementInterface>("ScenarioManagementInterface").returnButton.onClick.Invoke();
+            Press("ScenarioManagementInterface/returnButton");
             EngineHost.Step();
-            Find("ProjectManagementInterface/rightInterface/ProjectManagement/group/Row0/Content/Buttons/PreviewToggle").GetComponent<UnityEngine.UI.Toggle>().isOn = true;
+            Find<UnityEngine.UI.Toggle>(Projects + "/group/Row0/Content/Buttons/PreviewToggle").isOn = true;
             Assert.True(EngineHost.RunUntil(() => Object.FindObjectOfType<LoadPanel>() == null && Object.FindObjectOfType<MainPanel>() != null), "the preview did not come up to its main page");
             EngineHost.Step();                                                                         // the page's parts have started
             return GameMode.Instance;
@@ -144,6 +149,17 @@ namespace Tests.Legacy
         public static Transform Find(string path) => UI_Control.ins.transform.Find(path);
 
         public static T Find<T>(string path) where T : Component => Find(path).GetComponent<T>();
+
+        /// <summary>Presses the menu's button at the path; a user presses only one that is up and not greyed out.</summary>
+        public static void Press(string path)
+        {
+            var button = Find<UnityEngine.UI.Button>(path);
+            Assert.True(button.gameObject.activeInHierarchy && button.interactable, path + " cannot be pressed");
+            button.onClick.Invoke();
+        }
+
+        /// <summary>Types into the menu's input field at the path (it takes focus), then leaves it, ending the edit.</summary>
+        public static void Type(string path, string text) => Player.Type(path, text, UI_Control.ins);
 
         /// <summary>No exception was logged.</summary>
         public static void NoExceptions() => Assert.True(Errors.Count == 0, string.Join("\n", Errors));

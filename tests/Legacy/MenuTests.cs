@@ -11,17 +11,6 @@ namespace Tests.Legacy
     /// <summary>The legacy menu behind its login: projects and their scenes added, renamed and deleted, kept over a restart.</summary>
     public class MenuTests
     {
-        const string Projects = "ProjectManagementInterface/rightInterface/ProjectManagement";
-        const string Scenes = "ScenarioManagementInterface/rightInterface/ScenarioManagement";
-
-        static void Type(TMP_InputField field, string text)
-        {
-            field.text = text;
-            field.onEndEdit.Invoke(text);
-        }
-
-        static void Press(string path) => Find<Button>(path).onClick.Invoke();
-
         static string Row(int slot, string field) => Find($"{Projects}/group/Row{slot}/Content/{field}").GetComponentInChildren<TMP_Text>().text;
 
         [Fact]
@@ -33,39 +22,39 @@ namespace Tests.Legacy
             foreach (var name in new[] { "一号库", "二号库" })
             {
                 Press(Projects + "/createProject");
-                Type(list.inpoProjectName, name);
+                Type(Projects + "/inpoProjectName", name);
                 Press(Projects + "/createConfirm");
             }
             Assert.Equal(("0001", "一号库", "0002"), (Row(0, "ID"), Row(0, "Name"), Row(1, "ID")));
             Assert.False(list.group.GetChild(2).gameObject.activeSelf);
 
-            list.group.GetChild(1).Find("Content/Buttons/EditorToggle").GetComponent<Toggle>().isOn = true;   // the second project's scenes
+            Find<Toggle>(Projects + "/group/Row1/Content/Buttons/EditorToggle").isOn = true;   // the second project's scenes
             EngineHost.Step();
             var scenes = Find<UI_ScenarioManagementInterface>("ScenarioManagementInterface");
             Assert.True(scenes.gameObject.activeSelf);
             Assert.Equal("二号库管理系统", scenes.projectNowName.text);
-            scenes.editorProjectName.onClick.Invoke();                                                        // rename the project
-            Type(scenes.changeProjectName, "南京库");
+            Press("ScenarioManagementInterface/editorProjectName");                                        // rename the project
+            Type("ScenarioManagementInterface/changeProjectName", "南京库");
             Assert.Equal("南京库", DataSave.projectName);
 
             var sceneList = Find<UI_ScenarioManagementInt>(Scenes);
             foreach (var name in new[] { "入库", "出库" })
             {
-                sceneList.create.onClick.Invoke();
-                Type(sceneList.inpoSceneName, name);
-                sceneList.createConfirm.onClick.Invoke();
+                Press(Scenes + "/create");
+                Type(Scenes + "/inpoSceneName", name);
+                Press(Scenes + "/createConfirm");
             }
             Assert.Equal("南京库 场景：出库", sceneList.group.GetChild(1).Find("Name").GetComponentInChildren<TMP_Text>().text);
             Assert.True(System.IO.File.Exists(GlobalData._ScenePath + "0002_0002"));
-            sceneList.group.GetChild(0).Find("Buttons/Preview").GetComponent<Button>().onClick.Invoke();        // its delete, after asking
+            Press(Scenes + "/group/Card0/Buttons/Preview");                                                  // its delete, after asking
             UI_PopWindowsControl.ins.doubleSelectionWindow.buttonGroup.transform.Find("Confirm").GetComponent<Button>().onClick.Invoke();
             Assert.Equal(new[] { "出库" }, DataSave.projectManagementInterfaceDatas[1].scenes.Select(s => s.Name));
             Assert.False(sceneList.group.GetChild(1).gameObject.activeSelf);
-            sceneList.group.GetChild(0).Find("Buttons/Apply").GetComponent<Button>().onClick.Invoke();           // the deleted one was in use: use the other
+            Press(Scenes + "/group/Card0/Buttons/Apply");                                                    // the deleted one was in use: use the other
 
-            scenes.returnButton.onClick.Invoke();
-            list.group.GetChild(0).Find("Content/Buttons/DeleteToggle").GetComponent<Toggle>().isOn = true;   // delete the first project
-            list.deleteConfirm.onClick.Invoke();
+            Press("ScenarioManagementInterface/returnButton");
+            Find<Toggle>(Projects + "/group/Row0/Content/Buttons/DeleteToggle").isOn = true;               // delete the first project
+            Press(Projects + "/deleteConfirm");
             Assert.Equal(("0002", "南京库"), (Row(0, "ID"), Row(0, "Name")));
             NoExceptions();
 
