@@ -22,13 +22,13 @@ namespace Tests.Screens
             Assert.False(UI_Control.ins.title.activeSelf);                              // the login hides the title bar
             Assert.False(Open("ProjectManagementInterface"));
             var message = login.errorPop.GetComponentInChildren<TMP_Text>(true);
-            login.loginButton.onClick.Invoke();                                        // nothing typed
+            Press("LoginInterface/loginButton");                                       // nothing typed
             Assert.Equal("用户名或密码不能为空!", message.text);
-            login.useName.text = "guest";
-            login.loginButton.onClick.Invoke();                                        // no password
+            Type("LoginInterface/useName", "guest");
+            Press("LoginInterface/loginButton");                                       // no password
             Assert.Equal("用户名或密码不能为空!", message.text);
-            login.password.text = "guest";
-            login.loginButton.onClick.Invoke();                                        // another account
+            Type("LoginInterface/password", "guest");
+            Press("LoginInterface/loginButton");                                       // another account
             Assert.Equal("用户名或密码不正确！", message.text);
             Assert.True(login.errorPop.activeSelf && Open("LoginInterface"));
             Assert.Null(DataSave.useName);
@@ -39,7 +39,7 @@ namespace Tests.Screens
         public void ExitAsksFirstThenQuits()
         {
             FrontEnd.Start(global::Start.FrontEnds.Menu);
-            Find<Button>("LoginInterface/Exit").onClick.Invoke();
+            Press("LoginInterface/Exit");
             Assert.False(EngineHost.QuitRequested);
             UI_PopWindowsControl.ins.doubleSelectionWindow.buttonGroup.transform.Find("Confirm").GetComponent<Button>().onClick.Invoke();
             Assert.True(EngineHost.QuitRequested);
@@ -49,24 +49,22 @@ namespace Tests.Screens
         public void AnInterfacesPreviewComesBackToItsWindow()
         {
             BehindLogin();
-            var list = Find<UI_ProjectManagement>("ProjectManagementInterface/rightInterface/ProjectManagement");
-            list.createProject.onClick.Invoke();
-            list.inpoProjectName.text = "一号库";
-            list.createConfirm.onClick.Invoke();
-            list.group.GetChild(0).Find("Content/Buttons/EditorToggle").GetComponent<Toggle>().isOn = true;
+            Press(Projects + "/createProject");
+            Type(Projects + "/inpoProjectName", "一号库");
+            Press(Projects + "/createConfirm");
+            Find<Toggle>(Projects + "/group/Row0/Content/Buttons/EditorToggle").isOn = true;
             EngineHost.Step();
-            var scenes = Find<UI_ScenarioManagementInterface>("ScenarioManagementInterface");
-            var sceneList = Find<UI_ScenarioManagementInt>("ScenarioManagementInterface/rightInterface/ScenarioManagement");
-            sceneList.create.onClick.Invoke();
-            sceneList.createConfirm.onClick.Invoke();                                   // a scene named after its ID, in use
-            scenes.allToggle[1].isOn = true;
-            var interfaces = Find<UI_InterfaceManagementInt>("ScenarioManagementInterface/rightInterface/InterfaceManagement");
-            interfaces.create.onClick.Invoke();
-            interfaces.createConfirm.onClick.Invoke();
-            interfaces.group.GetChild(0).Find("Buttons/Editor").GetComponent<Button>().onClick.Invoke();
+            Press(Scenes + "/create");
+            Type(Scenes + "/inpoSceneName", "入库");
+            Press(Scenes + "/createConfirm");
+            Find<UI_ScenarioManagementInterface>("ScenarioManagementInterface").allToggle[1].isOn = true;
+            Press(Interfaces + "/create");
+            Type(Interfaces + "/inpoInterfaceName", "大屏");
+            Press(Interfaces + "/createConfirm");
+            Press(Interfaces + "/group/Card0/Buttons/Editor");
             EngineHost.Step();
             Assert.True(Open("FunctionSelectionInterface"));
-            Find<UI_FunctionSelectionInterfaceControl>("FunctionSelectionInterface").preview.onClick.Invoke();   // its preview: the scene in use
+            Press("FunctionSelectionInterface/preview");                               // its preview: the scene in use
 
             Assert.True(EngineHost.RunUntil(() => Object.FindObjectOfType<TitlePanel>() != null && Object.FindObjectOfType<LoadPanel>() == null));
             Object.FindObjectOfType<TitlePanel>().transform.Find("Close").GetComponent<Button>().onClick.Invoke();
