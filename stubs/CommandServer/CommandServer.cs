@@ -1,8 +1,10 @@
 // Stand-in for the command server behind WebApi (a server that commands other machines): a local HTTP server that keeps
 // the records it is sent per project and table (data sources, PLCs, blocks, points, attributes, brands, CPUs) and answers
-// the add, update, delete and list commands from them, filtered and paged as asked.
+// the add, update, delete and list commands from them, filtered and paged as asked. It starts with the system tables of
+// Catalogue.json beside it (the controller brands and their CPUs), by project and table.
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
 using Newtonsoft.Json;
@@ -17,6 +19,12 @@ namespace StandIns
 
         readonly Dictionary<string, List<JObject>> _tables = new Dictionary<string, List<JObject>>();
         int _lastId;
+
+        public CommandServer()
+        {
+            foreach (var table in JObject.Parse(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "CommandServer", "Catalogue.json"))).Properties())
+                _tables[table.Name] = table.Value.ToObject<List<JObject>>();
+        }
 
         protected override JObject Answer(string path, string body)
         {

@@ -13,7 +13,7 @@ namespace Tests.Net
 {
     /// <summary>
     /// The data source panel as its user opens it: the editor's PLC toggle, over a command server on this machine (its
-    /// host mapped there, with the controller brands and CPUs it lists); presses, typed text and clicks from there.
+    /// host mapped there); presses, typed text, dropdown choices and clicks from there.
     /// </summary>
     static class DataPanel
     {
@@ -23,17 +23,12 @@ namespace Tests.Net
         public const string Points = "_SwitchDataSourcePanelControl/_DataSourceObj/CollectView/";
         public const string Models = Points + "mask/_plcAttributeModelView/";
 
-        /// <summary>A command server holding two brands (S7 with its CPU S7-1200, Modbus with none), the editor open on a
-        /// new scene, the panel opened by its toggle.</summary>
+        /// <summary>A command server (with its catalogue of controller brands and CPUs), the editor open on a new scene, the
+        /// panel opened by its toggle.</summary>
         public static CommandServer Open()
         {
             var server = new CommandServer();
             EngineHost.HostMap[global::Start.EditorPages.CommandHost] = server.Address;
-            var seed = new WebApi();
-            seed.SetRequestUrl(server.Url);
-            foreach (var (command, data) in new[] { ("AddSysPlcBrandAsync", "{'PLCBrandID':'','ProtocolName':'S7'}"),
-                ("AddSysPlcBrandAsync", "{'PLCBrandID':'','ProtocolName':'Modbus'}"), ("AddSysPlcCpuAsync", "{'CpuTypeID':'','PLCBrandID':'1','CpuName':'S7-1200'}") })
-                Done(seed.Post($"{{'ProjectCode':'SystemProject','Command':'{command}','Data':{data}}}"));
             Player.OpenEditor();
             Player.Find<Toggle>("TitleBar/Modes/PlcTog").isOn = true;
             Assert.True(Player.Top is DataSourcePanel);
@@ -84,10 +79,15 @@ namespace Tests.Net
             Assert.True(EngineHost.RunUntil(() => DataPanel.Listed<Sys_DataSource>("GetSysDsListAsync", "DsName", "Line 1").Count == 1));
             Assert.True(EngineHost.RunUntil(() => Player.Find<TextMeshProUGUI>(DataPanel.Sources + "showObj/dataName").text == "Line 1"));
 
-            // a PLC of that source, saved with the brand and CPU the server lists first, as the form shows them
+            // a PLC of that source, its brand and CPU chosen from the server's catalogue (the first brand's CPUs listed first)
             Player.Press(DataPanel.Plcs + "_addNewPlcPathObj");
+            var brands = Player.Find<TMP_Dropdown>(DataPanel.Plcs + "editorObj/plcType");
             var cpus = Player.Find<TMP_Dropdown>(DataPanel.Plcs + "editorObj/cpuType");
-            Assert.True(EngineHost.RunUntil(() => cpus.options.Count == 1));
+            Assert.True(EngineHost.RunUntil(() => cpus.options.Count == 5));
+            Assert.Equal(new[] { "S7", "MC", "FINS", "Modbus TCP" }, brands.options.Select(o => o.text));
+            brands.value = 1;
+            Assert.True(EngineHost.RunUntil(() => cpus.options.Count == 3));
+            cpus.value = 2;
             foreach (var (part, text) in new[] { ("one", "192"), ("two", "168"), ("three", "0"), ("four", "10"), ("five", "1") })
                 Player.Type(DataPanel.Plcs + "editorObj/iPInput/" + part, text);
             Player.Type(DataPanel.Plcs + "editorObj/port", "102");
@@ -97,7 +97,7 @@ namespace Tests.Net
             var source = DataPanel.Listed<Sys_DataSource>("GetSysDsListAsync", "DsName", "Line 1").Single().DsID;
             Assert.True(EngineHost.RunUntil(() => DataPanel.Listed<Sys_PlcPath>("GetSysPlcListAsync", "DsID", source).Count == 1));
             var plc = DataPanel.Listed<Sys_PlcPath>("GetSysPlcListAsync", "DsID", source).Single();
-            Assert.Equal(("S7", "S7-1200", "192.168.0.10,1", 102), (plc.PLCBrandID, plc.CpuTypeID, plc.PLCIP, plc.PLCPort));
+            Assert.Equal(("MC", "iQ-R", "192.168.0.10,1", 102), (plc.PLCBrandID, plc.CpuTypeID, plc.PLCIP, plc.PLCPort));
 
             // a block of that PLC, then 14 points of the block: 12 to a page
             Player.Press(DataPanel.Blocks + "_addNewPlcDataObj");
