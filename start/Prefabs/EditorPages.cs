@@ -243,6 +243,9 @@ namespace Start
             form._PlcAttributeModelView = models;
             Screen(form);
             Form(form);
+            // the device types and attribute names after a fixed first option; a device type chosen lists its attributes
+            foreach (var list in new[] { "deviceType", "attributeName" }) Get<TMP_Dropdown>(form, list).options = new List<TMP_Dropdown.OptionData> { new("无") };
+            Get<TMP_Dropdown>(form, "deviceType").onValueChanged.AddPersistentListener(form.Event_OnValueChange);
             Start.Build.Set(points, "createCollection", form);
             Start.Build.Set(points, "_plcAttributeModelView", models);
             Screen(points);

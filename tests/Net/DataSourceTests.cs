@@ -99,13 +99,22 @@ namespace Tests.Net
             var plc = DataPanel.Listed<Sys_PlcPath>("GetSysPlcListAsync", "DsID", source).Single();
             Assert.Equal(("MC", "iQ-R", "192.168.0.10,1", 102), (plc.PLCBrandID, plc.CpuTypeID, plc.PLCIP, plc.PLCPort));
 
-            // a block of that PLC, then 14 points of the block: 12 to a page
+            // a block of that PLC; an attribute model (its type, one attribute); then 14 points of the block, each of that
+            // type and attribute chosen from the form's dropdowns: 12 to a page
             Player.Press(DataPanel.Blocks + "_addNewPlcDataObj");
             foreach (var (field, text) in new[] { ("Code", "1"), ("Start", "0"), ("End", "100"), ("DeviceDescription", "DB1") })
                 Player.Type(DataPanel.Blocks + "editorObj/" + field, text);
             Player.Press(DataPanel.Blocks + "editorObj/SaveBtn");
             Assert.True(EngineHost.RunUntil(() => DataPanel.Listed<Sys_PlcData>("GetSysPlcBlockListAsync", "PLCID", plc.PLCID).Count == 1));
             var block = DataPanel.Listed<Sys_PlcData>("GetSysPlcBlockListAsync", "PLCID", plc.PLCID).Single().BlockID;
+            Player.Press(DataPanel.Points + "_toolBtnRoot/ModelBtn");
+            Player.Press(DataPanel.Models + "_addNewPlcModeObj");
+            Player.Press(DataPanel.Models + "editorObj/AddBtn");
+            var attribute = Player.Find<Transform>(DataPanel.Models + "editorObj/Attributes").GetComponentInChildren<PLCAttributeItemChild>();
+            Player.Type(DataPanel.Models + "editorObj/Attributes/" + attribute.name + "/_InputField", "速度");
+            Player.Press(DataPanel.Models + "editorObj/SaveBtn");
+            Assert.True(EngineHost.RunUntil(() => DataPanel.Listed<Sys_PlcAttribute>("GetSysPlcAttributeListAsync", "PLCAttrName", "速度").Count == 1));
+            Player.Press(DataPanel.Models + "CloseBtn");
             var rows = Player.Find<Transform>(DataPanel.Points + "Rows");
             for (int i = 0; i < 14; i++)
             {
@@ -113,6 +122,8 @@ namespace Tests.Net
                 Player.Press(DataPanel.Points + "_toolBtnRoot/AddBtn");
                 foreach (var (field, text) in new[] { ("deviceID", "D1"), ("attributeNumber", "P" + i), ("dataPath", i.ToString()), ("readQuantity", "2") })
                     Player.Type(DataPanel.Points + "mask/createCollection/" + field, text);
+                Player.Find<TMP_Dropdown>(DataPanel.Points + "mask/createCollection/deviceType").value = 1;
+                Player.Find<TMP_Dropdown>(DataPanel.Points + "mask/createCollection/attributeName").value = 1;
                 Player.Press(DataPanel.Points + "mask/createCollection/SaveBtn");
                 int n = i + 1;
                 Assert.True(EngineHost.RunUntil(() => !Player.Find<Transform>(DataPanel.Points + "mask").gameObject.activeSelf && rows.GetComponentsInChildren<CollectChild>().Length == Math.Min(n, 12)));
@@ -123,7 +134,7 @@ namespace Tests.Net
             // a point deleted from its row (P12, the second page's first): the one after it renumbered, the page redrawn
             Player.Press(DataPanel.Points + "Rows/Point0/Delete");
             Assert.True(EngineHost.RunUntil(() => rows.GetComponentsInChildren<CollectChild>().Length == 1));
-            Assert.Equal(("12", "P13"), (Player.Find<TextMeshProUGUI>(DataPanel.Points + "Rows/Point0/number").text, Player.Find<TextMeshProUGUI>(DataPanel.Points + "Rows/Point0/ShuXinCode").text));
+            Assert.Equal(new[] { "12", "辊道机", "速度", "P13" }, new[] { "number", "sheBeiLeiXin", "shuXinName", "ShuXinCode" }.Select(label => Player.Find<TextMeshProUGUI>(DataPanel.Points + "Rows/Point0/" + label).text));
             Assert.Equal(13, DataPanel.Listed<Sys_PlcPoint>("GetSysPlcPointListAsync", "BlockID", block).Count);
 
             // the source renamed through its pane's edit button
