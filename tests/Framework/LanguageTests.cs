@@ -1,3 +1,8 @@
+using System.Collections.Generic;
+using System.Linq;
+using TMPro;
+using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 
 namespace Tests.Framework
@@ -26,10 +31,37 @@ namespace Tests.Framework
             Player.Press("TitleBar/CameraViews/TopViewBtn");                      // the small views' captions: the free and left views
             var caption = Player.Find<TMPro.TMP_Text>("ViewWin/smallScreenImgFrame/Caption");
             Assert.Equal("透视图", caption.text);
+            var library = Player.Find<UIModelSelectScrollView>("LeftWindow/ModelLibrary");
+            UIModelSelectHeadView[] heads() => library.Scroller.GetComponentsInChildren<UIModelSelectHeadView>();
+            string[] labels() => heads().Select(h => h.Get<TextMeshProUGUI>("mNameText").text).ToArray();
+            heads().Single(h => h.TargetTypeModel.RootName == "存储类").GetComponent<Button>().onClick.Invoke();   // the shelves opened
+            EngineHost.Step();
+            TMP_Text shelf() => library.Scroller.GetComponentsInChildren<UIModelSelectRowCellView>().Single(r => r.container.activeSelf && r.TargetModel.ID == 35).NameText;
+            Assert.Equal(new[] { "仓储设备类", "物料基础类", "土建设施类", "存储类", "货架" }, labels());
+            Assert.Equal("堆垛机货架", shelf().text);
+
+            var errors = new List<string>();
+            Application.LogCallback onLog = (text, _, type) => { if (text.StartsWith("不存在id") || text.StartsWith("为获取到正确数据")) errors.Add(text); };
+            Application.logMessageReceived += onLog;
+            try
+            {
+                Choose("EnglishBtn");
+                Assert.Equal("Perspective", caption.text);
+                Assert.Equal(new[] { "Warehouse equipment", "Materials", "Civil facilities", "Storage", "Shelves" }, labels());
+                Assert.Equal("Stacker crane shelves", shelf().text);
+                Choose("ChineseBtn");
+                Assert.Equal(new[] { "仓储设备类", "物料基础类", "土建设施类", "存储类", "货架" }, labels());
+                Assert.Equal("堆垛机货架", shelf().text);
+            }
+            finally { Application.logMessageReceived -= onLog; }
+            Assert.Empty(errors);                                                   // no text ID missing, none 0
+        }
+
+        static void Choose(string language)
+        {
             Player.Press("TitleBar/OptionsBtn");
             Player.Press("TitleBar/Options/LanguageBtn");
-            Player.Press("TitleBar/Options/Languages/EnglishBtn");
-            Assert.Equal("Perspective", caption.text);
+            Player.Press("TitleBar/Options/Languages/" + language);
         }
     }
 }

@@ -58,12 +58,12 @@ namespace Tests.Screens
             Assert.Equal(roots, Shown);                                                 // folded: the classes only
             Assert.Empty(Rows);
 
-            Headers.Single(h => h.TargetTypeModel.RootName == "输送设备").GetComponent<Button>().onClick.Invoke();
-            var conveyors = table.Where(r => r.root == "输送设备").ToArray();
-            var at = System.Array.IndexOf(roots, "输送设备") + 1;
+            Headers.Single(h => h.TargetTypeModel.RootName == "仓储设备类").GetComponent<Button>().onClick.Invoke();
+            var conveyors = table.Where(r => r.root == "仓储设备类").ToArray();
+            var at = System.Array.IndexOf(roots, "仓储设备类") + 1;
             Assert.Equal(roots.Take(at).Concat(Tree(conveyors).Skip(1)).Concat(roots.Skip(at)), Shown);   // its sub-classes, each over its rows
             Assert.Equal(conveyors.OrderBy(r => r.sub).Select(r => r.name), Rows.Select(r => r.TargetModel.modelName));
-            Headers.Single(h => h.TargetTypeModel.RootName == "输送设备" && h.TargetTypeModel.SubClass == null).GetComponent<Button>().onClick.Invoke();
+            Headers.Single(h => h.TargetTypeModel.RootName == "仓储设备类" && h.TargetTypeModel.SubClass == null).GetComponent<Button>().onClick.Invoke();
             Assert.Equal(roots, Shown);
 
             var floor = Camera.main.ScreenPointToRay(new Vector3(400, 300));

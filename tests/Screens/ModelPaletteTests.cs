@@ -48,11 +48,11 @@ namespace Tests.Screens
                 Assert.True(body.gameObject.activeSelf);                               // categories start open
                 Assert.Equal(kind.Value.Select(m => m.ID.ToString()), Enumerable.Range(0, body.childCount).Select(i => body.GetChild(i).name));
             }
-            group.Find("输送设备_T").GetComponent<Toggle>().isOn = false;                // a title folds its body
-            Assert.False(group.Find("输送设备_P").gameObject.activeSelf);
-            group.Find("输送设备_T").GetComponent<Toggle>().isOn = true;
+            group.Find("仓储设备类_T").GetComponent<Toggle>().isOn = false;                // a title folds its body
+            Assert.False(group.Find("仓储设备类_P").gameObject.activeSelf);
+            group.Find("仓储设备类_T").GetComponent<Toggle>().isOn = true;
 
-            var belt = group.Find("输送设备_P/8");
+            var belt = group.Find("仓储设备类_P/8");
             Assert.Equal("直线输送线", belt.GetComponentInChildren<TMP_Text>().text);
             var entities = Coordinator.Instance.GetSystem<InteractionsSystem>().Entities.Count;
             Input.SetMouseButton(0, true);

@@ -38,7 +38,7 @@ namespace Tests.Screens
 
             var view = Player.Find<PropertyView>(Area + "PropertyView");
             Assert.True(view.gameObject.activeInHierarchy);
-            Assert.Equal("模型类型: 输送设备-直线输送线", Player.Find<TMP_Text>(Area + "PropertyView/TypeItem/Text").text);
+            Assert.Equal("模型类型: 仓储设备类-直线输送线", Player.Find<TMP_Text>(Area + "PropertyView/TypeItem/Text").text);
             Assert.Equal("直线输送线", Player.Find<TMP_InputField>(Area + "PropertyView/NameItem/InputField").text);
             var transform = Coordinator.Instance.GetComponent<TransformComponent>(belt);
             var size = transform.Size.Value;

@@ -26,11 +26,11 @@ namespace Tests.Screens
             EngineHost.Step();
         }
 
-        /// <summary>A straight conveyor picked from the model library's conveying class and put down on the floor at <paramref name="world"/>.</summary>
+        /// <summary>A straight conveyor picked from the model library's equipment class and put down on the floor at <paramref name="world"/>.</summary>
         static void Place(Vector3 world)
         {
             var library = Player.Find<Transform>("LeftWindow/ModelLibrary");
-            library.GetComponentsInChildren<UIModelSelectHeadView>().First(h => h.TargetTypeModel.RootName == "输送设备").GetComponent<Button>().onClick.Invoke();
+            library.GetComponentsInChildren<UIModelSelectHeadView>().First(h => h.TargetTypeModel.RootName == "仓储设备类").GetComponent<Button>().onClick.Invoke();
             EngineHost.Step();
             var row = library.GetComponentsInChildren<UIModelSelectRowCellView>().First(r => r.container.activeSelf && r.TargetModel.modelName == "直线输送线");
             Input.mousePosition = GameGizmos.Instance.MainCamera.WorldToScreenPoint(world);
