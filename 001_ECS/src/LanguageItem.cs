@@ -32,6 +32,7 @@ public class LanguageItem : MonoBehaviour,ICanGetSystem
 
     public void SetText(string text)
     {
+        this.ID = 0;
         textMeshProUGUI.text = text;
     }
 

@@ -55,6 +55,12 @@ namespace Tests.Framework
             }
             finally { Application.logMessageReceived -= onLog; }
             Assert.Empty(errors);                                                   // no text ID missing, none 0
+
+            heads().Single(h => h.TargetTypeModel.RootName == "仓储设备类").GetComponent<Button>().onClick.Invoke();
+            EngineHost.Step();
+            Choose("EnglishBtn");                                                   // the legacy catalogue's sub-classes keep their raw names
+            Assert.Contains("输送类", labels());
+            Assert.Contains("搬运类", labels());
         }
 
         static void Choose(string language)
