@@ -70,10 +70,7 @@ namespace Start
         static void SaveWindow(GameObject uiRoot)
         {
             var window = Build.Ui<SaveSceneWindow>(uiRoot, "SaveSceneWindow");
-            var shut = window.gameObject.AddComponent<CanvasGroup>();
-            shut.alpha = 0;
-            shut.blocksRaycasts = false;
-            Build.Set(window, "canvasGroup", shut);
+            Build.Shut(window);
             var modes = window.gameObject.AddComponent<ToggleGroup>();
             foreach (var mode in new[] { "coverTog", "newTog" })
             {

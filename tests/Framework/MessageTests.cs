@@ -25,6 +25,8 @@ namespace Tests.Framework
             Application.logMessageReceivedThreaded += onLog;
             var toast = Player.UI.UiRoot.GetComponentInChildren<NotificatioManager>(true);
             var box = Player.UI.UiRoot.GetComponentInChildren<MsgBoxWindow>(true);
+            var canvasGroup = box.GetComponent<CanvasGroup>();
+            Assert.Equal((0f, false), (canvasGroup.alpha, canvasGroup.blocksRaycasts));   // shut until a box is asked for
             var popUps = GameObject.Find("PopWindows").GetComponent<UI_PopWindowsControl>();
             var sender = new Sender();
             int confirmed = 0, cancelled = 0;
@@ -37,9 +39,8 @@ namespace Tests.Framework
 
             sender.SendMsgTipCom(() => confirmed++, "确定删除？", () => cancelled++);
             var boxText = box.GetComponentInChildren<TextMeshProUGUI>(true);
-            var canvasGroup = box.GetComponentInChildren<CanvasGroup>(true);
             Assert.Equal("确定删除？", boxText.text);
-            Assert.Equal(1, canvasGroup.alpha);
+            Assert.Equal((1f, true), (canvasGroup.alpha, canvasGroup.blocksRaycasts));
             Button(box, "confirmBtn").onClick.Invoke();
             Assert.Equal((1, 0), (confirmed, cancelled));
             Assert.Equal(0, canvasGroup.alpha);
