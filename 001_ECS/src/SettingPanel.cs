@@ -72,10 +72,12 @@ public class SettingPanel : BasePanel, IController
             this.SendCommand(new ShowMsgBoxCommand(resetMsg, () =>
             {
                 // Init before RestAllHotKeys so the reset starts from freshly loaded maps; saving
-                // right after makes the reset persistent without pressing save.
+                // right after makes the reset persistent without pressing save; the running editor's
+                // keys are then read back from it, as saving sets them.
                 hotKeyManager.Init();
                 hotKeyManager.RestAllHotKeys();
                 hotKeyManager.SaveAllHotKeysToLocal();
+                HotKeyManager.InstanceMain.Init();
                 hotKeyItems.ForEach((x) =>
                 {
                     hotKeyManager.HotKeyMaps.TryGetValue(x.hotKey, out var map);

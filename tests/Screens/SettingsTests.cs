@@ -4,6 +4,7 @@ using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
+using static Tests.Motion.Layout;
 
 namespace Tests.Screens
 {
@@ -21,15 +22,6 @@ namespace Tests.Screens
 
         static string RowText(HotKey key) => Player.Find<TMP_Text>(key + "/text").text;
 
-        /// <summary>A key pressed and let go while a row records.</summary>
-        static void Record(KeyCode press)
-        {
-            Input.SetKey(press, true);
-            EngineHost.Step();
-            Input.SetKey(press, false);
-            EngineHost.Step();
-        }
-
         /// <summary>The message box's confirm button, as the settings ask before saving and resetting.</summary>
         static void Confirm() => Player.UI.UiRoot.transform.Find("MsgBoxWindow/confirmBtn").GetComponent<Button>().onClick.Invoke();
 
@@ -37,31 +29,37 @@ namespace Tests.Screens
         public void SettingsKeepSpeedsRebindAHotkeyAndResetThemAll()
         {
             Player.OpenEditor();
+            var top = GameObject.Find("CameraControl").transform.Find("Ortho_Camera").GetComponent<Camera>();
             var panel = OpenSettings();
-            Assert.Equal("Delete", RowText(HotKey.删除));
+            Assert.Equal("Alpha1", RowText(HotKey.顶视图));
             Player.Find<Slider>("keySpeedSlider").value = 0.25f;
             Assert.Equal("25%", Player.Find<TMP_Text>("KeySpeedText").text.Replace(" ", ""));
-            Player.Press(HotKey.删除 + "/Button");                                        // record a new key for 删除
-            Assert.Equal("设置中...请按下您想要设置的按键", RowText(HotKey.删除));
-            Record(KeyCode.X);
-            Assert.Equal("X", RowText(HotKey.删除));
+            Player.Press(HotKey.顶视图 + "/Button");                                      // record a new key for the top view
+            Assert.Equal("设置中...请按下您想要设置的按键", RowText(HotKey.顶视图));
+            Key(KeyCode.X);
+            Assert.Equal("X", RowText(HotKey.顶视图));
             Player.Press("saveBtn");                                                    // asks first, then saves
             Confirm();
-            Assert.Equal(new[] { KeyCode.X }, HotKeyManager.InstanceMain.HotKeyMaps[HotKey.删除].currentKeyCodes);
             Player.Press("returnBtn");
             Assert.IsType<UIModelInterfacePanel>(Player.Top);
             Assert.False(panel.gameObject.activeSelf);
+            Assert.NotSame(top, GameGizmos.Instance.MainCamera);
+            Key(KeyCode.X);                                                             // the editor takes the new key at once
+            Assert.Same(top, GameGizmos.Instance.MainCamera);
+            Player.Press("TitleBar/CameraViews/FreeViewBtn");
 
-            panel = OpenSettings();                                                     // opened again: read back
+            OpenSettings();                                                             // opened again: read back
             Assert.Equal(0.25f, Player.Find<Slider>("keySpeedSlider").value);
-            Assert.Equal("X", RowText(HotKey.删除));
-            Player.Press("resetBtn");                                                   // reset after confirming, then saved again
+            Assert.Equal("X", RowText(HotKey.顶视图));
+            Player.Press("resetBtn");                                                   // reset after confirming, saved and taken at once
             Confirm();
-            Assert.Equal("Delete", RowText(HotKey.删除));
+            Assert.Equal("Alpha1", RowText(HotKey.顶视图));
             Assert.Equal(0.5f, Player.Find<Slider>("keySpeedSlider").value);
-            Player.Press("saveBtn");
-            Confirm();
-            Assert.Equal(new[] { KeyCode.Delete }, HotKeyManager.InstanceMain.HotKeyMaps[HotKey.删除].currentKeyCodes);
+            Player.Press("returnBtn");
+            Key(KeyCode.X);
+            Assert.NotSame(top, GameGizmos.Instance.MainCamera);
+            Key(KeyCode.Alpha1);                                                        // the default key again
+            Assert.Same(top, GameGizmos.Instance.MainCamera);
         }
 
         [Fact]
@@ -76,7 +74,7 @@ namespace Tests.Screens
                 OpenSettings();
                 Assert.Equal("S", RowText(HotKey.主视图_后移动));
                 Player.Press(HotKey.删除 + "/Button");
-                Record(KeyCode.S);                                                      // S already moves the view back
+                Key(KeyCode.S);                                                         // S already moves the view back
                 Assert.Equal("S", RowText(HotKey.删除));
                 Assert.Equal("", RowText(HotKey.主视图_后移动));
                 Assert.Contains(logs, l => l.Contains("热键冲突") && l.Contains("删除"));
