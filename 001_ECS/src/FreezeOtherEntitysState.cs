@@ -38,9 +38,7 @@ public class FreezeOtherEntitysState : IBaseState
 
     public StatesManager.E_StateType GetStateType()
     {
-        // Returns State_HideOtherEntitys although this state only freezes; callers comparing state
-        // types see this value.
-        return StatesManager.E_StateType.State_HideOtherEntitys;
+        return StatesManager.E_StateType.State_FreezeOthers;
     }
 
     public void ApplyTheState(params string[] t_Value)

@@ -35,9 +35,7 @@ public class HideOtherEntitysState : IBaseState
 
     public StatesManager.E_StateType GetStateType()
     {
-        // Returns State_FreezeOthers although this state hides; callers matching on state type get
-        // this value.
-        return StatesManager.E_StateType.State_FreezeOthers;
+        return StatesManager.E_StateType.State_HideOtherEntitys;
     }
 
     public void ApplyTheState(params string[] t_Value)
