@@ -3,6 +3,7 @@
 // "LeftWindow" / "RightWindow"), then the parts and pages put under it by their own builders.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using EditorMode;
 using EditorMode.UI.Tools;
 using MainInterfaceUI;
@@ -109,7 +110,8 @@ namespace Start
             return tool;
         }
 
-        // the tool bar: one group of tools (select first, move, rotate, scale), the one-shot buttons (undo, redo, copy, delete);
+        // the tool bar: one group of tools (select first, move, rotate, scale), the one-shot buttons (undo, redo, copy, delete,
+        // align left, centre and right on two or more models, hide the selected or the others, show all);
         // the right-click menu's items switch on the tools of the same name
         static ToggleGroupControl ToolBar(GameObject panel)
         {
@@ -134,16 +136,22 @@ namespace Start
             var scale = Tool("BianJi", StatesManager.E_StateType.State_DragScale, 1);
             var copy = Tool("FuZhi", StatesManager.E_StateType.State_Copy, 1, true);
             var delete = Tool("ShanChu", StatesManager.E_StateType.State_Delete, 1, true);
+            var alignLeft = Tool("ZuoDuiQi", StatesManager.E_StateType.State_LeftAlign, 2, true);
+            var alignCentre = Tool("ZhongXinDuiQi", StatesManager.E_StateType.State_CenterAlign, 2, true);
+            var alignRight = Tool("YouDuiQi", StatesManager.E_StateType.State_RightAlign, 2, true);
+            var hide = Tool("YinCangXuanZhong", StatesManager.E_StateType.State_HideEntitys, 1, true);
+            var hideOthers = Tool("YinCangQiTa", StatesManager.E_StateType.State_HideOtherEntitys, 1, true);
+            var showAll = Tool("JiHuoSuoYou", StatesManager.E_StateType.State_ActivateAllEntitys, button: true);
             bar.toggles = new List<GroubToggleSave>
             {
                 new GroubToggleSave { groupName = "工具", toggles = new List<ToggleData> { select, move, rotate, scale } },
-                new GroubToggleSave { groupName = "操作", toggles = new List<ToggleData> { undo, redo, copy, delete } },
+                new GroubToggleSave { groupName = "操作", toggles = new List<ToggleData> { undo, redo, copy, delete, alignLeft, alignCentre, alignRight, hide, hideOthers, showAll } },
             };
             bar.startOnToggle = select.GetComponent<Toggle>();
             Build.Set(bar, "mShangYiBuBtn", undo);
             Build.Set(bar, "mXiaYiBuBtn", redo);
             Build.Set(bar, "mSuoFangBtn", scale);
-            Build.Set(bar, "mAllBtnArr", new List<GameObject> { undo.gameObject, redo.gameObject, select.gameObject, move.gameObject, rotate.gameObject, scale.gameObject, copy.gameObject, delete.gameObject });
+            Build.Set(bar, "mAllBtnArr", bar.GetComponentsInChildren<ToggleData>(true).Select(tool => tool.gameObject).ToList());   // all, in their order
             return bar;
         }
 

@@ -9,17 +9,22 @@ using static Tests.Motion.Layout;
 namespace Tests.Ecs
 {
     /// <summary>Job 3: models placed from the library in the editor are selected, moved, turned, resized, coloured,
-    /// aligned, copied, frozen, hidden and deleted, and each step undone and redone.</summary>
+    /// aligned, copied, frozen, hidden and shown (the tool bar, the right-click menu) and deleted, and each step undone and redone.</summary>
     public class EditingJobTests
     {
         const int AllFiveBits = 0b11111; // Transform, Adsorption, Animator, a deformation component, Appearance
 
-        static StatesManager States => Singleton<StatesManager>.Instance;
         static AppearanceSystem Appearance => Coordinator.Instance.GetSystem<AppearanceSystem>();
         static DeformationSystem Deformation => Coordinator.Instance.GetSystem<DeformationSystem>();
 
-        /// <summary>A tool of the tool bar switched on (select, move, rotate, scale) or pressed (copy, delete).</summary>
-        static void Tool(string name) => Player.Find<Toggle>("ToolBar/" + name).isOn = true;
+        /// <summary>A tool of the tool bar switched on (select, move, rotate, scale) or pressed (copy, delete, align, hide, show),
+        /// enabled for the selection.</summary>
+        static void Tool(string name)
+        {
+            var tool = Player.Find<Toggle>("ToolBar/" + name);
+            Assert.True(tool.interactable, name + " is disabled");
+            tool.isOn = true;
+        }
 
         [Fact]
         public void CreatingAConveyorFromTheLibraryGivesTheTablesComponentsAndDeletingFreesIt()
@@ -236,23 +241,24 @@ namespace Tests.Ecs
         static Color PartColour(Entity e) => Coordinator.Instance.GetComponent<AppearanceComponent>(e)._PartsMats[0].GetColor("_AlbedoColor");
 
         [Fact]
-        public void AlignCopyFreezeHideShowAndDeleteWithItsConfirmWorkOnTheSelection()
+        public void TheToolBarAlignsHidesAndShowsTheSelectionAndCopiesFreezesAndDeletesWithItsConfirm()
         {
             Player.OpenEditor();
             var a = Place("8", new Vector3(5, 0, 0));
             var b = Place("8", new Vector3(2, 0, 3));
             var c = Place("8", new Vector3(8, 0, 6));
-            Trans(b).SetTheModelsPos(new Vector3(2, 1, 3));
+            Trans(b).SetTheModelsPos(new Vector3(2, 1, 3));               // as the position field of the property area sets it
             Trans(c).SetTheModelsPos(new Vector3(8, 3, 6));
             var all = new[] { a, b, c };
-            Interactions.SelectAllEntity();
+            Assert.False(Player.Find<Toggle>("ToolBar/ZuoDuiQi").interactable);     // one model selected: aligning needs two
+            SelectAll();
 
-            Apply(StatesManager.E_StateType.State_RightAlign);
+            Tool("YouDuiQi");
             Assert.All(all, e => Assert.Equal(800, Trans(e).Position.Value.x));
             Trans(b).SetTheModelsPos(new Vector3(3, 1, 3));
-            Apply(StatesManager.E_StateType.State_LeftAlign);
+            Tool("ZuoDuiQi");
             Assert.All(all, e => Assert.Equal(300, Trans(e).Position.Value.x));
-            Apply(StatesManager.E_StateType.State_CenterAlign);         // heights: the middle of -0.35 … 3.35
+            Tool("ZhongXinDuiQi");                                          // heights: the middle of -0.35 … 3.35
             Assert.All(all, e => Assert.Equal(new Vector3Int(300, 150, Trans(e).Position.Value.z), Trans(e).Position.Value));
 
             Tool("FuZhi");
@@ -261,27 +267,27 @@ namespace Tests.Ecs
             Assert.All(Interactions.selectedEntities.Values, t => Assert.Contains(all, e => Trans(e).Position.Value + new Vector3Int(100, 0, 100) == t.Position.Value));
             var copies = Interactions.selectedEntities.Values.Select(t => t.Owner).ToArray();
 
-            Interactions.ReplaceAllEntityFromSelected(a);
-            Apply(StatesManager.E_StateType.State_Freeze);
-            Assert.False(Trans(a).CanInteractions);
-            Assert.Empty(Interactions.selectedEntities);
-            Apply(StatesManager.E_StateType.State_Unfreeze);
-            Assert.True(Trans(a).CanInteractions);
-
-            Interactions.ReplaceAllEntityFromSelected(b);
-            Apply(StatesManager.E_StateType.State_HideEntitys);
+            Select(a);                                                     // the right-click menu locks the others, then unlocks all
+            MenuItem("锁定其余");
+            Assert.Equal(new[] { a }, Interactions.Entities.Values.Where(t => t.CanInteractions).Select(t => t.Owner));
+            MenuItem("解锁");
+            Select(b);
+            Tool("YinCangXuanZhong");
             Assert.False(b.ModelTrans.gameObject.activeSelf);
-            Interactions.ReplaceAllEntityFromSelected(c);
-            Apply(StatesManager.E_StateType.State_HideOtherEntitys);
+            Select(c);
+            Tool("YinCangQiTa");
             Assert.Equal(new[] { c }, Interactions.Entities.Values.Where(t => t.Owner.ModelTrans.gameObject.activeSelf).Select(t => t.Owner));
-            Apply(StatesManager.E_StateType.State_ActivateAllEntitys);
+            Tool("JiHuoSuoYou");
             Assert.All(Interactions.Entities.Values, t => Assert.True(t.Owner.ModelTrans.gameObject.activeSelf && t.CanInteractions));
+            MenuItem("锁定其余");                                          // c still selected
+            Assert.Equal(new[] { c }, Interactions.Entities.Values.Where(t => t.CanInteractions).Select(t => t.Owner));
+            MenuItem("解锁");
 
             // a model on a path asks first; the confirm takes it off the path and deletes it
             MakePath("P1", MotionSimulationSystem.E_PathType.输送线, copies[0]);
             Assert.True(Paths.Call_WhetherTheEntityIsInTheMotionPath(copies[0].ID));
             UIArch.Interface.SendCommand(new ComsAPI.PlayModeChangeCom((int)PlayMode.Editor));
-            Interactions.ReplaceAllEntityFromSelected(copies[0]);
+            Select(copies[0]);
             Tool("ShanChu");
             Assert.Equal(6, Interactions.Entities.Count);
             MsgBoxWindow.Instance.Get<Button>("confirmBtn").onClick.Invoke();
@@ -296,8 +302,8 @@ namespace Tests.Ecs
             Player.OpenEditor();
             var a = Place("8", new Vector3(5, 0, 0));
             var b = Place("8", new Vector3(2, 0, 3));
-            Interactions.SelectAllEntity();
-            Apply(StatesManager.E_StateType.State_LeftAlign);
+            SelectAll();
+            Tool("ZuoDuiQi");
             Tool("FuZhi");
             Tool("ShanChu");                                             // the two copies, selected after copying
             Assert.Equal(2, Interactions.Entities.Count);
@@ -318,19 +324,42 @@ namespace Tests.Ecs
             history.DoNextStepOperation();                              // delete again
             Assert.Equal(2, Interactions.Entities.Count);
 
-            Interactions.ReplaceAllEntityFromSelected(a);
-            Apply(StatesManager.E_StateType.State_Freeze);
+            Select(a);
+            MenuItem("锁定");
             history.DoLastStepOperation();
             Assert.True(Trans(a).CanInteractions);
             history.DoNextStepOperation();
             Assert.False(Trans(a).CanInteractions);
         }
 
-        /// <summary>A state that acts on entry, entered and left as the right-click menu and hotkeys do.</summary>
-        static void Apply(StatesManager.E_StateType state)
+        /// <summary>Ctrl+A, the shipped 文件_全选 hotkey.</summary>
+        static void SelectAll()
         {
-            Assert.True(States.Call_EnterTheTargetState(state));
-            States.Call_ExitTheTargetState(state);
+            Input.SetKey(KeyCode.LeftControl, true);
+            Key(KeyCode.A);
+            Input.SetKey(KeyCode.LeftControl, false);
+        }
+
+        /// <summary>The model alone selected: the empty floor clicked (nothing selected, the gizmo gone), then the middle of its top.</summary>
+        static void Select(Entity e)
+        {
+            Click(Away);
+            Click(e.ModelTrans.position + Vector3.up * 0.7f);
+            Assert.Equal(new[] { e.ID }, Interactions.selectedEntities.Keys);
+        }
+
+        static readonly Vector3 Away = new Vector3(-2, 0, 3);          // empty floor in view
+
+        /// <summary>The right-click menu opened over the empty floor, one of its items pressed.</summary>
+        static void MenuItem(string text)
+        {
+            Input.mousePosition = Screen(Away);
+            Input.SetMouseButton(1, true);
+            EngineHost.Step();
+            Input.SetMouseButton(1, false);
+            EngineHost.Step();
+            Player.Find<MainInterfaceUI.UI_RightClickPopUpWindow>("RightClickMenu").toggleGroup.GetComponentsInChildren<Button>()
+                .Single(item => item.GetComponentInChildren<TMPro.TMP_Text>().text == text).onClick.Invoke();
         }
     }
 }
