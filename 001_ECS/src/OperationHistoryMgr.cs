@@ -3024,8 +3024,8 @@ public class OperationHistoryMgr : Singleton<OperationHistoryMgr>
         {
             t_binStartIndex += 4;
         }
-        // Redo of a hide replays the freeze state.
-        Singleton<StatesManager>.Instance.Call_GetTheTargetState(StatesManager.E_StateType.State_Freeze).ApplyTheState();
+        // Redo of a hide replays the hide state on the selection, which the undo restored.
+        Singleton<StatesManager>.Instance.Call_GetTheTargetState(StatesManager.E_StateType.State_HideEntitys).ApplyTheState();
     }
 
     void ReadTheHideOtherEntitysData(byte[] t_datas, ref int t_binStartIndex)
@@ -3046,7 +3046,7 @@ public class OperationHistoryMgr : Singleton<OperationHistoryMgr>
             return;
         }
 
-        // Redo of hide-others replays the freeze-others state.
-        Singleton<StatesManager>.Instance.Call_GetTheTargetState(StatesManager.E_StateType.State_FreezeOthers).ApplyTheState();
+        // Redo of hide-others replays the hide-others state.
+        Singleton<StatesManager>.Instance.Call_GetTheTargetState(StatesManager.E_StateType.State_HideOtherEntitys).ApplyTheState();
     }
 }

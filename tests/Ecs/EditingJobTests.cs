@@ -297,7 +297,7 @@ namespace Tests.Ecs
         }
 
         [Fact]
-        public void UndoAndRedoReplayAlignCopyDeleteAndFreeze()
+        public void TheToolBarsUndoAndRedoReplayAlignCopyDeleteFreezeAndHide()
         {
             Player.OpenEditor();
             var a = Place("8", new Vector3(5, 0, 0));
@@ -307,29 +307,40 @@ namespace Tests.Ecs
             Tool("FuZhi");
             Tool("ShanChu");                                             // the two copies, selected after copying
             Assert.Equal(2, Interactions.Entities.Count);
-            var history = OperationHistoryMgr.Instance;
 
-            Assert.True(history.DoLastStepOperation());                 // the delete: the copies are back
+            Tool("ShangYiBu");                                           // the delete: the copies are back
             Assert.Equal(4, Interactions.Entities.Count);
-            Assert.True(history.DoLastStepOperation());                 // the copy
+            Tool("ShangYiBu");                                           // the copy
             Assert.Equal(2, Interactions.Entities.Count);
-            history.DoLastStepOperation();                              // the align
+            Tool("ShangYiBu");                                           // the align
             Assert.Equal(500, Trans(a).Position.Value.x);
             Assert.Equal(200, Trans(b).Position.Value.x);
 
-            Assert.True(history.DoNextStepOperation());                 // align again
+            Tool("XiaYiBu");                                             // align again
             Assert.Equal(200, Trans(a).Position.Value.x);
-            Assert.True(history.DoNextStepOperation());                 // copy again
+            Tool("XiaYiBu");                                             // copy again
             Assert.Equal(4, Interactions.Entities.Count);
-            history.DoNextStepOperation();                              // delete again
+            Tool("XiaYiBu");                                             // delete again
             Assert.Equal(2, Interactions.Entities.Count);
 
             Select(a);
             MenuItem("锁定");
-            history.DoLastStepOperation();
+            Tool("ShangYiBu");
             Assert.True(Trans(a).CanInteractions);
-            history.DoNextStepOperation();
+            Tool("XiaYiBu");
             Assert.False(Trans(a).CanInteractions);
+
+            Select(b);
+            Tool("YinCangQiTa");
+            Tool("ShangYiBu");                                           // all shown and unlocked
+            Assert.True(a.ModelTrans.gameObject.activeSelf && Trans(a).CanInteractions);
+            Tool("XiaYiBu");                                             // the others hidden again, b still selected
+            Assert.False(a.ModelTrans.gameObject.activeSelf || Trans(a).CanInteractions);
+            Tool("YinCangXuanZhong");
+            Tool("ShangYiBu");                                           // b shown, unlocked and selected again
+            Assert.True(b.ModelTrans.gameObject.activeSelf && Trans(b).CanInteractions);
+            Tool("XiaYiBu");                                             // hidden again
+            Assert.False(b.ModelTrans.gameObject.activeSelf || Trans(b).CanInteractions);
         }
 
         /// <summary>Ctrl+A, the shipped 文件_全选 hotkey.</summary>
