@@ -26,7 +26,7 @@ namespace Tests.Net
             Player.Press(DataPanel.Models + "editorObj/AddBtn");
             var names = Player.Find<Transform>(DataPanel.Models + "editorObj/Attributes").GetComponentsInChildren<PLCAttributeItemChild>();
             Player.Type(DataPanel.Models + "editorObj/Attributes/" + names[0].name + "/_InputField", "速度");
-            names[1]._InputField.text = "报警";
+            Player.Type("_InputField", "报警", names[1]);
             Player.Press(DataPanel.Models + "editorObj/SaveBtn");
             Assert.True(EngineHost.RunUntil(() => Attributes().Count == 2));
             Assert.Equal(new[] { ("辊道机", "速度"), ("辊道机", "报警") }, Attributes().Select(a => (a.SysDeviceTypeID, a.PLCAttrName)));
@@ -56,12 +56,12 @@ namespace Tests.Net
             // the first attribute read bit by bit: bits 0..3, one decode row, then confirmed
             basic._AttributeTrans_DropDown.value = 1;
             basic._TransType_DropDown.value = 2;
-            basic._ByteNumber1_InputF.text = "0";
-            basic._ByteNumber2_InputF.text = "3";
+            Player.Type("_ByteNumber1_InputFRow/_ByteNumber1_InputFBox/_ByteNumber1_InputF", "0", basic);
+            Player.Type("_ByteNumber2_InputFRow/_ByteNumber2_InputFBox/_ByteNumber2_InputF", "3", basic);
             basic._AddDecodeDataItem.onClick.Invoke();
             var row = basic._DecodeDataRoot.GetComponentInChildren<DecodeDataItemUI>();
-            row._Code_InputF.text = "1";
-            row._Notes_InputF.text = "运行";
+            Player.Type("_Code_InputF", "1", row);
+            Player.Type("_Notes_InputF", "运行", row);
             var confirm = page._ConfirmBtnText.GetComponentInParent<Button>();
             var cancel = page._CancelBtnText.GetComponentInParent<Button>();
             confirm.onClick.Invoke();
@@ -73,7 +73,7 @@ namespace Tests.Net
             // an edit that is cancelled leaves the confirmed values
             confirm.onClick.Invoke();
             basic._TransType_DropDown.value = 1;
-            basic._Notes_InputF.text = "改过";
+            Player.Type("_Notes_InputFRow/_Notes_InputFBox/_Notes_InputF", "改过", basic);
             cancel.onClick.Invoke();
             first = types[0]._BasicConfiguration[0];
             Assert.Equal(("按位分解", ""), (first._TransMode, first._Notes));
