@@ -412,10 +412,8 @@ public class ToggleGroupControl : MonoBehaviour,IController
             {
                 SetInteractable(mShangYiBuBtn, false);
             }
-            else
-            {
-                SetInteractable(mXiaYiBuBtn, true);
-            }
+            // the step undone, even the first, can be redone
+            SetInteractable(mXiaYiBuBtn, true);
         });
         AddAction("XiaYiBu", () =>
         {
@@ -423,10 +421,8 @@ public class ToggleGroupControl : MonoBehaviour,IController
             {
                 SetInteractable(mXiaYiBuBtn, false);
             }
-            else
-            {
-                SetInteractable(mShangYiBuBtn, true);
-            }
+            // the step redone, even the last, can be undone
+            SetInteractable(mShangYiBuBtn, true);
         });
         // Gives each grouped toggle its group index and an id "i_j" (for example "2_0" for group
         // 2, item 0). OnClick uses these to close siblings. A toggle listed in two groups keeps

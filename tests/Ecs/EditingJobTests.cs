@@ -343,6 +343,19 @@ namespace Tests.Ecs
             Assert.False(b.ModelTrans.gameObject.activeSelf || Trans(b).CanInteractions);
         }
 
+        [Fact]
+        public void AStepUndoneFromAHistoryOfOneIsRedoneFromTheToolBar()
+        {
+            Player.OpenEditor();
+            Place("8", new Vector3(5, 0, 0));                              // the history's only step
+            Tool("ShangYiBu");
+            Assert.Empty(Interactions.Entities);
+            Tool("XiaYiBu");
+            Assert.Single(Interactions.Entities);
+            Tool("ShangYiBu");
+            Assert.Empty(Interactions.Entities);
+        }
+
         /// <summary>Ctrl+A, the shipped 文件_全选 hotkey.</summary>
         static void SelectAll()
         {
