@@ -161,7 +161,7 @@ namespace Start
         static GameObject Model(string name, params string[] parts)
         {
             var model = EngineHost.Prefab(name);
-            model.AddComponent<MeshRenderer>().sharedMaterial = new Material(Shader.Find("Standard")) { name = "主色" };
+            Paint(model, "主色");
             foreach (var part in parts) Part(model.transform, part);
             return model;
         }
@@ -174,11 +174,16 @@ namespace Start
             return root;
         }
 
-        /// <summary>Parts with a mesh (templates the code copies, parts it colours).</summary>
+        /// <summary>Parts with a mesh (templates the code copies, parts it colours), each in a material of its name: the copies
+        /// take the template's material, and the models' code reads the name of each material of its parts.</summary>
         static void Renderers(GameObject model, params string[] parts)
         {
-            foreach (var part in parts) Part(model.transform, part).gameObject.AddComponent<MeshRenderer>();
+            foreach (var part in parts) Paint(Part(model.transform, part).gameObject, part.Split('/')[^1]);
         }
+
+        /// <summary>A mesh in a material of that name.</summary>
+        static void Paint(GameObject part, string material) =>
+            part.AddComponent<MeshRenderer>().sharedMaterial = new Material(Shader.Find("Standard")) { name = material };
 
         /// <summary>The interface points under "接口": where each is and which way it faces (degrees about the vertical, 0 = +z).</summary>
         static Transform Ports(GameObject model, params (Vector3 at, float yaw)[] points)
