@@ -1,8 +1,10 @@
 using System.Collections.Generic;
 using System.Linq;
 using ECS;
+using TMPro;
 using UnityEngine;
 using UnityEngine.EventSystems;
+using UnityEngine.UI;
 using Xunit;
 using E_PathType = ECS.MotionSimulationSystem.E_PathType;
 
@@ -76,18 +78,39 @@ namespace Tests.Motion
         }
 
         /// <summary>
-        /// A path as the motion page makes one: path editing on (the title bar's toggle), a new path of the kind, the
-        /// devices clicked in order, saved.
+        /// A path as its user makes one on the path page (the title bar's path mode): the list's add form (name, kind), the
+        /// devices clicked in order, then in its view the goods' rate typed, a pallet picked and goods hidden at the end or
+        /// kept, saved.
         /// </summary>
-        public static MotionSimulationSystem.MotionPathInfo MakePath(string name, E_PathType type, params Entity[] devices)
+        public static MotionSimulationSystem.MotionPathInfo MakePath(string name, E_PathType type, params Entity[] devices) =>
+            MakePath(name, type, 10, "木托盘", true, devices);
+
+        public static MotionSimulationSystem.MotionPathInfo MakePath(string name, E_PathType type, int rate, string goods, bool hideAtEnd, params Entity[] devices)
         {
-            if (GlobalConfig.GetPlayMode != PlayMode.AnimatorEditor) UIArch.Interface.SendCommand(new ComsAPI.PlayModeChangeCom((int)PlayMode.AnimatorEditor));
-            var path = Paths.CreateTheNewMotion(type, name);
-            Paths.EditorTheMotionPath(name);
+            if (!Player.Find<Toggle>("TitleBar/Modes/SimPathEditorTog").isOn) MotionPage.Open();
+            var path = MotionPage.Add(name, (int)type);
             foreach (var device in devices) Click(device.ModelTrans.position);
-            Paths.ExitTheEditorStateOfMotionPath(true);
+            var view = type == E_PathType.AGV ? MotionPage.Agv : MotionPage.Conveyor;
+            if (type != E_PathType.AGV)
+            {
+                Player.Type(view + "RateRow/goodRateNode/InputField (TMP)", rate.ToString());
+                var chooser = Player.Find<ChosePalletTypeView>(view + "chosePalletTypeView");
+                var kinds = chooser.GetComponentInChildren<TMP_Dropdown>();
+                kinds.value = kinds.options.FindIndex(kind => kind.text == MainInterfaceUI.AnalysisModeEX.modelButtonData["物料基础类"].Single(m => m.modelName == goods).subClass);
+                chooser.GetComponentsInChildren<PalletCellChild>().Single(p => p.GetComponentInChildren<TextMeshProUGUI>().text == goods).GetComponent<Toggle>().isOn = true;
+            }
+            Player.Find<Toggle>(view + (hideAtEnd ? "TogRow/disposeTog" : "TogRow/noTog")).isOn = true;
+            Player.Press(view + "editorBtnParent/SaveBtn");
             Assert.Equal(devices.Select(d => d.ID), path._PathPointIDs);
             return path;
+        }
+
+        /// <summary>The play (or stop) button of the path's row in the path page's list.</summary>
+        public static void Play(string name, bool stop = false)
+        {
+            var row = Player.Find<Transform>(MotionPage.List + "Scroller/Container").Cast<Transform>()
+                .Single(r => r.gameObject.activeSelf && r.Find("nameText").GetComponent<TextMeshProUGUI>().text == name);
+            Player.Press(stop ? "stopBtn" : "playBtn", row);
         }
 
         /// <summary>The active goods of that name among the models.</summary>

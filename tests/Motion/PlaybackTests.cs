@@ -18,7 +18,7 @@ namespace Tests.Motion
             Player.OpenEditor();
             var line = new List<ECS.Entity> { Place("8", Vector3.zero) };
             Click(Vector3.zero);
-            Trans(line[0]).Size.Value = new Vector3Int(100, 70, length);         // as the property area's size sets it
+            Player.Type("RightWindow/DevInfoView/PropertyView/SizeItem/ZItem/InputField (TMP)", length.ToString());   // its length typed into its property view
             for (int i = 1; i < count; i++)
             {
                 var output = line[i - 1].ModelTrans.Find("接口").GetChild(1).position;
@@ -50,9 +50,9 @@ namespace Tests.Motion
             var line = Line(2, 300);
             Assert.Equal(new Vector3(0, 0, 1.5f), line[0].ModelTrans.Find("接口").GetChild(1).localPosition);   // stretched to 3 m
             Assert.Equal(new Vector3(0, 0, 2.5f), line[1].ModelTrans.position);                              // snapped to its end
-            var path = MakePath("P1", E_PathType.输送线, line);
-            path._LoadingHZ = 6;
-            Assert.True(Paths.PlayTheMotionPath("P1"));
+            var path = MakePath("P1", E_PathType.输送线, 6, "木托盘", true, line);
+            Play("P1");
+            Assert.True(path._Playing.Value);
             Assert.All(path._PathEntityIDs, id => Assert.IsType<LinearMotion>(Animator.MotionOfEntities[id]));
 
             EngineHost.Run(120);                                    // 2 s at the table's 50 cm/s from the head's middle
@@ -66,7 +66,7 @@ namespace Tests.Motion
             Assert.Equal(2, spawns.Count);                          // at 6 s and 12 s
             Assert.Equal(6f, spawns[1] - spawns[0], 1);
 
-            Paths.StopPlayTheMotionPath("P1");
+            Play("P1", stop: true);
             Assert.False(path._Playing.Value);
             EngineHost.Step();
             Assert.Empty(Goods());
@@ -76,8 +76,8 @@ namespace Tests.Motion
         [Fact]
         public void ASpawnTheHeadRefusesIsTriedAgainASecondLater()
         {
-            MakePath("P1", E_PathType.输送线, Line(2))._LoadingHZ = 1;   // every second, but a conveyor holds one load
-            Paths.PlayTheMotionPath("P1");
+            MakePath("P1", E_PathType.输送线, 1, "木托盘", true, Line(2));   // every second, but a conveyor holds one load
+            Play("P1");
             var spawns = Spawns(600);
             Assert.True(spawns.Count >= 3);
             Assert.All(spawns.Zip(spawns.Skip(1), (x, y) => y - x), gap =>
@@ -91,15 +91,14 @@ namespace Tests.Motion
         public void AHeadInsideAnotherPlayingPathSpawnsForItsOwnPathOnceThatPathStops()
         {
             var line = Line(3);
-            var outer = MakePath("P1", E_PathType.输送线, line);
-            outer._LoadingHZ = 30;
-            var inner = MakePath("P2", E_PathType.输送线, line[1], line[2]);
-            inner._LoadingHZ = 3;
-            Assert.True(Paths.PlayTheMotionPath("P1"));
-            Assert.True(Paths.PlayTheMotionPath("P2"));             // the middle one is fed by P1: no spawner of its own
+            var outer = MakePath("P1", E_PathType.输送线, 30, "木托盘", true, line);
+            var inner = MakePath("P2", E_PathType.输送线, 3, "木托盘", true, line[1], line[2]);
+            Play("P1");
+            Play("P2");                                             // the middle one is fed by P1: no spawner of its own
+            Assert.True(outer._Playing.Value && inner._Playing.Value);
             Assert.Single(Spawns(60 * 5));                          // P1's first goods only
 
-            Paths.StopPlayTheMotionPath("P1");
+            Play("P1", stop: true);
             var spawns = Spawns(60 * 10);
             Assert.True(spawns.Count >= 3);                         // P2's own rate, not P1's
             Assert.All(spawns.Zip(spawns.Skip(1), (x, y) => y - x), gap => Assert.Equal(3f, gap, 1));

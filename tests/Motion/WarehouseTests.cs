@@ -29,6 +29,9 @@ namespace Tests.Motion
             return rack;
         }
 
+        /// <summary>Types the value into the field of the shelf's property view.</summary>
+        static void Type(string view, string field, int value) => Player.Type("RightWindow/DevInfoView/" + view + "/" + field, value.ToString());
+
         /// <summary>
         /// A conveyor carrying in to the shelf's interface <paramref name="feedAt"/> and one carrying away from
         /// <paramref name="takeAt"/>, each released 1.1 m out of it (the taker turned round), where the snap links them.
@@ -52,10 +55,10 @@ namespace Tests.Motion
         static (Transform fetched, Vector3 lastSeen, Transform fed) InAndOut(Entity rack, Entity feed, Entity take,
             System.Func<Transform, bool> isStored, float seconds, int loadingHz = 8)
         {
-            MakePath("IN", E_PathType.输送线, feed, rack)._LoadingHZ = loadingHz;
-            MakePath("OUT", E_PathType.输送线, rack, take)._LoadingHZ = 8;
-            Assert.True(Paths.PlayTheMotionPath("IN"));
-            Assert.True(Paths.PlayTheMotionPath("OUT"));
+            var paths = new[] { MakePath("IN", E_PathType.输送线, loadingHz, "木托盘", true, feed, rack), MakePath("OUT", E_PathType.输送线, 8, "木托盘", true, rack, take) };
+            Play("IN");
+            Play("OUT");
+            Assert.All(paths, path => Assert.True(path._Playing.Value));
             var store = rack.ModelTrans.Find("存货点");
             Transform fetched = null, fed = null;
             var lastSeen = Vector3.zero;
@@ -79,11 +82,10 @@ namespace Tests.Motion
         public void AStackerShelfsCranesStoreGoodsFromOneConveyorAndFetchGoodsForAnother()
         {
             var rack = Shelf("35", new Vector3(0, 0, 5));
-            var shelf = Def<CommonShelves_DefComponent>(rack);
-            shelf.levelNumber.Value = 4;                                         // as its property area sets them
-            shelf.aisleNumber.Value = 2;
-            shelf.rowsNumber.Value = 3;
-            shelf.goodsRetentionRate.Value = 50;
+            Type("PropertyView-StackerShelf", "CargoLayer", 4);                  // levels, aisles, rows and goods rate typed into its property view
+            Type("PropertyView-StackerShelf", "AlisNum", 2);
+            Type("PropertyView-StackerShelf", "CargoRow", 3);
+            Type("PropertyView-StackerShelf", "mGoodCreateInputField", 50);
             var store = rack.ModelTrans.Find("存货点");
             Assert.Equal(48, store.childCount);                                 // half of 2 aisles × 2 sides × 3 rows × 4 levels
             Assert.Equal(2, rack.ModelTrans.Find("提升机根节点").childCount);     // a crane per aisle
@@ -108,10 +110,9 @@ namespace Tests.Motion
             var rack = Shelf("68", new Vector3(0, 0, 6));                       // entering its deformation builds it
             var shelves = rack.ModelTrans.GetComponent<MultiShuttleWarehouseSystem>();
             Assert.True(RunPaced(() => shelves.mStorageDic.Count == 54, 30));   // its empty slots, before the user fills them
-            var def = Def<MultiRgvShelves_DefComponent>(rack);
-            def.aisleNumber.Value = aisles;                                      // as its property area sets them
+            Type("PropertyView-多穿车库", "CargoRow", aisles);                    // its aisles and goods rate typed into its property view
             Assert.True(RunPaced(() => shelves.mStorageDic.Count == 54 * aisles, 30));
-            def.goodsRetentionRate.Value = 50;
+            Type("PropertyView-多穿车库", "mGoodCreateInputField", 50);
             var devices = rack.ModelTrans.GetComponent<WarehouseDevModels>();
             Assert.True(RunPaced(() => Filled(shelves.mStorageDic) == 54 * aisles, 30));   // the slot stacks are worked out on a worker thread
             Assert.Equal(aisles, devices.GetDevsByName("库内穿梭车").Select(d => d.RealCode.Split('-')[1]).Distinct().Count());   // cars in each aisle
@@ -139,9 +140,8 @@ namespace Tests.Motion
         public void AParentChildCarShelfsCarStoresConveyorGoodsAndFetchesStoredGoodsThroughItsHoists()
         {
             var rack = Shelf("66", new Vector3(0, 0, 6));                       // one level, 1 + 7 columns
-            var def = Def<VariableRgvShelves_DefComponent>(rack);
-            def.rowsNumber.Value = 4;                                            // as its property area sets them
-            def.goodsRetentionRate.Value = 50;
+            Type("PropertyView-子母车库", "CargoColumn", 4);                     // its rows and goods rate typed into its property view
+            Type("PropertyView-子母车库", "mGoodCreateInputField", 50);
             var shelves = rack.ModelTrans.GetComponent<GALDEREXSystem>();
             var devices = rack.ModelTrans.GetComponent<WarehouseDevModels>();
             Assert.True(RunPaced(() => devices.GetDevsByName("子母车").Count == 1, 30));
@@ -197,14 +197,10 @@ namespace Tests.Motion
             var pallets = Place("8", new Vector3(1.5f, 0, -1.2f));
             var stack = Place("8", new Vector3(1.5f, 0, 0.9f));                  // snapped on the pallets' conveyor, its input by the arm
             Assert.Equal(stack.ID, Links(pallets)[1]);
-            var palletPath = MakePath("托盘", E_PathType.输送线, pallets, stack);
-            palletPath._LoadingHZ = 100;
-            palletPath._IsHideInEnd = false;                                     // the pallet waits at the end, as the path page's toggle leaves it
-            var boxPath = MakePath("码垛", E_PathType.输送线, boxes, arm, stack);
-            boxPath._LoadingHZ = 6;
-            boxPath._GoodsName = "料箱";                                          // boxes, as the path page's goods chooser sets them
-            Assert.True(Paths.PlayTheMotionPath("托盘"));
-            Assert.True(Paths.PlayTheMotionPath("码垛"));
+            MakePath("托盘", E_PathType.输送线, 100, "木托盘", false, pallets, stack);   // the pallet waits at the end
+            MakePath("码垛", E_PathType.输送线, 6, "料箱", true, boxes, arm, stack);     // boxes
+            Play("托盘");
+            Play("码垛");
             Assert.IsType<ECS.MotionSimulationFuncs.RoboticArmMotion>(Animator.MotionOfEntities[arm.ID]);
 
             var pallet = Goods();
