@@ -189,7 +189,7 @@ public class GridContent : MonoBehaviour
     /// <summary>
     /// Marks cells where a lift may be placed (1) and cells blocked by a placed lift (4), writing
     /// into gridDatas in place. Existing 3s are left untouched, and cells that no longer qualify on
-    /// the top and bottom rows are reset to 0.
+    /// the top and bottom rows are reset to 0. The cells are then drawn from the marked data.
     /// </summary>
     public void FillData(int[,] gridDatas, int width, int height)
     {
@@ -409,6 +409,23 @@ public class GridContent : MonoBehaviour
                         }
                     }
                 }
+            }
+        }
+
+        // Draws the marked grid: a column of cells for each x, copied from yperfab under x as the grid first needs it, each
+        // cell of the type its value names; columns past the width stay hidden.
+        for (int i = 0; i < Math.Max(width, yPrefabs.Count); i++)
+        {
+            if (i == yPrefabs.Count)
+            {
+                yPrefabs.Add(Instantiate(yperfab, x));
+            }
+
+            yPrefabs[i].gameObject.SetActive(i < width);
+            if (i < width)
+            {
+                yPrefabs[i].SetData(i);
+                yPrefabs[i].CreateY(Enumerable.Range(0, height).Select(y => (GridTipsType)gridDatas[i, y]).ToList());
             }
         }
     }

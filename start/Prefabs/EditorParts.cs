@@ -156,6 +156,7 @@ namespace Start
                     Set(view, row.field, Fill(part));
                 }
                 Fill(view);
+                if (view is PropertyView_FourWayShuttle fourWay) fourWay.openGridPopBtn.onClick.AddPersistentListener(fourWay.OpenPop);   // its grid pop-up
                 foreach (var rate in view.GetComponentsInChildren<Slider>(true)) { rate.maxValue = 50; rate.wholeNumbers = true; }   // the goods rate, 0 to 50 %
             }
             return info;
@@ -215,11 +216,22 @@ namespace Start
             return slider;
         }
 
-        /// <summary>The four-way shuttle shelf's grid pop-up: its grid, the save and close buttons.</summary>
+        /// <summary>The four-way shuttle shelf's grid pop-up: its grid, whose columns of cells are copied from a column prefab
+        /// and its cell prefab (a cell's click marks or clears a lift there), the save and close buttons.</summary>
         static void GridWindow()
         {
             var pop = EngineHost.Prefab("GridPop").AddComponent<GridPop>();
             EngineHost.FillWidgets(pop);
+            var grid = Start.Build.Get<GridContent>(pop, "gridContent");
+            grid.x = Start.Build.Ui<RectTransform>(grid.gameObject, "x");
+            grid.yPrefabs = new System.Collections.Generic.List<YPrefab>();
+            grid.yperfab = Start.Build.Asset("YPrefab").AddComponent<YPrefab>();
+            var cell = Start.Build.Asset("GridTips").AddComponent<GridTips>();
+            cell.gameObject.AddComponent<Image>();
+            var click = cell.gameObject.AddComponent<Button>();
+            click.onClick.AddPersistentListener(cell.ChangeData);
+            Set(cell, "button", click);
+            grid.yperfab.gridTipsPrefab = cell;
             Part<Button>(pop.gameObject, "SaveBtn").onClick.AddPersistentListener(pop.Save);
             Part<Button>(pop.gameObject, "CloseBtn").onClick.AddPersistentListener(pop.ClosePop);
         }
