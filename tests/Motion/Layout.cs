@@ -13,7 +13,7 @@ namespace Tests.Motion
     /// <summary>
     /// The user's hands in the editor that Player.OpenEditor opens: a model library row, found by the model's name typed
     /// into its search field, pressed and dragged out over the floor (turned by the rotate key on the way) and released
-    /// there; clicks on models; a path made as the motion page makes one, in path editing, its devices clicked in order.
+    /// there; clicks on models; a path made and played on the path page, its devices clicked in order.
     /// </summary>
     static class Layout
     {
