@@ -2639,7 +2639,7 @@ public class GridMap
     public Vector3 GetWorldPos(int x,int y,int layer)
     {
         Vector3 position = nodesMap[layer][x, y].position;
-        position = parentTransform.position + position;
+        position = parentTransform.TransformPoint(position);
         return position;
     }
 
@@ -3090,7 +3090,7 @@ public class GridMap
     /// <returns></returns>
     public Vector3 GetTargetPos(int layer,int x, int y)
     {
-        return nodesMap[layer][x, y].position + parentTransform.position;
+        return GetWorldPos(x, y, layer);
     }
 
 

@@ -16,12 +16,14 @@ namespace Tests.Motion
     {
         const string View = "RightWindow/DevInfoView/PropertyView-四向车库/";
 
-        [Fact]
-        public void TheLiftsMarkedOnTheGridsCellsTakeGoodsInFromOneConveyorAndFetchedGoodsOutToAnother()
+        [Theory]
+        [InlineData(0)]
+        [InlineData(1)]                                                         // the rack turned a quarter turn by the rotate key as it is dragged out
+        public void TheLiftsMarkedOnTheGridsCellsTakeGoodsInFromOneConveyorAndFetchedGoodsOutToAnother(int turns)
         {
             Player.OpenEditor();
             Random.InitState(1);
-            var rack = Place("34", new Vector3(0, 0, 5));
+            var rack = Place("34", Vector3.zero, turns);
             Click(rack.ModelTrans.position);
             Player.Type(View + "CargoColumn", "9");
             Player.Type(View + "CargoRow", "10");
@@ -35,7 +37,7 @@ namespace Tests.Motion
             var grid = Player.UI.UiRoot.GetComponentInChildren<GridPop>();
             var columns = grid.transform.Find("gridContent/x");                 // a column a row of the grid, with its border
             Assert.Equal((12, 11), (columns.Cast<Transform>().Count(c => c.gameObject.activeSelf), columns.GetChild(0).childCount));
-            foreach (var (x, y) in new[] { (0, 4), (1, 10) })                   // the front end of the main track, the right end of the front cross track
+            foreach (var (x, y) in new[] { (0, 4), (11, 4) })                   // the front and back ends of the main track
             {
                 var cell = columns.GetChild(x).GetChild(y).GetComponent<Button>();
                 Assert.True(cell.interactable);                                  // offered for a lift
@@ -48,10 +50,10 @@ namespace Tests.Motion
             Assert.Equal(2, ports.childCount);                                   // an interface a lift, facing out of the rack
             Assert.Equal(2, rack.ModelTrans.Find("小车根节点").childCount);       // a shuttle a floor
 
-            // a conveyor carrying in to the front lift and one carrying away to the right, each released 1.1 m out of its lift
+            // a conveyor carrying in to the front lift and one carrying away from the back one, each turned with the rack and released 1.1 m out of its lift
             Vector3 Out(int i) => ports.GetChild(i).position + ports.GetChild(i).forward * 1.1f;
-            var feed = Place("8", Out(0));
-            var take = Place("8", Out(1), 1);
+            var feed = Place("8", Out(0), turns);
+            var take = Place("8", Out(1), turns);
             Assert.Equal(new List<uint> { feed.ID, take.ID }, Links(rack));
             var store = rack.ModelTrans.Find("存货点");
             var stored = store.Cast<Transform>().Where(t => t.gameObject.activeSelf).ToList();
@@ -75,7 +77,7 @@ namespace Tests.Motion
             }, 300, 25), "no goods were both stored and fetched");
             Application.logMessageReceivedThreaded -= onLog;
             Assert.Empty(thrown);
-            Assert.True(lastSeen.x > ports.GetChild(1).position.x);              // handed out by the right lift, hidden at the conveyor's end
+            Assert.True(Vector3.Dot(lastSeen - ports.GetChild(1).position, ports.GetChild(1).forward) > 0); // handed out by the back lift, hidden at the conveyor's end
         }
     }
 }
