@@ -286,7 +286,7 @@ namespace Tests.Ecs
             // a model on a path asks first; the confirm takes it off the path and deletes it
             MakePath("P1", MotionSimulationSystem.E_PathType.输送线, copies[0]);
             Assert.True(Paths.Call_WhetherTheEntityIsInTheMotionPath(copies[0].ID));
-            UIArch.Interface.SendCommand(new ComsAPI.PlayModeChangeCom((int)PlayMode.Editor));
+            Player.Find<Toggle>("TitleBar/Modes/EditorTog").isOn = true;          // back to the title bar's edit mode
             Select(copies[0]);
             Tool("ShanChu");
             Assert.Equal(6, Interactions.Entities.Count);

@@ -12,13 +12,14 @@ namespace Tests.Motion
     /// <summary>Job 3: an AGV fetches goods over the A* grid; a linear or circular RGV carries them along its track.</summary>
     public class AgvRgvTests
     {
-        /// <summary>Runs frames until the condition holds or the seconds pass; the frames' goods positions are collected.</summary>
-        static bool RunUntil(System.Func<bool> done, float seconds, List<Vector3> seen = null)
+        /// <summary>Runs frames until the condition holds or the seconds pass; the frames' goods positions (or those of the
+        /// goods followed, while they show) are collected.</summary>
+        static bool RunUntil(System.Func<bool> done, float seconds, List<Vector3> seen = null, Transform follow = null)
         {
             for (int f = 0; f < seconds * 60; f++)
             {
                 EngineHost.Step();
-                seen?.AddRange(Goods().Select(g => g.position));
+                seen?.AddRange(Goods().Where(g => follow == null || g == follow).Select(g => g.position));
                 if (done()) return true;
             }
             return false;
@@ -31,8 +32,8 @@ namespace Tests.Motion
             var pickUp = Place("20", Vector3.zero);
             var agv = Place("15", agvAt);
             var stop = Place("18", new Vector3(0, 0, 9));
-            MakePath("A1", E_PathType.AGV, pickUp, agv, stop)._LoadingHZ = 100;
-            Assert.True(Paths.PlayTheMotionPath("A1"));
+            MakePath("A1", E_PathType.AGV, pickUp, agv, stop);
+            Play("A1");
             return (pickUp, agv, stop);
         }
 
@@ -43,11 +44,12 @@ namespace Tests.Motion
             Assert.IsType<AgvMotion>(Animator.MotionOfEntities[agv.ID]);
 
             Assert.True(RunUntil(() => Goods().Count == 1, 2));                     // spawned at the head
-            Assert.True(RunUntil(() => Goods().Single().position.z > 1f, 20));      // picked up: the goods leave the station on the AGV
-            Assert.True(Vector3.Distance(agv.ModelTrans.position, Goods().Single().position) < 0.5f);
+            var goods = Goods().Single();
+            Assert.True(RunUntil(() => goods.position.z > 1f, 20));                // picked up: the goods leave the station on the AGV
+            Assert.True(Vector3.Distance(agv.ModelTrans.position, goods.position) < 0.5f);
 
             var seen = new List<Vector3>();
-            Assert.True(RunUntil(() => Goods().Count == 0, 40, seen));             // delivered and hidden at the path's end
+            Assert.True(RunUntil(() => !goods.gameObject.activeInHierarchy, 40, seen, goods));   // delivered and hidden at the path's end
             Assert.Equal(9f, seen.Last().z, 0);
             Assert.Equal(0f, seen.Last().x, 0);
             Assert.True(agv.ModelTrans.position.z > 6f);                           // the AGV stands at the stop
@@ -58,7 +60,8 @@ namespace Tests.Motion
         {
             var (_, agv, _) = AgvLayout(new Vector3(0, 0, 7));                 // home in the cell it delivers from
             Assert.True(RunUntil(() => Goods().Count == 1, 2));
-            Assert.True(RunUntil(() => Goods().Count == 0, 75));                   // turned round, handed to the stop, hidden at its end
+            var goods = Goods().Single();
+            Assert.True(RunUntil(() => !goods.gameObject.activeInHierarchy, 75));  // turned round, handed to the stop, hidden at its end
             Assert.True(RunUntil(() => Vector3.Distance(agv.ModelTrans.position, new Vector3(0, 0, 7)) < 0.3f, 10));
         }
 
@@ -68,18 +71,17 @@ namespace Tests.Motion
             Player.OpenEditor();
             var rgv = Place("17", Vector3.zero);
             Click(Vector3.zero);
-            var def = Def<LinearRGV_DefComponent>(rgv);
-            def._LengthOfTrack.Value = 1600;                                       // as its property area sets them
-            def._SizeOfRgv.Value = new Vector3Int(150, 80, 250);
+            const string view = "RightWindow/DevInfoView/PropertyView-CSC/";       // its track's length and its car's size typed into its property view
+            Player.Type(view + "railLengthInputField", "1600");
+            foreach (var (axis, cm) in new[] { ("X", 150), ("Y", 80), ("Z", 250) }) Player.Type(view + "RGVSizeItem/" + axis + "Item/InputField (TMP)", cm.ToString());
             Assert.Equal(1600, Trans(rgv).Size.Value.z);
             Assert.Equal(0.2f, rgv.ModelTrans.Find("载货台").GetChild(0).Find("前中面").localPosition.z, 3);   // the car 40 cm longer
             var ports = rgv.ModelTrans.Find("接口");
             var a = Place("8", ports.GetChild(0).position + new Vector3(-1.1f, 0, 0), 1);   // turned to feed it from the left
             var b = Place("8", ports.GetChild(3).position + new Vector3(1.1f, 0, 0), 1);    // and to take from its right
             Assert.Equal(new List<uint> { a.ID, GlobalData.MaxEntity, GlobalData.MaxEntity, b.ID }, Links(rgv));
-            var path = MakePath("R1", E_PathType.输送线, a, rgv, b);
-            path._LoadingHZ = 100;
-            Assert.True(Paths.PlayTheMotionPath("R1"));
+            MakePath("R1", E_PathType.输送线, 100, "木托盘", true, a, rgv, b);
+            Play("R1");
             Assert.IsType<LinearRgvMotion>(Animator.MotionOfEntities[rgv.ID]);
             var cart = rgv.ModelTrans.Find("载货台").GetChild(0);
 
@@ -107,13 +109,13 @@ namespace Tests.Motion
             Player.OpenEditor();
             var rgv = Place("16", Vector3.zero);
             Click(Vector3.zero);
-            Trans(rgv).Size.Value = new Vector3Int(350, 90, 1500);                 // 3.5 m x 15 m: a loop of radius 1 with 12 m straights
+            Player.Type("RightWindow/DevInfoView/PropertyView_环穿/railLengthInputField", "1500");   // its track's length typed into its property view
+            Assert.Equal(new Vector3Int(350, 90, 1500), Trans(rgv).Size.Value);    // 3.5 m x 15 m: a loop of radius 1 with 12 m straights
             var ports = rgv.ModelTrans.Find("接口");
             var a = Place("8", ports.GetChild(0).position + new Vector3(-1.1f, 0, 0), 1);   // feeds the left straight
             var b = Place("8", ports.GetChild(1).position + new Vector3(1.1f, 0, 0), 1);    // takes goods off the right straight
-            var path = MakePath("C1", E_PathType.输送线, a, rgv, b);
-            path._LoadingHZ = 100;
-            Assert.True(Paths.PlayTheMotionPath("C1"));
+            MakePath("C1", E_PathType.输送线, 100, "木托盘", true, a, rgv, b);
+            Play("C1");
             Assert.IsType<CircularRgvMotion>(Animator.MotionOfEntities[rgv.ID]);
             var car = rgv.ModelTrans.Find("载货台").GetChild(0);
 
