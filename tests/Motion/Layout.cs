@@ -13,7 +13,8 @@ namespace Tests.Motion
     /// <summary>
     /// The user's hands in the editor that Player.OpenEditor opens: a model library row, found by the model's name typed
     /// into its search field, pressed and dragged out over the floor (turned by the rotate key on the way) and released
-    /// there; clicks on models; a path made and played on the path page, its devices clicked in order.
+    /// there; clicks on models; a path made and played on the path page, its devices clicked in order; conveyors snapped
+    /// to a rack's interfaces, and its inbound and outbound paths played until goods are stored and fetched.
     /// </summary>
     static class Layout
     {
@@ -23,8 +24,6 @@ namespace Tests.Motion
         public static AnimatorSystem Animator => Coordinator.Instance.GetSystem<AnimatorSystem>();
 
         public static TransformComponent Trans(Entity e) => Coordinator.Instance.GetComponent<TransformComponent>(e);
-
-        public static T Def<T>(Entity e) where T : BaseComponent => Coordinator.Instance.GetComponent<T>(e);
 
         /// <summary>The entity's interface links (one a fixed interface, then those its snaps added).</summary>
         public static List<uint> Links(Entity e) => Adsorption.entitys[e.ID]._InterfaceLinkedID;
@@ -111,6 +110,54 @@ namespace Tests.Motion
             var row = Player.Find<Transform>(MotionPage.List + "Scroller/Container").Cast<Transform>()
                 .Single(r => r.gameObject.activeSelf && r.Find("nameText").GetComponent<TextMeshProUGUI>().text == name);
             Player.Press(stop ? "stopBtn" : "playBtn", row);
+        }
+
+        /// <summary>
+        /// A conveyor carrying in to the rack's interface <paramref name="feedAt"/> and one carrying away from
+        /// <paramref name="takeAt"/>, each released 1.1 m out of it, turned by the rotate key to run towards it or away from
+        /// it (a conveyor unturned runs along +z, each turn a quarter turn from +z towards +x), where the snap links them.
+        /// </summary>
+        public static (Entity feed, Entity take) Conveyors(Entity rack, int feedAt, int takeAt)
+        {
+            var ports = rack.ModelTrans.Find("接口");
+            Vector3 Out(int i) => ports.GetChild(i).position + ports.GetChild(i).forward * 1.1f;
+            int Turns(Vector3 along) => (Mathf.RoundToInt(Vector3.SignedAngle(Vector3.forward, along, Vector3.up) / 90) + 4) % 4;
+            var feed = Place("8", Out(feedAt), Turns(-ports.GetChild(feedAt).forward));
+            var take = Place("8", Out(takeAt), Turns(ports.GetChild(takeAt).forward));
+            Assert.Contains(rack.ID, Links(feed));
+            Assert.Contains(rack.ID, Links(take));
+            return (feed, take);
+        }
+
+        /// <summary>
+        /// Plays an inbound path (feed → rack) and an outbound one (rack → take), made on the path page, and runs until a
+        /// pallet stored in the rack has been handed to the outbound conveyor and hidden at its end, and the feed's first
+        /// goods are stored; nothing on the way throws.
+        /// </summary>
+        public static (Transform fetched, Vector3 lastSeen, Transform fed) InAndOut(Entity rack, Entity feed, Entity take,
+            System.Func<Transform, bool> isStored, float seconds, int loadingHz = 8)
+        {
+            var paths = new[] { MakePath("IN", E_PathType.输送线, loadingHz, "木托盘", true, feed, rack), MakePath("OUT", E_PathType.输送线, 8, "木托盘", true, rack, take) };
+            Play("IN");
+            Play("OUT");
+            Assert.All(paths, path => Assert.True(path._Playing.Value));
+            var store = rack.ModelTrans.Find("存货点");
+            Transform fetched = null, fed = null;
+            var lastSeen = Vector3.zero;
+            var stored = store.GetComponentsInChildren<Transform>().Where(t => t.parent != null && t != store && t.GetComponent<Renderer>() != null).ToHashSet();
+            var thrown = new List<string>();
+            Application.LogCallback onLog = (text, _, type) => { if (type == LogType.Exception) lock (thrown) thrown.Add(text); };
+            Application.logMessageReceivedThreaded += onLog;
+            Assert.True(RunPaced(() =>
+            {
+                fed ??= Goods().FirstOrDefault();
+                fetched ??= stored.FirstOrDefault(t => !t.IsChildOf(store));
+                if (fetched != null && fetched.gameObject.activeInHierarchy) lastSeen = fetched.position;
+                return fetched != null && !fetched.gameObject.activeInHierarchy && fed != null && isStored(fed);
+            }, seconds, 25), "no goods were both stored and fetched");
+            Application.logMessageReceivedThreaded -= onLog;
+            Assert.Empty(thrown);
+            return (fetched, lastSeen, fed);
         }
 
         /// <summary>The active goods of that name among the models.</summary>

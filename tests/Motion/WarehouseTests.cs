@@ -32,52 +32,6 @@ namespace Tests.Motion
         /// <summary>Types the value into the field of the shelf's property view.</summary>
         static void Type(string view, string field, int value) => Player.Type("RightWindow/DevInfoView/" + view + "/" + field, value.ToString());
 
-        /// <summary>
-        /// A conveyor carrying in to the shelf's interface <paramref name="feedAt"/> and one carrying away from
-        /// <paramref name="takeAt"/>, each released 1.1 m out of it (the taker turned round), where the snap links them.
-        /// </summary>
-        static (Entity feed, Entity take) Conveyors(Entity rack, int feedAt, int takeAt)
-        {
-            var ports = rack.ModelTrans.Find("接口");
-            Vector3 Out(int i) => ports.GetChild(i).position + ports.GetChild(i).forward * 1.1f;
-            var feed = Place("8", Out(feedAt), ports.GetChild(feedAt).forward.z < 0 ? 0 : 2);
-            var take = Place("8", Out(takeAt), ports.GetChild(takeAt).forward.z < 0 ? 2 : 0);
-            Assert.Contains(rack.ID, Links(feed));
-            Assert.Contains(rack.ID, Links(take));
-            return (feed, take);
-        }
-
-        /// <summary>
-        /// Plays an inbound path (feed → shelves) and an outbound one (shelves → take) and runs until a stored pallet
-        /// has been handed to the outbound conveyor and hidden at its end, and the feed's first goods are stored; nothing
-        /// on the way throws.
-        /// </summary>
-        static (Transform fetched, Vector3 lastSeen, Transform fed) InAndOut(Entity rack, Entity feed, Entity take,
-            System.Func<Transform, bool> isStored, float seconds, int loadingHz = 8)
-        {
-            var paths = new[] { MakePath("IN", E_PathType.输送线, loadingHz, "木托盘", true, feed, rack), MakePath("OUT", E_PathType.输送线, 8, "木托盘", true, rack, take) };
-            Play("IN");
-            Play("OUT");
-            Assert.All(paths, path => Assert.True(path._Playing.Value));
-            var store = rack.ModelTrans.Find("存货点");
-            Transform fetched = null, fed = null;
-            var lastSeen = Vector3.zero;
-            var stored = store.GetComponentsInChildren<Transform>().Where(t => t.parent != null && t != store && t.GetComponent<Renderer>() != null).ToHashSet();
-            var thrown = new List<string>();
-            Application.LogCallback onLog = (text, _, type) => { if (type == LogType.Exception) lock (thrown) thrown.Add(text); };
-            Application.logMessageReceivedThreaded += onLog;
-            Assert.True(RunPaced(() =>
-            {
-                fed ??= Goods().FirstOrDefault();
-                fetched ??= stored.FirstOrDefault(t => !t.IsChildOf(store));
-                if (fetched != null && fetched.gameObject.activeInHierarchy) lastSeen = fetched.position;
-                return fetched != null && !fetched.gameObject.activeInHierarchy && fed != null && isStored(fed);
-            }, seconds, 25), "no goods were both stored and fetched");
-            Application.logMessageReceivedThreaded -= onLog;
-            Assert.Empty(thrown);
-            return (fetched, lastSeen, fed);
-        }
-
         [Fact]
         public void AStackerShelfsCranesStoreGoodsFromOneConveyorAndFetchGoodsForAnother()
         {
@@ -157,33 +111,6 @@ namespace Tests.Motion
             Assert.True(Vector3.Distance(take.ModelTrans.position, lastSeen) < 0.2f);   // fetched by the child car, handed out by hoist 0-1, carried along the take conveyor and hidden at its middle
             var slot = shelves.mStorageDic.Values.SelectMany(s => s[1]).Single(m => m.goods == fed);   // taken from hoist 0-0 and stored
             Assert.True(RunPaced(() => Vector3.Distance(slot.pos, shelves._goodsRoot.InverseTransformPoint(fed.position)) < 0.01f, 20, 25));
-        }
-
-        [Fact]
-        public void TheFourWayShuttleGridStoresGoodsFromItsLiftAndFetchesThemForTheOtherLift()
-        {
-            var rack = Shelf("34", new Vector3(0, 0, 3));
-            var def = Def<RgvShelves_DefComponent>(rack);
-            def.gridTable.Value = new Vector3Int(8, 2, 6);                       // 8 columns, 2 floors, 6 rows, as its property area sets it
-            def.goodsRetentionRate.Value = 50;                                   // half its slots filled
-            Assert.Equal(new Vector3Int(1040, 435, 900), Trans(rack).Size.Value);
-            // its grid window: a lift at each end of the main track (column 4 with the border), saved
-            var grid = Player.UI.PushPopWindow<GridPop>("GridPop").Result;
-            grid.OnEnter();
-            grid.SetData(def, def.shelvesData, def.gridTable.Value.z + 2, def.gridTable.Value.x + 2);
-            GridPopHelper.ChangeData(0, 4, 3);
-            GridPopHelper.ChangeData(7, 4, 3);
-            grid.transform.Find("SaveBtn").GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
-            Assert.Equal(2, rack.ModelTrans.Find("库内提升机").childCount);
-            Assert.Equal(2, rack.ModelTrans.Find("接口").childCount);           // an interface a lift, facing out of each end
-            Assert.Equal(2, rack.ModelTrans.Find("小车根节点").childCount);       // a shuttle a floor
-
-            var (feed, take) = Conveyors(rack, 0, 1);
-            Assert.Equal(new List<uint> { feed.ID, take.ID }, Links(rack));
-            Assert.Equal(28, rack.ModelTrans.Find("存货点").childCount);
-            var (fetched, lastSeen, fed) = InAndOut(rack, feed, take, goods => goods.parent == rack.ModelTrans.Find("存货点") && goods.gameObject.activeSelf, 300);
-            Assert.IsType<ECS.MotionSimulationFuncs.MultiDirShelvesMotion>(Animator.MotionOfEntities[rack.ID]);
-            Assert.True(lastSeen.z > 9);                                         // handed out by the back lift to the taker
         }
 
         [Fact]
