@@ -5,7 +5,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 using static Tests.Motion.Layout;
-using E_PathType = ECS.MotionSimulationSystem.E_PathType;
 
 namespace Tests.Motion
 {
@@ -50,33 +49,11 @@ namespace Tests.Motion
             Assert.Equal(2, ports.childCount);                                   // an interface a lift, facing out of the rack
             Assert.Equal(2, rack.ModelTrans.Find("小车根节点").childCount);       // a shuttle a floor
 
-            // a conveyor carrying in to the front lift and one carrying away from the back one, each turned with the rack and released 1.1 m out of its lift
-            Vector3 Out(int i) => ports.GetChild(i).position + ports.GetChild(i).forward * 1.1f;
-            var feed = Place("8", Out(0), turns);
-            var take = Place("8", Out(1), turns);
+            var (feed, take) = Conveyors(rack, 0, 1);                            // carrying in to the front lift, away from the back one
             Assert.Equal(new List<uint> { feed.ID, take.ID }, Links(rack));
             var store = rack.ModelTrans.Find("存货点");
-            var stored = store.Cast<Transform>().Where(t => t.gameObject.activeSelf).ToList();
-            MakePath("IN", E_PathType.输送线, 8, "木托盘", true, feed, rack);
-            MakePath("OUT", E_PathType.输送线, 8, "木托盘", true, rack, take);
-            Play("IN");
-            Play("OUT");
+            var (_, lastSeen, _) = InAndOut(rack, feed, take, goods => goods.parent == store && goods.gameObject.activeSelf, 300);
             Assert.IsType<ECS.MotionSimulationFuncs.MultiDirShelvesMotion>(Animator.MotionOfEntities[rack.ID]);
-
-            var thrown = new List<string>();
-            Application.LogCallback onLog = (text, _, type) => { if (type == LogType.Exception) lock (thrown) thrown.Add(text); };
-            Application.logMessageReceivedThreaded += onLog;
-            Transform fed = null, fetched = null;
-            var lastSeen = Vector3.zero;
-            Assert.True(RunPaced(() =>
-            {
-                fed ??= Goods().FirstOrDefault();
-                fetched ??= stored.FirstOrDefault(t => t.parent != store);
-                if (fetched != null && fetched.gameObject.activeInHierarchy) lastSeen = fetched.position;
-                return fed != null && fed.parent == store && fed.gameObject.activeSelf && fetched != null && !fetched.gameObject.activeInHierarchy;
-            }, 300, 25), "no goods were both stored and fetched");
-            Application.logMessageReceivedThreaded -= onLog;
-            Assert.Empty(thrown);
             Assert.True(Vector3.Dot(lastSeen - ports.GetChild(1).position, ports.GetChild(1).forward) > 0); // handed out by the back lift, hidden at the conveyor's end
         }
     }
