@@ -132,7 +132,7 @@ namespace Tests.Motion
         /// <summary>
         /// Plays an inbound path (feed → rack) and an outbound one (rack → take), made on the path page, and runs until a
         /// pallet stored in the rack has been handed to the outbound conveyor and hidden at its end, and the feed's first
-        /// goods are stored; nothing on the way throws.
+        /// goods are stored; nothing on the way throws. lastSeen: where the fetched pallet was last seen out of the rack.
         /// </summary>
         public static (Transform fetched, Vector3 lastSeen, Transform fed) InAndOut(Entity rack, Entity feed, Entity take,
             System.Func<Transform, bool> isStored, float seconds, int loadingHz = 8)
@@ -152,7 +152,7 @@ namespace Tests.Motion
             {
                 fed ??= Goods().FirstOrDefault();
                 fetched ??= stored.FirstOrDefault(t => !t.IsChildOf(store));
-                if (fetched != null && fetched.gameObject.activeInHierarchy) lastSeen = fetched.position;
+                if (fetched != null && fetched.gameObject.activeInHierarchy && !fetched.IsChildOf(rack.ModelTrans)) lastSeen = fetched.position;
                 return fetched != null && !fetched.gameObject.activeInHierarchy && fed != null && isStored(fed);
             }, seconds, 25), "no goods were both stored and fetched");
             Application.logMessageReceivedThreaded -= onLog;

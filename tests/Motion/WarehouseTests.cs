@@ -78,7 +78,7 @@ namespace Tests.Motion
             var (feed, take) = Conveyors(rack, 0, ports.childCount - 1);
             var (fetched, lastSeen, fed) = InAndOut(rack, feed, take,
                 goods => shelves.mStorageDic.Values.Any(s => s[1].Any(slot => slot.goods == goods)), 600);
-            Assert.True(Vector3.Distance(take.ModelTrans.position, lastSeen) < 0.2f);   // fetched, lowered by the last lift, carried along the take conveyor and hidden at its middle
+            Assert.True(Vector3.Distance(take.ModelTrans.position, lastSeen) < 0.2f);   // fetched, lowered by the last lift, carried out of the rack along the take conveyor and hidden at its middle
             var slot = shelves.mStorageDic.Values.SelectMany(s => s[1]).Single(m => m.goods == fed);   // the feed's goods, stored
             Assert.Equal(shelves._goodsPosDictRule[slot.address], shelves._goodsRoot.InverseTransformPoint(fed.position), new Vec3Comparer(0.01f));
         }
@@ -108,7 +108,7 @@ namespace Tests.Motion
             Assert.Equal(new List<uint> { feed.ID, take.ID }, Links(rack));     // the hoists' interfaces, in and out
             var (fetched, lastSeen, fed) = InAndOut(rack, feed, take,
                 goods => shelves.mStorageDic.Values.Any(s => s[1].Any(slot => slot.goods == goods)), 600);
-            Assert.True(Vector3.Distance(take.ModelTrans.position, lastSeen) < 0.2f);   // fetched by the child car, handed out by hoist 0-1, carried along the take conveyor and hidden at its middle
+            Assert.True(Vector3.Distance(take.ModelTrans.position, lastSeen) < 0.2f);   // fetched by the child car, handed out by hoist 0-1, carried out of the rack along the take conveyor and hidden at its middle
             var slot = shelves.mStorageDic.Values.SelectMany(s => s[1]).Single(m => m.goods == fed);   // taken from hoist 0-0 and stored
             Assert.True(RunPaced(() => Vector3.Distance(slot.pos, shelves._goodsRoot.InverseTransformPoint(fed.position)) < 0.01f, 20, 25));
         }

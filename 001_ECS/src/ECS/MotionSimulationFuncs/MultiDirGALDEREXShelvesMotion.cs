@@ -84,6 +84,8 @@ namespace ECS.MotionSimulationFuncs
             var IsCanIntoGoods = linkM.Call_IsCanIntoGoods(t_goodsInfo._GoodsObj.position, t_motionPathInfo._PathName.Value, t_goodsInfo._GoodsObj.name);
             if (IsCanIntoGoods)
             {
+                // Handed on, the goods leave the rack for the scene's models, as the stacker's do.
+                t_goodsInfo._GoodsObj.SetParent(Singleton<PoolsManager>.Instance.modelRootObj, true);
                 linkM.Call_IntoGoodsToTheEquipment(t_motionPathInfo._PathName.Value, t_goodsInfo);
                 return true;
             }

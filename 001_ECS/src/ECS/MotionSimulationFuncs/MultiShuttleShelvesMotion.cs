@@ -149,6 +149,8 @@ namespace ECS.MotionSimulationFuncs
             if (targetMotion.Call_IsCanIntoGoods(t_goodsInfo._GoodsObj.position, t_motionPathInfo._PathName.Value,
                     t_goodsInfo._GoodsObj.name))
             {
+                // Handed on, the goods leave the rack for the scene's models, as the stacker's do.
+                t_goodsInfo._GoodsObj.SetParent(Singleton<PoolsManager>.Instance.modelRootObj, true);
                 targetMotion.Call_IntoGoodsToTheEquipment(t_motionPathInfo._PathName.Value, t_goodsInfo);
 
                 return true;
