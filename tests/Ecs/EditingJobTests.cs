@@ -19,7 +19,7 @@ namespace Tests.Ecs
 
         /// <summary>A tool of the tool bar switched on (select, move, rotate, scale) or pressed (copy, delete, align, hide, show),
         /// enabled for the selection.</summary>
-        static void Tool(string name)
+        internal static void Tool(string name)
         {
             var tool = Player.Find<Toggle>("ToolBar/" + name);
             Assert.True(tool.interactable, name + " is disabled");

@@ -145,19 +145,25 @@ namespace Tests.Motion
             Transform fetched = null, fed = null;
             var lastSeen = Vector3.zero;
             var stored = store.GetComponentsInChildren<Transform>().Where(t => t.parent != null && t != store && t.GetComponent<Renderer>() != null).ToHashSet();
-            var thrown = new List<string>();
-            Application.LogCallback onLog = (text, _, type) => { if (type == LogType.Exception) lock (thrown) thrown.Add(text); };
-            Application.logMessageReceivedThreaded += onLog;
-            Assert.True(RunPaced(() =>
+            NothingThrown(() => Assert.True(RunPaced(() =>
             {
                 fed ??= Goods().FirstOrDefault();
                 fetched ??= stored.FirstOrDefault(t => !t.IsChildOf(store));
                 if (fetched != null && fetched.gameObject.activeInHierarchy && !fetched.IsChildOf(rack.ModelTrans)) lastSeen = fetched.position;
                 return fetched != null && !fetched.gameObject.activeInHierarchy && fed != null && isStored(fed);
-            }, seconds, 25), "no goods were both stored and fetched");
-            Application.logMessageReceivedThreaded -= onLog;
-            Assert.Empty(thrown);
+            }, seconds, 25), "no goods were both stored and fetched"));
             return (fetched, lastSeen, fed);
+        }
+
+        /// <summary>Runs the steps and asserts that no script logged an exception meanwhile, on any thread.</summary>
+        public static void NothingThrown(System.Action steps)
+        {
+            var thrown = new List<string>();
+            Application.LogCallback onLog = (text, _, type) => { if (type == LogType.Exception) lock (thrown) thrown.Add(text); };
+            Application.logMessageReceivedThreaded += onLog;
+            try { steps(); }
+            finally { Application.logMessageReceivedThreaded -= onLog; }
+            Assert.Empty(thrown);
         }
 
         /// <summary>The active goods of that name among the models.</summary>
