@@ -36,9 +36,7 @@ public class PLCAttributeItemChild : MonoBehaviour
         // Adds without clearing, so calling this more than once would run removal several times
         // per click.
         _RemoveBtn.onClick.AddListener(Evemt_RemoveClick);
-        // Marked visible to match an active object; SetTheItemState skips when the state already
-        // matches.
-        t_isOn = true;
+        SetTheItemState(true);
     }
 
     /// <summary>

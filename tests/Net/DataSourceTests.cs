@@ -99,8 +99,8 @@ namespace Tests.Net
             var plc = DataPanel.Listed<Sys_PlcPath>("GetSysPlcListAsync", "DsID", source).Single();
             Assert.Equal(("MC", "iQ-R", "192.168.0.10,1", 102), (plc.PLCBrandID, plc.CpuTypeID, plc.PLCIP, plc.PLCPort));
 
-            // a block of that PLC; an attribute model (its type, one attribute); then 14 points of the block, each of that
-            // type and attribute chosen from the form's dropdowns: 12 to a page
+            // a block of that PLC; two attribute models one after the other (each a type and two attributes), both listed;
+            // then 14 points of the block, each of the first type and attribute chosen from the form's dropdowns: 12 to a page
             Player.Press(DataPanel.Blocks + "_addNewPlcDataObj");
             foreach (var (field, text) in new[] { ("Code", "1"), ("Start", "0"), ("End", "100"), ("DeviceDescription", "DB1") })
                 Player.Type(DataPanel.Blocks + "editorObj/" + field, text);
@@ -108,12 +108,19 @@ namespace Tests.Net
             Assert.True(EngineHost.RunUntil(() => DataPanel.Listed<Sys_PlcData>("GetSysPlcBlockListAsync", "PLCID", plc.PLCID).Count == 1));
             var block = DataPanel.Listed<Sys_PlcData>("GetSysPlcBlockListAsync", "PLCID", plc.PLCID).Single().BlockID;
             Player.Press(DataPanel.Points + "_toolBtnRoot/ModelBtn");
-            Player.Press(DataPanel.Models + "_addNewPlcModeObj");
-            Player.Press(DataPanel.Models + "editorObj/AddBtn");
-            var attribute = Player.Find<Transform>(DataPanel.Models + "editorObj/Attributes").GetComponentInChildren<PLCAttributeItemChild>();
-            Player.Type(DataPanel.Models + "editorObj/Attributes/" + attribute.name + "/_InputField", "速度");
-            Player.Press(DataPanel.Models + "editorObj/SaveBtn");
-            Assert.True(EngineHost.RunUntil(() => DataPanel.Listed<Sys_PlcAttribute>("GetSysPlcAttributeListAsync", "PLCAttrName", "速度").Count == 1));
+            foreach (var (type, names) in new[] { ("辊道机", new[] { "速度", "位置" }), ("链式机", new[] { "温度", "电流" }) })
+            {
+                Player.Press(DataPanel.Models + "_addNewPlcModeObj");
+                var types = Player.Find<TMP_Dropdown>(DataPanel.Models + "editorObj/_equipmentType");
+                types.value = types.options.FindIndex(o => o.text == type);
+                Player.Press(DataPanel.Models + "editorObj/AddBtn");
+                Player.Press(DataPanel.Models + "editorObj/AddBtn");
+                foreach (var (attribute, name) in Player.Find<Transform>(DataPanel.Models + "editorObj/Attributes").GetComponentsInChildren<PLCAttributeItemChild>().Zip(names))
+                    Player.Type("_InputField", name, attribute);
+                Player.Press(DataPanel.Models + "editorObj/SaveBtn");
+                Assert.True(EngineHost.RunUntil(() => DataPanel.Listed<Sys_PlcAttribute>("GetSysPlcAttributeListAsync", "SysDeviceTypeID", type).Select(a => a.PLCAttrName).SequenceEqual(names)));
+            }
+            Assert.Equal(new[] { "辊道机", "链式机" }, Player.Find<Transform>(DataPanel.Models + "Content").GetComponentsInChildren<Toggle_Custom>().Select(row => row._text.text));
             Player.Press(DataPanel.Models + "CloseBtn");
             var rows = Player.Find<Transform>(DataPanel.Points + "Rows");
             for (int i = 0; i < 14; i++)
