@@ -33,8 +33,7 @@ public class PLCAttributeItemChild : MonoBehaviour
             _RemoveBtn = transform.GetChild(2).GetComponent<Button>();
         }
 
-        // Adds without clearing, so calling this more than once would run removal several times
-        // per click.
+        _RemoveBtn.onClick.RemoveListener(Evemt_RemoveClick);
         _RemoveBtn.onClick.AddListener(Evemt_RemoveClick);
         SetTheItemState(true);
     }

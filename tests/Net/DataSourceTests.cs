@@ -99,7 +99,7 @@ namespace Tests.Net
             var plc = DataPanel.Listed<Sys_PlcPath>("GetSysPlcListAsync", "DsID", source).Single();
             Assert.Equal(("MC", "iQ-R", "192.168.0.10,1", 102), (plc.PLCBrandID, plc.CpuTypeID, plc.PLCIP, plc.PLCPort));
 
-            // a block of that PLC; two attribute models one after the other (each a type and two attributes), both listed;
+            // a block of that PLC; two attribute models one after the other (each a type, three attributes added and one removed), both listed;
             // then 14 points of the block, each of the first type and attribute chosen from the form's dropdowns: 12 to a page
             Player.Press(DataPanel.Blocks + "_addNewPlcDataObj");
             foreach (var (field, text) in new[] { ("Code", "1"), ("Start", "0"), ("End", "100"), ("DeviceDescription", "DB1") })
@@ -113,8 +113,9 @@ namespace Tests.Net
                 Player.Press(DataPanel.Models + "_addNewPlcModeObj");
                 var types = Player.Find<TMP_Dropdown>(DataPanel.Models + "editorObj/_equipmentType");
                 types.value = types.options.FindIndex(o => o.text == type);
-                Player.Press(DataPanel.Models + "editorObj/AddBtn");
-                Player.Press(DataPanel.Models + "editorObj/AddBtn");
+                for (int i = 0; i < 3; i++)
+                    Player.Press(DataPanel.Models + "editorObj/AddBtn");
+                Player.Press("_RemoveBtn", Player.Find<Transform>(DataPanel.Models + "editorObj/Attributes").GetComponentInChildren<PLCAttributeItemChild>());
                 foreach (var (attribute, name) in Player.Find<Transform>(DataPanel.Models + "editorObj/Attributes").GetComponentsInChildren<PLCAttributeItemChild>().Zip(names))
                     Player.Type("_InputField", name, attribute);
                 Player.Press(DataPanel.Models + "editorObj/SaveBtn");
