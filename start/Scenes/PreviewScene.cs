@@ -42,6 +42,7 @@ namespace Start
             Build.Set(rig, "_DefaultTarget", centre.transform);
             Build.Set(rig, "_DefaultDistance", 20f);
             rig._Euler_45 = new Vector3(45, 0, 0);
+            (rig._Pos_90, rig._Euler_90) = (new Vector3(0, 20, 0), new Vector3(90, 0, 0));   // the 90° view: above the centre, looking down
             rig._AreaBounds = new Bounds(Vector3.zero, Vector3.one * 200);
             var speed = ScriptableObject.CreateInstance<PrefsSO_FloatRange>();   // the speed settings' asset, at its full speed
             speed.Set(1);
@@ -68,8 +69,8 @@ namespace Start
                 Node<Toggle>(main.transform, "Toggles/" + toggle).onValueChanged.AddPersistentListener(handler);
             var title = Screen<TitlePanel>(canvas.transform, nameof(TitlePanel));
             Node<Button>(title.transform, "Close").onClick.AddPersistentListener(title.CloseBtn);
-            var devices = Add<DevPanel>(canvas.transform);
-            Build.Set(devices, "deviceListVision2", DeviceList(devices.transform));
+            var devices = DeviceList(Node(canvas.transform, nameof(DevPanel)));   // placed before its page, it starts before the page hides itself
+            Build.Set(Add<DevPanel>(canvas.transform), "deviceListVision2", devices);
             foreach (var page in new[] { typeof(SystemPanel), typeof(HistoricalPanel), typeof(PermissionPanel), typeof(InventoryPanel), typeof(MessagePanel) })
                 EngineHost.FillWidgets(Node(canvas.transform, page.Name).gameObject.AddComponent(page));
             foreach (var view in canvas.GetComponentsInChildren<MaskView>(true)) EngineHost.FillWidgets(view);

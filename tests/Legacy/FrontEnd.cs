@@ -87,12 +87,13 @@ namespace Tests.Legacy
 
         /// <summary>
         /// Behind the login: a scene made in the editor (two conveyors snapped end to end, a path from the first), saved on
-        /// the way back; an interface published; the project previewed (menu scene 1), up to its main page.
+        /// the way back (with what place puts in it); an interface published; the project previewed (menu scene 1), up to its main page.
         /// </summary>
-        public static GameMode Preview()
+        public static GameMode Preview(System.Action<EditorMode.GameMainMgr> place = null)
         {
             var main = OpenEditor();
             var (first, _) = EditorTests.TwoPieces(main, new Vector3(0, 0, 2.5f));
+            place?.Invoke(main);
             EditorTests.NewPath(main, first);
             main._UIManager._TopToolBarControl.transform.Find("Title/Return").GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
             UI_PopWindowsControl.ins.doubleSelectionWindow.buttonGroup.transform.Find("Confirm").GetComponent<UnityEngine.UI.Button>().onClick.Invoke();

@@ -16,8 +16,8 @@ namespace Tests.Legacy
         [Fact]
         public void APublishedProjectsSceneIsPreviewedWithItsDevicesPathAndPagesAndTheCloseButtonGoesBack()
         {
-            var mode = Preview();
-            Assert.Equal(new[] { "直线输送线001", "直线输送线002" }, mode.mDeviceMap.Keys.OrderBy(k => k));
+            var mode = Preview(main => EditorTests.Drop(EditorTests.Listed(main)[1], new Vector3(4, 0, 0)));   // and an AGV stop
+            Assert.Equal(new[] { "AGV停靠站001", "直线输送线001", "直线输送线002" }, mode.mDeviceMap.Keys.OrderBy(k => k));
             var goods = Object.FindObjectOfType<PreviewModelsManager>()._GoodsManager;
             Assert.True(EngineHost.RunUntil(() => goods._Goods.Count > 0, 60));                       // the path plays
 
@@ -27,17 +27,26 @@ namespace Tests.Legacy
             EngineHost.Run(40);
             Assert.Equal(8, Vector3.Distance(Camera.main.transform.position, device.position), 1);
 
-            page.transform.Find("Toggles/DeviceList").GetComponent<Toggle>().isOn = true;              // the monitoring list: one type, two devices
+            page.transform.Find("Toggles/View90").GetComponent<Toggle>().isOn = true;                  // the view from above the scene's centre
+            EngineHost.Run(40);
+            Assert.True(Camera.main.transform.position.y > 10 && new Vector2(Camera.main.transform.position.x, Camera.main.transform.position.z).magnitude < 1);
+            Assert.Equal(-1, Camera.main.transform.forward.y, 3);
+
+            page.transform.Find("Toggles/DeviceList").GetComponent<Toggle>().isOn = true;              // the monitoring list: two types, three devices
             EngineHost.Step();
             var list = page.transform.Find("DeviceListVision2").GetComponent<DeviceListVision2>();
-            Assert.Equal("2", list.transform.Find("sheBeiZongShu").GetComponent<TMP_Text>().text);
-            Assert.Equal("直线输送线", list.scroller.GetComponentInChildren<EnhancedScrollerDemos.ExpandingCells.DeviceCellView>().transform.Find("headerText").GetComponent<TMP_Text>().text);
+            Assert.Equal("3", list.transform.Find("sheBeiZongShu").GetComponent<TMP_Text>().text);
+            Assert.Equal(new[] { "直线输送线", "AGV停靠站" }, Types(list));
 
             var title = Object.FindObjectOfType<TitlePanel>();                                         // the title bar's pages, one at a time
             Assert.Equal("一号库管理系统", title.transform.Find("projectName").GetComponent<TMP_Text>().text);
             Assert.Equal("admin", title.transform.Find("TextMeshProUGUI").GetComponent<TMP_Text>().text);
             title.transform.Find("devTog").GetComponent<Toggle>().isOn = true;
             Assert.True(Object.FindObjectOfType<DevPanel>() != null && Object.FindObjectOfType<MainPanel>() == null);
+            EngineHost.Step();
+            list = Object.FindObjectOfType<DevPanel>().GetComponentInChildren<DeviceListVision2>();    // its list: the types, the first opened on its devices
+            Assert.Equal(new[] { "直线输送线", "AGV停靠站" }, Types(list));
+            Assert.Equal(2, list.scroller.GetComponentsInChildren<CellChild>().Length);
             title.transform.Find("perTog").GetComponent<Toggle>().isOn = true;
             Assert.Equal("admin", Object.FindObjectOfType<PermissionPanel>().transform.Find("userName").GetComponent<TMP_Text>().text);
             NoExceptions();
@@ -47,5 +56,8 @@ namespace Tests.Legacy
             Assert.True(Find("ProjectManagementInterface").gameObject.activeSelf);
             NoExceptions();
         }
+
+        static string[] Types(DeviceListVision2 list) => list.scroller.GetComponentsInChildren<EnhancedScrollerDemos.ExpandingCells.DeviceCellView>()
+            .Select(cell => cell.transform.Find("headerText").GetComponent<TMP_Text>().text).ToArray();
     }
 }
