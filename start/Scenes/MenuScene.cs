@@ -16,14 +16,12 @@ namespace Start
         public static GameObject[] Load()
         {
             var canvas = Canvas();
-            var control = canvas.AddComponent<UI_Control>();
             var title = Screen<UIAppSettingBtns>(canvas.transform, "Title");
             foreach (var name in new[] { "Minimize", "FullScreen", "Exit" }) Node<Button>(title.buttonsGroup.transform, name);
-            control.title = title.gameObject;
 
             var login = Screen<UI_LoginInterface>(canvas.transform, "LoginInterface");
             Node<TextMeshProUGUI>(login.errorPop.transform, "Text");
-            Node<Button>(login.transform, "Exit").onClick.AddPersistentListener(control.ExitProject);
+            var exit = Node<Button>(login.transform, "Exit");
 
             var projects = Tabs<UI_ProjectManagementInterface>(canvas.transform, "ProjectManagementInterface", "项目管理", "导出路径");
             projects.allToggle = new List<Toggle>();
@@ -46,6 +44,9 @@ namespace Start
             EngineHost.FillWidgets(functions);
             Screen<UI_InterfaceDisplayControl>(functions.transform, "InterfaceDisplay");
             foreach (var input in canvas.GetComponentsInChildren<TMP_InputField>(true)) Build.Text(input);   // each field shows its text, so it takes focus
+            var control = canvas.AddComponent<UI_Control>();   // after the windows' scripts: its Start, which hides the windows, runs after theirs (the pickers hide themselves)
+            control.title = title.gameObject;
+            exit.onClick.AddPersistentListener(control.ExitProject);
 
             var entry = Build.Root("GameEntry");
             entry.AddComponent<GameEntry>();
@@ -63,6 +64,7 @@ namespace Start
             var grop = (GameObject)typeof(T).GetField("grop").GetValue(window);
             var group = grop.AddComponent<ToggleGroup>();
             foreach (var tab in tabs) Labelled<Toggle>(grop.transform, tab).group = group;
+            grop.GetComponentInChildren<Toggle>(true).isOn = true;   // the first tab on, as a group that keeps one on starts
             return window;
         }
 

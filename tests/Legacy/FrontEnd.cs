@@ -150,12 +150,12 @@ namespace Tests.Legacy
 
         public static T Find<T>(string path) where T : Component => Find(path).GetComponent<T>();
 
-        /// <summary>Presses the menu's button at the path; a user presses only one that is up and not greyed out.</summary>
+        /// <summary>Presses the menu's button (or switches its toggle) at the path; a user presses only one that is up and not greyed out.</summary>
         public static void Press(string path)
         {
-            var button = Find<UnityEngine.UI.Button>(path);
-            Assert.True(button.gameObject.activeInHierarchy && button.interactable, path + " cannot be pressed");
-            button.onClick.Invoke();
+            var widget = Find<UnityEngine.UI.Selectable>(path);
+            Assert.True(widget.gameObject.activeInHierarchy && widget.interactable, path + " cannot be pressed");
+            if (widget is UnityEngine.UI.Toggle toggle) toggle.isOn = !toggle.isOn; else ((UnityEngine.UI.Button)widget).onClick.Invoke();
         }
 
         /// <summary>Types into the menu's input field at the path (it takes focus), then leaves it, ending the edit.</summary>

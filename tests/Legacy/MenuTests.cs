@@ -8,7 +8,7 @@ using static Tests.Legacy.FrontEnd;
 
 namespace Tests.Legacy
 {
-    /// <summary>The legacy menu behind its login: projects and their scenes added, renamed and deleted, kept over a restart.</summary>
+    /// <summary>The legacy menu behind its login: projects and their scenes added, renamed, chosen and deleted, kept over a restart.</summary>
     public class MenuTests
     {
         static string Row(int slot, string field) => Find($"{Projects}/group/Row{slot}/Content/{field}").GetComponentInChildren<TMP_Text>().text;
@@ -38,7 +38,7 @@ namespace Tests.Legacy
             Assert.Equal("南京库", DataSave.projectName);
 
             var sceneList = Find<UI_ScenarioManagementInt>(Scenes);
-            foreach (var name in new[] { "入库", "出库" })
+            foreach (var name in new[] { "入库", "出库", "盘点" })
             {
                 Press(Scenes + "/create");
                 Type(Scenes + "/inpoSceneName", name);
@@ -48,18 +48,23 @@ namespace Tests.Legacy
             Assert.True(System.IO.File.Exists(GlobalData._ScenePath + "0002_0002"));
             Press(Scenes + "/group/Card0/Buttons/Preview");                                                  // its delete, after asking
             UI_PopWindowsControl.ins.doubleSelectionWindow.buttonGroup.transform.Find("Confirm").GetComponent<Button>().onClick.Invoke();
-            Assert.Equal(new[] { "出库" }, DataSave.projectManagementInterfaceDatas[1].scenes.Select(s => s.Name));
-            Assert.False(sceneList.group.GetChild(1).gameObject.activeSelf);
+            Assert.Equal(new[] { "出库", "盘点" }, DataSave.projectManagementInterfaceDatas[1].scenes.Select(s => s.Name));
+            Assert.False(sceneList.group.GetChild(2).gameObject.activeSelf);
             Press(Scenes + "/group/Card0/Buttons/Apply");                                                    // the deleted one was in use: use the other
 
             Press("ScenarioManagementInterface/returnButton");
+            Press(Projects + "/group/Row1/Content/ApplicationScenario/Toggle");                            // its scene picker, opened the first time
+            EngineHost.Run(2);
+            Assert.True(Find(Projects + "/SelectWindow").gameObject.activeSelf, "the scene picker shut itself");
+            Press(Projects + "/SelectWindow/Options/Option(Clone)/Choice/Button");                          // the other scene
+            Assert.Equal(("盘点", "盘点", false), (Row(1, "ApplicationScenario"), DataSave.projectManagementInterfaceDatas[1].UseInformation.useScene.Name, Find(Projects + "/SelectWindow").gameObject.activeSelf));
             Find<Toggle>(Projects + "/group/Row0/Content/Buttons/DeleteToggle").isOn = true;               // delete the first project
             Press(Projects + "/deleteConfirm");
             Assert.Equal(("0002", "南京库"), (Row(0, "ID"), Row(0, "Name")));
             NoExceptions();
 
             BehindLogin(restart: true);                                                                     // a new run reads the catalogue back
-            Assert.Equal(("0002", "南京库", "出库"), (Row(0, "ID"), Row(0, "Name"), Row(0, "ApplicationScenario")));
+            Assert.Equal(("0002", "南京库", "盘点"), (Row(0, "ID"), Row(0, "Name"), Row(0, "ApplicationScenario")));
             Assert.False(Find<UI_ProjectManagement>(Projects).group.GetChild(1).gameObject.activeSelf);
             NoExceptions();
         }
