@@ -1,4 +1,3 @@
-using System.IO;
 using System.Linq;
 using ECS;
 using UnityEngine;
@@ -12,6 +11,7 @@ namespace Tests.Ecs
     /// aligned, copied, frozen, hidden and shown (the tool bar, the right-click menu) and deleted, and each step undone and redone.</summary>
     public class EditingJobTests
     {
+        const string Area = "RightWindow/DevInfoView";
         const int AllFiveBits = 0b11111; // Transform, Adsorption, Animator, a deformation component, Appearance
 
         static AppearanceSystem Appearance => Coordinator.Instance.GetSystem<AppearanceSystem>();
@@ -51,24 +51,20 @@ namespace Tests.Ecs
         public void EveryModelOfTheLibraryIsPlacedResizedAndDeletedWithTheModelsCodeFindingItsParts()
         {
             Player.OpenEditor();
-            var thrown = new System.Collections.Generic.List<string>();
-            Application.LogCallback onLog = (text, stack, type) =>
-            {
-                var top = stack.Split('\n').FirstOrDefault(l => l.TrimStart().StartsWith("at ")) ?? "";
-                if (type == LogType.Exception && top.TrimStart().StartsWith("at ECS.")) thrown.Add(text + " " + top);   // in the models' code
-            };
-            Application.logMessageReceived += onLog;
             var rows = MainInterfaceUI.AnalysisModeEX.modelButtonData.Values.SelectMany(m => m).Where(m => m.ID != 65).ToList();   // the camera: from the camera page
-            foreach (var row in rows)
+            NothingThrown(() =>
             {
-                var model = Place(row.ID.ToString(), Vector3.zero);
-                Assert.Equal(row.modelName, model.ModelTrans.name);
-                Trans(model).Size.Value += new Vector3Int(10, 10, 10);   // as the size field of the property area sets it
-                Tool("ShanChu");
-                Assert.Empty(Interactions.Entities);
-            }
-            Application.logMessageReceived -= onLog;
-            Assert.Empty(thrown);
+                foreach (var row in rows)
+                {
+                    var model = Place(row.ID.ToString(), Vector3.zero);
+                    Assert.Equal(row.modelName, model.ModelTrans.name);
+                    var size = Player.Find<DevInfoView>(Area).GetComponentsInChildren<PropertyView>().Single().transform.Find("SizeItem");
+                    foreach (var field in size.GetComponentsInChildren<TMPro.TMP_InputField>().Where(f => f.interactable))   // where it takes input
+                        Player.Type("InputField (TMP)", (int.Parse(field.text) + 10).ToString(), field.transform.parent);
+                    Tool("ShanChu");
+                    Assert.Empty(Interactions.Entities);
+                }
+            });
         }
 
         [Fact]
@@ -187,12 +183,12 @@ namespace Tests.Ecs
         public void ResizingThroughTheDeformationHandlersScalesStretchesAndRebuildsTheModels()
         {
             Player.OpenEditor();
-            var pillar = Place("3", new Vector3(-4, 0, -4));
-            Trans(pillar).Size.Value = new Vector3Int(100, 200, 100);  // as the size field of the property area sets it
+            var pillar = Place("3", new Vector3(-4, 0, -4));                // selected as placed
+            Player.Type(Area + "/PropertyView/SizeItem/YItem/InputField (TMP)", "200");
             Assert.Equal(new Vector3(1, 2, 1), pillar.ModelTrans.localScale);
 
             var line = Place("8", new Vector3(5, 0, 0));
-            Trans(line).Size.Value = new Vector3Int(100, 70, 300);    // 2 m → 3 m long
+            Player.Type(Area + "/PropertyView/SizeItem/ZItem/InputField (TMP)", "300");   // 2 m → 3 m long
             var ports = line.ModelTrans.Find("接口");
             Assert.Equal(new Vector3(0, 0, -1.5f), ports.GetChild(0).localPosition);
             Assert.Equal(new Vector3(0, 0, 1.5f), ports.GetChild(1).localPosition);
@@ -201,9 +197,8 @@ namespace Tests.Ecs
 
             // the stacker shelf (row 35): the parts its handler copies, and the stacker it adds per aisle
             var rack = Place("35", new Vector3(-3, 0, 5));
-            var levels = Coordinator.Instance.GetComponent<CommonShelves_DefComponent>(rack);
-            levels.levelNumber.Value = 5;                              // as the shelf's property area sets it
-            levels.rowsNumber.Value = 4;
+            Player.Type(Area + "/PropertyView-StackerShelf/CargoLayer", "5");
+            Player.Type(Area + "/PropertyView-StackerShelf/CargoRow", "4");
             var stackers = rack.ModelTrans.Find("提升机根节点");
             Assert.Equal(new Vector3Int(500, 1025, 1040), Trans(rack).Size.Value);    // 5 levels of 1.9 m on 0.75 m legs, 4 rows of 2.6 m
             Assert.Equal(20, rack.ModelTrans.Find("立柱根节点").childCount);            // (rows + 1) × 4 pillars for the one aisle
@@ -216,26 +211,33 @@ namespace Tests.Ecs
         public void TheMainColourAndAModelsColourGoIntoTheSceneFileAndComeBack()
         {
             Player.OpenEditor();
-            var e = Place("8", new Vector3(0, 0, 0));
-            var f = Place("8", new Vector3(3, 0, 0));
-            Color blue = new Color(0.1f, 0.3f, 0.9f, 1), red = new Color(0.9f, 0.1f, 0.1f, 1);
-            Appearance.SetTheMainColorOfAllEntity(blue);               // the main colour field of the editor panel
+            Place("8", new Vector3(0, 0, 0));
+            Place("8", new Vector3(3, 0, 0));
+            var main = Pick("TitleBar/ColorPicker/", 200);                        // the main colour, a blue
             Click(Vector3.zero);
-            Appearance.SetTheColorOfEntity(e, red, 0);                 // the colour row of the property area
-            Assert.Equal(red, PartColour(e));
-            Assert.Equal(blue, PartColour(f));
+            var own = Pick(Area + "/PropertyView/ColorProperty/MainColorPickerTrigger/", 0);   // the first's own, a red of that shade
 
-            var folder = Path.Combine(Path.GetTempPath(), "ecs-scene-" + Path.GetRandomFileName());
-            Assert.True(BinaryFileManager.Instance.SaveSceneDataToBin(folder, "colours.zh"));
-            BinaryFileManager.Instance.ClearTheSceneDatas();
-            Assert.NotEqual(blue, Appearance.GetTheGlobalColorOfSystem().Value);
-            Assert.True(BinaryFileManager.Instance.ReadTheScenesDataByBin(Path.Combine(folder, "colours.zh")));
+            Player.Press("TitleBar/SaveBtn");                                      // saved under the scene's name, then changed
+            Player.Press("confirmBtn", Player.UI.UiRoot.GetComponentInChildren<SaveSceneWindow>());
+            Pick("TitleBar/ColorPicker/", 100);
+            Player.Find<Toggle>("TitleBar/LeftBtnGroup/FileTog").isOn = true;     // the file menu opens it, the change not saved
+            Player.Press("TitleBar/LeftBtnGroup/FileMenu/OpenBtn");
+            Crosstales.FB.FileBrowser.Answer = GlobalData._ProjectPath + "仓库A/" + Player.Find<TMPro.TMP_Text>("TitleBar/SceneName").text + ".zh";
+            MsgBoxWindow.Instance.Get<Button>("cancelBtn").onClick.Invoke();
 
-            Assert.Equal(blue, Appearance.GetTheGlobalColorOfSystem().Value);
-            var loaded = Interactions.Entities.Values.OrderBy(t => t.Position.Value.x).Select(t => t.Owner).ToArray();
-            Assert.Equal(2, loaded.Length);
-            Assert.Equal(red, PartColour(loaded[0]));
-            Assert.Equal(blue, PartColour(loaded[1]));
+            Assert.Equal(main, Appearance.GetTheGlobalColorOfSystem().Value);
+            Assert.Equal(new[] { own, main }, Interactions.Entities.Values.OrderBy(t => t.Position.Value.x).Select(t => PartColour(t.Owner)));
+        }
+
+        /// <summary>The colour picker opened from the trigger, its hue typed in degrees: the colour picked.</summary>
+        static Color Pick(string trigger, int hue)
+        {
+            Player.Press(trigger + "mOpenColorPickBtn");
+            Player.Type("H/InputField", hue.ToString(), Player.UI.UiRoot.GetComponentInChildren<ColorPickerView>());
+            var picked = Player.Find<Image>(trigger + "TargetColorImg").color;
+            Color.RGBToHSV(picked, out var h, out _, out _);
+            Assert.Equal(hue / 360f, h, 2);
+            return picked;
         }
 
         static Color PartColour(Entity e) => Coordinator.Instance.GetComponent<AppearanceComponent>(e)._PartsMats[0].GetColor("_AlbedoColor");

@@ -1,31 +1,30 @@
 using Game.Utility.general;
-using SyvoZo;
+using Tests.Legacy;
 using UnityEngine;
 using Xunit;
 
 namespace Tests.Framework
 {
-    /// <summary>Job 6: the resolution chosen by restoring the window is saved, and read at the next start.</summary>
+    /// <summary>Job 6: the resolution chosen by the legacy menu title's restore button is saved, and read at the next start.</summary>
     public class AppSettingTests
     {
+        const string Restore = "Title/buttonsGroup/FullScreen";
+
         [Fact]
         public void RestoreSavesTheResolutionThatTheNextStartReads()
         {
-            Player.Start();
+            FrontEnd.BehindLogin();                                  // the title is up over the project window
             Screen.width = 1600;
             Assert.False(ResolutionPrefs.IsSaveResolution());
-            Assert.Equal(16f / 9, AppSetting.LoadSetting().AspectRatio);
 
-            var window = UIArch.Interface.GetUtility<AppSettingUtility>();
-            window.OnClickRestore();                                 // to a window half the screen's width, 16:9
-            Assert.True(ResolutionPrefs.IsSaveResolution());
+            FrontEnd.Press(Restore);                                 // half the screen's width, 16:9
             Assert.Equal((800, 450), (ResolutionPrefs.GetResolutionWidth(), ResolutionPrefs.GetResolutionHeight()));
+            FrontEnd.Press(Restore);                                 // back to full screen at the saved resolution
+            Assert.Equal((800, 450, true), (Screen.width, Screen.height, Screen.fullScreen));
 
-            window.OnClickRestore();                                 // back to full screen at the saved resolution
-            Assert.Equal(800, Screen.width);
-            Assert.True(Screen.fullScreen);
-            ResolutionPrefs.SaveResolution(1280, 1024);
-            Assert.Equal(1280f / 1024, AppSetting.LoadSetting().AspectRatio);
+            FrontEnd.BehindLogin(restart: true);
+            FrontEnd.Press(Restore);                                 // a window of half the saved resolution
+            Assert.Equal((400, 225, false), (Screen.width, Screen.height, Screen.fullScreen));
         }
     }
 }
