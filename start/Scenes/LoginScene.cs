@@ -17,11 +17,15 @@ namespace Start
             var canvas = Canvas();
             var manager = Node<ProjectManager>(canvas.transform, "ProjectManager");
             Node(manager.transform, "Title");
-            Build.Set(manager, "_sceneMgr", Node<Toggle>(manager.transform, "Tabs/Scenes"));
-            Build.Set(manager, "_uiMgr", Node<Toggle>(manager.transform, "Tabs/UI"));
+            var tabs = Node<ToggleGroup>(manager.transform, "Tabs");               // one tab on, the scenes' at the start
+            Build.Set(manager, "_sceneMgr", Node<Toggle>(tabs.transform, "Scenes"));
+            Build.Set(manager, "_uiMgr", Node<Toggle>(tabs.transform, "UI"));
+            foreach (var tab in tabs.GetComponentsInChildren<Toggle>(true)) tab.group = tabs;
+            tabs.GetComponentInChildren<Toggle>(true).isOn = true;
             var scenes = Node(manager.transform, "SceneContent");
             Build.Set(manager, "_sceneContent", scenes.gameObject);
             Build.Set(manager, "_uiContent", Node(manager.transform, "UIContent").gameObject);
+            Build.Get<GameObject>(manager, "_uiContent").SetActive(false);
             manager._NewCreateItem = (RectTransform)Tile(scenes, "New").transform;
             var tile = EngineHost.Prefab("SceneItem");
             tile.AddComponent<RectTransform>();

@@ -18,6 +18,14 @@ namespace Tests.Legacy
         public void ANewSceneIsMadeInTheEditorSavedListedAndOpenedAgain()
         {
             FrontEnd.Start(global::Start.FrontEnds.Login);
+            var pages = Tiles().parent.Find("UIContent").gameObject;
+            Assert.False(pages.activeSelf);
+            foreach (var tab in new[] { "UI", "Scenes", "UI", "Scenes" })                       // the tabs, clicked in turn, each shows its page
+            {
+                var toggle = Tiles().parent.Find("Tabs/" + tab).GetComponent<Toggle>();
+                toggle.isOn = !toggle.isOn;
+                Assert.Equal(tab == "UI", pages.activeSelf && !Tiles().gameObject.activeSelf);
+            }
             Assert.Equal(new[] { "新建" }, Tiles().GetComponentsInChildren<TMP_Text>().Select(t => t.text));
             Tiles().GetChild(0).GetComponent<Button>().onClick.Invoke();                     // 新建: the editor on a scene named after the time
             EngineHost.Run(2);
