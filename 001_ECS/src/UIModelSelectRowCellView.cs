@@ -45,9 +45,8 @@ public class UIModelSelectRowCellView : MonoBehaviour
         if (data != null)
         {
             TargetModel = data;
-            // AddComponent runs on every SetData, so a recycled cell gets one more LanguageItem on
-            // each rebind.
-            var textItem = NameText.AddComponent<LanguageItem>();
+            var textItem = NameText.GetComponent<LanguageItem>();
+            if (textItem == null) textItem = NameText.AddComponent<LanguageItem>();
             if (data.nameID != 0)
                 textItem.SetID(data.nameID);
             else

@@ -61,6 +61,13 @@ namespace Tests.Framework
             Choose("EnglishBtn");                                                   // the legacy catalogue's sub-classes keep their raw names
             Assert.Contains("输送类", labels());
             Assert.Contains("搬运类", labels());
+
+            heads().Single(h => h.TargetTypeModel.RootName == "仓储设备类" && h.TargetTypeModel.SubClass == null).GetComponent<Button>().onClick.Invoke();
+            Tests.Files.CustomModelTests.Import("chair.fbx", "椅子");                 // an imported model, shown in a row that showed a table's model
+            heads().Single(h => h.TargetTypeModel.RootName == "自定义模型库" && h.TargetTypeModel.SubClass == null).GetComponent<Button>().onClick.Invoke();
+            EngineHost.Step();
+            Choose("ChineseBtn");
+            Assert.Equal("椅子", library.Scroller.GetComponentsInChildren<UIModelSelectRowCellView>().Single(r => r.container.activeSelf).NameText.text);
         }
 
         static void Choose(string language)
