@@ -60,7 +60,7 @@ namespace Start
             var tools = Node(bar.transform, "Tools");
             Tool<ClickSelection_UITopTool>(tools)._TransformGizmos = gizmo;
             var box = Tool<BoxSelection_UITopTool>(tools);
-            (box._TransformGizmos, box._ToolType) = (gizmo, TopToolType.BoxSelection);
+            (box._TransformGizmos, box._ToolType, box._RepelToolType) = (gizmo, TopToolType.BoxSelection, new[] { TopToolType.ClickSelection });   // the two selections repel
             Tool<Translate_UITopTool>(tools)._TransformGizmos = gizmo;
             Tool<Rotate_UITopTool>(tools)._TransformGizmos = gizmo;
             Tool<Copy_UITopTool>(tools)._TransformGizmos = gizmo;

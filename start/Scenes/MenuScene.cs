@@ -41,6 +41,8 @@ namespace Start
 
             var functions = Add<UI_FunctionSelectionInterfaceControl>(canvas.transform, "FunctionSelectionInterface");
             functions.uiSelect = Select(functions.transform);
+            functions.selectScene = Labelled<Toggle>(functions.transform, "selectScene");
+            functions.uiSelect.ShowSliderInformation = functions.selectScene.gameObject;   // the scene picker marks and writes back the toggle's caption
             EngineHost.FillWidgets(functions);
             Screen<UI_InterfaceDisplayControl>(functions.transform, "InterfaceDisplay");
             foreach (var input in canvas.GetComponentsInChildren<TMP_InputField>(true)) Build.Text(input);   // each field shows its text, so it takes focus

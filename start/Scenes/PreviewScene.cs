@@ -67,7 +67,19 @@ namespace Start
                          ("ErrorList", main.OpenErrorView), ("MonitorList", main.OpenMonitorView), ("View45", main.OnClick45), ("View90", main.OnClick90),
                          ("DeviceTags", main.DevTag), ("MonitorTags", main.MonTag) })
                 Node<Toggle>(main.transform, "Toggles/" + toggle).onValueChanged.AddPersistentListener(handler);
+            var toggles = main.transform.Find("Toggles");
+            var views = toggles.gameObject.AddComponent<ToggleGroup>();                  // the 45° and 90° views, one on
+            foreach (var view in new[] { "View45", "View90" }) toggles.Find(view).GetComponent<Toggle>().group = views;
+            foreach (var on in new[] { "View45", "DeviceTags", "MonitorTags" }) toggles.Find(on).GetComponent<Toggle>().SetIsOnWithoutNotify(true);   // as the page opens: 45°, the tags shown
+            foreach (var pop in main.GetComponentsInChildren<PopWindow>(true))                 // the lists slide in from off the page's left
+            {
+                Build.Set(pop, "startPos", new Vector3(-400, 0, 0));
+                ((RectTransform)pop.transform).anchoredPosition = new Vector2(-400, 0);
+            }
             var title = Screen<TitlePanel>(canvas.transform, nameof(TitlePanel));
+            var pages = title.gameObject.AddComponent<ToggleGroup>();                         // its page toggles, one on: the main page's
+            foreach (var page in title.GetComponentsInChildren<Toggle>(true)) page.group = pages;
+            title.transform.Find("mainTog").GetComponent<Toggle>().isOn = true;
             Node<Button>(title.transform, "Close").onClick.AddPersistentListener(title.CloseBtn);
             var devices = DeviceList(Node(canvas.transform, nameof(DevPanel)));   // placed before its page, it starts before the page hides itself
             Build.Set(Add<DevPanel>(canvas.transform), "deviceListVision2", devices);
@@ -76,7 +88,11 @@ namespace Start
             foreach (var view in canvas.GetComponentsInChildren<MaskView>(true)) EngineHost.FillWidgets(view);
             // the pop-ups slide or scale their canvas group's rect
             foreach (var pop in canvas.GetComponentsInChildren<PopWindow>(true)) pop.gameObject.AddComponent<CanvasGroup>();
-            foreach (var pop in canvas.GetComponentsInChildren<ScalePopWindow>(true)) pop.gameObject.AddComponent<RectTransform>();
+            foreach (var pop in canvas.GetComponentsInChildren<ScalePopWindow>(true))
+            {
+                pop.gameObject.AddComponent<RectTransform>();
+                pop.transform.localScale = Vector3.zero;                                       // closed at load: the device or the message opens it
+            }
 
             var gizmos = Build.Root("GameGizmos");
             gizmos.AddComponent<GameGizmos>().enabled = false;

@@ -50,6 +50,7 @@ namespace Tests.Legacy
         public void TheTopToolsAlignCopyAndDeleteTheSelection()
         {
             var main = OpenEditor();
+            Use<BoxSelection_UITopTool>(main);                                                  // the box selection, then the click selection again
             var (first, second) = TwoPieces(main, new Vector3(4, 0, 6));
             Input.SetKey(KeyCode.LeftControl, true);                                            // both selected
             EngineHost.Step();

@@ -104,6 +104,9 @@ namespace Tests.Legacy
             Press(Interfaces + "/createConfirm");
             Press(Interfaces + "/group/Card0/Buttons/Editor");
             EngineHost.Step();
+            Press("FunctionSelectionInterface/selectScene");                                             // its scene, from the picker
+            Press("FunctionSelectionInterface/SelectWindow/Options/Option/Choice/Button");
+            Assert.Equal("入库", Find<TMPro.TMP_Text>("FunctionSelectionInterface/selectScene/Text").text);
             Find<UnityEngine.UI.Toggle>("FunctionSelectionInterface/release").isOn = true;
             Press("FunctionSelectionInterface/confirmRelease");
             Press("FunctionSelectionInterface/returnButton");
