@@ -246,6 +246,7 @@ public class PLCAttributeModelView : MonoBehaviour, IController
                 if (_i < plcModeChild.Count)
                 {
                     plcModeChild[_i].SetData(plcModeDatas[_i]);
+                    plcModeChild[_i].Show();
                 }
                 else
                 {

@@ -35,6 +35,14 @@ namespace Tests.Net
             names[1]._RemoveBtn.onClick.Invoke();
             Player.Press(DataPanel.Models + "editorObj/SaveBtn");
             Assert.True(EngineHost.RunUntil(() => Attributes().Count == 1));
+            // deleted from its pane, then made again: listed again in the row the list kept
+            Player.Press(DataPanel.Models + "showObj/DelBtn");
+            Assert.True(EngineHost.RunUntil(() => Attributes().Count == 0));
+            Player.Press(DataPanel.Models + "_addNewPlcModeObj");
+            Player.Press(DataPanel.Models + "editorObj/AddBtn");
+            Player.Type("_InputField", "速度", Player.Find<Transform>(DataPanel.Models + "editorObj/Attributes").GetComponentInChildren<PLCAttributeItemChild>());
+            Player.Press(DataPanel.Models + "editorObj/SaveBtn");
+            Assert.True(EngineHost.RunUntil(() => Player.Find<Transform>(DataPanel.Models + "Content").GetComponentsInChildren<Toggle_Custom>().Select(row => row._text.text).SequenceEqual(new[] { "辊道机" })));
             Player.Press(DataPanel.Models + "CloseBtn");
             Assert.False(Player.Find<Transform>(DataPanel.Points + "mask").gameObject.activeSelf);
 
