@@ -113,7 +113,8 @@ namespace Start
             ("PropertyView_NoHight", typeof(PropertyView_NoHight)),
         };
 
-        // the rows the typed views look up by name, and the fields they go in
+        // the rows the typed views look up by name, and the fields they go in; the parent-child car shelf's aisle cells (the first
+        // its own kind), each with its column count fields
         static readonly (Type view, string name, Type type, string field)[] s_NamedRows =
         {
             (typeof(PropertyView_CSC), "RGVSizeItem", typeof(Vector3Item), "_rgvSizeItem"),
@@ -121,6 +122,8 @@ namespace Start
             (typeof(PropertyView_Stacker), "StackerSizeItem", typeof(Vector3Item), "stackerSizeItem"),
             (typeof(PropertyView_Stacker), "ShowRailTog", typeof(SyvoZo.SerToggle), "mShowRailTog"),
             (typeof(PropertyView_Stacker), "HideRailTog", typeof(SyvoZo.SerToggle), "mHideRailTog"),
+            (typeof(PropertyView_ParentChildShuttle), "mFirstParentChildShuttleCellView", typeof(ParentChildShuttleCellView_Header), "mFirstParentChildShuttleCellView"),
+            (typeof(PropertyView_ParentChildShuttle), "mParentChildShuttleCellView", typeof(ParentChildShuttleCellView), "mParentChildShuttleCellView"),
         };
 
         /// <summary>The property area: the property tab's toggle and one property view per kind of device, the general one

@@ -114,6 +114,24 @@ namespace Tests.Screens
         }
 
         [Fact]
+        public void AParentChildCarShelfsAisleCellTakesTypedColumnCounts()
+        {
+            Player.OpenEditor();
+            var pointer = new Vector3(400, 300);
+            var shelf = Coordinator.Instance.GetComponent<VariableRgvShelves_DefComponent>(ModelLibraryTests.Place(66, pointer));
+            Click(pointer);
+
+            const string Cell = Area + "PropertyView-子母车库/mScroller/Container/mFirstParentChildShuttleCellView(Clone)/";
+            Assert.Equal(new[] { "1", "7" }, new[] { "mLeftPaiInputField", "mRightPaiInputField" }.Select(f => Player.Find<TMP_InputField>(Cell + f).text));
+            Player.Type(Cell + "mLeftPaiInputField", "2");
+            Player.Type(Cell + "mRightPaiInputField", "5");
+            Assert.Equal(new[] { 2, 5 }, shelf.colsGridNumber);
+            Player.Type(Area + "PropertyView-子母车库/CargoAisle", "2");                  // a second aisle: its cell, of the other kind
+            Player.Type(Area + "PropertyView-子母车库/mScroller/Container/mParentChildShuttleCellView(Clone)/mRightPaiInputField", "6");
+            Assert.Equal(new[] { 2, 5, 6 }, shelf.colsGridNumber);
+        }
+
+        [Fact]
         public void AFourWayShuttleShelfsGoodsRateTakesATypedRateUpToHalf()
         {
             Player.OpenEditor();
