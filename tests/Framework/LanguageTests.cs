@@ -2,8 +2,8 @@ using System.Collections.Generic;
 using System.Linq;
 using TMPro;
 using UnityEngine;
-using UnityEngine.UI;
 using Xunit;
+using static Tests.Screens.ModelLibraryTests;
 
 namespace Tests.Framework
 {
@@ -31,12 +31,10 @@ namespace Tests.Framework
             Player.Press("TitleBar/CameraViews/TopViewBtn");                      // the small views' captions: the free and left views
             var caption = Player.Find<TMPro.TMP_Text>("ViewWin/smallScreenImgFrame/Caption");
             Assert.Equal("透视图", caption.text);
-            var library = Player.Find<UIModelSelectScrollView>("LeftWindow/ModelLibrary");
-            UIModelSelectHeadView[] heads() => library.Scroller.GetComponentsInChildren<UIModelSelectHeadView>();
-            string[] labels() => heads().Select(h => h.Get<TextMeshProUGUI>("mNameText").text).ToArray();
-            heads().Single(h => h.TargetTypeModel.RootName == "存储类").GetComponent<Button>().onClick.Invoke();   // the shelves opened
+            string[] labels() => Headers.Select(h => h.Get<TextMeshProUGUI>("mNameText").text).ToArray();
+            ClickClass("存储类");                                                   // the shelves opened
             EngineHost.Step();
-            TMP_Text shelf() => library.Scroller.GetComponentsInChildren<UIModelSelectRowCellView>().Single(r => r.container.activeSelf && r.TargetModel.ID == 35).NameText;
+            TMP_Text shelf() => Rows.Single(r => r.TargetModel.ID == 35).NameText;
             Assert.Equal(new[] { "仓储设备类", "物料基础类", "土建设施类", "存储类", "货架" }, labels());
             Assert.Equal("堆垛机货架", shelf().text);
 
@@ -56,18 +54,18 @@ namespace Tests.Framework
             finally { Application.logMessageReceived -= onLog; }
             Assert.Empty(errors);                                                   // no text ID missing, none 0
 
-            heads().Single(h => h.TargetTypeModel.RootName == "仓储设备类").GetComponent<Button>().onClick.Invoke();
+            ClickClass("仓储设备类");
             EngineHost.Step();
             Choose("EnglishBtn");                                                   // the legacy catalogue's sub-classes keep their raw names
             Assert.Contains("输送类", labels());
             Assert.Contains("搬运类", labels());
 
-            heads().Single(h => h.TargetTypeModel.RootName == "仓储设备类" && h.TargetTypeModel.SubClass == null).GetComponent<Button>().onClick.Invoke();
+            ClickClass("仓储设备类");
             Tests.Files.CustomModelTests.Import("chair.fbx", "椅子");                 // an imported model, shown in a row that showed a table's model
-            heads().Single(h => h.TargetTypeModel.RootName == "自定义模型库" && h.TargetTypeModel.SubClass == null).GetComponent<Button>().onClick.Invoke();
+            ClickClass("自定义模型库");
             EngineHost.Step();
             Choose("ChineseBtn");
-            Assert.Equal("椅子", library.Scroller.GetComponentsInChildren<UIModelSelectRowCellView>().Single(r => r.container.activeSelf).NameText.text);
+            Assert.Equal("椅子", Rows.Single().NameText.text);
         }
 
         static void Choose(string language)

@@ -15,11 +15,15 @@ namespace Tests.Screens
     {
         static UIModelSelectScrollView Library => Player.Find<UIModelSelectScrollView>("LeftWindow/ModelLibrary");
 
-        static UIModelSelectHeadView[] Headers => Library.Scroller.GetComponentsInChildren<UIModelSelectHeadView>();
+        internal static UIModelSelectHeadView[] Headers => Library.Scroller.GetComponentsInChildren<UIModelSelectHeadView>();
 
         static string[] Shown => Headers.Select(h => h.TargetTypeModel.SubClass ?? h.TargetTypeModel.RootName).ToArray();
 
-        static UIModelSelectRowCellView[] Rows => Library.Scroller.GetComponentsInChildren<UIModelSelectRowCellView>().Where(r => r.container.activeSelf).ToArray();
+        internal static UIModelSelectRowCellView[] Rows => Library.Scroller.GetComponentsInChildren<UIModelSelectRowCellView>().Where(r => r.container.activeSelf).ToArray();
+
+        /// <summary>The class's header clicked: it opens the class, or folds it.</summary>
+        internal static void ClickClass(string root) =>
+            Headers.Single(h => h.TargetTypeModel.RootName == root && h.TargetTypeModel.SubClass == null).GetComponent<Button>().onClick.Invoke();
 
         // the table's rows by ID text, as the tables key them: ID, name, sub-class, classification
         static (int id, string name, string sub, string root)[] Table() =>
@@ -58,12 +62,12 @@ namespace Tests.Screens
             Assert.Equal(roots, Shown);                                                 // folded: the classes only
             Assert.Empty(Rows);
 
-            Headers.Single(h => h.TargetTypeModel.RootName == "仓储设备类").GetComponent<Button>().onClick.Invoke();
+            ClickClass("仓储设备类");
             var conveyors = table.Where(r => r.root == "仓储设备类").ToArray();
             var at = System.Array.IndexOf(roots, "仓储设备类") + 1;
             Assert.Equal(roots.Take(at).Concat(Tree(conveyors).Skip(1)).Concat(roots.Skip(at)), Shown);   // its sub-classes, each over its rows
             Assert.Equal(conveyors.OrderBy(r => r.sub).Select(r => r.name), Rows.Select(r => r.TargetModel.modelName));
-            Headers.Single(h => h.TargetTypeModel.RootName == "仓储设备类" && h.TargetTypeModel.SubClass == null).GetComponent<Button>().onClick.Invoke();
+            ClickClass("仓储设备类");
             Assert.Equal(roots, Shown);
 
             var floor = Camera.main.ScreenPointToRay(new Vector3(400, 300));
