@@ -24,8 +24,9 @@ namespace Start
             tabs.GetComponentInChildren<Toggle>(true).isOn = true;
             var scenes = Node(manager.transform, "SceneContent");
             Build.Set(manager, "_sceneContent", scenes.gameObject);
-            Build.Set(manager, "_uiContent", Node(manager.transform, "UIContent").gameObject);
-            Build.Get<GameObject>(manager, "_uiContent").SetActive(false);
+            var ui = Node(manager.transform, "UIContent").gameObject;
+            Build.Set(manager, "_uiContent", ui);
+            ui.SetActive(false);
             manager._NewCreateItem = (RectTransform)Tile(scenes, "New").transform;
             var tile = EngineHost.Prefab("SceneItem");
             tile.AddComponent<RectTransform>();
