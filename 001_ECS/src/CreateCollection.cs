@@ -278,6 +278,9 @@ public class CreateCollection : MonoBehaviour, IController
         // yields as-is.
         currentData.DeviceType = deviceType.captionText.text;
         currentData.AttributeName = attributeName.captionText.text;
+        // The chosen attribute's ID stands beside its name in the model; the placeholder leaves it empty.
+        currentData.PLCAttrID = deviceType.value == 0 || attributeName.value == 0 ? null
+            : _PlcAttributeModelView.currentPLCModeDataList[deviceType.value - 1]._AttributeItemsID[attributeName.value - 1];
         currentData.OriginalDataType = originDataType.captionText.text;
         currentData.TargetDataType = targetDataType.captionText.text;
         currentData.ID = deviceID.text;

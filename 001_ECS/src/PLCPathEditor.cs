@@ -51,13 +51,14 @@ public class PLCPathEditor : MonoBehaviour,IController
     #endregion
     #region 公开方法
     /// <summary>
-    /// Opening an edit does not select the stored brand or CPU in the dropdowns; only the text
-    /// fields, address and state are filled.
+    /// Fills the form from the PLC; its stored brand and CPU are selected by text once their
+    /// lists have come from the server.
     /// </summary>
     public void OpenEditor(PLCPath plc)
     {
-        InitializedTheDropDown();
         pLCData = plc;
+        isCreate = false;
+        InitializedTheDropDown();
         explain.text = plc.DeviceDescription;
         port.text = plc.Port;
         iPInput.SetData(plc.IP);
@@ -71,7 +72,6 @@ public class PLCPathEditor : MonoBehaviour,IController
         }
 
         AcquisitionInterval.text = plc.AcquisitionInterval;
-        isCreate = false;
 
     }
 
@@ -194,6 +194,27 @@ public class PLCPathEditor : MonoBehaviour,IController
                                                                         "CONTAINS", "SystemProject",
                                                                         "GetSysPlcBrandListAsync", false)); 
         }
+        else
+        {
+            SelectTheBrandOfThePlc();
+        }
+    }
+
+    /// <summary>
+    /// 选中所编辑PLC的品牌（新建时为第一个），并载入该品牌的CPU
+    /// </summary>
+    private void SelectTheBrandOfThePlc()
+    {
+        plcType.SetValueWithoutNotify(isCreate ? 0 : IndexOfTheText(plcType, pLCData.PLCType));
+        plcType.onValueChanged.Invoke(plcType.value);
+    }
+
+    /// <summary>
+    /// 下拉菜单中指定文本的下标，没有时为0
+    /// </summary>
+    private static int IndexOfTheText(TMP_Dropdown t_dropDown, string t_text)
+    {
+        return Mathf.Max(0, t_dropDown.options.FindIndex(o => o.text == t_text));
     }
     /// <summary>
     /// plcType对应的值需要使用cpu
@@ -211,8 +232,8 @@ public class PLCPathEditor : MonoBehaviour,IController
         }
         else
         {
-            // Cached brand: fills CPUs at once and selects the first one, or blanks the caption
-            // when the brand has none.
+            // Cached brand: fills CPUs at once and selects the edited PLC's CPU (else the first),
+            // or blanks the caption when the brand has none.
             SetTheDropDownOptions_cpu(cpuType, _plcCpus[t_index]);
             if (cpuType.options.Count == 0)
             {
@@ -220,8 +241,8 @@ public class PLCPathEditor : MonoBehaviour,IController
             }
             else
             {
-                cpuType.value = 0;
-                cpuType.captionText.text = cpuType.options[0].text;
+                cpuType.value = isCreate ? 0 : IndexOfTheText(cpuType, pLCData.CPU);
+                cpuType.captionText.text = cpuType.options[cpuType.value].text;
             }
         }
     }
@@ -235,10 +256,10 @@ public class PLCPathEditor : MonoBehaviour,IController
         plcType.onValueChanged.AddListener(Event_PlcBrandIsChange);
         if (_plcCpus == null)
         {
-            // The cache is sized from the first brand list, and invoking index 0 loads CPUs for
+            // The cache is sized from the first brand list, and selecting the brand loads CPUs for
             // the initially shown brand.
             _plcCpus = new List<PlcCpu>[_plcBrands.Count];
-            plcType.onValueChanged.Invoke(0);
+            SelectTheBrandOfThePlc();
         }
 
     }
@@ -255,7 +276,7 @@ public class PLCPathEditor : MonoBehaviour,IController
         }
         else
         {
-            cpuType.value = 0;
+            cpuType.value = isCreate ? 0 : IndexOfTheText(cpuType, pLCData.CPU);
         }
         
     }

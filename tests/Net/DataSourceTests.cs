@@ -99,6 +99,18 @@ namespace Tests.Net
             var plc = DataPanel.Listed<Sys_PlcPath>("GetSysPlcListAsync", "DsID", source).Single();
             Assert.Equal(("MC", "iQ-R", "192.168.0.10,1", 102), (plc.PLCBrandID, plc.CpuTypeID, plc.PLCIP, plc.PLCPort));
 
+            // its description changed from its pane's edit button, the form last left on the first brand (a new PLC begun and
+            // cancelled): the server's record keeps its brand and CPU
+            Player.Press(DataPanel.Plcs + "_addNewPlcPathObj");
+            Player.Press(DataPanel.Plcs + "editorObj/CancelBtn");
+            DataPanel.Click(DataPanel.Plcs + "Content/PLCPathViewRow");
+            Player.Press(DataPanel.Plcs + "showObj/EditBtn");
+            Player.Type(DataPanel.Plcs + "editorObj/explain", "PLC B");
+            Player.Press(DataPanel.Plcs + "editorObj/SaveBtn");
+            Assert.True(EngineHost.RunUntil(() => DataPanel.Listed<Sys_PlcPath>("GetSysPlcListAsync", "DsID", source).Single().Remark == "PLC B"));
+            plc = DataPanel.Listed<Sys_PlcPath>("GetSysPlcListAsync", "DsID", source).Single();
+            Assert.Equal(("MC", "iQ-R"), (plc.PLCBrandID, plc.CpuTypeID));
+
             // a block of that PLC; two attribute models one after the other (each a type, three attributes added and one removed), both listed;
             // then 14 points of the block, each of the first type and attribute chosen from the form's dropdowns: 12 to a page
             Player.Press(DataPanel.Blocks + "_addNewPlcDataObj");
@@ -122,6 +134,7 @@ namespace Tests.Net
                 Assert.True(EngineHost.RunUntil(() => DataPanel.Listed<Sys_PlcAttribute>("GetSysPlcAttributeListAsync", "SysDeviceTypeID", type).Select(a => a.PLCAttrName).SequenceEqual(names)));
             }
             Assert.Equal(new[] { "辊道机", "链式机" }, Player.Find<Transform>(DataPanel.Models + "Content").GetComponentsInChildren<Toggle_Custom>().Select(row => row._text.text));
+            var attributes = DataPanel.Listed<Sys_PlcAttribute>("GetSysPlcAttributeListAsync", "SysDeviceTypeID", "辊道机").ToDictionary(a => a.PLCAttrName, a => a.PLCAttrID);
             Player.Press(DataPanel.Models + "CloseBtn");
             var rows = Player.Find<Transform>(DataPanel.Points + "Rows");
             for (int i = 0; i < 14; i++)
@@ -144,6 +157,13 @@ namespace Tests.Net
             Assert.True(EngineHost.RunUntil(() => rows.GetComponentsInChildren<CollectChild>().Length == 1));
             Assert.Equal(new[] { "12", "辊道机", "速度", "P13" }, new[] { "number", "sheBeiLeiXin", "shuXinName", "ShuXinCode" }.Select(label => Player.Find<TextMeshProUGUI>(DataPanel.Points + "Rows/Point0/" + label).text));
             Assert.Equal(13, DataPanel.Listed<Sys_PlcPoint>("GetSysPlcPointListAsync", "BlockID", block).Count);
+
+            // P13 edited from its row to the type's second attribute: each point on the server carries its attribute's ID
+            Player.Press(DataPanel.Points + "Rows/Point0/Editor");
+            Player.Find<TMP_Dropdown>(DataPanel.Points + "mask/createCollection/attributeName").value = 2;
+            Player.Press(DataPanel.Points + "mask/createCollection/SaveBtn");
+            Assert.True(EngineHost.RunUntil(() => DataPanel.Listed<Sys_PlcPoint>("GetSysPlcPointListAsync", "BlockID", block).Single(p => p.PointCode == "P13").PLCAttrID == attributes["位置"]));
+            Assert.All(DataPanel.Listed<Sys_PlcPoint>("GetSysPlcPointListAsync", "BlockID", block).Where(p => p.PointCode != "P13"), p => Assert.Equal(attributes["速度"], p.PLCAttrID));
 
             // the source renamed through its pane's edit button
             DataPanel.Click(DataPanel.Sources + "Content/DataSourceViewRow");
