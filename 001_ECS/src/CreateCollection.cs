@@ -98,7 +98,7 @@ public class CreateCollection : MonoBehaviour, IController
     /// <param name="t_dropD">下拉菜单</param>
     /// <param name="t_text">指定文本</param>
     /// <returns>下标</returns>
-    private int IsDropDownContainsTheText(TMP_Dropdown t_dropD, string t_text)
+    public static int IsDropDownContainsTheText(TMP_Dropdown t_dropD, string t_text)
     {
         for (int i = 0; i < t_dropD.options.Count; i++)
         {

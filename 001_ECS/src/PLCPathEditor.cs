@@ -205,17 +205,10 @@ public class PLCPathEditor : MonoBehaviour,IController
     /// </summary>
     private void SelectTheBrandOfThePlc()
     {
-        plcType.SetValueWithoutNotify(isCreate ? 0 : IndexOfTheText(plcType, pLCData.PLCType));
+        plcType.SetValueWithoutNotify(isCreate ? 0 : CreateCollection.IsDropDownContainsTheText(plcType, pLCData.PLCType));
         plcType.onValueChanged.Invoke(plcType.value);
     }
 
-    /// <summary>
-    /// 下拉菜单中指定文本的下标，没有时为0
-    /// </summary>
-    private static int IndexOfTheText(TMP_Dropdown t_dropDown, string t_text)
-    {
-        return Mathf.Max(0, t_dropDown.options.FindIndex(o => o.text == t_text));
-    }
     /// <summary>
     /// plcType对应的值需要使用cpu
     /// </summary>
@@ -241,7 +234,7 @@ public class PLCPathEditor : MonoBehaviour,IController
             }
             else
             {
-                cpuType.value = isCreate ? 0 : IndexOfTheText(cpuType, pLCData.CPU);
+                cpuType.value = isCreate ? 0 : CreateCollection.IsDropDownContainsTheText(cpuType, pLCData.CPU);
                 cpuType.captionText.text = cpuType.options[cpuType.value].text;
             }
         }
@@ -276,7 +269,7 @@ public class PLCPathEditor : MonoBehaviour,IController
         }
         else
         {
-            cpuType.value = isCreate ? 0 : IndexOfTheText(cpuType, pLCData.CPU);
+            cpuType.value = isCreate ? 0 : CreateCollection.IsDropDownContainsTheText(cpuType, pLCData.CPU);
         }
         
     }
