@@ -14,6 +14,10 @@ namespace Start
             Carriers();
             Shelves();
             Others();
+            Transfers();
+            Turning();
+            Machines();
+            StorageKinds();
             Goods();
             // Resources "Model/路径点标注": the numbered marker of a path point; "Model/AreaRing": the ring round a selected arm's reach
             Part(EngineHost.Prefab("Model/路径点标注").transform, "Number").gameObject.AddComponent<TMPro.TextMeshPro>();

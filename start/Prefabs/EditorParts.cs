@@ -126,6 +126,20 @@ namespace Start
             (typeof(PropertyView_ParentChildShuttle), "mParentChildShuttleCellView", typeof(ParentChildShuttleCellView), "mParentChildShuttleCellView"),
         };
 
+        // the options of the typed views' dropdowns, as their code reads them: the rotating conveyor's turn, the curve's angle, the
+        // spiral elevator's quarter turns, the CTU's types (slots per type), the shelves' depth, the shuttles' cars
+        static readonly (Type view, string field, string[] texts)[] s_Options =
+        {
+            (typeof(PropertyView_XZ), "rotationType", new[] { "90°", "180°" }),
+            (typeof(PropertView_TurnRoller), "mAngleDropdown", new[] { "30°", "45°", "60°", "90°" }),
+            (typeof(PropertView_ScrewElevator), "mAngleDropdown", new[] { "0°", "90°", "180°", "270°" }),
+            (typeof(PropertyView_CTU), "numType", new[] { "4", "6", "8", "10" }),
+            (typeof(PropertyView_calnovo), "mHJType", new[] { "单伸", "双伸" }),
+            (typeof(PropertyView_StackerShelf), "mHJType", new[] { "单伸", "双伸" }),
+            (typeof(PropertyView_CSC), "carTypeDropdown", new[] { "辊道穿梭车", "链式穿梭车" }),
+            (typeof(PropertyView_HCRGV), "carTypeDropdown", new[] { "辊道穿梭车", "链式穿梭车" }),
+        };
+
         /// <summary>The property area: the property tab's toggle and one property view per kind of device, the general one
         /// shown, the others hidden by DevInfoView.</summary>
         static DevInfoView DevInfo(GameObject parent)
@@ -159,6 +173,8 @@ namespace Start
                     Set(view, row.field, Fill(part));
                 }
                 Fill(view);
+                foreach (var (_, field, texts) in s_Options.Where(o => o.view == type))
+                    Start.Build.Get<TMP_Dropdown>(view, field).options = texts.Select(text => new TMP_Dropdown.OptionData(text)).ToList();
                 if (view is PropertyView_FourWayShuttle fourWay) fourWay.openGridPopBtn.onClick.AddPersistentListener(fourWay.OpenPop);   // its grid pop-up
                 foreach (var rate in view.GetComponentsInChildren<Slider>(true)) { rate.maxValue = 50; rate.wholeNumbers = true; }   // the goods rate, 0 to 50 %
             }
