@@ -174,7 +174,11 @@ namespace Start
                 }
                 Fill(view);
                 foreach (var (_, field, texts) in s_Options.Where(o => o.view == type))
-                    Start.Build.Get<TMP_Dropdown>(view, field).options = texts.Select(text => new TMP_Dropdown.OptionData(text)).ToList();
+                {
+                    var dropdown = Start.Build.Get<TMP_Dropdown>(view, field);
+                    dropdown.captionText = Start.Build.Child<TextMeshProUGUI>(dropdown.gameObject, "Caption");   // where it shows its choice
+                    dropdown.options = texts.Select(text => new TMP_Dropdown.OptionData(text)).ToList();
+                }
                 if (view is PropertyView_FourWayShuttle fourWay) fourWay.openGridPopBtn.onClick.AddPersistentListener(fourWay.OpenPop);   // its grid pop-up
                 foreach (var rate in view.GetComponentsInChildren<Slider>(true)) { rate.maxValue = 50; rate.wholeNumbers = true; }   // the goods rate, 0 to 50 %
             }
