@@ -526,12 +526,9 @@ public class PropertyView_XZ : PropertyView
         if (rotationType)
         {
             rotationType.interactable = true;
-            // The cached animator component is reused across UpdateUI calls and is never cleared.
-            if (animatorComponent == null)
-            {
-                animatorComponent =
-                    Singleton<Coordinator>.Instance.GetComponent<AnimatorComponent>(targetTransformComponent.Owner);
-            }
+            // The shown entity's own animator component, which the dropdown's listeners write to.
+            animatorComponent =
+                Singleton<Coordinator>.Instance.GetComponent<AnimatorComponent>(targetTransformComponent.Owner);
             // Any stored value other than 180 is shown as 90°.
             rotationType.value = animatorComponent.Speeds[2] == 180 ? 1 : 0;
             rotationType.captionText.text = rotationType.value == 0 ? "90°" : "180°";

@@ -30,6 +30,35 @@ namespace Tests.Ecs
         }
 
         [Fact]
+        public void TheRotatingConveyorTurnsItsGoodsByTheTurnChosenInItsView()
+        {
+            Player.OpenEditor();
+            float onFeed = 0, onMid = 0, onTake = 0;
+            NothingThrown(() =>
+            {
+                var first = Place("93", Vector3.zero);
+                var (feed, mid) = Conveyors(first, 0, 3);                      // in at its back, out at its right (+x)
+                var second = Place("93", new Vector3(3.3f, 0, 0));             // its left snapped to the middle conveyor's end
+                Assert.Contains(mid.ID, Links(second));
+                var take = Place("8", second.ModelTrans.Find("接口/接口1").position + Vector3.forward * 1.1f);   // out at its front
+                Assert.Contains(second.ID, Links(take));
+                Click(second.ModelTrans.position);
+                Assert.Equal("90°", Player.Find<TMP_Text>(Area + "PropertyView-旋转/rotationType/Caption").text);   // the table's turn
+                Player.Find<TMP_Dropdown>(Area + "PropertyView-旋转/rotationType").value = 1;                          // 180°
+                MakePath("P", E_PathType.输送线, 10, "木托盘", true, feed, first, mid, second, take);
+                Play("P");
+                Follow((at, heading) =>
+                {
+                    if (at.z < -1) onFeed = heading;
+                    else if (at.x > 1 && at.x < 2.2f) onMid = heading;
+                    else if (at.z > 1) onTake = heading;
+                });
+            });
+            Assert.Equal(270, Mathf.Repeat(onMid - onFeed, 360), 0);           // a quarter turn on the first
+            Assert.Equal(180, Mathf.Repeat(onTake - onMid, 360), 0);           // a half turn on the second
+        }
+
+        [Fact]
         public void TheMecanumWheelSorterSendsGoodsOutSidewaysAndLaysOutItsWheelsAsItIsResized()
         {
             Player.OpenEditor();
