@@ -180,6 +180,11 @@ namespace Start
                     dropdown.options = texts.Select(text => new TMP_Dropdown.OptionData(text)).ToList();
                 }
                 if (view is PropertyView_FourWayShuttle fourWay) fourWay.openGridPopBtn.onClick.AddPersistentListener(fourWay.OpenPop);   // its grid pop-up
+                if (view is PropertView_TurnRoller curve)   // the curve's side: its left and right toggles
+                {
+                    Start.Build.Get<Toggle>(curve, "mLeftDirTog").onValueChanged.AddPersistentListener(curve.OnAngleLeftTogChange);
+                    Start.Build.Get<Toggle>(curve, "mRightDirTog").onValueChanged.AddPersistentListener(curve.OnAngleRightTogChange);
+                }
                 foreach (var rate in view.GetComponentsInChildren<Slider>(true)) { rate.maxValue = 50; rate.wholeNumbers = true; }   // the goods rate, 0 to 50 %
             }
             return info;

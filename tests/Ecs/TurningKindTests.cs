@@ -59,6 +59,40 @@ namespace Tests.Ecs
         }
 
         [Fact]
+        public void ACurvesAngleAndSideChangeItsModelAndUndoTakesThemBack()
+        {
+            Player.OpenEditor();
+            const string view = Area + "PropertyView-转弯辊道机/";
+            NothingThrown(() =>
+            {
+                foreach (var (id, x) in new[] { ("94", 0f), ("95", 6f) })
+                {
+                    var curve = Place(id, new Vector3(x, 0, 0));
+                    Conveyors(curve, 0, 1);                                     // snapped at its entry and its exit
+                    var exit = curve.ModelTrans.Find("接口").GetChild(1);
+                    Assert.Equal(90, exit.localEulerAngles.y, 1);              // a quarter turn to the right
+                    Click(curve.ModelTrans.position);
+                    Player.Find<TMP_Dropdown>(view + "mAngleDropdown").value = 1;   // 45°
+                    Assert.Equal(45, exit.localEulerAngles.y, 1);
+                    Player.Find<Toggle>(view + "mLeftDirTog").isOn = true;
+                    Assert.Equal(315, exit.localEulerAngles.y, 1);             // 45° to the left
+                    if (id == "94") Assert.Equal(6, curve.ModelTrans.Find("面板").childCount);   // a roller every 7.5°
+
+                    EditingJobTests.Tool("ShangYiBu");
+                    Assert.Equal(45, exit.localEulerAngles.y, 1);
+                    Assert.True(Player.Find<Toggle>(view + "mRightDirTog").isOn);
+                    EditingJobTests.Tool("ShangYiBu");
+                    Assert.Equal(90, exit.localEulerAngles.y, 1);
+                    Assert.Equal(3, Player.Find<TMP_Dropdown>(view + "mAngleDropdown").value);
+                    if (id == "94") Assert.Equal(12, curve.ModelTrans.Find("面板").childCount);
+
+                    Player.Type(view + "mTurnRollerSizeItem/XItem/InputField (TMP)", "100");   // its radius, 63 → 100 cm
+                    Assert.Equal(new Vector3Int(165, 70, 165), Trans(curve).Size.Value);
+                }
+            });
+        }
+
+        [Fact]
         public void TheMecanumWheelSorterSendsGoodsOutSidewaysAndLaysOutItsWheelsAsItIsResized()
         {
             Player.OpenEditor();
