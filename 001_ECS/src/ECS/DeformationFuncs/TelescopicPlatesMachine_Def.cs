@@ -217,6 +217,7 @@ namespace ECS.DeformationFuncs
             AddObjToList(_length_Front_Objs, t_F_EndEdge);
             AddObjToList(_length_Front_Objs, t_F_L_VertBeam);
             AddObjToList(_length_Front_Objs, t_F_R_VertBeam);
+            AddObjToList(_length_Front_Objs, t_InterfaceRoot.GetChild(1));
         }
         /// <summary>
         /// 将中部联动组件放入列表
@@ -368,6 +369,7 @@ namespace ECS.DeformationFuncs
             AddObjToList(_height_Top_Objs, t_R_R_VertBeam);
             AddObjToList(_height_Top_Objs, t_R_EndEdge);
             AddObjToList(_height_Top_Objs, t_R_Interface);
+            AddObjToList(_height_Top_Objs, t_InterfaceRoot.GetChild(1));
             // Can be null when the entity has no move direction.
             AddObjToList(_height_Top_Objs, t_ConveyingDir);
         }
