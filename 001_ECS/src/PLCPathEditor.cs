@@ -72,6 +72,8 @@ public class PLCPathEditor : MonoBehaviour,IController
         }
 
         AcquisitionInterval.text = plc.AcquisitionInterval;
+        AcquisitionMode.value = plc.AcquisitionMode;
+        AcquisitionUnit.value = plc.AcquisitionUnit;
 
     }
 
@@ -121,6 +123,8 @@ public class PLCPathEditor : MonoBehaviour,IController
                         explain.text = pLCData.DeviceDescription;
                         port.text = pLCData.Port;
                         AcquisitionInterval.text = pLCData.AcquisitionInterval;
+                        AcquisitionMode.value = pLCData.AcquisitionMode;
+                        AcquisitionUnit.value = pLCData.AcquisitionUnit;
                         iPInput.SetData(pLCData.IP);
                         if (pLCData.state == 1)
                         {

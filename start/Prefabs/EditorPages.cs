@@ -177,9 +177,13 @@ namespace Start
             var plcs = ListView<PLCPathChild, PLCPathView>(Part<PLCPathView>(parent, "PLCPathView"), "dataSourcePerfab", tabs);
             Wire(plcs, "_addNewPlcPathObj", plcs.OpenNew);
             Shown(plcs);
+            // a PLC's modes and interval units, in the order of the indexes it stores (as its pane shows them)
+            Options(Get<Component>(plcs, "editorObj"), "AcquisitionMode", "主动上报", "周期性获取");
+            Options(Get<Component>(plcs, "editorObj"), "AcquisitionUnit", "h", "m", "s", "ms");
             var blocks = ListView<PLCDataChild, PLCDataView>(Part<PLCDataView>(parent, "PLCDataView"), "dataSourcePerfab", tabs);
             Wire(blocks, "_addNewPlcDataObj", blocks.OpenNew);
             Shown(blocks);
+            Options(Get<Component>(blocks, "editorObj"), "DataType", "DB", "M");   // a block's type, kept as the option's text
             return Points(parent, tabs);
         }
 
@@ -436,6 +440,10 @@ namespace Start
         {
             foreach (var input in root.GetComponentsInChildren<TMP_InputField>(true)) Text(input);
         }
+
+        // a view's dropdown given its options
+        static void Options(Component view, string field, params string[] texts) =>
+            Get<TMP_Dropdown>(view, field).options = texts.Select(text => new TMP_Dropdown.OptionData(text)).ToList();
 
         // a GameObject field made a button wired to its handler
         static void Wire(Component view, string field, UnityAction handler) =>

@@ -93,32 +93,45 @@ namespace Tests.Net
             Player.Type(DataPanel.Plcs + "editorObj/port", "102");
             Player.Type(DataPanel.Plcs + "editorObj/explain", "PLC A");
             Player.Type(DataPanel.Plcs + "editorObj/AcquisitionInterval", "5");
+            var mode = Player.Find<TMP_Dropdown>(DataPanel.Plcs + "editorObj/AcquisitionMode");
+            var unit = Player.Find<TMP_Dropdown>(DataPanel.Plcs + "editorObj/AcquisitionUnit");
+            mode.value = 1;                                                                         // 周期性获取, every 5 s
+            unit.value = 2;
             Player.Press(DataPanel.Plcs + "editorObj/SaveBtn");
             var source = DataPanel.Listed<Sys_DataSource>("GetSysDsListAsync", "DsName", "Line 1").Single().DsID;
             Assert.True(EngineHost.RunUntil(() => DataPanel.Listed<Sys_PlcPath>("GetSysPlcListAsync", "DsID", source).Count == 1));
             var plc = DataPanel.Listed<Sys_PlcPath>("GetSysPlcListAsync", "DsID", source).Single();
-            Assert.Equal(("MC", "iQ-R", "192.168.0.10,1", 102), (plc.PLCBrandID, plc.CpuTypeID, plc.PLCIP, plc.PLCPort));
+            Assert.Equal(("MC", "iQ-R", "192.168.0.10,1", 102, 1, "2"), (plc.PLCBrandID, plc.CpuTypeID, plc.PLCIP, plc.PLCPort, plc.CollectType, plc.CollectIntvUnit));
+            Assert.Equal(("周期性获取", "5s"), Collected());
 
-            // its description changed from its pane's edit button, the form last left on the first brand (a new PLC begun and
-            // cancelled): the server's record keeps its brand and CPU
+            // its description changed from its pane's edit button, the form last left on the first brand, mode and unit (a new
+            // PLC begun and cancelled): the server's record keeps its brand, CPU, mode and unit
             Player.Press(DataPanel.Plcs + "_addNewPlcPathObj");
             Player.Press(DataPanel.Plcs + "editorObj/CancelBtn");
             DataPanel.Click(DataPanel.Plcs + "Content/PLCPathViewRow");
             Player.Press(DataPanel.Plcs + "showObj/EditBtn");
+            Assert.Equal((1, 2), (mode.value, unit.value));
+            mode.value = 0;                                                     // changed and a part of its IP emptied: the save refused,
+            Player.Type(DataPanel.Plcs + "editorObj/iPInput/one", "");          // its tip's cancel puts the PLC back in the form
+            Player.Press(DataPanel.Plcs + "editorObj/SaveBtn");
+            MsgBoxWindow.Instance.Get<Button>("cancelBtn").onClick.Invoke();
             Player.Type(DataPanel.Plcs + "editorObj/explain", "PLC B");
             Player.Press(DataPanel.Plcs + "editorObj/SaveBtn");
             Assert.True(EngineHost.RunUntil(() => DataPanel.Listed<Sys_PlcPath>("GetSysPlcListAsync", "DsID", source).Single().Remark == "PLC B"));
             plc = DataPanel.Listed<Sys_PlcPath>("GetSysPlcListAsync", "DsID", source).Single();
-            Assert.Equal(("MC", "iQ-R"), (plc.PLCBrandID, plc.CpuTypeID));
+            Assert.Equal(("MC", "iQ-R", 1, "2"), (plc.PLCBrandID, plc.CpuTypeID, plc.CollectType, plc.CollectIntvUnit));
+            Assert.Equal(("周期性获取", "5s"), Collected());
 
-            // a block of that PLC; two attribute models one after the other (each a type, three attributes added and one removed), both listed;
+            // a block of that PLC, of type M; two attribute models one after the other (each a type, three attributes added and one removed), both listed;
             // then 14 points of the block, each of the first type and attribute chosen from the form's dropdowns: 12 to a page
             Player.Press(DataPanel.Blocks + "_addNewPlcDataObj");
             foreach (var (field, text) in new[] { ("Code", "1"), ("Start", "0"), ("End", "100"), ("DeviceDescription", "DB1") })
                 Player.Type(DataPanel.Blocks + "editorObj/" + field, text);
+            Player.Find<TMP_Dropdown>(DataPanel.Blocks + "editorObj/DataType").value = 1;
             Player.Press(DataPanel.Blocks + "editorObj/SaveBtn");
             Assert.True(EngineHost.RunUntil(() => DataPanel.Listed<Sys_PlcData>("GetSysPlcBlockListAsync", "PLCID", plc.PLCID).Count == 1));
             var block = DataPanel.Listed<Sys_PlcData>("GetSysPlcBlockListAsync", "PLCID", plc.PLCID).Single().BlockID;
+            Assert.Equal("M", DataPanel.Listed<Sys_PlcData>("GetSysPlcBlockListAsync", "PLCID", plc.PLCID).Single().BlockType);
             Player.Press(DataPanel.Points + "_toolBtnRoot/ModelBtn");
             foreach (var (type, names) in new[] { ("辊道机", new[] { "速度", "位置" }), ("链式机", new[] { "温度", "电流" }) })
             {
@@ -185,5 +198,9 @@ namespace Tests.Net
             Player.UI.GetPanel<UIModelInterfacePanel>().transform.Find("TitleBar/Modes/EditorTog").GetComponent<Toggle>().isOn = true;
             Assert.True(Player.Top is UIModelInterfacePanel);
         }
+
+        /// <summary>The chosen PLC's mode and interval as its pane shows them.</summary>
+        static (string, string) Collected() =>
+            (Player.Find<TextMeshProUGUI>(DataPanel.Plcs + "showObj/AcquisitionMode").text, Player.Find<TextMeshProUGUI>(DataPanel.Plcs + "showObj/AcquisitionInterval").text);
     }
 }
