@@ -83,7 +83,7 @@ public class PropertyView_StackerShelf : PropertyView
     [SerializeField] private TMP_InputField mLiftingSpeedInput;
 
     private CommonShelves_DefComponent _shelvesComponent;
-    private const string ComponentName = "Shelves_DefComponent";
+    private const string ComponentName = "CommonShelves_DefComponent";
     
     /// <summary>
     /// Registers every field listener once for the panel's lifetime. The handlers read
@@ -223,7 +223,7 @@ public class PropertyView_StackerShelf : PropertyView
             string newValue = mHJType.options[value].text;
             string[] paths = { ComponentName, nameof(_shelvesComponent.shelvesType) };
             Singleton<OperationHistoryMgr>.Instance.SaveOperationDataToBin(
-                OperationHistoryMgr.E_OperationType.UISetTheParameter, paths, newValue);
+                OperationHistoryMgr.E_OperationType.UISetTheParameter, paths, $"{_shelvesComponent.shelvesType.Value},{newValue}");
             
             // The history is written first and then the value is set.
             _shelvesComponent.shelvesType.Value = newValue;

@@ -8,7 +8,7 @@ using Xunit;
 namespace Tests.Screens
 {
     /// <summary>Job 7: the editor's property area shows the selected model's rows and takes typed values: a conveyor's
-    /// (and a colour picked in its colour picker; cleared when nothing is selected), a shelf's grid and pallets, a stacker
+    /// (and a colour picked in its colour picker; cleared when nothing is selected), a shelf's grid, depth and pallets, a stacker
     /// crane's rail pair, a four-way shuttle shelf's goods rate.</summary>
     public class PropertyAreaTests
     {
@@ -85,6 +85,13 @@ namespace Tests.Screens
             EngineHost.Run(5);
             Assert.Equal(levels + 1, grid.levelNumber.Value);
             Assert.True(Coordinator.Instance.GetComponent<TransformComponent>(shelf).Size.Value.y > size.y);   // rebuilt a level higher
+
+            var pillars = shelf.ModelTrans.Find("立柱根节点");                             // its type chosen: double-deep, twice the pillars
+            int single = pillars.childCount;
+            Player.Find<TMP_Dropdown>(View + "mHJType").value = 1;
+            Assert.Equal(("双伸", 2 * single), (grid.shelvesType.Value, pillars.childCount));
+            Tests.Ecs.EditingJobTests.Tool("ShangYiBu");                               // undone from the tool bar
+            Assert.Equal(("单伸", single), (grid.shelvesType.Value, pillars.childCount));
 
             var pallets = Player.Find<Transform>(View + "mChosePalletTypeView").GetComponentsInChildren<PalletCellChild>().Select(p => p.GetComponentInChildren<TMP_Text>().text);
             Assert.NotEmpty(pallets);
