@@ -50,8 +50,9 @@ namespace Start
                 agv.GetComponent<BoxCollider>().center = new Vector3(0, 0.2f, 0);
                 agv.transform.Find("提升结构").gameObject.AddComponent<BoxCollider>();
             }
-            RollerCar(EngineHost.Prefab("辊道穿梭车"));
-            Car(EngineHost.Prefab("链式穿梭车"));
+            // the cars a shuttle's car type swaps in, each with the root a circular shuttle's car carries its goods under
+            Part(RollerCar(EngineHost.Prefab("辊道穿梭车")).transform, "辅色占位");
+            Part(Car(EngineHost.Prefab("链式穿梭车")).transform, "辅色占位");
 
             var linear = Model("水平平移车", new Vector3(1.5f, 0.5f, 15), "往复式穿梭车轨道01", "往复式穿梭车轨道02", "往复式穿梭车轨道端头01",
                 "往复式穿梭车轨道端头02", "往复式穿梭车轨道端头03", "往复式穿梭车轨道端头04");

@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.Linq;
 using ECS;
 using ECS.MotionSimulationFuncs;
+using TMPro;
 using UnityEngine;
 using Xunit;
 using static Tests.Motion.Layout;
@@ -76,6 +77,8 @@ namespace Tests.Motion
             foreach (var (axis, cm) in new[] { ("X", 150), ("Y", 80), ("Z", 250) }) Player.Type(view + "RGVSizeItem/" + axis + "Item/InputField (TMP)", cm.ToString());
             Assert.Equal(1600, Trans(rgv).Size.Value.z);
             Assert.Equal(0.2f, rgv.ModelTrans.Find("载货台").GetChild(0).Find("前中面").localPosition.z, 3);   // the car 40 cm longer
+            Player.Find<TMP_Dropdown>(view + "carTypeDropdown").value = 1;                    // the chain car chosen: it runs the path
+            Assert.Equal("链式穿梭车", rgv.ModelTrans.Find("载货台").GetChild(0).name);
             var ports = rgv.ModelTrans.Find("接口");
             var a = Place("8", ports.GetChild(0).position + new Vector3(-1.1f, 0, 0), 1);   // turned to feed it from the left
             var b = Place("8", ports.GetChild(3).position + new Vector3(1.1f, 0, 0), 1);    // and to take from its right
@@ -88,7 +91,7 @@ namespace Tests.Motion
             Assert.True(RunUntil(() => cart.position.z < -6.49f, 20));             // the cart drives to the feeding side
             Assert.True(RunUntil(() => Goods().Single().position.x > -0.01f, 5)); // the goods slide onto it
             EngineHost.Run(120);                                                   // then ride along at 50 cm/s
-            Assert.Equal(cart.position, Goods().Single().position);
+            Assert.Equal((cart.position.x, cart.position.z), (Goods().Single().position.x, Goods().Single().position.z));   // along it (the chain car raised 15 cm: grown from its table height of 50 cm)
             Assert.InRange(cart.position.z, -5.6f, -5.4f);
             var seen = new List<Vector3>();
             Assert.True(RunUntil(() => Goods().Count == 0, 40, seen));             // put off to b and hidden there
@@ -110,6 +113,8 @@ namespace Tests.Motion
             var rgv = Place("16", Vector3.zero);
             Click(Vector3.zero);
             Player.Type("RightWindow/DevInfoView/PropertyView_环穿/railLengthInputField", "1500");   // its track's length typed into its property view
+            Player.Find<TMP_Dropdown>("RightWindow/DevInfoView/PropertyView_环穿/carTypeDropdown").value = 1;   // the chain car chosen: it runs the loop
+            Assert.Equal("链式穿梭车", rgv.ModelTrans.Find("载货台").GetChild(0).name);
             Assert.Equal(new Vector3Int(350, 90, 1500), Trans(rgv).Size.Value);    // 3.5 m x 15 m: a loop of radius 1 with 12 m straights
             var ports = rgv.ModelTrans.Find("接口");
             var a = Place("8", ports.GetChild(0).position + new Vector3(-1.1f, 0, 0), 1);   // feeds the left straight
