@@ -256,13 +256,13 @@ public class PropertyView_calnovo : PropertyView
         mHJType.onValueChanged.AddListener((value) =>
         {
             
-            // The history stores the option text, not the dropdown index. UpdateUI maps that text
-            // back to index 0 or 1.
+            // The history stores the old and new option texts as "old,new", not the dropdown index.
+            // UpdateUI maps that text back to index 0 or 1.
             string strValue =  mHJType.options[value].text;
             OperationHistoryMgr.Instance.SaveOperationDataToBin(
                 OperationHistoryMgr.E_OperationType.UISetTheParameter,
                 new string[] {ComponentName, (nameof(_shelvesComponent.shelvesType))},
-                strValue
+                _shelvesComponent.shelvesType.Value + "," + strValue
             );
             _shelvesComponent.shelvesType.Value = strValue;
         });

@@ -1,4 +1,5 @@
-// The build's model prefabs of the spiral elevator, the CTU, the miniload and partition shelves and the AGV work area.
+// The build's model prefabs of the spiral elevator, the CTU and the miniload shelves (the partition shelves are the plane
+// shelves, row 69; the AGV work area is the area box, row 48).
 using UnityEngine;
 
 namespace Start
@@ -7,6 +8,38 @@ namespace Start
     {
         static void StorageKinds()
         {
+            // spiral elevator (110): the pillar, the walking panel and the guard bar (its track, a mesh rebuilt for each angle and
+            // height), its bottom (input) and top (output) interfaces, each with its inner beam, panel and outer beam
+            var spiral = Model("螺旋提升机", new Vector3(2.26f, 8, 2.26f), "柱子", "面板", "护栏");
+            spiral.transform.Find("柱子").gameObject.AddComponent<BoxCollider>();
+            foreach (var part in new[] { "面板", "护栏" }) Part(spiral.transform, part).gameObject.AddComponent<MeshFilter>().sharedMesh = new Mesh();
+            spiral.transform.Find("护栏").gameObject.AddComponent<BoxCollider>();
+            foreach (Transform port in Ports(spiral, (new Vector3(-0.83f, -3.5f, -1.13f), 180), (new Vector3(-0.83f, 3.5f, 1.13f), 0)))
+                foreach (var part in new[] { "内梁", "面板", "外梁" }) Part(port, part);
+
+            // CTU (111): its carrier and bottom car (moved down as it grows), its pillar (stretched), its top block (moved up) and
+            // the slots of its type 1, the one it starts in (six, 0.6 m apart), each slot added a "CTU货格"
+            var ctu = Model("CTU", new Vector3(1.5f, 4.8f, 1.5f), "载货台", "底部小车", "立柱", "顶块");
+            var slots = Part(ctu.transform, "货格根节点");
+            for (int i = 0; i < 6; i++) Part(slots, "货格" + i).localPosition = new Vector3(0, -1.8f + 0.6f * i, 0);
+            EngineHost.Prefab("CTU货格");
+
+            // miniload shelves (112): its interfaces (two a rack), its two racks (each a collider, its pole pairs, a bar a level,
+            // its end frames: two sides and two ends), the root of its goods
+            var miniload = Model("Miniload货架", "接口");
+            Ports(miniload, (new Vector3(-1.45f, 0, -1.35f), 180), (new Vector3(-1.45f, 0, 1.35f), 0), (new Vector3(1.45f, 0, -1.35f), 180),
+                (new Vector3(1.45f, 0, 1.35f), 0));
+            foreach (var rack in new[] { "货架1", "货架2" })
+            {
+                Part(miniload.transform, rack).gameObject.AddComponent<BoxCollider>();
+                Renderers(miniload, rack + "/立杆/立杆1", rack + "/立杆/立杆2", rack + "/立杆/立杆3", rack + "/立杆/立杆4", rack + "/横杆/横杆1",
+                    rack + "/端头/左侧", rack + "/端头/右侧", rack + "/端头/前端", rack + "/端头/后端");
+            }
+            Part(miniload.transform, "存货点");
+
+            // the AGV work area, the area box (48): its area drawn in a material whose tiling the area's size sets
+            EngineHost.LoadAsset<GameObject>("区域框").transform.Find("区域").GetComponent<MeshRenderer>().sharedMaterial =
+                new Material(Shader.Find("Standard")) { name = "区域" };
         }
     }
 }

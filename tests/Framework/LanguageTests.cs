@@ -35,7 +35,7 @@ namespace Tests.Framework
             ClickClass("存储类");                                                   // the shelves opened
             EngineHost.Step();
             TMP_Text shelf() => Rows.Single(r => r.TargetModel.ID == 35).NameText;
-            Assert.Equal(new[] { "仓储设备类", "物料基础类", "土建设施类", "存储类", "货架" }, labels());
+            Assert.Equal(new[] { "仓储设备类", "存储类", "货架", "物料基础类", "土建设施类" }, labels());
             Assert.Equal("堆垛机货架", shelf().text);
 
             var errors = new List<string>();
@@ -45,10 +45,10 @@ namespace Tests.Framework
             {
                 Choose("EnglishBtn");
                 Assert.Equal("Perspective", caption.text);
-                Assert.Equal(new[] { "Warehouse equipment", "Materials", "Civil facilities", "Storage", "Shelves" }, labels());
+                Assert.Equal(new[] { "Warehouse equipment", "Storage", "Shelves", "Materials", "Civil facilities" }, labels());
                 Assert.Equal("Stacker crane shelves", shelf().text);
                 Choose("ChineseBtn");
-                Assert.Equal(new[] { "仓储设备类", "物料基础类", "土建设施类", "存储类", "货架" }, labels());
+                Assert.Equal(new[] { "仓储设备类", "存储类", "货架", "物料基础类", "土建设施类" }, labels());
                 Assert.Equal("堆垛机货架", shelf().text);
             }
             finally { Application.logMessageReceived -= onLog; }

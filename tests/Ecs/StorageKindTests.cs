@@ -1,0 +1,68 @@
+using ECS;
+using TMPro;
+using UnityEngine;
+using Xunit;
+using static Tests.Motion.Layout;
+
+namespace Tests.Ecs
+{
+    /// <summary>Issue 34: the spiral elevator, the CTU, the plane (partition) shelves and the AGV work area from the model library,
+    /// each changed through its own property view's field and the change undone from the tool bar.</summary>
+    public class StorageKindTests
+    {
+        const string Area = "RightWindow/DevInfoView/";
+
+        /// <summary>The editor with the model of row <paramref name="id"/> placed from the library and selected.</summary>
+        static Entity Placed(string id)
+        {
+            Player.OpenEditor();
+            return Place(id, new Vector3(2, 0, 2));
+        }
+
+        static void Choose(string dropdown, int index) => Player.Find<TMP_Dropdown>(Area + dropdown).value = index;
+
+        [Fact]
+        public void TheSpiralElevatorsAngleTurnsItsTopInterfaceAndUndoTurnsItBack()
+        {
+            var top = Placed("110").ModelTrans.Find("接口").GetChild(1);
+            Choose("PropertyView_ScrewElevator/mAngleDropdown", 1);                      // 90°
+            Assert.Equal(90, top.localEulerAngles.y, 1);
+            Assert.Equal(1.13f, top.localPosition.x, 2);                                  // out of the side it turned to
+            EditingJobTests.Tool("ShangYiBu");
+            Assert.Equal(0, top.localEulerAngles.y, 1);
+            Assert.Equal(-0.83f, top.localPosition.x, 2);
+        }
+
+        [Fact]
+        public void TheCtusTypeGivesItsSlotsAndHeightAndUndoTakesThemBack()
+        {
+            var ctu = Placed("111");
+            var slots = ctu.ModelTrans.Find("货格根节点");
+            Choose("PropertyView-CTU/numType", 3);                                        // 10 slots
+            Assert.Equal(10, slots.childCount);
+            Assert.Equal(7.2f, Trans(ctu).GetTheModelsSize().y, 2);                       // four slots of 0.6 m more
+            EditingJobTests.Tool("ShangYiBu");
+            Assert.Equal(6, slots.childCount);
+            Assert.Equal(4.8f, Trans(ctu).GetTheModelsSize().y, 2);
+        }
+
+        [Fact]
+        public void ThePartitionShelfsDoubleDepthDoublesItsBoardsAndUndoTakesItBack()
+        {
+            var boards = Placed("69").ModelTrans.Find("隔板");
+            Choose("PropertyView-calnovo/mHJType", 1);                                    // 双伸
+            Assert.Equal(4, boards.childCount);
+            EditingJobTests.Tool("ShangYiBu");
+            Assert.Equal(2, boards.childCount);
+        }
+
+        [Fact]
+        public void TheAgvWorkAreaOpensItsOwnViewWhoseSizeStretchesTheArea()
+        {
+            var area = Placed("48");
+            Assert.True(Player.Find<PropertyView_AgvWorkArea>(Area + "PropertyView_Agv工作区").gameObject.activeSelf);
+            Player.Type(Area + "PropertyView_Agv工作区/SizeItem/XItem/InputField (TMP)", "800");
+            Assert.Equal(8, area.ModelTrans.Find("区域").localScale.x, 2);
+        }
+    }
+}
