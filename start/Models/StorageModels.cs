@@ -14,7 +14,11 @@ namespace Start
             spiral.transform.Find("柱子").gameObject.AddComponent<BoxCollider>();
             foreach (var part in new[] { "面板", "护栏" }) Part(spiral.transform, part).gameObject.AddComponent<MeshFilter>().sharedMesh = new Mesh();
             spiral.transform.Find("护栏").gameObject.AddComponent<BoxCollider>();
-            foreach (Transform port in Ports(spiral, (new Vector3(-0.83f, -3.5f, -1.13f), 180), (new Vector3(-0.83f, 3.5f, 1.13f), 0)))
+            // where its code puts them for its default 7 m climb from 0.75 m up its 8 m pillar, the input at conveyor height
+            var ports = Ports(spiral, (new Vector3(-0.827f, -3.485f, -1.127f), 180), (new Vector3(-0.827f, 3.515f, 1.127f), 0));
+            foreach (var part in new[] { ports, spiral.transform.Find("面板") }) part.localPosition = new Vector3(0, 0.25f, 0);
+            spiral.transform.Find("护栏").localPosition = new Vector3(0, 0.41f, 0);
+            foreach (Transform port in ports)
                 foreach (var part in new[] { "内梁", "面板", "外梁" }) Part(port, part);
 
             // CTU (111): its carrier and bottom car (moved down as it grows), its pillar (stretched), its top block (moved up) and

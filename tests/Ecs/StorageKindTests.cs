@@ -1,3 +1,4 @@
+using System.Linq;
 using ECS;
 using TMPro;
 using UnityEngine;
@@ -63,6 +64,18 @@ namespace Tests.Ecs
             Assert.True(Player.Find<PropertyView_AgvWorkArea>(Area + "PropertyView_Agv工作区").gameObject.activeSelf);
             Player.Type(Area + "PropertyView_Agv工作区/SizeItem/XItem/InputField (TMP)", "800");
             Assert.Equal(8, area.ModelTrans.Find("区域").localScale.x, 2);
+        }
+
+        [Fact]
+        public void TheSpiralElevatorTakesAConveyorAtItsFootAndCarriesItsGoodsUpItsClimb()
+        {
+            var spiral = Placed("110");
+            var foot = spiral.ModelTrans.Find("接口").GetChild(0);
+            var feed = Place("8", foot.position + foot.forward * 1.1f);                    // runs along +z, into the foot
+            Assert.Contains(spiral.ID, Links(feed));
+            MakePath("UP", MotionSimulationSystem.E_PathType.输送线, feed, spiral);
+            Play("UP");
+            NothingThrown(() => Assert.True(RunPaced(() => Goods().Any(g => g.position.y > 7), 120, 50), "no goods reached the top"));
         }
     }
 }
