@@ -34,8 +34,12 @@ public class PropertView_LDJ : PropertyView
 
         cargoTypeDropdown.onValueChanged.AddListener(value =>
         {
+            var type = Coordinator.Instance.GetComponent<Type_DefComponent>(targetTransformComponent.Owner);
+            // The undo entry holds the change of the type index, taken before it is stored.
+            OperationHistoryMgr.Instance.SaveOperationDataToBin(OperationHistoryMgr.E_OperationType.UISetTheParameter,
+                new[] { nameof(Type_DefComponent), nameof(Type_DefComponent._Type) }, (value - type._Type.Value).ToString());
             // The dropdown index is stored directly as the type byte.
-            Coordinator.Instance.GetComponent<Type_DefComponent>(targetTransformComponent.Owner)._Type.Value = (byte)value;
+            type._Type.Value = (byte)value;
         });
     }
 
