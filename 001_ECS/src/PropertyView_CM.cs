@@ -33,11 +33,11 @@ public class PropertyView_CM : PropertyView
                 }
 
                 // The size is converted to integers before the delta is taken. The history entry
-                // is the new size minus targetTransformComponent.Size, and a null string is
-                // replaced with an empty one.
+                // is the new size minus the child's size, and a null string is replaced with an
+                // empty one.
                 var value = GlobalMath.TransformVec3ToVec3Int(vector3);
 
-                var str = GlobalMath.TransformVec3ToString(value - targetTransformComponent.Size.Value) ?? "";
+                var str = GlobalMath.TransformVec3ToString(value - _WrappingMachine._SizeOfChild.Value) ?? "";
                 OperationHistoryMgr.Instance.SaveOperationDataToBin(OperationHistoryMgr.E_OperationType.UISetTheParameter,
                     new[] {"WrappingMachine_DefComponent", "_SizeOfChild"}, str);
 
@@ -63,14 +63,14 @@ public class PropertyView_CM : PropertyView
                 return;
             }
 
-            OperationHistoryMgr.Instance.SaveOperationDataToBin(OperationHistoryMgr.E_OperationType.UISetTheParameter,
-                new[] {"WrappingMachine_DefComponent", "_HeightOfWrappingMachine"}, $"{value}");
-
             if (_WrappingMachine == null)
             {
                 _WrappingMachine =
                     Coordinator.Instance.GetComponent<WrappingMachine_DefComponent>(targetTransformComponent.Owner);
             }
+
+            OperationHistoryMgr.Instance.SaveOperationDataToBin(OperationHistoryMgr.E_OperationType.UISetTheParameter,
+                new[] {"WrappingMachine_DefComponent", "_HeightOfWrappingMachine"}, $"{predictableInstructionsPackageNum - _WrappingMachine._HeightOfWrappingMachine.Value}");
 
             _WrappingMachine._HeightOfWrappingMachine.Value = predictableInstructionsPackageNum;
         });

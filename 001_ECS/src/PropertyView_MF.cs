@@ -30,8 +30,8 @@ public class PropertyView_MF : PropertyView
                     _WrappingMachine = Singleton<ECS.Coordinator>.Instance.GetComponent<ECS.WrappingMachine_DefComponent>(this.targetTransformComponent.Owner);
                 }
                 var value = GlobalMath.TransformVec3ToVec3Int(vector3);
-                // The undo delta is taken against the transform size, not the previous child size.
-                var str = GlobalMath.TransformVec3ToString((Vector3)(value - targetTransformComponent.Size.Value)) ?? "";
+                // The undo delta is taken against the previous child size.
+                var str = GlobalMath.TransformVec3ToString((Vector3)(value - _WrappingMachine._SizeOfChild.Value)) ?? "";
                 string[] componentPropertyNames = { nameof(ECS.WrappingMachine_DefComponent), nameof(this._WrappingMachine._SizeOfChild) };
                 Singleton<OperationHistoryMgr>.Instance.SaveOperationDataToBin(OperationHistoryMgr.E_OperationType.UISetTheParameter, componentPropertyNames, str);
 

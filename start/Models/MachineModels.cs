@@ -28,6 +28,7 @@ namespace Start
             foreach (var (fork, x) in new[] { ("前左货叉", -0.5f), ("后左货叉", -0.5f), ("前右货叉", 0.5f), ("后右货叉", 0.5f) })
                 Part(palletizer.transform, "载货台/" + fork).localPosition = new Vector3(x, 0, fork[0] == '前' ? 0.5f : -0.5f);
             Chain(palletizer);
+            foreach (var stack in new[] { "木托盘垛", "钢托盘垛", "塑料托盘垛" }) EngineHost.Prefab(stack).AddComponent<MeshRenderer>();   // the stacks it makes of 8 pallets
 
             // the pallet lifts (102 with its three decks, 105): legs, beams, lifting tracks with their colliders, the top board
             // and the carrier (载货台), its first child the deck, of rollers as a new lift's type (Roadway) is; their input and output
@@ -43,13 +44,17 @@ namespace Start
             LiftDeck(EngineHost.Prefab("提升机-链板载货台").transform);
             Renderers(LiftDeck(EngineHost.Prefab("提升机-辊道载货台").transform).gameObject, "滚筒/滚筒1");
 
-            // the forklift roller ground lift (103): a frame round a carrier with three roller rows, the colliders of its carrier
-            // and feet, its input and output
-            var ground = Model("叉车辊筒地轮顶升", new Vector3(1.2f, 0.7f, 1.5f), "前左腿", "前右腿", "后左腿", "后右腿", "前左下角", "前右下角", "后左下角",
+            // the forklift roller ground lift (103): a frame round a carrier with three roller rows, its colliders those of its
+            // carrier and feet (the clicks they take are the model's), its input and output
+            var ground = Model("叉车辊筒地轮顶升", "前左腿", "前右腿", "后左腿", "后右腿", "前左下角", "前右下角", "后左下角",
                 "后右下角", "前左上角", "前右上角", "后左上角", "后右上角", "左下竖梁", "左上竖梁", "右下竖梁", "右上竖梁", "左中面", "右中面",
                 "载货台/左竖梁", "载货台/右竖梁", "载货台/中中竖梁", "载货台/前左端头", "载货台/前右端头", "载货台/前中端头", "载货台/后左端头",
                 "载货台/后右端头", "载货台/后中端头", "载货台/后横梁");
-            foreach (var part in new[] { "载货台", "左支脚碰撞", "右支脚碰撞" }) Part(ground.transform, part).gameObject.AddComponent<BoxCollider>();
+            foreach (var (part, x, width) in new[] { ("载货台", 0f, 1f), ("左支脚碰撞", -0.55f, 0.1f), ("右支脚碰撞", 0.55f, 0.1f) })
+            {
+                var collider = Part(ground.transform, part).gameObject.AddComponent<BoxCollider>();
+                (collider.center, collider.size) = (new Vector3(x, 0, 0), new Vector3(width, 0.7f, 1.5f));
+            }
             Renderers(ground, "载货台/左滚筒/滚筒", "载货台/中滚筒/滚筒", "载货台/右滚筒/滚筒");
             Ports(ground, (new Vector3(0, 0, -0.75f), 180), (new Vector3(0, 0, 0.75f), 0));
 
