@@ -34,7 +34,7 @@ namespace Start
 
             // ground areas: the area box (48), the ground stacks (60) and the forklift's parking (83) show their area by
             // their first part; the stacks keep their goods under the second, GoodsRoot; the forklift's mast and carriage
-            Model("区域框", new Vector3(5, 0.1f, 5), "区域").transform.Find("区域").gameObject.AddComponent<MeshRenderer>();
+            Renderers(Model("区域框", new Vector3(5, 0.1f, 5)), "区域");                  // its area's material tiled by its size (the AGV work area)
             Model("地面立体仓库", new Vector3(5, 2, 5), "区域", "GoodsRoot").transform.Find("区域").gameObject.AddComponent<MeshRenderer>();
             var parking = Model("叉车式货物传输", new Vector3(3, 0.1f, 3), "区域", "GoodsRoot", "提升结构", "载货台");
             parking.transform.Find("区域").gameObject.AddComponent<MeshRenderer>();

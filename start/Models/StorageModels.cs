@@ -40,10 +40,6 @@ namespace Start
                     rack + "/端头/左侧", rack + "/端头/右侧", rack + "/端头/前端", rack + "/端头/后端");
             }
             Part(miniload.transform, "存货点");
-
-            // the AGV work area, the area box (48): its area drawn in a material whose tiling the area's size sets
-            EngineHost.LoadAsset<GameObject>("区域框").transform.Find("区域").GetComponent<MeshRenderer>().sharedMaterial =
-                new Material(Shader.Find("Standard")) { name = "区域" };
         }
     }
 }

@@ -80,7 +80,7 @@ namespace Tests.Ecs
             EngineHost.Step();
             string[] names() => Rows.Where(r => r.TargetModel.ID >= 84 && r.TargetModel.ID <= 92).OrderBy(r => r.TargetModel.ID).Select(r => r.NameText.text).ToArray();
             Assert.Equal(new[] { "双链板组合机", "滚筒线体", "三链条装置", "三链提升转运机", "组合链板机", "双链板机", "伸缩皮带机", "扫描门", "称重测量机" }, names());
-            foreach (var button in new[] { "OptionsBtn", "Options/LanguageBtn", "Options/Languages/EnglishBtn" }) Player.Press("TitleBar/" + button);
+            Framework.LanguageTests.Choose("EnglishBtn");
             Assert.Equal(new[] { "Double chain plate combined conveyor", "Roller transfer line", "Three-chain conveyor", "Three-chain lifting transfer",
                 "Combined chain plate conveyor", "Double chain plate conveyor", "Telescopic belt conveyor", "Scanning gate", "Weighing and measuring machine" }, names());
         }

@@ -68,7 +68,7 @@ namespace Tests.Framework
             Assert.Equal("椅子", Rows.Single().NameText.text);
         }
 
-        static void Choose(string language)
+        internal static void Choose(string language)
         {
             Player.Press("TitleBar/OptionsBtn");
             Player.Press("TitleBar/Options/LanguageBtn");
