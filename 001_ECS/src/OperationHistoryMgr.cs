@@ -2794,6 +2794,17 @@ public class OperationHistoryMgr : Singleton<OperationHistoryMgr>
                         t_str, isDoLastStep == false);
                 }
                 break;
+            case "CircularRGV_DefComponent":
+                {
+                    var t_comp = ECS.Coordinator.Instance.GetComponent<ECS.CircularRGV_DefComponent>(t_entity);
+                    if (t_comp == null)
+                    {
+                        return;
+                    }
+                    t_comp.Call_SetTheUIParameter(paraNames[1],
+                        t_str, isDoLastStep == false);
+                }
+                break;
             case "Size_DefComponent":
                 {
                     var t_comp = ECS.Coordinator.Instance.GetComponent<ECS.Size_DefComponent>(t_entity);

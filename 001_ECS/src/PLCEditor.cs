@@ -27,8 +27,9 @@ public class PLCEditor : MonoBehaviour,IController
     {
         IsCreate = false;
         currentPLCData = pLCData;
-        // Writes the caption text directly rather than choosing an option index, so the saved type
+        // Selects the saved type's option, then writes its text into the caption, so the saved type
         // shows even if it is not among the dropdown options.
+        DataType.value = CreateCollection.IsDropDownContainsTheText(DataType, pLCData.DataType);
         DataType.captionText.text = pLCData.DataType;
         Code.text = pLCData.Code;
         Start.text= pLCData.Start;
@@ -79,6 +80,7 @@ public class PLCEditor : MonoBehaviour,IController
                     }
                     else
                     {
+                        DataType.value = CreateCollection.IsDropDownContainsTheText(DataType, currentPLCData.DataType);
                         DataType.captionText.text = currentPLCData.DataType;
                         Code.text = currentPLCData.Code;
                         Start.text = currentPLCData.Start;

@@ -78,6 +78,11 @@ public class PropertyView_CSC : PropertyView, IEnhancedScrollerDelegate
             {
                 return;
             }
+            // The undo entry holds the change of the cart type as a byte (a step down wraps, as the
+            // component's byte arithmetic does), taken before it is stored.
+            string[] propertyPath = new string[] { nameof(ECS.LinearRGV_DefComponent), nameof(ECS.LinearRGV_DefComponent._RgvType) };
+            Singleton<OperationHistoryMgr>.Instance.SaveOperationDataToBin(OperationHistoryMgr.E_OperationType.UISetTheParameter,
+                propertyPath, $"{(byte)(value - curLinearRgv._RgvType.Value)}");
             // The dropdown index is stored directly as the cart type; this relies on the option
             // order matching the type codes, and an index above 255 wraps.
             curLinearRgv._RgvType.Value = (byte)value;
@@ -149,7 +154,8 @@ public class PropertyView_CSC : PropertyView, IEnhancedScrollerDelegate
 
 
         _nameCodeInputField.text = linearRgv._RgvNum.Value.ToString();
-        carTypeDropdown.value = Convert.ToInt16(linearRgv._RgvType.Value);
+        // The dropdown follows the cart type (also as undo and redo set it) without recording a change.
+        linearRgv._RgvType.Subscribe(v => carTypeDropdown.SetValueWithoutNotify(v)).AddTo(disposable);
         // This passes the reactive property itself to ToString rather than its Value; the
         // subscription below overwrites the text right away because it emits on subscribe.
         railLengthInputField.text = linearRgv._LengthOfTrack.ToString();

@@ -131,6 +131,11 @@ public class PropertyView_HCRGV : PropertyView
         this.carTypeDropdown.onValueChanged.AddListener(value =>
         {
             if (this.circularRgv is null) return;
+            // The undo entry holds the change of the vehicle type as a byte (a step down wraps, as
+            // the component's byte arithmetic does), taken before it is stored.
+            string[] componentPropertyNames = { nameof(ECS.CircularRGV_DefComponent), nameof(this.circularRgv._RgvType) };
+            Singleton<OperationHistoryMgr>.Instance.SaveOperationDataToBin(OperationHistoryMgr.E_OperationType.UISetTheParameter,
+                componentPropertyNames, $"{(byte)(value - this.circularRgv._RgvType.Value)}");
             // The dropdown index is stored directly as the vehicle type byte.
             this.circularRgv._RgvType.Value = (byte)value;
         });
@@ -180,7 +185,8 @@ public class PropertyView_HCRGV : PropertyView
         this.animatorComponent = Singleton<ECS.Coordinator>.Instance.GetComponent<ECS.AnimatorComponent>(entity);
 
         this._nameCodeInputField.text = linearRgv._RgvNum.Value.ToString();
-        this.carTypeDropdown.value = Convert.ToInt16(linearRgv._RgvType.Value);
+        // The dropdown follows the vehicle type (also as undo and redo set it) without recording a change.
+        linearRgv._RgvType.Subscribe(v => this.carTypeDropdown.SetValueWithoutNotify(v)).AddTo(this.disposable);
 
         this.railLengthInputField.text = targetTransformComponent.Size.Value.z.ToString();
         this.railWidthInputField.text = targetTransformComponent.Size.Value.x.ToString();

@@ -80,10 +80,20 @@ namespace Tests.Ecs
         public void TheOutboundStationsViewSwitchesItsDockAndUndoTakesItBack()
         {
             Player.OpenEditor();
+            Place("102", Vector3.zero);                                          // a lift (of type 1) placed and deleted first
+            EditingJobTests.Tool("ShanChu");
             var station = Place("39", Vector3.zero);
+            var dock = Player.Find<TMP_Dropdown>(Area + "PropertyView_落地机/cargoTypeDropdown");
             Assert.True(HasDeck(station, "落地机-链式载货台"));
-            Player.Find<TMP_Dropdown>(Area + "PropertyView_落地机/cargoTypeDropdown").value = 1;
-            Assert.True(HasDeck(station, "落地机-辊道载货台") && !HasDeck(station, "落地机-链式载货台"));
+            Assert.Equal("链式", dock.options[dock.value].text);                   // the view shows the chain deck chosen
+            NothingThrown(() =>
+            {
+                dock.value = 1;
+                Assert.True(HasDeck(station, "落地机-辊道载货台") && !HasDeck(station, "落地机-链式载货台"));
+                dock.value = 0;
+                Assert.True(HasDeck(station, "落地机-链式载货台") && !HasDeck(station, "落地机-辊道载货台"));
+                dock.value = 1;
+            });
             EditingJobTests.Tool("ShangYiBu");
             Assert.True(HasDeck(station, "落地机-链式载货台") && !HasDeck(station, "落地机-辊道载货台"));
         }

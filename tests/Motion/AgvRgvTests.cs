@@ -5,6 +5,7 @@ using ECS.MotionSimulationFuncs;
 using TMPro;
 using UnityEngine;
 using Xunit;
+using Tests.Ecs;
 using static Tests.Motion.Layout;
 using E_PathType = ECS.MotionSimulationSystem.E_PathType;
 
@@ -79,6 +80,7 @@ namespace Tests.Motion
             Assert.Equal(0.2f, rgv.ModelTrans.Find("载货台").GetChild(0).Find("前中面").localPosition.z, 3);   // the car 40 cm longer
             Player.Find<TMP_Dropdown>(view + "carTypeDropdown").value = 1;                    // the chain car chosen: it runs the path
             Assert.Equal("链式穿梭车", rgv.ModelTrans.Find("载货台").GetChild(0).name);
+            UndoneAndRedone(rgv, view, () => Assert.Equal(0.2f, rgv.ModelTrans.Find("载货台").GetChild(0).Find("前中面").localPosition.z, 3));
             var ports = rgv.ModelTrans.Find("接口");
             var a = Place("8", ports.GetChild(0).position + new Vector3(-1.1f, 0, 0), 1);   // turned to feed it from the left
             var b = Place("8", ports.GetChild(3).position + new Vector3(1.1f, 0, 0), 1);    // and to take from its right
@@ -99,6 +101,18 @@ namespace Tests.Motion
             Assert.Equal(1.75f, seen.Last().x, 0);
         }
 
+        /// <summary>The car switch undone on the tool bar: the roller car shown again, the step before kept; redone: the chain car.</summary>
+        static void UndoneAndRedone(Entity rgv, string view, System.Action stepBeforeKept)
+        {
+            EditingJobTests.Tool("ShangYiBu");
+            Assert.Equal("辊道穿梭车", rgv.ModelTrans.Find("载货台").GetChild(0).name);
+            Assert.Equal("辊道穿梭车", Player.Find<TMP_Dropdown>(view + "carTypeDropdown").captionText.text);
+            stepBeforeKept();
+            EditingJobTests.Tool("XiaYiBu");
+            Assert.Equal("链式穿梭车", rgv.ModelTrans.Find("载货台").GetChild(0).name);
+            Assert.Equal("链式穿梭车", Player.Find<TMP_Dropdown>(view + "carTypeDropdown").captionText.text);
+        }
+
         [Fact]
         public void AnAgvKindWithoutAnAnimatorOfItsOwnIsDrivenAsAForkAgv()
         {
@@ -112,9 +126,13 @@ namespace Tests.Motion
             Player.OpenEditor();
             var rgv = Place("16", Vector3.zero);
             Click(Vector3.zero);
-            Player.Type("RightWindow/DevInfoView/PropertyView_环穿/railLengthInputField", "1500");   // its track's length typed into its property view
-            Player.Find<TMP_Dropdown>("RightWindow/DevInfoView/PropertyView_环穿/carTypeDropdown").value = 1;   // the chain car chosen: it runs the loop
+            const string view = "RightWindow/DevInfoView/PropertyView_环穿/";
+            Player.Type(view + "railLengthInputField", "1500");                  // its track's length and its car's length typed into its property view
+            Player.Type(view + "RGVSizeItem/ZItem/InputField (TMP)", "250");
+            Assert.Equal(0.2f, rgv.ModelTrans.Find("载货台").GetChild(0).Find("前中面").localPosition.z, 3);   // the car 40 cm longer
+            Player.Find<TMP_Dropdown>(view + "carTypeDropdown").value = 1;        // the chain car chosen: it runs the loop
             Assert.Equal("链式穿梭车", rgv.ModelTrans.Find("载货台").GetChild(0).name);
+            UndoneAndRedone(rgv, view, () => Assert.Equal(0.2f, rgv.ModelTrans.Find("载货台").GetChild(0).Find("前中面").localPosition.z, 3));
             Assert.Equal(new Vector3Int(350, 90, 1500), Trans(rgv).Size.Value);    // 3.5 m x 15 m: a loop of radius 1 with 12 m straights
             var ports = rgv.ModelTrans.Find("接口");
             var a = Place("8", ports.GetChild(0).position + new Vector3(-1.1f, 0, 0), 1);   // feeds the left straight

@@ -132,6 +132,28 @@ namespace Tests.Net
             Assert.True(EngineHost.RunUntil(() => DataPanel.Listed<Sys_PlcData>("GetSysPlcBlockListAsync", "PLCID", plc.PLCID).Count == 1));
             var block = DataPanel.Listed<Sys_PlcData>("GetSysPlcBlockListAsync", "PLCID", plc.PLCID).Single().BlockID;
             Assert.Equal("M", DataPanel.Listed<Sys_PlcData>("GetSysPlcBlockListAsync", "PLCID", plc.PLCID).Single().BlockType);
+
+            // the block edited to DB from its pane's edit button, the form last left on DB (a new block begun and cancelled):
+            // the server's record is DB; then edited to M, its save refused (its number emptied) and the block put back in
+            // the form by the tip's cancel, M chosen again: the record is M
+            var blockType = Player.Find<TMP_Dropdown>(DataPanel.Blocks + "editorObj/DataType");
+            Player.Press(DataPanel.Blocks + "_addNewPlcDataObj");
+            Player.Press(DataPanel.Blocks + "editorObj/CancelBtn");
+            DataPanel.Click(DataPanel.Blocks + "Content/PLCDataViewRow");
+            Player.Press(DataPanel.Blocks + "showObj/EditBtn");
+            Assert.Equal("M", blockType.captionText.text);
+            blockType.value = 0;
+            Player.Press(DataPanel.Blocks + "editorObj/SaveBtn");
+            Assert.True(EngineHost.RunUntil(() => DataPanel.Listed<Sys_PlcData>("GetSysPlcBlockListAsync", "PLCID", plc.PLCID).Single().BlockType == "DB"));
+            Player.Press(DataPanel.Blocks + "showObj/EditBtn");
+            blockType.value = 1;
+            Player.Type(DataPanel.Blocks + "editorObj/Code", "");
+            Player.Press(DataPanel.Blocks + "editorObj/SaveBtn");
+            MsgBoxWindow.Instance.Get<Button>("cancelBtn").onClick.Invoke();
+            Assert.Equal(("DB", "1"), (blockType.captionText.text, Player.Find<TMP_InputField>(DataPanel.Blocks + "editorObj/Code").text));
+            blockType.value = 1;
+            Player.Press(DataPanel.Blocks + "editorObj/SaveBtn");
+            Assert.True(EngineHost.RunUntil(() => DataPanel.Listed<Sys_PlcData>("GetSysPlcBlockListAsync", "PLCID", plc.PLCID).Single().BlockType == "M"));
             Player.Press(DataPanel.Points + "_toolBtnRoot/ModelBtn");
             foreach (var (type, names) in new[] { ("辊道机", new[] { "速度", "位置" }), ("链式机", new[] { "温度", "电流" }) })
             {

@@ -28,17 +28,13 @@ namespace ECS
         /// </summary>
         public void OnResetTheDeformationToDefault()
         {
-            // A type already set to Roadway is left as is; anything else becomes Outbound for
-            // model "39" and Roadway for the rest.
-            if (_Type.Value != (byte)ecsConstType.jobTypes.Roadway)
+            // Whatever a reused component held, model "39" becomes Outbound and the rest Roadway.
+            if (Owner.ModelTableID == "39")//设备机体就是出站口
             {
-                if (Owner.ModelTableID == "39")//设备机体就是出站口
-                {
-                    _Type.Value = (byte)ecsConstType.jobTypes.Outbound;
-                }
-                else
-                    _Type.Value = (byte)ecsConstType.jobTypes.Roadway;
+                _Type.Value = (byte)ecsConstType.jobTypes.Outbound;
             }
+            else
+                _Type.Value = (byte)ecsConstType.jobTypes.Roadway;
         }
 
         public void Call_SetTheUIParameter(string t_ParameterName, string t_value, bool t_OffsetDir)
