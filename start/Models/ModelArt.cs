@@ -111,18 +111,46 @@ namespace Start
             foreach (var fork in new[] { "外叉", "内叉/左", "内叉/右" }) Part(car, fork);
 
             // parent-child car shelves (row 66): tracks, beams, pillars, pallet racks; hoists in the shelf and car lifts
-            // with their carriers; the parent car with its carrier, its jack and its child car
-            var parentChild = Model("子母车货架", "存货点", "小车根节点", "库内提升机", "小车换层提升机", "接口");
+            // with their carriers; the parent car with its carrier, its jack and its child car; the interfaces of its one
+            // aisle (a hoist each, as many as its adsorption row starts with), turned out of its front as its deformation
+            // builds them: two bars, six rollers, the arrow patch and a chain bracket a level
+            var parentChild = Model("子母车货架", "存货点", "小车根节点", "库内提升机", "小车换层提升机");
             Renderers(parentChild, "主轨道/轨道", "连接竖梁/梁", "立柱/立柱", "托盘架/架");
             parentChild.transform.Find("主轨道").gameObject.AddComponent<BoxCollider>();
+            foreach (var (name, side) in new[] { ("0-0", -1), ("0-1", 1) })
+            {
+                var port = Part(parentChild.transform, "接口/" + name);
+                port.localPosition = new Vector3(-4.2f + 1.38f * side, 0, -3.75f);
+                port.localRotation = Quaternion.Euler(0, 180, 0);
+                Transform Add(string part, Vector3 at) => Copy(EngineHost.LoadAsset<GameObject>(part), port, at);
+                foreach (var x in new[] { 0.52f, -0.52f }) Add("方杆", new Vector3(x, -0.03f, -0.6f)).localScale = new Vector3(0.05f, 0.1f, 1);
+                for (int i = 0; i < 6; i++) Add("107滚筒", new Vector3(0, -0.02f, -1 + 0.15f * i));
+                var patch = Add("Model/面片", new Vector3(0, 0.02f, -0.1f));
+                (patch.localScale, patch.localRotation) = (new Vector3(0.5f, 0.5f, 1), Quaternion.Euler(90, 0, 0));
+                foreach (var z in new[] { -1.1f, -0.05f })
+                {
+                    var bracket = Add("链式托架", new Vector3(-0.05f * side, -0.03f, z));
+                    (bracket.localScale, bracket.localRotation) = (new Vector3(0.05f, 0.1f, 1.4f), Quaternion.Euler(0, 90, 0));
+                }
+            }
             var parentCar = EngineHost.Prefab("子母车").transform;
             foreach (var part in new[] { "载货台", "顶升", "子车" }) Part(parentCar, part);
 
-            // four-way shuttle grid (row 34): main and cross tracks, beams, pillars, pallet brackets; the lifts its grid
-            // editor places, each adding its interface; a shuttle per track area, its two wheel sets and its jack
-            var fourWay = Model("四向穿梭车货架", "存货点", "小车根节点", "库内提升机", "接口");
+            // four-way shuttle grid (row 34): main and cross tracks, beams, pillars, pallet brackets laid out as its
+            // deformation lays them out for its default grid (9 columns of 1.3 m, 10 rows of 1.5 m, a level of 1.9 m on
+            // 0.55 m legs: 11.7 × 2.45 × 15 m, the collider's size; its floor 0.675 m below its middle): a main track pair
+            // 3 columns in, a bracket pair a row but the first, 3 columns wide left of the main tracks and 5 right of them;
+            // the lifts its grid editor places, each adding its interface; a shuttle per track area, its wheel sets, its jack
+            var fourWay = Model("四向穿梭车货架", "存货点", "小车根节点", "库内提升机");
             Renderers(fourWay, "主轨道/轨道", "次轨道/轨道", "连接竖梁/梁", "立柱/立柱", "托盘架/架");
-            fourWay.transform.Find("主轨道").gameObject.AddComponent<BoxCollider>();
+            fourWay.transform.Find("主轨道").gameObject.AddComponent<BoxCollider>().size = new Vector3(11.7f, 2.45f, 15);
+            Part(fourWay.transform, "接口").localPosition = new Vector3(0, -0.675f, 0);
+            Lay(fourWay, "立柱/立柱", 110, i => (new Vector3(-5.85f + 1.3f * (i % 10), 0, -7.5f + 1.5f * (i / 10)), new Vector3(0.1f, 2.45f, 0.1f)));
+            Lay(fourWay, "连接竖梁/梁", 10, i => (new Vector3(-5.85f + 1.3f * i, -0.675f, 0), new Vector3(0.05f, 0.05f, 15)));
+            Lay(fourWay, "次轨道/轨道", 20, i => (new Vector3(0, -0.675f, -7.25f + 1.5f * (i / 2) + i % 2), new Vector3(11.7f, 0.05f, 0.05f)));
+            Lay(fourWay, "主轨道/轨道", 2, i => (new Vector3(-1.8f + i, -0.675f, 0), new Vector3(0.05f, 0.05f, 15)));
+            Lay(fourWay, "托盘架/架", 28, i => (new Vector3(i < 14 ? -3.9f : 2.6f, -0.575f, -5.8f + 1.5f * (i % 14 / 2) + 1.1f * (i % 2) + (i % 14 < 12 ? 0 : 1.5f)),
+                new Vector3(i < 14 ? 3.9f : 6.5f, 0.25f, 0.05f)));
             var shuttle = EngineHost.Prefab("四向穿梭车").AddComponent<sxRgv>();
             foreach (var wheels in new[] { "x", "z", "ding" }) Build.Set(shuttle, wheels, Part(shuttle.transform, wheels).gameObject);
         }
@@ -135,6 +163,24 @@ namespace Start
                 "载货台/后外货叉", "载货台/前中货叉", "载货台/后中货叉", "载货台/前内货叉", "载货台/后内货叉" })
                 Part(crane.transform, part);
             return crane;
+        }
+
+        /// <summary>The part at <paramref name="path"/> and copies of it after it, COUNT in all, the i-th where and as large as
+        /// <paramref name="laid"/> gives.</summary>
+        static void Lay(GameObject model, string path, int count, System.Func<int, (Vector3 at, Vector3 scale)> laid)
+        {
+            var part = model.transform.Find(path);
+            for (int i = 1; i < count; i++) Copy(part.gameObject, part.parent, default);
+            for (int i = 0; i < count; i++) (part.parent.GetChild(i).localPosition, part.parent.GetChild(i).localScale) = laid(i);
+        }
+
+        /// <summary>A copy of <paramref name="template"/> under <paramref name="parent"/>, named as it, at <paramref name="at"/>.</summary>
+        static Transform Copy(GameObject template, Transform parent, Vector3 at)
+        {
+            var copy = Object.Instantiate(template, parent).transform;
+            copy.name = template.name;
+            copy.localPosition = at;
+            return copy;
         }
 
         /// <summary>A lift: its carrier (载货台), its legs, beams, tracks and top board stretched with the shelf's height.</summary>
