@@ -90,11 +90,12 @@ namespace Start
         // (存货点, its collider spanning them) and the roots of the devices it adds; the interfaces it builds itself
         static void Shelves()
         {
-            // stacker shelves (row 35): pillars, beams and top bars; a stacker crane (row 1) per aisle, its tracks, bases,
+            // stacker shelves (row 35): pillars, beams, top bars and interfaces at its defaults (3 levels of 1.9 m over 0.75 m
+            // legs, racks 1.2 m wide by a 1.4 m aisle, 2.6 m deep); a stacker crane (row 1) per aisle, its tracks, bases,
             // pillars and carriage with guards and forks stretched with the shelf
             var stacker = Model("堆垛机货架", "存货点", "提升机根节点", "接口");
             Renderers(stacker, "立柱根节点/立柱", "顶部竖向固定杆/杆", "顶部横向固定杆/杆", "横杆根节点/横杆", "竖杆根节点/竖杆");
-            stacker.transform.Find("存货点").gameObject.AddComponent<BoxCollider>();
+            Rack(stacker, new Vector3(1.2f, 1.9f, 2.6f), 1.4f, 3, 0.75f, 0, true);
             Ports(Crane(Model("堆垛机", new Vector3(1.5f, 10, 3))), (new Vector3(0, 0, -1.5f), 180), (new Vector3(0, 0, 1.5f), 0));
 
             // multi-shuttle shelves (row 68): tracks, pillars, pallet boards, buffer stations, end frames; goods lifts and
@@ -135,6 +136,47 @@ namespace Start
                 "载货台/后外货叉", "载货台/前中货叉", "载货台/后中货叉", "载货台/前内货叉", "载货台/后内货叉" })
                 Part(crane.transform, part);
             return crane;
+        }
+
+        /// <summary>A shelf as CommonShelvesDeformation lays it out at its row's defaults: one aisle between two racks grid.x wide,
+        /// one row grid.z deep, levels grid.y high over its legs; its pillars at the racks' edges, its top bars, the boards or
+        /// the beams along and across its racks on each level but the <paramref name="bare"/> ones at its foot, 存货点's
+        /// collider over it all, and where a crane serves it the interfaces at each rack's two ends.</summary>
+        static Vector3 Rack(GameObject shelf, Vector3 grid, float aisle, int levels, float legs, int bare, bool ports)
+        {
+            var size = new Vector3(2 * grid.x + aisle, grid.y * levels + legs, grid.z);
+            float x = size.x / 2, mid = x - grid.x / 2, end = size.z / 2, top = size.y / 2;
+            float[] edges(float inset) => new[] { -x + inset, -x + grid.x - inset, x - grid.x + inset, x - inset };
+            var heights = new float[levels - bare];
+            for (int i = 0; i < heights.Length; i++) heights[i] = legs - top - 0.015f + (bare + i) * grid.y;
+            Lay(shelf, "立柱根节点", new Vector3(0.04f, size.y, 0.04f), edges(0.02f), new[] { 0f }, new[] { -end, end });
+            Lay(shelf, "顶部竖向固定杆", new Vector3(0.06f, 0.03f, size.z + 0.06f), edges(0.03f), new[] { top }, new[] { 0f });
+            Lay(shelf, "顶部横向固定杆", new Vector3(grid.x - 0.06f, 0.03f, 0.06f), new[] { -mid, mid }, new[] { top }, new[] { -end, end });
+            Lay(shelf, "隔板", new Vector3(grid.x, 0.03f, size.z), new[] { -mid, mid }, heights, new[] { 0f });
+            Lay(shelf, "竖杆根节点", new Vector3(0.04f, 0.03f, size.z), edges(0.02f), heights, new[] { 0f });
+            Lay(shelf, "横杆根节点", new Vector3(grid.x, 0.03f, 0.04f), new[] { -mid, mid }, heights, new[] { -end, end });
+            shelf.transform.Find("存货点").gameObject.AddComponent<BoxCollider>().size = size;
+            if (ports)
+                Ports(shelf, (new Vector3(-mid, 0, -end - 0.1f), 180), (new Vector3(-mid, 0, end + 0.1f), 0), (new Vector3(mid, 0, -end - 0.1f), 180),
+                    (new Vector3(mid, 0, end + 0.1f), 0));
+            return size;
+        }
+
+        /// <summary>The template under the shelf's root of that name (where it has one) and its copies, one at each place of
+        /// xs × ys × zs, at that scale.</summary>
+        static void Lay(GameObject shelf, string root, Vector3 scale, float[] xs, float[] ys, float[] zs)
+        {
+            var parent = shelf.transform.Find(root);
+            if (parent == null) return;
+            var template = parent.GetChild(0);
+            int copies = 0;
+            foreach (var x in xs)
+                foreach (var y in ys)
+                    foreach (var z in zs)
+                    {
+                        var part = copies++ == 0 ? template : Object.Instantiate(template, parent);
+                        (part.name, part.localPosition, part.localScale) = (template.name, new Vector3(x, y, z), scale);
+                    }
         }
 
         /// <summary>A lift: its carrier (载货台), its legs, beams, tracks and top board stretched with the shelf's height.</summary>

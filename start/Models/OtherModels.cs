@@ -40,17 +40,22 @@ namespace Start
             parking.transform.Find("区域").gameObject.AddComponent<MeshRenderer>();
             parking.transform.Find("提升结构").gameObject.AddComponent<BoxCollider>();
 
-            // the other shelves: the plane shelves (69) with their boards, the brick lane (63) with its beams and its
-            // collider, the bin stacker shelves (67) with a miniload crane per aisle
+            // the other shelves, laid out at their defaults: the plane shelves (69) with their boards (a level of 0.6 m over
+            // 0.55 m legs, racks 0.7 m wide by a 1.5 m aisle, 1.6 m deep); the brick lane (63) with its beams above its first
+            // level (two of 1.9 m, racks 1.2 m wide by a 5 m aisle, 2.6 m deep) and the collider its code splits into one a
+            // rack; the bin stacker shelves (67) with their boards (five levels of 0.6 m over 0.8 m legs, racks 0.7 m wide by a
+            // 0.9 m aisle, 0.6 m deep), their interfaces and a miniload crane per aisle
             foreach (var (name, parts) in new[] { ("平库货架", new[] { "隔板/隔板" }), ("砖道", new[] { "横杆根节点/横杆", "竖杆根节点/竖杆" }),
                 ("料箱堆垛机货架", new[] { "隔板/隔板" }) })
             {
                 var shelf = Model(name, "存货点", "提升机根节点", "接口");
                 Renderers(shelf, "立柱根节点/立柱", "顶部竖向固定杆/杆", "顶部横向固定杆/杆");
                 Renderers(shelf, parts);
-                shelf.transform.Find("存货点").gameObject.AddComponent<BoxCollider>();
             }
-            Part(EngineHost.LoadAsset<GameObject>("砖道").transform, "货架碰撞").gameObject.AddComponent<BoxCollider>();
+            Rack(EngineHost.LoadAsset<GameObject>("平库货架"), new Vector3(0.7f, 0.6f, 1.6f), 1.5f, 1, 0.55f, 0, false);
+            var lane = EngineHost.LoadAsset<GameObject>("砖道");
+            Part(lane.transform, "货架碰撞").gameObject.AddComponent<BoxCollider>().size = Rack(lane, new Vector3(1.2f, 1.9f, 2.6f), 5, 2, 0, 1, false);
+            Rack(EngineHost.LoadAsset<GameObject>("料箱堆垛机货架"), new Vector3(0.7f, 0.6f, 0.6f), 0.9f, 5, 0.8f, 0, true);
             Crane(EngineHost.Prefab("miniload堆垛机"));
 
             // the robotic arm (row 61): its base turns to the goods, two joints reach the wrist by the IK node (off until a

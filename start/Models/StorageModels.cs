@@ -28,18 +28,26 @@ namespace Start
             for (int i = 0; i < 6; i++) Part(slots, "货格" + i).localPosition = new Vector3(0, -1.8f + 0.6f * i, 0);
             EngineHost.Prefab("CTU货格");
 
-            // miniload shelves (112): its interfaces (two a rack), its two racks (each a collider, its pole pairs, a bar a level,
-            // its end frames: two sides and two ends), the root of its goods
+            // miniload shelves (112): its interfaces (two a rack), its two racks 1.7 m apart (each a collider over it, 1.2 m deep,
+            // 2.5 m long, a level of 1.9 m over 0.75 m legs; its pole pairs at its corners, a bar a level, its end frames: two
+            // sides and two ends), the root of its goods, its collider over the racks and the aisle between them
             var miniload = Model("Miniload货架", "接口");
             Ports(miniload, (new Vector3(-1.45f, 0, -1.35f), 180), (new Vector3(-1.45f, 0, 1.35f), 0), (new Vector3(1.45f, 0, -1.35f), 180),
                 (new Vector3(1.45f, 0, 1.35f), 0));
-            foreach (var rack in new[] { "货架1", "货架2" })
+            foreach (var (rack, x) in new[] { ("货架1", -1.45f), ("货架2", 1.45f) })
             {
-                Part(miniload.transform, rack).gameObject.AddComponent<BoxCollider>();
+                var frame = Part(miniload.transform, rack);
+                frame.localPosition = new Vector3(x, 0, 0);
+                frame.gameObject.AddComponent<BoxCollider>().size = new Vector3(1.2f, 2.65f, 2.5f);
                 Renderers(miniload, rack + "/立杆/立杆1", rack + "/立杆/立杆2", rack + "/立杆/立杆3", rack + "/立杆/立杆4", rack + "/横杆/横杆1",
                     rack + "/端头/左侧", rack + "/端头/右侧", rack + "/端头/前端", rack + "/端头/后端");
+                foreach (var (part, at) in new[] { ("立杆/立杆1", new Vector3(-0.6f, 0, -1.25f)), ("立杆/立杆2", new Vector3(0.6f, 0, -1.25f)),
+                    ("立杆/立杆3", new Vector3(-0.6f, 0, 1.25f)), ("立杆/立杆4", new Vector3(0.6f, 0, 1.25f)), ("横杆/横杆1", new Vector3(0, -0.575f, 0)),
+                    ("端头/左侧", new Vector3(-0.6f, 0, 0)), ("端头/右侧", new Vector3(0.6f, 0, 0)), ("端头/前端", new Vector3(0, 0, -1.25f)),
+                    ("端头/后端", new Vector3(0, 0, 1.25f)) })
+                    frame.Find(part).localPosition = at;
             }
-            Part(miniload.transform, "存货点");
+            Part(miniload.transform, "存货点").gameObject.AddComponent<BoxCollider>().size = new Vector3(4.1f, 2.65f, 2.5f);
         }
     }
 }

@@ -52,6 +52,9 @@ namespace Tests.Ecs
         public void ThePartitionShelfsDoubleDepthDoublesItsBoardsAndUndoTakesItBack()
         {
             var boards = Placed("69").ModelTrans.Find("隔板");
+            Assert.Equal(2, boards.childCount);                                           // as placed: its 单伸 layout
+            Player.Type(Area + "PropertyView-calnovo/mDanYuanChiCunNode/XItem/InputField (TMP)", "80");   // its cells' width typed first
+            Assert.Equal(0.8f, boards.GetChild(0).localScale.x, 2);                       // its boards laid out by it
             Choose("PropertyView-calnovo/mHJType", 1);                                    // 双伸
             Assert.Equal(4, boards.childCount);
             EditingJobTests.Tool("ShangYiBu");

@@ -79,6 +79,9 @@ namespace Tests.Screens
                 new[] { "CargoLenth", "CargoWidth", "CargoHeight", "CargoLayer", "CargoRow" }.Select(row => int.Parse(Player.Find<TMP_InputField>(View + row).text)));
             var size = Coordinator.Instance.GetComponent<TransformComponent>(shelf).Size.Value;
             Assert.Equal(size.z.ToString(), Player.Find<TMP_Text>(View + "mShelfLengthText").text);
+            Player.Type(View + "CargoWidth", "130");                                   // its cells' width typed first: two cells and
+            Assert.Equal(410, Coordinator.Instance.GetComponent<TransformComponent>(shelf).Size.Value.x);   // the aisle kept 0.2 m wider
+            Assert.Equal(1.3f, shelf.ModelTrans.Find("横杆根节点").GetChild(0).localScale.x, 2);             // its beams a cell wide
 
             var levels = grid.levelNumber.Value;
             Player.Type(View + "CargoLayer", (levels + 1).ToString());

@@ -206,6 +206,7 @@ namespace ECS.DeformationFuncs
                 {
                     var obj = Singleton<PoolsManager>.Instance.GetObjFromAssetBundle("堆垛机", _liftingRoot);
                     _selfTransC.Call_AddTheNewChildObj(obj);
+                    _selfTransC.Owner.ModelTrans.GetComponent<ModelEvent>().Call_AddTheNewChildObj(obj.gameObject);
                     SetTheHeightAndLengthOfTheLifting(obj, oldHigh, newHigh, _highOfDefaultParts, oldTrackLength, newTrackLength, _lengthOfDefaultTrackParts);
                     // New cranes start at default fork width and length and are stretched to the
                     // current values.
