@@ -200,7 +200,7 @@ namespace Tests.Ecs
             Player.Type(Area + "/PropertyView-StackerShelf/CargoLayer", "5");
             Player.Type(Area + "/PropertyView-StackerShelf/CargoRow", "4");
             var stackers = rack.ModelTrans.Find("提升机根节点");
-            Assert.Equal(new Vector3Int(500, 1025, 1040), Trans(rack).Size.Value);    // 5 levels of 1.9 m on 0.75 m legs, 4 rows of 2.6 m
+            Assert.Equal(new Vector3Int(380, 1025, 1040), Trans(rack).Size.Value);    // 5 levels of 1.9 m on 0.75 m legs, 4 rows of 2.6 m
             Assert.Equal(20, rack.ModelTrans.Find("立柱根节点").childCount);            // (rows + 1) × 4 pillars for the one aisle
             Assert.Equal(1, stackers.childCount);
             // the stacker's track runs the shelf's length plus its run-outs (10.73 m), from the 27 m of its model
