@@ -13,18 +13,21 @@ namespace Start
             foreach (var part in new[] { "中左竖梁", "中右竖梁", "顶板" }) Part(wrapper.transform, part).gameObject.AddComponent<BoxCollider>();
             Chain(wrapper);
 
-            // the palletizer (101): the chain conveyor between its sides (each with its collider), its top and its carrier, whose
-            // four forks are its first children, the left pair first
-            var palletizer = Model("码垛机", new Vector3(2.6f, 3, 2), "顶部/左上竖梁", "顶部/右上竖梁", "顶部/前左上角", "顶部/前右上角", "顶部/后左上角",
+            // the palletizer (101): the chain conveyor between its sides and under its top, its colliders theirs (the sides' 0.4 m
+            // wide and as high as it, the top's 0.8 m narrower than it), and its carrier, whose four forks are its first
+            // children, the left pair first
+            var palletizer = Model("码垛机", "顶部/左上竖梁", "顶部/右上竖梁", "顶部/前左上角", "顶部/前右上角", "顶部/后左上角",
                 "顶部/后右上角", "顶部/前上横梁", "顶部/后上横梁", "前下横梁", "后下横梁");
-            foreach (var (side, s) in new[] { ("左侧", "左"), ("右侧", "右") })
+            foreach (var (side, s, x) in new[] { ("左侧", "左", -1.1f), ("右侧", "右", 1.1f) })
             {
                 var frame = Part(palletizer.transform, side);
-                frame.gameObject.AddComponent<BoxCollider>();
+                var collider = frame.gameObject.AddComponent<BoxCollider>();
+                (collider.center, collider.size) = (new Vector3(x, 0, 0), new Vector3(0.4f, 3, 2));
                 foreach (var part in new[] { "前" + s + "下支架", "后" + s + "下支架", "前" + s + "下角", "后" + s + "下角", s + "下竖梁", s + "机箱", "前" + s + "上支架", "后" + s + "上支架" })
                     Part(frame, part);
             }
-            Part(palletizer.transform, "顶部").gameObject.AddComponent<BoxCollider>();
+            var top = Part(palletizer.transform, "顶部").gameObject.AddComponent<BoxCollider>();
+            (top.center, top.size) = (new Vector3(0, 1.4f, 0), new Vector3(1.8f, 0.2f, 2));
             foreach (var (fork, x) in new[] { ("前左货叉", -0.5f), ("后左货叉", -0.5f), ("前右货叉", 0.5f), ("后右货叉", 0.5f) })
                 Part(palletizer.transform, "载货台/" + fork).localPosition = new Vector3(x, 0, fork[0] == '前' ? 0.5f : -0.5f);
             Chain(palletizer);
@@ -50,11 +53,7 @@ namespace Start
                 "后右下角", "前左上角", "前右上角", "后左上角", "后右上角", "左下竖梁", "左上竖梁", "右下竖梁", "右上竖梁", "左中面", "右中面",
                 "载货台/左竖梁", "载货台/右竖梁", "载货台/中中竖梁", "载货台/前左端头", "载货台/前右端头", "载货台/前中端头", "载货台/后左端头",
                 "载货台/后右端头", "载货台/后中端头", "载货台/后横梁");
-            foreach (var (part, x, width) in new[] { ("载货台", 0f, 1f), ("左支脚碰撞", -0.55f, 0.1f), ("右支脚碰撞", 0.55f, 0.1f) })
-            {
-                var collider = Part(ground.transform, part).gameObject.AddComponent<BoxCollider>();
-                (collider.center, collider.size) = (new Vector3(x, 0, 0), new Vector3(width, 0.7f, 1.5f));
-            }
+            CarrierAndFeet(ground, new Vector3(1.2f, 0.7f, 1.5f));
             Renderers(ground, "载货台/左滚筒/滚筒", "载货台/中滚筒/滚筒", "载货台/右滚筒/滚筒");
             Ports(ground, (new Vector3(0, 0, -0.75f), 180), (new Vector3(0, 0, 0.75f), 0));
 
@@ -66,6 +65,17 @@ namespace Start
             Part(box.transform, "碰撞盒").gameObject.AddComponent<BoxCollider>();
             Renderers(box, "载货台/滚筒/滚筒1");
             Ports(box, (new Vector3(0, 0, -0.5f), 180), (new Vector3(0, 0, 0.5f), 0));
+        }
+
+        /// <summary>A ground lift's or an outbound station's colliders over its <paramref name="size"/>: its carrier's between its
+        /// feet's (0.1 m wide), the clicks they take the model's (a collider of its own would keep theirs from being bound).</summary>
+        static void CarrierAndFeet(GameObject model, Vector3 size)
+        {
+            foreach (var (part, x, width) in new[] { ("载货台", 0f, size.x - 0.2f), ("左支脚碰撞", 0.05f - size.x / 2, 0.1f), ("右支脚碰撞", size.x / 2 - 0.05f, 0.1f) })
+            {
+                var collider = Part(model.transform, part).gameObject.AddComponent<BoxCollider>();
+                (collider.center, collider.size) = (new Vector3(x, 0, 0), new Vector3(width, size.y, size.z));
+            }
         }
 
         /// <summary>A machine's double chain conveyor (链式机(双链)): its legs, feet, beams and corners, and the machine's input and output at its ends.</summary>

@@ -146,12 +146,16 @@ namespace Start
                 Part(lift, part);
         }
 
-        // the goods the paths carry and the shelves store, and their pallets
+        // the goods the paths carry and the shelves store, and their pallets; those of the library (rows 200-207) with a collider
+        // of their row's size, which their carriers switch off
         static void Goods()
         {
-            foreach (var name in new[] { "木托盘", "塑料托盘", "钢托盘", "标准托盘", "塑料托盘-料箱垛", "料箱", "潜伏式AGV货架", "潜伏式AGV站台", "纸箱",
-                "木托盘-料箱垛", "木托盘-纸箱垛", "塑料托盘-纸箱垛", "钢托盘-料箱垛", "钢托盘-纸箱垛" })
+            foreach (var name in new[] { "纸箱", "木托盘-料箱垛", "木托盘-纸箱垛", "塑料托盘-纸箱垛", "钢托盘-料箱垛", "钢托盘-纸箱垛" })
                 EngineHost.Prefab(name).AddComponent<MeshRenderer>();
+            foreach (var (name, size) in new[] { ("木托盘", new Vector3(1, 0.15f, 1.2f)), ("塑料托盘", new Vector3(1, 0.15f, 1.2f)),
+                ("钢托盘", new Vector3(1, 0.15f, 1.2f)), ("标准托盘", new Vector3(1, 0.15f, 1.2f)), ("塑料托盘-料箱垛", new Vector3(1, 1.35f, 1.2f)),
+                ("料箱", new Vector3(0.4f, 0.3f, 0.6f)), ("潜伏式AGV货架", new Vector3(1, 0.3f, 1)), ("潜伏式AGV站台", new Vector3(1.2f, 0.5f, 1.2f)) })
+                EngineHost.Prefab(name).AddComponent<MeshRenderer>().gameObject.AddComponent<BoxCollider>().size = size;
         }
 
         /// <summary>A model of the table under its NAME: a box of <paramref name="size"/> (m) in the main colour, with the named parts.</summary>

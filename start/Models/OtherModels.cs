@@ -22,11 +22,11 @@ namespace Start
                     (new Vector3(0, size.y / 2, -size.z / 2), 180), (new Vector3(0, size.y / 2, size.z / 2), 0));
 
             // outbound station (39): a frame of legs, corners and beams round a carrier with its brackets and a chain or
-            // roller deck, the collider of each foot, its input and output
-            var station = Model("出库口", new Vector3(1, 0.7f, 1.5f), "前左腿", "前右腿", "后左腿", "后右腿", "前左下角", "前右下角", "后左下角",
+            // roller deck, its colliders those of its carrier and feet, its input and output
+            var station = Model("出库口", "前左腿", "前右腿", "后左腿", "后右腿", "前左下角", "前右下角", "后左下角",
                 "后右下角", "前左上角", "前右上角", "后左上角", "后右上角", "左下竖梁", "左上竖梁", "右下竖梁", "右上竖梁", "左中面", "右中面",
                 "载货台/前左托架", "载货台/前右托架", "载货台/后左托架", "载货台/后右托架");
-            foreach (var part in new[] { "载货台", "左支脚碰撞", "右支脚碰撞" }) Part(station.transform, part).gameObject.AddComponent<BoxCollider>();
+            CarrierAndFeet(station, new Vector3(1, 0.7f, 1.5f));
             Ports(station, (new Vector3(0, 0, -0.75f), 180), (new Vector3(0, 0, 0.75f), 0));
             Deck(Part(station.transform, "载货台/落地机-链式载货台"), "前横梁", "后横梁");
             Deck(EngineHost.Prefab("落地机-链式载货台").transform, "前横梁", "后横梁");
@@ -34,10 +34,10 @@ namespace Start
 
             // ground areas: the area box (48), the ground stacks (60) and the forklift's parking (83) show their area by
             // their first part; the stacks keep their goods under the second, GoodsRoot; the forklift's mast and carriage
-            Renderers(Model("区域框", new Vector3(5, 0.1f, 5)), "区域");                  // its area's material tiled by its size (the AGV work area)
+            Area(Model("区域框"), 5);                                                     // the AGV work area
             Model("地面立体仓库", new Vector3(5, 2, 5), "区域", "GoodsRoot").transform.Find("区域").gameObject.AddComponent<MeshRenderer>();
-            var parking = Model("叉车式货物传输", new Vector3(3, 0.1f, 3), "区域", "GoodsRoot", "提升结构", "载货台");
-            parking.transform.Find("区域").gameObject.AddComponent<MeshRenderer>();
+            var parking = Model("叉车式货物传输", "区域", "GoodsRoot", "提升结构", "载货台");
+            Area(parking, 3);
             parking.transform.Find("提升结构").gameObject.AddComponent<BoxCollider>();
 
             // the other shelves: the plane shelves (69) with their boards, the brick lane (63) with its beams and its
@@ -74,6 +74,16 @@ namespace Start
             Build.Set(arm, "orginPos", home.gameObject);
             foreach (var (field, part) in new[] { ("mEndPoint", cup), ("mRoboticTrayPos", cup), ("mRoboticTrayEndPos", cup), ("root", turn), ("b1", shoulder), ("b2", elbow) })
                 Build.Set(arm, field, part);
+        }
+
+        /// <summary>A ground area's area (区域), its first part: its material tiled and the part scaled by the area's size, as placed
+        /// <paramref name="side"/> m square, and its collider scaled with it, the one the clicks on the model find.</summary>
+        static void Area(GameObject model, float side)
+        {
+            Renderers(model, "区域");
+            var area = model.transform.Find("区域");
+            area.localScale = new Vector3(side, 0.1f, side);
+            area.gameObject.AddComponent<BoxCollider>();
         }
 
         /// <summary>An outbound station's deck: its side beams and end caps (and the named parts).</summary>

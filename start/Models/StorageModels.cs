@@ -9,11 +9,12 @@ namespace Start
         static void StorageKinds()
         {
             // spiral elevator (110): the pillar, the walking panel and the guard bar (its track, a mesh rebuilt for each angle and
-            // height), its bottom (input) and top (output) interfaces, each with its inner beam, panel and outer beam
-            var spiral = Model("螺旋提升机", new Vector3(2.26f, 8, 2.26f), "柱子", "面板", "护栏");
-            spiral.transform.Find("柱子").gameObject.AddComponent<BoxCollider>();
+            // height), its bottom (input) and top (output) interfaces, each with its inner beam, panel and outer beam; its
+            // colliders the pillar's (1 m across, 8 m high) and the track's (round the climb and its end beams)
+            var spiral = Model("螺旋提升机", "柱子", "面板", "护栏");
+            spiral.transform.Find("柱子").gameObject.AddComponent<BoxCollider>().size = new Vector3(1, 8, 1);
             foreach (var part in new[] { "面板", "护栏" }) Part(spiral.transform, part).gameObject.AddComponent<MeshFilter>().sharedMesh = new Mesh();
-            spiral.transform.Find("护栏").gameObject.AddComponent<BoxCollider>();
+            spiral.transform.Find("护栏").gameObject.AddComponent<BoxCollider>().size = new Vector3(2.26f, 7.4f, 2.26f);
             // where its code puts them for its default 7 m climb from 0.75 m up its 8 m pillar, the input at conveyor height
             var ports = Ports(spiral, (new Vector3(-0.827f, -3.485f, -1.127f), 180), (new Vector3(-0.827f, 3.515f, 1.127f), 0));
             foreach (var part in new[] { ports, spiral.transform.Find("面板") }) part.localPosition = new Vector3(0, 0.25f, 0);

@@ -34,10 +34,18 @@ namespace Start
             }
 
             // Mecanum wheel sorter (row 96): feet and body stretched with its size, its wheels (万向轮, from the asset table)
-            // laid out under their root as it is resized, its interfaces back, front, left and right
-            Ports(Model("万向轮托盘周转机", new Vector3(1.2f, 0.5f, 1.2f), "前左脚", "前右脚", "后左脚", "后右脚", "主体", "万向轮根节点"),
-                (new Vector3(0, 0, -0.6f), 180), (new Vector3(0, 0, 0.6f), 0), (new Vector3(-0.6f, 0, 0), -90), (new Vector3(0.6f, 0, 0), 90));
+            // laid out under their root as it is resized, as placed 13 × 13 a wheel every 9 cm over its 1.2 × 1.2 m; its
+            // interfaces back, front, left and right
+            var sorter = Model("万向轮托盘周转机", new Vector3(1.2f, 0.5f, 1.2f), "前左脚", "前右脚", "后左脚", "后右脚", "主体", "万向轮根节点");
+            Ports(sorter, (new Vector3(0, 0, -0.6f), 180), (new Vector3(0, 0, 0.6f), 0), (new Vector3(-0.6f, 0, 0), -90), (new Vector3(0.6f, 0, 0), 90));
             Paint(EngineHost.Prefab("万向轮"), "万向轮");
+            var wheels = sorter.transform.Find("万向轮根节点").gameObject;
+            for (int i = 0; i < 13 * 13; i++)
+            {
+                var wheel = Build.Child<Transform>(wheels, "万向轮");
+                wheel.localPosition = new Vector3(-0.54f + 0.09f * (i % 13), 0, -0.54f + 0.09f * (i / 13));
+                Paint(wheel.gameObject, "万向轮");
+            }
         }
     }
 }

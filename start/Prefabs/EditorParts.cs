@@ -165,6 +165,7 @@ namespace Start
                 var speeds = Part<Transform>(view.gameObject, "SpeedProperty").gameObject;
                 foreach (var (row, field) in new[] { ("SpeedItem", "transportGoodSpeedNode"), ("devSpeedItem1", "devSpeedNode1"), ("devSpeedItem2", "devSpeedNode2") })
                     Set(view, field, Fill(Part<Vector3ItemNode>(Part<Transform>(speeds, row).gameObject, "XItem")));
+                speeds.SetActive(type != typeof(PropertyView_AgvWorkArea) && type != typeof(PropertyView_CTU));   // no speeds for models that don't move
                 Set(view, "colorProperty", Fill(Part<ColorProperty>(view.gameObject, "ColorProperty")));
                 foreach (var row in s_NamedRows.Where(r => r.view == type))
                 {

@@ -63,8 +63,13 @@ namespace Tests.Ecs
         {
             var area = Placed("48");
             Assert.True(Player.Find<PropertyView_AgvWorkArea>(Area + "PropertyView_Agv工作区").gameObject.activeSelf);
+            Assert.Equal(new Vector3(5, 0.1f, 5), area.ModelTrans.Find("区域").localScale);            // 5 × 5 m as placed
             Player.Type(Area + "PropertyView_Agv工作区/SizeItem/XItem/InputField (TMP)", "800");
             Assert.Equal(8, area.ModelTrans.Find("区域").localScale.x, 2);
+            Click(new Vector3(2, 0, -4));                                                        // the floor
+            Assert.Empty(Interactions.selectedEntities);
+            Click(new Vector3(5.5f, 0, 2));                                                      // beyond its first 5 m
+            Assert.True(Interactions.selectedEntities.ContainsKey(area.ID));
         }
 
         [Fact]

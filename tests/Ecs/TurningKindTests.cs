@@ -99,6 +99,7 @@ namespace Tests.Ecs
             NothingThrown(() =>
             {
                 var sorter = Place("96", Vector3.zero);
+                Assert.Equal(13 * 13, sorter.ModelTrans.Find("万向轮根节点").childCount);   // as placed, over 1.2 × 1.2 m
                 Player.Type(Area + "PropertyView/SizeItem/XItem/InputField (TMP)", "150");
                 Assert.Equal(16 * 13, sorter.ModelTrans.Find("万向轮根节点").childCount);   // a wheel every 9 cm, 1.5 × 1.2 m
                 var (feed, take) = Conveyors(sorter, 0, 3);                     // in at its back, out at its right (+x)

@@ -57,7 +57,7 @@ namespace ECS.DeformationFuncs
             _goodsName = _groundStackingC.goodsName.Value;
             // The default size comes from the size tables and is the divisor for all goods
             // scaling, so a size of zero in the table makes that axis scale non-finite.
-            goodsDefaultSize = GetTheGoodsDefaultSize(_goodsName);
+            _goodsSize = goodsDefaultSize = GetTheGoodsDefaultSize(_goodsName);
 
             CheckAndInitThisFuncs();
             return true;
