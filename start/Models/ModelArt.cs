@@ -87,14 +87,15 @@ namespace Start
         }
 
         // the shelves: each holds its part templates (copied as it grows, a mesh each), the root its goods are stored under
-        // (存货点, its collider spanning them) and the roots of the devices it adds; the interfaces it builds itself
+        // (存货点, its collider spanning them) and the roots of the devices it adds; its pillars' template is 立柱1 (the pool
+        // keeps copies under their name, and 立柱 is row 3's model)
         static void Shelves()
         {
             // stacker shelves (row 35): pillars, beams, top bars and interfaces at its defaults (3 levels of 1.9 m over 0.75 m
             // legs, racks 1.2 m wide by a 1.4 m aisle, 2.6 m deep); a stacker crane (row 1) per aisle, its tracks, bases,
             // pillars and carriage with guards and forks stretched with the shelf
             var stacker = Model("堆垛机货架", "存货点", "提升机根节点", "接口");
-            Renderers(stacker, "立柱根节点/立柱", "顶部竖向固定杆/杆", "顶部横向固定杆/杆", "横杆根节点/横杆", "竖杆根节点/竖杆");
+            Renderers(stacker, "立柱根节点/立柱1", "顶部竖向固定杆/杆", "顶部横向固定杆/杆", "横杆根节点/横杆", "竖杆根节点/竖杆");
             Rack(stacker, new Vector3(1.2f, 1.9f, 2.6f), 1.4f, 3, 0.75f, 0, true);
             Ports(Crane(Model("堆垛机", new Vector3(1.5f, 10, 3))), (new Vector3(0, 0, -1.5f), 180), (new Vector3(0, 0, 1.5f), 0));
 
@@ -102,7 +103,7 @@ namespace Start
             // car lifts with their carriers, the cars with their forks; its interfaces, two an aisle at its goods lifts,
             // face out of its front as the first one does
             var multi = Model("多穿货架", "存货点", "小车根节点", "多穿库提升机", "小车换层提升机");
-            Renderers(multi, "主轨道/轨道", "立柱/立柱", "载货托板/托板", "缓存台/缓存台/边框1", "缓存台/缓存台/边框2", "缓存台/缓存台/65滚筒", "端头架/梁");
+            Renderers(multi, "主轨道/轨道", "立柱/立柱1", "载货托板/托板", "缓存台/缓存台/边框1", "缓存台/缓存台/边框2", "缓存台/缓存台/65滚筒", "端头架/梁");
             multi.transform.Find("主轨道").gameObject.AddComponent<BoxCollider>();
             Ports(multi, (new Vector3(-1.2f, 0, -4.54f), 180), (new Vector3(1.2f, 0, -4.54f), 180));
             foreach (var part in new[] { "边框1", "边框2", "65滚筒", "方杆", "107滚筒", "链式托架" })
@@ -116,7 +117,7 @@ namespace Start
             // aisle (a hoist each, as many as its adsorption row starts with), turned out of its front as its deformation
             // builds them: two bars, six rollers, the arrow patch and a chain bracket a level
             var parentChild = Model("子母车货架", "存货点", "小车根节点", "库内提升机", "小车换层提升机");
-            Renderers(parentChild, "主轨道/轨道", "连接竖梁/梁", "立柱/立柱", "托盘架/架");
+            Renderers(parentChild, "主轨道/轨道", "连接竖梁/梁", "立柱/立柱1", "托盘架/架");
             parentChild.transform.Find("主轨道").gameObject.AddComponent<BoxCollider>();
             foreach (var (name, side) in new[] { ("0-0", -1), ("0-1", 1) })
             {
@@ -143,10 +144,10 @@ namespace Start
             // 3 columns in, a bracket pair a row but the first, 3 columns wide left of the main tracks and 5 right of them;
             // the lifts its grid editor places, each adding its interface; a shuttle per track area, its wheel sets, its jack
             var fourWay = Model("四向穿梭车货架", "存货点", "小车根节点", "库内提升机");
-            Renderers(fourWay, "主轨道/轨道", "次轨道/轨道", "连接竖梁/梁", "立柱/立柱", "托盘架/架");
+            Renderers(fourWay, "主轨道/轨道", "次轨道/轨道", "连接竖梁/梁", "立柱/立柱1", "托盘架/架");
             fourWay.transform.Find("主轨道").gameObject.AddComponent<BoxCollider>().size = new Vector3(11.7f, 2.45f, 15);
             Part(fourWay.transform, "接口").localPosition = new Vector3(0, -0.675f, 0);
-            Lay(fourWay, "立柱/立柱", 110, i => (new Vector3(-5.85f + 1.3f * (i % 10), 0, -7.5f + 1.5f * (i / 10)), new Vector3(0.1f, 2.45f, 0.1f)));
+            Lay(fourWay, "立柱/立柱1", 110, i => (new Vector3(-5.85f + 1.3f * (i % 10), 0, -7.5f + 1.5f * (i / 10)), new Vector3(0.1f, 2.45f, 0.1f)));
             Lay(fourWay, "连接竖梁/梁", 10, i => (new Vector3(-5.85f + 1.3f * i, -0.675f, 0), new Vector3(0.05f, 0.05f, 15)));
             Lay(fourWay, "次轨道/轨道", 20, i => (new Vector3(0, -0.675f, -7.25f + 1.5f * (i / 2) + i % 2), new Vector3(11.7f, 0.05f, 0.05f)));
             Lay(fourWay, "主轨道/轨道", 2, i => (new Vector3(-1.8f + i, -0.675f, 0), new Vector3(0.05f, 0.05f, 15)));

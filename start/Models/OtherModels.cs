@@ -49,7 +49,7 @@ namespace Start
                 ("料箱堆垛机货架", new[] { "隔板/隔板" }) })
             {
                 var shelf = Model(name, "存货点", "提升机根节点", "接口");
-                Renderers(shelf, "立柱根节点/立柱", "顶部竖向固定杆/杆", "顶部横向固定杆/杆");
+                Renderers(shelf, "立柱根节点/立柱1", "顶部竖向固定杆/杆", "顶部横向固定杆/杆");
                 Renderers(shelf, parts);
             }
             Rack(EngineHost.LoadAsset<GameObject>("平库货架"), new Vector3(0.7f, 0.6f, 1.6f), 1.5f, 1, 0.55f, 0, false);

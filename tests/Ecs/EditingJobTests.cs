@@ -52,19 +52,46 @@ namespace Tests.Ecs
         {
             Player.OpenEditor();
             var rows = MainInterfaceUI.AnalysisModeEX.modelButtonData.Values.SelectMany(m => m).Where(m => m.ID != 65).ToList();   // the camera: from the camera page
-            NothingThrown(() =>
+            var logged = new System.Collections.Generic.List<string>();
+            Application.LogCallback onLog = (text, _, type) => { if (type == LogType.Exception || type == LogType.Error) lock (logged) logged.Add(text); };
+            Application.logMessageReceivedThreaded += onLog;
+            try
             {
                 foreach (var row in rows)
                 {
-                    var model = Place(row.ID.ToString(), Vector3.zero);
-                    Assert.Equal(row.modelName, model.ModelTrans.name);
-                    var size = Player.Find<DevInfoView>(Area).GetComponentsInChildren<PropertyView>().Single().transform.Find("SizeItem");
-                    foreach (var field in size.GetComponentsInChildren<TMPro.TMP_InputField>().Where(f => f.interactable))   // where it takes input
-                        Player.Type("InputField (TMP)", (int.Parse(field.text) + 10).ToString(), field.transform.parent);
-                    Tool("ShanChu");
-                    Assert.Empty(Interactions.Entities);
+                    // each number field of its view that takes input, typed (+1) as the first edit of a model just placed
+                    for (int field = 0, fields = 1; field < fields; field++)
+                    {
+                        var model = Place(row.ID.ToString(), Vector3.zero);
+                        Assert.Equal(row.modelName, model.ModelTrans.name);
+                        var inputs = Selected(model, row.modelName);
+                        fields = inputs.Length;
+                        if (fields > 0)
+                        {
+                            Player.Type("", (float.Parse(inputs[field].text) + 1).ToString(), inputs[field]);
+                            Selected(model, row.modelName + " with " + inputs[field].transform.parent.name + " typed");
+                        }
+                        Tool("ShanChu");
+                        Assert.Empty(Interactions.Entities);
+                        Assert.True(logged.Count == 0, row.modelName + ": " + string.Join("\n", logged));
+                    }
                 }
-            });
+            }
+            finally { Application.logMessageReceivedThreaded -= onLog; }
+        }
+
+        /// <summary>A click on the floor beside the model, then one at the middle of what it shows (its meshes), selects it:
+        /// the number fields of its property view that take input.</summary>
+        static TMPro.TMP_InputField[] Selected(Entity model, string what)
+        {
+            var shown = model.ModelTrans.GetComponentsInChildren<Renderer>().Select(r => r.bounds).ToList();
+            var bounds = shown.Aggregate((a, b) => { a.Encapsulate(b.min); a.Encapsulate(b.max); return a; });
+            Click(new Vector3(bounds.min.x - 3, 0, bounds.min.z - 3));
+            Assert.Empty(Interactions.selectedEntities);
+            Click(bounds.center);
+            Assert.True(Interactions.selectedEntities.ContainsKey(model.ID), what + " was not selected by a click at " + bounds.center);
+            return Player.Find<DevInfoView>(Area).GetComponentsInChildren<PropertyView>().Single().GetComponentsInChildren<TMPro.TMP_InputField>()
+                .Where(f => f.interactable && float.TryParse(f.text, out _)).ToArray();
         }
 
         [Fact]

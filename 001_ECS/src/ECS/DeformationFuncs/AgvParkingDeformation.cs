@@ -45,6 +45,8 @@ namespace ECS.DeformationFuncs
                         Transform n_t = Singleton<PoolsManager>.Instance.GetObjByInstantiate(_goodsName, temp_t, _goodsRoot);
                         Singleton<PoolsManager>.Instance.Call_SetTheColliderOfObj(true, n_t);
                     }
+                    // a click on a parked AGV (its collider on for the AGVs' avoidance) is one on the parking
+                    _selfTransC.Owner.ModelTrans.GetComponent<ModelEvent>().Call_AddTheNewChildObj(_goodsRoot.gameObject);
                 }
                 else
                 {
@@ -112,6 +114,8 @@ namespace ECS.DeformationFuncs
                         Transform n_t = Singleton<PoolsManager>.Instance.GetObjByInstantiate(_goodsName, temp_t, _goodsRoot);
                         Singleton<PoolsManager>.Instance.Call_SetTheColliderOfObj(true, n_t);
                     }
+                    // a click on a parked AGV (its collider on for the AGVs' avoidance) is one on the parking
+                    _selfTransC.Owner.ModelTrans.GetComponent<ModelEvent>().Call_AddTheNewChildObj(_goodsRoot.gameObject);
                 }
             }
             // Here only positions are updated; the reported size is not written back, unlike a
