@@ -52,10 +52,7 @@ namespace Tests.Ecs
         {
             Player.OpenEditor();
             var rows = MainInterfaceUI.AnalysisModeEX.modelButtonData.Values.SelectMany(m => m).Where(m => m.ID != 65).ToList();   // the camera: from the camera page
-            var logged = new System.Collections.Generic.List<string>();
-            Application.LogCallback onLog = (text, _, type) => { if (type == LogType.Exception || type == LogType.Error) lock (logged) logged.Add(text); };
-            Application.logMessageReceivedThreaded += onLog;
-            try
+            NothingThrown(() =>
             {
                 foreach (var row in rows)
                 {
@@ -73,11 +70,9 @@ namespace Tests.Ecs
                         }
                         Tool("ShanChu");
                         Assert.Empty(Interactions.Entities);
-                        Assert.True(logged.Count == 0, row.modelName + ": " + string.Join("\n", logged));
                     }
                 }
-            }
-            finally { Application.logMessageReceivedThreaded -= onLog; }
+            }, errors: true);
         }
 
         /// <summary>A click on the floor beside the model, then one at the middle of what it shows (its meshes), selects it:

@@ -155,11 +155,12 @@ namespace Tests.Motion
             return (fetched, lastSeen, fed);
         }
 
-        /// <summary>Runs the steps and asserts that no script logged an exception meanwhile, on any thread.</summary>
-        public static void NothingThrown(System.Action steps)
+        /// <summary>Runs the steps and asserts that no script logged an exception (or, with <paramref name="errors"/>, an
+        /// error) meanwhile, on any thread.</summary>
+        public static void NothingThrown(System.Action steps, bool errors = false)
         {
             var thrown = new List<string>();
-            Application.LogCallback onLog = (text, _, type) => { if (type == LogType.Exception) lock (thrown) thrown.Add(text); };
+            Application.LogCallback onLog = (text, _, type) => { if (type == LogType.Exception || errors && type == LogType.Error) lock (thrown) thrown.Add(text); };
             Application.logMessageReceivedThreaded += onLog;
             try { steps(); }
             finally { Application.logMessageReceivedThreaded -= onLog; }
