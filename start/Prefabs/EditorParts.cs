@@ -161,7 +161,8 @@ namespace Start
                 Part<TextMeshProUGUI>(Part<Transform>(view.gameObject, "TypeItem").gameObject, "Text");
                 Input(Part<Transform>(view.gameObject, "NameItem").gameObject, "InputField");
                 Input(Part<Transform>(view.gameObject, "IDItem").gameObject, "InputField");
-                foreach (var row in new[] { "PosItem", "SizeItem", "RotateItem", "ScaleItem" }) Fill(Part<Vector3Item>(view.gameObject, row));
+                foreach (var row in new[] { "PosItem", "SizeItem", "RotateItem" }) Fill(Part<Vector3Item>(view.gameObject, row));
+                Set(Fill(Part<Vector3Item>(view.gameObject, "ScaleItem")), "isScale", true);   // shown and typed as a percentage
                 var speeds = Part<Transform>(view.gameObject, "SpeedProperty").gameObject;
                 foreach (var (row, field) in new[] { ("SpeedItem", "transportGoodSpeedNode"), ("devSpeedItem1", "devSpeedNode1"), ("devSpeedItem2", "devSpeedNode2") })
                     Set(view, field, Fill(Part<Vector3ItemNode>(Part<Transform>(speeds, row).gameObject, "XItem")));

@@ -108,6 +108,10 @@ namespace Tests.Files
             Assert.Equal(new Vector3Int(300, 50, 200), placed.Position.Value);                      // half a metre over the floor
             Assert.Equal(Vector3.one * 0.001f, placed.Owner.ModelTrans.localScale);                // imported in millimetres
             Assert.True(placed.Owner.ModelTrans.gameObject.activeInHierarchy);
+            const string scale = "RightWindow/DevInfoView/PropertyView_FBXMODEL/ScaleItem/XItem/InputField (TMP)";
+            Assert.Equal("100", Player.Find<TMP_InputField>(scale).text);                              // its scale row in per cent
+            Player.Type(scale, "150");
+            Assert.Equal(0.0015f, placed.Owner.ModelTrans.localScale.x, 6);                         // 1.5 times its table scale
         }
 
         [Fact]
