@@ -1,5 +1,6 @@
 using ECS;
 using TMPro;
+using UniRx;
 using UI.DataViews;
 using UnityEngine;
 
@@ -46,7 +47,8 @@ public class PropertView_LDJ : PropertyView
     public override void UpdateUI(Entity entity)
     {
         base.UpdateUI(entity);
-        cargoTypeDropdown.value = Coordinator.Instance.GetComponent<Type_DefComponent>(entity)._Type.Value;
+        // The dropdown follows the type (also as undo and redo set it) without recording a change.
+        Coordinator.Instance.GetComponent<Type_DefComponent>(entity)._Type.Subscribe(v => cargoTypeDropdown.SetValueWithoutNotify(v)).AddTo(disposable);
 
     }
 }

@@ -417,8 +417,9 @@ public class PropertyView_StackerShelf : PropertyView
         CargoLenth.text = _shelvesComponent.gridSize.Value.z.ToString();
         CargoWidth.text = _shelvesComponent.gridSize.Value.x.ToString();
         CargoHeight.text = _shelvesComponent.gridSize.Value.y.ToString();
-        // The stored type "单伸" selects index 0. Any other string selects index 1.
-        mHJType.value = _shelvesComponent.shelvesType.Value == "单伸" ? 0 : 1;
+        // The stored type "单伸" selects index 0. Any other string selects index 1. The dropdown
+        // follows the type (also as undo and redo set it) without recording a change.
+        _shelvesComponent.shelvesType.Subscribe(value => mHJType.SetValueWithoutNotify(value == "单伸" ? 0 : 1)).AddTo(disposable);
         // A UniRx ReactiveProperty pushes its current value on subscribe. This field is therefore
         // filled immediately and then tracks changes made elsewhere, such as undo.
         _shelvesComponent.aisleWidth.Subscribe((value) => { mXDJJJInput.text = value.ToString(); }).AddTo(disposable);

@@ -399,8 +399,6 @@ public class PropertyView_calnovo : PropertyView
         // .Value. The shelvesLegsHeight subscription below overwrites it immediately with the
         // plain value.
         this.mLDGDInput.text = this._shelvesComponent.shelvesLegsHeight.ToString();
-        // Only the text "单伸" maps to index 0. Any other shelf type shows as index 1.
-        this.mHJType.value = this._shelvesComponent.shelvesType.Value == "单伸" ? 0 : 1;
         
         //监听编辑的数据更新
         _shelvesComponent.aisleWidth.Subscribe((value =>
@@ -411,9 +409,11 @@ public class PropertyView_calnovo : PropertyView
         {
             this.mLDGDInput.text = value.ToString();
         })).AddTo(disposable);
+        // Only the text "单伸" maps to index 0. Any other shelf type shows as index 1. The dropdown
+        // follows the type (also as undo and redo set it) without recording a change.
         _shelvesComponent.shelvesType.Subscribe((value =>
         {
-            this.mHJType.value = value == "单伸" ? 0 : 1;
+            this.mHJType.SetValueWithoutNotify(value == "单伸" ? 0 : 1);
         })).AddTo(disposable);
         _shelvesComponent.aisleNumber.Subscribe(
             (value) =>

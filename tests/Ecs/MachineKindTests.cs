@@ -82,9 +82,14 @@ namespace Tests.Ecs
             Player.OpenEditor();
             Place("102", Vector3.zero);                                          // a lift (of type 1) placed and deleted first
             EditingJobTests.Tool("ShanChu");
-            var station = Place("39", Vector3.zero);
             var dock = Player.Find<TMP_Dropdown>(Area + "PropertyView_落地机/cargoTypeDropdown");
-            Assert.True(HasDeck(station, "落地机-链式载货台"));
+            Place("39", Vector3.zero);                                           // a station switched to 辊道 and deleted
+            dock.value = 1;
+            NothingThrown(() => EditingJobTests.Tool("ShanChu"));
+            var station = Place("39", Vector3.zero);
+            var other = Place("39", new Vector3(6, 0, 0));                       // another on 链式
+            Click(station.ModelTrans.position);
+            Assert.True(HasDeck(station, "落地机-链式载货台") && !HasDeck(station, "落地机-辊道载货台"));
             Assert.Equal("链式", dock.options[dock.value].text);                   // the view shows the chain deck chosen
             NothingThrown(() =>
             {
@@ -94,6 +99,11 @@ namespace Tests.Ecs
                 Assert.True(HasDeck(station, "落地机-链式载货台") && !HasDeck(station, "落地机-辊道载货台"));
                 dock.value = 1;
             });
+            Click(other.ModelTrans.position);                                    // selected after the one on 链式, then undone:
+            Click(station.ModelTrans.position);
+            EditingJobTests.Tool("ShangYiBu");                                   // that selection taken back, no step of its view
+            Assert.Equal((other.ID, "链式"), (Interactions.selectedEntities.Keys.Single(), dock.options[dock.value].text));
+            EditingJobTests.Tool("ShangYiBu");                                   // the other's selection, then its switch
             EditingJobTests.Tool("ShangYiBu");
             Assert.True(HasDeck(station, "落地机-链式载货台") && !HasDeck(station, "落地机-辊道载货台"));
         }

@@ -57,8 +57,11 @@ namespace Tests.Ecs
             Assert.Equal(0.8f, boards.GetChild(0).localScale.x, 2);                       // its boards laid out by it
             Choose("PropertyView-calnovo/mHJType", 1);                                    // 双伸
             Assert.Equal(4, boards.childCount);
+            var type = Player.Find<TMP_Dropdown>(Area + "PropertyView-calnovo/mHJType");
             EditingJobTests.Tool("ShangYiBu");
-            Assert.Equal(2, boards.childCount);
+            Assert.Equal((2, "单伸"), (boards.childCount, type.options[type.value].text));
+            EditingJobTests.Tool("XiaYiBu");                                              // redone
+            Assert.Equal((4, "双伸"), (boards.childCount, type.options[type.value].text));
         }
 
         [Fact]

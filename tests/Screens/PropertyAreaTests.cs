@@ -91,10 +91,13 @@ namespace Tests.Screens
 
             var pillars = shelf.ModelTrans.Find("立柱根节点");                             // its type chosen: double-deep, twice the pillars
             int single = pillars.childCount;
-            Player.Find<TMP_Dropdown>(View + "mHJType").value = 1;
+            var type = Player.Find<TMP_Dropdown>(View + "mHJType");
+            type.value = 1;
             Assert.Equal(("双伸", 2 * single), (grid.shelvesType.Value, pillars.childCount));
             Tests.Ecs.EditingJobTests.Tool("ShangYiBu");                               // undone from the tool bar
-            Assert.Equal(("单伸", single), (grid.shelvesType.Value, pillars.childCount));
+            Assert.Equal(("单伸", single, "单伸"), (grid.shelvesType.Value, pillars.childCount, type.options[type.value].text));
+            Tests.Ecs.EditingJobTests.Tool("XiaYiBu");                                 // and redone
+            Assert.Equal(("双伸", 2 * single, "双伸"), (grid.shelvesType.Value, pillars.childCount, type.options[type.value].text));
 
             var pallets = Player.Find<Transform>(View + "mChosePalletTypeView").GetComponentsInChildren<PalletCellChild>().Select(p => p.GetComponentInChildren<TMP_Text>().text);
             Assert.NotEmpty(pallets);

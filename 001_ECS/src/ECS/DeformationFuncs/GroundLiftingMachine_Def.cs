@@ -117,6 +117,13 @@ namespace ECS.DeformationFuncs
         }
 
 
+        // The type goes back to its default too, so a deleted model is pooled with its default deck (as the lifts' are).
+        public override void OnResetTheDeformationToDefault()
+        {
+            base.OnResetTheDeformationToDefault();
+            _typeComponent.OnResetTheDeformationToDefault();
+        }
+
         /// <summary>
         /// 传入的参数意义：   长度——竖梁的长度(即原长) ；  宽度——传送方向模型默认尺寸 ；  高度——腿的高度
         /// </summary>
