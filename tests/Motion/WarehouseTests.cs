@@ -36,17 +36,35 @@ namespace Tests.Motion
         public void AStackerShelfsCranesStoreGoodsFromOneConveyorAndFetchGoodsForAnother()
         {
             var rack = Shelf("35", new Vector3(0, 0, 5));
+            var store = rack.ModelTrans.Find("存货点");
+            var cranes = rack.ModelTrans.Find("提升机根节点");
+            Assert.Equal(1, cranes.childCount);                                 // as placed: the crane of its one aisle
+            var first = MakePath("入库", E_PathType.输送线, Conveyors(rack, 0, 3).feed, rack);   // in only: its one aisle takes no out path as well
+            Transform stored = null;
+            NothingThrown(() =>
+            {
+                Play("入库");
+                Assert.True(first._Playing.Value);
+                Assert.True(RunPaced(() => (stored ??= Goods().FirstOrDefault()) != null
+                    && Vector3.Distance(store.InverseTransformPoint(stored.position), new Vector3(-1.3f, -2.475f, -0.65f)) < 0.01f, 60, 25));
+            }, errors: true);                                                    // the conveyor's goods, set down by the crane in the left rack's first place
+            Play("入库", stop: true);
+
+            Player.Find<UnityEngine.UI.Toggle>("TitleBar/Modes/EditorTog").isOn = true;   // back to the edit mode, the shelf selected
+            Click(rack.ModelTrans.position);
             Type("PropertyView-StackerShelf", "CargoLayer", 4);                  // levels, aisles, rows and goods rate typed into its property view
             Type("PropertyView-StackerShelf", "AlisNum", 2);
             Type("PropertyView-StackerShelf", "CargoRow", 3);
             Type("PropertyView-StackerShelf", "mGoodCreateInputField", 50);
-            var store = rack.ModelTrans.Find("存货点");
             Assert.Equal(48, store.childCount);                                 // half of 2 aisles × 2 sides × 3 rows × 4 levels
-            Assert.Equal(2, rack.ModelTrans.Find("提升机根节点").childCount);     // a crane per aisle
+            Assert.Equal(2, cranes.childCount);                                 // a crane per aisle, the first stretched with the shelf as the one added
+            System.Func<Transform, IEnumerable<Vector3>> stretched = c => c.GetComponentsInChildren<Transform>().Select(t => t.localScale)
+                .Concat(c.Cast<Transform>().Take(4).Select(t => t.localPosition));   // its parts' scales, its tracks and track ends where they stay as it moves
+            Assert.Equal(stretched(cranes.GetChild(1)), stretched(cranes.GetChild(0)), new Vec3Comparer(0.001f));
             Assert.Equal(8, rack.ModelTrans.Find("接口").childCount);            // an interface at each end of each rack by an aisle
 
             var (feed, take) = Conveyors(rack, 2, 4);                            // at aisle 0's front, at aisle 1's front
-            Assert.Equal(new List<uint> { feed.ID, take.ID }, Links(rack));
+            Assert.Equal(new List<uint> { feed.ID, take.ID }, Links(rack).Skip(2));   // after the first two
             var (fetched, lastSeen, fed) = InAndOut(rack, feed, take, goods => goods.IsChildOf(store), 60, 100);
             Assert.IsType<ECS.MotionSimulationFuncs.StackerShelvesMotions>(Animator.MotionOfEntities[rack.ID]);
             Assert.Equal(store.GetChild(0), fed.parent);                         // the conveyor's goods, taken into aisle 0

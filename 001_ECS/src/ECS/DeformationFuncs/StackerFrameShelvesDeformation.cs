@@ -50,6 +50,14 @@ namespace ECS.DeformationFuncs
             base.OnInitialized();
         }
 
+        public override void OnInitializedThisEntity(Entity t_entity)
+        {
+            base.OnInitializedThisEntity(t_entity);
+            // The crane of its one aisle, which the model holds as placed (under its root, out of the reach of the binding
+            // made as it is placed), is bound to the shelf's clicks as the cranes added below are.
+            t_entity.ModelTrans.GetComponent<ModelEvent>().Call_AddTheNewChildObj(t_entity.ModelTrans.Find("提升机根节点").gameObject);
+        }
+
         protected override void InitThisFuncs()
         {
             base.InitThisFuncs();
