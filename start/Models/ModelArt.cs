@@ -101,7 +101,12 @@ namespace Start
             var size = Rack(stacker, new Vector3(1.2f, 1.9f, 2.6f), 1.4f, 3, 0.75f, 0, true);
             var crane = Crane(Model("堆垛机", new Vector3(1.5f, 10, 3)));
             Ports(crane, (new Vector3(0, 0, -1.5f), 180), (new Vector3(0, 0, 1.5f), 0));
-            Stretch(Copy(crane, stacker.transform.Find("提升机根节点"), default), size.y + 2, size.z + 10.73f);
+            var stretch = new ECS.DeformationFuncs.ForkStacker_Def();   // as StackerFrameShelvesDeformation stretches one it adds
+            stretch.OnInitialized();
+            stretch.Call_OnEnterTheFuncs(Copy(crane, stacker.transform.Find("提升机根节点"), default), 16, 27);
+            stretch.SetTheDeformationPartsLength(26.67f, 15.066f);
+            stretch.Call_SetTheTrackLength(size.z + 10.73f);
+            stretch.Call_SetTheHeightOfForkStacker(size.y + 2);
 
             // multi-shuttle shelves (row 68): tracks, pillars, pallet boards, buffer stations, end frames; goods lifts and
             // car lifts with their carriers, the cars with their forks; its interfaces, two an aisle at its goods lifts,
@@ -169,21 +174,6 @@ namespace Start
                 "载货台/后外货叉", "载货台/前中货叉", "载货台/后中货叉", "载货台/前内货叉", "载货台/后内货叉" })
                 Part(crane.transform, part);
             return crane;
-        }
-
-        /// <summary>A stacker crane as StackerFrameShelvesDeformation stretches one it adds from the row's 16 m high and 27 m of
-        /// track (its pillars 15.066 m and its tracks 26.67 m long at scale 1) to <paramref name="high"/> and <paramref name="track"/>:
-        /// its top parts raised and its bottom ones lowered by half the height it gains, its pillars scaled by it, its track ends
-        /// moved out by half the length its tracks gain, its tracks scaled by it.</summary>
-        static void Stretch(Transform crane, float high, float track)
-        {
-            Vector3 up = Vector3.up * (high - 16) / 2, along = Vector3.forward * (track - 27) / 2;
-            foreach (var part in new[] { "天轨", "顶座-前", "顶座-中", "顶座-后", "爬篓" }) crane.Find(part).localPosition += up;
-            foreach (var part in new[] { "地轨", "地轨端头-A", "地轨端头-B", "底座-前", "底座-中", "底座-后", "动力部分", "载货台" }) crane.Find(part).localPosition -= up;
-            crane.Find("地轨端头-A").localPosition -= along;
-            crane.Find("地轨端头-B").localPosition += along;
-            foreach (var part in new[] { "立柱-1", "立柱-2" }) crane.Find(part).localScale += up * 2 / 15.066f;
-            foreach (var part in new[] { "天轨", "地轨" }) crane.Find(part).localScale += along * 2 / 26.67f;
         }
 
         /// <summary>The part at <paramref name="path"/> and copies of it after it, COUNT in all, the i-th where and as large as
