@@ -21,9 +21,10 @@ public class AddSkuView : MonoBehaviour, IController
     {
         this.Show();
 
-        // On null the previous _curModel is kept, so it must already be null from the last save.
+        // On null the previous _curModel is cleared so a fresh record is created on save.
         if (model == null)
         {
+            _curModel = null;
             nameInput.text = string.Empty;
             // UpdateUI gives the size fields their listeners and starts a new spec at 0,0,0, not at
             // the last spec's size.
@@ -37,6 +38,8 @@ public class AddSkuView : MonoBehaviour, IController
         nameInput.text = model.GoodName;
         Vector3 vector = MathUtil.Vector3Parse(model.GoodSize);
         sizeItem.UpdateUI(vector);
+        goodsTypeDropdown.value = (int)model.GoodType;
+        goodsSkinDropdown.value = (int)model.GoodSkin;
     }
 
     public void SaveSku()
