@@ -132,24 +132,26 @@ public class AgvPathDrawingState : IBaseState
 
                 //处理对齐点
                 GetTheAlignedPointByXZ(0, _currGraphicIndex, graphicData._Points.Count - 1, ref _mouseFocusPos, ref _mouseAlignedPos);
+                // The live end is taken out while aligning, so it never snaps to itself.
+                graphicData._Points.RemoveAt(graphicData._Points.Count - 1);
                 // A horizontal segment keeps the previous node's z and takes only x from the
                 // cursor. A vertical segment keeps x and takes only z. This keeps every segment
                 // parallel to an axis.
                 if (_isAlignedX)
                 {
-                    _lastPoint.z = graphicData._Points[graphicData._Points.Count - 2].z;
+                    _lastPoint.z = graphicData._Points[graphicData._Points.Count - 1].z;
                     _isAlignedPoint = GetTheAlignedPointByX(0, ref _mouseFocusPos, ref _mouseAlignedPos);
                     _lastPoint.x = _mouseFocusPos.x;
                 }
                 else
                 {
-                    _lastPoint.x = graphicData._Points[graphicData._Points.Count - 2].x;
+                    _lastPoint.x = graphicData._Points[graphicData._Points.Count - 1].x;
                     _isAlignedPoint = GetTheAlignedPointByZ(0, ref _mouseFocusPos, ref _mouseAlignedPos);
                     _lastPoint.z = _mouseFocusPos.z;
                 }
 
                 //更新点
-                graphicData._Points[graphicData._Points.Count - 1] = _lastPoint;
+                graphicData._Points.Add(_lastPoint);
                 // The preview is refreshed every frame. The mesh changes only when a click is
                 // accepted.
                 UpdateTheUiLine(graphicData, _lastPoint);
@@ -1157,9 +1159,6 @@ public class AgvPathDrawingState : IBaseState
         //当路径为弧形或者其他类型时
         else
         {
-            //添加新的路径节点
-            t_data._PointIndexInVert.Add(_vertices.Count);
-
             // A square corner is previewed as a straight line from the previous node to the
             // cursor.
             if (t_data._PathType == 0)//不是弧形通道时
