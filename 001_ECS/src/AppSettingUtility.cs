@@ -103,9 +103,9 @@ public class AppSettingUtility : IUtility, ICanGetModel
                 // the model's aspect ratio, e.g. 1920 wide at 16/9 gives 960 and 540.
                 var targetWidth = (maxWidth > Screen.width ? Screen.width : maxWidth) / 2;
                 var targetHeight = (float)targetWidth / aspectRatio;
-                Screen.SetResolution(Screen.width, (int)targetHeight, true, refreshRate: 60);
+                Screen.SetResolution(targetWidth, (int)targetHeight, false, refreshRate: 60);
 
-                ResolutionPrefs.SaveResolution(targetWidth, (int)targetHeight);
+                ResolutionPrefs.SaveResolution(targetWidth * 2, (int)(targetHeight * 2));
             }
 
             // The style change is delayed so it lands after the resolution switch has taken

@@ -17,14 +17,14 @@ namespace Tests.Framework
             Screen.width = 1600;
             Assert.False(ResolutionPrefs.IsSaveResolution());
 
-            FrontEnd.Press(Restore);                                 // half the screen's width, 16:9
-            Assert.Equal((800, 450), (ResolutionPrefs.GetResolutionWidth(), ResolutionPrefs.GetResolutionHeight()));
+            FrontEnd.Press(Restore);                                 // a window half the screen's width; the full size, 16:9, is saved
+            Assert.Equal((1600, 900), (ResolutionPrefs.GetResolutionWidth(), ResolutionPrefs.GetResolutionHeight()));
             FrontEnd.Press(Restore);                                 // back to full screen at the saved resolution
-            Assert.Equal((800, 450, true), (Screen.width, Screen.height, Screen.fullScreen));
+            Assert.Equal((1600, 900, true), (Screen.width, Screen.height, Screen.fullScreen));
 
             FrontEnd.BehindLogin(restart: true);
             FrontEnd.Press(Restore);                                 // a window of half the saved resolution
-            Assert.Equal((400, 225, false), (Screen.width, Screen.height, Screen.fullScreen));
+            Assert.Equal((800, 450, false), (Screen.width, Screen.height, Screen.fullScreen));
         }
     }
 }

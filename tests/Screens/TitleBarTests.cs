@@ -27,15 +27,15 @@ namespace Tests.Screens
             Singleton<EventManager>.Instance.Register(EventManager.EventEnum.ChangeResolvingPower, scales.Add);
 
             Press("FullScreen");                                                // to a window half the screen wide
-            Assert.Equal((800, 450), (Game.Utility.general.ResolutionPrefs.GetResolutionWidth(), Game.Utility.general.ResolutionPrefs.GetResolutionHeight()));
+            Assert.Equal((1600, 900), (Game.Utility.general.ResolutionPrefs.GetResolutionWidth(), Game.Utility.general.ResolutionPrefs.GetResolutionHeight()));
             Assert.Empty(scales);
             EngineHost.Run(15);                                                 // the scale is read 0.2 s later
             Assert.Equal(new Vector3(0.5f, 0.5f, 0.5f), (Vector3)Assert.Single(scales));
             Assert.Equal(new Vector3(0.5f, 0.5f, 0.5f), GlobalData.UICanvasScale);
 
-            Press("FullScreen");                                                // and back to full screen at that size
+            Press("FullScreen");                                                // and back to full screen at the saved full size
             EngineHost.Run(15);
-            Assert.Equal(800, Screen.width);
+            Assert.Equal(1600, Screen.width);
             Assert.True(Screen.fullScreen);
             Assert.Equal(2, scales.Count);
             // all that fails is the window style's call into user32, a host these machines lack
