@@ -248,9 +248,9 @@ public class BaseEquipmentMotion
         }
         else
         {
-            // If the previous piece is a stacker, the direction is taken from two interfaces back,
-            // so such a piece needs index 2 or higher.
-            if (t_motion._motionPath._PathModels[t_motion._indexInMotionPath - 1].IsTheModel("堆垛机"))
+            // If the previous piece is a stacker, the direction is taken from two interfaces back
+            // when such an interface exists.
+            if (t_motion._indexInMotionPath > 1 && t_motion._motionPath._PathModels[t_motion._indexInMotionPath - 1].IsTheModel("堆垛机"))
             {
                 t_motion._moveDirOfMotionPath = t_motion._motionPath._PathModelInterfaces[t_motion._indexInMotionPath - 2].forward;
             }
