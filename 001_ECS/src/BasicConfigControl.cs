@@ -496,6 +496,7 @@ public class BasicConfigControl : MonoBehaviour, IController
                 t_target = new List<EquipPropertiesMgr.BitLevelInfo>(0);
             else
                 t_target.Clear();
+            return;
         }
         else
         {
@@ -559,6 +560,7 @@ public class BasicConfigControl : MonoBehaviour, IController
                 t_target = new List<EquipPropertiesMgr.DecodeData>(0);
             else
                 t_target.Clear();
+            return;
         }
         else
         {
@@ -846,7 +848,7 @@ public class BasicConfigControl : MonoBehaviour, IController
             _ParameterContentObj.SetActive(true);
         _currSelectedItemIndex = t_btnIndex;
         var temp_StAttribute = _configuration_BackUp[_currSelectedItemIndex];
-        if(_currSelectedBitLevelIndex!=-1)
+        if(_currSelectedBitLevelIndex!=-1 && _currSelectedBitLevelIndex >= _currLevelPageStartIndex && _currSelectedBitLevelIndex < _currLevelPageStartIndex + 10)
         {
             //同时要取消当前按位项的选中状态
             _bitLevels[_currSelectedBitLevelIndex - _currLevelPageStartIndex].Call_CancelTheSelectedState();
@@ -872,12 +874,9 @@ public class BasicConfigControl : MonoBehaviour, IController
 
             _AttributeTrans_DropDown.transform.parent.parent.gameObject.SetActive(true);
             _FixedType_Text.text = "按时获取";
-            // The trans-type layout is rebuilt only when the stored mode differs from the dropdown
-            // caption, to avoid rebuilding the decode rows for nothing.
-            if (_configuration_BackUp[_currSelectedItemIndex]._TransMode!=_TransType_DropDown.captionText.text)
-            {
-                Event_ChangeValueOfTheTransType(GetTheTransTypeDropDownIndex(_configuration_BackUp[_currSelectedItemIndex]._TransMode));
-            }
+            // The trans-type layout is rebuilt from the stored mode, so the decode rows always
+            // belong to the selected item.
+            Event_ChangeValueOfTheTransType(GetTheTransTypeDropDownIndex(_configuration_BackUp[_currSelectedItemIndex]._TransMode));
             _Attritube_InputF.transform.parent.parent.gameObject.SetActive(false);
             if((_equipPropertiesMgr._EditorState&& !_AddDecodeDataItem.gameObject.activeSelf))
             _AddDecodeDataItem.gameObject.SetActive(true);
@@ -915,7 +914,7 @@ public class BasicConfigControl : MonoBehaviour, IController
                     // The page start is set one page back so that Event_ToNextBitLevelPage lands
                     // on the last page. For example, 23 bit levels give 2, then start 10, and the
                     // step moves to 20; 5 levels give 0, then -10, then 0.
-                    int temp_pageNum = temp_tempAttr._BitLevels.Count / 10;
+                    int temp_pageNum = (temp_tempAttr._BitLevels.Count - 1) / 10;
                     _currLevelPageStartIndex = (temp_pageNum-1) * 10;
                     Event_ToNextBitLevelPage();
                     ResetTheBitLevelBtn(temp_tempAttr._BitLevels);
@@ -1011,15 +1010,16 @@ public class BasicConfigControl : MonoBehaviour, IController
                 temp_gameObject.SetActive(true);
             }
         }
+        // The start is reduced before the click events are rebound, so each toggle takes the
+        // index of the page being opened.
+        _currLevelPageStartIndex -= 10;
         for (int i = 0;i< _bitLevels.Count;i++)
         {
             _bitLevels[i].ResetTheToggleClickEvent(_currLevelPageStartIndex + i, Event_BitLevelClick);
         }
-        // Click events are rebound with the old start before it is reduced, so each toggle keeps
-        // the index of the page being left.
-        _currLevelPageStartIndex -= 10;
 
-        if (_currSelectedItemIndex == 0)
+        _NextLevelBtn.gameObject.SetActive(true);
+        if (_currLevelPageStartIndex == 0)
         {
             _LastLevelBtn.gameObject.SetActive(false);
         }
@@ -1046,9 +1046,10 @@ public class BasicConfigControl : MonoBehaviour, IController
         _currLevelPageStartIndex += 10;
         int must_Num = _configuration_BackUp[_currSelectedItemIndex]._BitLevels.Count - _currLevelPageStartIndex;
         int j = 0;
+        _LastLevelBtn.gameObject.SetActive(_currLevelPageStartIndex > 0);
+        _NextLevelBtn.gameObject.SetActive(must_Num > 10);
         if (must_Num < 10)
         {
-            _LastLevelBtn.gameObject.SetActive(false);
             // The loops stop at the first toggle that is already active or inactive, which assumes
             // the active toggles form a contiguous prefix.
             for (j = must_Num - 1; j >= 0; j--)
@@ -1096,7 +1097,7 @@ public class BasicConfigControl : MonoBehaviour, IController
             {
                 _DecodeData = new List<EquipPropertiesMgr.DecodeData>(2),
             });
-        int temp_pageNum = _configuration_BackUp[_currSelectedItemIndex]._BitLevels.Count/ 10;
+        int temp_pageNum = (_configuration_BackUp[_currSelectedItemIndex]._BitLevels.Count - 1) / 10;
         _currLevelPageStartIndex = (temp_pageNum-1) * 10;
         Event_ToNextBitLevelPage();
 
@@ -1114,14 +1115,16 @@ public class BasicConfigControl : MonoBehaviour, IController
         // temp_pageNum is the number of toggles used on the current page, and the last of them is
         // hidden for the level being removed.
         int temp_pageNum = _configuration_BackUp[_currSelectedItemIndex]._BitLevels.Count - _currLevelPageStartIndex;
-        if (temp_pageNum < 10)
+        if (temp_pageNum < 10 && (temp_pageNum > 1 || _currLevelPageStartIndex == 0))
         {
             _bitLevels[temp_pageNum-1].gameObject.SetActive(false);
             UpdateTheBitLevelBtnPos();
         }
-        if (temp_pageNum == 0)
+        if (temp_pageNum == 1 && _currLevelPageStartIndex > 0)
         {
             Event_ToLastBitLevelPage();
+            _NextLevelBtn.gameObject.SetActive(false);
+            UpdateTheBitLevelBtnPos();
         }
         // This removes the selected level, not the last one; selection then returns to the first
         // slot of the page.
