@@ -38,8 +38,8 @@ public partial class BinaryFileManager : Singleton<BinaryFileManager>
                 //读取设备数据
                 int t_num = System.BitConverter.ToInt32(t_datas, t_binStartIndex);
                 t_binStartIndex += 4;
-                // A file with zero equipment is rejected outright. Models and graphics are not
-                // read in that case, even though the writer still stores them.
+                // With zero equipment the equipment and path blocks are skipped, and models and
+                // graphics are still read, as the writer stores them.
                 if (t_num > 0)
                 {
                     for (int i = 0; i < t_num; i++)
@@ -60,10 +60,6 @@ public partial class BinaryFileManager : Singleton<BinaryFileManager>
                     // Paths are handed over in one batch after every equipment exists, because
                     // each path step looks equipment up by its index in the saved list.
                     t_motionMgr.Call_AddTheHispitalMotionData(t_paths);
-                }
-                else
-                {
-                    return false;
                 }
 
                 //读取其他模型
@@ -646,9 +642,7 @@ public partial class BinaryFileManager : Singleton<BinaryFileManager>
                     }
                     else
                     {
-                        // When the presence byte is not 1, this branch advances one more byte on
-                        // top of the presence byte already consumed.
-                        t_binStartIndex += 1;
+                        // When the presence byte is not 1, the block is that one byte alone.
                     }
 
                     break;
@@ -1455,9 +1449,7 @@ public partial class BinaryFileManager : Singleton<BinaryFileManager>
                     }
                     else
                     {
-                        // When the presence byte is not 1, one more byte is skipped beyond the
-                        // presence byte.
-                        t_binStartIndex += 1;
+                        // When the presence byte is not 1, the block is that one byte alone.
                     }
 
                     break;
@@ -2329,7 +2321,7 @@ public partial class BinaryFileManager : Singleton<BinaryFileManager>
     /// <returns></returns>
     public bool SaveScenesDataToBin(string t_SceneName)
     {
-        return SaveSceneDataToBin(t_SceneName, GlobalData._ScenePath);
+        return SaveSceneDataToBin(GlobalData._ScenePath, t_SceneName);
     }
 
     /// <summary>
