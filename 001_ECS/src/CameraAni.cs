@@ -159,8 +159,7 @@ public class CameraAni : MonoBehaviour,IController
     public void PlayOnAniPathRecording(List<AnimationData> animationData,Resolution resolution ,Action action)
     {
 
-        // Checks the recording state but never sets it, so repeated path recordings are not
-        // blocked by this flag.
+        // A running capture blocks a new path recording until it returns to Idle.
         if (mCameraVideoState.Value != CameraRecordingType.Idle)
         {
             this.SendMsgTipCom(20005, ShowStyleEnum.OnlyPopup);
@@ -199,6 +198,7 @@ public class CameraAni : MonoBehaviour,IController
                 break;
         }
         mCaptureFromCamera.StartCapture();
+        mCameraVideoState.Value = CameraRecordingType.Recording;
 
         Debug.Log("执行DoTween");
         transform.DOMove(tempPos, tweenTime)
@@ -220,6 +220,7 @@ public class CameraAni : MonoBehaviour,IController
         // invoked directly.
         filepath = mCaptureFromCamera.LastFilePath;
         mCaptureFromCamera.StopCapture(false,false,false);
+        mCameraVideoState.Value = CameraRecordingType.Idle;
         mOnFinish();
     }
     
@@ -247,6 +248,7 @@ public class CameraAni : MonoBehaviour,IController
 
         filepath = mCaptureFromCamera.LastFilePath;
         mCaptureFromCamera.StopCapture(false,false,false);
+        mCameraVideoState.Value = CameraRecordingType.Idle;
         mOnFinish();
     }
 
@@ -295,8 +297,7 @@ public class CameraAni : MonoBehaviour,IController
             this.SendMsgTipCom(20007, ShowStyleEnum.UI);
         }
 
-        // Only this method returns the state to Idle, so the free-camera flow must end here before
-        // another recording can start.
+        // The free-camera flow returns the state to Idle here before another recording can start.
         mCameraVideoState.Value = CameraRecordingType.Idle;
     }
 
