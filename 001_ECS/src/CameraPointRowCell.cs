@@ -39,6 +39,11 @@ public class CameraPointRowCell : MonoBehaviour
         }
     }
 
+    private void OnDestroy()
+    {
+        mDisposable.Dispose();
+    }
+
     public void UpdateView(CameraData model, int index,
         CameraVideoPropertyView.CameraVideoPropertyViewSelectDelegate selectDelegate)
     {
