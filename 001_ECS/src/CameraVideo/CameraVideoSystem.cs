@@ -73,6 +73,16 @@ namespace CameraVideo
         //场景卸载时销毁场景内的相机物体
         private static void OnDestroyCamera()
         {
+            foreach (var line in m_LineRenderer.Values)
+            {
+                if (line != null)
+                {
+                    UnityEngine.Object.Destroy(line.gameObject);
+                }
+            }
+
+            m_LineRenderer.Clear();
+
             if (_interactionsSystem == null)
             {
                 _interactionsSystem = Coordinator.Instance.GetSystem<InteractionsSystem>();
@@ -514,9 +524,10 @@ namespace CameraVideo
                 {
                     var cameraData = data.CameraDataList[index];
                     cameraData._Selected.Value = true;
-                    int time = data.CameraDataList[index - 1].NextTime;
+                    float time = index > 0 ? data.CameraDataList[index - 1].NextTime : 0.5f;
                     CameraAni.Instance.RecordOrigin();
-                    CameraAni.Instance.MoveOnTarget(cameraData.Position, cameraData.Rotation, time, onFinish);
+                    Vector3 pos = new Vector3(cameraData.Position.x / 100.0f, cameraData.Position.y / 100.0f, cameraData.Position.z / 100.0f);
+                    CameraAni.Instance.MoveOnTarget(pos, cameraData.Rotation, time, onFinish);
                 }
             }
         }
@@ -542,7 +553,8 @@ namespace CameraVideo
                     var cameraData = data.CameraDataList[index];
                     cameraData._Selected.Value = true;
                     CameraAni.Instance.RecordOrigin();
-                    CameraAni.Instance.MoveOnTarget(cameraData.Position, cameraData.Rotation, 0.5f, null);
+                    Vector3 pos = new Vector3(cameraData.Position.x / 100.0f, cameraData.Position.y / 100.0f, cameraData.Position.z / 100.0f);
+                    CameraAni.Instance.MoveOnTarget(pos, cameraData.Rotation, 0.5f, null);
                 }
             }
         }
@@ -1329,7 +1341,7 @@ namespace CameraVideo
                         if (m_LineMaterial == null)
                         {
                             // The material is loaded once and shared by every path's line.
-                            m_LineMaterial = Resources.Load<Material>("Materials\\LineMat");
+                            m_LineMaterial = Resources.Load<Material>("Materials/LineMat");
                         }
 
                         lineRenderer.material = m_LineMaterial;
