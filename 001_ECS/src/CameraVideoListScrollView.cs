@@ -250,15 +250,16 @@ public class CameraVideoListScrollView : MonoBehaviour,IEnhancedScrollerDelegate
         }
         // Removal runs only inside the confirmation callback, so the list is refetched and
         // reloaded after the data is gone.
+        var delModel = cellView.CurModel;
         this.SendMsgTipCom(() =>
         {
-            CameraVideoSystem.RemoveCameraVideoData(cellView.CurModel.uid);
+            CameraVideoSystem.RemoveCameraVideoData(delModel.uid);
             mCameraVideoUids=CameraVideoSystem.GetList();
             
             Scroller.ReloadData();
             
             // The property view is closed only when the removed path was the current one.
-            if (mCurSelectCameraVideoData == cellView.CurModel)
+            if (mCurSelectCameraVideoData == delModel)
             {
                 mCurSelectCameraVideoData = null;
                 mCurSelectCameraVideoPropertyView.OnClose();
