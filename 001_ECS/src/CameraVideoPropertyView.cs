@@ -203,6 +203,7 @@ public class CameraVideoPropertyView : MonoBehaviour, IEnhancedScrollerDelegate 
 
         // A click on a waypoint in the 3D view arrives as an index into CameraDataList. Clicking
         // the already selected waypoint is ignored.
+        m3DPointClick?.UnRegister();
         m3DPointClick = this.RegisterEvent<OnChoseCameraDataEvent>(callback =>
         {
             if (mCurSelectCameraVideoData == null)
@@ -356,9 +357,9 @@ public class CameraVideoPropertyView : MonoBehaviour, IEnhancedScrollerDelegate 
             return;
         }
 
-        if (mCurSelectCameraVideoData != null && !mCurSelectCameraVideoData._Selected.Value)
+        if (mCurSelectCameraData != null && mCurSelectCameraData._Selected.Value)
         {
-            CameraVideoSystem.CancelChoseCameraData(mCurSelectCameraVideoData.uid, cellView.DataIndex);
+            CameraVideoSystem.CancelChoseCameraData(mCurSelectCameraVideoData.uid, mCurSelectCameraVideoData.CameraDataList.IndexOf(mCurSelectCameraData));
         }
 
         OnSelectCameraData(cellView.DataIndex);
