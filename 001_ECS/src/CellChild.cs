@@ -32,10 +32,9 @@ public class CellChild : MonoBehaviour
         // Throws KeyNotFoundException if devName is not in the device map.
         currentDevice = GameMode.Instance.mDeviceMap[devName];
         SetType(currentDevice.state.Value);
-        // Added on every SetData call, so a reused row fires OnClick once per earlier call.
-        button.onClick.AddListener(() => {
-            OnClick();
-        });
+        // Registered once per row, so a reused row fires OnClick once per click.
+        button.onClick.RemoveListener(OnClick);
+        button.onClick.AddListener(OnClick);
         if (mDisposables!=null)
         {
             // Drops the subscription to the previous device before subscribing to the new one.
