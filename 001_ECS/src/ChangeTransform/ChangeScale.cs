@@ -559,6 +559,7 @@ namespace ChangeTransform
                 algorithmDataSave[t].Add(axis, null);
             }
             algorithmDataSave[t][axis] = temp;
+            algorithmData = temp;
 
             List<string> keys = new List<string>();
 
