@@ -308,10 +308,7 @@ public class ChosePalletTypeView : MonoBehaviour
         });
         // With a single category the dropdown stays hidden, because there is nothing to switch
         // between.
-        if (mDropdown.options.Count == 1)
-            mDropdown.Hide();
-        else
-            mDropdown.Show();
+        mDropdown.gameObject.SetActive(mDropdown.options.Count != 1);
         string name = _shelvesComponent.goodsName.Value;
         if (name == null || name.Equals("标准托盘"))
         {
