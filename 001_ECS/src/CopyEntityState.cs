@@ -35,8 +35,8 @@ public class CopyEntityState : IBaseState
             return;
         }
         ApplyTheState(t_Value);
-        // This runs after ApplyTheState so t_idS holds this copy's keys; in the parsed-ID branch
-        // t_idS is not cleared, so it still holds the keys from the previous copy.
+        // This runs after ApplyTheState so t_idS holds this copy's source keys; both branches
+        // refill t_idS.
         Singleton<OperationHistoryMgr>.Instance.SaveOperationDataToBin(OperationHistoryMgr.E_OperationType.CopyEntitys, t_idS.ToArray(), null);
     }
 
@@ -108,6 +108,7 @@ public class CopyEntityState : IBaseState
             // extra slots stay null when passed to ReplaceAllEntityFromSelected.
             Entity[] t_newEntitys = new Entity[t_Value.Length];
             int t_Counter = 0;
+            t_idS.Clear();
 
             // This branch matches the selection to the passed IDs by enumeration order, and its
             // counter indexes t_Value, so t_Value must hold at least as many entries as there are
@@ -122,6 +123,7 @@ public class CopyEntityState : IBaseState
                 Entity t_CopyEntity = Coordinator.Instance.CreateAndInitializedEntity(t_pos, t_ID,
                     t_CurTransC.Owner.ModelTableID, t_CurTransC.Owner.ModelTrans.name);
                 t_newEntitys[t_Counter] = t_CopyEntity;
+                t_idS.Add(t_CurTransC.Owner.ID.ToString());
 
                 var t_CopyTrans = Coordinator.Instance.GetComponent<TransformComponent>(t_CopyEntity);
 
