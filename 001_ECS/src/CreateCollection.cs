@@ -307,12 +307,11 @@ public class CreateCollection : MonoBehaviour, IController
         // 在编辑界面
         if (IsEdit)
         {
-            // When editing, one choice saves currentData as it was last stored, without reading
-            // the current inputs; the other closes.
+            // When editing, one choice saves the current inputs through Save; the other closes.
             this.SendMsgTipCom(() =>
             {
                 // 保存数据
-                CollectView.SaveCollectDataEvent?.Invoke(currentData);
+                Save();
             },20037, null, () =>
             {
                 // 关闭编辑界面
