@@ -95,8 +95,9 @@ public class CreateModelState : IBaseState
                 var t_rotAmount = 0;
                 t_Vec3 = raycastHit.point;
                 t_Vec3.y += _hightOffset;
-                // _dragVec3 is not recomputed here; it keeps the last frame's drag offset unless
-                // the adsorption call overwrites it.
+                // _dragVec3 is recomputed from the release point; the adsorption call may still
+                // overwrite it.
+                _dragVec3 = t_Vec3 - _entity.ModelTrans.position;
                 if (_adsorptionSystem.Call_CalculateTheNewDragVec3(t_Vec3, _entity.ModelTrans.position, ref _dragVec3, ref t_rotAmount))
                 {
                     _entity.ModelTrans.RotateAround(_entity.ModelTrans.position, Vector3.up, t_rotAmount);
