@@ -59,7 +59,7 @@ public class CsvReader : Singleton<CsvReader>
             DataColumn column;
             DataRow row;
 
-            StreamReader fileReader = File.OpenText(_dataTablesPath[t_type]);
+            using StreamReader fileReader = File.OpenText(_dataTablesPath[t_type]);
             DataTable csvDt = new DataTable(t_type.ToString());
             string strLine;
             string[] aryLine;
@@ -127,7 +127,7 @@ public class CsvReader : Singleton<CsvReader>
             DataColumn column;
             DataRow row;
 
-            StreamReader sr = new StreamReader(strReadCsvFilePath, Encoding.Default);
+            using StreamReader sr = new StreamReader(strReadCsvFilePath, Encoding.Default);
             string strLine;
             //除了标题行之外的数据都存于数组之中
             string[] aryLine;
