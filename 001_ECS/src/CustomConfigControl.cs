@@ -18,6 +18,7 @@ public class CustomConfigControl : BasicConfigControl
     public Button _AddNewAttributeToggleBtn;
 
     private uint _customConfigNum;
+    private bool _customConfigNumLoaded;
 
     public override void Call_OnInitializedThisPage(EquipPropertiesMgr t_mgr, bool t_editorState)
     {
@@ -34,6 +35,11 @@ public class CustomConfigControl : BasicConfigControl
 
         _AddNewAttributeToggleBtn.gameObject.SetActive(t_IsEditor);
 
+        if (t_IsEditor)
+        {
+            _customConfigNumLoaded = false;
+        }
+
         // Every item is assumed to be a ToggleEditor_Custom; the cast yields null otherwise.
         for (int i = 0; i < _attributeItems.Count; i++)
         {
@@ -48,7 +54,11 @@ public class CustomConfigControl : BasicConfigControl
 
         // The counter is written back after the base save so the next edit session resumes IDs
         // from here.
-        _equipPropertiesMgr.Call_SetTheCustomConfigsNumOfSelected(_customConfigNum);
+        if (_customConfigNumLoaded)
+        {
+            _equipPropertiesMgr.Call_SetTheCustomConfigsNumOfSelected(_customConfigNum);
+            _customConfigNumLoaded = false;
+        }
     }
 
     #region 对编辑器项的新增与移除：
@@ -103,12 +113,12 @@ public class CustomConfigControl : BasicConfigControl
     // 编辑器的事件：
     private void Event_AddTheNewEditorToggle()
     {
-        // The backup list matching the live list means nothing was added since the last reset, so
-        // the counter is reloaded from the selected type; otherwise it keeps counting from the
-        // last add.
-        if (_configuration_BackUp.Count == _configuration.Count)
+        // The first add of an edit session reloads the counter from the selected type; later adds
+        // keep counting from the last add.
+        if (!_customConfigNumLoaded)
         {
             _customConfigNum = _equipPropertiesMgr.Call_GetTheCustomConfigsNumOfSelected();
+            _customConfigNumLoaded = true;
         }
         // The ID comes from the per-type counter, not the list index, so IDs of removed custom
         // attributes are never handed out again while the counter keeps climbing.
