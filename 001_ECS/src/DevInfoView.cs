@@ -182,6 +182,14 @@ public class DevInfoView : MonoBehaviour
         mPropertyContainer.Register(noHeightView);
         noHeightView.OnInitUI();
         noHeightView.gameObject.Hide();
+        //高度改厚度
+        var heightToThicknessView = GetComponentInChildren<PropertyView_MELVATO>(true);
+        if (heightToThicknessView)
+        {
+            mPropertyContainer.Register(heightToThicknessView);
+            heightToThicknessView.OnInitUI();
+            heightToThicknessView.gameObject.Hide();
+        }
     }
 
     public void OpenPropertyView(ECS.Entity entity)
@@ -292,7 +300,7 @@ public class DevInfoView : MonoBehaviour
                 break;
 
             case DevPropertyEnum.高度改厚度:
-                curPropertyView = mPropertyContainer.Get<PropertyView_MELVATO>();
+                curPropertyView = mPropertyContainer.Get<PropertyView_MELVATO>() ?? mPropertyContainer.Get<PropertyView>();
                 break;
             case DevPropertyEnum.没有高度:
                 curPropertyView = mPropertyContainer.Get<PropertyView_NoHight>();
