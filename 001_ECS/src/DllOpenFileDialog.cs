@@ -45,7 +45,7 @@ public class OpenDialogDir
 {
     public IntPtr hwndOwner = IntPtr.Zero;
     public IntPtr pidlRoot = IntPtr.Zero;
-    public String pszDisplayName = "123";
+    public String pszDisplayName = new String(' ', 260);
     public String lpszTitle;
     public UInt32 ulFlags = 0;
     public IntPtr lpfn = IntPtr.Zero;
