@@ -54,8 +54,7 @@ public class DoubleInterfaceExtensionEquipment : MultiInterfaceEquipment
     {
         Vector3Int l_theDir = Vector3Int.zero;
         int l_index = 0;
-        // i is shared across all three loops; a break leaves i short of l_index, and the next loop
-        // then starts from that same interface.
+        // i is set to the start of each axis's interfaces before that axis's loop.
         int i = l_index;
 
         //确定X
@@ -70,6 +69,7 @@ public class DoubleInterfaceExtensionEquipment : MultiInterfaceEquipment
         }
 
         //确定Y
+        i = l_index;
         l_index += _EquipmentData._EditDirOfSize.y * 2;
         for (; i < l_index; i++)
         {
@@ -81,6 +81,7 @@ public class DoubleInterfaceExtensionEquipment : MultiInterfaceEquipment
         }
 
         //确定Z
+        i = l_index;
         l_index += _EquipmentData._EditDirOfSize.z * 2;
         for (; i < l_index; i++)
         {
@@ -167,9 +168,8 @@ public class DoubleInterfaceExtensionEquipment : MultiInterfaceEquipment
             j = l_min;
             for (; j < 0; j++)
             {
-                // New copies are created with a null parent here; the spacing loop below only
-                // reaches them if they end up under repeatedObj.
-                Singleton<PoolsManager>.Instance.GetObjByInstantiate(l_copyTrans.name, l_copyTrans, null);
+                // New copies are created under repeatedObj so the spacing loop below reaches them.
+                Singleton<PoolsManager>.Instance.GetObjByInstantiate(l_copyTrans.name, l_copyTrans, repeatedObj.transform);
             }
         }
 
