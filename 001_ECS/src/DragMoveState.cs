@@ -220,7 +220,7 @@ public class DragMoveState : IBaseState, IController
         // A gesture whose total travel is under 5 hundredths, measured as the sum of the absolute
         // axes, is treated as a click. For example (2,0,2) gives 4. Such a gesture only triggers
         // auto-binding and writes no history entry.
-        if (Mathf.Abs(_OperationVect3.x) + Mathf.Abs(_OperationVect3.y) + Mathf.Abs(_OperationVect3.z) < 5)
+        if (!_isTouchDownCtrl && Mathf.Abs(_OperationVect3.x) + Mathf.Abs(_OperationVect3.y) + Mathf.Abs(_OperationVect3.z) < 5)
         {
             _adsorptionSystem.Call_OnAutoBind();
             return;
