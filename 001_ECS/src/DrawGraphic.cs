@@ -1273,10 +1273,14 @@ public class DrawGraphic : MaskableGraphic
     public void RemoveTheGraphic(int t_graphicIndex)
     {
         VertexQuadInfo t_item = graphicList[t_graphicIndex];
-        // Vertices of every later graphic shift down by vertexNum, but their vertexIndex values
-        // are not changed here.
+        // Vertices of every later graphic shift down by vertexNum, so their vertexIndex values
+        // are moved down to match.
         vertexQuads.RemoveRange(t_item.vertexIndex, t_item.vertexNum);
         graphicList.RemoveAt(t_graphicIndex);
+        for (int i = t_graphicIndex; i < graphicList.Count; i++)
+        {
+            graphicList[i].vertexIndex -= t_item.vertexNum;
+        }
         SetVerticesDirty();
     }
 
