@@ -137,9 +137,11 @@ namespace ECS.AdsorptionFuncs {
             // Old links of the selected part are removed before the candidates are collected, so
             // parts it was attached to can be candidates again.
             _adsorptionSystem.Call_RemoveAllTheConnectByInterface (_selectedInfo);
-            // The selected entity is not skipped, so it can be a candidate for itself if its own
-            // type matches the target.
+            // The selected entity is skipped, so it is never a candidate for itself.
             foreach (AdsorptionSystem.AdsorptionInfo t_info in _adsorptionSystem.entitys.Values) {
+                if (t_info._AdsorptionComponent.Owner.ID == _selectedInfo._AdsorptionComponent.Owner.ID) {
+                    continue;
+                }
                 if (GlobalMath.IsMatchByBit (t_info._AdsorptionComponent.SelfMatchType, _targetMatch)) {
                     _waitCheckInfos.Add (t_info);
                 }
