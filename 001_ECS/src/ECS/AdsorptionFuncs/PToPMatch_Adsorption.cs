@@ -215,7 +215,8 @@ namespace ECS.AdsorptionFuncs
                         {
                             for (int j = 0; j < t_waitInfo._AdsorptionComponent.InterfaceNum; j++)
                             {
-                                if (t_waitInfo._InterfaceLinkedID[j] == GlobalData.MaxEntity)
+                                if (t_waitInfo._InterfaceLinkedID[j] == GlobalData.MaxEntity &&
+                                    t_selectedInfo._InterfaceLinkedID[i] == GlobalData.MaxEntity)
                                 {
                                     // If either side has an even interface type, facing is
                                     // accepted both ways; otherwise the two interfaces must face
