@@ -168,10 +168,12 @@ namespace ECS.AdsorptionFuncs
                             {
                                 Transform _selectedInterface = _selected._AdsorptionComponent.InterfaceRoot.GetChild(i);
                                 _unselectedTransC = _interactionsSystem.Entities[_unselected._AdsorptionComponent.Owner.ID];
-                                if (IsCanAttachTo(_selectedTransC, _selectedInterface.position, _selectedInterface.forward, _unselectedTransC))
+                                if (_unselected._InterfaceLinkedID.Count < _unselected._AdsorptionComponent.MaxMatchNum
+                                    && IsCanAttachTo(_selectedTransC, _selectedInterface.position, _selectedInterface.forward, _unselectedTransC))
                                 {
                                     _selected._InterfaceLinkedID[i] = _unselected._AdsorptionComponent.Owner.ID;
                                     _unselected._InterfaceLinkedID.Add(_selected._AdsorptionComponent.Owner.ID);
+                                    break;
                                 }
                             }
                         }
