@@ -163,9 +163,9 @@ namespace ECS.AdsorptionFuncs
 
             foreach (var item in _adsorptionSystem.entitys.Values)
             {
-                // Candidate targets carry the target bit and hold more link entries than their
+                // Candidate targets carry the target bit and hold fewer link entries than their
                 // InterfaceNum.
-                if (item._AdsorptionComponent.SelfMatchType.IsMatchByBit(_targetMatch) && item._InterfaceLinkedID.Count > item._AdsorptionComponent.InterfaceNum)
+                if (item._AdsorptionComponent.SelfMatchType.IsMatchByBit(_targetMatch) && item._InterfaceLinkedID.Count < item._AdsorptionComponent.InterfaceNum)
                     _waitCheckInfos.Add(item);
             }
         }
