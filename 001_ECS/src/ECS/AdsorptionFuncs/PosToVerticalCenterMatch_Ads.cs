@@ -133,6 +133,8 @@ namespace ECS.AdsorptionFuncs
                             var interfaceTem = unSelectedInfo._AdsorptionComponent.InterfaceRoot.GetChild(i);
                             foreach (var selectedInfo in _waitCheckInfos)
                             {
+                                if (selectedInfo._InterfaceLinkedID.Count >= selectedInfo._AdsorptionComponent.MaxMatchNum)
+                                    continue;
                                 // Expected height gap between the interfaces: half the target
                                 // model height minus 0.5.
                                 tempmatchH =_interactionsSystem.Entities[selectedInfo._AdsorptionComponent.Owner.ID].GetTheModelsSize().y * 0.5f - 0.5f; 
