@@ -62,7 +62,8 @@ namespace ECS
             //还原材质
             for(int i=0;i< _partDefaultColors.Count;i++)
             {
-                _PartsMats[i].SetColor("_AlbedoColor", _partDefaultColors[i]);
+                if (_PartsMats[i] != null)
+                    _PartsMats[i].SetColor("_AlbedoColor", _partDefaultColors[i]);
             }
 
             // These lists are emptied so a reused component starts with no parts.
@@ -80,7 +81,7 @@ namespace ECS
         public bool SetThePartsColor(Color t_targetColor, int t_colorIndex)
         {
             // Only the upper bound is checked; a negative index still throws.
-            if (t_colorIndex >= _PartsMats.Count)
+            if (t_colorIndex >= _PartsMats.Count || _PartsMats[t_colorIndex] == null)
             {
                 return false;
             }
@@ -113,7 +114,7 @@ namespace ECS
                 int.TryParse(t_index, out t_Index);
 
                 //避免越界
-                if (t_Index >= _PartsMats.Count)
+                if (t_Index >= _PartsMats.Count || _PartsMats[t_Index] == null)
                 {
                     return;
                 }
@@ -141,7 +142,8 @@ namespace ECS
         {
             for (int i = 0; i < _partDefaultColors.Count; i++)
             {
-                _PartsMats[i].SetColor("_AlbedoColor", _partDefaultColors[i]);
+                if (_PartsMats[i] != null)
+                    _PartsMats[i].SetColor("_AlbedoColor", _partDefaultColors[i]);
             }
         }
 
@@ -169,6 +171,8 @@ namespace ECS
                     {
                         _PartsMats.RemoveAt(i);
                         _PartsColors.RemoveAt(i);
+                        if (i < _partDefaultColors.Count)
+                            _partDefaultColors.RemoveAt(i);
                     }
                 }
             }
@@ -179,9 +183,11 @@ namespace ECS
                 Material t_targetMat = GetTheMaterialByName(t_transformc, _PartsNames[i]);
                 if (t_targetMat == null)
                 {
-                    // A name with no matching material leaves a null slot and no default colour is
-                    // cached for it.
+                    // A name with no matching material leaves a null slot and a placeholder default
+                    // colour keeps the indices aligned.
                     _PartsMats[i] = null;
+                    if (i >= _partDefaultColors.Count)
+                        _partDefaultColors.Add(_PartsColors[i]);
                     continue;
                 }
                 else
@@ -191,8 +197,7 @@ namespace ECS
                     //保存初始的颜色
                     if (i < _partDefaultColors.Count)
                     {
-                        // A default is saved only when the material is found, so a missing part
-                        // can leave the defaults list shorter than the names list.
+                        // The default is refreshed from the material when it is found.
                         _partDefaultColors[i] = _PartsColors[i];
                     }
                     else
