@@ -94,7 +94,7 @@ namespace ECS
                     if (t_OffsetDir)
                         _RgvNum.Value += t_RgvNumOffset;
                     else
-                        _RgvNum.Value -= t_RgvNumOffset;
+                        _RgvNum.Value = (byte)Mathf.Max(0, _RgvNum.Value - t_RgvNumOffset);
                     break;
                 case "_RgvType":
                     byte t_RgvTypeOffset = 0;
@@ -104,7 +104,7 @@ namespace ECS
                     if (t_OffsetDir)
                         _RgvType.Value += t_RgvTypeOffset;
                     else
-                        _RgvType.Value -= t_RgvTypeOffset;
+                        _RgvType.Value = (byte)Mathf.Max(0, _RgvType.Value - t_RgvTypeOffset);
 
                     break;
             }
