@@ -29,6 +29,12 @@ namespace ECS
                 return;
             }
 
+            if (validNum == componentsArray.Length)
+            {
+                SepLog.Log(LogCategory.Error, "数量超限");
+                return;
+            }
+
             uint newIndex = validNum;
             entityToIndexMap[entity.ID] = newIndex;
             indexToEntityMap[newIndex] = entity.ID;
@@ -43,6 +49,11 @@ namespace ECS
         /// </summary>
         public T GetTheUselessComponent(Entity entity)
         {
+            if (entityToIndexMap.TryGetValue(entity.ID, out uint existingIndex))
+            {
+                return componentsArray[existingIndex];
+            }
+
             // Returns null when all slots are in use; the array is never grown.
             if (validNum == componentsArray.Length)
             {
@@ -52,7 +63,7 @@ namespace ECS
 
             uint t_vaildIndex = validNum;
 
-            // An entity that already has a slot is remapped to the new one without freeing the old
+            // An entity that already has a slot keeps it; only a new entity is mapped to a fresh
             // slot.
             entityToIndexMap[entity.ID] = t_vaildIndex;
             indexToEntityMap[t_vaildIndex] = entity.ID;
