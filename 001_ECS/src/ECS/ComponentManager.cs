@@ -154,11 +154,29 @@ namespace ECS
             {
                 GetComponentArray<T>(t_componentName).RemoveData(entity);
 
-                int enumOrder = (int)GetComponentTypeByComponentName(t_componentName);
-                // Clears the shared deformation bit, so removing one deformation component also
-                // makes the others report absent, because the bit check comes first.
-                entity.Signature = GlobalMath.ModifyBit(entity.Signature, enumOrder, 0);
+                ComponentType componentType = GetComponentTypeByComponentName(t_componentName);
+                int enumOrder = (int)componentType;
+                // The shared deformation bit is only cleared once no other component of the same
+                // kind is still stored for this entity.
+                if (!HasOtherComponentOfType(t_componentName, componentType, entity))
+                    entity.Signature = GlobalMath.ModifyBit(entity.Signature, enumOrder, 0);
             }
+        }
+
+        /// <summary>
+        /// 判断实体是否还持有同一枚举类型下的其他组件
+        /// </summary>
+        private bool HasOtherComponentOfType(string t_componentName, ComponentType componentType, Entity entity)
+        {
+            foreach (var pair in componentArrays)
+            {
+                if (pair.Key == t_componentName || GetComponentTypeByComponentName(pair.Key) != componentType)
+                    continue;
+                var method = pair.Value.GetType().GetMethod("IsContainsTheEntity");
+                if (method != null && (bool)method.Invoke(pair.Value, new object[] { entity }))
+                    return true;
+            }
+            return false;
         }
 
         /// <summary>
