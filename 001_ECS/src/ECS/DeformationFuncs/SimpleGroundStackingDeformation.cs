@@ -122,6 +122,8 @@ namespace ECS.DeformationFuncs
                         temp_t = Singleton<PoolsManager>.Instance.GetObjFromAssetBundle(_goodsName, _goodsRoot);
                         Singleton<PoolsManager>.Instance.Call_SetTheColliderOfObj(true, temp_t);
                         temp_t.localRotation = Quaternion.identity;
+                        temp_t.localScale = new Vector3(_goodsSize.x * 1.0f / goodsDefaultSize.x,
+                            _goodsSize.y * 1.0f / goodsDefaultSize.y, _goodsSize.z * 1.0f / goodsDefaultSize.z);
                     }
                     else
                     {
