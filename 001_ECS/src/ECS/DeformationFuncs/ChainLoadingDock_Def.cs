@@ -47,7 +47,7 @@ namespace ECS.DeformationFuncs
             t_s_SaveTheScal.z = t_PlatesTexTiling.y;
             t_C_Plates.localScale = t_s_SaveTheScal;
 
-            t_ChainMeshR.sharedMaterial.SetTextureScale("_MainTex", t_PlatesTexTiling);
+            t_ChainMeshR.material.SetTextureScale("_MainTex", t_PlatesTexTiling);
 
         }
         public override void Call_ChangeWidth(float t_widthChange)
@@ -59,7 +59,7 @@ namespace ECS.DeformationFuncs
             t_s_SaveTheScal.x = t_PlatesTexTiling.x;
             t_C_Plates.localScale = t_s_SaveTheScal;
 
-            t_ChainMeshR.sharedMaterial.SetTextureScale("_MainTex", t_PlatesTexTiling);
+            t_ChainMeshR.material.SetTextureScale("_MainTex", t_PlatesTexTiling);
         }
     }
 }
