@@ -59,9 +59,9 @@ namespace ECS.DeformationFuncs
             base.OnResetTheDeformationToDefault();
             //链纹理的重置
             Vector2 t_tiling = Vector2.one;
-            // sharedMaterial is changed, so every renderer using this material gets the reset
-            // tiling.
-            t_ChainMeshR?.sharedMaterial.SetTextureScale("_MainTex", t_tiling);
+            t_ChainTexTiling = t_tiling;
+            // Only this renderer's own material copy gets the reset tiling.
+            t_ChainMeshR?.material.SetTextureScale("_MainTex", t_tiling);
         }
 
         #region 长
@@ -80,7 +80,7 @@ namespace ECS.DeformationFuncs
                 // Tiling y follows the plate's z scale, so a plate stretched to scale 2 repeats
                 // the texture twice and chain links keep their size.
                 t_ChainTexTiling.y = t_ChainPlates.localScale.z;
-                t_ChainMeshR.sharedMaterial.SetTextureScale("_MainTex", t_ChainTexTiling);
+                t_ChainMeshR.material.SetTextureScale("_MainTex", t_ChainTexTiling);
             }
             return true;
         }
@@ -99,7 +99,7 @@ namespace ECS.DeformationFuncs
             {
                 // Tiling x follows the plate's x scale for the same reason.
                 t_ChainTexTiling.x = t_ChainPlates.localScale.x;
-                t_ChainMeshR.sharedMaterial.SetTextureScale("_MainTex", t_ChainTexTiling);
+                t_ChainMeshR.material.SetTextureScale("_MainTex", t_ChainTexTiling);
             }
             return true;
         }
