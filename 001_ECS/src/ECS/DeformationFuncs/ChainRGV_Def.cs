@@ -43,9 +43,9 @@ namespace ECS.DeformationFuncs
 
         public override bool Call_SetTheSizeOfEntity(Vector3 t_newsize)
         {
-            base.Call_SetTheSizeOfEntity(t_newsize);
-
             Vector3 t_offset = t_newsize - _sizeOfBeforeEdit;
+
+            base.Call_SetTheSizeOfEntity(t_newsize);
 
             t_boxCollider.size += t_offset;
 
@@ -109,10 +109,11 @@ namespace ECS.DeformationFuncs
                 return false;
             }
             Vector2 t_offset = Vector2.one;
+            t_offset.x = t_T_CenterPlane.localScale.x;
             t_offset.y = t_T_CenterPlane.localScale.z;
 
-            // Writes to the shared material, so every renderer using it gets the same tiling.
-            t_ChainPlaneMeshR.sharedMaterial.SetTextureScale("_MainTex", t_offset);
+            // Writes to this renderer's own material copy, not the shared one.
+            t_ChainPlaneMeshR.material.SetTextureScale("_MainTex", t_offset);
             return true;
         }
         protected override bool ChangeWidth(float t_newWidth)
@@ -123,9 +124,10 @@ namespace ECS.DeformationFuncs
             }
 
             Vector2 t_offset = Vector2.one;
-            t_offset.y = t_T_CenterPlane.localScale.x;
+            t_offset.x = t_T_CenterPlane.localScale.x;
+            t_offset.y = t_T_CenterPlane.localScale.z;
 
-            t_ChainPlaneMeshR.sharedMaterial.SetTextureScale("_MainTex", t_offset);
+            t_ChainPlaneMeshR.material.SetTextureScale("_MainTex", t_offset);
             return true;
         }
 
