@@ -160,8 +160,8 @@ namespace ECS.DeformationFuncs
             }
 
             // The whole model is moved up by the same half so the bottom car stays on the floor;
-            // this uses the car's up axis, not world up.
-            orb = _bottomCar.up * (t_subHeight * 0.5f);
+            // this uses the car's up axis (the model root's when the car is missing), not world up.
+            orb = (null != _bottomCar ? _bottomCar.up : _selfTransC.Owner.ModelTrans.up) * (t_subHeight * 0.5f);
             _selfTransC.SetTheModelsPos(_selfTransC.GetTheModelsPos() + orb);
 
             // Scale is additive relative to the rest pillar height: a 3.6 change on a pillar of
