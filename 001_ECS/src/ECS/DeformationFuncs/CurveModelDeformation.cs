@@ -227,6 +227,7 @@ namespace ECS.DeformationFuncs {
 				t_frontLeg2.localScale = t_scale;
 				t_rearLeg1.localScale = t_scale;
 				t_rearLeg2.localScale = t_scale;
+				t_HightOfBeforeEdit = t_newHight;
 				//实体变更了前后腿的高度，位置要重新设置
 				t_delta *= 0.5f;
 				//面板的位置
@@ -282,7 +283,7 @@ namespace ECS.DeformationFuncs {
 				else {
 					float t_sin = Mathf.Abs(Mathf.Sin(t_CurveRad));
 					t_modelSize.z = (t_roadWidth + t_circleRadius) * (1f + t_sin);
-					t_centerPos.z = t_sin - t_modelSize.z * 0.5f;
+					t_centerPos.z = (t_roadWidth + t_circleRadius) * t_sin - t_modelSize.z * 0.5f;
 				}
 			}
 			else {
