@@ -88,7 +88,7 @@ namespace ECS.DeformationFuncs
         {
             //链纹理的重置
             Vector2 t_tiling = Vector2.one;
-            t_ChainMeshR?.sharedMaterial.SetTextureScale("_MainTex", t_tiling);
+            t_ChainMeshR?.material.SetTextureScale("_MainTex", t_tiling);
 
             base.OnResetTheDeformationToDefault();
         }
@@ -141,7 +141,8 @@ namespace ECS.DeformationFuncs
             // Tiling y follows the chain's z scale, so the texture repeats as the chain is
             // stretched.
             t_tiling.y = t_L_Chain.localScale.z;
-            t_ChainMeshR.sharedMaterial.SetTextureScale("_MainTex", t_tiling);
+            t_ChainMeshR.material.SetTextureScale("_MainTex", t_tiling);
+            t_R_Chain.GetComponent<MeshRenderer>().sharedMaterial = t_ChainMeshR.material;
 
             return true;
         }

@@ -62,6 +62,8 @@ namespace ECS.DeformationFuncs
             t_R_C_VertBeamEdge = t_liftDock.Find("链条架端头006");
 
             t_C_Chain = t_liftDock.Find("链条03");
+            // The centre chain shares the left chain's own material copy, as the right chain does.
+            t_C_Chain.GetComponent<MeshRenderer>().sharedMaterial = t_ChainMeshR.material;
         }
        /// <summary>
        /// The chain material is shared, so its tiling is put back to 1 by 1 before the base resets
