@@ -113,7 +113,7 @@ namespace ECS.DeformationFuncs
                         tr2.localScale = scale;
                         tr2.localRotation = Quaternion.identity;
                         num++;
-                        t.x -= t_shelvesPadding - scale.x;
+                        t.x -= t_shelvesPadding + scale.x;
                         Transform tr3 = verticalEdgeRoot.GetChild(num);
                         tr3.localPosition = t;
                         tr3.localScale = scale;
