@@ -206,7 +206,7 @@ namespace ECS.DeformationFuncs {
                         tf.localScale = size;
                         tf.localRotation = Quaternion.identity;
                         index++;
-                        localPos.x -= (t_shelvesPadding - size.x);
+                        localPos.x -= (t_shelvesPadding + size.x);
                         tf = verticalEdgeRoot.GetChild(index);
                         tf.localPosition = localPos;
                         tf.localScale = size;
@@ -409,8 +409,8 @@ namespace ECS.DeformationFuncs {
             tempPos.x = -tempPos.x;
             if (t_isDoubleRow) {
                 //偏移一半长度
-                tempPos.x -= (t_gridSize.x + t_shelvesPadding) * 1.5f;
-                disT = t_shelvesPadding * 3 + t_gridSize.x * 3 + t_aisleWidth;
+                tempPos.x -= (t_gridSize.x + t_shelvesPadding);
+                disT = t_shelvesPadding * 3 + t_gridSize.x * 4 + t_aisleWidth;
                 tempPos.x += disT;
                 tempSize.x = t_gridSize.x * 4 + t_shelvesPadding * 3;
                 for (i = 1; i < t_aisleNum; i++) {
