@@ -236,7 +236,7 @@ namespace ECS.DeformationFuncs
                 Singleton<PoolsManager>.Instance.GetObjFromAssetBundle("落地机-链式载货台", t_LoadingDock).localPosition = Vector3.zero;
 
                 // 重置 载货台 对象
-                ResetTheLoadingDockObj();
+                ResetTheLoadingDockObjAndLists();
 
                 //竖梁的 长度变化 （向后移一坨 ）
                 t_startSize -= _defaultLengthOfVertBeam;
@@ -288,7 +288,7 @@ namespace ECS.DeformationFuncs
             Singleton<PoolsManager>.Instance.GetObjFromAssetBundle("落地机-辊道载货台", t_LoadingDock).localPosition = Vector3.zero;
 
             // 重置 载货台 对象
-            ResetTheLoadingDockObj();
+            ResetTheLoadingDockObjAndLists();
 
             //竖梁的 长度变化 （向后移一坨 ）
             t_startSize -= _defaultLengthOfVertBeam;
@@ -515,6 +515,26 @@ namespace ECS.DeformationFuncs
         }
 
 
+        // 重置载货台对象，并把部件列表中的旧载货台部件替换为新部件
+        private void ResetTheLoadingDockObjAndLists()
+        {
+            Transform[] t_oldParts = { t_LoadingDock_L_VertBeam, t_LoadingDock_R_VertBeam, t_LoadingDock_F_L_BeamEdge, t_LoadingDock_F_R_BeamEdge, t_LoadingDock_R_L_BeamEdge, t_LoadingDock_R_R_BeamEdge };
+            ResetTheLoadingDockObj();
+            Transform[] t_newParts = { t_LoadingDock_L_VertBeam, t_LoadingDock_R_VertBeam, t_LoadingDock_F_L_BeamEdge, t_LoadingDock_F_R_BeamEdge, t_LoadingDock_R_L_BeamEdge, t_LoadingDock_R_R_BeamEdge };
+
+            System.Collections.Generic.List<Transform>[] t_lists = { _length_Front_Objs, _length_Middle_Objs, _length_Rear_Objs, _width_Left_Objs, _width_Middle_Objs, _width_Right_Objs, _height_Top_Objs, _height_Middle_Objs, _height_Botton_Objs };
+            foreach (System.Collections.Generic.List<Transform> t_list in t_lists)
+            {
+                for (int k = 0; k < t_oldParts.Length; k++)
+                {
+                    int t_i = t_list.IndexOf(t_oldParts[k]);
+                    if (t_i < 0) continue;
+                    if (t_newParts[k] == null) t_list.RemoveAt(t_i);
+                    else t_list[t_i] = t_newParts[k];
+                }
+            }
+        }
+
         // 重置形变时，实时摆正横梁,横梁会影响的，所以需要重置
         private void ResetTheAdsorption()
         {
@@ -622,10 +642,10 @@ namespace ECS.DeformationFuncs
             UpdateWidthOfFramework(t_changeValue, t_changeScale);
 
 
-            // 载货台横梁本身变化 （z为宽）
+            // 载货台横梁本身变化 （x为宽）
             Vector3 t_newscale = t_ChainFrontBeam.localScale;
             // The scale step is added and not assigned, so repeated calls add up their changes.
-            t_newscale.z += t_changeScale;
+            t_newscale.x += t_changeScale;
 
             t_ChainFrontBeam.localScale = t_newscale;
             // The rear beam takes the front beam's scale, so both always end up the same width.
