@@ -927,14 +927,32 @@ namespace ECS.DeformationFuncs
                 
                 if (!isNew)
                 {
-                    // Reached only when every try in a row hit a slot already taken. This happens
-                    // mostly when goodsNum comes close to the rows × cols × 2 × shelves slot
-                    // count.
+                    tuple = FindFreeGridSlot(t_shelvesC.gridTable.Value, hashSet);
+                    isNew = tuple != null && hashSet.Add(tuple);
+                }
+                
+                if (!isNew)
+                {
+                    // Reached only when no free slot is left, which happens when goodsNum exceeds
+                    // the rows × cols × 2 × shelves slot count.
                     throw new InvalidOperationException("无法为所有商品找到唯一的货架位置索引。");
                 }
                 _goodsGridIndex.Add(new Shelves_DefComponent.ShelvesGridInfo()
                     {_girdRow = tuple.Item1, _girdCol = tuple.Item2, _positionIndex = tuple.Item3,_shelvesIndex=tuple.Item4});
             }
+        }
+        
+        private static Tuple<int, int, int, int> FindFreeGridSlot(Vector3Int table, HashSet<Tuple<int, int, int, int>> used)
+        {
+            for (int s = 0; s < table.z; s++)
+                for (int r = 0; r < table.y; r++)
+                    for (int c = 0; c < table.x; c++)
+                        for (int p = 0; p < 2; p++)
+                        {
+                            Tuple<int, int, int, int> t = Tuple.Create(r, c, p, s);
+                            if (!used.Contains(t)) return t;
+                        }
+            return null;
         }
         
         /// <summary>
