@@ -91,9 +91,9 @@ namespace ECS.DeformationFuncs
             _goodsName = t_goodsName;
             goodsDefaultSize = GetTheGoodsDefaultSize(t_goodsName);
             _goodsSize = goodsDefaultSize;
-            // Any direction other than 0 counts as rotated for the layout, so x and z of the
+            // An odd quarter turn counts as rotated for the layout, so x and z of the
             // footprint are swapped.
-            _selfTransC.Size.Value = UpdateTheGoodsPos(_gridTable, goodsDefaultSize, _goodsDir != 0);
+            _selfTransC.Size.Value = UpdateTheGoodsPos(_gridTable, goodsDefaultSize, Mathf.Abs(_goodsDir % 180) == 90);
         }
 
         /// <summary>
@@ -115,7 +115,7 @@ namespace ECS.DeformationFuncs
                 // example going from 0 to 90 adds 90.
                 _goodsRoot.GetChild(i).Rotate(_goodsRoot.up, tempRot);
             }
-            _selfTransC.Size.Value = UpdateTheGoodsPos(_gridTable, _goodsSize, _goodsDir != 0);
+            _selfTransC.Size.Value = UpdateTheGoodsPos(_gridTable, _goodsSize, Mathf.Abs(_goodsDir % 180) == 90);
         }
 
         public void Call_SetTheGridTable(Vector3Int t_table)
@@ -134,6 +134,8 @@ namespace ECS.DeformationFuncs
                         temp_t = Singleton<PoolsManager>.Instance.GetObjFromAssetBundle(_goodsName, _goodsRoot);
                         Singleton<PoolsManager>.Instance.Call_SetTheColliderOfObj(true, temp_t);
                         temp_t.localRotation = Quaternion.identity;
+                        temp_t.localScale = new Vector3(_goodsSize.x * 1.0f / goodsDefaultSize.x,
+                            _goodsSize.y * 1.0f / goodsDefaultSize.y, _goodsSize.z * 1.0f / goodsDefaultSize.z);
                         // The first goods is rotated to the current direction, and clones inherit
                         // that rotation from child 0.
                         temp_t.Rotate(Vector3.up, _goodsDir, Space.Self);
@@ -162,7 +164,7 @@ namespace ECS.DeformationFuncs
             }
             //计算货物的位置
             _gridTable = t_table;
-            _selfTransC.Size.Value = UpdateTheGoodsPos(t_table, _goodsSize, _goodsDir != 0);
+            _selfTransC.Size.Value = UpdateTheGoodsPos(t_table, _goodsSize, Mathf.Abs(_goodsDir % 180) == 90);
         }
 
         /// <summary>
@@ -185,7 +187,7 @@ namespace ECS.DeformationFuncs
             }
 
             _goodsSize = t_goodsSize;
-            _selfTransC.Size.Value = UpdateTheGoodsPos(_gridTable, t_goodsSize, _goodsDir != 0);
+            _selfTransC.Size.Value = UpdateTheGoodsPos(_gridTable, t_goodsSize, Mathf.Abs(_goodsDir % 180) == 90);
         }
 
         //新的数量<现在的数量 ，则对物体进行回收
@@ -242,7 +244,7 @@ namespace ECS.DeformationFuncs
                 }
             }
             //计算货物的位置
-            UpdateTheGoodsPos(_gridTable, _goodsSize, _goodsDir != 0);
+            UpdateTheGoodsPos(_gridTable, _goodsSize, Mathf.Abs(_goodsDir % 180) == 90);
         }
 
         //物体在X、Y、Z轴方向总共会占用多少距离

@@ -211,7 +211,7 @@ namespace ECS.MotionSimulationFuncs
             GetTheMotionPathIndex(t_motionInfo._PathName.Value, ref lineIndex);
 
             // Reserves the next cell even if the good never arrives; every call uses up a slot.
-            Vector3 returnPos = GetThePosByGridIndex(_releaseGoodsIndex, _groundStackingC.goodsDir.Value != 0);
+            Vector3 returnPos = GetThePosByGridIndex(_releaseGoodsIndex, Mathf.Abs(_groundStackingC.goodsDir.Value % 180) == 90);
 
             returnPos = _goodsRoot.TransformPoint(returnPos);
             _releaseGoodsIndex++;
@@ -280,7 +280,7 @@ namespace ECS.MotionSimulationFuncs
         /// <returns>空位置</returns>
         private Vector3 GetThePosOfNullGrid(int t_offsetIndex = 0)
         {
-            return GetThePosByGridIndex(_goodsRoot.childCount+ t_offsetIndex , _groundStackingC.goodsDir.Value != 0);
+            return GetThePosByGridIndex(_goodsRoot.childCount+ t_offsetIndex , Mathf.Abs(_groundStackingC.goodsDir.Value % 180) == 90);
         }
 
         /// <summary>
@@ -362,7 +362,7 @@ namespace ECS.MotionSimulationFuncs
         
             // Runs on every reset so both newly made and surviving goods return to the canonical
             // grid order.
-            UpdateTheGoodsPos(_groundStackingC.gridTable.Value, _groundStackingC.goodsSize.Value, _groundStackingC.goodsDir.Value != 0);
+            UpdateTheGoodsPos(_groundStackingC.gridTable.Value, _groundStackingC.goodsSize.Value, Mathf.Abs(_groundStackingC.goodsDir.Value % 180) == 90);
         }
 
 
@@ -400,7 +400,7 @@ namespace ECS.MotionSimulationFuncs
         /// <summary>
         /// Returns the centre of the first cell relative to an area centred on the origin: half of
         /// (area minus one good) in metres, on the negative x and z sides. A 90-degree turn
-        /// (goodsDir non-zero) swaps the footprint. Example: 3 goods of 100 with gap 10 → area 320
+        /// (an odd quarter turn of goodsDir) swaps the footprint. Example: 3 goods of 100 with gap 10 → area 320
         /// → offset -1.1.
         /// </summary>
         private Vector3 GetTheLeftBottonPosOfArea(Vector3Int t_gridTabal, Vector3Int t_goodsSize, int _goodsInterval, bool t_isRotate)
