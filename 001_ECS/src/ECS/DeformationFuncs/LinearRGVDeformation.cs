@@ -278,6 +278,7 @@ namespace ECS.DeformationFuncs
                         obj.localScale = t_item.localScale;
                         _selfTransC.Call_AddTheNewChildObj(obj);
                         _rgvColliderEvent.Call_AddTheNewChildObj(obj.gameObject);
+                        _rgvObjs.Add(obj);
                         // The next shuttle is placed relative to the one just added, so the line
                         // keeps growing forward.
                         t_item = obj;
@@ -297,6 +298,7 @@ namespace ECS.DeformationFuncs
                         obj.localScale = t_item.localScale;
                         _selfTransC.Call_AddTheNewChildObj(obj);
                         _rgvColliderEvent.Call_AddTheNewChildObj(obj.gameObject);
+                        _rgvObjs.Add(obj);
                         t_item = obj;
                     }
                 }
@@ -347,7 +349,7 @@ namespace ECS.DeformationFuncs
                 // The replacement comes from the asset bundle of the target type and takes over
                 // the old one's rotation and scale.
                 Transform t_newItem = Singleton<PoolsManager>.Instance.GetObjFromAssetBundle(t_assName, _dockObj);
-                t_newItem.localPosition = Vector3.zero;
+                t_newItem.position = t_item.position;
                 t_newItem.rotation = t_item.rotation;
                 t_newItem.localScale = t_item.localScale;
                 t_newItem.SetParent(_dockObj);
@@ -357,19 +359,13 @@ namespace ECS.DeformationFuncs
                 // default size with that one before pooling.
                 if (t_type != 0)
                 {
-                    for (int j = 0; j < _rgvObjs.Count; j++)
-                    {
-                        _rollerRgvDef.OnEnterTheFuncs(_selfTransC, _sizeOfRgvBeforeEdit);
-                        _rollerRgvDef.Call_SetTheSizeOfEntity(_defaultSizeOfRGV, j);
-                    }
+                    _rollerRgvDef.OnEnterTheFuncs(_selfTransC, _sizeOfRgvBeforeEdit);
+                    _rollerRgvDef.Call_SetTheSizeOfEntity(_defaultSizeOfRGV, i);
                 }
                 else
                 {
-                    for (int j = 0; j < _rgvObjs.Count; j++)
-                    {
-                        _chainRgvDef.OnEnterTheFuncs(_selfTransC, _sizeOfRgvBeforeEdit);
-                        _chainRgvDef.Call_SetTheSizeOfEntity(_defaultSizeOfRGV, j);
-                    }
+                    _chainRgvDef.OnEnterTheFuncs(_selfTransC, _sizeOfRgvBeforeEdit);
+                    _chainRgvDef.Call_SetTheSizeOfEntity(_defaultSizeOfRGV, i);
                 }
 
                 Singleton<PoolsManager>.Instance.PushObj(t_item);
