@@ -110,9 +110,9 @@ namespace ECS.DeformationFuncs {
                         temptf.localPosition = tempPos;
                     }
                 }
-                // Each pole in a pair moves by a quarter of the width change, because disSize.y
-                // was already halved.
-                totalSize.x = disSize.y * 0.5f;
+                // Each pole in a pair moves by half the width change, which disSize.y already
+                // holds.
+                totalSize.x = disSize.y;
                 totalSize.y = 0.0f;
                 totalSize.z = 0.0f;
                 //更新立杆
@@ -136,11 +136,11 @@ namespace ECS.DeformationFuncs {
                 tempPos = endEdgeRoots[0].GetChild(2).localScale;
                 tempPos.x = size.y;
                 tempCheck = endEdgeRoots[0].GetChild(0).localPosition;
-                // The end pieces are placed from the new depth at ±half a cell, which assumes
-                // children 0 and 1 are the front and back pieces.
-                tempCheck.x = -size.x * 0.5f;
+                // The side pieces are placed at ±half the new width, which assumes
+                // children 0 and 1 are the side pieces.
+                tempCheck.x = -size.y * 0.5f;
                 tempLast = endEdgeRoots[0].GetChild(0).localPosition;
-                tempLast.x = size.x * 0.5f;
+                tempLast.x = size.y * 0.5f;
                 foreach (Transform tf in endEdgeRoots) {
                     tf.GetChild(2).localScale = tempPos;
                     tf.GetChild(3).localScale = tempPos;
@@ -175,7 +175,7 @@ namespace ECS.DeformationFuncs {
                     }
                 }
                 totalSize.x = 0;
-                totalSize.y += disSize.z * gridTable.y * 0.5f;
+                totalSize.y = disSize.z * gridTable.y * 0.5f;
                 totalSize.z = 0;
                 foreach (Transform tf in endEdgeRoots) {
                     for (i = 0; i < tf.childCount; i++) {
@@ -189,7 +189,7 @@ namespace ECS.DeformationFuncs {
             }
             // gridSize is committed only after every step above has used the old-to-new
             // difference.
-            gridSize += disSize;
+            gridSize = size;
             UpdateTheShelvsCollider();
             if (isMotionPathChange) {
                 ResetTheMotionPath();
@@ -203,8 +203,8 @@ namespace ECS.DeformationFuncs {
             if (Mathf.Abs(t_newLegsHeight - shelvesLegsHeight) < 0.01f)
                 return;
             base.Call_SetTheShelvesLegs(t_newLegsHeight);
-            // shelvesLegsHeight still holds the old value here and is only updated after it is
-            // used in the dir-plane position below.
+            // shelvesLegsHeight still holds the old value here and is only updated further
+            // below.
             float heightDis = t_newLegsHeight - shelvesLegsHeight;
             //修改立杆的高度
             Vector3 temptt = Vector3.zero;
@@ -234,7 +234,7 @@ namespace ECS.DeformationFuncs {
             }
             //由于自身中心点和进销口所在中心点并不在同一位置所以导致该设备所在的整体虚线框发生转变，导致需要进行修改
             _selfTransC.SetTheModelsPos(temptt + _selfTransC.GetTheModelsPos());
-            UpdateTheDirPlanePos((gridTable.y * gridSize.z + shelvesLegsHeight) * 0.5f);
+            UpdateTheDirPlanePos((gridTable.y * gridSize.z + t_newLegsHeight) * 0.5f);
             shelvesLegsHeight = t_newLegsHeight;
             // Goods move by half the leg change, matching the shift of the horizontal poles.
             heightDis *= 0.5f;
@@ -355,6 +355,8 @@ namespace ECS.DeformationFuncs {
 
             gridTable.y = t_row;
             UpdateTheShelvsCollider();
+            ResetTheMotionPath();
+            ResetTheAdsorption();
             Call_UpdateTheNumOfGoods_ChangeTable();
         }
         //设置货架层间隔
@@ -373,9 +375,11 @@ namespace ECS.DeformationFuncs {
             for (int i = 0; i < horizontalPoleRoots.Count; i++) {
                 horizontalPoleRoots[i].localPosition -= temPos;
                 verticalPoleRoots[i].localPosition -= temPos;
+                endEdgeRoots[i].localPosition -= temPos;
                 i++;
                 horizontalPoleRoots[i].localPosition += temPos;
                 verticalPoleRoots[i].localPosition += temPos;
+                endEdgeRoots[i].localPosition += temPos;
             }
             // Goods are shifted by the same half interval so they stay on their racks.
             Call_UpdateThePosOfGoods(intervalDis * 0.5f);
