@@ -78,7 +78,7 @@ namespace ECS.DeformationFuncs
                 {
                     offsetZ -= 1;
                 }
-                else
+                else if (hrailNum > 0)
                 {
                     // With 0 or 1 rows left over, the last full group is folded into the
                     // remainder: 6 or 7 pairs instead of one more 6-pair group.
