@@ -1066,10 +1066,10 @@ namespace ECS.DeformationFuncs {
             } else {
                 Transform temp = null;
                 float rootHighOfLifting;
-                // New lifts come from the template root height and are stretched to the new rack
-                // height. The 0.55 is the fixed margin above the rack, also used in
-                // UpdateAllTheLiftingObj.
-                float newLifingHigh = _totalSize.y + 0.55f;
+                // New lifts come from the template root height and are stretched to the current
+                // model height; UpdateTheSizeOfEquipment then stretches them with the others. The
+                // 0.55 is the fixed margin above the rack, also used in UpdateAllTheLiftingObj.
+                float newLifingHigh = _selfTransC.GetTheModelsSize().y + 0.55f;
                 if (t_isLiftingOfGoods) {
                     rootHighOfLifting = 1.6f;
                     for (int i = t_objRoot.childCount; i < t_numOfNeed; i++) {
