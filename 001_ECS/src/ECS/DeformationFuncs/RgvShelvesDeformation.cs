@@ -309,8 +309,8 @@ namespace ECS.DeformationFuncs
             //次轨道为双层横轨道 有一份是货架的
             //因此需要增加一排
             t_pos.x = 0;
-            // Each row gets a pair of rails 1 unit apart, then a 0.5 gap to the next pair, so
-            // pairs run 1.5 apart regardless of _gridSize.z.
+            // Each row gets a pair of rails 1 unit apart, then a gap to the next pair, so
+            // pairs run _gridSize.z apart.
             t_pos.y = -(_totalSize.y * 0.5f);
             t_pos.y += _heightOfLegs;
             t_pos.z = -_totalSize.z * 0.5f + 0.25f;
@@ -333,7 +333,7 @@ namespace ECS.DeformationFuncs
                     t_Track = _secondaryTrackRoot.GetChild(t_thisIndex);
                     t_Track.localPosition = t_tempPos;
                     t_Track.localScale = t_scale;
-                    t_tempPos.z += 0.5f;
+                    t_tempPos.z += _gridSize.z - 1;
                     ++t_thisIndex;
                 }
             }
