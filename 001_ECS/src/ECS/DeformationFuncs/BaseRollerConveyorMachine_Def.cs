@@ -106,7 +106,7 @@ namespace ECS.DeformationFuncs
                     t_RollerRoot.GetChild(t_index).localPosition = t_rollerStartPos + (t_index + 0.5f) * t_RollerPadding * Vector3.forward;
                 }
                 //回收过多的滚筒
-                for (int t_index = t_RollerRoot.childCount - 1; t_index >= t_RollerNum; t_index--)
+                for (int t_index = t_RollerRoot.childCount - 1; t_index >= Mathf.Max(t_RollerNum, 1); t_index--)
                 {
                     // Pushed from the end down to the new count, so the remaining rollers keep
                     // their order.

@@ -285,7 +285,7 @@ namespace ECS.DeformationFuncs
             // Removes from the end backwards so indices below stay valid while children are
             // pooled.
             i = t_RollerRoot.childCount - 1;
-            for (; i >= t_RollerNum; i--)
+            for (; i >= Mathf.Max(t_RollerNum, 1); i--)
             {
                 Singleton<PoolsManager>.Instance.PushObj(t_RollerRoot.GetChild(i));
             }

@@ -474,7 +474,7 @@ namespace ECS.DeformationFuncs
                     t_rollerRoot.GetChild(i).localPosition = t_rollerStartPos + ((float)i + 0.5f) * t_RollerPadding * Vector3.forward;
                 
                 // 收回多余的辊筒
-                for (int i = t_rollerRoot.childCount - 1; i >= t_RollerNum; i--)
+                for (int i = t_rollerRoot.childCount - 1; i >= Mathf.Max(t_RollerNum, 1); i--)
                     Singleton<PoolsManager>.Instance.PushObj(t_rollerRoot.GetChild(i));
             }
         }

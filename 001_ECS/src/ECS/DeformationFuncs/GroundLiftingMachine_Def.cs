@@ -604,7 +604,7 @@ namespace ECS.DeformationFuncs
                 i = t_Rollers.childCount - 1;
                 // Runs from the last child down so each index stays valid while extras are pushed
                 // out.
-                for (; i >= t_RollerNum; i--)
+                for (; i >= Mathf.Max(t_RollerNum, 1); i--)
                 {
                     Singleton<PoolsManager>.Instance.PushObj(t_Rollers.GetChild(i));
                 }

@@ -250,7 +250,7 @@ namespace ECS.DeformationFuncs
                 }
                 // Removal runs from the end so the indices of the rollers still to be pushed stay
                 // valid while children go back to the pool.
-                for (i = t_RollerRoot.childCount - 1; i >= t_RollerNum; i--)
+                for (i = t_RollerRoot.childCount - 1; i >= Mathf.Max(t_RollerNum, 1); i--)
                 {
                     Singleton<PoolsManager>.Instance.PushObj(t_RollerRoot.GetChild(i));
                 }

@@ -156,7 +156,7 @@ namespace ECS.DeformationFuncs
             }
             // Pools from the last child down so lower indices are not shifted during removal.
             i = t_rollerRoot.childCount - 1;
-            for (; i >= t_RollerNum; i--)
+            for (; i >= Mathf.Max(t_RollerNum, 1); i--)
             {
                 Singleton<PoolsManager>.Instance.PushObj(t_rollerRoot.GetChild(i));
             }

@@ -152,7 +152,7 @@ namespace ECS.DeformationFuncs
                 // Extra rollers are returned from the end so the lower indices that were placed
                 // above stay intact.
                 childIndex = t_RollerRoot.childCount - 1;
-                while (childIndex >= t_RollerNum)
+                while (childIndex >= Mathf.Max(t_RollerNum, 1))
                 {
                     PoolsManager.Instance.PushObj(t_RollerRoot.GetChild(childIndex));
                     childIndex--;
