@@ -28,8 +28,8 @@ namespace ECS.DeformationFuncs
             _selfTransC.Owner.ModelTrans.localScale = t_v;
 
             t_v = _selfTransC.GetTheModelsPos();
-            // The model is raised by the full height change, not half.
-            t_v.y += t_val;
+            // The model is raised by half the height change.
+            t_v.y += t_val * 0.5f;
             _selfTransC.SetTheModelsPos(t_v);
 
             return true;
