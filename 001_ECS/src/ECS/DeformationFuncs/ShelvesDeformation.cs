@@ -631,8 +631,8 @@ namespace ECS.DeformationFuncs
             {
                 Tuple<int, int, int, int> newIndex;
                 bool added;
-                // The retry cap is four draws per cell. If no unique slot is found within it, an
-                // exception is thrown instead of looping forever.
+                // The retry cap is four draws per cell. If no unique slot is found within it, the
+                // free slots are scanned in order, and an exception is thrown only if none is left.
                 int maxIterations = t_shelvesC.gridTable.Value.y * t_shelvesC.gridTable.Value.x * 4;
                 int iterationCount = 0;
                 // 检查并添加新的索引组合到 HashSet 中
@@ -649,6 +649,15 @@ namespace ECS.DeformationFuncs
                     added = generatedIndexes.Add(newIndex);
                     iterationCount++;
                 } while (!added && iterationCount < maxIterations);
+
+                for (int r = 0; r < t_shelvesC.gridTable.Value.y && !added; r++)
+                for (int c = 0; c < t_shelvesC.gridTable.Value.x && !added; c++)
+                for (int p = 0; p < 2 && !added; p++)
+                for (int s = 0; s < 2 && !added; s++)
+                {
+                    newIndex = new Tuple<int, int, int, int>(r, c, p, s);
+                    added = generatedIndexes.Add(newIndex);
+                }
 
                 if (!added)
                 {
