@@ -227,7 +227,8 @@ namespace ECS.DeformationFuncs
 
             _pillarRadius = t_newRadius;
             _heightOfElevator2Ground = t_heightOfElevator2Ground;
-            // This uses the stored elevator height, not t_newHightOfTheElevator.
+            _elevationHight = t_newHightOfTheElevator;
+            // This uses the stored elevator height, which now holds t_newHightOfTheElevator.
             UpdateTheElevatorPos(_hightOfPillar, _elevationHight, _heightOfElevator2Ground, _circleRadius, _roadWidth);
             ResetTheInterfacePartsSize(_roadWidth);
             ResetTheAdsorption();
@@ -421,8 +422,7 @@ namespace ECS.DeformationFuncs
         private bool UpdateTheElevatorAngleAndDeltaHigh(ref int t_rotateAngle, float t_elevatorHeight)
         {
             // C# % keeps the sign, so -90 stays -90 and 450 becomes 90.
-            t_rotateAngle = t_rotateAngle % 360;
-            int t_newAngle = CalculateTotalRotation(t_rotateAngle, t_elevatorHeight);
+            int t_newAngle = CalculateTotalRotation(t_rotateAngle % 360, t_elevatorHeight);
             if (t_newAngle < 0)
             {
                 return false;
