@@ -157,7 +157,7 @@ namespace ECS.DeformationFuncs
                     lifting = _liftingRoot.GetChild(i);
                     SetTheHeightAndLengthOfTheLifting(lifting, oldHigh, 6f, _highOfDefaultParts, oldTrackLength, 15f, _lengthOfDefaultParts);
                     SetTheWidthOfTheLiftingForkLoad(lifting, newLoadWidth, _widthOfDefaultParts, _widthOfDefaultParts);
-                    SetTheLengthOfTheLiftingForkLoad(lifting, newLoadLength, _lengthOfDefaultForkParts, _lengthOfDefaultForkParts);
+                    SetTheLengthOfTheLiftingForkLoad(lifting, newLoadLength, goodsDefaultSize.x * 0.01f + _lengthOfForkOffset, _lengthOfDefaultForkParts);
                     Singleton<PoolsManager>.Instance.PushObj(lifting);
                 }
                 // Previous fork width comes from the stored aisle width, which is still the old
