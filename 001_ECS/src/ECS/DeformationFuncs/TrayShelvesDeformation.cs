@@ -189,7 +189,7 @@ namespace ECS.DeformationFuncs
                 }
 
                 //重新设置竖直方向上的支架的位置参数
-                t_pos.x = t_sub.y * 0.5f;
+                t_pos.x = t_sub.y;
                 t_pos.y = 0.0f;
                 t_pos.z = 0.0f;
 
@@ -291,7 +291,7 @@ namespace ECS.DeformationFuncs
 
             // gridSize is updated only now; the Y and Z branches above read size directly for new
             // values and only the deltas for scaling.
-            gridSize += t_sub;
+            gridSize = size;
 
             //更新碰撞器容器尺寸
             UpdateTheShelvsCollider();
@@ -358,10 +358,10 @@ namespace ECS.DeformationFuncs
 
             //根据仓库点的层数（Y）、长（Z）以及货架的支架脚高度运算
             //对应的平面点定位位置高度的值
-            UpdateTheDirPlanePos(((gridTable.y * gridSize.z) + shelvesLegsHeight) * 0.5f);
+            UpdateTheDirPlanePos(((gridTable.y * gridSize.z) + t_newLegsHeight) * 0.5f);
 
-            // shelvesLegsHeight is written only after UpdateTheDirPlanePos, so that call still
-            // sees the old leg height.
+            // shelvesLegsHeight is written only after UpdateTheDirPlanePos, so that call is
+            // given the new leg height directly.
             shelvesLegsHeight = t_newLegsHeight;
 
             //更新货盘货架上面的货物的位置
@@ -587,6 +587,10 @@ namespace ECS.DeformationFuncs
 
             //更新碰撞器容器尺寸
             UpdateTheShelvsCollider();
+            //重置运动轨迹
+            ResetTheMotionPath();
+            //重置吸附功能
+            ResetTheAdsorption();
             Call_UpdateTheNumOfGoods_ChangeTable();
         }
 
