@@ -768,7 +768,7 @@ namespace ECS.DeformationFuncs
                 }
             }
             //补充形变节点
-            else
+            else if (t_objRoot.childCount < t_numOfNeed)
             {
                 //克隆出来的使用同一份材质
                 Transform _parent = t_objRoot.GetChild(0);
