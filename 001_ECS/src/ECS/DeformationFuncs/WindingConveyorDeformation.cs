@@ -43,7 +43,7 @@ namespace ECS.DeformationFuncs
             //根据角度值计算 同一高度下，分割点与护栏边缘立方块（护栏边缘由横向和
             //竖向两个立方体构成）连接后需要的分割点数 再折半（按 该数值 计算）
             //再乘以2（护栏边缘对称2次） 得到 护栏边缘立方块需要的顶点个数
-            int t_levelNum = Mathf.CeilToInt(t_angle * 0.1f);
+            int t_levelNum = Mathf.CeilToInt(Mathf.Abs(t_angle) * 0.1f);
             // The ring takes 4 vertices per segment plus 4 closing vertices, and the top strip
             // takes 2 per segment plus 2; 3 segments give 12+4+6+2 = 24.
             int t_vertNum = (t_levelNum * 4) + 4 + (t_levelNum * 2) + 2;
@@ -288,6 +288,7 @@ namespace ECS.DeformationFuncs
             t_vertices[t_nowLevelNextStartIndex - startIndex] = t_edge;
 
             //赋值顶点数组
+            t_oldMesh.triangles = new int[0];
             t_oldMesh.vertices = t_vertices;
 
             //更新护栏边缘顶点数组后，需要同步更新护栏模型
