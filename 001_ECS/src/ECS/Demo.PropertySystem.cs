@@ -304,9 +304,15 @@ namespace ECS
         protected Vector2 TransformWorldPos2ScreenPos(Vector3 t_worldPos)
         {
             // WorldToScreenPoint gives pixels with a bottom-left origin. Multiplying by the
-            // inverse canvas scale turns them into canvas units. The depth is dropped by the
+            // inverse canvas scale turns them into canvas units. A point behind the camera maps
+            // far off screen so no box contains it. Otherwise the depth is dropped by the
             // Vector2 cast.
-            return (Vector2)GameGizmos.Instance.MainCamera.WorldToScreenPoint(t_worldPos) * _uiCanvasScale_R;
+            Vector3 r_screenPos = GameGizmos.Instance.MainCamera.WorldToScreenPoint(t_worldPos);
+            if (r_screenPos.z < 0f)
+            {
+                return new Vector2(float.MaxValue, float.MaxValue);
+            }
+            return (Vector2)r_screenPos * _uiCanvasScale_R;
         }
 
         /// <summary>
@@ -435,6 +441,7 @@ namespace ECS
             // The value is the reciprocal of the canvas scale and is used as a multiplier
             // everywhere. A scale of 2 gives 0.5.
             _uiCanvasScale_R = 1 / GlobalData.UICanvasScale.x;
+            _uiCanvasSize_Half = new Vector2(Screen.width * _uiCanvasScale_R, Screen.height * _uiCanvasScale_R) * 0.5f;
         }
 
         /// <summary>
