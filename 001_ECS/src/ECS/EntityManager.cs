@@ -99,6 +99,10 @@ namespace ECS
             Transform objTrans;
             
             entity = CreateEntity();
+            if (entity == null)
+            {
+                return null;
+            }
 
             // A non-numeric table ID parses to 0, so it takes the component-table path below.
             int customModelID = 0;
