@@ -338,8 +338,6 @@ namespace ECS
                     }
                     else
                     {
-                        //set the statte of the PropertyUI
-                        CloseThePropertyUI();
                         //如果存在区域圆环物体
                         if (isEnableRing)
                         {
@@ -352,6 +350,8 @@ namespace ECS
             }
             else
             {
+                //set the statte of the PropertyUI
+                CloseThePropertyUI();
                 //如果存在区域圆环物体
                 if (isEnableRing)
                 {
@@ -475,9 +475,8 @@ namespace ECS
             foreach (uint id in t_entitysID)
             {
 
-                // The first ID that is not selected ends the whole call. Later IDs, the events and
-                // the UI refresh are then skipped.
-                if (selectedEntities.ContainsKey(id) == false) return;
+                // IDs that are not selected are skipped, and the remaining IDs are still processed.
+                if (selectedEntities.ContainsKey(id) == false) continue;
                 //更新图层
                 PoolsManager.Instance.SetModelObjLayerMask(
                     selectedEntities[id].Owner.ModelTrans.gameObject, modelLayer);
@@ -1053,9 +1052,8 @@ namespace ECS
                     //保存操作数据
                     OperationHistoryMgr.Instance.SaveOperationDataToBin(OperationHistoryMgr.E_OperationType.RemoveSelectedEntity,
                         null, t_TransComp.Owner.ID.ToString());
-                    selectedEntities.Remove(t_TransComp.Owner.ID);
                     //通过状态管理器 把按钮变灰
-                    StatesManager.Instance.Call_OnSelectdNumChanged(selectedEntities.Count);
+                    RemoveEntityFromSelected(t_TransComp.Owner.ID);
                     // Returning here keeps the plain-click replacement below from running after a
                     // ctrl toggle.
                     return;
