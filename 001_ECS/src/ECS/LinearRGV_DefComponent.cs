@@ -117,28 +117,28 @@ namespace ECS
                 //堆垛机数量
                 case "_RgvNum":
                     {
-                        // Byte arithmetic in C# is unchecked by default, so decreasing 0 by 1
-                        // wraps to 255 instead of going negative; text that does not parse as a
-                        // byte leaves the offset at 0.
+                        // Byte arithmetic in C# is unchecked by default, so the decrease is done
+                        // in int and held at 1 to keep the count from wrapping; text that does
+                        // not parse as a byte leaves the offset at 0.
                         byte.TryParse(t_value, out var t_offset);
                         //呼应滚轮方向
                         if (t_OffsetDir)
                             _RgvNum.Value += t_offset;
                         else
-                            _RgvNum.Value -= t_offset;
+                            _RgvNum.Value = (byte)Math.Max(1, _RgvNum.Value - t_offset);
                         break;
                     }
                 //Rgv的类型
                 case "_RgvType":
                     {
-                        // Same byte wrap as the count; the type is not limited to the range of
+                        // The decrease is held at 0 as for the count; the type is not limited to the range of
                         // known types here.
                         byte.TryParse(t_value, out var t_offset);
                         //呼应滚轮方向
                         if (t_OffsetDir)
                             _RgvType.Value += t_offset;
                         else
-                            _RgvType.Value -= t_offset;
+                            _RgvType.Value = (byte)Math.Max(0, _RgvType.Value - t_offset);
                         break;
                     }
             }
