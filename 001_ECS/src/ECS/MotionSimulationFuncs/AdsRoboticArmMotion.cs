@@ -50,7 +50,7 @@ namespace ECS.MotionSimulationFuncs
         protected override void PlayMotion_Enter()
         {
             base.PlayMotion_Enter();
-            _animatorLevel = 0;
+            ToNull_Enter();
         }
 
         /// <summary>
@@ -111,13 +111,14 @@ namespace ECS.MotionSimulationFuncs
                             _targetPos = _joints[_joints.Length - 1].transform.position;
                             _targetPos.y = _transformC.Owner.ModelTrans.position.y + 2f;
                             ToAnimator_Enter(1, _targetPos);
-                            // The animator is left idle even though a lift was just started. The
+                            // The lift that was just started keeps running. The
                             // held goods are returned to the pool after their layer is restored.
-                            _animatorFunc = Animator_Null;
+                            _animatorFunc = Animator_RobotisArm;
                             if (_goodsInfos.Count > 0)
                             {
                                 Singleton<PoolsManager>.Instance.SetModelObjLayerMask(_goodsInfos[0]._GoodsObj.gameObject, Singleton<PoolsManager>.Instance.modelRootObj.gameObject.layer);
                                 Singleton<PoolsManager>.Instance.PushObj(_goodsInfos[0]._GoodsObj);
+                                _goodsInfos.RemoveAt(0);
                             }
                             break;
                     }
@@ -287,6 +288,7 @@ namespace ECS.MotionSimulationFuncs
                     if (_animatorSystem.Call_GetTheTargetMotion(t_motionInfo._PathEntityIDs[t_pathInfo._IndexInThePath + 1]).Call_IsCanIntoGoods(t_targetPos, aoe, _goodsInfos[0]._GoodsObj.name))
                     {
                         //  要去取货
+                        _lastMotion = _animatorSystem.Call_GetTheTargetMotion(t_motionInfo._PathEntityIDs[t_pathInfo._IndexInThePath - 1]);
                         ToAnimator_Enter(2, t_targetPos);
                         // The chosen index is remembered so that the level 2 callback and
                         // Call_IntoGoodsToTheEquipment act on the same entry.
