@@ -231,6 +231,15 @@ namespace ECS.MotionSimulationFuncs
 
                 _motionPathInfos.RemoveAt(elementIndex);
                 _pathInfos.RemoveAt(elementIndex);
+                for (int i = 0; i < _goodsInfos.Count; i++)
+                {
+                    if (_goodsInfos[i]._IndexOfPath > elementIndex)
+                    {
+                        var goods = _goodsInfos[i];
+                        goods._IndexOfPath--;
+                        _goodsInfos[i] = goods;
+                    }
+                }
             }
             else
             {
@@ -398,6 +407,11 @@ namespace ECS.MotionSimulationFuncs
                         allpos[allpos.Count - 1] += vec;
                         allpos.Add(_deliveryPoint);
                     }
+                }
+                else if (allpos.Count == 1)
+                {
+                    allpos[0] = startPoint;
+                    allpos.Add(_deliveryPoint);
                 }
                 else
                 {
