@@ -321,12 +321,12 @@ namespace ECS.MotionSimulationFuncs
                     // takes over the vehicle.
                     if (_motionPathInfos.Count > _agvAnimators.Count + 1)//移除之后有第二个动画器需要处理
                     {
-                        uint scrEntityID = _motionPathInfos[_agvAnimators.Count]._PathEntityIDs[0];
+                        uint scrEntityID = _motionPathInfos[_agvAnimators.Count + 1]._PathEntityIDs[0];
                         BaseMotion scrMotion = _animatorSystem.Call_GetTheTargetMotion(scrEntityID);
-                        scrEntityID = _motionPathInfos[_agvAnimators.Count]._PathEntityIDs[2];
+                        scrEntityID = _motionPathInfos[_agvAnimators.Count + 1]._PathEntityIDs[2];
                         BaseMotion nextMotion = _animatorSystem.Call_GetTheTargetMotion(scrEntityID);
                         Singleton<Coordinator>.Instance.GetComponent<AnimatorComponent>(agv.Owner);
-                        agvAnimator.OnResetTheLastAndNextMotion(scrMotion, nextMotion, _motionPathInfos[_agvAnimators.Count]._PathName.Value);
+                        agvAnimator.OnResetTheLastAndNextMotion(scrMotion, nextMotion, _motionPathInfos[_agvAnimators.Count + 1]._PathName.Value);
                         _agvAnimators.Add(agvAnimator);
                         _theRgvIsChange = true;
                     }
@@ -757,7 +757,7 @@ namespace ECS.MotionSimulationFuncs
                                 {
                                     tempPosList[0] += shift;
                                     //向第二个点对齐
-                                    shift.x = Vector3.Dot(startTrans.forward, startPos - tempPosList[0]);
+                                    shift.x = Vector3.Dot(startTrans.forward, tempPosList[0] - startPos);
                                     if (shift.x > 0 && shift.x < turningRad)
                                     {
                                         shift = (turningRad - shift.x) * startTrans.forward;
