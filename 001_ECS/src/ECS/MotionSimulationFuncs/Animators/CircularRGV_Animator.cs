@@ -561,6 +561,7 @@ namespace ECS.MotionSimulationFuncs.Animators
 		        {
 			        //后方右拐角
 			        t_vec3 = Vector3.zero;
+			        _deviceObj.localEulerAngles = t_vec3;
 			        t_vec3.x = -t_radius;
 			        t_vec3.z = -t_halfLength;
 			        t_vec3.y = t_rgvOffsetY;
@@ -607,7 +608,7 @@ namespace ECS.MotionSimulationFuncs.Animators
 			        var t_lengthOfRoad = Mathf.PI * t_radius;
 			        var t_angle = t_theLevel / t_lengthOfRoad * 180f;
 			        t_vec3 = _dockObj.position + _dockObj.forward * t_halfLength;
-			        _deviceObj.RotateAround(t_vec3, _dockObj.up, t_angle);
+			        _deviceObj.RotateAround(t_vec3, _dockObj.up, -t_angle);
 		        }
 	        }
         }
