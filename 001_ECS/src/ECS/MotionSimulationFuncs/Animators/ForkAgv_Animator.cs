@@ -490,7 +490,10 @@ namespace ECS.MotionSimulationFuncs.Animators
                     t_childObj = t_unityChildTransform;
                 }
             }
-            _liftingArr.Add(t_childObj);
+            if (t_childObj != null)
+            {
+                _liftingArr.Add(t_childObj);
+            }
         }
 
 
@@ -1132,11 +1135,12 @@ namespace ECS.MotionSimulationFuncs.Animators
                 _liftingTargetPos.x = _liftingArr[_liftingLevelIndex].position.x;
                 _liftingTargetPos.z = _liftingArr[_liftingLevelIndex].position.z;
                 // _liftingTargetPos becomes the correction that is left. The next stage target is
-                // then built from it relative to the stage that has just finished.
+                // then built from the position of the stage that has just finished.
                 _liftingTargetPos -= _liftingArr[_liftingLevelIndex].position;//得到差量
                 _goodsInfo._GoodsObj.position += _liftingTargetPos;//取货
                 _liftingObj.position += _liftingTargetPos;
                 _liftingArr[_liftingLevelIndex].position += _liftingTargetPos;//实现平移
+                _liftingTargetPos = _liftingArr[_liftingLevelIndex].position;
                 _liftingLevelIndex++;
                 if (_liftingLevelIndex == _liftingArr.Count)
                 {
@@ -1175,6 +1179,7 @@ namespace ECS.MotionSimulationFuncs.Animators
                 _liftingTargetPos -= _liftingArr[_liftingLevelIndex].position;//得到差量
                 _liftingArr[_liftingLevelIndex].position += _liftingTargetPos;//实现平移
                 _liftingObj.position += _liftingTargetPos;
+                _liftingTargetPos = _liftingArr[_liftingLevelIndex].position;
                 _liftingLevelIndex++;
                 if (_liftingLevelIndex == _liftingArr.Count)
                 {
