@@ -477,7 +477,10 @@ namespace ECS.MotionSimulationFuncs.Animators
                     childTrans = tempTrans;
                 }
             }
-            _liftingArr.Add(childTrans);
+            if (childTrans != null)
+            {
+                _liftingArr.Add(childTrans);
+            }
         }
 
         #region 框架模块方法
@@ -1075,6 +1078,7 @@ namespace ECS.MotionSimulationFuncs.Animators
                 _goodsInfo._GoodsObj.position += _liftingTargetPos;
                 _liftingObj.position += _liftingTargetPos;
                 _liftingArr[_liftingLevelIndex].position += _liftingTargetPos;
+                _liftingTargetPos = _liftingArr[_liftingLevelIndex].position;
 
                 _liftingLevelIndex++;
                 if (_liftingLevelIndex == _liftingArr.Count)
@@ -1114,6 +1118,7 @@ namespace ECS.MotionSimulationFuncs.Animators
 
                 _liftingArr[_liftingLevelIndex].position += _liftingTargetPos;
                 _liftingObj.position += _liftingTargetPos;
+                _liftingTargetPos = _liftingArr[_liftingLevelIndex].position;
 
                 _liftingLevelIndex++;
                 if (_liftingLevelIndex == _liftingArr.Count)
