@@ -187,7 +187,6 @@ namespace ECS.MotionSimulationFuncs
                     if (_goodsInfos[_waitingIntoGoods[j]]._IndexOfPath == i)
                     {
                         _waitingIntoGoods.RemoveAt(j);
-                        break;
                     }
                 }
 
@@ -200,6 +199,11 @@ namespace ECS.MotionSimulationFuncs
                     {
                         Singleton<PoolsManager>.Instance.PushObj(_goodsInfos[j]._GoodsObj);
                         _goodsInfos.RemoveAt(j);
+                        for (int k = 0; k < _waitingIntoGoods.Count; k++)
+                        {
+                            if (_waitingIntoGoods[k] > j)
+                                _waitingIntoGoods[k]--;
+                        }
                     }
                     else if (_goodsInfos[j]._IndexOfPath > i)
                     {
@@ -317,7 +321,6 @@ namespace ECS.MotionSimulationFuncs
                 if (aoe.Length == 0)
                 {
                     aoe = _waitReceiveGoodsQueue[0];
-                    return true;
                 }
 
                 if (aoe != t_pathName)

@@ -138,7 +138,6 @@ namespace ECS.MotionSimulationFuncs {
                 for (int i = _waitingIntoGoods.Count - 1; i >= 0; i--) {
                     if (_goodsInfos[_waitingIntoGoods[i]]._IndexOfPath == temIndex) {
                         _waitingIntoGoods.RemoveAt(i);
-                        break;
                     }
                 }
 
@@ -148,6 +147,10 @@ namespace ECS.MotionSimulationFuncs {
                         //放回货物到对象池里
                         Singleton<PoolsManager>.Instance.PushObj(_goodsInfos[i]._GoodsObj);
                         _goodsInfos.RemoveAt(i);
+                        for (int k = 0; k < _waitingIntoGoods.Count; k++) {
+                            if (_waitingIntoGoods[k] > i)
+                                _waitingIntoGoods[k]--;
+                        }
                         aoe = "";
                         // Clearing the animation here also cancels a return to rest height. With
                         // no paths left, PlayMotion_Exit snaps the platform back.
