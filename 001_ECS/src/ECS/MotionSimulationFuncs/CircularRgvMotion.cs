@@ -619,12 +619,11 @@ namespace ECS.MotionSimulationFuncs
                     }
                     else// 当前物料在左侧圆弧
                     {
-                        _posLevel = _curveOffsetX / t_radius;
+                        _posLevel = -_curveOffsetX / t_radius;
                         _posLevel = Mathf.Acos(_posLevel) * t_radius;
+                        // In this branch the arc value starts at half the straight length, where
+                        // the left straight ends, rather than past half the total length.
                         _posLevel += _straightHalfLength;
-                        // In this branch the arc value gets half the straight length added twice,
-                        // rather than half the total length as in the positive-speed branch.
-                        _posLevel += t_straightLength * 0.5f;
                     }
                 }
                 else if (_curveOffset < _straightHalfLength) // 当前物料在右侧直线上
@@ -642,7 +641,7 @@ namespace ECS.MotionSimulationFuncs
                 }
                 else// 当前物料在左侧圆弧
                 {
-                    _posLevel = -_curveOffsetX / t_radius;
+                    _posLevel = _curveOffsetX / t_radius;
                     _posLevel = Mathf.Acos(_posLevel) * t_radius;
                     _posLevel += (t_totalLength+ t_straightLength) * 0.5f;
                 }
