@@ -37,7 +37,7 @@ namespace ECS.MotionSimulationFuncs
 
             // The normal of the plane holding the entry and exit directions. Its sign flips with
             // the turn direction.
-            Vector3 TempRight = Vector3.Cross(-interface_root_0.forward, interface_root_1.forward);
+            Vector3 TempRight = Vector3.Cross(-interface_root_0.forward, interface_root_1.forward).normalized;
             // A vector perpendicular to the entry direction, inside the turn plane, points from
             // the entry interface toward the circle's centre. The centre lies one radius along it.
             _circularCenter = Vector3.Cross(TempRight, -interface_root_0.forward) * _circularRadius + interface_root_0.position;
@@ -74,19 +74,20 @@ namespace ECS.MotionSimulationFuncs
                     if (TempPathInfo._IsHideInEnd)
                     {
                         PoolsManager.Instance.PushObj(TempGoodsInfo._GoodsObj);
-                        _goodsInfos.RemoveAt(_waitingIntoGoods[i]);
+                        int TempRemovedIndex = _waitingIntoGoods[i];
+                        _goodsInfos.RemoveAt(TempRemovedIndex);
                         // _waitingIntoGoods holds indices into _goodsInfos. After a RemoveAt,
                         // every stored index above the removed one has to drop by one to keep
                         // pointing at the same goods.
                         for (int j = _waitingIntoGoods.Count - 1; j >= 0; j--)
                         {
-                            if (_waitingIntoGoods[j] > _waitingIntoGoods[i])
+                            if (_waitingIntoGoods[j] > TempRemovedIndex)
                             {
                                 _waitingIntoGoods[j]--;
                             }
-                            else if (_waitingIntoGoods[j] == _waitingIntoGoods[i])
+                            else if (_waitingIntoGoods[j] == TempRemovedIndex)
                             {
-                                _waitingIntoGoods.RemoveAt(i);
+                                _waitingIntoGoods.RemoveAt(j);
                             }
                         }
                     }
@@ -99,16 +100,17 @@ namespace ECS.MotionSimulationFuncs
                     if (ThisMotion.Call_IsCanIntoGoods(TempPathPoint._TargetPosInThePath[1], TempPathInfo._PathName.Value, TempGoodsInfo._GoodsObj.name))
                     {
                         ThisMotion.Call_IntoGoodsToTheEquipment(TempPathInfo._PathName.Value, TempGoodsInfo);
-                        _goodsInfos.RemoveAt(_waitingIntoGoods[i]);
+                        int TempRemovedIndex = _waitingIntoGoods[i];
+                        _goodsInfos.RemoveAt(TempRemovedIndex);
                         for (int j = _waitingIntoGoods.Count - 1; j >= 0; j--)
                         {
-                            if (_waitingIntoGoods[j] > _waitingIntoGoods[i])
+                            if (_waitingIntoGoods[j] > TempRemovedIndex)
                             {
                                 _waitingIntoGoods[j]--;
                             }
-                            else if (_waitingIntoGoods[j] == _waitingIntoGoods[i])
+                            else if (_waitingIntoGoods[j] == TempRemovedIndex)
                             {
-                                _waitingIntoGoods.RemoveAt(i);
+                                _waitingIntoGoods.RemoveAt(j);
                             }
                         }
                     }
@@ -227,6 +229,8 @@ namespace ECS.MotionSimulationFuncs
                 TempPathPoint._TargetPosInThePath[0].y = t_goods._GoodsObj.localEulerAngles.y + _circularAngle * 0.5f;
                 if (TempPathPoint._TargetPosInThePath[0].y < 0)
                     TempPathPoint._TargetPosInThePath[0].y += 360f;
+                else if (TempPathPoint._TargetPosInThePath[0].y >= 360f)
+                    TempPathPoint._TargetPosInThePath[0].y -= 360f;
             }
         }
 

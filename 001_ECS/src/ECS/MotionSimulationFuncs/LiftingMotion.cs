@@ -70,17 +70,15 @@ namespace ECS.MotionSimulationFuncs {
                         // Removing an entry from _goodsInfos shifts later indices down by one.
                         // Every queued index above the removed one must drop by one, and the queue
                         // entry for the removed goods is taken out.
-                        _goodsInfos.RemoveAt(_waitingIntoGoods[i]);
+                        int temRemovedIndex = _waitingIntoGoods[i];
+                        _goodsInfos.RemoveAt(temRemovedIndex);
 
                         for (int j = _waitingIntoGoods.Count - 1; j >= 0; j--) {
-                            if (_waitingIntoGoods[j] > _waitingIntoGoods[i]) {
+                            if (_waitingIntoGoods[j] > temRemovedIndex) {
                                 _waitingIntoGoods[j]--;
                             }
-                            else if (_waitingIntoGoods[j] == _waitingIntoGoods[i]) {
-                                // This removes position i while j is still walking down the list.
-                                // The comparisons that follow still read _waitingIntoGoods[i],
-                                // which after the removal holds a different entry.
-                                _waitingIntoGoods.RemoveAt(i);
+                            else if (_waitingIntoGoods[j] == temRemovedIndex) {
+                                _waitingIntoGoods.RemoveAt(j);
                             }
                         }
 
@@ -107,13 +105,14 @@ namespace ECS.MotionSimulationFuncs {
                     //开始交换
                     temEntityMotion.Call_IntoGoodsToTheEquipment(temPathInfo._PathName.Value, temGoodsInfo);
                     //移除
-                    _goodsInfos.RemoveAt(_waitingIntoGoods[i]);
+                    int temRemovedIndex = _waitingIntoGoods[i];
+                    _goodsInfos.RemoveAt(temRemovedIndex);
                     for (int j = _waitingIntoGoods.Count - 1; j >= 0; j--) {
-                        if (_waitingIntoGoods[j] > _waitingIntoGoods[i]) {
+                        if (_waitingIntoGoods[j] > temRemovedIndex) {
                             _waitingIntoGoods[j]--;
                         }
-                        else if (_waitingIntoGoods[j] == _waitingIntoGoods[i]) {
-                            _waitingIntoGoods.RemoveAt(i);
+                        else if (_waitingIntoGoods[j] == temRemovedIndex) {
+                            _waitingIntoGoods.RemoveAt(j);
                         }
                     }
 

@@ -68,16 +68,17 @@ namespace ECS.MotionSimulationFuncs
                     if (tempMotionPath._IsHideInEnd)
                     {
                         Singleton<PoolsManager>.Instance.PushObj(tempGoodsInfo._GoodsObj);
-                        _goodsInfos.RemoveAt(_waitingIntoGoods[i]);
+                        int tempRemovedIndex = _waitingIntoGoods[i];
+                        _goodsInfos.RemoveAt(tempRemovedIndex);
                         for (int j = _waitingIntoGoods.Count - 1; j >= 0; j--)
                         {
-                            if (_waitingIntoGoods[j] > _waitingIntoGoods[i])
+                            if (_waitingIntoGoods[j] > tempRemovedIndex)
                             {
                                 _waitingIntoGoods[j]--;
                             }
-                            else if (_waitingIntoGoods[j] == _waitingIntoGoods[i])
+                            else if (_waitingIntoGoods[j] == tempRemovedIndex)
                             {
-                                _waitingIntoGoods.RemoveAt(i);
+                                _waitingIntoGoods.RemoveAt(j);
                             }
                         }
                     }
@@ -93,16 +94,17 @@ namespace ECS.MotionSimulationFuncs
                     {
                         aoe = "";
                     }
-                    _goodsInfos.RemoveAt(_waitingIntoGoods[i]);
+                    int tempRemovedIndex = _waitingIntoGoods[i];
+                    _goodsInfos.RemoveAt(tempRemovedIndex);
                     for (int j = _waitingIntoGoods.Count - 1; j >= 0; j--)
                     {
-                        if (_waitingIntoGoods[j] > _waitingIntoGoods[i])
+                        if (_waitingIntoGoods[j] > tempRemovedIndex)
                         {
                             _waitingIntoGoods[j]--;
                         }
-                        else if (_waitingIntoGoods[j] == _waitingIntoGoods[i])
+                        else if (_waitingIntoGoods[j] == tempRemovedIndex)
                         {
-                            _waitingIntoGoods.RemoveAt(i);
+                            _waitingIntoGoods.RemoveAt(j);
                         }
                     }
                 }
