@@ -335,7 +335,7 @@ namespace ECS.MotionSimulationFuncs
                     return true;
                 }
                 //获取需要出去的货物Index
-                int goodsIndex = shelvesGoodsNum * aisleIndex;
+                int goodsIndex = shelvesGoodsNum * (aisleIndex + 1);
                 if (isleftGoodsPos)
                 {
                     //左边位置的货物索引需要计算
