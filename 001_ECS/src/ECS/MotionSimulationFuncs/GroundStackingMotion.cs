@@ -304,8 +304,8 @@ namespace ECS.MotionSimulationFuncs
             gridIndex.z = index / (_groundStackingC.gridTable.Value.x* _groundStackingC.gridTable.Value.y);
             gridIndex.y -= (gridIndex.z) * _groundStackingC.gridTable.Value.y;
             return leftBottonPos + 
-                (Vector3.right * (gridIndex.x* (_groundStackingC.goodsSize.Value.x+ _groundStackingC._goodsInterval.Value) * 0.01f)) +
-                (Vector3.forward * (gridIndex.y * (_groundStackingC.goodsSize.Value.z + _groundStackingC._goodsInterval.Value) * 0.01f)) +
+                (Vector3.right * (gridIndex.x* ((t_isRotate ? _groundStackingC.goodsSize.Value.z : _groundStackingC.goodsSize.Value.x)+ _groundStackingC._goodsInterval.Value) * 0.01f)) +
+                (Vector3.forward * (gridIndex.y * ((t_isRotate ? _groundStackingC.goodsSize.Value.x : _groundStackingC.goodsSize.Value.z) + _groundStackingC._goodsInterval.Value) * 0.01f)) +
                 (Vector3.up * (gridIndex.z* _groundStackingC.goodsSize.Value.y * 0.01f));
         }
 
@@ -380,7 +380,7 @@ namespace ECS.MotionSimulationFuncs
                 for (int y = 0; y < t_gridTabal.y; y++)
                 {
 
-                    Vector3 yLinePos = zLayerPos + Vector3.forward * (y * (t_goodsSize.z  + _groundStackingC._goodsInterval.Value) * 0.01f);
+                    Vector3 yLinePos = zLayerPos + Vector3.forward * (y * ((t_isRotate ? t_goodsSize.x : t_goodsSize.z)  + _groundStackingC._goodsInterval.Value) * 0.01f);
 
                     //将第一列计算完，移动索引来快速划分
                     for (int x = 0; x < t_gridTabal.x; x++)
@@ -390,7 +390,7 @@ namespace ECS.MotionSimulationFuncs
                         //判断是否已经赋值完毕，跳出
                         if (index == _goodsRoot.childCount)
                             return;
-                        _goodsRoot.GetChild(index).localPosition = yLinePos + Vector3.right * (x * (t_goodsSize.x + _groundStackingC._goodsInterval.Value) * 0.01f);
+                        _goodsRoot.GetChild(index).localPosition = yLinePos + Vector3.right * (x * ((t_isRotate ? t_goodsSize.z : t_goodsSize.x) + _groundStackingC._goodsInterval.Value) * 0.01f);
                     }
 
                 }
