@@ -95,11 +95,11 @@ namespace ECS.MotionSimulationFuncs
             {
                 // Iterates in reverse, so an animator whose callback removes itself from
                 // _rgvAnimators during UpdateAnimator does not cause the next one to be skipped.
-                _loopIndex = _rgvAnimators.Count - 1;
-                while (_loopIndex >= 0)
+                int rgvIndex = _rgvAnimators.Count - 1;
+                while (rgvIndex >= 0)
                 {
-                    _rgvAnimators[_loopIndex].UpdateAnimator();
-                    --_loopIndex;
+                    _rgvAnimators[rgvIndex].UpdateAnimator();
+                    --rgvIndex;
                 }
 
                 // Pending deck requests are only retried after something changed: a path was
@@ -131,13 +131,14 @@ namespace ECS.MotionSimulationFuncs
                             // one. Waiting entries pointing past the removed slot are decremented
                             // and the matching entry is dropped, so the list stays aligned with
                             // _goodsInfos.
-                            _goodsInfos.RemoveAt(_waitingIntoGoods[_loopIndex]);
+                            int removedGoods = _waitingIntoGoods[_loopIndex];
+                            _goodsInfos.RemoveAt(removedGoods);
                             for (int k = _waitingIntoGoods.Count - 1; k >= 0; --k)
                             {
-                                if (_waitingIntoGoods[k] > _waitingIntoGoods[_loopIndex])
+                                if (_waitingIntoGoods[k] > removedGoods)
                                     _waitingIntoGoods[k]--;
-                                else if (_waitingIntoGoods[k] == _waitingIntoGoods[_loopIndex])
-                                    _waitingIntoGoods.RemoveAt(_loopIndex);
+                                else if (_waitingIntoGoods[k] == removedGoods)
+                                    _waitingIntoGoods.RemoveAt(k);
                             }
                         }
                     }
@@ -147,13 +148,14 @@ namespace ECS.MotionSimulationFuncs
                         if (baseMotion.Call_IsCanIntoGoods(pathInfo._TargetPosInThePath[1], motionInfo._PathName.Value, goodsInfo._GoodsObj.name))
                         {
                             baseMotion.Call_IntoGoodsToTheEquipment(motionInfo._PathName.Value, goodsInfo);
-                            _goodsInfos.RemoveAt(_waitingIntoGoods[_loopIndex]);
+                            int deliveredGoods = _waitingIntoGoods[_loopIndex];
+                            _goodsInfos.RemoveAt(deliveredGoods);
                             for (int i = _waitingIntoGoods.Count - 1; i >= 0; --i)
                             {
-                                if (_waitingIntoGoods[i] > _waitingIntoGoods[_loopIndex])
+                                if (_waitingIntoGoods[i] > deliveredGoods)
                                     _waitingIntoGoods[i]--;
-                                else if (_waitingIntoGoods[i] == _waitingIntoGoods[_loopIndex])
-                                    _waitingIntoGoods.RemoveAt(_loopIndex);
+                                else if (_waitingIntoGoods[i] == deliveredGoods)
+                                    _waitingIntoGoods.RemoveAt(i);
                             }
 
                             // A hand-over frees this device, so it resumes running unless a pause
@@ -202,14 +204,16 @@ namespace ECS.MotionSimulationFuncs
 
             if (GetTheMotionPathIndex(t_motionInfo._PathName.Value, ref motionPathIndex))
             {
-                // The deck's task is cancelled first, but the animator is only removed from
-                // _rgvAnimators when goods are present, inside the block below.
+                // The deck's task is cancelled first and its animator is removed from
+                // _rgvAnimators, freeing the deck for queued requests.
                 _loopIndex = 0;
                 while (_loopIndex < _rgvAnimators.Count)
                 {
                     if (_rgvAnimators[_loopIndex].IsThePathName(t_motionInfo._PathName.Value))
                     {
                         _rgvAnimators[_loopIndex].RemoveTheAnimatorTask();
+                        _rgvAnimators.RemoveAt(_loopIndex);
+                        _theRgvIsChange = true;
                         break;
                     }
                     ++_loopIndex;
@@ -265,8 +269,9 @@ namespace ECS.MotionSimulationFuncs
                 }
                 else if (_rgvNum > 1)
                 {
-                    // Ranges and deck assignments are recomputed after removal. The call appends a
-                    // range for the last path again, which adds an extra entry to _pathPosRange.
+                    // Ranges and deck assignments are recomputed after removal. The last path's
+                    // range is dropped first, since the call appends a range for it again.
+                    _pathPosRange.RemoveAt(_pathPosRange.Count - 1);
                     this.CalculateTheLastPathRange();
                     if (!this.UpdateTheRgvIndexOfPath())
                     {
