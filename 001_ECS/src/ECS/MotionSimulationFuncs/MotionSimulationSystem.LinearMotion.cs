@@ -56,15 +56,16 @@ namespace ECS.MotionSimulationFuncs
                             // waiting indices above the removed one are decremented to keep
                             // pointing at the same goods, and the entry for the removed goods is
                             // itself dropped.
+                            int t_removedIndex = _waitingIntoGoods[i];
                             for (int j = _waitingIntoGoods.Count - 1; j >= 0; --j)
                             {
-                                if (_waitingIntoGoods[j] > _waitingIntoGoods[i])
+                                if (_waitingIntoGoods[j] > t_removedIndex)
                                 {
                                     _waitingIntoGoods[j]--;
                                 }
-                                else if (_waitingIntoGoods[j] == _waitingIntoGoods[i])
+                                else if (_waitingIntoGoods[j] == t_removedIndex)
                                 {
-                                    _waitingIntoGoods.RemoveAt(i);
+                                    _waitingIntoGoods.RemoveAt(j);
                                 }
                             }
                         }
@@ -84,15 +85,16 @@ namespace ECS.MotionSimulationFuncs
                             // Same index repair as the hide branch: once the goods are handed to
                             // the next equipment, waiting indices above the removed one shift down
                             // by one and its own entry is dropped.
+                            int t_removedIndex = _waitingIntoGoods[i];
                             for (int j = _waitingIntoGoods.Count - 1; j >= 0; --j)
                             {
-                                if (_waitingIntoGoods[j] > _waitingIntoGoods[i])
+                                if (_waitingIntoGoods[j] > t_removedIndex)
                                 {
                                     _waitingIntoGoods[j]--;
                                 }
-                                else if (_waitingIntoGoods[j] == _waitingIntoGoods[i])
+                                else if (_waitingIntoGoods[j] == t_removedIndex)
                                 {
-                                    _waitingIntoGoods.RemoveAt(i);
+                                    _waitingIntoGoods.RemoveAt(j);
                                 }
                             }
 
@@ -487,6 +489,7 @@ namespace ECS.MotionSimulationFuncs
                         {
                             PoolsManager.Instance.PushObj(t_goodsInfo._GoodsObj);
                             _goodsInfos.RemoveAt(i);
+                            ShiftWaitingIndicesAbove(i);
                         }
                         else
                         {
@@ -503,6 +506,7 @@ namespace ECS.MotionSimulationFuncs
                         {
                             t_targetMotion.Call_IntoGoodsToTheEquipment(t_motionPathInfo._PathName.Value, t_goodsInfo);
                             _goodsInfos.RemoveAt(i);
+                            ShiftWaitingIndicesAbove(i);
                         }
                         else
                         {
@@ -520,6 +524,17 @@ namespace ECS.MotionSimulationFuncs
                 {
                     t_goodsInfo = _goodsInfos[i];
                     t_goodsInfo._GoodsObj.position += t_goodsInfo._moveDelta;
+                }
+            }
+        }
+
+        private void ShiftWaitingIndicesAbove(int t_removedIndex)
+        {
+            for (int j = 0; j < _waitingIntoGoods.Count; ++j)
+            {
+                if (_waitingIntoGoods[j] > t_removedIndex)
+                {
+                    _waitingIntoGoods[j]--;
                 }
             }
         }
