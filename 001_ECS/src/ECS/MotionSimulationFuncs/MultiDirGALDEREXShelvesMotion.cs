@@ -133,7 +133,7 @@ namespace ECS.MotionSimulationFuncs
             AnimatorSystem.GoodsInfo goodsInfo1;
             // The slot is freed only when the same scene object still occupies it. A stale call
             // for an earlier load on the same path leaves the current load in place.
-            if (_pathGoodsInfoDic.TryGetValue(goodsInfo._PathName, out goodsInfo1) && goodsInfo._GoodsObj == goodsInfo1._GoodsObj)
+            if (_pathGoodsInfoDic.TryGetValue(goodsInfo._PathName, out goodsInfo1) && goodsInfo1 != null && goodsInfo._GoodsObj == goodsInfo1._GoodsObj)
             {
                 _pathGoodsInfoDic[goodsInfo._PathName] = null;
             }
@@ -195,6 +195,8 @@ namespace ECS.MotionSimulationFuncs
         public override void Call_RemoveTheMotionPath(MotionSimulationSystem.MotionPathInfo t_motionInfo)
         {
             base.Call_RemoveTheMotionPath(t_motionInfo);
+            if (_pathGoodsInfoDic.TryGetValue(t_motionInfo._PathName.Value, out var removedGoods) && removedGoods != null)
+                removedGoods._GoodsObj.transform.DOKill();
             // Assigning through the indexer also adds the key if the path never delivered goods.
             // This leaves the path open for new loads.
             _pathGoodsInfoDic[t_motionInfo._PathName.Value] = null;
@@ -211,7 +213,6 @@ namespace ECS.MotionSimulationFuncs
                 _taskCenterSystem.RemoveTaskByHoistDevRealCode(_galderexGoodsHoists[t_motionInfo._PathName.Value].CurModel.RealCode,t_motionInfo);
                 _galderexGoodsHoists.Remove(t_motionInfo._PathName.Value);
             }
-            Call_RemoveTween();
         }
 
         public override void Call_IntoGoodsToTheEquipment(string t_pathName, AnimatorSystem.GoodsInfo t_goods)
@@ -292,6 +293,8 @@ namespace ECS.MotionSimulationFuncs
             vector3 = _animatorSystem.Call_GetTheTargetMotion(nextId).Call_GetTheHandoverPosOfGoods(_adsorptionInfo, t_motionInfo);
 
             var targetGALDEREX = GetTheLiftingEquipment(nextId);
+            if (targetGALDEREX == null)
+                return vector3;
 
             if (_galderexGoodsHoists == null)
             {
@@ -321,6 +324,8 @@ namespace ECS.MotionSimulationFuncs
             //应根据到达交接口时所剩余的可移动轴确定交接点的方向，movex=0则应出到货架的交接口的X轴相应偏移处（即随着移动轴的移动确定交接口的最终坐标）,否则类似wrs凌驾货架的出口
             
             var tuple = GetTheLiftingEquipment(t_lastEntity._AdsorptionComponent.Owner.ID);
+            if (tuple == null)
+                return _transformC.GetTheModelsPos();
             // A handover query always marks the hoist as inbound. Call_BirthGoodsToAnimatorSystem
             // sets it back to true when an outbound task is accepted.
             tuple.isOutWarehouse = false;
@@ -377,6 +382,8 @@ namespace ECS.MotionSimulationFuncs
                     if (!_galderexGoodsHoists.TryGetValue(path._PathName.Value, out var targetGalderex))
                     {
                         targetGalderex = GetTheLiftingEquipment(path._PathEntityIDs[1]);
+                        if (targetGalderex == null)
+                            continue;
                         _galderexGoodsHoists.Add(path._PathName.Value, targetGalderex);
                     }
 
