@@ -106,7 +106,7 @@ namespace ECS.MotionSimulationFuncs
             GetTheMotionPathIndex(t_MotionPath._PathName.Value,ref index);
             Vector3 target = _pathInfos[index]._TargetPosInThePath[1];
             (int, int) liehang=Vector3ToHangLie(target);//箱子下载位置
-            uint nextID = _motionPathInfos[index]._PathEntityIDs[1];//指定路径下一个实体id
+            uint nextID = _motionPathInfos[index]._PathEntityIDs[_pathInfos[index]._IndexInThePath + 1];//指定路径下一个实体id
             Transform interfaceObj = null;//指定接口物体
             // Finds the interface linked to the next entity on the path; it stays null when there
             // is no link, which the lift lookup reports as (-1,-1).
