@@ -299,7 +299,8 @@ namespace ECS.MotionSimulationFuncs
         {
             base.Call_RemoveTheMotionPath(t_motionInfo);
             //清理货物信息
-            if (_goodsModelDic.TryGetValue(_goodsLifts[t_motionInfo._PathName.Value].CurModel.RealCode,
+            if (_goodsLifts.TryGetValue(t_motionInfo._PathName.Value, out var removedLift) &&
+                _goodsModelDic.TryGetValue(removedLift.CurModel.RealCode,
                     out var goodsModel))
             {
                 if (goodsModel.GoodsInfoA != null)
@@ -323,7 +324,7 @@ namespace ECS.MotionSimulationFuncs
 
             // The warehouse system keeps its own copy of the pairing state, which is cleared the
             // same way.
-            if (_warehouseSystem._goodsModelDic.TryGetValue(_goodsLifts[t_motionInfo._PathName.Value].CurModel.RealCode,
+            if (removedLift != null && _warehouseSystem._goodsModelDic.TryGetValue(removedLift.CurModel.RealCode,
                     out var warehouseGoodsModel))
             {
                 if (warehouseGoodsModel.GoodsInfoA != null)
@@ -577,6 +578,8 @@ namespace ECS.MotionSimulationFuncs
 
                 //提升机添加工位点
                 MultiShuttleGoodsLift liftingEquipment = GetTheLiftingEquipment(t_nextEntityID);
+                if (liftingEquipment == null)
+                    return _targetPos;
 
                 //添加字典关联，用于查看设备投递信息
                 _goodsLifts ??= new Dictionary<string, MultiShuttleGoodsLift>();
@@ -607,6 +610,8 @@ namespace ECS.MotionSimulationFuncs
         {
             //添加关联值 作为判断知道当前提升机对应的路径名称，用于执行投递结束的条码任务
             var t_liftingEquipment = GetTheLiftingEquipment(t_lastEntity._AdsorptionComponent.Owner.ID);
+            if (t_liftingEquipment == null)
+                return _transformC.GetTheModelsPos();
             // This path feeds the lift, so the lift is switched out of retrieval mode.
             t_liftingEquipment.isOutWarehouse = false;
 
@@ -683,6 +688,8 @@ namespace ECS.MotionSimulationFuncs
                     if (!_goodsLifts.TryGetValue(t_motionPathInfo._PathName.Value, out var liftingEquipment))
                     {
                         liftingEquipment = GetTheLiftingEquipment(t_motionPathInfo._PathEntityIDs[1]);
+                        if (liftingEquipment == null)
+                            continue;
                         _goodsLifts.Add(t_motionPathInfo._PathName.Value, liftingEquipment);
                     }
 
@@ -742,6 +749,7 @@ namespace ECS.MotionSimulationFuncs
             if (liftingEquipments.Count == 0)
             {
                 _warehouseSystem.Call_UpdateTheNumOfGoods(true, false); //刷新数量
+                return null;
             }
 
             var distance = 0f;
