@@ -116,20 +116,21 @@ namespace ECS.MotionSimulationFuncs
                     if(t_motionPath._IsHideInEnd)
                     {//隐藏物品
                         Singleton<PoolsManager>.Instance.PushObj(t_goodsInfo._GoodsObj);
-                        _goodsInfos.RemoveAt(_waitingIntoGoods[i]);
+                        int t_removedIndex = _waitingIntoGoods[i];
+                        _goodsInfos.RemoveAt(t_removedIndex);
 
                         // Removing a goods entry shifts every later index in _goodsInfos down by
                         // one, so waiting indices above the removed one are decremented to keep
                         // pointing at the same goods.
                         for (int j = _waitingIntoGoods.Count - 1; j >= 0; j--)
                         {
-                            if (_waitingIntoGoods[j] > _waitingIntoGoods[i])
+                            if (_waitingIntoGoods[j] > t_removedIndex)
                             {
                                 --_waitingIntoGoods[j];
                             }
-                            else if (_waitingIntoGoods[j] == _waitingIntoGoods[i])
+                            else if (_waitingIntoGoods[j] == t_removedIndex)
                             {
-                                _waitingIntoGoods.RemoveAt(i);
+                                _waitingIntoGoods.RemoveAt(j);
                             }
                         }
                     }
@@ -156,7 +157,8 @@ namespace ECS.MotionSimulationFuncs
 
                         // The goods now belong to the receiving unit, so they leave this machine's
                         // list before the next stage is chosen.
-                        _goodsInfos.RemoveAt(_waitingIntoGoods[i]);
+                        int t_removedIndex = _waitingIntoGoods[i];
+                        _goodsInfos.RemoveAt(t_removedIndex);
 
                         // While a stack is being built or split, remaining goods restart the
                         // lifting cycle; an empty machine returns to idle with the stage reset to
@@ -183,13 +185,13 @@ namespace ECS.MotionSimulationFuncs
                         for (int j = _waitingIntoGoods.Count - 1;j
                             >= 0; j--)
                         {
-                            if (_waitingIntoGoods[j] > _waitingIntoGoods[i])
+                            if (_waitingIntoGoods[j] > t_removedIndex)
                             {
                                 --_waitingIntoGoods[j];
                             }
-                            else if (_waitingIntoGoods[j] == _waitingIntoGoods[i])
+                            else if (_waitingIntoGoods[j] == t_removedIndex)
                             {
-                                _waitingIntoGoods.RemoveAt(i);
+                                _waitingIntoGoods.RemoveAt(j);
                             }
                         }
                     }
