@@ -467,9 +467,10 @@ namespace ECS.MotionSimulationFuncs
             BaseMotion t_nextMotion = _animatorSystem.Call_GetTheTargetMotion(t_motionInfo._PathEntityIDs[t_pointInfo._IndexInThePath + 1]);
             t_nextMotion.Call_SetThisEquipmentToRunning(t_pathName);
    
-            // The arm's new object replaces the first goods on the next device in place, keeping
+            // The arm's new object replaces the newest goods on the next device in place, keeping
             // its rotation, and the old object is pooled.
-            var goods = t_nextMotion.Call_GetGoodsInfos()[0];
+            var nextGoodsInfos = t_nextMotion.Call_GetGoodsInfos();
+            var goods = nextGoodsInfos[nextGoodsInfos.Count - 1];
             // 更新信息
  
             t_goodsObj.transform.rotation = goods._GoodsObj.rotation;
