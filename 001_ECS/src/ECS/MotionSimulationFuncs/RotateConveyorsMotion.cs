@@ -124,16 +124,17 @@ namespace ECS.MotionSimulationFuncs
                             // Goods reaching the end of a hiding path are pooled; goods that do
                             // not hide stay and wait.
                             Singleton<PoolsManager>.Instance.PushObj(tempGoodsInfo._GoodsObj);
-                            _goodsInfos.RemoveAt(_waitingIntoGoods[i]);
+                            int tempRemovedIndex = _waitingIntoGoods[i];
+                            _goodsInfos.RemoveAt(tempRemovedIndex);
                             for (int j = _waitingIntoGoods.Count - 1; j >= 0; j--)
                             {
-                                if (_waitingIntoGoods[j] > _waitingIntoGoods[i])
+                                if (_waitingIntoGoods[j] > tempRemovedIndex)
                                 {
                                     _waitingIntoGoods[j]--;
                                 }
-                                else if (_waitingIntoGoods[j] == _waitingIntoGoods[i])
+                                else if (_waitingIntoGoods[j] == tempRemovedIndex)
                                 {
-                                    _waitingIntoGoods.RemoveAt(i);
+                                    _waitingIntoGoods.RemoveAt(j);
                                 }
                             }
                         }
@@ -148,17 +149,7 @@ namespace ECS.MotionSimulationFuncs
                     {
                         // Goods accepted downstream leave the waiting list here. Their handover is
                         // done by the device that accepts them.
-                        for (int j = _waitingIntoGoods.Count - 1; j >= 0; j--)
-                        {
-                            if (_waitingIntoGoods[j] > _waitingIntoGoods[i])
-                            {
-                                _waitingIntoGoods[j]--;
-                            }
-                            else if (_waitingIntoGoods[j] == _waitingIntoGoods[i])
-                            {
-                                _waitingIntoGoods.RemoveAt(i);
-                            }
-                        }
+                        _waitingIntoGoods.RemoveAt(i);
                         continue;
                     }
                 }
