@@ -129,6 +129,7 @@ namespace ECS.MotionSimulationFuncs
                         !t_motionInfo._IsHideInEnd)
                     {
                         _goodsInfos[i]._IndexOfPath = _pathInfos.Count - 1;
+                        _isRunning = true;
                     }
                 }
             }
@@ -197,6 +198,8 @@ namespace ECS.MotionSimulationFuncs
                 t_isClockwise = _transformC.GetTheModelsPos().y < t_transformC.GetTheModelsPos().y;
             }
 
+            t_pathInfo._TargetPosInThePath[1] = Call_GetTheTargetPos(t_motionInfo, t_pathInfo._IndexInThePath);
+            t_pathInfo._TargetPosInThePath[0] = t_pathInfo._TargetPosInThePath[1];
             _circularAngle = t_isClockwise ? _defComponent._ElevatorTotalAngle : -_defComponent._ElevatorTotalAngle;
             // Radius is the distance from the model centre to the lower interface along that
             // interface's right axis.
