@@ -311,8 +311,8 @@ namespace ECS.MotionSimulationFuncs
             {
                 Tuple<int, int, int, int> tuple;
                 bool isUnique;
-                // Each tuple gets as many tries as there are slots; if goodsNum comes close to
-                // capacity, the random draws can run out of tries and this throws.
+                // Each tuple gets as many tries as there are slots; if the random draws run out of
+                // tries, the first free slot in row, column, seat, side order is taken instead.
                 int maxAttempts = t_shelvesC.gridTable.Value.y * t_shelvesC.gridTable.Value.x * 4;
                 int attempts = 0;
 
@@ -330,6 +330,21 @@ namespace ECS.MotionSimulationFuncs
                     isUnique = tupleSet.Add(tuple);
                     attempts++;
                 } while (!isUnique && attempts < maxAttempts);
+
+                for (int r = 0; r < t_shelvesC.gridTable.Value.y && !isUnique; r++)
+                {
+                    for (int c = 0; c < t_shelvesC.gridTable.Value.x && !isUnique; c++)
+                    {
+                        for (int p = 0; p < 2 && !isUnique; p++)
+                        {
+                            for (int s = 0; s < 2 && !isUnique; s++)
+                            {
+                                tuple = new Tuple<int, int, int, int>(r, c, p, s);
+                                isUnique = tupleSet.Add(tuple);
+                            }
+                        }
+                    }
+                }
 
                 if (!isUnique)
                 {
