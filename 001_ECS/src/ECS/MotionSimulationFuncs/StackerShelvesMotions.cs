@@ -567,6 +567,8 @@ namespace ECS.MotionSimulationFuncs
             if (t_isEnter)
             {
                 for (int i = 0; i < _shelvesComponent.aisleNumber.Value; i++) SetParentsOfTheGoods();
+                // Leftover goods are moved after the aisle nodes so child i stays aisle i.
+                for (int i = _goodsRoot.childCount - _shelvesComponent.aisleNumber.Value; i > 0; i--) _goodsRoot.GetChild(0).SetAsLastSibling();
             }
             else SetAllTheGoodsToRoot(_shelvesComponent.aisleNumber.Value);
         }
