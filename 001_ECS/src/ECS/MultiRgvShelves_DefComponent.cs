@@ -199,6 +199,7 @@ namespace ECS
             posNumberOfGrid.Value = 3;
             goodsRetentionRate.Value = 0;
             shelvesLegsHeight.Value = 55;
+            carCnt.Value = 1;
             // goodsSize is set after goodsName so the size is restored even when the name does not
             // change.
             goodsName.Value = "料箱";
