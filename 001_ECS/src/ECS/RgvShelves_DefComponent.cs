@@ -76,8 +76,8 @@ namespace ECS
                 // A new grid discards the old layout, so the car count and fill rate go back to
                 // their starting values. These assignments fire their own subscriptions, which
                 // rebuild cars and goods on the new map.
-                carCnt.Value = 1;
-                goodsRetentionRate.Value = 0;
+                carCnt.SetValueAndForceNotify(1);
+                goodsRetentionRate.SetValueAndForceNotify(0);
             });
 
             //提升叉、小车升降速度
@@ -238,21 +238,19 @@ namespace ECS
         public void OnResetTheDeformationToDefault()
         {
             Debug.Log("重置货架参数");
-            carMaxSpeed.Value = 150;
-            liftingSpeed.Value = 150;
-            // Cars are cleared from the old map before the count is reset, because the carCnt
-            // subscription creates cars on whatever map is current.
+            // Cars and goods are cleared from the old map before it is replaced, so the setters
+            // below act on the fresh map.
             gridMap.ClearCar();
+            if (gridMap.isInit) gridMap.CreateGoods(0, goodsName.Value);
+            gridMap = new GridMap();
+            carMaxSpeed.SetValueAndForceNotify(150);
+            liftingSpeed.SetValueAndForceNotify(150);
             carCnt.Value = 1;
             goodsRetentionRate.Value = 0;
             shelvesLegsHeight.Value = 55;
-            gridTable.Value = new Vector3Int(9, 1, 10);
+            gridTable.SetValueAndForceNotify(new Vector3Int(9, 1, 10));
             goodsName.Value = "塑料托盘-料箱垛";
             goodsSize.Value = new Vector3Int(100, 135, 120);
-            // The fresh GridMap is assigned only after all the setters above have run. As a
-            // result, those callbacks act on the old map, and the new one starts uninitialised
-            // until CreateNewMap or a later change builds it.
-            gridMap = new GridMap();
         }
 
         /// <summary>
