@@ -21,6 +21,8 @@ namespace UniRx
 
         public static IObservable<Unit> OnceApplicationQuit() => MainThreadDispatcher.Instance.OnApplicationQuitAsObservable();
 
+        public static IObservable<T> Skip<T>(this IObservable<T> source, int count) => RxObservable.Skip(source, count);
+
         public static IObservable<T> Where<T>(this IObservable<T> source, Func<T, bool> predicate) => RxObservable.Where(source, predicate);
 
         public static IObservable<IList<T>> Buffer<T, TWindowBoundary>(this IObservable<T> source, IObservable<TWindowBoundary> windowBoundaries)

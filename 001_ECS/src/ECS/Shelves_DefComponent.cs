@@ -74,6 +74,9 @@ namespace ECS
                 GlobalData.isChanged = true;
                 var _deformation = Coordinator.Instance.GetSystem<DeformationSystem>().GetDeformationFunction<global::ECS.DeformationFuncs.ShelvesDeformation>(Owner);
                 _deformation?.Call_SetTheShelvesGoodsName(value);
+            });
+            goodsName.Skip(1).Subscribe((value) =>
+            {
                 // Picking a goods name replaces any hand-set goods size with the table default. If
                 // the name is not in the table, the size becomes (1,1,1).
                 goodsSize.Value = GetTheGoodsDefaultSize(value);
