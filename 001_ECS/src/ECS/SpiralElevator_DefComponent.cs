@@ -83,8 +83,9 @@ namespace ECS
 
             //设置UI显示
             _PillarRadius.Value = t_newRadius;
-            // _ElevatorHeight and _ElevatorTotalAngle are not written back here, so they keep
-            // their earlier values after this call.
+            // _ElevatorHeight and _ElevatorTotalAngle are written back here as well.
+            _ElevatorHeight.Value = t_elevatorHeight;
+            _ElevatorTotalAngle = t_elevatorTotalAngle;
             _TrackWidth.Value = t_newRoadWidth;
             _CurveAngle.Value = t_newAngle;
             _HeightOfElevator2Ground.Value = t_heightOfElevator2Ground;
