@@ -174,6 +174,12 @@ namespace ECS
         {
             base.OnDisable();
 
+            // Resets the lock so a reused component starts interactive; this also restores colours
+            // on the materials before they are dropped.
+            if (CanInteractions == false)
+            {
+                CanInteractions = true;
+            }
             // Clearing here lets a pooled component rebuild materials for its next entity instead
             // of reusing the old ones.
             selfDefaultColors.Clear();
@@ -182,12 +188,6 @@ namespace ECS
             Owner.RemoveTheSignalAction(EventTriggerType.PointerClick, Event_MouseClick);
             Owner.RemoveTheSignalAction(EventTriggerType.PointerEnter, Event_MouseEnter);
             Owner.RemoveTheSignalAction(EventTriggerType.PointerExit, Event_MouseExit);
-            // Resets the lock so a reused component starts interactive; this also restores colours
-            // on the materials before they are dropped.
-            if (CanInteractions == false)
-            {
-                CanInteractions = true;
-            }
 
         }
         #endregion
