@@ -131,7 +131,7 @@ namespace ECS
                 {
                     // When shrinking, entries are removed from the end; a negative aisle count
                     // still removes down to one entry.
-                    var t_removeNum = colsGridNumber.Count - 1 - aisleNumber.Value;
+                    var t_removeNum = Mathf.Min(colsGridNumber.Count - 1, colsGridNumber.Count - 1 - aisleNumber.Value);
                     for (int i = 0; i < t_removeNum; i++)
                     {
                         colsGridNumber.RemoveAt(colsGridNumber.Count - 1);
