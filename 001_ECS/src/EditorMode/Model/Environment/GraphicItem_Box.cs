@@ -124,14 +124,16 @@ namespace EditorMode.Model.Environment {
 
         #region 删除图元
         public override void DeleteGraphicItem() {
-            // Requires the arrow labels and arrow slots to exist; nothing in this class assigns
-            // them.
-            _arrowText1.gameObject.SetActive(false);
-            _arrowText2.gameObject.SetActive(false);
-            _graphicTool._DrawGraphic.UpdateUIVertexQuad(_arrowIndexs[0], false);
-            _graphicTool._DrawGraphic.UpdateUIVertexQuad(_arrowIndexs[1], false);
+            // The arrow labels and arrow slots are hidden only when the labels have been
+            // assigned; nothing in this class assigns them.
+            if (_arrowText1 != null && _arrowText2 != null && _arrowIndexs != null) {
+                _arrowText1.gameObject.SetActive(false);
+                _arrowText2.gameObject.SetActive(false);
+                _graphicTool._DrawGraphic.UpdateUIVertexQuad(_arrowIndexs[0], false);
+                _graphicTool._DrawGraphic.UpdateUIVertexQuad(_arrowIndexs[1], false);
+            }
 
-            // Cleared before the base delete, so a second delete fails at the arrow slots.
+            // Cleared before the base delete.
             _arrowIndexs = null;
             base.DeleteGraphicItem();
         }
