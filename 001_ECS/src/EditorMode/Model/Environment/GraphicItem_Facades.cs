@@ -256,6 +256,11 @@ namespace EditorMode.Model.Environment
 
             _graphicTool._DrawGraphic.UpdateUIVertexQuad(_graphicIndex_Other, false);
             GameObject.Destroy(_bindModel.gameObject);            
+            if (_floorObj != null)
+            {
+                GameObject.Destroy(_floorMaterial);
+                GameObject.Destroy(_floorObj);
+            }
         }
 
         public override void DestroyImmediateGraphicItem()
@@ -317,8 +322,9 @@ namespace EditorMode.Model.Environment
                 case "墙高":
                     int t;
                     int.TryParse(t_value, out t);
-                    // Height is stored in hundredths: 300 becomes a y scale of 3. Only the
-                    // transform changes, because wall vertices span y 0 to 1.
+                    this._graphicData._HeightOfWell = t;
+                    // Height is stored in hundredths: 300 becomes a y scale of 3. The mesh is
+                    // not rebuilt, because wall vertices span y 0 to 1.
                     float v = t * 0.01f;
                     Vector3 s = _bindModel.localScale;
                     s.y = v;
@@ -942,8 +948,8 @@ namespace EditorMode.Model.Environment
 
         /// <summary>
         /// The first build fixes the model origin at the centroid and stores both outlines relative
-        /// to it. Later builds only recompute the world-space outer outline, shifted by that same
-        /// origin.
+        /// to it. Later builds only recompute the outer outline, in world space and relative to
+        /// that same origin.
         /// </summary>
         private void TranslateScreenPointToWorldPoint(bool t_FirstCreate)
         {
@@ -970,7 +976,7 @@ namespace EditorMode.Model.Environment
                 for (int i = 0; i < _drawPoses_WS_Outside.Length; i++)
                 {
                     _drawPoses_WS_Outside[i] = TransformScreenPos2WorldPos(Add_Vec(t_vertInfo.poses[i], _graphicTool._UiCanvasSize_Half), 0);
-                    _drawPoses_WS_Outside[i] -= _bindModel.position;
+                    _drawPoses_OS_Outside[i] = _drawPoses_WS_Outside[i] - _bindModel.position;
                 }
             }
         }
