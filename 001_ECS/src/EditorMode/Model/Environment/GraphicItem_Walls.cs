@@ -74,9 +74,9 @@ namespace EditorMode.Model.Environment
             _boxPoint[0] -= _graphicTool._UiCanvasSize_Half;
             _boxPoint[2] = (Vector2)GameGizmos.Instance.MainCamera.WorldToScreenPoint(_graphicData._DrawPoses_WS[1]);
             _boxPoint[2] -= _graphicTool._UiCanvasSize_Half;
-            _boxPoint[1] = _boxPoint[2] - _boxPoint[0];
-            // Under 1 pixel of horizontal run the wall is treated as vertical; a zero y run here
-            // would divide by zero and give NaN.
+            _boxPoint[1] = _boxPoint[2] - _boxPoint[0] + _notZero;
+            // Under 1 pixel of horizontal run the wall is treated as vertical; _notZero keeps the
+            // y run from being zero.
             if (Mathf.Abs(_boxPoint[1].x) < 1f)
             {
                 _boxPoint[1].y /= Mathf.Abs(_boxPoint[1].y);
@@ -190,10 +190,13 @@ namespace EditorMode.Model.Environment
         public override void DeleteGraphicItem()
         {
             // The arrow is collapsed to a one-pixel segment before it is hidden.
-            _graphicTool._DrawGizmos.UpdateUIVertexQuad_LengthArrow(_arrowIndex, _graphicTool._ScreenToWorld
-                , _arrowText, _graphicTool._UiCanvasSize_Half, _graphicTool._UiCanvasSize_Half + Vector2.one, 0);
-            _graphicTool._DrawGizmos.UpdateUIVertexQuad(_arrowIndex, false);
-            _arrowText.gameObject.SetActive(false);
+            if (_arrowText != null)
+            {
+                _graphicTool._DrawGizmos.UpdateUIVertexQuad_LengthArrow(_arrowIndex, _graphicTool._ScreenToWorld
+                    , _arrowText, _graphicTool._UiCanvasSize_Half, _graphicTool._UiCanvasSize_Half + Vector2.one, 0);
+                _graphicTool._DrawGizmos.UpdateUIVertexQuad(_arrowIndex, false);
+                _arrowText.gameObject.SetActive(false);
+            }
             // _stringBuilder is only created once length entry has been used, so its null state
             // also means the edit text was never fetched.
             if (_stringBuilder != null)
@@ -207,13 +210,13 @@ namespace EditorMode.Model.Environment
         public override void DestroyImmediateGraphicItem()
         {
             base.DestroyImmediateGraphicItem();
-            _arrowText.gameObject.SetActive(false);
+            if (_arrowText != null) _arrowText.gameObject.SetActive(false);
             if (_stringBuilder != null)
             {
                 _lengthEdit_Text.gameObject.SetActive(false);
                 _stringBuilder.Clear();
             }
-            _graphicTool._DrawGizmos.UpdateUIVertexQuad(_arrowIndex, false);
+            if (_arrowText != null) _graphicTool._DrawGizmos.UpdateUIVertexQuad(_arrowIndex, false);
         }
 
         public override void SetGraphicValue(string t_type, string t_value)
@@ -229,11 +232,12 @@ namespace EditorMode.Model.Environment
                     int.TryParse(t_value, out _graphicData._DirOfSwell);
                     break;
                 // Height only changes the cube: y scale is the height in metres and the centre
-                // sits at half of it, so the base stays at y = 0. _HeightOfWell is not updated
-                // here.
+                // sits at half of it, so the base stays at y = 0. _HeightOfWell is updated
+                // here too.
                 case "墙高":
                 
                     int.TryParse(t_value, out var value);
+                    _graphicData._HeightOfWell = value;
                     var v = value * 0.01f;
                     
                     var wallPos = _bindModel.position;
@@ -452,7 +456,7 @@ namespace EditorMode.Model.Environment
                 _isEditingTheLength = false;
                 // Empty input parses to 0, which puts the end point on the start point.
                 int.TryParse(_stringBuilder.ToString(), out _endEditLength);
-                _boxPoint[1] = _boxPoint[2] - _boxPoint[0];
+                _boxPoint[1] = _boxPoint[2] - _boxPoint[0] + _notZero;
                 //计算终点
                 if (Mathf.Abs(_boxPoint[1].x) > Mathf.Abs(_boxPoint[1].y))
                 {
