@@ -255,6 +255,7 @@ namespace EditorMode.Model.Environment
                 item.DestroyImmediateGraphicItem();
             }
             _graphics.Clear();
+            _graphicItem = null;
             _DrawGraphic.RemoveAllGraphics();
             _DrawGizmos.RemoveAllGraphics();
         }
@@ -262,6 +263,7 @@ namespace EditorMode.Model.Environment
         private void Event_TheUICanvasIsChange(object t_obj)
         {
             _uiCanvasScale_R = 1 / GlobalData.UICanvasScale.x;
+            _UiCanvasSize_Half = new Vector2(Screen.width * _uiCanvasScale_R, Screen.height * _uiCanvasScale_R) * 0.5f;
             _DrawGraphic.SetTheGraphicLineWidth(_uiCanvasScale_R);
             _DrawGizmos.SetTheGraphicLineWidth(_uiCanvasScale_R);
         }
@@ -349,7 +351,7 @@ namespace EditorMode.Model.Environment
         {
             foreach (GraphicItem_Base item in _graphics)
             {
-                if (item._graphicData._GraphicType == t_itemType) return true;
+                if (item._ActiveState && item._graphicData._GraphicType == t_itemType) return true;
             }
             return false;
         }
@@ -360,7 +362,7 @@ namespace EditorMode.Model.Environment
             {
                 // Height is stored in centimetres and returned in metres, taken from the first
                 // facade found; without one the result is 5.
-                if (item._graphicData._GraphicType == "Facades") return item._graphicData._HeightOfWell*0.01f;
+                if (item._ActiveState && item._graphicData._GraphicType == "Facades") return item._graphicData._HeightOfWell*0.01f;
             }
             return 5f;
         }
