@@ -239,12 +239,14 @@ namespace EditorMode.UI.Functions
             // The centre is taken before rotating, so the whole selection turns as one rigid group
             // around it.
             t_vec3 = GetSelectedequipmentsCenterPos();
-            // Taken before the loop, yet the rotation inside it moves bindTrans, so this offset is
-            // the pre-rotation gap.
-            Vector3 t_vec32 = baseTrans.position - bindTrans.position;
             foreach (BaseEquipment equipment in _equipments)
             {
                 equipment.selfObj.transform.RotateAround(t_vec3, bindTrans.up, t_angle);
+            }
+            // Taken after the rotation has moved bindTrans, so this offset is the remaining gap.
+            Vector3 t_vec32 = baseTrans.position - bindTrans.position;
+            foreach (BaseEquipment equipment in _equipments)
+            {
                 equipment.selfObj.transform.position += t_vec32;
             }
 
