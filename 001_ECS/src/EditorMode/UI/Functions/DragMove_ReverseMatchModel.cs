@@ -49,10 +49,13 @@ namespace EditorMode.UI.Functions
 
         public override bool Call_OnCheckIsInTneModelArea(BaseEquipment t_baseEquipment, BaseEquipment t_targetEquipment)
         {
-            // Rebinds the equipment as a side effect, so the rectangle used is that of the second
-            // argument.
-            SetTheBindEquipment(t_targetEquipment);
-            return Call_OnCheckIsInTheModelArea(t_targetEquipment, t_baseEquipment.selfObj.transform.position);
+            // Binds the first argument only for this check, so the rectangle used is its own,
+            // then restores the previous binding.
+            var previousBind = _bindEquipment;
+            SetTheBindEquipment(t_baseEquipment);
+            bool isInArea = Call_OnCheckIsInTheModelArea(t_targetEquipment, t_baseEquipment.selfObj.transform.position);
+            _bindEquipment = previousBind;
+            return isInArea;
         }
     }
 }
