@@ -292,7 +292,7 @@ namespace EditorMode.UI.LeftTools.SecondLevel_Motion {
             _equipmentManager.ResetTheSelectedModels();
             if(_EditorPageObj.gameObject.activeSelf) {
                 //强制关闭编辑界面
-                _motionPathUIs[_currSelectedMotionPathIndex].Event_OnClickEditorTheMotionPath(null);
+                Event_OnClickClose();
             }
 
             ConveyingMotionPath t_path = _motionPaths[t_targetItemIndex];
@@ -490,7 +490,11 @@ namespace EditorMode.UI.LeftTools.SecondLevel_Motion {
         }
 
         protected void Event_OnClickClose() {
-            _motionPathUIs[_currSelectedMotionPathIndex].Event_OnClickEditorTheMotionPath(null);
+            if(_currSelectedMotionPathIndex > -1) {
+                _motionPathUIs[_currSelectedMotionPathIndex].Event_OnClickEditorTheMotionPath(null);
+            } else {
+                Call_OnEditorTheMotionPath(false);
+            }
         }
 
         protected void Event_ChangeTheInputField(string t_value) {
