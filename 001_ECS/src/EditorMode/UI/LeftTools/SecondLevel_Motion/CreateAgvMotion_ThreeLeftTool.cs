@@ -20,6 +20,7 @@ namespace EditorMode.UI.LeftTools.SecondLevel_Motion
             base.OnInitializedUI(t);
             _pathNodesInterfaceNum = new int[2];
             _temInterfaces = new ModelInterface[2];
+            _interfacesIndex = new List<int> { 0 };
         }
 
         // 选中目标Model时添加至运动路径中
@@ -40,7 +41,7 @@ namespace EditorMode.UI.LeftTools.SecondLevel_Motion
             // The path's length decides the step. With one node, the unit is added twice (an
             // interface-only node, then the equipment) and edit mode ends. With three, the end
             // node is replaced in place. Otherwise the unit is appended.
-            if (_motionPaths.Count == 1)
+            if (_motionPaths[_currSelectedMotionPathIndex]._PathModels.Count == 1)
             {
                 _motionPaths[_currSelectedMotionPathIndex].Call_AddNewModel(null,
                     t_equipment.interfaces[0].interfaceTrans, _interfacesIndex[0]);
@@ -48,7 +49,7 @@ namespace EditorMode.UI.LeftTools.SecondLevel_Motion
                     t_equipment.interfaces[0].interfaceTrans, _interfacesIndex[0]);
                 _motionPathUIs[_currSelectedMotionPathIndex].Event_OnClickEditorTheMotionPath(null);
             }
-            else if (_motionPaths.Count == 3)
+            else if (_motionPaths[_currSelectedMotionPathIndex]._PathModels.Count == 3)
             {
                 _motionPaths[_currSelectedMotionPathIndex].Call_ReplaceTheTargetNode(
                     t_equipment.interfaces[0].interfaceTrans,
