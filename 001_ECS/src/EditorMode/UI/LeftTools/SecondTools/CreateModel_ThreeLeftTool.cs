@@ -57,6 +57,7 @@ namespace EditorMode.UI.LeftTools.SecondTools
             // before entering.
             _secondLevelTool._ToolBarControl.Call_RemoveTheLastBtnTextItems(_currMenuBtnNum);
             _currThreeBtnNum = 0;
+            _currMenuBtnNum = 0;
         }
 
         public override void Call_SwitchIndexOfTheDropdown(int t_selectedIndex)
