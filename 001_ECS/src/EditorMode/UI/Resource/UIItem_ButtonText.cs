@@ -43,6 +43,7 @@ namespace EditorMode.UI.Resource
 
         public override void ResetBtnIndex( int t_index )
         {
+            base.ResetBtnIndex( t_index );
             _btnIndex = t_index;
             // Each step here is half the item height, with no gap between items. This differs from
             // the base layout.
