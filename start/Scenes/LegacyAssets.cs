@@ -41,10 +41,10 @@ namespace Start
 
             EngineHost.Prefab("Model/Arrow").AddComponent<BoxCollider>();
 
-            // the buttons' icons, Resources "UI\Texture\<caption>": the menus' and the catalogue's
+            // the buttons' icons, Resources "UI/Texture/<caption>": the menus' and the catalogue's
             var captions = new[] { "建筑", "设备", "摄像头", "输送线", "AGV", "数据源", "数据配置", "数据项", "数据转义" }
                 .Concat(LegacyModels.Rows().Select(row => row[2]));
-            foreach (var caption in captions) EngineHost.Assets["UI\\Texture\\" + caption] = new Texture2D(8, 8);
+            foreach (var caption in captions) EngineHost.Assets["UI/Texture/" + caption] = new Texture2D(8, 8);
         }
 
         static T Row<T>(string name, ItemType type) where T : Base_UIEditorItem

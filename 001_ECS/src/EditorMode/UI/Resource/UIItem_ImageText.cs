@@ -157,7 +157,7 @@ namespace EditorMode.UI.Resource
 
             // The caption also serves as the resource name. A missing texture leaves the current
             // sprite unchanged, and a new Sprite is created on every call that finds one.
-            UnityEngine.Object tempObj = Resources.Load("UI\\Texture\\" + t_txt);
+            UnityEngine.Object tempObj = Resources.Load("UI/Texture/" + t_txt);
             if( tempObj )
             {
                 Texture2D _tempTexture = tempObj as Texture2D;
