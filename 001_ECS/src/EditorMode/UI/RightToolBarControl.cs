@@ -84,6 +84,20 @@ namespace EditorMode.UI
             if (t)
                 t.isOn = true;
             transform.Find("DataInterface").gameObject.Hide();
+            //重新按当前选中构建属性界面
+            int t_count = _UIManager._GameMainMgr._EquipmentManager.GetTheSelectedEquipments().Count
+                          + _UIManager._GameMainMgr._ModelManager.GetTheSelectedModels().Count;
+            ClearTheAllUIItemsOfRightTools();
+            if (t_count == 1)
+            {
+                SelectedTheSingleModel();
+                ToolsBarUpdateEvent = UpdateShowInfosOfTheSingleModel;
+            }
+            else
+            {
+                SelectedTheMulModels();
+                ToolsBarUpdateEvent = UpdateShowInfosOfTheMulModel;
+            }
         }
 
         public override void OnFixedUpdateUI()
