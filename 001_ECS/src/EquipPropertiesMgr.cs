@@ -476,6 +476,11 @@ public class EquipPropertiesMgr : MonoBehaviour, IController
         // The toggle and parameter lists are removed at the same index to stay aligned.
         _attributeParameters.RemoveAt(_currSelectedItemIndex);
 
+        for (int t_i = _currSelectedItemIndex; t_i < _equipmentToggles.Count; t_i++)
+        {
+            _equipmentToggles[t_i].ResetTheToggleClickEvent(t_i, Event_EquipAttributeClick);
+        }
+
         _currSelectedItemIndex = -1;
 
         _ConfirmBtnText.transform.parent.gameObject.SetActive(false);
