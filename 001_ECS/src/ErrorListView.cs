@@ -21,12 +21,13 @@ public class ErrorListView : MonoBehaviour
     {
         if (errorCells == null) errorCells = new List<ErrorCell>();
 
-        // Extra cells from a longer previous list are neither removed nor hidden, so stale rows
-        // can remain.
+        // Extra cells from a longer previous list are hidden rather than removed, so they
+        // can be reused later.
         for (int i = 0; i < devlist.Count; i++)
         {
             if (i < errorCells.Count)
             {
+                errorCells[i].gameObject.SetActive(true);
                 // Numbering starts at 00 because the index is passed straight through.
                 errorCells[i].SetData(i, devlist[i].mBaseModel.selfObj.name);
             }
@@ -36,6 +37,10 @@ public class ErrorListView : MonoBehaviour
                 errorCell.SetData(i, devlist[i].mBaseModel.selfObj.name);
                 errorCells.Add(errorCell);
             }
+        }
+        for (int i = devlist.Count; i < errorCells.Count; i++)
+        {
+            errorCells[i].gameObject.SetActive(false);
         }
     }
     public void OnEnterWindow(bool isOn)
