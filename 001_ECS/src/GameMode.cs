@@ -236,8 +236,8 @@ public class GameMode : MonoBehaviour
         monTagList = new List<GameObject>();
         foreach (var keyV in mJianKongMap)
         {
-            // Monitor tags use the device tag prefab and receive no data.
-            GameObject tag = Instantiate(devTag);
+            // Monitor tags use the monitor tag prefab and receive no data.
+            GameObject tag = Instantiate(monitorTag);
             Vector3 pos = keyV.Value.selfObj.transform.position;
             tag.transform.position = pos + new Vector3(0, 1, 0);
             monTagList.Add(tag);
