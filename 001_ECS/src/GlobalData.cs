@@ -60,15 +60,16 @@ public static class GlobalData
             return version;
 
         string currentVersion = version;
-        // If the current version has a suffix and the input has none, the input is returned as
-        // greater without comparing numbers.
+        string tieVersion = version;
+        // If the current version has a suffix and the input has none, the input wins only when
+        // its numbers are equal or greater.
         if (version.Contains("-"))
         {
             currentVersion = version.Split('-')[0];
             if (versionCode.Contains("-"))
                 versionCode = versionCode.Split('-')[0];
             else
-                return versionCode;
+                tieVersion = versionCode;
         }
 
         string[] targetParts = versionCode.Split('.');
@@ -82,7 +83,8 @@ public static class GlobalData
             if (int.Parse(targetParts[i]) < int.Parse(currentParts[i]))
                 return version;
         }
-        // Equal numeric parts return the current version, so a tie is never replaced.
-        return version;
+        // Equal numeric parts return the current version, unless the input is a plain version
+        // and the current one has a suffix.
+        return tieVersion;
     }
 }
