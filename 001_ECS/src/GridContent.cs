@@ -153,7 +153,7 @@ public class GridContent : MonoBehaviour
         }
 
         //横束缚
-        if (gridDatas[y, x + 2] != 2 || gridDatas[y, x - 2] != 2)
+        if ((gridDatas[y, x + 2] != 2 && gridDatas[y, x + 2] != 1) || (gridDatas[y, x - 2] != 2 && gridDatas[y, x - 2] != 1))
         {
             return false;
         }
