@@ -2037,9 +2037,9 @@ public class GridMap
 
     public (int x, int y) GetIdleGoodsPos(int layer)
     {
-        // Always scans the top layer (this.layer), not the argument, and marks the first free slot
-        // whose next cell is also free as reserved.
-        var grids = nodesMap[this.layer];
+        // Scans the requested layer and marks the first free slot whose next cell is also free as
+        // reserved.
+        var grids = nodesMap[layer];
         var pos = (-1, -1);
         var isFind = false;
         for (int i = 0; i < Width; i++)
@@ -2247,6 +2247,11 @@ public class GridMap
         // An outbound source whose goods object is already gone is restored as empty, so the cell
         // never claims stock that no longer exists.
         if (restoredIsGoods && record.reason == GridTaskStateOutboundSource && GetGoods(record.layer, record.pos) == null)
+        {
+            restoredIsGoods = false;
+        }
+        if (restoredIsGoods && record.reason == "InboundStartGoods" &&
+            !HasPendingInboundAt(record.layer, record.pos) && GetGoods(record.layer, record.pos) == null)
         {
             restoredIsGoods = false;
         }
