@@ -15,6 +15,7 @@ public class GroupChild : MonoBehaviour, IController
 
     int mIndex;
     int mCount;
+    string mGroupName;
 
     Action<string, int,string> mFun;
 
@@ -57,6 +58,7 @@ public class GroupChild : MonoBehaviour, IController
         }
 
         mCount=count;
+        mGroupName = groupName;
         nameInput.text = groupName;
         // Editing the name renames the group in the catalogue; the view then rebuilds its rows.
         nameInput.onEndEdit.RemoveAllListeners();
@@ -74,7 +76,7 @@ public class GroupChild : MonoBehaviour, IController
         {
             mIndex--;
             // Asks the view to swap this group with whichever one holds the target index.
-            mFun(nameInput.text,mIndex,"");
+            mFun(mGroupName,mIndex,"");
         }
     }
 
@@ -83,7 +85,7 @@ public class GroupChild : MonoBehaviour, IController
         if (mIndex < mCount-1)
         {
             mIndex++;
-            mFun(nameInput.text, mIndex,"");
+            mFun(mGroupName, mIndex,"");
         }
     }
     public void Delete()
