@@ -57,7 +57,7 @@ public class IPInput : MonoBehaviour, IController
         three.text=ips[2];
         string[] IPS = ips[3].Split(",");
         four.text=IPS[0];
-        five.text=IPS[1];
+        five.text=IPS.Length>1?IPS[1]:"";
 
     }
     public string GetIP()
