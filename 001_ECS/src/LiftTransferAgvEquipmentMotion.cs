@@ -168,6 +168,7 @@ public class LiftTransferAgvEquipmentMotion : LineInterfaceEquipmentMotion
         else
         {
             //上升体上升
+            _moveVec3 = new Vector3(0, _liftObjMoveDir * _moveSpeed.y, 0);
             _liftObj.position += _moveVec3;
 
             _goodsList[0].selfObj.transform.position += _moveVec3;
