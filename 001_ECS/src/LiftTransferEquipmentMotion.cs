@@ -244,7 +244,7 @@ public class LiftTransferEquipmentMotion : LineInterfaceEquipmentMotion
     {
         if (MotionAnim_MovePos())
         {
-            // Goods at their path's final unit are discarded, and the lift goes back down to its
+            // Goods at their path's final unit are discarded, and the lift goes back to its
             // rest height.
             if (IsTheLastEquipmentInPath(_motionPaths[0]))
             {
@@ -252,10 +252,10 @@ public class LiftTransferEquipmentMotion : LineInterfaceEquipmentMotion
 
                 CompleteTheHandoverOfGoods(0);
 
-                //接下来的动画是：等物品走完之后，将举升体在下降到自身位置
+                //接下来的动画是：等物品走完之后，将举升体在回到自身位置
 
-                _liftObjMoveDir = -1;
                 _currLevelTargetHigh = _equipmentDefaultHigh;
+                _liftObjMoveDir = _currLevelTargetHigh > _liftObj.position.y ? 1 : -1;
 
                 _animFunc = MotionAnim_PrepareReceiveGoods;
                 _isPlayingAnim = true;
@@ -316,8 +316,8 @@ public class LiftTransferEquipmentMotion : LineInterfaceEquipmentMotion
 
             CompleteTheHandoverOfGoods(0);
 
-            _liftObjMoveDir = -1;
             _currLevelTargetHigh = _equipmentDefaultHigh;
+            _liftObjMoveDir = _currLevelTargetHigh > _liftObj.position.y ? 1 : -1;
 
             _animFunc = MotionAnim_PrepareReceiveGoods;
             _isPlayingAnim = true;
