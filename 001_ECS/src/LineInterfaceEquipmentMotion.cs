@@ -110,6 +110,7 @@ public class LineInterfaceEquipmentMotion : BaseEquipmentMotion
         Stru_MotionInfo t_motion = _motionPaths[t_pathIndex];
 
         BaseEquipmentMotion t_nextEM = null;
+        int t_nextPathIndex = t_pathIndex;
 
         for (int i = 0; i < _motionPaths.Count; i++)
         {
@@ -117,6 +118,7 @@ public class LineInterfaceEquipmentMotion : BaseEquipmentMotion
             if (!IsTheLastEquipmentInPath(_motionPaths[i]))
             {
                 t_nextEM = _motionPaths[i]._motionPath._PathModels[_motionPaths[i]._indexInMotionPath + 1]._EquipmentMotion;
+                t_nextPathIndex = i;
 
                 // Goods are rerouted to the first other path whose next unit accepts them. The
                 // current path is skipped.
@@ -141,8 +143,16 @@ public class LineInterfaceEquipmentMotion : BaseEquipmentMotion
             return false;
         }
 
-        // Otherwise the method waits on the last path's next unit seen in the loop, which may not
-        // be the goods' own path.
+        // Otherwise the method waits on the goods' own path's next unit, or, if their own path ends
+        // here, on the last other path's next unit seen in the loop, moving the goods to that path.
+        if (!IsTheLastEquipmentInPath(t_motion))
+        {
+            t_nextEM = t_motion._motionPath._PathModels[t_motion._indexInMotionPath + 1]._EquipmentMotion;
+        }
+        else
+        {
+            _indexOfgoodsInPathList[t_goodsIndex] = t_nextPathIndex;
+        }
         _isWaitting = true;
         _nextEquipmentMotion = t_nextEM;
         _IsRunning = false;
