@@ -170,7 +170,7 @@ public class LoadImage : MonoBehaviour
     /// </summary>
     private static byte[] getImageByte(string imagePath)
     {
-        FileStream files = new FileStream(imagePath, FileMode.Open);
+        FileStream files = new FileStream(imagePath, FileMode.Open, FileAccess.Read, FileShare.ReadWrite);
         byte[] imgByte = new byte[files.Length];
         files.Read(imgByte, 0, imgByte.Length);
         files.Close();
