@@ -24,7 +24,8 @@ public class LoopThroughImages : MonoBehaviour
             path = "";
         }
         picPath = path;
-        // Each call starts another coroutine without stopping the earlier one.
+        // Each call stops the earlier cycle before starting a new one.
+        StopAllCoroutines();
         StartCoroutine(StartPlayer());
     }
 
