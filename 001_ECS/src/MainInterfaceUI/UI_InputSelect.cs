@@ -134,10 +134,10 @@ namespace MainInterfaceUI
                 useInputField.contentType=realC;
             }
 
-            // The start value is stored with editing off, so SetData here doesn't report it;
+            // The start value is stored directly with editing off, so it isn't reported;
             // value[1] must be present.
             isOnEditor=false;
-            SetData(value[1]);
+            dataString=value[1].Trim();
         }
 
         public override void OnValueChange()
