@@ -444,6 +444,7 @@ namespace MainInterfaceUI
             // Pressing L rebuilds the menu at runtime.
             if (Input.GetKeyDown(KeyCode.L))
             {
+                interfaceOBJ?.Clear();
                 ShowButtonUI();
             }
         }
