@@ -270,14 +270,14 @@ namespace MainInterfaceUI
             if (pageIndex < 0)
             {
                 pageButton[0].interactable = false;
-                // Turning a toggle on fires its listener, which re-enters ShowPageNumbers with the
-                // number on its label.
-                pageButton[0].isOn = true;
+                // The toggle is turned on without firing its listener, so ShowPageNumbers is not
+                // re-entered.
+                pageButton[0].SetIsOnWithoutNotify(true);
             }
             else
             {
                 pageButton[pageIndex].interactable = true;
-                pageButton[pageIndex].isOn = true;
+                pageButton[pageIndex].SetIsOnWithoutNotify(true);
             }
 
             SetNexrOrLastButton(allPage, nowPage);
