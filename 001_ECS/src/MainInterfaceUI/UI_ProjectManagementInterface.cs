@@ -39,7 +39,7 @@ namespace MainInterfaceUI
             {
                 GetGrop();
             }
-            if (allToggle != null && allToggle.Count > 1)
+            if (allToggle != null && allToggle.Count > 0)
             {
                 for (int i = 0; i < allToggle.Count; i++)
                 {
