@@ -36,6 +36,7 @@ namespace MainInterfaceUI
                 valueName = ShowSliderInformation.GetComponentInChildren<TMP_Text>().text;
             }
             vSave = value;
+            selectIndex = -1;
             //设置标题
             transform.Find("Title").GetComponentInChildren<TMP_Text>().text = windowName;
 
@@ -48,7 +49,7 @@ namespace MainInterfaceUI
                 group.GetChild(i).Find("Information").GetComponent<TMP_Text>().text = value[i];
 
                 //根据当前显示的滑动块数据控制 选中状态
-                if (value[i].Trim() == valueName.Trim())
+                if (value[i].Trim() == valueName?.Trim())
                 {
                     // Every value equal to the displayed text after trimming shows as selected.
                     // With duplicates, the last match sets selectIndex.
@@ -156,7 +157,7 @@ namespace MainInterfaceUI
         public void CloseWindow()
         {
             // Writes the chosen value back to the display and switches its Toggle off.
-            if (ShowSliderInformation.GetComponentInChildren<TMP_Text>() != null && vSave != null)
+            if (ShowSliderInformation.GetComponentInChildren<TMP_Text>() != null && vSave != null && selectIndex >= 0 && selectIndex < vSave.Length)
             {
                 ShowSliderInformation.GetComponentInChildren<TMP_Text>().text = vSave[selectIndex];
             }
