@@ -207,7 +207,7 @@ namespace MainInterfaceUI
         private GameObject CreateWindowObj()
         {
             GameObject objAdd = PoolFindGameObjectWithName(windowPF.name);
-            if (objAdd == null)
+            if (objAdd == null || windowData.Values.Any(w => w != null && w.obj == objAdd))
             {
                 objAdd = Instantiate(windowPF);
             }
