@@ -26,6 +26,13 @@ public class MonitorView : MonoBehaviour
     public void SetData(List<BaseModel> monitors)
     {
 
+        if (monitorChildren != null)
+        {
+            foreach (var oldChild in monitorChildren)
+            {
+                Destroy(oldChild.gameObject);
+            }
+        }
         monitorChildren = new List<MonitorChild>();
         foreach (var monitor in monitors)
         {
