@@ -62,6 +62,7 @@ public class MouseRx : InputRx<MouseRx>
         curPos =  startPos;
         // Resets the drag origin so the first hold frame measures from where the press began.
         dragPos = startPos;
+        isDrag = false;
     }
 
     protected override void DoUp()
@@ -76,8 +77,9 @@ public class MouseRx : InputRx<MouseRx>
         
         // Movement of at least 0.01 pixels since the last frame counts as dragging; dragDelta
         // holds that single frame's motion.
-        isDrag = Vector3.Distance(curPos,dragPos) >= 0.01f;
-        dragDelta = isDrag ? curPos - dragPos : Vector3.zero;
+        bool moved = Vector3.Distance(curPos,dragPos) >= 0.01f;
+        isDrag = isDrag || moved;
+        dragDelta = moved ? curPos - dragPos : Vector3.zero;
         dragPos = curPos;
     }
 }
