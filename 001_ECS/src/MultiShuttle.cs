@@ -89,6 +89,7 @@ public class MultiShuttle : MonoBehaviour, IController
     public List<MultiShuttleTaskInfo> mTaskList = new List<MultiShuttleTaskInfo>();
 
     private int mCheckCnt = 0;  //检测次数
+    private int mPendingStepCount = 0;
     private Action<Pallet> mPutPalletAction;
 
     private IStackerFork mStackerFork;
@@ -508,7 +509,7 @@ public class MultiShuttle : MonoBehaviour, IController
                 mFloor = mTargetFloor;
             }
 
-            if (mFloor == mTargetFloor && mColumn == mTargetColumn)
+            if (mFloor == mTargetFloor && mColumn == mTargetColumn && mPendingStepCount == 0)
             {
                 if (mTaskInfo != null)
                 {
@@ -583,8 +584,10 @@ public class MultiShuttle : MonoBehaviour, IController
         }
         // The target position is set at once, but the status changes only after 0.5 s. If manual
         // mode is entered in the meantime, the change is dropped so it cannot revive the task.
+        mPendingStepCount++;
         Observable.Timer(TimeSpan.FromSeconds(waitTime)).Subscribe(_ =>
         {
+            mPendingStepCount--;
             if (stackerWorkType == StackerWorkMode.PointMove) return;
             MoveStatus.Value = nextStep;
         });
