@@ -82,8 +82,8 @@ public class MultiShuttleBufferStation : MonoBehaviour, IController
         if (mPalletsPosList.Count > 0)
         {
             // A new Waiting entry is taken when there is none, the current one is Done, or the
-            // current entry still holds a pallet.
-            if (mCurPalletsPosModel == null || mCurPalletsPosModel.status == StatusType.Done || mCurPalletsPosModel.pallet)
+            // current entry holds no pallet.
+            if (mCurPalletsPosModel == null || mCurPalletsPosModel.status == StatusType.Done || mCurPalletsPosModel.pallet == null)
             {
                 var nextTask = mPalletsPosList.FirstOrDefault(x => x.status == StatusType.Waiting);
                 if (nextTask != null)
@@ -248,6 +248,10 @@ public class MultiShuttleBufferStation : MonoBehaviour, IController
                     Singleton<PoolsManager>.Instance.PushObj(mPalletsPosList[i].pallet.transform);
                     mLift.mBufferStationBusyList[mLevel] = false;
                 }
+                if (mPalletsPosList[i] == mCurPalletsPosModel)
+                {
+                    mCurPalletsPosModel = null;
+                }
                 mPalletsPosList.RemoveAt(i);
             }
         }
@@ -255,7 +259,10 @@ public class MultiShuttleBufferStation : MonoBehaviour, IController
         // pooled here as well.
         if (mCurPalletsPosModel != null && mCurPalletsPosModel.pathName == pathName)
         {
-            Singleton<PoolsManager>.Instance.PushObj(mCurPalletsPosModel.pallet.transform);
+            if (mCurPalletsPosModel.status != StatusType.Done)
+            {
+                Singleton<PoolsManager>.Instance.PushObj(mCurPalletsPosModel.pallet.transform);
+            }
             mCurPalletsPosModel = null;
         }
         CurPallet = null;
@@ -271,11 +278,15 @@ public class MultiShuttleBufferStation : MonoBehaviour, IController
             if (item.status != StatusType.Done && item.pallet != null)
             {
                 Singleton<PoolsManager>.Instance.PushObj(item.pallet.transform);
+                if (item.pallet == CurPallet)
+                {
+                    CurPallet = null;
+                }
             }
         }
         mPalletsPosList.Clear();
         mCurPalletsPosModel = null;
-        // CurPallet may belong to an entry that is still Doing, so it can be pooled twice.
+        // CurPallet is pooled here only when its entry was not pooled from the list above.
         if (CurPallet != null)
         {
             Singleton<PoolsManager>.Instance.PushObj(CurPallet.transform);
