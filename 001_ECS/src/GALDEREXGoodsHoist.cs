@@ -832,7 +832,6 @@ public class GALDEREXGoodsHoist : MonoBehaviour, IController
         }
         
         mWaitingGoodsInfoList.Clear();
-        mMultiDirGalderexShelvesMotion = null;
         mInWarehouseGoodsInfo = null;
 
         mTakeOrPutList.Clear();

@@ -1004,7 +1004,8 @@ public class MultiShuttleGoodsLift : MonoBehaviour, IController
         // carrier snaps back to the first level.
         if (mCurTakeOrPutModel?.pathName == pathName)
         {
-            if (CurPallet != null)
+            if (CurPallet != null &&
+                (mCurTakeOrPutModel.status == StatusType.Done || mCurTakeOrPutModel.pallet != CurPallet))
             {
                 PoolsManager.Instance.PushObj(CurPallet.transform);
             }
@@ -1036,14 +1037,14 @@ public class MultiShuttleGoodsLift : MonoBehaviour, IController
         //载货台任务中对应这个模拟库的在传送带上的托盘销毁
         foreach (var mTakeOrPutLift in mTakeOrPutList)
         {
-            if (mTakeOrPutLift.status != StatusType.Done && mTakeOrPutLift.pallet != null)
+            if (mTakeOrPutLift.status != StatusType.Done && mTakeOrPutLift.pallet != null &&
+                mTakeOrPutLift.pallet != CurPallet)
             {
                 PoolsManager.Instance.PushObj(mTakeOrPutLift.pallet.transform);
             }
         }
 
         mWaitingGoodsInfoList.Clear();
-        mMultiDirGalderexShelvesMotion = null; 
         
         //WCS任务列表清除
         mTakeOrPutList.Clear();
