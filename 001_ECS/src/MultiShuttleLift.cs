@@ -108,9 +108,8 @@ public class MultiShuttleLift : MonoBehaviour, IController
 
     public void SetMove(MultiShuttleInstruct instruct)
     {
-        // The upper bound is Length + 1, so a tunnel equal to Length or Length + 1 passes the
-        // clamp and makes GetTargetPos index past the end of mFloorPosArray.
-        instruct.curTunnel = Mathf.Clamp(instruct.curTunnel, 0, mFloorPosArray.Length + 1);
+        // The tunnel is clamped to a valid level index of mFloorPosArray.
+        instruct.curTunnel = Mathf.Clamp(instruct.curTunnel, 0, mFloorPosArray.Length - 1);
         if (isInit)
         {
             if (instructs.Count > 0)
@@ -233,6 +232,7 @@ public class MultiShuttleLift : MonoBehaviour, IController
         {
             SetMove(new MultiShuttleInstruct(task.startLevel, 0));
             task.DevTaskStatus = DevTaskStatus.Done;
+            CurModel.DynamicModel.IsDoingTask = false;
             return;
         }
 
@@ -246,6 +246,7 @@ public class MultiShuttleLift : MonoBehaviour, IController
         {
             SetMove(new MultiShuttleInstruct(task.startLevel, 0));
             task.DevTaskStatus = DevTaskStatus.Done;
+            CurModel.DynamicModel.IsDoingTask = false;
             return;
         }
 
@@ -386,6 +387,7 @@ public class MultiShuttleLift : MonoBehaviour, IController
             //清理当前提升机上的该任务
             for (var index = 0; index < liftTaskList.IndexOf(curLiftTask); index++)
             {
+                if (liftTaskList[index].DevTaskStatus == DevTaskStatus.Waiting) continue;
                 liftTaskList[index].DevTaskStatus = DevTaskStatus.Done;
             }
         }
