@@ -183,7 +183,7 @@ public class MultiShuttleTaskCenterSystem : MonoBehaviour, IController
     public DevModel GetMinTaskNumCarByTrack(int track, string liftCode)
     {
         var cars = _warehouseDevModels.GetCarDevsByTrack(track.ToString(), CarType).ToList();
-        if (!mDevTaskInfos.ContainsKey(liftCode))
+        if (!cars.Any(car => mDevTaskInfos.ContainsKey(car.RealCode)))
         {
             //若无任务，返回第一辆车
             return cars.First();
@@ -192,9 +192,8 @@ public class MultiShuttleTaskCenterSystem : MonoBehaviour, IController
         var carTaskCounDic = new Dictionary<string, int>();
         foreach (var car in cars)
         {
-            // Counts are read from the lift's key, not the car's key. A car missing from that list
-            // counts as zero.
-            carTaskCounDic.Add(car.RealCode, mDevTaskInfos[liftCode].Count(t => t.DevRealCode == car.RealCode && t.DevTaskStatus == DevTaskStatus.Waiting));
+            // Counts are read from each car's own key. A car with no list counts as zero.
+            carTaskCounDic.Add(car.RealCode, mDevTaskInfos.TryGetValue(car.RealCode, out var carTasks) ? carTasks.Count(t => t.DevRealCode == car.RealCode && t.DevTaskStatus == DevTaskStatus.Waiting) : 0);
         }
 
         var leastTaskCar = carTaskCounDic.OrderBy(a => a.Value).FirstOrDefault();
@@ -227,7 +226,7 @@ public class MultiShuttleTaskCenterSystem : MonoBehaviour, IController
     /// </summary>
     public bool ExistTask(string liftCode, string taskNo)
     {
-        return mDevTaskInfos[liftCode].FirstOrDefault(tInfo => tInfo.TaskNo.Equals(taskNo)) is StackerTaskInfo;
+        return mDevTaskInfos.TryGetValue(liftCode, out var taskInfos) && taskInfos.FirstOrDefault(tInfo => tInfo.TaskNo.Equals(taskNo)) is StackerTaskInfo;
     }
 
 
