@@ -1079,9 +1079,11 @@ public class MultiShuttleWarehouseSystem : MonoSingleton<MultiShuttleWarehouseSy
                 else
                 {
                     Debug.Log("随机空货位任务：无空货位");
-                    // The source pallet is pushed back onto its occupied stack, which leaves it on
-                    // top twice.
-                    mStorageDic[t_hasModel.stackAddress][1].Push(t_hasModel);
+                    // The source pallet was only peeked, so it is pushed back onto its occupied
+                    // stack only when it is no longer on top.
+                    if (mStorageDic[t_hasModel.stackAddress][1].Count == 0 ||
+                        mStorageDic[t_hasModel.stackAddress][1].Peek() != t_hasModel)
+                        mStorageDic[t_hasModel.stackAddress][1].Push(t_hasModel);
                     return;
                 }
                 #endregion
@@ -1634,6 +1636,14 @@ public class MultiShuttleWarehouseSystem : MonoSingleton<MultiShuttleWarehouseSy
         // Column reach for upper levels scales with the fill rate: 10 columns and a 50% rate give
         // ceil(10*0.5*3) = 15, then clamped to the column count.
         int seedAwesNum = Mathf.CeilToInt(t_shelvesC.rowsNumber.Value * t_shelvesC.posNumberOfGrid.Value * t_shelvesC.goodsRetentionRate.Value *0.01f * 3f);
+        // The requested count is limited to the slots the per-level column reach can hold.
+        int t_reachableNum = 0;
+        for (int f = 0; f < t_shelvesC.levelNumber.Value; f++)
+            t_reachableNum += Mathf.Clamp(Mathf.CeilToInt(f == 0
+                    ? seedRowNum
+                    : (f + 1) * 1f / t_shelvesC.levelNumber.Value * seedAwesNum), 0,
+                t_shelvesC.rowsNumber.Value * t_shelvesC.posNumberOfGrid.Value);
+        goodsNum = Mathf.Min(goodsNum, t_reachableNum * t_shelvesC.aisleNumber.Value * 4);
         for (int i = 0; i < goodsNum; i++)
         {
             Tuple<int, int, int, int> index;
