@@ -43,6 +43,7 @@ public class NewProjectAddWindow : MonoBehaviour,IController
     public void OnCloseBtnClick()
     {
         mNameInputField.text = string.Empty;
+        mTargetProjectName = string.Empty;
         gameObject.Hide();
     }
     
