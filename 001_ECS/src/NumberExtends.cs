@@ -7,7 +7,7 @@ public static class NumberExtends
     {
         // Truncates toward negative infinity by the factor 10*unit; with unit 2, 1.234 becomes
         // floor(24.68)/20.
-        return Mathf.FloorToInt(self * 10 * (unit ))/(10*unit);
+        return Mathf.FloorToInt(self * 10 * (unit ))/(10f*unit);
     }
     
     public static T ToEnum<T>(this int self) where T : struct
