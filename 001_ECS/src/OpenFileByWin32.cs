@@ -102,7 +102,7 @@ public static class OpenFileByWin32
         dialog.title = title;    //窗口标题
         // Empty default extension, so a name typed without ".zh" comes back without it.
         dialog.defExt = "";
-        dialog.flags = 0x00000008 | 0x00080000 | 0x00001000 | 0x00000800 | 0x00000200; //文件、目录必须存在
+        dialog.flags = 0x00000008 | 0x00080000 | 0x00000800 | 0x00000200; //目录必须存在
         if (DialogShow.GetSaveFileName(dialog))
         {
             return dialog.file;
