@@ -1152,9 +1152,6 @@ public class OperationHistoryMgr : Singleton<OperationHistoryMgr>
                         t_binStartIndex += 1;
                         if (canInteractionsByte != 1)
                         {
-                            // This branch skips one byte more than the writer emits for a missing
-                            // component.
-                            t_binStartIndex += 1;
                             continue;
                         }
                         byte t_len = t_datas[t_binStartIndex];
@@ -2006,6 +2003,7 @@ public class OperationHistoryMgr : Singleton<OperationHistoryMgr>
     void ReadDataOfSwitchState(byte[] t_datas, ref int t_binStartIndex, ECS.AdsorptionSystem t_adsorptS)
     {
         // Members are the state names exited at save time. The content is the entered state name.
+        int t_memberStartIndex = t_binStartIndex;
         int t_strLen = BitConverter.ToInt32(t_datas, t_binStartIndex);
         t_binStartIndex += 4;
 
@@ -2037,6 +2035,8 @@ public class OperationHistoryMgr : Singleton<OperationHistoryMgr>
             return;
         }
 
+        // The matching data handlers read the record again from its member count.
+        t_binStartIndex = t_memberStartIndex;
         // Delete, copy and the freeze states carry their own tails and are replayed through the
         // matching data handler. Other states only switch the UI.
         switch (t_enterState)
@@ -2475,9 +2475,11 @@ public class OperationHistoryMgr : Singleton<OperationHistoryMgr>
                         compT.aisleNumber.Value = sourceCmp.aisleNumber.Value;
                         compT.rowsNumber.Value = sourceCmp.rowsNumber.Value;
                         compT.levelNumber.Value = sourceCmp.levelNumber.Value;
-                        // The list reference is assigned, so both entities share one
-                        // colsGridNumber list rather than separate copies.
-                        compT.colsGridNumber = sourceCmp.colsGridNumber;
+                        // The items are copied, so each entity keeps its own colsGridNumber list.
+                        for (int l = 0; l < sourceCmp.colsGridNumber.Count; l++)
+                        {
+                            compT.colsGridNumber[l] = sourceCmp.colsGridNumber[l];
+                        }
                         compT.shelvesLegsHeight.Value = sourceCmp.shelvesLegsHeight.Value;
                         compT.goodsName.Value = sourceCmp.goodsName.Value;
                         compT.goodsRetentionRate.Value = sourceCmp.goodsRetentionRate.Value;
