@@ -63,18 +63,20 @@ public class OutLineCameraComponent : MonoBehaviour
         RefreshCommandBuff();
     }
     /// <summary>
-    /// The target is not cleared, so the command buffer is rebuilt for the same model.
+    /// Clears the target when it matches, then rebuilds the command buffer without it.
     /// </summary>
     public void RemoveTarget(BaseModel target)
     {
+        if (targetModel == target) targetModel = null;
         RefreshCommandBuff();
     }
 
     public void RefreshCommandBuff()
     {
-        // Only renderTexture is released here; temp1 and temp2 are released after each rendered
-        // frame and requested again on every refresh.
+        // The previous render textures are released here and requested again on every refresh.
         if (renderTexture) RenderTexture.ReleaseTemporary(renderTexture);
+        if (temp1) RenderTexture.ReleaseTemporary(temp1);
+        if (temp2) RenderTexture.ReleaseTemporary(temp2);
 
         // Integer division; with downSample 2 a 1920x1080 screen gives 960x540 targets, and a
         // downSample of 0 would throw.
@@ -91,7 +93,7 @@ public class OutLineCameraComponent : MonoBehaviour
         // silhouettes.
         commandBuffer.ClearRenderTarget(true, true, Color.black);
 
-        for (int i = 0; i < targetModel._ModelData._MeshRenderers.Length; i++)
+        for (int i = 0; targetModel != null && i < targetModel._ModelData._MeshRenderers.Length; i++)
         {
             Renderer target = targetModel._ModelData._MeshRenderers[i];
             commandBuffer.DrawRenderer(target, _preoutlineMaterial);
@@ -113,10 +115,6 @@ public class OutLineCameraComponent : MonoBehaviour
 
             mMaterial.SetFloat("_OutlineStrength", outLineStrength);
             Graphics.Blit(source, destination, mMaterial, 2);//描边算法
-            // The temporaries are released here but the fields keep their references, so a second
-            // frame blits into released textures until RefreshCommandBuff runs again.
-            RenderTexture.ReleaseTemporary(temp1);
-            RenderTexture.ReleaseTemporary(temp2);
         }
         else
         {
