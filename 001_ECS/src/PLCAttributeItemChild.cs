@@ -63,9 +63,8 @@ public class PLCAttributeItemChild : MonoBehaviour
     public void ResetTheBtnIndex(int t_index)
     {
         _btnIndex = t_index;
-        // Unlike ResetTheAttributeItem this label is not shifted by one, so the caller must pass
-        // the number to show.
-        _ID.text = _btnIndex.ToString("D2");
+        // Like ResetTheAttributeItem the index is zero-based and the label is shifted by one.
+        _ID.text = (_btnIndex + 1).ToString("D2");
     }
 
     /// <summary>
