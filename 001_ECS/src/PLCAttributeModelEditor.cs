@@ -270,7 +270,7 @@ public class PLCAttributeModelEditor : MonoBehaviour, IController
     {
         PLCAttributeItemChild t_attribute = Singleton<PoolsManager>.Instance.GetObjByInstantiate(_attributePrefab.transform.name, _attributePrefab.transform, _contentRoot)
             .GetComponent<PLCAttributeItemChild>();
-        _attributeItems.Add(t_attribute);
+        _attributeItems.Insert(_itemNum, t_attribute);
         t_attribute.OnInitializedItem();
         // New rows start with an empty name at index _itemNum; 18 is passed through as given to
         // the row.
