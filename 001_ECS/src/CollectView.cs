@@ -125,6 +125,15 @@ public class CollectView : MonoBehaviour, IController
         }
     }
 
+    private void OnDestroy()
+    {
+        EditorEvent -= EditorData;
+        DeleteDataEvent -= DeleteData;
+        CreateEvent -= AddNew;
+        SaveCollectDataEvent -= SaveData;
+        CloseEvent -= CloseEditorCollect;
+    }
+
     /// <summary>
     /// 保存
     /// </summary>

@@ -257,6 +257,14 @@ public class DataSourceView : MonoBehaviour, IController
         }
     }
 
+    private void OnDestroy()
+    {
+        OpenNewEvent -= OpenNew;
+        EditorEvent -= OpenEditor;
+        CreateEvent -= Create;
+        SaveDataSourceEvent -= SaveDataSource;
+    }
+
     /// <summary>
     /// Reuses existing rows by index, takes new ones from the pool and returns surplus ones from
     /// the end, so rows stay in list order. E.g. 5 rows and 3 sources: rows 0 to 2 are refilled,

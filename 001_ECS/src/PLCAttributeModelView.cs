@@ -199,7 +199,7 @@ public class PLCAttributeModelView : MonoBehaviour, IController
         {
             ShowAttributeModeData(a);
         });
-        // Static delegates are only ever added to here, so each Start adds a further subscription.
+        // Static delegates are added to here and removed again in OnDestroy.
         OpenNewEvent += OpenNew;
         EditorEvent += OpenEditor;
         CreateEvent += Create;
@@ -213,6 +213,16 @@ public class PLCAttributeModelView : MonoBehaviour, IController
             _plcAttribute = new Sys_PlcAttribute();
         }
 
+    }
+
+    private void OnDestroy()
+    {
+        OpenNewEvent -= OpenNew;
+        EditorEvent -= OpenEditor;
+        CreateEvent -= Create;
+        DeleteDataEvent -= RemoveData;
+        SaveModeDataEvent -= SavePlcPath;
+        CloseEditorEvent -= CloseEditor;
     }
     ///<summary>
     /// 跳转添加额外的数据

@@ -261,6 +261,16 @@ public class PLCDataView : MonoBehaviour, IController
         }
     }
 
+    private void OnDestroy()
+    {
+        OpenNewEvent -= OpenNew;
+        EditorEvent -= OpenEditor;
+        CreateEvent -= Create;
+        SaveDataSourceEvent -= SavePlcPath;
+        DeleteDataEvent -= RemoveData;
+        CloseEditorEvent -= CloseEditor;
+    }
+
     /// <summary>
     /// Null or empty hides every row but keeps it in the list for later reuse; otherwise rows are
     /// reused by index and surplus ones from the end go back to the pool.

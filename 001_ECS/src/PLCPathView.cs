@@ -231,6 +231,15 @@ public class PLCPathView : MonoBehaviour, IController
         }
     }
 
+    private void OnDestroy()
+    {
+        EditorEvent -= OpenEditor;
+        DeleteDataEvent -= RemoveData;
+        CreateEvent -= Create;
+        SaveDataSourceEvent -= SavePlcPath;
+        CancelCreateEvent -= CloseEditor;
+    }
+
     /// <summary>
     /// Rows are reused by index and surplus ones from the end go back to the pool; an empty list
     /// hides them all.
