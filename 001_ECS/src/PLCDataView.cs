@@ -237,7 +237,7 @@ public class PLCDataView : MonoBehaviour, IController
             }
             SetData(_currPlcPath.pLCDatas);
             _addNewPlcDataObj.Show();
-            if (a.pLCDatas.Count == 0)
+            if (a.pLCDatas == null || a.pLCDatas.Count == 0)
             {
                 this.SendEvent<PLCData>(null);
                 return;
