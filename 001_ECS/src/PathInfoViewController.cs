@@ -27,11 +27,13 @@ public class PathInfoViewController : MonoBehaviour, IController
         {
             pathInfoModelAGV.Show();
             pathInfoView.Hide();
+            pathInfoView.OnExit();
             pathInfoModelAGV.OnEnter(model);
         }
         else
         {
             pathInfoModelAGV.Hide();
+            pathInfoModelAGV.OnExit();
             pathInfoView.Show();
             pathInfoView.OnEnter(model);
         }
