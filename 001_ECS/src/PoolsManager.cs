@@ -44,10 +44,10 @@ public class PoolsManager : Singleton<PoolsManager>
     public void Initlaztion()
     {
         // Guard so that a second call does not create duplicate PoolRoot and ModelRoot objects or
-        // drop pools that already hold instances.
-        if (poolDic == null)
+        // drop pools that already hold instances; after Clear or a scene change the roots are made again.
+        if (poolObj == null)
         {
-            poolDic = new Dictionary<string, PoolData>();
+            poolDic ??= new Dictionary<string, PoolData>();
             poolObj = new GameObject("PoolRoot").transform;
             // PoolRoot is inactive, so every pooled child is hidden and inactive in the hierarchy
             // without toggling each one.
@@ -331,9 +331,13 @@ public class PoolsManager : Singleton<PoolsManager>
 
     public void Clear()
     {
-        // poolObj is set to null but PoolRoot and its pooled children are not destroyed. A push
-        // after this parents objects to null.
+        // PoolRoot and its pooled children are destroyed; the next Initlaztion makes a new inactive
+        // PoolRoot, so later pushes are still hidden under the pool root.
         poolDic.Clear();
+        if (poolObj != null)
+        {
+            Object.Destroy(poolObj.gameObject);
+        }
         poolObj = null;
     }
 
