@@ -30,6 +30,7 @@ public class ProjectItemCellView : EnhancedScrollerCellView,IController
     [SerializeField] private TMP_InputField mChangeNameInput;
     private CompositeDisposable mDisposables = new CompositeDisposable();
     private Coroutine _loadImageCoroutine;
+    private Sprite mLoadedSprite;
     
     private Action<ProjectItemCellView> onClickSceneMgrBtnCallback;
     private Action<ProjectItemCellView> onClickDelCallback;
@@ -140,9 +141,11 @@ public class ProjectItemCellView : EnhancedScrollerCellView,IController
         if (texture != null)
         {
             // Pivot (0,0) is the bottom-left corner of the full texture.
-            mThumbnailImg.sprite = Sprite.Create(texture,
+            ReleaseLoadedSprite();
+            mLoadedSprite = Sprite.Create(texture,
                 new Rect(0, 0, texture.width, texture.height),
                 new Vector2(0, 0));
+            mThumbnailImg.sprite = mLoadedSprite;
         }
         else
         {
@@ -153,6 +156,20 @@ public class ProjectItemCellView : EnhancedScrollerCellView,IController
     private void ClearImage()
     {
         mThumbnailImg.sprite = mDefaultSprite;
+        ReleaseLoadedSprite();
+    }
+
+    private void ReleaseLoadedSprite()
+    {
+        if (mLoadedSprite == null) return;
+        Destroy(mLoadedSprite.texture);
+        Destroy(mLoadedSprite);
+        mLoadedSprite = null;
+    }
+
+    private void OnDestroy()
+    {
+        ReleaseLoadedSprite();
     }
 
     /// <summary>
