@@ -164,7 +164,7 @@ public class PropertView_ScrewElevator : PropertyView
             Debug.Log("name:" + targetTransformComponent.Owner.ID.ToString() + "angle:" + angle.ToString());
             // The angle maps back to an index by integer division, so 180 gives 2. Angles that are
             // not multiples of 90 round down.
-            mAngleDropdown.value = angle / 90;
+            mAngleDropdown.SetValueWithoutNotify(angle / 90);
         }
     }
 
