@@ -322,6 +322,7 @@ public class PropertyView : MonoBehaviour, IController
 
         var tableData = AnalysisModeEX.GetModelButtonDataById(entity.ModelTableID);
         // Property types other than these two leave the speed and colour sections as they were.
+        if (tableData != null)
         switch ((DevPropertyEnum)tableData.propertyType)
         {
             case DevPropertyEnum.默认:
@@ -498,9 +499,8 @@ public class PropertyView : MonoBehaviour, IController
                 colorProperty.EnableSubColorPicker(true);
                 colorProperty.SubColorPickerTrigger.RegisterSelectEvent(color =>
                 {
-                    // Picker 1 records index 1 but reads its previous colour from the last entry,
-                    // which is the same entry only when exactly two colours exist.
-                    var prevData = appearanceComponent._PartsColors.LastOrDefault().Copy();
+                    // Picker 1 records index 1 and reads its previous colour from that same entry.
+                    var prevData = appearanceComponent._PartsColors[1].Copy();
                     appearanceSystem.SetTheColorOfEntity(entity, color, 1);
                     colorProperty.SubColorPickerTrigger.SetTargetColor(color);
                     this.GetSystem<UISystem>().PopCurPopWindow();
