@@ -21,8 +21,8 @@ public class PropertyView_CTU : PropertyView
             {
                 if (type_De == null)
                 {
-                    // The component is looked up lazily and then cached; it is not reset when the
-                    // selection changes, so a different entity keeps the earlier component.
+                    // The component is looked up lazily and then cached; it is reset when the
+                    // selection changes, so each entity gets its own component.
                     type_De = Singleton<ECS.Coordinator>.Instance.GetComponent<ECS.Type_DefComponent>(targetTransformComponent.Owner);
                 }
 
@@ -44,6 +44,7 @@ public class PropertyView_CTU : PropertyView
         base.UpdateUI(entity);
         if (numType)
         {
+            type_De = null;
             if (type_De == null)
             {
                 type_De = Singleton<ECS.Coordinator>.Instance.GetComponent<ECS.Type_DefComponent>(targetTransformComponent.Owner);
