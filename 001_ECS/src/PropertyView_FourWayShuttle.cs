@@ -89,6 +89,7 @@ public class PropertyView_FourWayShuttle : PropertyView
                     var parameterNames = new string[] { ComponentName, "gridTable" };
                     Singleton<OperationHistoryMgr>.Instance.SaveOperationDataToBin(OperationHistoryMgr.E_OperationType.UISetTheParameter, parameterNames, changeString);
                     mCarCntInput.text = "1";
+                    _shelvesComponent.carCnt.Value = 1;
                 }, 20066, null, delegate
                 {
                     if (_shelvesComponent != null)
@@ -117,9 +118,10 @@ public class PropertyView_FourWayShuttle : PropertyView
                 var changeString = GlobalMath.TransformVec3IntToString(change);
                 var parameterNames = new string[] { ComponentName, "gridTable" };
                 Singleton<OperationHistoryMgr>.Instance.SaveOperationDataToBin(OperationHistoryMgr.E_OperationType.UISetTheParameter, parameterNames, changeString);
-                // Only the box text is set to 1 here; carCnt itself is not written in this branch,
-                // unlike the row and layer handlers.
+                // The box text and the stored carCnt are both reset to 1 here, as in the row and
+                // layer handlers.
                 mCarCntInput.text = "1";
+                _shelvesComponent.carCnt.Value = 1;
             }
         });
         // 添加排 btn 的添加事件
