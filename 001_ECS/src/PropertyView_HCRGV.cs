@@ -64,7 +64,7 @@ public class PropertyView_HCRGV : PropertyView
                 return;
             if (railLength > this.targetTransformComponent.Size.Value.x)
             {
-                var format = string.Format("{0}", railLength - this.targetTransformComponent.Size.Value.z);
+                var format = GlobalMath.TransformVec3ToString(new Vector3(0, 0, railLength - this.targetTransformComponent.Size.Value.z)) ?? "";
                 string[] componentPropertyNames = { nameof(TransformComponent), nameof(TransformComponent.Size) };
                 Singleton<OperationHistoryMgr>.Instance.SaveOperationDataToBin(OperationHistoryMgr.E_OperationType.UISetTheParameter, componentPropertyNames, format);
                 railLengthInputField.text = railLength.ToString();
@@ -89,7 +89,7 @@ public class PropertyView_HCRGV : PropertyView
             {
                 if (this.targetTransformComponent.Size.Value.z > railWidth)
                 {
-                    var format = string.Format("{0}", railWidth - this.targetTransformComponent.Size.Value.x);
+                    var format = GlobalMath.TransformVec3ToString(new Vector3(railWidth - this.targetTransformComponent.Size.Value.x, 0, 0)) ?? "";
                     string[] componentPropertyNames = { nameof(TransformComponent), nameof(TransformComponent.Size) };
                     Singleton<OperationHistoryMgr>.Instance.SaveOperationDataToBin(OperationHistoryMgr.E_OperationType.UISetTheParameter, componentPropertyNames, format);
                     railWidthInputField.text = railWidth.ToString();
