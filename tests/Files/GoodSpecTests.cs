@@ -53,5 +53,23 @@ namespace Tests.Files
             Player.Restart();                                                          // the next start reads the file
             Assert.Equal(new[] { "大木箱", "周转箱", "托盘" }, UIArch.Interface.GetModel<GoodSpeciModelMgr>().GetAllModel().Select(m => m.GoodName));
         }
+
+        [Fact]
+        public void ANewSpecAfterAnOtherWasOpenedInTheFormIsAddedBesideIt()
+        {
+            Player.OpenEditor();
+            Player.Find<Toggle>("RightWindow/DevInfoView/Tabs/GoodSpecTog").isOn = true;
+            foreach (var name in new[] { "纸箱", "木箱" })
+            {
+                Player.Press(Specs + "AddBtn");
+                Save(name, "40");
+            }
+            var row = Player.Find<GoodSpecSelectView>("RightWindow/DevInfoView/GoodSpecView").Scroller.GetComponentInChildren<GoodSpecCellView>();
+            row.rowCellViews[0].transform.Find("EditBtn").GetComponent<Button>().onClick.Invoke();     // 纸箱 in the form, not saved
+            row.rowCellViews[1].transform.Find("DeleteBtn").GetComponent<Button>().onClick.Invoke();   // 木箱 deleted: no selection
+            Player.Press(Specs + "AddBtn");
+            Save("周转箱");
+            Assert.Equal(new[] { "纸箱", "周转箱" }, UIArch.Interface.GetModel<GoodSpeciModelMgr>().GetAllModel().Select(m => m.GoodName));
+        }
     }
 }

@@ -19,6 +19,7 @@ namespace Tests.Framework
 
             FrontEnd.Press(Restore);                                 // a window half the screen's width; the full size, 16:9, is saved
             Assert.Equal((1600, 900), (ResolutionPrefs.GetResolutionWidth(), ResolutionPrefs.GetResolutionHeight()));
+            Assert.Equal((800, 450, false), (Screen.width, Screen.height, Screen.fullScreen));
             FrontEnd.Press(Restore);                                 // back to full screen at the saved resolution
             Assert.Equal((1600, 900, true), (Screen.width, Screen.height, Screen.fullScreen));
 
