@@ -215,6 +215,9 @@ namespace Tests.Ecs
             Assert.Equal(new Vector3(0, 0, -1.5f), ports.GetChild(0).localPosition);
             Assert.Equal(new Vector3(0, 0, 1.5f), ports.GetChild(1).localPosition);
             Assert.Equal(18, line.ModelTrans.Find("滚筒").childCount); // one roller every 0.16 m
+            Player.Type(Area + "/PropertyView/SizeItem/ZItem/InputField (TMP)", "10");    // shorter than a roller's pitch
+            Player.Type(Area + "/PropertyView/SizeItem/ZItem/InputField (TMP)", "300");   // and long again: its rollers copied from the one kept
+            Assert.Equal(18, line.ModelTrans.Find("滚筒").childCount);
             Assert.Equal(2f, line.ModelTrans.Find("左上竖梁").localScale.z, 3);
 
             // the stacker shelf (row 35): the parts its handler copies, and the stacker it adds per aisle
