@@ -88,6 +88,10 @@ namespace Tests.Ecs
 
                     Player.Type(view + "mTurnRollerSizeItem/XItem/InputField (TMP)", "100");   // its radius, 63 → 100 cm
                     Assert.Equal(new Vector3Int(165, 70, 165), Trans(curve).Size.Value);
+                    Player.Type(view + "mTurnRollerSizeItem/YItem/InputField (TMP)", "90");
+                    Player.Type(view + "mTurnRollerSizeItem/YItem/InputField (TMP)", "110");  // raised twice, 40 cm in all
+                    Assert.Equal(20, Trans(curve).Position.Value.y);                    // half of it, its feet kept on the floor
+                    Assert.Equal(1.8f, curve.ModelTrans.Find("前腿1").localScale.y, 3);   // its 0.5 m legs 0.4 m longer
                 }
             });
         }
