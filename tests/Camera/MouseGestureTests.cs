@@ -97,6 +97,15 @@ namespace Tests.Cameras
             Assert.Equal(3, drags.Count);
             Assert.All(drags, d => Assert.Equal(new Vector3(5, 0, 0), d.delta));
             Assert.DoesNotContain(clicks, c => c.way == InputWay.One || c.way == InputWay.Double);
+
+            clicks.Clear();
+            Input.SetMouseButton(2, true);
+            EngineHost.Step();
+            Input.mousePosition = new Vector3(30, 0, 0);
+            EngineHost.Run(2);                                           // dragged, then still before the release
+            Input.SetMouseButton(2, false);
+            EngineHost.Run(30);
+            Assert.DoesNotContain(clicks, c => c.way == InputWay.One || c.way == InputWay.Double);
         }
 
         [Fact]
