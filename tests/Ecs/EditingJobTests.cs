@@ -116,10 +116,12 @@ namespace Tests.Ecs
             Click(Vector3.zero);
             Assert.Equal(new[] { b.ID }, Interactions.selectedEntities.Keys);
             Assert.Equal(model, a.ModelTrans.gameObject.layer);
+            Assert.Same(b, opened.Last());                        // the one left shows its properties
 
             Key(KeyCode.A);                                       // Ctrl+A, the shipped 文件_全选 hotkey
             Input.SetKey(KeyCode.LeftControl, false);
             Assert.Equal(3, Interactions.selectedEntities.Count);
+            Assert.Equal(2, closed);                              // three selected: the view closes
             Assert.All(new[] { a, b, c }, e => Assert.Equal(outline, e.ModelTrans.gameObject.layer));
 
             Click(new Vector3(-2, 0, 3));                         // empty floor: nothing selected
