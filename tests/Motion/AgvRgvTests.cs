@@ -27,13 +27,13 @@ namespace Tests.Motion
             return false;
         }
 
-        /// <summary>A pick-up station, an AGV at <paramref name="agvAt"/> and a stop, the AGV's path played.</summary>
-        static (Entity pickUp, Entity agv, Entity stop) AgvLayout(Vector3 agvAt)
+        /// <summary>A pick-up station, an AGV at <paramref name="agvAt"/> and a stop <paramref name="stopZ"/> m out, the AGV's path played.</summary>
+        static (Entity pickUp, Entity agv, Entity stop) AgvLayout(Vector3 agvAt, float stopZ = 9)
         {
             Player.OpenEditor();
             var pickUp = Place("20", Vector3.zero);
             var agv = Place("15", agvAt);
-            var stop = Place("18", new Vector3(0, 0, 9));
+            var stop = Place("18", new Vector3(0, 0, stopZ));
             MakePath("A1", E_PathType.AGV, pickUp, agv, stop);
             Play("A1");
             return (pickUp, agv, stop);
@@ -65,6 +65,20 @@ namespace Tests.Motion
             var goods = Goods().Single();
             Assert.True(RunUntil(() => !goods.gameObject.activeInHierarchy, 75));  // turned round, handed to the stop, hidden at its end
             Assert.True(RunUntil(() => Vector3.Distance(agv.ModelTrans.position, new Vector3(0, 0, 7)) < 0.3f, 10));
+        }
+
+        [Fact]
+        public void AnAgvWhoseWayToTheStopIsOneGridCellDeliversThere()
+        {
+            AgvLayout(new Vector3(3, 0, 4), 7);                                    // the stop 7 m out: one cell from where it loads
+            NothingThrown(() =>
+            {
+                Assert.True(RunUntil(() => Goods().Count == 1, 2));
+                var goods = Goods().Single();
+                var seen = new List<Vector3>();
+                Assert.True(RunUntil(() => !goods.gameObject.activeInHierarchy, 40, seen, goods));
+                Assert.Equal(7f, seen.Max(p => p.z), 1);                           // set down at the stop, not driven past it
+            });
         }
 
         [Fact]
