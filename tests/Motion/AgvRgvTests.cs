@@ -82,6 +82,30 @@ namespace Tests.Motion
         }
 
         [Fact]
+        public void AnAgvOnTwoPathsDeliversTheSecondPathsGoodsWhenTheFirstIsStopped()
+        {
+            Player.OpenEditor();
+            var pickUp = Place("20", Vector3.zero);
+            var agv = Place("15", new Vector3(3, 0, 4));
+            var stop = Place("18", new Vector3(0, 0, 9));
+            var pickUp2 = Place("20", new Vector3(6, 0, 0));                      // a second station and stop beside them
+            var stop2 = Place("18", new Vector3(6, 0, 9));
+            MakePath("A1", E_PathType.AGV, pickUp, agv, stop);
+            MakePath("A2", E_PathType.AGV, pickUp2, agv, stop2);
+            Play("A1");
+            Play("A2");
+            NothingThrown(() =>
+            {
+                Transform carried = null;
+                Assert.True(RunUntil(() => (carried = Goods().FirstOrDefault(g => g.position.x > 5 && g.position.z > 1)) != null, 60));   // A2's goods on the AGV
+                Play("A1", stop: true);
+                var seen = new List<Vector3>();
+                Assert.True(RunUntil(() => !carried.gameObject.activeInHierarchy, 40, seen, carried));
+                Assert.Equal(new Vector3(6, 0, 9), seen.Last(), new Vec3Comparer(0.1f));   // still delivered to A2's stop
+            });
+        }
+
+        [Fact]
         public void ALinearRgvFetchesGoodsAtOneSideAndPutsThemOffAtTheOther()
         {
             Player.OpenEditor();
