@@ -420,7 +420,9 @@ public class PropertyView_MultilayerGarage : PropertyView
         }
         mChosePalletTypeView.OnInit(_shelvesComponent, SetPalletName, SetPalletSize);
         mChosePalletTypeView.SetIntractable(true);
+        var goodsSize = _shelvesComponent.goodsSize.Value;
         SetPalletName(_shelvesComponent.goodsName.Value);
+        _shelvesComponent.goodsSize.Value = goodsSize;
         mCarMaxSpeedInput.text = _shelvesComponent.carMaxSpeed.Value.ToString();
         AnimatorComponent animatorComponent =
             Singleton<Coordinator>.Instance.GetComponent<AnimatorComponent>(targetTransformComponent.Owner);
