@@ -102,11 +102,10 @@ public class PropertyView_ParentChildShuttle : PropertyView,IEnhancedScrollerDel
 			{
 				return;
 			}
-			// This branch records the change under "gridTable" while the confirmed branch above
-			// records "rowsNumber", so the two paths write different history keys for the same
-			// field.
+			// This branch records the change under "rowsNumber", the same key as the confirmed
+			// branch above.
 			var changeOffset = newNum - _shelvesComponent.rowsNumber.Value;
-			OperationHistoryMgr.Instance.SaveOperationDataToBin(OperationHistoryMgr.E_OperationType.UISetTheParameter, new[] { ComponentName, "gridTable" },
+			OperationHistoryMgr.Instance.SaveOperationDataToBin(OperationHistoryMgr.E_OperationType.UISetTheParameter, new[] { ComponentName, "rowsNumber" },
 				changeOffset.ToString());
 			_shelvesComponent.rowsNumber.Value = newNum;
 		});
@@ -414,8 +413,14 @@ public class PropertyView_ParentChildShuttle : PropertyView,IEnhancedScrollerDel
 
 		mChosePalletTypeView.OnInit(_shelvesComponent, SetPalletName, SetPalletSize);
 		mChosePalletTypeView.SetIntractable(true);
-		// Applying the stored name also resets goodsSize to that goods type's default size.
+		// Applying the stored name sets goodsSize to that goods type's default size unless a size
+		// is already stored.
+		var storedGoodsSize = _shelvesComponent.goodsSize.Value;
 		SetPalletName(_shelvesComponent.goodsName.Value);
+		if (storedGoodsSize != Vector3Int.zero)
+		{
+			SetPalletSize(storedGoodsSize);
+		}
 
 		mCarMaxSpeedInput.text = _shelvesComponent.ParentCarMaxSpeed.Value.ToString();
 		var animatorComponent = Coordinator.Instance.GetComponent<AnimatorComponent>(targetTransformComponent.Owner);
