@@ -194,6 +194,7 @@ public class RoboticArm : MonoBehaviour
         FinishGameObject = finishPallet;
 
         canStart = false;
+        mTarget = null;
 
         StartGetPallet(goods._GoodsObj.gameObject);
 
@@ -311,10 +312,9 @@ public class RoboticArm : MonoBehaviour
 
             coroutineMap.Remove(currentPath);
             StopIK();
-            // currentPath is cleared before completePutGoods runs, so that callback always
-            // receives an empty string.
-            currentPath = "";
+            // completePutGoods receives the finished path, and currentPath is cleared afterward.
             completePutGoods.Invoke(currentPath);
+            currentPath = "";
             canStart = true;
         });
 
@@ -440,6 +440,7 @@ public class RoboticArm : MonoBehaviour
         chaiDuoTargetPos = targetPos;
 
         canStart = false;
+        mTarget = null;
 
         // Unstacking begins with the top item. When GetPallet returns null, StartChaiDuo ends the
         // task through RemoveTask.
