@@ -185,6 +185,7 @@ public class SceneRowCellView : MonoBehaviour,IController
         if (texture != null)
         {
             // A sprite for the whole downloaded texture, with its pivot at the bottom-left.
+            ReleaseThumbnail();
             mThumbnail.sprite = Sprite.Create(texture,
                 new Rect(0, 0, texture.width, texture.height),
                 new Vector2(0, 0));
@@ -197,7 +198,18 @@ public class SceneRowCellView : MonoBehaviour,IController
 
     private void ClearImage()
     {
+        ReleaseThumbnail();
         mThumbnail.sprite = mDefaultSprite;
+    }
+
+    private void ReleaseThumbnail()
+    {
+        var old = mThumbnail.sprite;
+        if (old != null && old != mDefaultSprite)
+        {
+            Destroy(old.texture);
+            Destroy(old);
+        }
     }
 
     /// <summary>
