@@ -367,7 +367,7 @@ namespace SerDongle
 
         public static byte[] varArray2Buf(bool[] InData)
         {
-            byte[] tmpBuf = new byte[InData.Length * 8];
+            byte[] tmpBuf = new byte[InData.Length];
             for (int i = 0; i < InData.Length; i++)
                 tmpBuf[i] = (byte)(InData[i] == true ? 1 : 0);
             return tmpBuf;
