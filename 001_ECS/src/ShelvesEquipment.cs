@@ -283,10 +283,10 @@ public class ShelvesEquipment : MultiInterfaceEquipment
 
     public void SetGridSizeOfShelves(Vector3 size)
     {
-        // Changes of 0.1 or less on an axis are skipped for poles, but gridSize still takes the
-        // whole change.
+        // Any change in length or height is applied to the poles, and gridSize takes the whole
+        // change.
         Vector3 t_sizeChange = size - gridSize;
-        if (Mathf.Abs(t_sizeChange.x) > 0.1f)
+        if (Mathf.Abs(t_sizeChange.x) > 0f)
         {
             Vector3 t_pos;
             int t_index = 0;
@@ -349,7 +349,7 @@ public class ShelvesEquipment : MultiInterfaceEquipment
         // Depth changes are measured here but never applied to any pole.
         float t_heightSize = Mathf.Abs(t_sizeChange.y);
 
-        if (Mathf.Abs(t_sizeChange.z) > 0.1f)
+        if (Mathf.Abs(t_sizeChange.z) > 0f)
         {
             Vector3 t_scale;
             int t_index;
@@ -730,8 +730,7 @@ public class ShelvesEquipment : MultiInterfaceEquipment
     }
 
     /// <summary>
-    /// "0" resets the field to the current count; other bad text parses to 0 and is passed on as a
-    /// column count of 0.
+    /// "0" resets the field to the current count; other bad text or a count below 1 does the same.
     /// </summary>
     void Event_UIEditChange_GridTableX(string t_value)
     {
@@ -741,7 +740,11 @@ public class ShelvesEquipment : MultiInterfaceEquipment
             return;
         }
         int t_col;
-        int.TryParse(t_value, out t_col);
+        if (!int.TryParse(t_value, out t_col) || t_col < 1)
+        {
+            _gridArrayTools[0].SetTheValueOfUIItem(1, new string[] { gridTable.x.ToString() });
+            return;
+        }
         SetGridTableXOfShelves(t_col);
     }
     void Event_UIEditChange_GridTableY(string t_value)
@@ -752,7 +755,11 @@ public class ShelvesEquipment : MultiInterfaceEquipment
             return;
         }
         int t_row;
-        int.TryParse(t_value, out t_row);
+        if (!int.TryParse(t_value, out t_row) || t_row < 1)
+        {
+            _gridArrayTools[1].SetTheValueOfUIItem(1, new string[] { gridTable.y.ToString() });
+            return;
+        }
         SetGridTableYOfShelves(t_row);
     }
 
