@@ -72,7 +72,7 @@ public class SortRaycaster
             _isPress = false;
             if (_isDraging)
             {
-                if(clickEventTrigger != null)
+                if(_isClickFirstObj)
                 {
                     InvokeEvent(clickEventTrigger, EventTriggerType.EndDrag);
                 }
