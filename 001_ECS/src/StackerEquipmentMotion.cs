@@ -142,6 +142,8 @@ public class StackerEquipmentMotion : LineInterfaceEquipmentMotion
                 }
 
                 _motionPaths.RemoveAt(i);
+                if (_indexOfgoodsInPathList[0] > i)
+                    _indexOfgoodsInPathList[0]--;
                 break;
             }
         }
