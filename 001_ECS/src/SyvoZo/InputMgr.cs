@@ -109,7 +109,10 @@ namespace SyvoZo
         {
             OnClickObj(uid);
             OnOneClickEvent?.Invoke(uid);
-            CameraMgr.Instance.JumpTarget(curOnClickDeivce.mBaseModel.selfObj.transform, LookView, 8f);
+            if (curOnClickDeivce != null)
+            {
+                CameraMgr.Instance.JumpTarget(curOnClickDeivce.mBaseModel.selfObj.transform, LookView, 8f);
+            }
         }
 
         #region 双击返回
