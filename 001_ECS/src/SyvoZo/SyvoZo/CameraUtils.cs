@@ -96,8 +96,12 @@ namespace SyvoZo.SyvoZo
                     float deltaY = delta.y;
                     Vector3 pos1 = Vector3.ProjectOnPlane(pos, Vector3.up);
                     Vector3 forward = Vector3.ProjectOnPlane(pos + self.transform.forward.normalized, Vector3.up) - pos1;
-                    float d = Vector3.Dot(forward, self.transform.forward);
-                    float sep = deltaY / Mathf.Cos((d * 2 * Mathf.PI / 360));
+                    if (forward == Vector3.zero)
+                    {
+                        forward = Vector3.ProjectOnPlane(self.transform.up, Vector3.up);
+                    }
+                    forward = forward.normalized;
+                    float sep = deltaY;
 
 
                     pos += self.transform.right.normalized * deltaX * speed * duration;
