@@ -66,7 +66,7 @@ public class TitleBtnGroup : MonoBehaviour,  IController //Panel、View上继承
 
         // Every toggle in the left group is switched off as well, so no option shows as on once
         // the group is shown again.
-        foreach (var btn in leftBtnGroups.GetComponentsInChildren<Toggle>())
+        foreach (var btn in leftBtnGroups.GetComponentsInChildren<Toggle>(true))
         {
             btn.isOn = false;
         }
@@ -115,7 +115,7 @@ public class TitleBtnGroup : MonoBehaviour,  IController //Panel、View上继承
                     playing.Hide();
                 }
             }
-            foreach (var btn in leftBtnGroups.GetComponentsInChildren<Toggle>())
+            foreach (var btn in leftBtnGroups.GetComponentsInChildren<Toggle>(true))
             {
                 btn.isOn = false;
             }
