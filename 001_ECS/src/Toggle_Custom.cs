@@ -30,13 +30,15 @@ public class Toggle_Custom : MonoBehaviour
     public ToggleGroup_Custom _ToggleGroup;
     protected int _btnIndex;    // 按钮索引值
     Del_Event Event_CallBack;    // 按钮的点击事件
+    bool _isInitialized;
 
     public void OnInitialized()
     {
-        if (this._image != null)
+        if (this._isInitialized)
         {
             return;
         }
+        this._isInitialized = true;
         this._isOn = false;
         this._image = transform.GetComponent<Image>();
         //为按钮绑定事件通知
