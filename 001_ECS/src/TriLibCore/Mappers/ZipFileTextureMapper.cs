@@ -43,8 +43,9 @@ namespace TriLibCore.Mappers
             // "chair" counts.
             var modelFilenameSlot = zipLoadCustomContextData.ZipEntry.Name.GetFilenameWithoutExtension().Trim().ToLowerInvariant();
             var textureFilename = textureLoadingContext.Texture.Filename.GetShortFilename().Trim().ToLowerInvariant();
-            // The loop does not stop on a match. Every matching entry assigns Stream, so the last
-            // match in archive order is the one kept.
+            // An exact file name match is used at once. Otherwise the last base-name match in
+            // archive order is the one kept.
+            ZipEntry baseNameEntry = null;
             foreach (ZipEntry entry in zipFile)
             {
                 if (!entry.IsFile)
@@ -53,10 +54,19 @@ namespace TriLibCore.Mappers
                 }
                 var entryTextureName = entry.Name.GetShortFilename().Trim().ToLowerInvariant();
                 var entryTextureNameWithoutExtension = entry.Name.GetFilenameWithoutExtension().Trim().ToLowerInvariant();
-                if ((entryTextureName.IsValidTextureFileType() && textureLoadingContext.TextureType == TextureType.Diffuse && modelFilenameSlot == entryTextureNameWithoutExtension) || textureFilename == entryTextureName)
+                if (textureFilename == entryTextureName)
                 {
                     textureLoadingContext.Stream = AssetLoaderZip.ZipFileEntryToStream(out var _, entry, zipFile);
+                    return;
                 }
+                if (entryTextureName.IsValidTextureFileType() && textureLoadingContext.TextureType == TextureType.Diffuse && modelFilenameSlot == entryTextureNameWithoutExtension)
+                {
+                    baseNameEntry = entry;
+                }
+            }
+            if (baseNameEntry != null)
+            {
+                textureLoadingContext.Stream = AssetLoaderZip.ZipFileEntryToStream(out var _, baseNameEntry, zipFile);
             }
         }
     }
