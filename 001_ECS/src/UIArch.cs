@@ -57,9 +57,9 @@ public class UIArch : Architecture<UIArch>
             _项.SetValue("", "galtazoZH save file");
             _项.CreateSubKey("DefaultIcon").SetValue("", Application.streamingAssetsPath + "\\saveIco.ico");
             Debug.Log(Application.streamingAssetsPath + "\\saveIco.ico");
-            // The command value is ApplicationBase followed by " %1", so Windows passes the opened
+            // The command value is the executable path followed by "%1", so Windows passes the opened
             // file as the first argument.
-            _项.CreateSubKey("Shell\\Open\\Command").SetValue("", System.AppDomain.CurrentDomain.SetupInformation.ApplicationBase + " %1");
+            _项.CreateSubKey("Shell\\Open\\Command").SetValue("", "\"" + System.Diagnostics.Process.GetCurrentProcess().MainModule.FileName + "\" \"%1\"");
             Debug.Log(System.AppDomain.CurrentDomain.SetupInformation.ApplicationBase);
         }
     }
