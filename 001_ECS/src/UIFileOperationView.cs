@@ -174,6 +174,7 @@ public class UIFileOperationView : MonoBehaviour, SyvoZo.IController
                 OnCancel = () => { }
             });
         }, 20068, null, () => {
+            GlobalData.currentFilePath = "";
             Singleton<BinaryFileManager>.Instance.CreateTheNewScene("");
         });
     }
