@@ -30,10 +30,16 @@ public class UIModelSelectRowCellView : MonoBehaviour
     public MainInterfaceUI.ModelButtonData TargetModel;
 
     public Button Btn;
+    private Texture2D mLoadedIconTex;
     private void Awake()
     {
         Btn = GetComponent<Button>();
         Btn.OnPointerDownAsObservable().Subscribe(_ => { OnSelected(); }).AddTo(this);
+    }
+    private void OnDestroy()
+    {
+        if (mLoadedIconTex != null)
+            Destroy(mLoadedIconTex);
     }
     public void SetData(int dataIndex, MainInterfaceUI.ModelButtonData data, SpriteAtlas spriteAtlas, UIModelSelectScrollView.UIModelSelectedDelegate selected)
     {
@@ -97,11 +103,14 @@ public class UIModelSelectRowCellView : MonoBehaviour
 
     private Texture2D GetTextureByString(string textureStr)
     {
+        if (mLoadedIconTex != null)
+            Destroy(mLoadedIconTex);
         // The 1x1 size is a placeholder. LoadImage resizes the texture to the decoded image.
         Texture2D tex = new Texture2D(1, 1);
         byte[] bytes = Convert.FromBase64String(textureStr);
         tex.LoadImage(bytes);
         tex.Apply();
+        mLoadedIconTex = tex;
         return tex;
     }
 
