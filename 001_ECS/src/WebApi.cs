@@ -238,7 +238,7 @@ public class WebGetSer_webaddr
     {
         HTTPRequest request = new HTTPRequest(new Uri(Url), HTTPMethods.Post, async (request, response) =>
         {
-            if (response.IsSuccess)
+            if (response != null && response.IsSuccess)
             {
                 Debug.Log(response.DataAsText);
                 JObject res = JObject.Parse(response.DataAsText);
@@ -266,7 +266,7 @@ public class WebSendSmsCode
     {
         HTTPRequest request = new HTTPRequest(new Uri(Url), HTTPMethods.Post, async (request, response) =>
         {
-            if (response.IsSuccess)
+            if (response != null && response.IsSuccess)
             {
                 Debug.Log(response.DataAsText);
                 JObject res = JObject.Parse(response.DataAsText);
