@@ -54,6 +54,7 @@ public class ZMCar : MonoBehaviour, IController
     [SerializeField] private ZMCTaskInfo mTaskInfo;
     [SerializeField] public bool isMoveToBridge = false;
     private int mCheckCnt = 0;
+    private bool mIsArriveStepPending = false;
 
     public ZMCTaskInfo GetTaskInfo() => mTaskInfo;
 
@@ -439,10 +440,14 @@ public class ZMCar : MonoBehaviour, IController
         else
             mFloor = mTargetFloor;
 
-        // Both axes have arrived, so the next state is set; the 0.5 s delay in GoNextStep stops
-        // this from being set again every frame, as the status then leaves the moving states.
+        // Both axes have arrived, so the next state is set; a pending flag, cleared when the
+        // 0.5 s timer in GoNextStep fires, stops this from being set again every frame.
         if (mFloor == mTargetFloor && mColumn == mTargetColumn)
         {
+            if (mIsArriveStepPending)
+            {
+                return;
+            }
             if (mTaskInfo != null)
             {
                 if (!string.IsNullOrEmpty(mTaskInfo.TaskNo))
@@ -458,12 +463,14 @@ public class ZMCar : MonoBehaviour, IController
                         }
                         else
                         {
+                            mIsArriveStepPending = true;
                             GoNextStep(1);
                             return;
                         }
                     }
                 }
             }
+            mIsArriveStepPending = true;
             GoNextStep(1);
         }
 
@@ -506,6 +513,7 @@ public class ZMCar : MonoBehaviour, IController
         // cancelled task cannot restart itself.
         Observable.Timer(TimeSpan.FromSeconds(delayTime)).Subscribe(_ =>
         {
+            mIsArriveStepPending = false;
             if (stackerWorkType == StackerWorkMode.PointMove)
             {
                 return;
