@@ -200,6 +200,7 @@ public class ZMCarHoister : MonoBehaviour, IController
         {
             SetMove(new Instruct(task.startLevel, 0));
             task.DevTaskStatus = DevTaskStatus.Done;
+            CurModel.DynamicModel.IsDoingTask = false;
             return;
         }
 
@@ -211,6 +212,7 @@ public class ZMCarHoister : MonoBehaviour, IController
         {
             SetMove(new Instruct(task.startLevel, 0));
             task.DevTaskStatus = DevTaskStatus.Done;
+            CurModel.DynamicModel.IsDoingTask = false;
             return;
         }
 
@@ -351,11 +353,12 @@ public class ZMCarHoister : MonoBehaviour, IController
                 SetMove(new Instruct(curLiftTask.endLevel, 0, StackerCsc));
             }
 
-            // Every task queued before the current one is marked Done each frame, so older tasks
-            // are never run after a later one starts.
+            // Every task queued before the current one, except one still waiting for its car, is
+            // marked Done each frame, so older started tasks are never run after a later one starts.
             for (int i = 0; i < liftTaskList.IndexOf(curLiftTask); i++)
             {
-                liftTaskList[i].DevTaskStatus = DevTaskStatus.Done;
+                if (liftTaskList[i].DevTaskStatus != DevTaskStatus.Waiting)
+                    liftTaskList[i].DevTaskStatus = DevTaskStatus.Done;
             }
         }
     }
