@@ -93,7 +93,7 @@ namespace _3D.Model
             onMaterialsLoad = onMaterialsLoad == null ? OnMaterialsLoad : onMaterialsLoad + OnMaterialsLoad;
             onError = onError == null ? OnError : onError + OnError;
              
-            return AssetLoader.LoadModelFromFile(path, onLoad, onMaterialsLoad, onProgress, onError, wrapperGameObject, null, customContextData, haltTask, onPreLoad,isZipFile);
+            return AssetLoader.LoadModelFromFile(path, onLoad, onMaterialsLoad, onProgress, onError, wrapperGameObject, _assetLoaderOptions, customContextData, haltTask, onPreLoad,isZipFile);
         }
 
         /// <summary>
@@ -120,7 +120,7 @@ namespace _3D.Model
             // The internal handlers are not added here, so this class neither hides nor shows
             // models loaded from a stream.
             return AssetLoader.LoadModelFromStream(stream, filename, fileExtension,
-                onLoad, onMaterialsLoad, onProgress, onError, null, null, null, false, onPreLoad);
+                onLoad, onMaterialsLoad, onProgress, onError, null, _assetLoaderOptions, null, false, onPreLoad);
         }
 
         public void OnLoad(AssetLoaderContext assetLoaderContext)
@@ -139,7 +139,7 @@ namespace _3D.Model
         {
             if (IsDebugModel)
             {
-                Debug.Log($"[Fbx导入系统] {assetLoaderContext.RootGameObject.name}模型加载进度：{progress}");
+                Debug.Log($"[Fbx导入系统] {(assetLoaderContext.RootGameObject != null ? assetLoaderContext.RootGameObject.name : string.Empty)}模型加载进度：{progress}");
             }
         }
 
