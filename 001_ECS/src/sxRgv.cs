@@ -200,6 +200,10 @@ public class sxRgv : MonoBehaviour
         {
             return;
         }
+        if (currentCoroutine != null)
+        {
+            StopCoroutine(currentCoroutine);
+        }
         currentCoroutine = StartCoroutine(WaitMove());
     }
 
