@@ -186,12 +186,16 @@ namespace CsvReadUtility
                 if (array[i].Contains('"') && (!isOpen))
                 {
                     temp += array[i].Replace('"', ' ');
-                    isOpen = true;
+                    isOpen = array[i].Count(c => c == '"') % 2 != 0;
+                    if (!isOpen)
+                    {
+                        words.Add(temp);
+                        temp = "";
+                    }
                 }
                 else if (isOpen)
                 {
-                    // A cell that holds both opening and closing quotes without a comma inside
-                    // opens here and is only closed by the next cell with a quote.
+                    // The next cell with a quote closes a quoted cell that was split by commas.
                     if (array[i].Contains('"'))
                     {
                         temp += "," + array[i].Replace('"', ' ');
