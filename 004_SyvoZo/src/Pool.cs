@@ -62,6 +62,7 @@ namespace SyvoZo
         public SimpleObjectPool (System.Func<string,T> factoryMethod ,System.Action<T> resetMethod = null, int initCnt = 0,string loadKey = "",MonoBehaviour mono = null)        {
             mFactory = new CustomObjectFactory<T>(factoryMethod);
             mResetMethod = resetMethod;
+            LoadKey = loadKey;
             // The cap equals the warm-up count, so with initCnt of 0 every Recycle destroys the
             // object.
             mMaxCnt = initCnt;
