@@ -37,7 +37,8 @@ namespace SyvoZo
                 {LogType.Log, LogLevel.Log},
                 {LogType.Warning, LogLevel.Warning},
                 {LogType.Error, LogLevel.Error},
-                {LogType.Exception, LogLevel.Error}
+                {LogType.Exception, LogLevel.Error},
+                {LogType.Assert, LogLevel.Error}
             };
 
             uiOutputLogLevel = LogLevel.Log;
@@ -94,7 +95,7 @@ namespace SyvoZo
         private void Output(string log, string track, LogType type)
         {
             
-            // Throws for LogType.Assert, which has no entry in the map.
+            // Every Unity log type has an entry in the map.
             var level = mLogTypeLevelDict[type];
 
             var logData = new LogData()
