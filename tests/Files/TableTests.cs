@@ -21,12 +21,15 @@ namespace Tests.Files
             Assert.NotNull(reader.ReadCsvFile(CsvReader.TableType.TransformComponent).PrimaryKey[0]);
         }
 
-        [Fact]
-        public void AStretchedDuctMovesItsCapsScalesItsBodyBetweenThemAndShiftsForward()
+        [Theory]
+        [InlineData("0.9")]
+        [InlineData("\"0.9\"")]                                    // quoted, as a spreadsheet may write a cell
+        public void AStretchedDuctMovesItsCapsScalesItsBodyBetweenThemAndShiftsForward(string bodyZThickness)
         {
             EngineHost.Reset();
             var tables = GlobalData._TablePath;
             GlobalData._TablePath = Path.Combine(Path.GetTempPath(), "tables-" + Path.GetRandomFileName()) + "/";
+            LoadModelDeformationParameters.saveData = null;                // the tables read afresh, as at a start
             try
             {
                 // the deformation table of the model "风管", in GB2312 as 003's reader reads it
@@ -36,7 +39,7 @@ namespace Tests.Files
                     "Name,XThickness,YThickness,ZThickness,ConversionRatio,XDeformation,YDeformation,ZDeformation,xAlgorithmName,yAlgorithmName,zAlgorithmName,XEndCapName,YEndCapName,ZEndCapName,xAlgorithm,yAlgorithm,zAlgorithm\n" +
                     "前盖,0.1,0.1,0.1,1,FALSE,FALSE,FALSE,null,null,null,null,null,null,null,null,null\n" +
                     "后盖,0.1,0.1,0.1,1,FALSE,FALSE,FALSE,null,null,null,null,null,null,null,null,null\n" +
-                    "管身,0.5,0.5,0.9,1,FALSE,FALSE,TRUE,null,null,null,null,null,前盖|后盖,null,null,null\n",
+                    "管身,0.5,0.5," + bodyZThickness + ",1,FALSE,FALSE,TRUE,null,null,null,null,null,前盖|后盖,null,null,null\n",
                     Encoding.GetEncoding("GB2312"));
 
                 var duct = new GameObject("风管").transform;
