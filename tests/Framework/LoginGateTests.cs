@@ -89,6 +89,23 @@ namespace Tests.Framework
         }
 
         [Fact]
+        public void AnUnreachableServerIsToldWhenACodeIsAsked()
+        {
+            Player.Start();
+            using var tips = new Tips();
+            var server = EngineHost.HostMap["api.example:8041"];
+            EngineHost.HostMap["api.example:8041"] = "127.0.0.1:9";      // nothing listens: the request gets no response
+            try
+            {
+                Player.Find<Toggle>("ShoujiTog").isOn = true;
+                Player.Type("shoujiLoginObj/PhoneNumber", "13800138000");
+                Player.Press("shoujiLoginObj/SendMsgBtn");
+                tips.WaitFor("[Bottom] 请求失败\n返回登陆界面\n请检查网络");
+            }
+            finally { EngineHost.HostMap["api.example:8041"] = server; }
+        }
+
+        [Fact]
         public void QuittingAsksFirst()
         {
             Player.Start();
