@@ -132,6 +132,32 @@ namespace Tests.Motion
         }
 
         [Fact]
+        public void TheParentChildCarShelfsColumnCountTypedIntoItsViewIsUndoneFromTheToolBar()
+        {
+            var rack = Shelf("66", new Vector3(0, 0, 6));                       // no path through it: no confirmation asked
+            var columns = Player.Find<TMPro.TMP_InputField>("RightWindow/DevInfoView/PropertyView-子母车库/CargoColumn");
+            var (text, size) = (columns.text, Trans(rack).Size.Value);
+            Type("PropertyView-子母车库", "CargoColumn", 4);
+            Assert.NotEqual(size, Trans(rack).Size.Value);
+            Tests.Ecs.EditingJobTests.Tool("ShangYiBu");
+            Assert.Equal((text, size), (columns.text, Trans(rack).Size.Value));   // the column count and the shelf back
+        }
+
+        [Theory]
+        [InlineData("66", "PropertyView-子母车库")]
+        [InlineData("68", "PropertyView-多穿车库")]
+        public void AGoodsSizeTypedIntoAShuttleShelfsPalletViewStaysWhenTheShelfIsSelectedAgain(string id, string view)
+        {
+            var rack = Shelf(id, new Vector3(0, 0, 6));
+            const string length = "mChosePalletTypeView/vector3Item/XItem/InputField (TMP)";   // the goods' length
+            Type(view, length, 150);
+            Click(new Vector3(0, 0, -2));                                        // the floor
+            Assert.Empty(Interactions.selectedEntities);
+            Click(rack.ModelTrans.position);                                     // its view shown again
+            Assert.Equal("150", Player.Find<TMPro.TMP_InputField>("RightWindow/DevInfoView/" + view + "/" + length).text);
+        }
+
+        [Fact]
         public void ARoboticArmStacksBoxesFromOneConveyorOnThePalletWaitingOnAnotherAndSendsTheStackOn()
         {
             Player.OpenEditor();
