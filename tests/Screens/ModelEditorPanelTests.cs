@@ -94,6 +94,18 @@ namespace Tests.Screens
         }
 
         [Fact]
+        public void AMenuLeftOpenIsShutOnComingBackFromPathEditing()
+        {
+            Player.OpenEditor();
+            Player.Find<Toggle>("TitleBar/LeftBtnGroup/FileTog").isOn = true;           // the file menu open
+            Assert.True(Shown("TitleBar/LeftBtnGroup/FileMenu"));
+            Player.Find<Toggle>("TitleBar/Modes/SimPathEditorTog").isOn = true;         // path editing hides the left group,
+            Player.Find<Toggle>("TitleBar/Modes/EditorTog").isOn = true;                // which shows again with the menu shut
+            Assert.False(Player.Find<Toggle>("TitleBar/LeftBtnGroup/FileTog").isOn);
+            Assert.False(Shown("TitleBar/LeftBtnGroup/FileMenu"));
+        }
+
+        [Fact]
         public void TheImportPopUpSlidesInForTheChosenFileAndOutAgain()
         {
             Player.OpenEditor();
