@@ -33,6 +33,23 @@ namespace ECS
             public int _positionIndex;
         }
 
+        /// <summary>
+        /// Adds to taken the first slot not in it, in row, column, seat, side order, and returns
+        /// it; null when every slot of the grid is taken.
+        /// </summary>
+        public static Tuple<int, int, int, int> TakeFirstFreeSlot(System.Collections.Generic.HashSet<Tuple<int, int, int, int>> taken, Vector2Int table)
+        {
+            for (int r = 0; r < table.y; r++)
+            for (int c = 0; c < table.x; c++)
+            for (int p = 0; p < 2; p++)
+            for (int s = 0; s < 2; s++)
+            {
+                var slot = new Tuple<int, int, int, int>(r, c, p, s);
+                if (taken.Add(slot)) return slot;
+            }
+            return null;
+        }
+
         public override void OnInitialize(Entity entity)
         {
             base.OnInitialize(entity);

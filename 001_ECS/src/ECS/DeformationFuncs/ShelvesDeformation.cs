@@ -650,13 +650,10 @@ namespace ECS.DeformationFuncs
                     iterationCount++;
                 } while (!added && iterationCount < maxIterations);
 
-                for (int r = 0; r < t_shelvesC.gridTable.Value.y && !added; r++)
-                for (int c = 0; c < t_shelvesC.gridTable.Value.x && !added; c++)
-                for (int p = 0; p < 2 && !added; p++)
-                for (int s = 0; s < 2 && !added; s++)
+                if (!added)
                 {
-                    newIndex = new Tuple<int, int, int, int>(r, c, p, s);
-                    added = generatedIndexes.Add(newIndex);
+                    newIndex = Shelves_DefComponent.TakeFirstFreeSlot(generatedIndexes, t_shelvesC.gridTable.Value);
+                    added = newIndex != null;
                 }
 
                 if (!added)

@@ -331,19 +331,10 @@ namespace ECS.MotionSimulationFuncs
                     attempts++;
                 } while (!isUnique && attempts < maxAttempts);
 
-                for (int r = 0; r < t_shelvesC.gridTable.Value.y && !isUnique; r++)
+                if (!isUnique)
                 {
-                    for (int c = 0; c < t_shelvesC.gridTable.Value.x && !isUnique; c++)
-                    {
-                        for (int p = 0; p < 2 && !isUnique; p++)
-                        {
-                            for (int s = 0; s < 2 && !isUnique; s++)
-                            {
-                                tuple = new Tuple<int, int, int, int>(r, c, p, s);
-                                isUnique = tupleSet.Add(tuple);
-                            }
-                        }
-                    }
+                    tuple = Shelves_DefComponent.TakeFirstFreeSlot(tupleSet, t_shelvesC.gridTable.Value);
+                    isUnique = tuple != null;
                 }
 
                 if (!isUnique)
