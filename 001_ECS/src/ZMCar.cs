@@ -54,7 +54,7 @@ public class ZMCar : MonoBehaviour, IController
     [SerializeField] private ZMCTaskInfo mTaskInfo;
     [SerializeField] public bool isMoveToBridge = false;
     private int mCheckCnt = 0;
-    private bool mIsArriveStepPending = false;
+    private bool mIsStepPending = false;
 
     public ZMCTaskInfo GetTaskInfo() => mTaskInfo;
 
@@ -440,11 +440,11 @@ public class ZMCar : MonoBehaviour, IController
         else
             mFloor = mTargetFloor;
 
-        // Both axes have arrived, so the next state is set; a pending flag, cleared when the
-        // 0.5 s timer in GoNextStep fires, stops this from being set again every frame.
+        // Both axes have arrived, so the next state is set; the pending flag, set by GoNextStep
+        // until its 0.5 s timer fires, stops this from being set again every frame.
         if (mFloor == mTargetFloor && mColumn == mTargetColumn)
         {
-            if (mIsArriveStepPending)
+            if (mIsStepPending)
             {
                 return;
             }
@@ -463,14 +463,12 @@ public class ZMCar : MonoBehaviour, IController
                         }
                         else
                         {
-                            mIsArriveStepPending = true;
                             GoNextStep(1);
                             return;
                         }
                     }
                 }
             }
-            mIsArriveStepPending = true;
             GoNextStep(1);
         }
 
@@ -511,9 +509,10 @@ public class ZMCar : MonoBehaviour, IController
         // The switch prepares the next step now, but the status changes only 0.5 s later; if the
         // car has gone back to PointMove by then (reset or stop), the timer drops the change so a
         // cancelled task cannot restart itself.
+        mIsStepPending = true;
         Observable.Timer(TimeSpan.FromSeconds(delayTime)).Subscribe(_ =>
         {
-            mIsArriveStepPending = false;
+            mIsStepPending = false;
             if (stackerWorkType == StackerWorkMode.PointMove)
             {
                 return;
