@@ -228,7 +228,7 @@ namespace SyvoZo
             // motion session id.
             Move.Bind.onClose.AddListener(() => {
 
-                var jsonStr = JsonConvert.SerializeObject(new b<string, string,string>(Move.SessionId, "2","Close"));
+                var jsonStr = JsonConvert.SerializeObject(new Tuple<string, string,string>(Move.SessionId, "2","Close"));
                 Debug.Log("关闭订阅运动数据:"+Move.SessionId);
                 Main.Send("GetAllMoveData", jsonStr, project: projectType);
             });
