@@ -8,7 +8,7 @@ using E_PathType = ECS.MotionSimulationSystem.E_PathType;
 
 namespace Tests.Ecs
 {
-    /// <summary>Issue 34: the wrapping machine, the palletizer and the lifts, dragged out of the model library, snapped to
+    /// <summary>The wrapping machine, the palletizer and the lifts, dragged out of the model library, snapped to
     /// straight conveyors and played on a path with goods; their views' own fields, and the outbound station's dock.</summary>
     public class MachineKindTests
     {

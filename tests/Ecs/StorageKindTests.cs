@@ -7,7 +7,7 @@ using static Tests.Motion.Layout;
 
 namespace Tests.Ecs
 {
-    /// <summary>Issue 34: the spiral elevator, the CTU, the plane (partition) shelves and the AGV work area from the model library,
+    /// <summary>The spiral elevator, the CTU, the plane (partition) shelves and the AGV work area from the model library,
     /// each changed through its own property view's field (the change undone from the tool bar); the spiral elevator fed by a
     /// conveyor snapped at its foot.</summary>
     public class StorageKindTests

@@ -9,7 +9,7 @@ using E_PathType = ECS.MotionSimulationSystem.E_PathType;
 
 namespace Tests.Ecs
 {
-    /// <summary>Issue 33: the chain, roller and belt conveyors and transfer machines, the scanning door and the weighing
+    /// <summary>The chain, roller and belt conveyors and transfer machines, the scanning door and the weighing
     /// machine (rows 84-92), listed in the library under their names in both languages, each raised and stretched through
     /// its property view and snapped between straight conveyors in a line that a path plays goods through.</summary>
     public class TransferKindTests
