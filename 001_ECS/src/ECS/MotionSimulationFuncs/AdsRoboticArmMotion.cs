@@ -88,9 +88,9 @@ namespace ECS.MotionSimulationFuncs
             if (GetTheMotionPathIndex(t_motionInfo._PathName.Value, ref t_outIndex))
             {
                 //  如果不是上一个，就是下一个
-                if (aoe == t_motionInfo._PathName.Value)
+                if (_receivingPathName == t_motionInfo._PathName.Value)
                 {
-                    aoe = "";
+                    _receivingPathName = "";
                     switch (_animatorLevel)
                     {
                         //  移动到货物的取货点
@@ -273,9 +273,9 @@ namespace ECS.MotionSimulationFuncs
                 var t_targetPos = Vector3.zero;
                 var t_outIndex = 0;
                 t_targetPos = _waitReceiveGoodsPosQueue[_loopIndex];
-                // aoe keeps the last path checked, even when that path is not selected.
-                aoe = _waitReceiveGoodsQueue[_loopIndex];
-                if (GetTheMotionPathIndex(aoe, ref t_outIndex))
+                // _receivingPathName keeps the last path checked, even when that path is not selected.
+                _receivingPathName = _waitReceiveGoodsQueue[_loopIndex];
+                if (GetTheMotionPathIndex(_receivingPathName, ref t_outIndex))
                 {
                     MotionSimulationSystem.MotionPathInfo t_motionInfo = null;
                     t_motionInfo = _motionPathInfos[t_outIndex];
@@ -285,7 +285,7 @@ namespace ECS.MotionSimulationFuncs
                     //  因为都是由上一个，压进来，要从下一个那里，拿到收货状态
                     //  如果是可以正常收货的
                     //  那么就让其走入收货状态，并记录当前正在操作的收货队列
-                    if (_animatorSystem.Call_GetTheTargetMotion(t_motionInfo._PathEntityIDs[t_pathInfo._IndexInThePath + 1]).Call_IsCanIntoGoods(t_targetPos, aoe, _goodsInfos[0]._GoodsObj.name))
+                    if (_animatorSystem.Call_GetTheTargetMotion(t_motionInfo._PathEntityIDs[t_pathInfo._IndexInThePath + 1]).Call_IsCanIntoGoods(t_targetPos, _receivingPathName, _goodsInfos[0]._GoodsObj.name))
                     {
                         //  要去取货
                         _lastMotion = _animatorSystem.Call_GetTheTargetMotion(t_motionInfo._PathEntityIDs[t_pathInfo._IndexInThePath - 1]);

@@ -20,7 +20,7 @@ namespace ECS.MotionSimulationFuncs
         protected List<AnimatorSystem.PathPointInfo> _pathInfos; //自己的路径信息数据
         protected List<AnimatorSystem.GoodsInfo> _goodsInfos; //货品信息
         protected List<string> _waitReceiveGoodsQueue; //等待接收货物的路径队列
-        protected string aoe; //正在接收货物的路径
+        protected string _receivingPathName; //正在接收货物的路径
         protected List<int> _waitingIntoGoods; //等待进料
         protected int _maxNumOfGoods;  //一个路径最多有几个货物
 
@@ -211,10 +211,10 @@ namespace ECS.MotionSimulationFuncs
                     }
                 }
 
-                // Clearing aoe to an empty string, not null, matters because Call_IsCanIntoGoods
-                // reads aoe.Length.
-                if (aoe == t_motionInfo._PathName.Value)
-                    aoe = "";
+                // Clearing _receivingPathName to an empty string, not null, matters because Call_IsCanIntoGoods
+                // reads _receivingPathName.Length.
+                if (_receivingPathName == t_motionInfo._PathName.Value)
+                    _receivingPathName = "";
 
                 _motionPathInfos.RemoveAt(i);  //移除路径
                 _pathInfos.RemoveAt(i);
@@ -286,7 +286,7 @@ namespace ECS.MotionSimulationFuncs
             }
 
             // After a path delivers, it leaves the receive queue and the next queued path, if any,
-            // becomes aoe, so paths take turns feeding this equipment.
+            // becomes _receivingPathName, so paths take turns feeding this equipment.
             for (int i = 0; i < _waitReceiveGoodsQueue.Count; i++)
             {
                 if (_waitReceiveGoodsQueue[i] == t_pathName)
@@ -297,7 +297,7 @@ namespace ECS.MotionSimulationFuncs
                     if (_waitReceiveGoodsQueue.Count <= 0)
                         break;
 
-                    aoe = _waitReceiveGoodsQueue[0];
+                    _receivingPathName = _waitReceiveGoodsQueue[0];
                     break;
                 }
             }
@@ -316,14 +316,14 @@ namespace ECS.MotionSimulationFuncs
                 if (_waitReceiveGoodsQueue.Count == 0)
                     return true;
 
-                // aoe starts null; this branch is only reached when the queue is not empty, and
-                // CheckAndAddTheWaittingGoodsQueue has set aoe for the first entry.
-                if (aoe.Length == 0)
+                // _receivingPathName starts null; this branch is only reached when the queue is not empty, and
+                // CheckAndAddTheWaittingGoodsQueue has set _receivingPathName for the first entry.
+                if (_receivingPathName.Length == 0)
                 {
-                    aoe = _waitReceiveGoodsQueue[0];
+                    _receivingPathName = _waitReceiveGoodsQueue[0];
                 }
 
-                if (aoe != t_pathName)
+                if (_receivingPathName != t_pathName)
                 {
                     return false;
                 }
@@ -358,7 +358,7 @@ namespace ECS.MotionSimulationFuncs
         /// <returns></returns>
         public string Call_GetThePathNameToRecGoods()
         {
-            return aoe;
+            return _receivingPathName;
         }
 
         /// <summary>
@@ -522,7 +522,7 @@ namespace ECS.MotionSimulationFuncs
 
                 if (_waitReceiveGoodsQueue.Count == 1)
                 {
-                    aoe = t_targetPathName;
+                    _receivingPathName = t_targetPathName;
                 }
             }
         }

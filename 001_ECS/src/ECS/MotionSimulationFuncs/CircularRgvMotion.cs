@@ -369,10 +369,10 @@ namespace ECS.MotionSimulationFuncs
         {
             for (int i = 0;i < _waitReceiveGoodsQueue.Count;i++)
             {
-                aoe = _waitReceiveGoodsQueue[i];
+                _receivingPathName = _waitReceiveGoodsQueue[i];
                 int t_index = 0;
 
-                if (this.GetTheMotionPathIndex(aoe, ref t_index))
+                if (this.GetTheMotionPathIndex(_receivingPathName, ref t_index))
                 {
                     MotionSimulationSystem.MotionPathInfo _motionInfo = null;
                     _motionInfo = _motionPathInfos[t_index];
@@ -387,7 +387,7 @@ namespace ECS.MotionSimulationFuncs
                     if (t_rgv > -1 &&
                         _rgvAnimators[t_rgv].IsThePathName(""))
                     {
-                        _rgvAnimators[t_rgv].SetTheAnimatorTask(t_pos, aoe,
+                        _rgvAnimators[t_rgv].SetTheAnimatorTask(t_pos, _receivingPathName,
                                     _dockObj.GetChild(t_rgv), t_rgv,
                                     _rgvSpeed, _moveSpeed, CallBack_FinishMoving);
                         _rgvAnimators[t_rgv].SetTheDeliveGoodsMotion(_motion);

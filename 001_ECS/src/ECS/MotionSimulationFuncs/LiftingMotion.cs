@@ -33,7 +33,7 @@ namespace ECS.MotionSimulationFuncs {
             //计算升降机上下的速度
             _liftingDelta = new Vector3(0, _animatorComponent.Speeds[1] * 0.01f, 0);
             _isReceiving = false;
-            aoe = "";
+            _receivingPathName = "";
             //升降机默认位置
             _liftingObjDefaultPos = _liftingObj.position;
             _animatorFunc = Animator_Null;
@@ -82,7 +82,7 @@ namespace ECS.MotionSimulationFuncs {
                             }
                         }
 
-                        aoe = "";
+                        _receivingPathName = "";
                         //设置升降机返回到默认位置
                         _targetHeight = _liftingObjDefaultPos;
                         _leftingDir = _targetHeight.y > _liftingObj.position.y ? 1 : -1;
@@ -150,7 +150,7 @@ namespace ECS.MotionSimulationFuncs {
                             if (_waitingIntoGoods[k] > i)
                                 _waitingIntoGoods[k]--;
                         }
-                        aoe = "";
+                        _receivingPathName = "";
                         // Clearing the animation here also cancels a return to rest height. With
                         // no paths left, PlayMotion_Exit snaps the platform back.
                         if (_animatorFunc != Animator_Null) {
@@ -163,8 +163,8 @@ namespace ECS.MotionSimulationFuncs {
                     }
                 }
 
-                if (aoe == t_motionInfo._PathName.Value) {
-                    aoe = "";
+                if (_receivingPathName == t_motionInfo._PathName.Value) {
+                    _receivingPathName = "";
                 }
 
                 //移除运动路径
@@ -250,10 +250,10 @@ namespace ECS.MotionSimulationFuncs {
                     if (_animatorFunc == Animator_Null) {
                         // The lift is waiting at another path's height. It keeps that path if that
                         // path can still hand over; otherwise it switches to the asking path.
-                        if (aoe != t_pathName) {
-                            MotionSimulationSystem.MotionPathInfo temPathInfo = GetTheMotionPathInfo(aoe);
+                        if (_receivingPathName != t_pathName) {
+                            MotionSimulationSystem.MotionPathInfo temPathInfo = GetTheMotionPathInfo(_receivingPathName);
                             if (temPathInfo != null) {
-                                if (CheckTheReceivingPathIsCanHandover(aoe, temPathInfo._GoodsName)) {
+                                if (CheckTheReceivingPathIsCanHandover(_receivingPathName, temPathInfo._GoodsName)) {
                                     return false;
                                 }
                             }
@@ -263,7 +263,7 @@ namespace ECS.MotionSimulationFuncs {
                         else {
                             //升降机在待接收
                             if (CheckTheReceivingPathIsCanHandover(t_pathName, t_goodsName)) {
-                                aoe = t_pathName;
+                                _receivingPathName = t_pathName;
                                 return true;
                             }
                         }
@@ -276,7 +276,7 @@ namespace ECS.MotionSimulationFuncs {
                     if (_animatorFunc == Animator_Null || _animatorFunc == Animator_ReturnDefaultPos) {
                         //检测输送机是否可以进行交换
                         if (CheckTheReceivingPathIsCanHandover(t_pathName, t_goodsName)) {
-                            aoe = t_pathName;
+                            _receivingPathName = t_pathName;
                             _targetHeight.y = t_targetPos.y;
                             _leftingDir = _targetHeight.y > _liftingObj.position.y ? 1 : -1;
                             _moveDelta = _liftingDelta * _leftingDir * Time.deltaTime;
@@ -343,7 +343,7 @@ namespace ECS.MotionSimulationFuncs {
         private void SwitchTheReceivingPath(Vector3 t_targetPos, string t_pathName, string t_goodsName) {
             if (CheckTheReceivingPathIsCanHandover(t_pathName, t_goodsName)) {
                 //可以从当前待接收状态转换为可执行状态
-                aoe = t_pathName;
+                _receivingPathName = t_pathName;
                 _isReceiving = false;
                 _targetHeight.y = t_targetPos.y;
                 _leftingDir = _targetHeight.y > _liftingObj.position.y ? 1 : -1;
@@ -403,7 +403,7 @@ namespace ECS.MotionSimulationFuncs {
                     //放回货物到对象池里
                     Singleton<PoolsManager>.Instance.PushObj(_goodsInfos[t_goodsIndex]._GoodsObj);
                     _goodsInfos.RemoveAt(t_goodsIndex);
-                    aoe = "";
+                    _receivingPathName = "";
 
                     //设置升降机返回到默认位置
                     _targetHeight = _liftingObjDefaultPos;

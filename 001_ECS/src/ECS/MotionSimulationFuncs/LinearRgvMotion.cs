@@ -557,14 +557,14 @@ namespace ECS.MotionSimulationFuncs
                 _loopIndex = 0;
                 while (_loopIndex < _waitReceiveGoodsStateQueue.Count)
                 {
-                    aoe = _waitReceiveGoodsQueue[_loopIndex];
+                    _receivingPathName = _waitReceiveGoodsQueue[_loopIndex];
                     int i = 0;
                     for (; i < _rgvAnimators.Count; ++i)
                     {
                         // 这个路径已经获取到了它的rgv
-                        if (_rgvAnimators[i].IsThePathName(aoe)) break;
+                        if (_rgvAnimators[i].IsThePathName(_receivingPathName)) break;
                     }
-                    if (i >= _rgvAnimators.Count && GetTheMotionPathIndex(aoe, ref pathIndexTemp))
+                    if (i >= _rgvAnimators.Count && GetTheMotionPathIndex(_receivingPathName, ref pathIndexTemp))
                     {
                         // 检测这个路径对应的rgv是否已经被别的rgv获取
                         i = 0;
@@ -585,11 +585,11 @@ namespace ECS.MotionSimulationFuncs
                             i = _pathPosRange[pathIndexTemp].z;
                             // The deck is dispatched only once the next device reports it can
                             // accept; otherwise the request stays queued for a later retry.
-                            if (baseMotion.Call_IsCanIntoGoods(posTemp, aoe, motionInfo._GoodsName))
+                            if (baseMotion.Call_IsCanIntoGoods(posTemp, _receivingPathName, motionInfo._GoodsName))
                             {
                                 RGV_Animator rgvAnimator = RgvAnimatorMgr.Instance.GetOneRgvAnimator(1);
                                 rgvAnimator.SetTheAnimatorTask(posTemp,
-                                                               aoe, _dockObj.GetChild(i),
+                                                               _receivingPathName, _dockObj.GetChild(i),
                                                                i,
                                                                _rgvSpeed, _moveSpeed,
                                                                CallBack_FinishMoving);

@@ -17,10 +17,10 @@ namespace ECS.MotionSimulationFuncs
         protected override void PlayMotion_Enter()
         {
             base.PlayMotion_Enter();
-            // Idle until goods enter. An empty aoe lets a later path removal reset the
+            // Idle until goods enter. An empty _receivingPathName lets a later path removal reset the
             // driver back to idle.
             _animatorFunc = UpdateTheRunning_Null;
-            aoe = "";
+            _receivingPathName = "";
         }
         public override void PlayMotion_Update()
         {
@@ -115,7 +115,7 @@ namespace ECS.MotionSimulationFuncs
         public override void Call_RemoveTheMotionPath(MotionSimulationSystem.MotionPathInfo t_motionInfo)
         {
             base.Call_RemoveTheMotionPath(t_motionInfo);
-            if ("" == aoe)
+            if ("" == _receivingPathName)
                 _animatorFunc = UpdateTheRunning_Null;
         }
         public override void Call_IntoGoodsToTheEquipment(string t_pathName, AnimatorSystem.GoodsInfo t_goods)

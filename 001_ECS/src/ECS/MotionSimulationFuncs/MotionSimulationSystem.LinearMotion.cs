@@ -76,10 +76,10 @@ namespace ECS.MotionSimulationFuncs
                         if (t_targetMotion.Call_IsCanIntoGoods(t_goodsInfo._GoodsObj.position, t_motionPathInfo._PathName.Value, t_goodsInfo._GoodsObj.name) == true)
                         {
                             t_targetMotion.Call_IntoGoodsToTheEquipment(t_motionPathInfo._PathName.Value, t_goodsInfo);
-                            // Clears aoe once goods on the path it names have been handed on.
-                            if (aoe == t_motionPathInfo._PathName.Value)
+                            // Clears _receivingPathName once goods on the path it names have been handed on.
+                            if (_receivingPathName == t_motionPathInfo._PathName.Value)
                             {
-                                aoe = "";
+                                _receivingPathName = "";
                             }
                             _goodsInfos.RemoveAt(_waitingIntoGoods[i]);
                             // Same index repair as the hide branch: once the goods are handed to
@@ -315,8 +315,8 @@ namespace ECS.MotionSimulationFuncs
                 _goodsInfos.Add(t_goods);
             }
 
-            // Only the first queue entry with this path name is removed. aoe then becomes the new
-            // head of the queue; when the queue is empty, aoe keeps its value.
+            // Only the first queue entry with this path name is removed. _receivingPathName then becomes the new
+            // head of the queue; when the queue is empty, _receivingPathName keeps its value.
             for (int i = 0; i < _waitReceiveGoodsQueue.Count; ++i)
             {
                 if (_waitReceiveGoodsQueue[i] == t_pathName)
@@ -324,7 +324,7 @@ namespace ECS.MotionSimulationFuncs
                     _waitReceiveGoodsQueue.RemoveAt(i);
                     if (_waitReceiveGoodsQueue.Count > 0)
                     {
-                        aoe = _waitReceiveGoodsQueue[0];
+                        _receivingPathName = _waitReceiveGoodsQueue[0];
                     }
                     break;
                 }

@@ -51,7 +51,7 @@ namespace ECS.MotionSimulationFuncs
             t_highOfTray = 0.15f;
 
             //为了空间一致性
-            aoe = "";
+            _receivingPathName = "";
         }
 
         #region 动作
@@ -150,9 +150,9 @@ namespace ECS.MotionSimulationFuncs
 
                         // Releases the path claim so another path can feed this machine once the
                         // goods have been handed on.
-                        if (aoe == t_motionPath._PathName.Value)
+                        if (_receivingPathName == t_motionPath._PathName.Value)
                         {
-                            aoe = "";
+                            _receivingPathName = "";
                         }
 
                         // The goods now belong to the receiving unit, so they leave this machine's
@@ -255,9 +255,9 @@ namespace ECS.MotionSimulationFuncs
 
                 // If the removed path held the claim, the forks and platform are put back to their
                 // start pose so the next path begins from rest.
-                if (aoe == t_motionInfo._PathName.Value)
+                if (_receivingPathName == t_motionInfo._PathName.Value)
                 {
-                    aoe = "";
+                    _receivingPathName = "";
                     ResetTheForkPos();
                     _animatorFunc = UpdateTheRunning_Null;
                     _animatorLevel = 0;
@@ -380,7 +380,7 @@ namespace ECS.MotionSimulationFuncs
                         break;
                     }
 
-                    aoe = _waitReceiveGoodsQueue[0];
+                    _receivingPathName = _waitReceiveGoodsQueue[0];
                     break;
                 }
             }
@@ -419,13 +419,13 @@ namespace ECS.MotionSimulationFuncs
 
             // One path claims the machine at a time: a matching name passes, an empty claim is
             // taken by the caller, and any other path is refused.
-            if (aoe == t_pathName)
+            if (_receivingPathName == t_pathName)
             {
                 return true;
             }
-            else if (aoe == "")
+            else if (_receivingPathName == "")
             {
-                aoe = t_pathName;
+                _receivingPathName = t_pathName;
                 return true;
             }
 
@@ -708,7 +708,7 @@ namespace ECS.MotionSimulationFuncs
             //交接点转换为托盘的放落点
             t_pathPoint._TargetPosInThePath[0] -= t_goods._moveDir * (t_goods._size[(int)t_goods._goodsDir] * 0.5f);
 
-            aoe = _motionPathInfos[t_indexOfPath]._PathName.Value;
+            _receivingPathName = _motionPathInfos[t_indexOfPath]._PathName.Value;
         }
 
         void MoveTheGoods(int t_MoveNum, float t_offset)
@@ -779,7 +779,7 @@ namespace ECS.MotionSimulationFuncs
                         Singleton<PoolsManager>.Instance.PushObj(t_goodsInfo._GoodsObj);
                         _goodsInfos.RemoveAt(index);
                         _animatorFunc = UpdateTheRunning_Null;
-                        aoe = "";
+                        _receivingPathName = "";
                     }
                     else
                     {
@@ -799,7 +799,7 @@ namespace ECS.MotionSimulationFuncs
                         else
                         {
                             _animatorFunc = UpdateTheRunning_Null;
-                            aoe = "";
+                            _receivingPathName = "";
                         }
                     }
                 }

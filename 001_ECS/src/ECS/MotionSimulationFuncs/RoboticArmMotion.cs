@@ -120,9 +120,9 @@ namespace ECS.MotionSimulationFuncs
             }
 
             //如果要移除的是当前任务需要清空当前路径
-            if (t_motionInfo._PathName.Value == aoe)
+            if (t_motionInfo._PathName.Value == _receivingPathName)
             {
-                aoe = "";
+                _receivingPathName = "";
                 // With other paths still bound, rescanning resumes so their waiting requests can
                 // run now that the current task is gone.
                 if (_motionPathInfos.Count > 1)
@@ -324,15 +324,15 @@ namespace ECS.MotionSimulationFuncs
         /// </summary>
         private void UpdateTheWaitReceiveGoodsQueue()
         {
-            // Requests are tried in queue order and the first one that can start wins. aoe is set
+            // Requests are tried in queue order and the first one that can start wins. _receivingPathName is set
             // before the tests and cleared again when a task cannot run.
             _loopIndex = 0;
             while (_loopIndex < _waitReceiveGoodsQueue.Count)
             {
                 int waitIndex = 0;
-                aoe = _waitReceiveGoodsQueue[_loopIndex];
+                _receivingPathName = _waitReceiveGoodsQueue[_loopIndex];
 
-                if (GetTheMotionPathIndex(aoe, ref waitIndex))
+                if (GetTheMotionPathIndex(_receivingPathName, ref waitIndex))
                 {
                     Vector3 taskTargetPos;
                     MotionPathInfo t_motionInfo = _motionPathInfos[waitIndex];
@@ -358,14 +358,14 @@ namespace ECS.MotionSimulationFuncs
                             {
                                 // Unstacking: the next device must accept the goods first, because
                                 // it will receive them.
-                                if (nextMotion.Call_IsCanIntoGoods(taskTargetPos, aoe, _waitReceiveGoodsNameQueue[_loopIndex]))
+                                if (nextMotion.Call_IsCanIntoGoods(taskTargetPos, _receivingPathName, _waitReceiveGoodsNameQueue[_loopIndex]))
                                 {
                                     // 启动任务后停止更新等待队列
                                     isNeedUpdate = false;
                                     // Layer 0 is set on the source goods before the arm takes
                                     // them.
                                     Singleton<PoolsManager>.Instance.SetModelObjLayerMask(lastGoodsInfo._GoodsObj.gameObject, 0);
-                                    _roboticArm.StartChaiDuoTask(t_motionInfo._GoodsName, aoe, lastGoodsInfo, taskTargetPos, 
+                                    _roboticArm.StartChaiDuoTask(t_motionInfo._GoodsName, _receivingPathName, lastGoodsInfo, taskTargetPos, 
                                         (t_pathName, t_goodsObj)=> CallBack_ChaiDuo_AnimCompletToDeliverGoods(t_pathName,t_goodsObj),
                                         (t_pathName) => CallBack_ChaiDuo_AnimCompletToPickGoods(t_pathName),
                                         nextMotion);
@@ -373,7 +373,7 @@ namespace ECS.MotionSimulationFuncs
                                 else
                                 {
                                     // 此任务暂不可执行
-                                    aoe = "";
+                                    _receivingPathName = "";
                                 }
                             }
                             break;
@@ -394,7 +394,7 @@ namespace ECS.MotionSimulationFuncs
                                         GoodsInfo tempInfo = tempInfos[tempInfos.Count - 1];
                                         var strGoodName = tempInfo._GoodsObj.name;
                                         taskTargetPos = tempInfo._GoodsObj.position;
-                                        _roboticArm.StartMaDuoTask(strGoodName, t_motionInfo._GoodsName, aoe, taskTargetPos, lastGoodsInfo,
+                                        _roboticArm.StartMaDuoTask(strGoodName, t_motionInfo._GoodsName, _receivingPathName, taskTargetPos, lastGoodsInfo,
                                             (t_pathName) => CallBack_MaDuo_AnimCompletToDeliverGoods(t_pathName), 
                                             (t_pathName) => CallBack_MaDuo_AnimCompletToPickGoods(t_pathName),
                                             CallBack_MaDuo_Complet);
@@ -402,26 +402,26 @@ namespace ECS.MotionSimulationFuncs
                                     else
                                     {
                                         // 目标装备上没有托盘，此任务暂不可执行
-                                        aoe = "";
+                                        _receivingPathName = "";
                                     }
                                 }
                                 else
                                 {
                                     // 目标装备未暂停，此任务暂不可执行
-                                    aoe = "";
+                                    _receivingPathName = "";
                                 }
                             }
                             break;
                         default:
                             {
                                 // 没有对应的物料名称，清空当前路径
-                                aoe = "";
+                                _receivingPathName = "";
                                 break;
                             }
 
                     }
 
-                    // A task was started, so the scan stops and keeps aoe on that path.
+                    // A task was started, so the scan stops and keeps _receivingPathName on that path.
                     if(!isNeedUpdate)
                     {
                         break;
@@ -522,8 +522,8 @@ namespace ECS.MotionSimulationFuncs
             t_goodsObj._size = new float[]{defaultSize.z * 0.01f * t_goodsObj._GoodsObj.localScale.z, defaultSize.x * 0.01f * t_goodsObj._GoodsObj.localScale.x, defaultSize.y * 0.01f * t_goodsObj._GoodsObj.localScale.y};
 
             int tempIndex = 0;
-            // Uses aoe, the current task, instead of t_pathName to find the route.
-            if(GetTheMotionPathIndex(aoe, ref tempIndex))
+            // Uses _receivingPathName, the current task, instead of t_pathName to find the route.
+            if(GetTheMotionPathIndex(_receivingPathName, ref tempIndex))
             {
                 MotionPathInfo t_motionInfo = _motionPathInfos[tempIndex];
                 PathPointInfo t_pointInfo = _pathInfos[tempIndex];

@@ -74,7 +74,7 @@ namespace ECS.MotionSimulationFuncs
             _animatorFunc = UpdateTheRunning_Null;
 
             //可投递路径
-            aoe = "";
+            _receivingPathName = "";
 
             //获取旋转速度
             rotateSpeed = _animatorComponent.Speeds[1];
@@ -240,7 +240,7 @@ namespace ECS.MotionSimulationFuncs
 
             // Once the current delivery path is cleared, receiving is reset and the step goes back
             // to idle.
-            if ("" == aoe)
+            if ("" == _receivingPathName)
             {
                 _isReceiving = false;
                 _animatorFunc = UpdateTheRunning_Null;
@@ -286,8 +286,8 @@ namespace ECS.MotionSimulationFuncs
                 {
                     if (_animatorFunc == UpdateTheRunning_Null)
                     {
-                        // While receiving, only the path already chosen (aoe) is accepted.
-                        return aoe == t_pathName ? true : false;
+                        // While receiving, only the path already chosen (_receivingPathName) is accepted.
+                        return _receivingPathName == t_pathName ? true : false;
                     }
                 }else if (_animatorFunc == UpdateTheRunning_Null)
                 {
@@ -315,7 +315,7 @@ namespace ECS.MotionSimulationFuncs
                             return false;
                         }
                     } 
-                    aoe = t_pathName;
+                    _receivingPathName = t_pathName;
 
                     //隔离y值
                     Vector3 tempPos = _transformC.GetTheModelsPos() - t_targetPos;

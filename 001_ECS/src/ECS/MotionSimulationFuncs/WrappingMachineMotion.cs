@@ -90,9 +90,9 @@ namespace ECS.MotionSimulationFuncs
                 if (t_motion.Call_IsCanIntoGoods(tempGoodsInfo._GoodsObj.position, tempMotionPath._PathName.Value, tempGoodsInfo._GoodsObj.name))
                 {
                     t_motion.Call_IntoGoodsToTheEquipment(tempMotionPath._PathName.Value, tempGoodsInfo);
-                    if (aoe == tempMotionPath._PathName.Value)
+                    if (_receivingPathName == tempMotionPath._PathName.Value)
                     {
-                        aoe = "";
+                        _receivingPathName = "";
                     }
                     int tempRemovedIndex = _waitingIntoGoods[i];
                     _goodsInfos.RemoveAt(tempRemovedIndex);
