@@ -51,7 +51,7 @@ namespace ECS.DeformationFuncs
         /// <summary> 头部接口 </summary>
         protected Transform t_F_Interface;
         //尾部特殊部件
-        protected Transform aok;
+        protected Transform t_R_SpecialPart;
 
         //进入时单位默认数值
         protected Vector3 _sizeOfBeforeEdit;
@@ -206,7 +206,7 @@ namespace ECS.DeformationFuncs
             t_F_Interface = t_InterfaceRoot.GetChild(1);
             // When a move direction is set, the last child of the model root is taken as the rear
             // part and rises with the top. Otherwise it stays null.
-            aok = (_selfTransC.IsHadTheMoveDir == 0) ? null : t_transformRoot.GetChild(t_transformRoot.childCount - 1);
+            t_R_SpecialPart = (_selfTransC.IsHadTheMoveDir == 0) ? null : t_transformRoot.GetChild(t_transformRoot.childCount - 1);
 
             //part1 - 主轴架 - 多个大小的零件
             t_F_L_Leg = t_transformRoot.Find("前左腿");
@@ -372,7 +372,7 @@ namespace ECS.DeformationFuncs
             AddObjToList(_height_Top_Objs, t_L_VertBeam);
             AddObjToList(_height_Top_Objs, t_R_VertBeam);
             AddObjToList(_height_Top_Objs, t_InterfaceRoot);
-            AddObjToList(_height_Top_Objs, aok);
+            AddObjToList(_height_Top_Objs, t_R_SpecialPart);
         }
 
         protected virtual void AddChangeHeightPart_Middle()
