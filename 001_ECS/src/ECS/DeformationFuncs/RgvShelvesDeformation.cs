@@ -12,7 +12,7 @@ namespace ECS.DeformationFuncs
     public class RgvShelvesDeformation : BaseDeformation
     {
         #region Funcs
-        protected AdsorptionSystem aol;
+        protected AdsorptionSystem _adsorptionSys;
         /// <summary>
         /// Grid-size counts for this rack: x is columns across, z is rows deep, y is levels; set
         /// from the component on enter and after each successful grid change.
@@ -72,7 +72,7 @@ namespace ECS.DeformationFuncs
         public override bool OnEnterTheFuncs(TransformComponent t_transC)
         {
             _shelvesDefComponent = Coordinator.Instance.GetComponent<RgvShelves_DefComponent>(t_transC.Owner);
-            aol = Coordinator.Instance.GetSystem<AdsorptionSystem>();
+            _adsorptionSys = Coordinator.Instance.GetSystem<AdsorptionSystem>();
             gridTable = _shelvesDefComponent.gridTable.Value;
             // Centimetres to metres, e.g. 50 becomes 0.5.
             _heightOfLegs = _shelvesDefComponent.shelvesLegsHeight.Value * 0.01f;
@@ -487,7 +487,7 @@ namespace ECS.DeformationFuncs
             for (int i = _shelvesDefComponent.liftingPoses.Count - 1; i > -1; i--)
             {
                 SetTheHeightOfTheLifting(_liftingRoot.GetChild(i), t_oldH, t_oldHighOfDefaultParts, _highOfGoodsLiftingDefaultParts);
-                aol.Call_RemoveLiftingModelInterfaceByIndex_MultiDirRgvShelves(_shelvesDefComponent.Owner.ID, i, _shelvesDefComponent);
+                _adsorptionSys.Call_RemoveLiftingModelInterfaceByIndex_MultiDirRgvShelves(_shelvesDefComponent.Owner.ID, i, _shelvesDefComponent);
                 _shelvesDefComponent.liftingPoses.RemoveAt(i);
             }
         }
@@ -596,7 +596,7 @@ namespace ECS.DeformationFuncs
                     }
                 }
 
-                aol.Call_AddTheNewInterface_MultiDirRgvShelves(_shelvesDefComponent.Owner.ID, _liftingRoot, t_worldPos, t_dir, t_posType);
+                _adsorptionSys.Call_AddTheNewInterface_MultiDirRgvShelves(_shelvesDefComponent.Owner.ID, _liftingRoot, t_worldPos, t_dir, t_posType);
                 Transform t_trans = _liftingRoot.GetChild(i);
                 SetTheHeightOfTheLifting(t_trans, t_defaultHigh, t_heightOfTheEquipment, _highOfGoodsLiftingDefaultParts);
             }
@@ -621,7 +621,7 @@ namespace ECS.DeformationFuncs
                 {
                     Transform t_spawnObj = _liftingRoot.GetChild(i);
                     SetTheHeightOfTheLifting(t_spawnObj, t_heightOfTheEquipment, t_defaultHigh, _highOfGoodsLiftingDefaultParts);
-                    aol.Call_RemoveLiftingModelInterfaceByIndex_MultiDirRgvShelves(_shelvesDefComponent.Owner.ID, i, _shelvesDefComponent);
+                    _adsorptionSys.Call_RemoveLiftingModelInterfaceByIndex_MultiDirRgvShelves(_shelvesDefComponent.Owner.ID, i, _shelvesDefComponent);
                     _shelvesDefComponent.liftingPoses.RemoveAt(i);
                 }
             }
@@ -703,7 +703,7 @@ namespace ECS.DeformationFuncs
                                 t_newData.z = 2;
                             }
 
-                            aol.Call_AddTheNewInterface_MultiDirRgvShelves(_shelvesDefComponent.Owner.ID, _liftingRoot,
+                            _adsorptionSys.Call_AddTheNewInterface_MultiDirRgvShelves(_shelvesDefComponent.Owner.ID, _liftingRoot,
                                 t_worldPos, t_dir, t_posType);
                             // The new lift is assumed to be the child at the list's current count,
                             // which holds only if children and liftingPoses have stayed the same
