@@ -149,29 +149,29 @@ namespace ECS.DeformationFuncs
             int i = 0;
             // Top parts rise by half the change and bottom parts fall by half, so the model grows
             // evenly about its centre.
-            Vector3 orb = Vector3.up * (t_subHeight * 0.5f);
+            Vector3 subVec = Vector3.up * (t_subHeight * 0.5f);
             for (i = 0; i < _height_Top_Objs.Count; i++)
             {
-                _height_Top_Objs[i].localPosition += orb;
+                _height_Top_Objs[i].localPosition += subVec;
             }
             for (i = 0; i < _height_Botton_Objs.Count; i++)
             {
-                _height_Botton_Objs[i].localPosition -= orb;
+                _height_Botton_Objs[i].localPosition -= subVec;
             }
 
             // The whole model is moved up by the same half so the bottom car stays on the floor;
             // this uses the car's up axis (the model root's when the car is missing), not world up.
-            orb = (null != _bottomCar ? _bottomCar.up : _selfTransC.Owner.ModelTrans.up) * (t_subHeight * 0.5f);
-            _selfTransC.SetTheModelsPos(_selfTransC.GetTheModelsPos() + orb);
+            subVec = (null != _bottomCar ? _bottomCar.up : _selfTransC.Owner.ModelTrans.up) * (t_subHeight * 0.5f);
+            _selfTransC.SetTheModelsPos(_selfTransC.GetTheModelsPos() + subVec);
 
             // Scale is additive relative to the rest pillar height: a 3.6 change on a pillar of
             // height 3 adds 1.2 to the Y scale.
             t_subHeight /= _defaultHighOfLeg;
-            orb = Vector3.zero;
-            orb.y = t_subHeight;
+            subVec = Vector3.zero;
+            subVec.y = t_subHeight;
             for (i = 0; i < _height_Middle_Objs.Count; i++)
             {
-                _height_Middle_Objs[i].localScale += orb;
+                _height_Middle_Objs[i].localScale += subVec;
             }
             return true;
         }
@@ -179,7 +179,7 @@ namespace ECS.DeformationFuncs
         protected virtual void UpdateTheNumAndPosOfGoodsGrid(int t_needNum)
         {
             PoolsManager pool = Singleton<PoolsManager>.Instance;
-            Vector3 orb;
+            Vector3 pos;
             if (t_needNum > _goodsGridRoot.childCount)
             {
                 // Adds exactly the missing count, taking new slots from the pool and parenting
@@ -203,14 +203,14 @@ namespace ECS.DeformationFuncs
             }
             // Reads child 0, so at least one slot must exist; the X and Z of the first slot are
             // reused for every slot.
-            orb = _goodsGridRoot.GetChild(0).localPosition;
+            pos = _goodsGridRoot.GetChild(0).localPosition;
             // Slots are stacked from the bottom and centred on the root: 4 slots of 0.6 start at
             // -1.2 and end at 0.6.
-            orb.y = -t_needNum * 0.5f * _highOfGoodsGrid;
+            pos.y = -t_needNum * 0.5f * _highOfGoodsGrid;
             for (int i = 0; i < t_needNum; i++)
             {
-                _goodsGridRoot.GetChild(i).localPosition = orb;
-                orb.y += _highOfGoodsGrid;
+                _goodsGridRoot.GetChild(i).localPosition = pos;
+                pos.y += _highOfGoodsGrid;
             }
         }
         #endregion

@@ -182,24 +182,24 @@ namespace ECS.DeformationFuncs
             int i = 0;
             // Half the change goes up and half goes down, so the frame grows evenly about its
             // centre.
-            Vector3 orb = Vector3.up * (subHigh * 0.5f);
+            Vector3 subVec = Vector3.up * (subHigh * 0.5f);
             for (i = 0; i < _height_Top_Objs.Count; i++)
             {
-                _height_Top_Objs[i].localPosition += orb;
+                _height_Top_Objs[i].localPosition += subVec;
             }
             for (i = 0; i < _height_Botton_Objs.Count; i++)
             {
-                _height_Botton_Objs[i].localPosition -= orb;
+                _height_Botton_Objs[i].localPosition -= subVec;
             }
 
             // Additive scale relative to the rest leg length: rest length 2 and a change of 1 add
             // 0.5 to the Y scale of each leg and track.
             subHigh /= _defaultHighOfLeg;
-            orb = Vector3.zero;
-            orb.y = subHigh;
+            subVec = Vector3.zero;
+            subVec.y = subHigh;
             for (i = 0; i < _height_Middle_Objs.Count; i++)
             {
-                _height_Middle_Objs[i].localScale += orb;
+                _height_Middle_Objs[i].localScale += subVec;
             }
             // Stored only after a change is applied, so later differences are measured from the
             // height actually shown.

@@ -37,7 +37,7 @@ namespace ECS.DeformationFuncs
 
         public override bool Call_SetTheGridTable(Vector3Int t_newGridTable)
         {
-            Vector3 orb;
+            Vector3 pos;
             // The bracket layout is rebuilt only when the base accepts the new grid; the interface
             // height below is updated either way.
             if (base.Call_SetTheGridTable(t_newGridTable))
@@ -124,9 +124,9 @@ namespace ECS.DeformationFuncs
                 for (int kIndex = 0; kIndex < t_newGridTable.y; kIndex++)
                 {
                     bothScal.x = integral * _gridSize.x;
-                    orb = nextPos;
+                    pos = nextPos;
                     // Each level starts from the same corner, one cell height higher.
-                    orb.y += kIndex * _gridSize.y;
+                    pos.y += kIndex * _gridSize.y;
                     /* 循环单侧挂载轨道 */
                     for (int xIndex = 0; xIndex < hrailNum; xIndex++)
                     {
@@ -134,38 +134,38 @@ namespace ECS.DeformationFuncs
                         for (int gIndex = 0; gIndex < 6; gIndex++)
                         {
                             Transform trayBrac_1 = _trayBracketRoot.GetChild(goodsNum);
-                            trayBrac_1.localPosition = orb;
+                            trayBrac_1.localPosition = pos;
                             trayBrac_1.localScale = bothScal;
                             // A pair is 1.1 apart, then 0.4 to the next pair, so each pair takes
                             // 1.5 along Z.
-                            orb.z += 1.1f;
+                            pos.z += 1.1f;
                             goodsNum++;
 
                             Transform trayBrac_2 = _trayBracketRoot.GetChild(goodsNum);
-                            trayBrac_2.localPosition = orb;
+                            trayBrac_2.localPosition = pos;
                             trayBrac_2.localScale = bothScal;
-                            orb.z += 0.4f;
+                            pos.z += 0.4f;
                             goodsNum++;
                         }
-                        orb.z += _gridSize.z;
+                        pos.z += _gridSize.z;
                     }
                     /* 剩余托盘架 */
                     for (int gIndex = 0; gIndex < offsetZ; gIndex++)
                     {
                         Transform trayBrac_1 = _trayBracketRoot.GetChild(goodsNum);
-                        trayBrac_1.localPosition = orb;
+                        trayBrac_1.localPosition = pos;
                         trayBrac_1.localScale = bothScal;
-                        orb.z += 1.1f;
+                        pos.z += 1.1f;
                         goodsNum++;
 
                         Transform trayBrac_2 = _trayBracketRoot.GetChild(goodsNum);
-                        trayBrac_2.localPosition = orb;
+                        trayBrac_2.localPosition = pos;
                         trayBrac_2.localScale = bothScal;
-                        orb.z += 0.4f;
+                        pos.z += 0.4f;
                         goodsNum++;
                     }
                     // Z goes back to the start for the next column; X is kept.
-                    orb.z = nextPos.z;
+                    pos.z = nextPos.z;
 
 
                     /* 循环主轨道 */
@@ -173,7 +173,7 @@ namespace ECS.DeformationFuncs
                     {
                         // Moves from the side column to the middle of the first inner span; inner
                         // spans are 6 cells wide.
-                        orb.x += (_gridSize.x * (integral * 0.5f + 4));
+                        pos.x += (_gridSize.x * (integral * 0.5f + 4));
                         bothScal.x = _gridSize.x * 6;
                         /* 两侧中间的主轨道 */
                         for (int iIndex = 1; iIndex < rRailNum; iIndex++)
@@ -185,45 +185,45 @@ namespace ECS.DeformationFuncs
                                 for (int gIndex = 0; gIndex < 6; gIndex++)
                                 {
                                     Transform trayBrac_1 = _trayBracketRoot.GetChild(goodsNum);
-                                    trayBrac_1.localPosition = orb;
+                                    trayBrac_1.localPosition = pos;
                                     trayBrac_1.localScale = bothScal;
-                                    orb.z += 1.1f;
+                                    pos.z += 1.1f;
                                     goodsNum++;
 
                                     Transform trayBrac_2 = _trayBracketRoot.GetChild(goodsNum);
-                                    trayBrac_2.localPosition = orb;
+                                    trayBrac_2.localPosition = pos;
                                     trayBrac_2.localScale = bothScal;
-                                    orb.z += 0.4f;
+                                    pos.z += 0.4f;
                                     goodsNum++;
                                 }
-                                orb.z += _gridSize.z;
+                                pos.z += _gridSize.z;
                             }
                             /* 剩余托盘架 */
                             for (int gIndex = 0; gIndex < offsetZ; gIndex++)
                             {
                                 Transform trayBrac_1 = _trayBracketRoot.GetChild(goodsNum);
-                                trayBrac_1.localPosition = orb;
+                                trayBrac_1.localPosition = pos;
                                 trayBrac_1.localScale = bothScal;
-                                orb.z += 1.1f;
+                                pos.z += 1.1f;
                                 goodsNum++;
 
                                 Transform trayBrac_2 = _trayBracketRoot.GetChild(goodsNum);
-                                trayBrac_2.localPosition = orb;
+                                trayBrac_2.localPosition = pos;
                                 trayBrac_2.localScale = bothScal;
-                                orb.z += 0.4f;
+                                pos.z += 0.4f;
                                 goodsNum++;
                             }
 
                             // Inner columns are 7 cells apart, matching the 7-cell track period.
-                            orb.x += _gridSize.x * 7;
-                            orb.z = nextPos.z;
+                            pos.x += _gridSize.x * 7;
+                            pos.z = nextPos.z;
                         }
                         // Moves back from the span spacing to the centre of the remainder column.
-                        orb.x -= (_gridSize.x * (3 - offsetX * 0.5f));
+                        pos.x -= (_gridSize.x * (3 - offsetX * 0.5f));
                     }
                     else
                     {
-                        orb.x += (_gridSize.x * (integral * 0.5f + 1 + offsetX * 0.5f));
+                        pos.x += (_gridSize.x * (integral * 0.5f + 1 + offsetX * 0.5f));
                     }
                     /* 首位两列 */
                     for (int xIndex = 0; xIndex < hrailNum; xIndex++)
@@ -232,32 +232,32 @@ namespace ECS.DeformationFuncs
                         for (int gIndex = 0; gIndex < 6; gIndex++)
                         {
                             Transform trayBrac_1 = _trayBracketRoot.GetChild(goodsNum);
-                            trayBrac_1.localPosition = orb;
+                            trayBrac_1.localPosition = pos;
                             trayBrac_1.localScale = trayBrable;
-                            orb.z += 1.1f;
+                            pos.z += 1.1f;
                             goodsNum++;
 
                             Transform trayBrac_2 = _trayBracketRoot.GetChild(goodsNum);
-                            trayBrac_2.localPosition = orb;
+                            trayBrac_2.localPosition = pos;
                             trayBrac_2.localScale = trayBrable;
-                            orb.z += 0.4f;
+                            pos.z += 0.4f;
                             goodsNum++;
                         }
-                        orb.z += _gridSize.z;
+                        pos.z += _gridSize.z;
                     }
                     /* 剩余托盘架 */
                     for (int gIndex = 0; gIndex < offsetZ; gIndex++)
                     {
                         Transform trayBrac_1 = _trayBracketRoot.GetChild(goodsNum);
-                        trayBrac_1.localPosition = orb;
+                        trayBrac_1.localPosition = pos;
                         trayBrac_1.localScale = trayBrable;
-                        orb.z += 1.1f;
+                        pos.z += 1.1f;
                         goodsNum++;
 
                         Transform trayBrac_2 = _trayBracketRoot.GetChild(goodsNum);
-                        trayBrac_2.localPosition = orb;
+                        trayBrac_2.localPosition = pos;
                         trayBrac_2.localScale = trayBrable;
-                        orb.z += 0.4f;
+                        pos.z += 0.4f;
                         goodsNum++;
                     }
                 }
@@ -266,10 +266,10 @@ namespace ECS.DeformationFuncs
                 UpdateTheMainTracks(integral, rRailNum, offsetX, t_newGridTable.y);
             }
 
-            orb = _interfaceRoot.localPosition;
+            pos = _interfaceRoot.localPosition;
             // The interface is kept at leg height, measured from the model bottom.
-            orb.y = _heightOfLegs - _totalSize.y * 0.5f;
-            _interfaceRoot.localPosition = orb;
+            pos.y = _heightOfLegs - _totalSize.y * 0.5f;
+            _interfaceRoot.localPosition = pos;
             // Always returns false, even when the grid was applied.
             return false;
         }
@@ -279,18 +279,18 @@ namespace ECS.DeformationFuncs
             // Brackets and the interface are not moved by the base, so they are shifted here by
             // the same offset.
             base.OverallMovementTheParts(t_highOffset);
-            Vector3 orb;
+            Vector3 pos;
             int i = 0;
             for (i = 0; i < _trayBracketRoot.childCount; i++)
             {
                 Transform objT = _trayBracketRoot.GetChild(i);
-                orb = objT.localPosition;
-                orb.y += t_highOffset;
-                objT.localPosition = orb;
+                pos = objT.localPosition;
+                pos.y += t_highOffset;
+                objT.localPosition = pos;
             }
-            orb = _interfaceRoot.localPosition;
-            orb.y += t_highOffset;
-            _interfaceRoot.localPosition = orb;
+            pos = _interfaceRoot.localPosition;
+            pos.y += t_highOffset;
+            _interfaceRoot.localPosition = pos;
         }
 
         protected override void ResetTheInterfaces()
