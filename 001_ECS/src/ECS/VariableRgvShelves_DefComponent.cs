@@ -106,13 +106,13 @@ namespace ECS
             {
                 GlobalData.isChanged = true;
                 Coordinator.Instance.GetSystem<DeformationSystem>().GetDeformationFunction<VariableRgvShelvesDeformation>(Owner)?.
-                    Call_SetTheLevelNumber((int)value);
+                    Call_SetTheLevelNumber(value);
             });
             rowsNumber.Subscribe(value =>
             {
                 GlobalData.isChanged = true;
                 Coordinator.Instance.GetSystem<DeformationSystem>().GetDeformationFunction<VariableRgvShelvesDeformation>(Owner)?.
-                    Call_SetTheRowsNumber((int)value);
+                    Call_SetTheRowsNumber(value);
             });
             aisleNumber.Subscribe(value =>
             {
@@ -138,7 +138,7 @@ namespace ECS
                     }
                 }
                 Coordinator.Instance.GetSystem<DeformationSystem>().GetDeformationFunction<VariableRgvShelvesDeformation>(Owner)?.
-                    Call_SetTheAisleNumber((int)value);
+                    Call_SetTheAisleNumber(value);
             });
             // Only index replacements are watched, and the model is updated only if the number
             // really changed, although the changed flag is set every time.
