@@ -695,16 +695,16 @@ namespace ECS
             // Single quotes are doubled for the DataTable.Select filter, so a name like a'b
             // becomes a''b. Null is treated as an empty name.
             string t_safeName = (t_goodsName ?? string.Empty).Replace("'", "''");
-            var temp1 = Singleton<CsvReader>.Instance.ReadCsvFile(CsvReader.TableType.Models).Select("NAME = '" + t_safeName + "'");
-            if (temp1 == null || temp1.Length == 0)
+            var modelRows = Singleton<CsvReader>.Instance.ReadCsvFile(CsvReader.TableType.Models).Select("NAME = '" + t_safeName + "'");
+            if (modelRows == null || modelRows.Length == 0)
             {
                 this.SendMsgTipCom(20014, ShowStyleEnum.Info_Console);
                 // Vector3Int.one is returned when the name or its transform row is missing.
                 return Vector3Int.one;
             }
-            string tableID = temp1[0]["ID"].ToString();
-            var temp2 = Singleton<CsvReader>.Instance.ReadCsvFile(CsvReader.TableType.TransformComponent).Rows.Find(tableID);
-            if (temp2 == null)
+            string tableID = modelRows[0]["ID"].ToString();
+            var transformRow = Singleton<CsvReader>.Instance.ReadCsvFile(CsvReader.TableType.TransformComponent).Rows.Find(tableID);
+            if (transformRow == null)
             {
                 this.SendMsgTipCom(20014, ShowStyleEnum.Info_Console);
                 return Vector3Int.one;
@@ -714,11 +714,11 @@ namespace ECS
             int t_int = 0;
             // A size that fails to parse becomes 0, because TryParse sets the out value to 0 on
             // failure.
-            int.TryParse(temp2["SizeX"].ToString(), out t_int);
+            int.TryParse(transformRow["SizeX"].ToString(), out t_int);
             t_size.x = t_int;
-            int.TryParse(temp2["SizeY"].ToString(), out t_int);
+            int.TryParse(transformRow["SizeY"].ToString(), out t_int);
             t_size.y = t_int;
-            int.TryParse(temp2["SizeZ"].ToString(), out t_int);
+            int.TryParse(transformRow["SizeZ"].ToString(), out t_int);
             t_size.z = t_int;
 
             return t_size;
