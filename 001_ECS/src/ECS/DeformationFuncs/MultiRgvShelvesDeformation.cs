@@ -1156,21 +1156,21 @@ namespace ECS.DeformationFuncs {
         /// </summary>
         /// <param name="t_aisleNumber"></param>
         protected virtual void ResetTheInterfaces(int t_aisleNumber, float t_gridWidth) {
-            int isOk = t_aisleNumber * 2;
+            int interfaceNum = t_aisleNumber * 2;
             //会将之前建立起来的都断开连接
             for (int i = _adsorptionInfo._InterfaceLinkedID.Count - 1; i >= 0; i--) {
                 _adsorptionSystem.Call_SetInterfaceToDisconnect(_adsorptionInfo, _adsorptionInfo._InterfaceLinkedID[i]);
             }
 
-            if (_interfaceRoot.childCount > isOk) {
-                for (int i = _interfaceRoot.childCount - 1; i >= isOk; i--) {
+            if (_interfaceRoot.childCount > interfaceNum) {
+                for (int i = _interfaceRoot.childCount - 1; i >= interfaceNum; i--) {
                     Transform child = _interfaceRoot.GetChild(i);
                     child.SetParent(null);
                     UnityEngine.Object.Destroy(child.gameObject);
                 }
 
             } else {
-                for (int i = _interfaceRoot.childCount; i < isOk; i++) {
+                for (int i = _interfaceRoot.childCount; i < interfaceNum; i++) {
                     GameObject temp = new GameObject();
                     temp.name = "接口";
                     temp.layer = _interfaceRoot.gameObject.layer;
