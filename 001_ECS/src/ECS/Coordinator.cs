@@ -57,8 +57,7 @@ namespace ECS
         /// <returns></returns>
         public Entity CreateAndInitializedEntity(Vector3 t_modelPos,uint t_entityID, string t_tableID, string t_entityName)
         {
-            var t_entity = entityManager.CreateAndInitializedEntity(t_modelPos, t_entityID, t_tableID, t_entityName);
-            return t_entity;
+            return entityManager.CreateAndInitializedEntity(t_modelPos, t_entityID, t_tableID, t_entityName);
         }
 
         public void DestroyEntity(Entity entity)

@@ -160,8 +160,7 @@ namespace ECS.AdsorptionFuncs {
             Vector3 t_unselectBaseDir = _UnselectedObj.forward;
             t_unselectBaseDir.y = 0;
             // Only the parallel alignment is tried, so the result can be up to 180 degrees.
-            int t_angle = Mathf.RoundToInt (Vector3.SignedAngle (t_selectBaseDir, t_unselectBaseDir, Vector3.up));
-            return t_angle;
+            return Mathf.RoundToInt (Vector3.SignedAngle (t_selectBaseDir, t_unselectBaseDir, Vector3.up));
         }
 
         /// <summary>

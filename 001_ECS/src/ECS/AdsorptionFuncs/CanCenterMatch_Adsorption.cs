@@ -79,8 +79,7 @@ namespace ECS.AdsorptionFuncs {
             t_unselectBaseDir.y = 0;
             // Rounded signed yaw from the selected part's flattened forward to the target's; only
             // the parallel direction is tried, so the turn can be up to 180 degrees.
-            int t_angle = Mathf.RoundToInt (Vector3.SignedAngle (t_selectBaseDir, t_unselectBaseDir, Vector3.up));
-            return t_angle;
+            return Mathf.RoundToInt (Vector3.SignedAngle (t_selectBaseDir, t_unselectBaseDir, Vector3.up));
         }
 
         /// <summary>

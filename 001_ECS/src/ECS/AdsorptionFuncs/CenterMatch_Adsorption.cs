@@ -64,8 +64,7 @@ namespace ECS.AdsorptionFuncs {
             Vector3 t_unselectBaseDir = _UnselectedObj.forward;
             t_unselectBaseDir.y = 0;
             // Only the parallel alignment is tried, so a turn of up to 180 degrees is possible.
-            int t_angle = Mathf.RoundToInt (Vector3.SignedAngle (t_selectBaseDir, t_unselectBaseDir, Vector3.up));
-            return t_angle;
+            return Mathf.RoundToInt (Vector3.SignedAngle (t_selectBaseDir, t_unselectBaseDir, Vector3.up));
         }
 
         /// <summary>

@@ -483,8 +483,7 @@ namespace ECS.DeformationFuncs
         private float CalculateTotalTrackLength(float t_straightLength, float t_radius)
         {
             float t_arcLength = Mathf.PI * t_radius;
-            float t_totalLength = (t_straightLength + t_arcLength) * 2;
-            return t_totalLength;
+            return (t_straightLength + t_arcLength) * 2;
         }
 
         void GetPositionAtDistance(float distance, Transform t_rgv, float t_offsetY, float t_straightLength, float t_radius, float arcLength)
