@@ -1387,8 +1387,8 @@ namespace ECS
                             {
                                 // For InterfaceType 1, only the first InterfaceNum / 2 interfaces
                                 // are tested. For example, 4 gives interfaces 0 and 1.
-                                int t_pos3 = t_otherData.InterfaceNum / 2;
-                                for (i = 0; i < t_pos3; i++)
+                                int t_halfInterfaceNum = t_otherData.InterfaceNum / 2;
+                                for (i = 0; i < t_halfInterfaceNum; i++)
                                 {
                                     Transform t_inTran = t_otherData.InterfaceRoot;
                                     // The test point is the interface child's position moved 0.5
