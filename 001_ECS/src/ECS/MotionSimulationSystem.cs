@@ -816,7 +816,7 @@ namespace ECS
                         {
                             int t_index = 0;
 
-                            if (t_clickAdsInfo._AdsorptionComponent.InterfaceType == 1)
+                            if (t_clickAdsInfo._AdsorptionComponent.InterfaceType == (int)WasteNetFormat.AdsorptionSystem.InterfaceTypeEnum.Single_Line)
                             {
                                 // For InterfaceType 1, only the upper half of the interfaces is
                                 // searched for a free slot. The start is (InterfaceNum + 1) / 2,
@@ -1383,7 +1383,7 @@ namespace ECS
                         if (t_otherData.Owner.ModelTrans.gameObject.layer == _modelLayer &&
                             this.IsTheDeviceCanDockingRoboticArm(t_otherData.Owner))
                         {
-                            if (t_otherData.InterfaceType == 1)
+                            if (t_otherData.InterfaceType == (int)WasteNetFormat.AdsorptionSystem.InterfaceTypeEnum.Single_Line)
                             {
                                 // For InterfaceType 1, only the first InterfaceNum / 2 interfaces
                                 // are tested. For example, 4 gives interfaces 0 and 1.
@@ -1448,7 +1448,7 @@ namespace ECS
                 Entity t_otherEntity = null;
                 int m = 0;
                 //双向链表中设备可变换的接点可以被设置，那么输入输出端只可以被处理为一个，不可能都被选中
-                if (t_selectedAdsInfo._AdsorptionComponent.InterfaceType == 1)
+                if (t_selectedAdsInfo._AdsorptionComponent.InterfaceType == (int)WasteNetFormat.AdsorptionSystem.InterfaceTypeEnum.Single_Line)
                 {
                     // For InterfaceType 1, only the upper half of the linked IDs is followed. For
                     // example, InterfaceNum 4 starts at index 2.
@@ -1506,7 +1506,7 @@ namespace ECS
                                     {
                                         uint t_skinID = t_selectedAdsInfo._AdsorptionComponent.Owner.ID;
                                         //判断不双向链表中的方向重合
-                                        if (t_otherAds._AdsorptionComponent.InterfaceType == 1)
+                                        if (t_otherAds._AdsorptionComponent.InterfaceType == (int)WasteNetFormat.AdsorptionSystem.InterfaceTypeEnum.Single_Line)
                                         {
                                             // This is the same back-link test as in the recursive
                                             // overload. A neighbour whose upper half already links
@@ -1551,7 +1551,7 @@ namespace ECS
                                     }
                                     uint t_skinID = t_selectedAdsInfo._AdsorptionComponent.Owner.ID;
                                     //判断不双向链表中的方向重合
-                                    if (t_otherAds._AdsorptionComponent.InterfaceType == 1)
+                                    if (t_otherAds._AdsorptionComponent.InterfaceType == (int)WasteNetFormat.AdsorptionSystem.InterfaceTypeEnum.Single_Line)
                                     {
                                         int t_pos2 = t_otherAds._AdsorptionComponent.InterfaceNum / 2;
                                         for (; t_pos2 < t_otherAds._AdsorptionComponent.InterfaceNum; t_pos2++)
@@ -1615,7 +1615,7 @@ namespace ECS
             int unEqual = 0;
             int index = 0;
             int i = 0;
-            if (t_selectedAdsInfo._AdsorptionComponent.InterfaceType == 1)
+            if (t_selectedAdsInfo._AdsorptionComponent.InterfaceType == (int)WasteNetFormat.AdsorptionSystem.InterfaceTypeEnum.Single_Line)
             {
                 i = t_selectedAdsInfo._AdsorptionComponent.InterfaceNum / 2;
             }
@@ -1718,7 +1718,7 @@ namespace ECS
                             if (tempTransC.CanInteractions)
                             {
                                 i = temp._AdsorptionComponent.InterfaceNum - 1;
-                                if (temp._AdsorptionComponent.InterfaceType == 1)
+                                if (temp._AdsorptionComponent.InterfaceType == (int)WasteNetFormat.AdsorptionSystem.InterfaceTypeEnum.Single_Line)
                                 {
                                     // For InterfaceType 1, the scan starts at the last index of
                                     // the lower half: (InterfaceNum + 1) / 2 - 1. For 5 interfaces

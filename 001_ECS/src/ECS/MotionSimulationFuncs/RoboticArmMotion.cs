@@ -301,7 +301,7 @@ namespace ECS.MotionSimulationFuncs
             float reachSqr = reach * reach;
 
             //双排接口只检查一半
-            int interfaceCount = nextEntity._AdsorptionComponent.InterfaceType == 1 ? nextEntity._AdsorptionComponent.InterfaceNum / 2 : nextEntity._AdsorptionComponent.InterfaceNum;
+            int interfaceCount = nextEntity._AdsorptionComponent.InterfaceType == (int)WasteNetFormat.AdsorptionSystem.InterfaceTypeEnum.Single_Line ? nextEntity._AdsorptionComponent.InterfaceNum / 2 : nextEntity._AdsorptionComponent.InterfaceNum;
             for (int i = 0; i < interfaceCount; i++)
             {
                 Transform child = nextEntity._AdsorptionComponent.InterfaceRoot.GetChild(i);
