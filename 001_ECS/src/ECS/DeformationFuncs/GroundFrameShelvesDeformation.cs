@@ -35,22 +35,22 @@ namespace ECS.DeformationFuncs {
             verticalEdgeRoot = modelTrans.Find("竖杆根节点");
             shelvesRoot = modelTrans.Find("货架碰撞");
             //单个碰撞体的情况
-            BoxCollider bb = shelvesRoot.GetComponent<BoxCollider>();
+            BoxCollider boxCollider = shelvesRoot.GetComponent<BoxCollider>();
             if (colliders == null) {
                 colliders = new List<BoxCollider>(4);
             }
             colliders.Clear();
             // With no root collider, each child's BoxCollider is added as found; a child without
             // one adds null and later size writes on it will throw.
-            if (bb == null) {
+            if (boxCollider == null) {
                 for (int i = 0; i < shelvesRoot.childCount; i++) {
-                    bb = shelvesRoot.GetChild(i).GetComponent<BoxCollider>();
-                    colliders.Add(bb);
+                    boxCollider = shelvesRoot.GetChild(i).GetComponent<BoxCollider>();
+                    colliders.Add(boxCollider);
                 }
             } else {
                 //对该货架碰撞体的初始化
                 _colliderEvent.Call_RemoveColliderEventToObj(shelvesRoot.gameObject);
-                GameObject.Destroy(bb);
+                GameObject.Destroy(boxCollider);
                 // This is the only path that creates the per-column children on first load; the
                 // other path keeps the prefab's children until a setter runs.
                 UpdateTheShelvesPosAndSize(_totalSize,_aisleWidth,_doubleRow,_gridSize,_aisleNumber,_shelvesPadding);
