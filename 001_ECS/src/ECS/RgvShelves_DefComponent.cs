@@ -484,9 +484,9 @@ namespace ECS
             float _z = t_row - center.y;
             float _x = t_col - center.x;
 
-            float layerM = 1.3f;
-            float freq = 1.5f;
-            return new Vector3(_x * layerM, 0, _z * freq);
+            float cellSpacingX = 1.3f;
+            float cellSpacingZ = 1.5f;
+            return new Vector3(_x * cellSpacingX, 0, _z * cellSpacingZ);
         }
     }
 }
