@@ -1470,10 +1470,10 @@ namespace ECS
                                 {
                                     continue;
                                 }
-                                uint t_skinID = t_selectedAdsInfo._AdsorptionComponent.Owner.ID;
+                                uint t_skipID = t_selectedAdsInfo._AdsorptionComponent.Owner.ID;
                                 // Each outgoing direction fills its own bucket with the chain of
                                 // devices that can be reached along it.
-                                this.SetTheCanBeLinkEntityToWaitingLayer(t_otherAds, t_skinID, ref this._tempEntityIDs[m]);
+                                this.SetTheCanBeLinkEntityToWaitingLayer(t_otherAds, t_skipID, ref this._tempEntityIDs[m]);
                             }
 
                             // m is the next free bucket in _tempEntityIDs. It advances once per
@@ -1504,7 +1504,7 @@ namespace ECS
                                     AdsorptionSystem.AdsorptionInfo t_otherAds = null;
                                     if (this._adsorptionSystem.entitys.TryGetValue(t_otherEntity.ID, out t_otherAds))
                                     {
-                                        uint t_skinID = t_selectedAdsInfo._AdsorptionComponent.Owner.ID;
+                                        uint t_skipID = t_selectedAdsInfo._AdsorptionComponent.Owner.ID;
                                         //判断不双向链表中的方向重合
                                         if (t_otherAds._AdsorptionComponent.InterfaceType == (int)WasteNetFormat.AdsorptionSystem.InterfaceTypeEnum.Single_Line)
                                         {
@@ -1514,7 +1514,7 @@ namespace ECS
                                             int t_pos2 = t_otherAds._AdsorptionComponent.InterfaceNum / 2;
                                             for (; t_pos2 < t_otherAds._AdsorptionComponent.InterfaceNum; t_pos2++)
                                             {
-                                                if (t_otherAds._InterfaceLinkedID[t_pos2] == t_skinID)
+                                                if (t_otherAds._InterfaceLinkedID[t_pos2] == t_skipID)
                                                 {
                                                     break;
                                                 }
@@ -1525,7 +1525,7 @@ namespace ECS
                                             }
                                         }
 
-                                        this.SetTheCanBeLinkEntityToWaitingLayer(t_otherAds, t_skinID, ref this._tempEntityIDs[m]);
+                                        this.SetTheCanBeLinkEntityToWaitingLayer(t_otherAds, t_skipID, ref this._tempEntityIDs[m]);
                                     }
 
                                     m++;
@@ -1549,14 +1549,14 @@ namespace ECS
                                     {
                                         continue;
                                     }
-                                    uint t_skinID = t_selectedAdsInfo._AdsorptionComponent.Owner.ID;
+                                    uint t_skipID = t_selectedAdsInfo._AdsorptionComponent.Owner.ID;
                                     //判断不双向链表中的方向重合
                                     if (t_otherAds._AdsorptionComponent.InterfaceType == (int)WasteNetFormat.AdsorptionSystem.InterfaceTypeEnum.Single_Line)
                                     {
                                         int t_pos2 = t_otherAds._AdsorptionComponent.InterfaceNum / 2;
                                         for (; t_pos2 < t_otherAds._AdsorptionComponent.InterfaceNum; t_pos2++)
                                         {
-                                            if (t_otherAds._InterfaceLinkedID[t_pos2] == t_skinID)
+                                            if (t_otherAds._InterfaceLinkedID[t_pos2] == t_skipID)
                                             {
                                                 break;
                                             }
@@ -1567,7 +1567,7 @@ namespace ECS
                                         }
                                     }
 
-                                    this.SetTheCanBeLinkEntityToWaitingLayer(t_otherAds, t_skinID, ref this._tempEntityIDs[m]);
+                                    this.SetTheCanBeLinkEntityToWaitingLayer(t_otherAds, t_skipID, ref this._tempEntityIDs[m]);
                                 }
 
                                 m++;
@@ -1607,9 +1607,9 @@ namespace ECS
         /// 将可添加的目标设备设置特效
         /// </summary>
         /// <param name="t_selectedAdsInfo"></param>
-        /// <param name="t_skinID">排除该id</param>
+        /// <param name="t_skipID">排除该id</param>
         /// <param name="t_tempIDs"></param>
-        private void SetTheCanBeLinkEntityToWaitingLayer(AdsorptionSystem.AdsorptionInfo t_selectedAdsInfo, uint t_skinID, ref List<uint> t_tempIDs)
+        private void SetTheCanBeLinkEntityToWaitingLayer(AdsorptionSystem.AdsorptionInfo t_selectedAdsInfo, uint t_skipID, ref List<uint> t_tempIDs)
         {
             Entity tempEntity = t_selectedAdsInfo._AdsorptionComponent.Owner;
             int unEqual = 0;
@@ -1639,7 +1639,7 @@ namespace ECS
                 tempID = t_selectedAdsInfo._InterfaceLinkedID[i];
                 // The excluded ID is the device the chain came from, which keeps the walk from
                 // stepping backwards.
-                if (tempID < GlobalData.MaxEntity && tempID != t_skinID)
+                if (tempID < GlobalData.MaxEntity && tempID != t_skipID)
                 {
                     this._adsorptionSystem.entitys.TryGetValue(tempID, out tempInfo2);
                     if (GetTheEntity(tempID).ModelTrans.gameObject.layer != this._modelLayer)
