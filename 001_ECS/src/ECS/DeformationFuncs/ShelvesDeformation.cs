@@ -599,13 +599,13 @@ namespace ECS.DeformationFuncs
             if (_selfTransC.IsHadTheMoveDir == 1)
             {
                 Transform dir = shelvesRoot.GetChild(shelvesRoot.childCount - 1);
-                Vector3 day = dir.localPosition;
-                day.x = dir.localPosition.x;
+                Vector3 pos = dir.localPosition;
+                pos.x = dir.localPosition.x;
                 // The plane is raised by t_halfHigh relative to its current height, so repeated
                 // calls add up.
-                day.y = t_halfHigh + dir.localPosition.y;
-                day.z = dir.localPosition.z;
-                dir.localPosition = day;
+                pos.y = t_halfHigh + dir.localPosition.y;
+                pos.z = dir.localPosition.z;
+                dir.localPosition = pos;
             }
         }
 
