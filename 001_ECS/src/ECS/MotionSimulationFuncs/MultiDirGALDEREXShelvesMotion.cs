@@ -410,8 +410,8 @@ namespace ECS.MotionSimulationFuncs
                         targetGalderex.AddMotionInfo(path);
                         targetGalderex.mMultiDirGalderexShelvesMotion = this;
                         targetGalderex.isOutWarehouse = true;
-                        var guest = targetGalderex.mInterfaceTrans;
-                        bool xIsTrue = Mathf.Abs(targetGalderex.transform.InverseTransformPoint(guest.position).x) > 0.1f;
+                        var interfaceTrans = targetGalderex.mInterfaceTrans;
+                        bool xIsTrue = Mathf.Abs(targetGalderex.transform.InverseTransformPoint(interfaceTrans.position).x) > 0.1f;
                         targetGalderex.AddIsWithOutFirstLevelInfo(path._PathName.Value, xIsTrue);
                     }
                 }
