@@ -88,7 +88,7 @@ namespace ECS
             base.OnInitialized();
             //此步一定要做，必须附加上该实体标记位，该实体才会被系统纳入管理
             //这儿其实是一个隐含的约定，作为开发者，你得约定好每个组件系统是通过判断哪些标记位来纳入管理范围
-            this.Signature = GlobalMath.ModifyBit(this.Signature, 1, 1);
+            this.Signature = GlobalMath.ModifyBit(this.Signature, (int)ComponentType.Adsorption, 1);
             OnInitializedMatching();
 
             //接口部分
