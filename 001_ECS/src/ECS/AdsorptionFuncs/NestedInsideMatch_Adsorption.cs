@@ -13,8 +13,8 @@ namespace ECS.AdsorptionFuncs
         {
             base.OnInitialized(t_adsorptionS);
             // The item's own match bit is 3 and it looks for hosts carrying bit 1.
-            _selfMatch = GlobalMath.ModifyBit(0, 3, 1);
-            _targetMatch = GlobalMath.ModifyBit(0, 1, 1);
+            _selfMatch = GlobalMath.ModifyBit(0, (int)CtrlCapability.CanChangeOrientation, 1);
+            _targetMatch = GlobalMath.ModifyBit(0, (int)CtrlCapability.CanBeContainingCharacters, 1);
         }
 
         public override bool OnCalculateTheNewDragVec3(Vector3 t_targetPos, Vector3 t_centerPos, ref Vector3 t_dragVec3, ref int t_angle)

@@ -43,7 +43,7 @@ namespace ECS.AdsorptionFuncs
 
             _interactionsSystem = Coordinator.Instance.GetSystem<InteractionsSystem>();
 
-            _targetMatch = GlobalMath.ModifyBit(0, 5, 1);
+            _targetMatch = GlobalMath.ModifyBit(0, (int)OverMatchType.Edge, 1);
 
             _adsorptionSystem = t_adsorptionS;
         }
