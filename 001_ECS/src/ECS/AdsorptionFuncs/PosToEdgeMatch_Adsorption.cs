@@ -223,7 +223,7 @@ namespace ECS.AdsorptionFuncs
 
                     // Only models carrying match bit 1 with at least one free interface become
                     // candidates, each added once.
-                    if (GlobalMath.IsMatchByBit(_selectedAds._AdsorptionComponent.SelfMatchType, 1))
+                    if (GlobalMath.IsMatchByBit(_selectedAds._AdsorptionComponent.SelfMatchType, (int)PubEnum.EntMatchType.Interface))
                     {
                         for (int i = _selectedAds._AdsorptionComponent.InterfaceNum - 1; i >= 0; i--)
                         {

@@ -21,7 +21,7 @@ namespace ECS.AdsorptionFuncs
             _selectedInfos = new List<AdsorptionSystem.AdsorptionInfo>(20);
             _interactionsSystem = Coordinator.Instance.GetSystem<InteractionsSystem>();
             // Dragged items need bit 1; targets need bit 8 set.
-            _selfMatch = 1;
+            _selfMatch = (int)PubEnum.EntMatchType.Interface;
             _targetMatch = 0.ModifyBit(8, 1);
         }
 
