@@ -386,7 +386,7 @@ namespace ECS.MotionSimulationFuncs
             AnimatorSystem.GoodsInfo returnGoodsInfo = new AnimatorSystem.GoodsInfo()
             {
                 _GoodsObj = goodsObj,
-                _goodsDir = 0,
+                _goodsDir = AnimatorSystem.GoodsInfo.GoodsDir.TheZAxisDirIsPostive,
                 _size = new float[2] { _shelvesComponent.goodsSize.Value.z * 0.01f, _shelvesComponent.goodsSize.Value.x * 0.01f },
                 _moveDir = goodsObj.forward
             };

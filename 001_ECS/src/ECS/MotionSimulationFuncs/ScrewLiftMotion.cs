@@ -295,7 +295,7 @@ namespace ECS.MotionSimulationFuncs
             {
                 t_goods._IndexOfPath = t_indexOfPath;
                 //增加角度
-                if (t_goods._goodsDir == 0)
+                if (t_goods._goodsDir == AnimatorSystem.GoodsInfo.GoodsDir.TheZAxisDirIsPostive)
                 {
                     t_goods._GoodsObj.Rotate(t_goods._GoodsObj.right, _goodsPitchAngle);
                 }
@@ -352,7 +352,7 @@ namespace ECS.MotionSimulationFuncs
                 {
                     BaseMotion t_motion = _animatorSystem.Call_GetTheTargetMotion(t_motionPath._PathEntityIDs[t_pathInfo._IndexInThePath + 1]);
 
-                    if (t_goods._goodsDir == 0)
+                    if (t_goods._goodsDir == AnimatorSystem.GoodsInfo.GoodsDir.TheZAxisDirIsPostive)
                     {
                         t_goods._GoodsObj.Rotate(t_goods._GoodsObj.right, -_goodsPitchAngle);
                     }

@@ -369,7 +369,7 @@ namespace ECS.MotionSimulationFuncs
                 AnimatorSystem.GoodsInfo tempGoodsInfo = new AnimatorSystem.GoodsInfo
                 {
                     _GoodsObj = _goodsRoot.GetChild(i),
-                    _goodsDir = 0
+                    _goodsDir = AnimatorSystem.GoodsInfo.GoodsDir.TheZAxisDirIsPostive
                 };
                 _goodsInfos.Add(tempGoodsInfo);
             }
