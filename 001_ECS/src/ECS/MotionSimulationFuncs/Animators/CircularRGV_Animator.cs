@@ -303,7 +303,7 @@ namespace ECS.MotionSimulationFuncs.Animators
         	    (_deliverGoodsOffset + _goodsInfo._size[(int)_goodsInfo._goodsDir] * 0.5f);
         	_moveDelta *= _pullingSpeed * Time.deltaTime;
         	_animatorFunc = Animator_WaitDeliverGoods;
-            _AnimatorLevel = 2;
+            _AnimatorLevel = (int)STATE.PATH;
         }
 
         //检测容量是否允许进入
