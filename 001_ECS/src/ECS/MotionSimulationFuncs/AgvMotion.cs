@@ -44,7 +44,7 @@ namespace ECS.MotionSimulationFuncs
             _workersPosOffsetLength = 4f;
             _gridSize = 1f;
             // Index 1 of Speeds is the rotate speed. It is read again in PlayMotion_Enter.
-            _rotateSpeed = _animatorComponent.Speeds[1];
+            _rotateSpeed = _animatorComponent.Speeds[(int)MotionTypeENum.RotateToTargetPos];
         }
 
         public override void PlayMotion_Update()
@@ -75,7 +75,7 @@ namespace ECS.MotionSimulationFuncs
             }
 
             _deliveryDefaultPos = _transformC.GetTheModelsPos();
-            _rotateSpeed = _animatorComponent.Speeds[1];
+            _rotateSpeed = _animatorComponent.Speeds[(int)MotionTypeENum.RotateToTargetPos];
         }
 
         protected override void PlayMotion_Exit()
