@@ -77,7 +77,7 @@ namespace ECS.MotionSimulationFuncs
             _receivingPathName = "";
 
             //获取旋转速度
-            rotateSpeed = _animatorComponent.Speeds[1];
+            rotateSpeed = _animatorComponent.Speeds[(int)MotionTypeENum.RotateToTargetPos];
 
             //获取旋转角度类型
             rotateAngleType = _animatorComponent.Speeds[2];

@@ -24,7 +24,7 @@ namespace ECS.MotionSimulationFuncs
             _hanger = t_device.Find("顶部吊臂");
             _wrappingParts = t_device.Find("缠膜部件");
             _animatorFunc = UpdateTheRunning_Null;
-            rotateSpeed = _animatorComponent.Speeds[1];
+            rotateSpeed = _animatorComponent.Speeds[(int)MotionTypeENum.RotateToTargetPos];
         }
 
         protected override void PlayMotion_Exit()
