@@ -695,16 +695,16 @@ namespace ECS
             // Single quotes are doubled for the DataTable.Select filter, so a name like a'b
             // becomes a''b. Null is treated as an empty name.
             string t_safeName = (t_goodsName ?? string.Empty).Replace("'", "''");
-            var temp1 = Singleton<CsvReader>.Instance.ReadCsvFile(CsvReader.TableType.Models).Select("NAME = '" + t_safeName + "'");
-            if (temp1 == null || temp1.Length == 0)
+            var modelRows = Singleton<CsvReader>.Instance.ReadCsvFile(CsvReader.TableType.Models).Select("NAME = '" + t_safeName + "'");
+            if (modelRows == null || modelRows.Length == 0)
             {
                 this.SendMsgTipCom(20014, ShowStyleEnum.Info_Console);
                 // Vector3Int.one is returned when the name or its transform row is missing.
                 return Vector3Int.one;
             }
-            string tableID = temp1[0]["ID"].ToString();
-            var temp2 = Singleton<CsvReader>.Instance.ReadCsvFile(CsvReader.TableType.TransformComponent).Rows.Find(tableID);
-            if (temp2 == null)
+            string tableID = modelRows[0]["ID"].ToString();
+            var transformRow = Singleton<CsvReader>.Instance.ReadCsvFile(CsvReader.TableType.TransformComponent).Rows.Find(tableID);
+            if (transformRow == null)
             {
                 this.SendMsgTipCom(20014, ShowStyleEnum.Info_Console);
                 return Vector3Int.one;
@@ -714,11 +714,11 @@ namespace ECS
             int t_int = 0;
             // A size that fails to parse becomes 0, because TryParse sets the out value to 0 on
             // failure.
-            int.TryParse(temp2["SizeX"].ToString(), out t_int);
+            int.TryParse(transformRow["SizeX"].ToString(), out t_int);
             t_size.x = t_int;
-            int.TryParse(temp2["SizeY"].ToString(), out t_int);
+            int.TryParse(transformRow["SizeY"].ToString(), out t_int);
             t_size.y = t_int;
-            int.TryParse(temp2["SizeZ"].ToString(), out t_int);
+            int.TryParse(transformRow["SizeZ"].ToString(), out t_int);
             t_size.z = t_int;
 
             return t_size;
@@ -816,7 +816,7 @@ namespace ECS
                         {
                             int t_index = 0;
 
-                            if (t_clickAdsInfo._AdsorptionComponent.InterfaceType == 1)
+                            if (t_clickAdsInfo._AdsorptionComponent.InterfaceType == (int)WasteNetFormat.AdsorptionSystem.InterfaceTypeEnum.Single_Line)
                             {
                                 // For InterfaceType 1, only the upper half of the interfaces is
                                 // searched for a free slot. The start is (InterfaceNum + 1) / 2,
@@ -1383,12 +1383,12 @@ namespace ECS
                         if (t_otherData.Owner.ModelTrans.gameObject.layer == _modelLayer &&
                             this.IsTheDeviceCanDockingRoboticArm(t_otherData.Owner))
                         {
-                            if (t_otherData.InterfaceType == 1)
+                            if (t_otherData.InterfaceType == (int)WasteNetFormat.AdsorptionSystem.InterfaceTypeEnum.Single_Line)
                             {
                                 // For InterfaceType 1, only the first InterfaceNum / 2 interfaces
                                 // are tested. For example, 4 gives interfaces 0 and 1.
-                                int t_pos3 = t_otherData.InterfaceNum / 2;
-                                for (i = 0; i < t_pos3; i++)
+                                int t_halfInterfaceNum = t_otherData.InterfaceNum / 2;
+                                for (i = 0; i < t_halfInterfaceNum; i++)
                                 {
                                     Transform t_inTran = t_otherData.InterfaceRoot;
                                     // The test point is the interface child's position moved 0.5
@@ -1448,7 +1448,7 @@ namespace ECS
                 Entity t_otherEntity = null;
                 int m = 0;
                 //双向链表中设备可变换的接点可以被设置，那么输入输出端只可以被处理为一个，不可能都被选中
-                if (t_selectedAdsInfo._AdsorptionComponent.InterfaceType == 1)
+                if (t_selectedAdsInfo._AdsorptionComponent.InterfaceType == (int)WasteNetFormat.AdsorptionSystem.InterfaceTypeEnum.Single_Line)
                 {
                     // For InterfaceType 1, only the upper half of the linked IDs is followed. For
                     // example, InterfaceNum 4 starts at index 2.
@@ -1470,10 +1470,10 @@ namespace ECS
                                 {
                                     continue;
                                 }
-                                uint t_skinID = t_selectedAdsInfo._AdsorptionComponent.Owner.ID;
+                                uint t_skipID = t_selectedAdsInfo._AdsorptionComponent.Owner.ID;
                                 // Each outgoing direction fills its own bucket with the chain of
                                 // devices that can be reached along it.
-                                this.SetTheCanBeLinkEntityToWaitingLayer(t_otherAds, t_skinID, ref this._tempEntityIDs[m]);
+                                this.SetTheCanBeLinkEntityToWaitingLayer(t_otherAds, t_skipID, ref this._tempEntityIDs[m]);
                             }
 
                             // m is the next free bucket in _tempEntityIDs. It advances once per
@@ -1504,9 +1504,9 @@ namespace ECS
                                     AdsorptionSystem.AdsorptionInfo t_otherAds = null;
                                     if (this._adsorptionSystem.entitys.TryGetValue(t_otherEntity.ID, out t_otherAds))
                                     {
-                                        uint t_skinID = t_selectedAdsInfo._AdsorptionComponent.Owner.ID;
+                                        uint t_skipID = t_selectedAdsInfo._AdsorptionComponent.Owner.ID;
                                         //判断不双向链表中的方向重合
-                                        if (t_otherAds._AdsorptionComponent.InterfaceType == 1)
+                                        if (t_otherAds._AdsorptionComponent.InterfaceType == (int)WasteNetFormat.AdsorptionSystem.InterfaceTypeEnum.Single_Line)
                                         {
                                             // This is the same back-link test as in the recursive
                                             // overload. A neighbour whose upper half already links
@@ -1514,7 +1514,7 @@ namespace ECS
                                             int t_pos2 = t_otherAds._AdsorptionComponent.InterfaceNum / 2;
                                             for (; t_pos2 < t_otherAds._AdsorptionComponent.InterfaceNum; t_pos2++)
                                             {
-                                                if (t_otherAds._InterfaceLinkedID[t_pos2] == t_skinID)
+                                                if (t_otherAds._InterfaceLinkedID[t_pos2] == t_skipID)
                                                 {
                                                     break;
                                                 }
@@ -1525,7 +1525,7 @@ namespace ECS
                                             }
                                         }
 
-                                        this.SetTheCanBeLinkEntityToWaitingLayer(t_otherAds, t_skinID, ref this._tempEntityIDs[m]);
+                                        this.SetTheCanBeLinkEntityToWaitingLayer(t_otherAds, t_skipID, ref this._tempEntityIDs[m]);
                                     }
 
                                     m++;
@@ -1549,14 +1549,14 @@ namespace ECS
                                     {
                                         continue;
                                     }
-                                    uint t_skinID = t_selectedAdsInfo._AdsorptionComponent.Owner.ID;
+                                    uint t_skipID = t_selectedAdsInfo._AdsorptionComponent.Owner.ID;
                                     //判断不双向链表中的方向重合
-                                    if (t_otherAds._AdsorptionComponent.InterfaceType == 1)
+                                    if (t_otherAds._AdsorptionComponent.InterfaceType == (int)WasteNetFormat.AdsorptionSystem.InterfaceTypeEnum.Single_Line)
                                     {
                                         int t_pos2 = t_otherAds._AdsorptionComponent.InterfaceNum / 2;
                                         for (; t_pos2 < t_otherAds._AdsorptionComponent.InterfaceNum; t_pos2++)
                                         {
-                                            if (t_otherAds._InterfaceLinkedID[t_pos2] == t_skinID)
+                                            if (t_otherAds._InterfaceLinkedID[t_pos2] == t_skipID)
                                             {
                                                 break;
                                             }
@@ -1567,7 +1567,7 @@ namespace ECS
                                         }
                                     }
 
-                                    this.SetTheCanBeLinkEntityToWaitingLayer(t_otherAds, t_skinID, ref this._tempEntityIDs[m]);
+                                    this.SetTheCanBeLinkEntityToWaitingLayer(t_otherAds, t_skipID, ref this._tempEntityIDs[m]);
                                 }
 
                                 m++;
@@ -1607,15 +1607,15 @@ namespace ECS
         /// 将可添加的目标设备设置特效
         /// </summary>
         /// <param name="t_selectedAdsInfo"></param>
-        /// <param name="t_skinID">排除该id</param>
+        /// <param name="t_skipID">排除该id</param>
         /// <param name="t_tempIDs"></param>
-        private void SetTheCanBeLinkEntityToWaitingLayer(AdsorptionSystem.AdsorptionInfo t_selectedAdsInfo, uint t_skinID, ref List<uint> t_tempIDs)
+        private void SetTheCanBeLinkEntityToWaitingLayer(AdsorptionSystem.AdsorptionInfo t_selectedAdsInfo, uint t_skipID, ref List<uint> t_tempIDs)
         {
             Entity tempEntity = t_selectedAdsInfo._AdsorptionComponent.Owner;
             int unEqual = 0;
             int index = 0;
             int i = 0;
-            if (t_selectedAdsInfo._AdsorptionComponent.InterfaceType == 1)
+            if (t_selectedAdsInfo._AdsorptionComponent.InterfaceType == (int)WasteNetFormat.AdsorptionSystem.InterfaceTypeEnum.Single_Line)
             {
                 i = t_selectedAdsInfo._AdsorptionComponent.InterfaceNum / 2;
             }
@@ -1639,7 +1639,7 @@ namespace ECS
                 tempID = t_selectedAdsInfo._InterfaceLinkedID[i];
                 // The excluded ID is the device the chain came from, which keeps the walk from
                 // stepping backwards.
-                if (tempID < GlobalData.MaxEntity && tempID != t_skinID)
+                if (tempID < GlobalData.MaxEntity && tempID != t_skipID)
                 {
                     this._adsorptionSystem.entitys.TryGetValue(tempID, out tempInfo2);
                     if (GetTheEntity(tempID).ModelTrans.gameObject.layer != this._modelLayer)
@@ -1718,7 +1718,7 @@ namespace ECS
                             if (tempTransC.CanInteractions)
                             {
                                 i = temp._AdsorptionComponent.InterfaceNum - 1;
-                                if (temp._AdsorptionComponent.InterfaceType == 1)
+                                if (temp._AdsorptionComponent.InterfaceType == (int)WasteNetFormat.AdsorptionSystem.InterfaceTypeEnum.Single_Line)
                                 {
                                     // For InterfaceType 1, the scan starts at the last index of
                                     // the lower half: (InterfaceNum + 1) / 2 - 1. For 5 interfaces
