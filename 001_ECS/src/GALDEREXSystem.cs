@@ -487,13 +487,13 @@ public class GALDEREXSystem : MonoBehaviour
         }
 
         var track = int.Parse(hoist.CurModel.RealCode.Split('-')[0]);
-        var predicate = mStorageDic.Values.Select(x => x[1]).Where(x => x.Count > 0 && x.Peek().track == track).ToList();
-        if (predicate.Count == 0)
+        var fullStacks = mStorageDic.Values.Select(x => x[1]).Where(x => x.Count > 0 && x.Peek().track == track).ToList();
+        if (fullStacks.Count == 0)
         {
             Debug.Log("随机有货货位任务：无有货货位");
             return false;
         }
-        var t_storageModel = predicate[Random.Range(0, predicate.Count)].Peek();
+        var t_storageModel = fullStacks[Random.Range(0, fullStacks.Count)].Peek();
         if (inOrOut == TaskTypeEnum.出库 && hoist.mFloorBusyList[t_storageModel.layer])
         {
             return false;
@@ -554,15 +554,15 @@ public class GALDEREXSystem : MonoBehaviour
     /// </summary>
     public StorageModel GetEmptyStorageModelByLayer(int track, int rank, int dir, int layer)
     {
-        var predicate = mStorageDic.Values.Select(x => x[0])
+        var emptyStacks = mStorageDic.Values.Select(x => x[0])
             .Where(x => x.Count > 0 && x.Peek().track == track && x.Peek().layer == layer &&
                         (rank == -1 || x.Peek().rank != rank && x.Peek().dir != dir))
             .ToList();
-        if (predicate.Count == 0)
+        if (emptyStacks.Count == 0)
         {
             return null;
         }
-        return predicate[Random.Range(0, predicate.Count)].Peek();
+        return emptyStacks[Random.Range(0, emptyStacks.Count)].Peek();
     }
 
     private void OnDestroy()
