@@ -662,47 +662,47 @@ namespace ChangeTransform
         /// <param name="key"></param>
         void Algorithm(AlgorithmDataSave data, string key)
         {
-            bool a = false;
+            bool hasGap = false;
             float gap = 0;
             AxisType axis = data.axis;
             if (data.gaps.ContainsKey(key))
             {
                 gap = data.gaps[key];
-                a = true;
+                hasGap = true;
             }
             ChangeDataSave left = null;
-            bool b = false;
+            bool hasLeft = false;
             if (data.left.ContainsKey(key))
             {
                 left = data.left[key];
-                b = true;
+                hasLeft = true;
             }
             float zheng = 0;
-            bool c = false;
+            bool hasZheng = false;
             if (data.zheng.ContainsKey(key))
             {
                 zheng = data.zheng[key];
-                c = true;
+                hasZheng = true;
             }
             float fu = 0;
-            bool d = false;
+            bool hasFu = false;
             if (data.fu.ContainsKey(key))
             {
                 fu = data.fu[key];
-                d = true;
+                hasFu = true;
             }
             List<ChangeDataSave> algorithms = new List<ChangeDataSave>();
             
-            bool e = false;
+            bool hasPool = false;
             if (data.algroitmPool.ContainsKey(key))
             {
                  algorithms= data.algroitmPool[key] ;
-                 e = true;
+                 hasPool = true;
             }
 
             // Spacing is applied only when gap, reference part, both offsets and the pool all
             // exist for this key; any missing entry leaves the key's parts untouched.
-            if ( a&  b && c && d && e)
+            if ( hasGap&  hasLeft && hasZheng && hasFu && hasPool)
             {
                 var t = left;
                 // temp0 is the reference part's upper face pulled in by zheng, temp1 its lower
