@@ -37,11 +37,11 @@ namespace ChangeTransform
                 if (t.GetComponent<ChangeDataSave>() == null)
                 {
                     t.gameObject.AddComponent<ChangeDataSave>();
-                    ChangeDataSave sad = t.GetComponent<ChangeDataSave>();
-                    LoadModelDeformationParameters.AddInformation(sad, t.name, t.parent.name);
+                    ChangeDataSave dataSave = t.GetComponent<ChangeDataSave>();
+                    LoadModelDeformationParameters.AddInformation(dataSave, t.name, t.parent.name);
                     // Throws if this name was registered earlier, for example by AddDictionary or
                     // an earlier call to IntestObj.
-                    objs.Add(t.name, sad);
+                    objs.Add(t.name, dataSave);
                     tempName.Add(t.name);
                 }
                 else
@@ -69,16 +69,16 @@ namespace ChangeTransform
         /// </summary>
         public List<ChangeDataSave> GetEndCap(params string[] name)
         {
-            List<ChangeDataSave> s = new List<ChangeDataSave>();
+            List<ChangeDataSave> endCaps = new List<ChangeDataSave>();
             if (name != null)
             {
                 for (int i = 0; i < name.Length; i++)
                 {
                     if (name[i] != null && objs[name[i]] != null)
-                        s.Add(objs[name[i]]);
+                        endCaps.Add(objs[name[i]]);
                 }
             }
-            return s;
+            return endCaps;
         }
         /// <summary>
         /// Manual scenario. The parts must be built before AddDictionary registers them, and they
@@ -121,11 +121,11 @@ namespace ChangeTransform
                 g1.transform.localScale = new Vector3(1, 1f, 1f);
                 g1.GetComponent<MeshRenderer>().material.color = Color.red;
                 g1.name = "原点";
-                ChangeDataSave sad = g1.AddComponent<ChangeDataSave>();
-                sad.thickness = new Vector3(0.5f, 0.5f, 0.5f);
-                sad.xDeformation = false;
-                sad.yDeformation = false;
-                sad.zDeformation = false;
+                ChangeDataSave dataSave = g1.AddComponent<ChangeDataSave>();
+                dataSave.thickness = new Vector3(0.5f, 0.5f, 0.5f);
+                dataSave.xDeformation = false;
+                dataSave.yDeformation = false;
+                dataSave.zDeformation = false;
             }
             {
                 // The bar is centred at x = 0 with a length of 6, so it spans -3 to 3. The origin
@@ -137,11 +137,11 @@ namespace ChangeTransform
                 g.transform.localScale = new Vector3(6, 1f, 1f);
                 g.GetComponent<MeshRenderer>().material.color = Color.blue;
                 g.name = "X1";
-                ChangeDataSave sad = g.AddComponent<ChangeDataSave>();
-                sad.thickness = new Vector3(0.5f, 0.5f, 0.5f);
-                sad.xDeformation = true;
-                sad.yDeformation = false;
-                sad.zDeformation = false;
+                ChangeDataSave dataSave = g.AddComponent<ChangeDataSave>();
+                dataSave.thickness = new Vector3(0.5f, 0.5f, 0.5f);
+                dataSave.xDeformation = true;
+                dataSave.yDeformation = false;
+                dataSave.zDeformation = false;
             }
 
             {
@@ -151,11 +151,11 @@ namespace ChangeTransform
                 g.transform.localScale = new Vector3(3, 1f, 1f);
                 g.GetComponent<MeshRenderer>().material.color = Color.green;
                 g.name = "X2";
-                ChangeDataSave sad = g.AddComponent<ChangeDataSave>();
-                sad.thickness = new Vector3(0.5f, 0.5f, 0.5f);
-                sad.xDeformation = false;
-                sad.yDeformation = false;
-                sad.zDeformation = false;
+                ChangeDataSave dataSave = g.AddComponent<ChangeDataSave>();
+                dataSave.thickness = new Vector3(0.5f, 0.5f, 0.5f);
+                dataSave.xDeformation = false;
+                dataSave.yDeformation = false;
+                dataSave.zDeformation = false;
             }
 
             {
@@ -166,11 +166,11 @@ namespace ChangeTransform
                 g.transform.localScale = new Vector3(1f, 6, 1f);
                 g.GetComponent<MeshRenderer>().material.color = Color.blue;
                 g.name = "Y1";
-                ChangeDataSave sad = g.AddComponent<ChangeDataSave>();
-                sad.thickness = new Vector3(0.5f, 0.5f, 0.5f);
-                sad.xDeformation = false;
-                sad.yDeformation = true;
-                sad.zDeformation = false;
+                ChangeDataSave dataSave = g.AddComponent<ChangeDataSave>();
+                dataSave.thickness = new Vector3(0.5f, 0.5f, 0.5f);
+                dataSave.xDeformation = false;
+                dataSave.yDeformation = true;
+                dataSave.zDeformation = false;
             }
 
             {
@@ -181,11 +181,11 @@ namespace ChangeTransform
                 g.transform.localScale = new Vector3(1f, 3f, 1);
                 g.GetComponent<MeshRenderer>().material.color = Color.green;
                 g.name = "Y2";
-                ChangeDataSave sad = g.AddComponent<ChangeDataSave>();
-                sad.thickness = new Vector3(0.5f, 0.5f, 0.5f);
-                sad.xDeformation = false;
-                sad.yDeformation = false;
-                sad.zDeformation = false;
+                ChangeDataSave dataSave = g.AddComponent<ChangeDataSave>();
+                dataSave.thickness = new Vector3(0.5f, 0.5f, 0.5f);
+                dataSave.xDeformation = false;
+                dataSave.yDeformation = false;
+                dataSave.zDeformation = false;
             }
 
             {
@@ -196,11 +196,11 @@ namespace ChangeTransform
                 g.transform.localScale = new Vector3(1, 1, 6f);
                 g.GetComponent<MeshRenderer>().material.color = Color.blue;
                 g.name = "Z1";
-                ChangeDataSave sad = g.AddComponent<ChangeDataSave>();
-                sad.thickness = new Vector3(0.5f, 0.5f, 0.5f);
-                sad.xDeformation = false;
-                sad.yDeformation = false;
-                sad.zDeformation = true;
+                ChangeDataSave dataSave = g.AddComponent<ChangeDataSave>();
+                dataSave.thickness = new Vector3(0.5f, 0.5f, 0.5f);
+                dataSave.xDeformation = false;
+                dataSave.yDeformation = false;
+                dataSave.zDeformation = true;
             }
 
             {
@@ -211,11 +211,11 @@ namespace ChangeTransform
                 g.transform.localScale = new Vector3(1f, 1f, 3);
                 g.GetComponent<MeshRenderer>().material.color = Color.green;
                 g.name = "Z2";
-                ChangeDataSave sad = g.AddComponent<ChangeDataSave>();
-                sad.thickness = new Vector3(0.5f, 0.5f, 0.5f);
-                sad.xDeformation = false;
-                sad.yDeformation = false;
-                sad.zDeformation = false;
+                ChangeDataSave dataSave = g.AddComponent<ChangeDataSave>();
+                dataSave.thickness = new Vector3(0.5f, 0.5f, 0.5f);
+                dataSave.xDeformation = false;
+                dataSave.yDeformation = false;
+                dataSave.zDeformation = false;
             }
         }
 
@@ -233,11 +233,11 @@ namespace ChangeTransform
                 g.transform.localScale = new Vector3(3, 6, 1f);
                 g.GetComponent<MeshRenderer>().material.color = Color.blue;
                 g.name = "Y22";
-                ChangeDataSave sad = g.AddComponent<ChangeDataSave>();
-                sad.thickness = new Vector3(0.5f, 0.5f, 0.5f);
-                sad.xDeformation = false;
-                sad.yDeformation = true;
-                sad.zDeformation = false;
+                ChangeDataSave dataSave = g.AddComponent<ChangeDataSave>();
+                dataSave.thickness = new Vector3(0.5f, 0.5f, 0.5f);
+                dataSave.xDeformation = false;
+                dataSave.yDeformation = true;
+                dataSave.zDeformation = false;
             }
 
             {
@@ -248,11 +248,11 @@ namespace ChangeTransform
                 g.transform.localScale = new Vector3(3, 3, 1);
                 g.GetComponent<MeshRenderer>().material.color = Color.red;
                 g.name = "Y32";
-                ChangeDataSave sad = g.AddComponent<ChangeDataSave>();
-                sad.thickness = new Vector3(0.5f, 0.5f, 0.5f);
-                sad.xDeformation = false;
-                sad.yDeformation = false;
-                sad.zDeformation = false;
+                ChangeDataSave dataSave = g.AddComponent<ChangeDataSave>();
+                dataSave.thickness = new Vector3(0.5f, 0.5f, 0.5f);
+                dataSave.xDeformation = false;
+                dataSave.yDeformation = false;
+                dataSave.zDeformation = false;
             }
 
 
@@ -263,11 +263,11 @@ namespace ChangeTransform
                 g.transform.localScale = new Vector3(6, 1f, 1f);
                 g.GetComponent<MeshRenderer>().material.color = Color.blue;
                 g.name = "X11";
-                ChangeDataSave sad = g.AddComponent<ChangeDataSave>();
-                sad.thickness = new Vector3(0.5f, 0.5f, 0.5f);
-                sad.xDeformation = true;
-                sad.yDeformation = false;
-                sad.zDeformation = false;
+                ChangeDataSave dataSave = g.AddComponent<ChangeDataSave>();
+                dataSave.thickness = new Vector3(0.5f, 0.5f, 0.5f);
+                dataSave.xDeformation = true;
+                dataSave.yDeformation = false;
+                dataSave.zDeformation = false;
             }
 
 
@@ -278,11 +278,11 @@ namespace ChangeTransform
                 g.transform.localScale = new Vector3(6, 1f, 1f);
                 g.GetComponent<MeshRenderer>().material.color = Color.blue;
                 g.name = "X111";
-                ChangeDataSave sad = g.AddComponent<ChangeDataSave>();
-                sad.thickness = new Vector3(0.5f, 0.5f, 0.5f);
-                sad.xDeformation = true;
-                sad.yDeformation = false;
-                sad.zDeformation = false;
+                ChangeDataSave dataSave = g.AddComponent<ChangeDataSave>();
+                dataSave.thickness = new Vector3(0.5f, 0.5f, 0.5f);
+                dataSave.xDeformation = true;
+                dataSave.yDeformation = false;
+                dataSave.zDeformation = false;
             }
 
 
@@ -293,11 +293,11 @@ namespace ChangeTransform
                 g.transform.localScale = new Vector3(6, 1f, 1f);
                 g.GetComponent<MeshRenderer>().material.color = Color.blue;
                 g.name = "X1111";
-                ChangeDataSave sad = g.AddComponent<ChangeDataSave>();
-                sad.thickness = new Vector3(0.5f, 0.5f, 0.5f);
-                sad.xDeformation = true;
-                sad.yDeformation = false;
-                sad.zDeformation = false;
+                ChangeDataSave dataSave = g.AddComponent<ChangeDataSave>();
+                dataSave.thickness = new Vector3(0.5f, 0.5f, 0.5f);
+                dataSave.xDeformation = true;
+                dataSave.yDeformation = false;
+                dataSave.zDeformation = false;
             }
 
 
@@ -308,11 +308,11 @@ namespace ChangeTransform
                 g.transform.localScale = new Vector3(6, 1f, 1f);
                 g.GetComponent<MeshRenderer>().material.color = Color.blue;
                 g.name = "X11111";
-                ChangeDataSave sad = g.AddComponent<ChangeDataSave>();
-                sad.thickness = new Vector3(0.5f, 0.5f, 0.5f);
-                sad.xDeformation = true;
-                sad.yDeformation = false;
-                sad.zDeformation = false;
+                ChangeDataSave dataSave = g.AddComponent<ChangeDataSave>();
+                dataSave.thickness = new Vector3(0.5f, 0.5f, 0.5f);
+                dataSave.xDeformation = true;
+                dataSave.yDeformation = false;
+                dataSave.zDeformation = false;
             }
         }
 
