@@ -257,12 +257,12 @@ public class GridMap
                     // Each area is at most 6x6 cells. A row scan stops at the first non-shelf
                     // cell, but the next row is still scanned; for example, a 3-wide by 4-deep
                     // block gives xValue 3 and yValue 4.
-                    for (int a = 0; a < 6; a++) 
+                    for (int dx = 0; dx < 6; dx++) 
                     {
-                        for (int b = 0; b < 6; b++) 
+                        for (int dy = 0; dy < 6; dy++) 
                         {
-                            int newX = i + a;
-                            int newY = j + b;
+                            int newX = i + dx;
+                            int newY = j + dy;
                             if (newX < 2 || newX >= Width - 2 || newY < 1 || newY >= Height - 1)
                             {
                                 break;
