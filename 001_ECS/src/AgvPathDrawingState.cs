@@ -1070,10 +1070,10 @@ public class AgvPathDrawingState : IBaseState
     /// </summary>
     private bool IsParallel(Vector3 t_vec1,Vector3 t_vec2)
     {
-        bool b = Mathf.Abs(t_vec1.x) > 0.000001f && Mathf.Abs(t_vec2.x) > 0.000001f;
-        bool b2 = Mathf.Abs(t_vec1.z) > 0.000001f && Mathf.Abs(t_vec2.z) > 0.000001f;
+        bool bothAlongX = Mathf.Abs(t_vec1.x) > 0.000001f && Mathf.Abs(t_vec2.x) > 0.000001f;
+        bool bothAlongZ = Mathf.Abs(t_vec1.z) > 0.000001f && Mathf.Abs(t_vec2.z) > 0.000001f;
         //有一轴方向比较特别
-        if (b || b2)
+        if (bothAlongX || bothAlongZ)
         {
             return true;
         }
