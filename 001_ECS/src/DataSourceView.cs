@@ -211,11 +211,11 @@ public class DataSourceView : MonoBehaviour, IController
         }
         // The count before the add is the index of the new row, e.g. 3 existing rows puts the new
         // one at index 3, which SetData has just created.
-        var c = currentDataSources.Count;
+        var newRowIndex = currentDataSources.Count;
         currentDataSources.Add(currentDataSource);
         SetData(currentDataSources);
         _isEditing = false;
-        dataSourceChildren[c].SetIsOn(true);
+        dataSourceChildren[newRowIndex].SetIsOn(true);
     }
 
     private void CallBack_RemoveDsEvent(bool t_IsSucceed,string t_data)
