@@ -148,23 +148,23 @@ public class CameraVideoPropertyView : MonoBehaviour, IEnhancedScrollerDelegate 
             var euler = theModelsTransformComponent.EulerAngles.Value; 
             // Only one axis is applied per edit. The checks run in x, then y, then z order, and a
             // change smaller than 1 on every axis does nothing.
-            var value1 = Math.Abs(euler.x - newValue.x);
-            var value2 = Math.Abs(euler.y - newValue.y);
-            var value3 = Math.Abs(euler.z - newValue.z);
+            var deltaX = Math.Abs(euler.x - newValue.x);
+            var deltaY = Math.Abs(euler.y - newValue.y);
+            var deltaZ = Math.Abs(euler.z - newValue.z);
          
-            if (value1 >= 1)
+            if (deltaX >= 1)
             {
                 rotation = theModelsTransformComponent.Owner.ModelTrans.right;
                 // The angle is signed. For example, going from 30 to 45 on x rotates by +15 about
                 // the model's right axis.
                 angle = newValue.x - euler.x;
             }
-            else if (value2 >= 1)
+            else if (deltaY >= 1)
             {
                 rotation = theModelsTransformComponent.Owner.ModelTrans.up;
                 angle = newValue.y - euler.y;
             }
-            else if (value3 >= 1)
+            else if (deltaZ >= 1)
             {
                 rotation = theModelsTransformComponent.Owner.ModelTrans.forward;
                 angle = newValue.z - euler.z;
