@@ -235,18 +235,18 @@ public class DragMoveState : IBaseState, IController
         
         // The undo payload is the string form of the total offset, then a comma, then the total Y
         // rotation in degrees.
-        string d = GlobalMath.TransformVec3IntToString(_OperationVect3)+","+_OperationAngle.ToString();
+        string offsetData = GlobalMath.TransformVec3IntToString(_OperationVect3)+","+_OperationAngle.ToString();
 
         if (_isTouchDownCtrl)
         {
             _isTouchDownCtrl = false;
             // A copy-drag records the ids gathered in t_idS when the copies were made, together
             // with the offset.
-            OperationHistoryMgr.Instance.SaveOperationDataToBin(OperationHistoryMgr.E_OperationType.DragMoveCopy, t_idS.ToArray(), d);
+            OperationHistoryMgr.Instance.SaveOperationDataToBin(OperationHistoryMgr.E_OperationType.DragMoveCopy, t_idS.ToArray(), offsetData);
         }
         else
         {
-            OperationHistoryMgr.Instance.SaveOperationDataToBin(OperationHistoryMgr.E_OperationType.DragMove,null,d);
+            OperationHistoryMgr.Instance.SaveOperationDataToBin(OperationHistoryMgr.E_OperationType.DragMove,null,offsetData);
         }
     }
     
