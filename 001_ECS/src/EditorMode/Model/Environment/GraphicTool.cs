@@ -185,35 +185,35 @@ namespace EditorMode.Model.Environment
                     switch (_buildType)
                     {
                         case "Facades":
-                            GraphicItem_Facades temp1 = new GraphicItem_Facades();
+                            GraphicItem_Facades t_facades = new GraphicItem_Facades();
                             // These defaults are used only when parsing fails: a thickness of 20,
                             // direction 1 and height 300. TryParse writes zero on failure, so in
                             // practice a failed parse gives 0.
-                            int temp11 = 20;
-                            byte temp12 = 1;
-                            int temp13 = 300;
-                            int.TryParse(_editorInputFields[0].text,out temp11);
-                            byte.TryParse(_editorInputFields[1].text, out temp12);
-                            int.TryParse(_editorInputFields[2].text, out temp13);
+                            int t_facadesThickness = 20;
+                            byte t_facadesWallDir = 1;
+                            int t_facadesHeight = 300;
+                            int.TryParse(_editorInputFields[0].text,out t_facadesThickness);
+                            byte.TryParse(_editorInputFields[1].text, out t_facadesWallDir);
+                            int.TryParse(_editorInputFields[2].text, out t_facadesHeight);
                             // The current list count becomes the item's _GraphicIndex, which later
                             // code uses as its list position.
-                            temp1.InitializedItem(this, _builderRoot, _graphicColor, _graphics.Count, temp11, temp12, temp13);
-                            temp1.StartDrawGraphicItem();
-                            _graphicItem = temp1;
-                            _graphics.Add(temp1);
+                            t_facades.InitializedItem(this, _builderRoot, _graphicColor, _graphics.Count, t_facadesThickness, t_facadesWallDir, t_facadesHeight);
+                            t_facades.StartDrawGraphicItem();
+                            _graphicItem = t_facades;
+                            _graphics.Add(t_facades);
                             break;
                         case "Walls":
-                            GraphicItem_Walls temp2 = new GraphicItem_Walls();
-                            int temp21 = 20;
-                            byte temp22 = 1;
-                            int temp23 = 300;
-                            int.TryParse(_editorInputFields[0].text, out temp21);
-                            byte.TryParse(_editorInputFields[1].text, out temp22);
-                            int.TryParse(_editorInputFields[2].text, out temp23);
-                            temp2.InitializedItem(this, _builderRoot, _graphicColor, _graphics.Count, temp21, temp22, temp23);
-                            temp2.StartDrawGraphicItem();
-                            _graphicItem = temp2;
-                            _graphics.Add(temp2);
+                            GraphicItem_Walls t_walls = new GraphicItem_Walls();
+                            int t_wallsThickness = 20;
+                            byte t_wallsWallDir = 1;
+                            int t_wallsHeight = 300;
+                            int.TryParse(_editorInputFields[0].text, out t_wallsThickness);
+                            byte.TryParse(_editorInputFields[1].text, out t_wallsWallDir);
+                            int.TryParse(_editorInputFields[2].text, out t_wallsHeight);
+                            t_walls.InitializedItem(this, _builderRoot, _graphicColor, _graphics.Count, t_wallsThickness, t_wallsWallDir, t_wallsHeight);
+                            t_walls.StartDrawGraphicItem();
+                            _graphicItem = t_walls;
+                            _graphics.Add(t_walls);
                             break;
                         default: return;
                     }
@@ -419,18 +419,18 @@ namespace EditorMode.Model.Environment
                 switch (data._GraphicType)
                 {
                     case "Facades":
-                        GraphicItem_Facades temp1 = new GraphicItem_Facades();
-                        temp1.InitializedItem(this, _builderRoot, data, _graphics.Count);
+                        GraphicItem_Facades t_facades = new GraphicItem_Facades();
+                        t_facades.InitializedItem(this, _builderRoot, data, _graphics.Count);
                         // _graphicItem ends up pointing at the last item loaded, so the
                         // input-field handlers act on it.
-                        _graphicItem = temp1;
-                        _graphics.Add(temp1);
+                        _graphicItem = t_facades;
+                        _graphics.Add(t_facades);
                         break;
                     case "Walls":
-                        GraphicItem_Walls temp2 = new GraphicItem_Walls();
-                        temp2.InitializedItem(this, _builderRoot, data, _graphics.Count);
-                        _graphicItem = temp2;
-                        _graphics.Add(temp2);
+                        GraphicItem_Walls t_walls = new GraphicItem_Walls();
+                        t_walls.InitializedItem(this, _builderRoot, data, _graphics.Count);
+                        _graphicItem = t_walls;
+                        _graphics.Add(t_walls);
                         break;
                     default:continue;
                 }
