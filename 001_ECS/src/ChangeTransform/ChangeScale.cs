@@ -705,15 +705,15 @@ namespace ChangeTransform
             if ( hasGap&  hasLeft && hasZheng && hasFu && hasPool)
             {
                 var t = left;
-                // temp0 is the reference part's upper face pulled in by zheng, temp1 its lower
+                // upperLimit is the reference part's upper face pulled in by zheng, lowerLimit its lower
                 // face moved by fu; the slots are laid out between them.
-                var temp0 = t.GetLocaPosition(axis) + t.GetTickness(axis) - zheng;
-                var temp1 = t.GetLocaPosition(axis) - t.GetTickness(axis) - fu;
+                var upperLimit = t.GetLocaPosition(axis) + t.GetTickness(axis) - zheng;
+                var lowerLimit = t.GetLocaPosition(axis) - t.GetTickness(axis) - fu;
 
              
                 // Slots fit between the two inner limits: span / gap, truncated, plus one.
-                // Example: temp0 = 10, temp1 = 0, gap = 3 gives 3 + 1 = 4 slots.
-                var count = (int)((temp0 - temp1) / gap);
+                // Example: upperLimit = 10, lowerLimit = 0, gap = 3 gives 3 + 1 = 4 slots.
+                var count = (int)((upperLimit - lowerLimit) / gap);
                 count++;
                 // The truncated quotient can go negative when the span or gap is negative; a
                 // negative count is clamped to a single slot.
@@ -722,13 +722,13 @@ namespace ChangeTransform
                     count = 1;
                 }
 
-                bool isDouble = true;
+                bool isOdd = true;
                 if (count % 2 == 0)
                 {
-                    isDouble = false;
+                    isOdd = false;
                 }
-                Debug.Log(string.Format("参考： {0}：({1})\n 中心：{2}+ 偏移 ：{3}+ 距离：{4}/{5}+  位置：({6},{7})", left.gameObject.name, axis.ToString(),left.GetLocaPosition(axis), left.GetTickness(axis), zheng, fu, temp0, temp1));
-                Debug.Log(string.Format("参数  {0}:\n开始位置：{1}({2})；  结束位置 ：{3}({4});   间距: {5} ;    个数：{6}", key, temp0, zheng, temp1, fu, gap, count));
+                Debug.Log(string.Format("参考： {0}：({1})\n 中心：{2}+ 偏移 ：{3}+ 距离：{4}/{5}+  位置：({6},{7})", left.gameObject.name, axis.ToString(),left.GetLocaPosition(axis), left.GetTickness(axis), zheng, fu, upperLimit, lowerLimit));
+                Debug.Log(string.Format("参数  {0}:\n开始位置：{1}({2})；  结束位置 ：{3}({4});   间距: {5} ;    个数：{6}", key, upperLimit, zheng, lowerLimit, fu, gap, count));
                 // The pool only grows here; AddPool clones the first member, so a key whose list
                 // is empty cannot be extended.
                 if (algorithms.Count < count)
@@ -742,9 +742,9 @@ namespace ChangeTransform
                 var indexs = new List<float>();
                 // An odd count puts one slot on the midpoint and (count - 1) / 2 on each side.
                 // Example: count 5, middle 0, gap 2 gives 0, 2, 4, -2, -4.
-                if (isDouble)
+                if (isOdd)
                 {
-                    float middle = (temp0 + temp1) / 2;
+                    float middle = (upperLimit + lowerLimit) / 2;
                     indexs.Add(middle);
                     for (int i = 0; i < (count - 1) / 2; i++)
                     {
@@ -760,7 +760,7 @@ namespace ChangeTransform
                 {
                     // An even count leaves the midpoint empty and starts half a gap out on each
                     // side. Example: count 4, middle 0, gap 2 gives 1, 3, -1, -3.
-                    float middle = (temp0 + temp1) / 2;
+                    float middle = (upperLimit + lowerLimit) / 2;
 
                     for (int i = 0; i < count / 2; i++)
                     {
