@@ -527,8 +527,7 @@ public class CameraVideoPropertyView : MonoBehaviour, IEnhancedScrollerDelegate 
     public int GetNumberOfCells(EnhancedScroller scroller)
     {
         // The row count is the waypoint count divided by mNumOfCell, rounded up.
-        var result = Mathf.CeilToInt(mCurSelectCameraVideoData.CameraDataList.Count / (float)mNumOfCell);
-        return result;
+        return Mathf.CeilToInt(mCurSelectCameraVideoData.CameraDataList.Count / (float)mNumOfCell);
     }
 
     /// <summary>

@@ -26,8 +26,7 @@ public class GALDEREXGoodsHoist : MonoBehaviour, IController
             // Speeds[1] is in cm/s and dividing by 100 gives scene units per second, so 150
             // becomes 1.5. It is read again on every access, so a speed change takes effect on the
             // next frame.
-            var res= (animatorComp.Speeds[1] * 1f / 100);
-            return res;
+            return animatorComp.Speeds[1] * 1f / 100;
         }
     }
 

@@ -221,8 +221,7 @@ public class LoadModelDeformationParameters : MonoBehaviour
             if (index > -1)
             {
                 var rowData = allData.GetRowMap(index);
-                var res = LoadModelDeformationParameters.GetDataToStringArray(rowData[s], '|');
-                return res;
+                return LoadModelDeformationParameters.GetDataToStringArray(rowData[s], '|');
             }
         }
         return null;
@@ -258,8 +257,7 @@ public class LoadModelDeformationParameters : MonoBehaviour
             if (index > -1)
             {
                 var rowData = allData.GetRowMap(index);
-                var res = LoadModelDeformationParameters.GetDataToStringArray(rowData[s], '|');
-                return res;
+                return LoadModelDeformationParameters.GetDataToStringArray(rowData[s], '|');
             }
         }
         return null;
