@@ -201,17 +201,17 @@ public class LoadModelDeformationParameters : MonoBehaviour
     {
         
         string key = LoadModelData(pf);
-        var s = "";
+        var columnName = "";
         switch (axis)
         {
             case AxisType.X:
-                s = "XEndCapName";
+                columnName = "XEndCapName";
                 break;
             case AxisType.Y:
-                s = "YEndCapName";
+                columnName = "YEndCapName";
                 break;
             case AxisType.Z:
-                s = "ZEndCapName";
+                columnName = "ZEndCapName";
                 break;
         }
         if (key != null)
@@ -221,7 +221,7 @@ public class LoadModelDeformationParameters : MonoBehaviour
             if (index > -1)
             {
                 var rowData = allData.GetRowMap(index);
-                return LoadModelDeformationParameters.GetDataToStringArray(rowData[s], '|');
+                return LoadModelDeformationParameters.GetDataToStringArray(rowData[columnName], '|');
             }
         }
         return null;
@@ -237,17 +237,17 @@ public class LoadModelDeformationParameters : MonoBehaviour
     {
 
         string key = LoadModelData(pf);
-        var s = "";
+        var columnName = "";
         switch (axis)
         {
             case AxisType.X:
-                s = "xAlgorithm";
+                columnName = "xAlgorithm";
                 break;
             case AxisType.Y:
-                s = "yAlgorithm";
+                columnName = "yAlgorithm";
                 break;
             case AxisType.Z:
-                s = "zAlgorithm";
+                columnName = "zAlgorithm";
                 break;
         }
         if (key != null)
@@ -257,7 +257,7 @@ public class LoadModelDeformationParameters : MonoBehaviour
             if (index > -1)
             {
                 var rowData = allData.GetRowMap(index);
-                return LoadModelDeformationParameters.GetDataToStringArray(rowData[s], '|');
+                return LoadModelDeformationParameters.GetDataToStringArray(rowData[columnName], '|');
             }
         }
         return null;
