@@ -196,8 +196,8 @@ namespace ChangeTransform
             if (left[key] != null)
             {
                 var leftZ =  left[key].GetLocaPosition(axis) - left[key].GetTickness(axis);
-                float addZheng = leftZ - GetTailPos(key); 
-                fu[key] = addZheng;
+                float addFu = leftZ - GetTailPos(key); 
+                fu[key] = addFu;
             }
         }
     }
