@@ -167,8 +167,7 @@ public class GroupView : AbstractPopWindow, IController
         currentMap.Set(groupName, index, true);
 
         // Re-sorting by index makes the rebuilt rows follow the new order.
-        var ret = currentMap.OrderBy(x => x.Value).ToDictionary(x => x.Key, x => x.Value);
-        currentMap = ret;
+        currentMap = currentMap.OrderBy(x => x.Value).ToDictionary(x => x.Key, x => x.Value);
 
         // The keys are taken before deleteName is removed, so a deleted name would still be looked
         // up when the rows are built.

@@ -375,8 +375,7 @@ namespace EditorMode
             // lists untouched until saved. A duplicate key makes Add throw.
             HotKeyMaps.Clear();
             //深拷贝一份新的映射表
-            var ss = JsonConvert.SerializeObject(asset.HotKeyMaps);
-            var maps = JsonConvert.DeserializeObject<List<HotKeyMap>>(ss);
+            var maps = JsonConvert.DeserializeObject<List<HotKeyMap>>(JsonConvert.SerializeObject(asset.HotKeyMaps));
 
             foreach (var hotKeyMap in maps)
             {

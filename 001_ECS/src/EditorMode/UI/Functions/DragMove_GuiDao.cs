@@ -51,8 +51,7 @@ namespace EditorMode.UI.Functions
 
         private void MatchTheModelToTarget()
         {
-            Vector3 t_vec3 = _implictMatch._MatchEquipment.selfObj.transform.position;
-            _bindEquipment.selfObj.transform.position = t_vec3;
+            _bindEquipment.selfObj.transform.position = _implictMatch._MatchEquipment.selfObj.transform.position;
             Vector3 t_newSize = _bindEquipment.Size;
             // For example a target 10 long gives a length of 14, which overhangs 2 at each end.
             t_newSize.z = _implictMatch._MatchEquipment.Size.z + 4.0f;
