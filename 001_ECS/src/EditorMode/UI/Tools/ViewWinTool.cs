@@ -489,7 +489,7 @@ namespace EditorMode.UI.Tools
         private void GenerateAndSetOutPutRTOfCamera()
         {
             //设置主窗口RT
-            fullScreenRT = RenderTexture.GetTemporary((int)Screen.width, (int)Screen.height, 0, RenderTextureFormat.DefaultHDR);
+            fullScreenRT = RenderTexture.GetTemporary(Screen.width, Screen.height, 0, RenderTextureFormat.DefaultHDR);
             // Only the main view gets HDR and 2x MSAA; the small views use the default format.
             fullScreenRT.antiAliasing = 2;
             fullScreenRT.filterMode = FilterMode.Bilinear;
