@@ -78,7 +78,7 @@ public class HotkeyTool:IController
         }
         else if (EditorMode.HotKeyManager.InstanceMain.CheckInput(HotKey.三维视图))
         {
-            Singleton<EventManager>.Instance.TriggerEvent(EventManager.EventEnum.RequestSwitchCamera, 0);
+            Singleton<EventManager>.Instance.TriggerEvent(EventManager.EventEnum.RequestSwitchCamera, (int)CameraPosEnum.Free);
             return;
         }
         else if (EditorMode.HotKeyManager.InstanceMain.CheckInput(HotKey.侧视图))

@@ -82,7 +82,7 @@ namespace EditorMode
             // Broadcasting zero selected entities and a camera request leaves listeners in the
             // state of an empty selection.
             Singleton<EventManager>.Instance.TriggerEvent(EventManager.EventEnum.TheSelectedEntityNumIsChanged, 0);
-            Singleton<EventManager>.Instance.TriggerEvent(EventManager.EventEnum.RequestSwitchCamera, 0);
+            Singleton<EventManager>.Instance.TriggerEvent(EventManager.EventEnum.RequestSwitchCamera, (int)CameraPosEnum.Free);
         }
     }
 }

@@ -442,7 +442,7 @@ namespace EditorMode.UI.Tools
             // to perspective (0).
             if(_currMainWinIndex == t_winIndex)
             {
-                Singleton<EventManager>.Instance.TriggerEvent(EventManager.EventEnum.RequestSwitchCamera, 0);
+                Singleton<EventManager>.Instance.TriggerEvent(EventManager.EventEnum.RequestSwitchCamera, (int)CameraPosEnum.Free);
             }
             else
             {
