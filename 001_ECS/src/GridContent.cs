@@ -319,8 +319,8 @@ public class GridContent : MonoBehaviour
                             // Top and bottom rows of inner columns are only offered when the cell
                             // just inside them is track and no lift already sits between this edge
                             // and the main track.
-                            bool boolxx = (x == 1 || x == width - 2) && HasEmbeddedLiftBetweenOuterEdgeAndMainTrack(gridDatas, x, y, height);
-                        if (gridDatas[x, y + 1] == 2 && !boolxx)
+                            bool hasEmbeddedLift = (x == 1 || x == width - 2) && HasEmbeddedLiftBetweenOuterEdgeAndMainTrack(gridDatas, x, y, height);
+                        if (gridDatas[x, y + 1] == 2 && !hasEmbeddedLift)
                         {
                             //不要遍历已经被占位的区域
                             if (gridDatas[x, y] == 3 || IsInSpace((x, y), xSpaceMap))
@@ -346,8 +346,8 @@ public class GridContent : MonoBehaviour
 
                     if (y == height - 1)
                     {
-                            bool boolxx = (x == 1 || x == width - 2) && HasEmbeddedLiftBetweenOuterEdgeAndMainTrack(gridDatas, x, y, height);
-                        if (gridDatas[x, y - 1] == 2 && !boolxx)
+                            bool hasEmbeddedLift = (x == 1 || x == width - 2) && HasEmbeddedLiftBetweenOuterEdgeAndMainTrack(gridDatas, x, y, height);
+                        if (gridDatas[x, y - 1] == 2 && !hasEmbeddedLift)
                         {
                             //不要遍历已经被占位的区域
                             if (gridDatas[x, y] == 3 || IsInSpace((x, y), xSpaceMap))
