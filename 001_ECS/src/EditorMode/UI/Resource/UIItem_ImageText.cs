@@ -98,8 +98,7 @@ namespace EditorMode.UI.Resource
                     _text.rectTransform.SetInsetAndSizeFromParentEdge(RectTransform.Edge.Left, 0, _itemDefaultSize.x);
                     _text.rectTransform.SetInsetAndSizeFromParentEdge(RectTransform.Edge.Top, 0, _itemDefaultSize.y);
 
-                    Vector2 _pos1 = new Vector2(_itemDefaultSize.x, -_itemDefaultSize.y) * 0.5f;
-                    _text.rectTransform.anchoredPosition = _pos1;
+                    _text.rectTransform.anchoredPosition = new Vector2(_itemDefaultSize.x, -_itemDefaultSize.y) * 0.5f;
                     break;
 
                 case AnchorsType.LeftBottom:
@@ -108,8 +107,7 @@ namespace EditorMode.UI.Resource
                     // anchor point.
                     _text.rectTransform.SetInsetAndSizeFromParentEdge(RectTransform.Edge.Bottom, 0, 30);
 
-                    Vector2 _pos2 = new Vector2(_itemDefaultSize.x, -30) * 0.5f;
-                    _text.rectTransform.anchoredPosition = _pos2;
+                    _text.rectTransform.anchoredPosition = new Vector2(_itemDefaultSize.x, -30) * 0.5f;
                     break;
             }
         }
