@@ -139,16 +139,16 @@ public class CustomConfigControl : BasicConfigControl
         // through SaveAllTheAttributeParameter on confirm.
         _configuration_BackUp.Add(t_item);
 
-        int t_num2 = _attributeItems.Count;
+        int t_newItemIndex = _attributeItems.Count;
         var t_toggleItem = GetTheEditorToggle(_AttributeRoot);
         var t_pos = _posOffset_Attribute;
         // Items stack downward one row height apart starting below the offset row; with a row
         // height of 40 the third item (index 2) sits 120 below the offset.
-        t_pos.y -= (t_num2 + 1) * _itemSize_Attribute.y;
+        t_pos.y -= (t_newItemIndex + 1) * _itemSize_Attribute.y;
         t_toggleItem.ResetTheToggleTransform(t_pos, _itemSize_Attribute);
         t_toggleItem.ResetTheTogglePressState(false);
         t_toggleItem.ResetTheToggleTextParameter(t_item._AttributeName, _itemFontSize);
-        t_toggleItem.ResetTheToggleClickEvent(t_num2, Event_AttributeClick);
+        t_toggleItem.ResetTheToggleClickEvent(t_newItemIndex, Event_AttributeClick);
 
         _attributeItems.Add(t_toggleItem);
 
@@ -156,7 +156,7 @@ public class CustomConfigControl : BasicConfigControl
         _customConfigNum++;
 
         // Selecting the new item right away opens its parameter panel for editing.
-        _attributeItems[t_num2].Event_Click(null);
+        _attributeItems[t_newItemIndex].Event_Click(null);
     }
 
     /// <summary>
