@@ -152,14 +152,14 @@ public class GroupView : AbstractPopWindow, IController
     {
         // Swaps indexes with whichever entry already holds the target. Example: moving B from 2 to
         // 1 gives the A that held 1 the index 2.
-        int tempCur1 = currentMap[groupName];
+        int currentIndex = currentMap[groupName];
 
         //找到目标序号对应的元素，与选中的元素交换序号
         for (int i = 0; i < currentMap.Keys.ToList().Count; i++)
         {
             if (currentMap[currentMap.Keys.ToList()[i]] == index)
             {
-                currentMap.Set(currentMap.Keys.ToList()[i], tempCur1, true);
+                currentMap.Set(currentMap.Keys.ToList()[i], currentIndex, true);
                 break;
             }
         }
