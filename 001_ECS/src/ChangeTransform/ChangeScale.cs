@@ -327,7 +327,7 @@ namespace ChangeTransform
         /// <param name="axis"></param>
         void MoveLocaPos(float multiplier, AxisType axis)
         {
-            List<Vector3> tempV = new List<Vector3>();
+            List<Vector3> newPositions = new List<Vector3>();
             List<string> keys = new List<string>();
             isZero = false;
             for (int i = 0; i < data.Count; i++)
@@ -340,7 +340,7 @@ namespace ChangeTransform
                 {
                    
                     var v = GetMoveLocaPos(data[name].transform, multiplier, axis);
-                    tempV.Add(v);
+                    newPositions.Add(v);
                     keys.Add(name);
                     // All new positions are computed and checked before any is applied, so a
                     // near-zero coordinate on any axis leaves every part unmoved.
@@ -355,7 +355,7 @@ namespace ChangeTransform
             {
                 for (int i = 0; i < keys.Count; i++)
                 {
-                    data[keys[i]].transform.localPosition = tempV[i];      
+                    data[keys[i]].transform.localPosition = newPositions[i];      
                 }
             }
         }
