@@ -244,10 +244,10 @@ namespace EditorMode.UI.Functions
                 equipment.selfObj.transform.RotateAround(t_vec3, bindTrans.up, t_angle);
             }
             // Taken after the rotation has moved bindTrans, so this offset is the remaining gap.
-            Vector3 t_vec32 = baseTrans.position - bindTrans.position;
+            Vector3 t_remainingOffset = baseTrans.position - bindTrans.position;
             foreach (BaseEquipment equipment in _equipments)
             {
-                equipment.selfObj.transform.position += t_vec32;
+                equipment.selfObj.transform.position += t_remainingOffset;
             }
 
             Singleton<ModelInterfaceManager>.Instance.BindEquipmentInterface(bindInterface, baseInterface);
