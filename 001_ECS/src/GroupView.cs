@@ -152,14 +152,14 @@ public class GroupView : AbstractPopWindow, IController
     {
         // Swaps indexes with whichever entry already holds the target. Example: moving B from 2 to
         // 1 gives the A that held 1 the index 2.
-        int tempCur1 = currentMap[groupName];
+        int currentIndex = currentMap[groupName];
 
         //找到目标序号对应的元素，与选中的元素交换序号
         for (int i = 0; i < currentMap.Keys.ToList().Count; i++)
         {
             if (currentMap[currentMap.Keys.ToList()[i]] == index)
             {
-                currentMap.Set(currentMap.Keys.ToList()[i], tempCur1, true);
+                currentMap.Set(currentMap.Keys.ToList()[i], currentIndex, true);
                 break;
             }
         }
@@ -167,8 +167,7 @@ public class GroupView : AbstractPopWindow, IController
         currentMap.Set(groupName, index, true);
 
         // Re-sorting by index makes the rebuilt rows follow the new order.
-        var ret = currentMap.OrderBy(x => x.Value).ToDictionary(x => x.Key, x => x.Value);
-        currentMap = ret;
+        currentMap = currentMap.OrderBy(x => x.Value).ToDictionary(x => x.Key, x => x.Value);
 
         // The keys are taken before deleteName is removed, so a deleted name would still be looked
         // up when the rows are built.
