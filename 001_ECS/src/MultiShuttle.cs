@@ -564,7 +564,7 @@ public class MultiShuttle : MonoBehaviour, IController
     {
         // Statuses are stepped by their numeric order. Any step past 正在放货 wraps back to 空闲, which
         // closes the task through the subscription.
-        var nextStep = (StackerStatus)(MoveStatus.Value + addStep);
+        var nextStep = MoveStatus.Value + addStep;
         if (nextStep > StackerStatus.正在放货) nextStep = StackerStatus.空闲;
         var waitTime = 0.5f;
         switch (nextStep)

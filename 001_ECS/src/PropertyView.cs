@@ -94,7 +94,7 @@ public class PropertyView : MonoBehaviour, IController
                 // Writes into the entity being shown when the value changes, so
                 // targetTransformComponent must already be set by UpdateUI before any edit
                 // arrives.
-                Coordinator.Instance.GetComponent<AnimatorComponent>(targetTransformComponent.Owner).Speeds[0] = (int)value;
+                Coordinator.Instance.GetComponent<AnimatorComponent>(targetTransformComponent.Owner).Speeds[0] = value;
             });
         }
         
@@ -122,7 +122,7 @@ public class PropertyView : MonoBehaviour, IController
             devSpeedNode1.OnInit(true, -1, -1, null);
             devSpeedNode1.AddAction((value, ratio) =>
             {
-                Coordinator.Instance.GetComponent<AnimatorComponent>(targetTransformComponent.Owner).Speeds[1] = (int)value;
+                Coordinator.Instance.GetComponent<AnimatorComponent>(targetTransformComponent.Owner).Speeds[1] = value;
             });
         }
         
@@ -150,7 +150,7 @@ public class PropertyView : MonoBehaviour, IController
             devSpeedNode2.OnInit(true, -1, -1, null);
             devSpeedNode2.AddAction((value, ratio) =>
             {
-                Coordinator.Instance.GetComponent<AnimatorComponent>(targetTransformComponent.Owner).Speeds[2] = (int)value;
+                Coordinator.Instance.GetComponent<AnimatorComponent>(targetTransformComponent.Owner).Speeds[2] = value;
             });
         }
 
@@ -219,7 +219,7 @@ public class PropertyView : MonoBehaviour, IController
             var right = Vector3.zero;
             var angle = 0;
 
-            var tempVector = (Vector3Int)targetTransformComponent.EulerAngles.Value;
+            var tempVector = targetTransformComponent.EulerAngles.Value;
             var xDis = Math.Abs(tempVector.x - curValue.x);
             var yDis = Math.Abs(tempVector.y - curValue.y);
             var zDis = Math.Abs(tempVector.z - curValue.z);
@@ -421,8 +421,8 @@ public class PropertyView : MonoBehaviour, IController
                 // and it also rounds the shown value to an int.
                 transportGoodSpeedNode.AddAction((value, ratio) =>
                 {
-                    Coordinator.Instance.GetComponent<AnimatorComponent>(targetTransformComponent.Owner).Speeds[0] = (int)value;
-                    transportGoodSpeedNode.SetData(((int)value).ToString());
+                    Coordinator.Instance.GetComponent<AnimatorComponent>(targetTransformComponent.Owner).Speeds[0] = value;
+                    transportGoodSpeedNode.SetData(value.ToString());
                 });
             }
 
@@ -432,8 +432,8 @@ public class PropertyView : MonoBehaviour, IController
                 devSpeedNode1.SetData(speed2.ToString());
                 devSpeedNode1.AddAction((value, ratio) =>
                 {
-                    Coordinator.Instance.GetComponent<AnimatorComponent>(targetTransformComponent.Owner).Speeds[1] = (int)value;
-                    devSpeedNode1.SetData(((int)value).ToString());
+                    Coordinator.Instance.GetComponent<AnimatorComponent>(targetTransformComponent.Owner).Speeds[1] = value;
+                    devSpeedNode1.SetData(value.ToString());
                 });
             }
 
@@ -443,8 +443,8 @@ public class PropertyView : MonoBehaviour, IController
                 devSpeedNode2.SetData(speed3.ToString());
                 devSpeedNode2.AddAction((value, ratio) =>
                 {
-                    Coordinator.Instance.GetComponent<AnimatorComponent>(targetTransformComponent.Owner).Speeds[2] = (int)value;
-                    devSpeedNode2.SetData(((int)value).ToString());
+                    Coordinator.Instance.GetComponent<AnimatorComponent>(targetTransformComponent.Owner).Speeds[2] = value;
+                    devSpeedNode2.SetData(value.ToString());
                 });
             }
         }

@@ -490,7 +490,7 @@ public class ZMCar : MonoBehaviour, IController
 
         float delayTime = 0.5f;
 
-        switch ((StackerStatus)nextStep)
+        switch (nextStep)
         {
             case StackerStatus.移动到取货点:
                 ReadyToGoTakeOrPutGoodsPos(true);
@@ -518,7 +518,7 @@ public class ZMCar : MonoBehaviour, IController
                 return;
             }
 
-            MoveStatus.Value = (StackerStatus)nextStep;
+            MoveStatus.Value = nextStep;
         });
     }
 
@@ -654,7 +654,7 @@ public class ZMCar : MonoBehaviour, IController
         // lost call leaves picking and placing the wrong way round for the rest of the task.
         if (stackerWorkType == StackerWorkMode.Task)
         {
-            stackerForkStatus = (StackerForkStatus) (stackerForkStatus == StackerForkStatus.出叉
+            stackerForkStatus = (stackerForkStatus == StackerForkStatus.出叉
                 ? StackerForkStatus.收叉
                 : StackerForkStatus.出叉);
 
@@ -705,7 +705,7 @@ public class ZMCar : MonoBehaviour, IController
             // PointMove path: only the extend half does any work; it places the pallet without
             // waiting and pulls the fork back, and the following retract callback only flips the
             // flag back.
-            stackerForkStatus = (StackerForkStatus) (stackerForkStatus == StackerForkStatus.出叉
+            stackerForkStatus = (stackerForkStatus == StackerForkStatus.出叉
                 ? StackerForkStatus.收叉
                 : StackerForkStatus.出叉);
             if (stackerForkStatus != StackerForkStatus.出叉) //收叉放货
