@@ -300,8 +300,7 @@ public class MultiShuttle : MonoBehaviour, IController
 
             // Speed rises by mAcceleration each frame up to a cap. With the default 0.1 and the
             // manual cap of 10, full speed is reached after 100 frames.
-            var s = GetSpeed(mSpeed);
-            mSpeed = s;
+            mSpeed = GetSpeed(mSpeed);
         }
 
         if (mFloor != mTargetFloor)
@@ -480,8 +479,7 @@ public class MultiShuttle : MonoBehaviour, IController
                     mColumn = mTargetColumn;
                 }
 
-                var s = GetSpeed(mSpeed);
-                mSpeed = s;
+                mSpeed = GetSpeed(mSpeed);
             }
 
             if (mTaskInfo != null)

@@ -437,8 +437,7 @@ public class ToggleGroupControl : MonoBehaviour,IController
                 }
                 ToggleData tg = toggles[i].toggles[j].GetComponent<ToggleData>();
                 tg.groupKey = toggles[i].groupName;
-                int a = i;
-                tg.groupIndex = a;
+                tg.groupIndex = i;
                 tg.thisToggle = i+"_"+j;
             }
         }

@@ -25,8 +25,7 @@ namespace CsvReadUtility
         public string[] GetTitles()
         {
             // Throws when the table has no data rows, since titles are read from row 0's keys.
-            var tiltes = KeyValuePairs[0].Keys.ToArray();
-            return tiltes;
+            return KeyValuePairs[0].Keys.ToArray();
         }
 
         /// <summary>
@@ -75,8 +74,7 @@ namespace CsvReadUtility
         {
             if (row < KeyValuePairs.Keys.Count)
             {
-                var rows = KeyValuePairs[row].Values.ToArray();
-                return rows;
+                return KeyValuePairs[row].Values.ToArray();
             }
             else
             {

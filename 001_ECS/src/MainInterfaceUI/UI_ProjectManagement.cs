@@ -401,9 +401,7 @@ namespace MainInterfaceUI
                         break;
                     default:
                         {
-                            int num = gp;
-                            int indexNum = i;
-                            b[indexNum].onValueChanged.AddListener(NotOpen);
+                            b[i].onValueChanged.AddListener(NotOpen);
                         }
                         break;
                 }

@@ -174,8 +174,7 @@ namespace MainInterfaceUI
             for (int i = 0; i < group.childCount; i++)
             {
                 // The window hides itself at Start only when group has at least one child.
-                int save = i;
-                AddListener(group.GetChild(i).Find("Choice")?.GetComponentInChildren<Button>(), save);
+                AddListener(group.GetChild(i).Find("Choice")?.GetComponentInChildren<Button>(), i);
                 //关闭窗口
                 gameObject.SetActive(false);
             }
