@@ -25,30 +25,30 @@ public static class NumberExtends
     /// </summary>
     public static float GetRange(this float self,float min,float max)
     {
-        float a = self;
+        float clamped = self;
         if (self < min)
         {
-            a = min;
+            clamped = min;
         }
         if (self > max)
         {
-            a = max;
+            clamped = max;
         }
 
-        return a;
+        return clamped;
     }
     public static int GetRange(this int self,int min,int max)
     {
-        int a = self;
+        int clamped = self;
         if (self < min)
         {
-            a = min;
+            clamped = min;
         }
         if (self > max)
         {
-            a = max;
+            clamped = max;
         }
 
-        return a;
+        return clamped;
     }
 }

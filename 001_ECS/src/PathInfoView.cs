@@ -348,9 +348,9 @@ public class PathInfoView : MonoBehaviour, IController
         _curModel._LoadingHZ = goodRateNode.GetData();
         _curModel._PathName.Value = nameInputField.text;
         _curModel._GoodsName = chosePalletTypeView.GetChoseModelName();
-        var vec22 = chosePalletTypeView.GetChoseModelSize();
+        var goodsSize = chosePalletTypeView.GetChoseModelSize();
         // The size is cut to whole numbers, so 1.9 becomes 1.
-        _curModel._GoodsSize.Value = new Vector3Int((int)vec22.x, (int)vec22.y, (int)vec22.z);
+        _curModel._GoodsSize.Value = new Vector3Int((int)goodsSize.x, (int)goodsSize.y, (int)goodsSize.z);
         this.SendMsgTipCom(20006, ShowStyleEnum.Informative);
         // The system is told to exit edit state and keep the changes before the model's edit flag
         // is cleared, which hides the edit buttons.

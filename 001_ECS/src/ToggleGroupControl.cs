@@ -470,10 +470,10 @@ public class ToggleGroupControl : MonoBehaviour,IController
                             {
                                 motionSim.Call_TheEntityIsChange(updatedEntity);
                             }
-                            var a = Singleton<StatesManager>.Instance.Call_EnterTheTargetState(state);
-                            SepLog.Log(LogCategory.Normal,$"进入{state}状态:{a}");
-                            var b = Singleton<StatesManager>.Instance.Call_ExitTheTargetState(state);
-                            SepLog.Log(LogCategory.Normal,$"退出{state}状态:{b}");
+                            var entered = Singleton<StatesManager>.Instance.Call_EnterTheTargetState(state);
+                            SepLog.Log(LogCategory.Normal,$"进入{state}状态:{entered}");
+                            var exited = Singleton<StatesManager>.Instance.Call_ExitTheTargetState(state);
+                            SepLog.Log(LogCategory.Normal,$"退出{state}状态:{exited}");
                         },20075);
                     }
                     else
