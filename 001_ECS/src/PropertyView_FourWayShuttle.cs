@@ -248,13 +248,13 @@ public class PropertyView_FourWayShuttle : PropertyView
         mGoodCreateSlider.OnValueChangedAsObservable().Subscribe((value) =>
         {
             Debug.Log("滑条结束滑动：" + mGoodCreateSlider.value);
-            int value1 = (int)mGoodCreateSlider.value;
-            string value2 = value1.ToString();
+            int retentionRate = (int)mGoodCreateSlider.value;
+            string retentionRateText = retentionRate.ToString();
             // Guards against echo when the box already holds the bare number, as after the input
             // handler or a subscription refresh.
-            if (mGoodCreateInputField.text.Equals(value2))
+            if (mGoodCreateInputField.text.Equals(retentionRateText))
                 return;
-            mGoodCreateInputField.text = value2 + "%";
+            mGoodCreateInputField.text = retentionRateText + "%";
 
             // 如果有组件才往下执行
             if (_shelvesComponent != null)
@@ -262,11 +262,11 @@ public class PropertyView_FourWayShuttle : PropertyView
                 // The delta is logged before the write, and the box is refreshed from the old
                 // value before goodsRetentionRate changes; the subscription then rewrites it with
                 // the new one.
-                int change = value1 - _shelvesComponent.goodsRetentionRate.Value;
+                int change = retentionRate - _shelvesComponent.goodsRetentionRate.Value;
                 var parameterNames = new string[] { ComponentName, "goodsRetentionRate" };
                 Singleton<OperationHistoryMgr>.Instance.SaveOperationDataToBin(OperationHistoryMgr.E_OperationType.UISetTheParameter, parameterNames, change.ToString());
                 mGoodCreateInputField.text = _shelvesComponent.goodsRetentionRate.Value.ToString();
-                _shelvesComponent.goodsRetentionRate.Value = value1;
+                _shelvesComponent.goodsRetentionRate.Value = retentionRate;
             }
 
 
@@ -275,20 +275,20 @@ public class PropertyView_FourWayShuttle : PropertyView
         // again when the box already matches.
         mGoodCreateSlider.OnEndDragAsObservable().Subscribe(_ =>
         {
-            int value1 = (int)mGoodCreateSlider.value;
-            string value2 = value1.ToString();
+            int retentionRate = (int)mGoodCreateSlider.value;
+            string retentionRateText = retentionRate.ToString();
 
-            if (mGoodCreateInputField.text.Equals(value2))
+            if (mGoodCreateInputField.text.Equals(retentionRateText))
                 return;
-            mGoodCreateInputField.text = value2 + "%";
+            mGoodCreateInputField.text = retentionRateText + "%";
             // No null check here, unlike the value-changed handler, so a drag needs a bound
             // component.
-            int change = value1 - _shelvesComponent.goodsRetentionRate.Value;
+            int change = retentionRate - _shelvesComponent.goodsRetentionRate.Value;
             var parameterNames = new string[] { ComponentName, "goodsRetentionRate" };
             Singleton<OperationHistoryMgr>.Instance.SaveOperationDataToBin(OperationHistoryMgr.E_OperationType.UISetTheParameter, parameterNames, change.ToString());
 
             mGoodCreateInputField.text = _shelvesComponent.goodsRetentionRate.Value.ToString();
-            _shelvesComponent.goodsRetentionRate.Value = value1;
+            _shelvesComponent.goodsRetentionRate.Value = retentionRate;
         }).AddTo(this);
         // 车辆最大速度
         mCarMaxSpeedInput.onEndEdit.AddListener((speed) =>
