@@ -21,26 +21,26 @@ public class MultiShuttleFork : AbsZMCStackerFork
             .OnStepComplete(callback);
         // Left travel uses negative local Z and right travel uses positive Z. The deep and shallow
         // forks move together through Join.
-        mTweenLeftShallow.Append(DeepFork.DOLocalMoveZ(-leftDeepMovePos, 1));
-        mTweenLeftShallow.Join(ShallowFork.DOLocalMoveZ(-leftShallowMovePos, 1));
+        mTweenLeftShallow.Append(DeepFork.DOLocalMoveZ(-leftDeepMovePos, TweenTime));
+        mTweenLeftShallow.Join(ShallowFork.DOLocalMoveZ(-leftShallowMovePos, TweenTime));
         mTweenLeftShallow.Rewind();
 
         mTweenLeftDeep = DOTween.Sequence().SetEase(Ease.Linear).SetAutoKill(false)
             .OnStepComplete(callback);
-        mTweenLeftDeep.Append(DeepFork.DOLocalMoveZ(-leftDeepMovePos * leftScaleRadius, 1));
-        mTweenLeftDeep.Join(ShallowFork.DOLocalMoveZ(-leftShallowMovePos * leftScaleRadius, 1));
+        mTweenLeftDeep.Append(DeepFork.DOLocalMoveZ(-leftDeepMovePos * leftScaleRadius, TweenTime));
+        mTweenLeftDeep.Join(ShallowFork.DOLocalMoveZ(-leftShallowMovePos * leftScaleRadius, TweenTime));
         mTweenLeftDeep.Rewind();
 
         mTweenRightShallow = DOTween.Sequence().SetEase(Ease.Linear).SetAutoKill(false)
             .OnStepComplete(callback);
-        mTweenRightShallow.Append(DeepFork.DOLocalMoveZ(rightDeepMovePos, 1));
-        mTweenRightShallow.Join(ShallowFork.DOLocalMoveZ(rightShallowMovePos, 1));
+        mTweenRightShallow.Append(DeepFork.DOLocalMoveZ(rightDeepMovePos, TweenTime));
+        mTweenRightShallow.Join(ShallowFork.DOLocalMoveZ(rightShallowMovePos, TweenTime));
         mTweenRightShallow.Rewind();
 
         mTweenRightDeep = DOTween.Sequence().SetEase(Ease.Linear).SetAutoKill(false)
             .OnStepComplete(callback);
-        mTweenRightDeep.Append(DeepFork.DOLocalMoveZ(rightDeepMovePos * rightScaleRadius, 1));
-        mTweenRightDeep.Join(ShallowFork.DOLocalMoveZ(rightShallowMovePos * rightScaleRadius, 1));
+        mTweenRightDeep.Append(DeepFork.DOLocalMoveZ(rightDeepMovePos * rightScaleRadius, TweenTime));
+        mTweenRightDeep.Join(ShallowFork.DOLocalMoveZ(rightShallowMovePos * rightScaleRadius, TweenTime));
         mTweenRightDeep.Rewind();
     }
 }
