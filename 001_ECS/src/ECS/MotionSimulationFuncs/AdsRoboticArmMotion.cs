@@ -173,7 +173,7 @@ namespace ECS.MotionSimulationFuncs
             }
 
             //  表示的格子数量 * 小格子的大小，转换为世界的大小，以求得中心位置
-            _targetPos += Vector3.up * (t_motionInfo._GoodsSize.Value.y * 0.01f);
+            _targetPos += Vector3.up * (t_motionInfo._GoodsSize.Value.y * DistanceThreshold);
             return _targetPos;
         }
 
