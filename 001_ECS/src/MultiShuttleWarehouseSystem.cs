@@ -1520,16 +1520,16 @@ public class MultiShuttleWarehouseSystem : MonoSingleton<MultiShuttleWarehouseSy
     /// <returns></returns>
     private StorageModel GetHasStorageModel()
     {
-        var predicate = mStorageDic.Values.Select(x => x[1])
+        var fullStacks = mStorageDic.Values.Select(x => x[1])
             .Where(x => x.Count > 0)
             .ToList();
-        if (predicate.Count == 0)
+        if (fullStacks.Count == 0)
         {
             return null;
         }
 
-        var t_randomNum = Random.Range(0, predicate.Count);
-        return predicate[t_randomNum].Peek();
+        var t_randomNum = Random.Range(0, fullStacks.Count);
+        return fullStacks[t_randomNum].Peek();
     }
     
     /// <summary>
@@ -1538,16 +1538,16 @@ public class MultiShuttleWarehouseSystem : MonoSingleton<MultiShuttleWarehouseSy
     /// <returns></returns>
     private StorageModel GetHasStorageModelByTrack(int track)
     {
-        var predicate = mStorageDic.Values.Select(x => x[1])
+        var fullStacks = mStorageDic.Values.Select(x => x[1])
             .Where(x => x.Count > 0 && x.Peek().track == track && !x.Peek().isEmpty)
             .ToList();
-        if (predicate.Count == 0)
+        if (fullStacks.Count == 0)
         {
             return null;
         }
 
-        var t_randomNum = Random.Range(0, predicate.Count);
-        return predicate[t_randomNum].Peek();
+        var t_randomNum = Random.Range(0, fullStacks.Count);
+        return fullStacks[t_randomNum].Peek();
     }
     
     /// <summary>
@@ -1556,16 +1556,16 @@ public class MultiShuttleWarehouseSystem : MonoSingleton<MultiShuttleWarehouseSy
     /// <returns></returns>
     private StorageModel GetHasStorageModelByLayer(int track,int layer)
     {
-        var predicate = mStorageDic.Values.Select(x => x[1])
+        var fullStacks = mStorageDic.Values.Select(x => x[1])
             .Where(x => x.Count > 0 && x.Peek().track == track && x.Peek().layer == layer)
             .ToList();
-        if (predicate.Count == 0)
+        if (fullStacks.Count == 0)
         {
             return null;
         }
 
-        var t_randomNum = Random.Range(0, predicate.Count);
-        return predicate[t_randomNum].Peek();
+        var t_randomNum = Random.Range(0, fullStacks.Count);
+        return fullStacks[t_randomNum].Peek();
     }
     
     /// <summary>
@@ -1574,17 +1574,17 @@ public class MultiShuttleWarehouseSystem : MonoSingleton<MultiShuttleWarehouseSy
     /// <returns></returns>
     private StorageModel GetEmptyStorageModel()
     {
-        var predicate = mStorageDic.Values.Select(x => x[0])
+        var emptyStacks = mStorageDic.Values.Select(x => x[0])
             .Where(x => x.Count > 0)
             .ToList();
-        if (predicate.Count == 0)
+        if (emptyStacks.Count == 0)
         {
             return null;
         }
 
-        var t_randomNum = Random.Range(0, predicate.Count);
+        var t_randomNum = Random.Range(0, emptyStacks.Count);
         
-        return predicate[t_randomNum].Peek();
+        return emptyStacks[t_randomNum].Peek();
     }
     
     /// <summary>
@@ -1593,28 +1593,28 @@ public class MultiShuttleWarehouseSystem : MonoSingleton<MultiShuttleWarehouseSy
     /// <returns></returns>
     public StorageModel GetEmptyStorageModelByLayer(int track,int rank,int dir,int layer)
     {
-        List<Stack<StorageModel>> predicate = new List<Stack<StorageModel>>();
+        List<Stack<StorageModel>> emptyStacks = new List<Stack<StorageModel>>();
         if (rank == -1)
         {
-            predicate = mStorageDic.Values.Select(x => x[0])
+            emptyStacks = mStorageDic.Values.Select(x => x[0])
                 .Where(x => x.Count > 0 && x.Peek().track == track && x.Peek().layer == layer)
                 .ToList();
         }
         else
         {
-            predicate = mStorageDic.Values.Select(x => x[0])
+            emptyStacks = mStorageDic.Values.Select(x => x[0])
                 .Where(x => x.Count > 0 && x.Peek().track == track && x.Peek().rank != rank && x.Peek().dir != dir && x.Peek().layer == layer)
                 .ToList();
         }
 
-        if (predicate.Count == 0)
+        if (emptyStacks.Count == 0)
         {
             return null;
         }
 
-        var t_randomNum = Random.Range(0, predicate.Count);
+        var t_randomNum = Random.Range(0, emptyStacks.Count);
 
-        return predicate[t_randomNum].Peek();
+        return emptyStacks[t_randomNum].Peek();
     }
 
     /// <summary>
