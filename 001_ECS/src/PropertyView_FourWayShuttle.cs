@@ -295,7 +295,7 @@ public class PropertyView_FourWayShuttle : PropertyView
         {
             if (int.TryParse(speed, out int speed1))
             {
-                // Speeds are held to 100..500; 40 becomes 120? no: 40 becomes 100 and 900 becomes
+                // Speeds are held to 100..500: 40 becomes 100 and 900 becomes
                 // 500, and the box shows the held value.
                 if (speed1 < 100)
                 {
