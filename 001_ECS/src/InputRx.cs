@@ -39,28 +39,28 @@ public class InputRx
 
     public void BindUp(Component self,Func<long,bool> value)
     {
-        var steam = Observable.EveryUpdate().Where(value);
-        steam.Subscribe(x =>
+        var stream = Observable.EveryUpdate().Where(value);
+        stream.Subscribe(x =>
         {
             DoUp();
         }).AddTo(self);
 
         // The buffer closes once no release has come for clickInterval seconds; two releases make
         // a double click, and three or more match neither.
-        IObservable<IList<long>> handle = steam.Buffer(steam.Throttle(TimeSpan.FromSeconds(clickInterval)));
+        IObservable<IList<long>> handle = stream.Buffer(stream.Throttle(TimeSpan.FromSeconds(clickInterval)));
         
         CheckOneOrDouble(handle);
     }
 
     public void BindHold(Component self,Func<long,bool> value)
     {
-        var steam = Observable.EveryUpdate().Where(value);
-        steam.Subscribe(_ =>
+        var stream = Observable.EveryUpdate().Where(value);
+        stream.Subscribe(_ =>
         {
             DoHold();
         }).AddTo(self);
 
-        CheckHold(steam);
+        CheckHold(stream);
     }
     
     
@@ -71,9 +71,9 @@ public class InputRx
         OnClick_One    = handle.Where(x => x.Count == 1 && !isHold);
     }
     
-    protected virtual void CheckHold(IObservable<long> steam)
+    protected virtual void CheckHold(IObservable<long> stream)
     {
-        OnClick_Hold = steam.Where(x => isHold);
+        OnClick_Hold = stream.Where(x => isHold);
     }
     
     protected virtual void DoUp()
