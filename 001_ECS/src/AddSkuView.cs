@@ -38,8 +38,8 @@ public class AddSkuView : MonoBehaviour, IController
         nameInput.text = model.GoodName;
         Vector3 vector = MathUtil.Vector3Parse(model.GoodSize);
         sizeItem.UpdateUI(vector);
-        goodsTypeDropdown.value = (int)model.GoodType;
-        goodsSkinDropdown.value = (int)model.GoodSkin;
+        goodsTypeDropdown.value = model.GoodType;
+        goodsSkinDropdown.value = model.GoodSkin;
     }
 
     public void SaveSku()

@@ -120,7 +120,7 @@ public class CameraVideoPropertyView : MonoBehaviour, IEnhancedScrollerDelegate 
         mPosItem.SetConvertToCm(false);
         mRotateItem.SetConvertToCm(false);
 
-        mPosItem.OnValueChangeEvent = (Action<Vector3>)(vector3 =>
+        mPosItem.OnValueChangeEvent = vector3 =>
         {
             var theModelsTransformComponent = mCurSelectCameraData.transformComponent;
             Debug.Log("old:" + theModelsTransformComponent.Position.Value + "new：" + vector3);
@@ -136,9 +136,9 @@ public class CameraVideoPropertyView : MonoBehaviour, IEnhancedScrollerDelegate 
             // computed from the old value.
             theModelsTransformComponent.Position.Value = newValue;
             GameGizmos.Instance.TransformGizmos.transform.position = theModelsTransformComponent.GetTheModelsPos();
-        });
+        };
         
-        mRotateItem.OnValueChangeEvent = (Action<Vector3>)(vector3 =>
+        mRotateItem.OnValueChangeEvent = vector3 =>
         {
             var theModelsTransformComponent = mCurSelectCameraData.transformComponent;
 
@@ -179,7 +179,7 @@ public class CameraVideoPropertyView : MonoBehaviour, IEnhancedScrollerDelegate 
             var offsetData = string.Format("{0},{1}", GlobalMath.TransformVec3ToString(rotation), angle);
             Singleton<StatesManager>.Instance.Call_UpdateTheTransformGizmosActive();
             Singleton<OperationHistoryMgr>.Instance.SaveOperationDataToBin(OperationHistoryMgr.E_OperationType.DragRotate, offset: offsetData);
-        });
+        };
     }
     
     public void OnEnter(CameraVideoData model)
