@@ -418,7 +418,7 @@ public class PropertyView : MonoBehaviour, IController
             {
                 transportGoodSpeedNode.SetData(speed1.ToString());
                 // Each UpdateUI adds another action to the node, on top of the one from OnInitUI,
-                // and it also rounds the shown value to an int.
+                // and it also sets the node's shown text to the value.
                 transportGoodSpeedNode.AddAction((value, ratio) =>
                 {
                     Coordinator.Instance.GetComponent<AnimatorComponent>(targetTransformComponent.Owner).Speeds[0] = value;
