@@ -211,12 +211,12 @@ namespace EditorMode.UI.LeftTools.SecondLevel_Motion
                     }
 
                     _tempEquipment = t_equipment;
-                    // The shelf is added at its first free interface, and the crane after it. The
-                    // path then carries on from that interface's neighbour, or offers arrows when
-                    // there are several.
+                    // The shelf is added at its first free interface (with none when it has no free
+                    // one), and the crane after it. The path then carries on from that interface's
+                    // neighbour, or offers arrows when there are several.
                     _motionPaths[_currSelectedMotionPathIndex].Call_AddNewModel(_tempEquipment,
-                        _interfacesDir[0].interfaceTrans,
-                        _interfacesIndex[0]);
+                        t_moveDirNum > 0 ? _interfacesDir[0].interfaceTrans : null,
+                        t_moveDirNum > 0 ? _interfacesIndex[0] : -1);
                     _tempEquipment = _dragMoveManager._implictMatchFunc._MatchEquipment;
                     _motionPaths[_currSelectedMotionPathIndex].Call_AddNewModel(_tempEquipment);
 
