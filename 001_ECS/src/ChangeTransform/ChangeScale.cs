@@ -343,8 +343,8 @@ namespace ChangeTransform
                     newPositions.Add(v);
                     keys.Add(name);
                     // All new positions are computed and checked before any is applied, so a
-                    // near-zero coordinate on any axis leaves every part unmoved.
-                    if (Mathf.Abs(v.x) < 0.001f || Mathf.Abs(v.y) < 0.001f || Mathf.Abs(v.z) < 0.001f)
+                    // near-zero coordinate on the resized axis leaves every part unmoved.
+                    if (Mathf.Abs(v[(int)axis]) < 0.001f)
                     {
                         Debug.LogError((name + "  有0——" + (Mathf.Abs(v.x) < 0.001f ? "X异常  " : "X正常 ") + v.x + ((Mathf.Abs(v.y) < 0.001f) ? "  Y异常  " : "Y正常 ") + v.y + ((Mathf.Abs(v.z) < 0.001f) ? "  z异常  " : "z正常 ") + v.z));
                         isZero = true;
