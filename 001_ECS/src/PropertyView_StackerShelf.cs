@@ -410,6 +410,7 @@ public class PropertyView_StackerShelf : PropertyView
             mVerticalSpeedInput.interactable = true;
         if (mLiftingSpeedInput)
             mLiftingSpeedInput.interactable = true;
+        mXDJJJInput.interactable = true;
         mHJType.interactable = true;
         
         //初始化负载值

@@ -105,6 +105,20 @@ namespace Tests.Screens
         }
 
         [Fact]
+        public void AShelfsAisleWidthTakesATypedValueWhenSelectedAgain()
+        {
+            Player.OpenEditor();
+            var pointer = new Vector3(400, 300);
+            var grid = Coordinator.Instance.GetComponent<CommonShelves_DefComponent>(ModelLibraryTests.Place(35, pointer));
+            Click(pointer);
+            Click(new Vector3(40, 560));                                               // nothing selected: the view cleared
+            Click(pointer);
+            var width = grid.aisleWidth.Value + 20;
+            Player.Type(Area + "PropertyView-StackerShelf/mXDJJJInput", width.ToString());
+            Assert.Equal(width, grid.aisleWidth.Value);
+        }
+
+        [Fact]
         public void AStackerCranesRailTogglesShowAndHideItsTopRailAndReadItBackWhenSelectedAgain()
         {
             Player.OpenEditor();
