@@ -34,8 +34,8 @@ namespace MainInterfaceUI
             // nothing else opens in this scene: GameGizmos.Start opens it in the ECS editor.
             _ = UIArch.Open();
             // Runs before the windows are collected, so the title buttons work on the first screen
-            // shown.
-            title.GetComponent<UIAppSettingBtns>().Init();
+            // shown; a title left unassigned is found among the children there and inits on Awake.
+            title?.GetComponent<UIAppSettingBtns>().Init();
 
             InitGetUIWindows();
         }
