@@ -36,5 +36,15 @@ namespace Tests.Framework
             EngineHost.Step();
             Assert.False(next.CheckInput(HotKey.复制));
         }
+
+        [Fact]
+        public void AForcedRebindTakesTheKeysFromTheOtherHotkey()
+        {
+            Player.Start();
+            var manager = UIArch.Interface.GetModel<HotKeyManager>();
+            Assert.True(manager.SetHotKey(HotKey.复制, new List<KeyCode> { KeyCode.LeftControl, KeyCode.S }, true).Item1);
+            Assert.Equal("LeftControl + S", manager.HotKeyMaps[HotKey.复制].GetCurrentKeyCodeString());
+            Assert.Empty(manager.HotKeyMaps[HotKey.文件_保存].currentKeyCodes);     // reported as overwritten: it keeps no keys
+        }
     }
 }

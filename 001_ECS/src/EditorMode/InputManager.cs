@@ -296,7 +296,7 @@ namespace EditorMode
             //判断是不是有 和别的键位重复的
             var result = CheckHotKeyRepeat(key, hotKeyCodes.ToHashSet());
             // With force set, a clash is overridden: the keys are written and the other hotkey is
-            // reported as overridden.
+            // left with none, as reported.
             if (result.Item1)
             {
                 if (force)
@@ -304,6 +304,7 @@ namespace EditorMode
                     if (result.Item3 != null)
                     {
                         value.currentKeyCodes = hotKeyCodes;
+                        result.Item3.currentKeyCodes = new List<KeyCode>();
                         return (true, $"热键 {result.Item3.displayName} 已被覆盖！");
                     }
                 }
