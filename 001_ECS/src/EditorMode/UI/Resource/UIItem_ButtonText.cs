@@ -45,9 +45,9 @@ namespace EditorMode.UI.Resource
         {
             base.ResetBtnIndex( t_index );
             _btnIndex = t_index;
-            // Each step here is half the item height, with no gap between items. This differs from
+            // Each step here is the item height, with no gap between items. This differs from
             // the base layout.
-            Vector2 _targetPos = new Vector2( ( _rectTransform.sizeDelta.x * 0.5f ), ( -0.5f - _btnIndex ) * _rectTransform.sizeDelta.y * 0.5f );
+            Vector2 _targetPos = new Vector2( ( _rectTransform.sizeDelta.x * 0.5f ), ( -0.5f - _btnIndex ) * _rectTransform.sizeDelta.y );
             _rectTransform.anchoredPosition = _targetPos;
         }
 
