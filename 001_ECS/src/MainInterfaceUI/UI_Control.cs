@@ -35,7 +35,7 @@ namespace MainInterfaceUI
             _ = UIArch.Open();
             // Runs before the windows are collected, so the title buttons work on the first screen
             // shown; a title left unassigned is found among the children there and inits on Awake.
-            title?.GetComponent<UIAppSettingBtns>().Init();
+            if (title != null) title.GetComponent<UIAppSettingBtns>().Init();
 
             InitGetUIWindows();
         }
