@@ -234,7 +234,7 @@ public class FBXModelSystem
     public static void AddGroup(string groupName)
     {
         // Makes sure a "未分组" placeholder row exists with groupIndex 0 before the new group is
-        // added. The ID here is not checked for clashes.
+        // added. Its ID, like the group's, is moved up until it is unused, as in AddModel.
         if (!FBXModelList.Any(x => x.subClass == "未分组"))
         {
             ModelButtonData modelButton = new();
@@ -243,6 +243,10 @@ public class FBXModelSystem
             modelButton.FirstClass = "自定义模型类";
             modelButton.subClass = "未分组";
             modelButton.ID = FBXModelList.Count + 1000;
+            while (FBXModelList.Any(a => a.ID == modelButton.ID))
+            {
+                modelButton.ID++;
+            }
             modelButton.groupIndex =0;
             modelButton.IsTreeRoot = false;
             modelButton.propertyType =10;
@@ -262,6 +266,10 @@ public class FBXModelSystem
         }
         model.subClass = groupName;
         model.ID = FBXModelList.Count + 1000;
+        while (FBXModelList.Any(a => a.ID == model.ID))
+        {
+            model.ID++;
+        }
         // Reads the group count before Add, so a new group gets the next index. For 2 existing
         // groups it gets 2.
         model.groupIndex = GetGroupCount();

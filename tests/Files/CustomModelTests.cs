@@ -184,5 +184,27 @@ namespace Tests.Files
             Assert.Equal(new[] { "未分组: 桌子" }, CustomModels());
             Assert.DoesNotContain("椅子", File.ReadAllText(GlobalData._CustomModelsPath + "FBXModel.csv"));
         }
+
+        [Fact]
+        public void AGroupAddedAfterAModelIsDeletedLeavesTheOtherModelsOverARestart()
+        {
+            Player.OpenEditor();
+            Import("chair.fbx", "椅子");
+            Import("desk.fbx", "桌子");
+            Player.Press("DeleteBtn", Settings("椅子"));
+            Answer("confirmBtn");
+            var groups = Groups();
+            Player.Press("AddBtn", groups);
+            Player.Press("ConfirmBtn", groups);
+
+            Player.Restart();                                                    // the next start, into a new scene of the project
+            UIArch.Interface.SendCommand(new LoginucceedCommand());
+            Assert.True(EngineHost.RunUntil(() => Player.Top is ProjectMgrPanel));
+            Player.Press("Scroller/Container/ProjectItemCellView(Clone)/SceneMgrBtn");
+            Player.Press("SceneMgrPanel/NewSceneBtn");
+            Assert.True(EngineHost.RunUntil(() => Player.Top is UIModelInterfacePanel));
+            EngineHost.Step();
+            Assert.Equal(new[] { "未分组: 桌子" }, CustomModels());
+        }
     }
 }
