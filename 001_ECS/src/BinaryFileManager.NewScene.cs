@@ -31,10 +31,8 @@ public partial class BinaryFileManager : Singleton<BinaryFileManager>
         ClearTheSceneDatas();
         if (string.IsNullOrEmpty(t_newSceneName))
         {
-            // A nameless scene gets a random three-digit suffix. Only this path raises the
-            // creation event.
+            // A nameless scene gets a random three-digit suffix.
             GlobalConfig.SceneName.Value = "未命名" + MathUtil.GetRandomCodeOnlyNum(3);
-            Singleton<EventManager>.Instance.TriggerEvent(EventManager.EventEnum.CompleteCreateSceneProject);
         }
         else
         {
@@ -42,6 +40,7 @@ public partial class BinaryFileManager : Singleton<BinaryFileManager>
         }
 
         GlobalConfig.GetPlayMode = PlayMode.Editor;
+        Singleton<EventManager>.Instance.TriggerEvent(EventManager.EventEnum.CompleteCreateSceneProject);
         GlobalData.isChanged = false;
         return true;
     }

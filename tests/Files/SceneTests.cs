@@ -111,6 +111,23 @@ namespace Tests.Files
             Assert.Equal(PlayMode.Editor, GlobalConfig.GetPlayMode);
         }
 
+        [Fact]
+        public void ANewSceneOfTheSceneManagerHoldsNoneOfTheLastScenesCameraPaths()
+        {
+            Player.OpenEditor("仓库A");
+            Player.Find<Toggle>("TitleBar/Modes/SimPathEditorTog").isOn = true;
+            Player.Find<Toggle>("TitleBar/AddCamera").isOn = true;
+            Player.Press("TitleBar/AddCamera/AddCameraMenu/PathCameraBtn");
+            Assert.Single(CameraVideo.CameraVideoSystem.GetList());
+            Player.Press("TitleBar/BackBtn");
+            Player.Press("cancelBtn", Player.UI.UiRoot.GetComponentInChildren<SaveSceneWindow>());   // left unsaved
+            Assert.IsType<ProjectMgrPanel>(Player.Top);
+            Player.Press("SceneMgrPanel/NewSceneBtn");
+            Assert.True(EngineHost.RunUntil(() => Player.Top is UIModelInterfacePanel));
+            EngineHost.Step();
+            Assert.Empty(CameraVideo.CameraVideoSystem.GetList());
+        }
+
         /// <summary>Model kinds of the entity table, one of each kind of record (34, 39, 60 and 83 wait for the build's models to
         /// hold what they look up: the four-way shuttle's car, the main colour's material; 65, the camera, is the camera
         /// paths' and goes with the scene's unloading).</summary>
