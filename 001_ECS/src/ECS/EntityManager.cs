@@ -65,10 +65,9 @@ namespace ECS
                 return null;
             }
 
-            // This takes the next pooled entity and ignores t_entityID apart from the range check;
-            // an ID equal to MaxEntity passes the check.
-            Entity entity = availableEntities.Dequeue();
-            livingEntityCount++;
+            // The living entity with t_entityID, as the interaction system holds it, or null; the
+            // pool and the living count are left as they are.
+            Entity entity = Singleton<Coordinator>.Instance.GetTheEntity(t_entityID);
             return entity;
         }
 
