@@ -22,9 +22,10 @@ namespace Tests.Files
         }
 
         [Theory]
-        [InlineData("0.9")]
-        [InlineData("\"0.9\"")]                                    // quoted, as a spreadsheet may write a cell
-        public void AStretchedDuctMovesItsCapsScalesItsBodyBetweenThemAndShiftsForward(string bodyZThickness)
+        [InlineData("0.9", 0.5f)]
+        [InlineData("\"0.9\"", 0.5f)]                              // quoted, as a spreadsheet may write a cell
+        [InlineData("0.9", 0f)]                                      // parts centred on the axes not resized
+        public void AStretchedDuctMovesItsCapsScalesItsBodyBetweenThemAndShiftsForward(string bodyZThickness, float side)
         {
             EngineHost.Reset();
             var tables = GlobalData._TablePath;
@@ -47,7 +48,7 @@ namespace Tests.Files
                 {
                     var part = new GameObject(name).transform;
                     part.SetParent(duct);
-                    part.localPosition = new Vector3(0.5f, 0.5f, z);
+                    part.localPosition = new Vector3(side, side, z);
                     return part;
                 }
                 var front = Part("前盖", 1);
