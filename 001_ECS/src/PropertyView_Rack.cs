@@ -187,13 +187,13 @@ public class PropertyView_StorefrontShelf : PropertyView
             {
                 this.SendMsgTipCom(() =>
                 {
-                    RemovePath();
-                    // Text that does not parse is ignored: nothing is stored or recorded, and the
-                    // field keeps the invalid text.
+                    // Text that does not parse is ignored: nothing is stored or recorded, the path
+                    // stays, and the field keeps the invalid text.
                     if (!int.TryParse(value, out int result))
                     {
                         return;
                     }
+                    RemovePath();
 
                     //进行减操作与项目历史步骤中取值操作达到相反值，实现撤销操作
                     int difference = result - _shelvesComponent.rowsNumber.Value;
@@ -232,11 +232,11 @@ public class PropertyView_StorefrontShelf : PropertyView
             {
                 this.SendMsgTipCom(() =>
                 {
-                    RemovePath();
                     if (!int.TryParse(value, out int result))
                     {
                         return;
                     }
+                    RemovePath();
 
                     int difference = result - _shelvesComponent.aisleNumber.Value;
                     string[] strs = {ComponentName, nameof(_shelvesComponent.aisleNumber)};

@@ -8,8 +8,8 @@ using Xunit;
 namespace Tests.Screens
 {
     /// <summary>Job 7: the editor's property area shows the selected model's rows and takes typed values: a conveyor's
-    /// (and a colour picked in its colour picker; cleared when nothing is selected), a shelf's grid, depth and pallets, a stacker
-    /// crane's rail pair, a four-way shuttle shelf's goods rate.</summary>
+    /// (and a colour picked in its colour picker; cleared when nothing is selected), a shelf's grid, depth and pallets, a brick
+    /// lane's counts (a cleared one keeps its path), a stacker crane's rail pair, a four-way shuttle shelf's goods rate.</summary>
     public class PropertyAreaTests
     {
         const string Area = "RightWindow/DevInfoView/";
@@ -102,6 +102,31 @@ namespace Tests.Screens
             var pallets = Player.Find<Transform>(View + "mChosePalletTypeView").GetComponentsInChildren<PalletCellChild>().Select(p => p.GetComponentInChildren<TMP_Text>().text);
             Assert.NotEmpty(pallets);
             Assert.All(pallets, name => Assert.Equal("物料基础类", AnalysisModeEX.modelButtonData.Single(c => c.Value.Any(m => m.modelName == name)).Key));
+        }
+
+        [Theory]
+        [InlineData("CargoRow")]
+        [InlineData("CargoColumn")]
+        public void ABrickLanesCountClearedAndConfirmedKeepsItsPathAndItsCount(string field)
+        {
+            Player.OpenEditor();
+            var pointer = new Vector3(400, 300);
+            var lane = ModelLibraryTests.Place(63, pointer);
+            var grid = Coordinator.Instance.GetComponent<CommonShelves_DefComponent>(lane);
+            Tests.Motion.MotionPage.Open();                                            // a path of the lane, made on the path page
+            var path = Tests.Motion.MotionPage.Add("P1");
+            Tests.Motion.MotionPage.Click(lane);
+            Player.Find<Transform>(Tests.Motion.MotionPage.Conveyor + "chosePalletTypeView").GetComponentsInChildren<PalletCellChild>()[0].GetComponent<UnityEngine.UI.Toggle>().isOn = true;
+            Player.Press(Tests.Motion.MotionPage.Conveyor + "editorBtnParent/SaveBtn");
+            Player.Find<UnityEngine.UI.Toggle>("TitleBar/Modes/EditorTog").isOn = true;
+            Click(pointer);
+
+            Assert.Contains(path, Coordinator.Instance.GetSystem<MotionSimulationSystem>()._MotionInfos);
+            var counts = (grid.rowsNumber.Value, grid.aisleNumber.Value);
+            Player.Type(Area + "PropertyView-平库货架/" + field, "");                     // the count cleared, the tip confirmed:
+            Tests.Motion.MotionPage.Confirm();                                         // no count to store, so the path stays
+            Assert.Equal(counts, (grid.rowsNumber.Value, grid.aisleNumber.Value));
+            Assert.Contains(path, Coordinator.Instance.GetSystem<MotionSimulationSystem>()._MotionInfos);
         }
 
         [Fact]
