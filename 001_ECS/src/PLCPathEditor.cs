@@ -105,11 +105,10 @@ public class PLCPathEditor : MonoBehaviour,IController
                 {
                     if (isCreate)
                     {
-                        // Resets to text 20132 rather than the literal placeholder used in
-                        // OpenNew; the empty check compares against the literal only.
-                        explain.text = GetArchitecture().GetSystem<MultiLanguageSystem>().GeTextData(20132).Content;
-                        port.text = GetArchitecture().GetSystem<MultiLanguageSystem>().GeTextData(20132).Content;
-                        AcquisitionInterval.text = GetArchitecture().GetSystem<MultiLanguageSystem>().GeTextData(20132).Content;
+                        // Resets to the placeholder OpenNew uses, which the empty check recognises.
+                        explain.text = "请输入...";
+                        port.text = "请输入...";
+                        AcquisitionInterval.text = "请输入...";
                         iPInput.Open();
                         AcquisitionMode.value = 0;
                         plcType.value = 0;

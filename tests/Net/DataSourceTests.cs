@@ -221,6 +221,44 @@ namespace Tests.Net
             Assert.True(Player.Top is UIModelInterfacePanel);
         }
 
+        [Fact]
+        public void ANewPlcsUntouchedDescriptionIsRefusedAgainAfterTheTipPutsTheFormBack()
+        {
+            using var server = DataPanel.Open();
+            var source = Source("Line 1");
+            Player.Press(DataPanel.Plcs + "_addNewPlcPathObj");
+            Assert.True(EngineHost.RunUntil(() => Player.Find<TMP_Dropdown>(DataPanel.Plcs + "editorObj/cpuType").options.Count == 5));
+            var box = MsgBoxWindow.Instance.GetComponent<CanvasGroup>();
+            void Fill()                                                         // all but the description, left as the form shows it
+            {
+                foreach (var (part, text) in new[] { ("one", "192"), ("two", "168"), ("three", "0"), ("four", "10"), ("five", "1") })
+                    Player.Type(DataPanel.Plcs + "editorObj/iPInput/" + part, text);
+                Player.Type(DataPanel.Plcs + "editorObj/port", "102");
+                Player.Type(DataPanel.Plcs + "editorObj/AcquisitionInterval", "5");
+            }
+            Fill();
+            Player.Press(DataPanel.Plcs + "editorObj/SaveBtn");
+            Assert.Equal(1f, box.alpha);                                        // refused; its tip's cancel puts back a new form
+            MsgBoxWindow.Instance.Get<Button>("cancelBtn").onClick.Invoke();
+            Fill();
+            Player.Press(DataPanel.Plcs + "editorObj/SaveBtn");
+            Assert.Equal(1f, box.alpha);                                        // refused again: nothing reaches the server
+            EngineHost.Run(10);
+            Assert.Empty(DataPanel.Listed<Sys_PlcPath>("GetSysPlcListAsync", "DsID", source));
+        }
+
+        /// <summary>A data source added from the panel's add button; its ID on the server.</summary>
+        static string Source(string name)
+        {
+            Player.Press(DataPanel.Sources + "AddBtn");
+            Player.Type(DataPanel.Sources + "editorObj/dataName", name);
+            Player.Type(DataPanel.Sources + "editorObj/Explain", "-");
+            Player.Press(DataPanel.Sources + "editorObj/SaveBtn");
+            Assert.True(EngineHost.RunUntil(() => DataPanel.Listed<Sys_DataSource>("GetSysDsListAsync", "DsName", name).Count == 1));
+            Assert.True(EngineHost.RunUntil(() => Player.Find<TextMeshProUGUI>(DataPanel.Sources + "showObj/dataName").text == name));
+            return DataPanel.Listed<Sys_DataSource>("GetSysDsListAsync", "DsName", name).Single().DsID;
+        }
+
         /// <summary>The chosen PLC's mode and interval as its pane shows them.</summary>
         static (string, string) Collected() =>
             (Player.Find<TextMeshProUGUI>(DataPanel.Plcs + "showObj/AcquisitionMode").text, Player.Find<TextMeshProUGUI>(DataPanel.Plcs + "showObj/AcquisitionInterval").text);
