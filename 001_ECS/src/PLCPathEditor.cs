@@ -222,7 +222,7 @@ public class PLCPathEditor : MonoBehaviour,IController
         // same order and length.
         if(_plcCpus[t_index]== null)
         {
-            CallBack_ReceivePlcCpuData(await NetMgr.WebApi.GetTheListDataFromWeb<PlcCpu>("PLCBrandID",
+            CallBack_ReceivePlcCpuData(t_index, await NetMgr.WebApi.GetTheListDataFromWeb<PlcCpu>("PLCBrandID",
                                                       _plcBrands[t_index].PLCBrandID, "=", "SystemProject",
                                                       "GetSysPlcCpuListAsync", false));
         }
@@ -260,11 +260,15 @@ public class PLCPathEditor : MonoBehaviour,IController
 
     }
 
-    private void CallBack_ReceivePlcCpuData(List<PlcCpu> t_datas)
+    private void CallBack_ReceivePlcCpuData(int t_index, List<PlcCpu> t_datas)
     {
-        // Stored under the brand selected when the reply arrives, which may differ from the one
-        // requested if the selection changed during the fetch.
-        _plcCpus[plcType.value] = t_datas;
+        // Stored under the brand they were asked for, and shown only if it is still the selected
+        // one (the selection may have changed during the fetch).
+        _plcCpus[t_index] = t_datas;
+        if (t_index != plcType.value)
+        {
+            return;
+        }
         SetTheDropDownOptions_cpu(cpuType, t_datas);
         if(t_datas.Count==0)
         {

@@ -222,6 +222,25 @@ namespace Tests.Net
         }
 
         [Fact]
+        public void ABrandPickedAgainBeforeAnotherBrandsCpusAreInKeepsItsOwnCpus()
+        {
+            using var server = DataPanel.Open();
+            Source("Line 1");
+            Player.Press(DataPanel.Plcs + "_addNewPlcPathObj");
+            var brands = Player.Find<TMP_Dropdown>(DataPanel.Plcs + "editorObj/plcType");
+            var cpus = Player.Find<TMP_Dropdown>(DataPanel.Plcs + "editorObj/cpuType");
+            Assert.True(EngineHost.RunUntil(() => cpus.options.Count == 5));
+            var s7 = cpus.options.Select(o => o.text).ToArray();
+            brands.value = 1;                                                   // MC picked, and S7 picked again before MC's CPUs are in:
+            brands.value = 0;                                                   // MC's, when they come, are not shown under S7
+            Assert.False(EngineHost.RunUntil(() => cpus.options.Count != 5, 100));
+            brands.value = 1;
+            Assert.True(EngineHost.RunUntil(() => cpus.options.Count == 3));
+            brands.value = 0;                                                   // nor kept as S7's
+            Assert.Equal(s7, cpus.options.Select(o => o.text));
+        }
+
+        [Fact]
         public void ANewPlcsUntouchedDescriptionIsRefusedAgainAfterTheTipPutsTheFormBack()
         {
             using var server = DataPanel.Open();
