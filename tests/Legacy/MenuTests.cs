@@ -68,5 +68,27 @@ namespace Tests.Legacy
             Assert.False(Find<UI_ProjectManagement>(Projects).group.GetChild(1).gameObject.activeSelf);
             NoExceptions();
         }
+
+        [Fact]
+        public void AnInterfaceOfAProjectWithNoSceneIsDeleted()
+        {
+            BehindLogin();
+            Press(Projects + "/createProject");
+            Type(Projects + "/inpoProjectName", "一号库");
+            Press(Projects + "/createConfirm");
+            Find<Toggle>(Projects + "/group/Row0/Content/Buttons/EditorToggle").isOn = true;
+            EngineHost.Step();
+            Find<UI_ScenarioManagementInterface>("ScenarioManagementInterface").allToggle[1].isOn = true;   // the interfaces, before any scene is made
+            Press(Interfaces + "/create");
+            Type(Interfaces + "/inpoInterfaceName", "大屏");
+            Press(Interfaces + "/createConfirm");
+            Press(Interfaces + "/group/Card0/Buttons/Preview");                                              // its delete, after asking
+            UI_PopWindowsControl.ins.doubleSelectionWindow.buttonGroup.transform.Find("Confirm").GetComponent<Button>().onClick.Invoke();
+            Assert.Empty(DataSave.projectManagementInterfaceDatas[0].interfaces);
+            Assert.False(Find(Interfaces + "/group/Card0").gameObject.activeSelf);
+            var saved = Newtonsoft.Json.JsonConvert.DeserializeObject<ProjectManagementInterfaceData[]>(System.IO.File.ReadAllText(LoadDataToDataSave.defaultPath + "PrjectManage.json"));
+            Assert.Empty(saved[0].interfaces);
+            NoExceptions();
+        }
     }
 }

@@ -226,8 +226,7 @@ namespace MainInterfaceUI
                 DataSave.projectManagementInterfaceDatas[DataSave.projectIndex].UseInformation.useInterface = null;
             }
 
-            // This dereferences UseInformation without a null check, unlike the line above.
-            if (DataSave.projectManagementInterfaceDatas[DataSave.projectIndex].UseInformation.interfaces!=null)
+            if (DataSave.projectManagementInterfaceDatas[DataSave.projectIndex].UseInformation?.interfaces!=null)
             {
                 int Index= DictionaryToList.GetID(DataSave.projectManagementInterfaceDatas[DataSave.projectIndex].UseInformation.interfaces).IndexOf(interfaceManagementData.ID);
                 if (Index >= 0)
