@@ -75,6 +75,41 @@ namespace Tests.Screens
             NoExceptions();
         }
 
+        static string Card(Transform list, int slot) => list.Find("group/Card" + slot).gameObject.activeSelf ? list.Find($"group/Card{slot}/Name").GetComponentInChildren<TMP_Text>().text : null;
+
+        /// <summary>Seven entries made in the scene list (tab 0) or the interface list (tab 1) of a new project, six cards a page:
+        /// the pager takes the seventh's page at once, and deleting it alone on that page brings back the six on the first.</summary>
+        [Theory]
+        [InlineData(0, Scenes, "inpoSceneName")]
+        public void AnEntryMadeOnANewPageIsReachedAndDeletingItTurnsBack(int tab, string path, string nameField)
+        {
+            BehindLogin();
+            Press(Projects + "/createProject");
+            Type(Projects + "/inpoProjectName", "一号库");
+            Press(Projects + "/createConfirm");
+            Find<Toggle>(Projects + "/group/Row0/Content/Buttons/EditorToggle").isOn = true;
+            EngineHost.Step();
+            Find<UI_ScenarioManagementInterface>("ScenarioManagementInterface").allToggle[tab].isOn = true;
+            var list = Find(path);
+            var pager = list.Find("Pager").GetComponent<UI_PageControl>();
+            for (int i = 1; i <= 7; i++)
+            {
+                Press(path + "/create");
+                Type(path + "/" + nameField, "库区" + i);
+                Press(path + "/createConfirm");
+            }
+            Assert.Equal("1 2", Labels(pager));
+            Assert.Contains(">7<", pager.TotalEntries.text);
+            Press(path + "/Pager/Pages/Next");
+            Assert.Equal(("一号库 场景：库区7", null), (Card(list, 0), Card(list, 1)));
+
+            Press(path + "/group/Card0/Buttons/Preview");                              // its delete, after asking
+            UI_PopWindowsControl.ins.doubleSelectionWindow.buttonGroup.transform.Find("Confirm").GetComponent<Button>().onClick.Invoke();
+            Assert.Equal("1", Labels(pager));
+            Assert.Equal(("一号库 场景：库区1", "一号库 场景：库区6"), (Card(list, 0), Card(list, 5)));
+            NoExceptions();
+        }
+
         [Fact]
         public void PageArithmeticGivesCeilingPagesAndFirstItems()
         {

@@ -236,6 +236,7 @@ namespace MainInterfaceUI {
             DataSave.projectManagementInterfaceDatas[DataSave.projectIndex].scenes.Remove(sceneName);
             LoadDataToDataSave.ins.SaveprojectManagementInterfaceDatas();
             ShowUI();
+            StartPage();
         }
         private string GetScenenID(int index) {
             DataSave.sceneIndex = uiPage.GetProjectID(nowPage, group.childCount, index);
@@ -271,6 +272,7 @@ namespace MainInterfaceUI {
             BuildNewSceneModeFile(DataSave.projectManagementInterfaceDatas[DataSave.projectIndex].ID + "_" + sceneID);
 
             ShowUI();
+            StartPage();
             CloseCreateProjectWindows();
             // Saved after the window closes and the list is redrawn, so a failed save still leaves
             // the new scene shown.
