@@ -81,6 +81,7 @@ namespace Tests.Screens
         /// the pager takes the seventh's page at once, and deleting it alone on that page brings back the six on the first.</summary>
         [Theory]
         [InlineData(0, Scenes, "inpoSceneName")]
+        [InlineData(1, Interfaces, "inpoInterfaceName")]
         public void AnEntryMadeOnANewPageIsReachedAndDeletingItTurnsBack(int tab, string path, string nameField)
         {
             BehindLogin();

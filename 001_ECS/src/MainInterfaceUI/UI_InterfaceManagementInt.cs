@@ -242,8 +242,9 @@ namespace MainInterfaceUI
 
             DataSave.projectManagementInterfaceDatas[DataSave.projectIndex].interfaces.Remove(interfaceManagementData);
             LoadDataToDataSave.ins.SaveprojectManagementInterfaceDatas();
-            // If the deleted scene was the last one on the last page, nowPage is left unchanged.
+            // If the deleted scene was the last one on the last page, StartPage turns back to the new last page.
             ShowUI();
+            StartPage();
         }
 
         /// <summary>
@@ -293,6 +294,7 @@ namespace MainInterfaceUI
 
             BuildeDefaultInterface(indexString);
             ShowUI();
+            StartPage();
             LoadDataToDataSave.ins.SaveprojectManagementInterfaceDatas();
             CloseCreateProjectWindows();
         }
