@@ -61,8 +61,7 @@ public class CollectView : MonoBehaviour, IController
     public delegate void CloseDelegate();
 
     /// <summary>
-    /// Static delegates, so every instance that runs Start adds its handlers again. Nothing here
-    /// ever removes them.
+    /// Static delegates: each instance adds its handlers in Start and removes them in OnDestroy.
     /// </summary>
     public static EditorDelegate EditorEvent;
 
@@ -85,6 +84,8 @@ public class CollectView : MonoBehaviour, IController
     /// </summary>
     private int _currPage = 0;
 
+    private IUnRegister _plcDataEvent;
+
     void Start()
     {
         // Register the page listener before any Init call, so page changes raised by Init are not
@@ -93,7 +94,7 @@ public class CollectView : MonoBehaviour, IController
 
         // A null block clears the list and hides the tool buttons, so nothing can be added without
         // a block.
-        this.RegisterEvent<PLCData>((a) =>
+        _plcDataEvent = this.RegisterEvent<PLCData>((a) =>
         {
             _currPlcData = a;
             if (a == null)
@@ -127,6 +128,7 @@ public class CollectView : MonoBehaviour, IController
 
     private void OnDestroy()
     {
+        _plcDataEvent?.UnRegister();
         EditorEvent -= EditorData;
         DeleteDataEvent -= DeleteData;
         CreateEvent -= AddNew;
