@@ -68,8 +68,8 @@ namespace Tests.Legacy
             return UI_Control.ins;
         }
 
-        /// <summary>Behind the login: a new project, a new scene in it, that scene opened in the editor (menu scene 2).</summary>
-        public static EditorMode.GameMainMgr OpenEditor()
+        /// <summary>Behind the login: a new project, its window of scenes and interfaces opened.</summary>
+        public static void NewProject()
         {
             BehindLogin();
             Press(Projects + "/createProject");
@@ -77,6 +77,12 @@ namespace Tests.Legacy
             Press(Projects + "/createConfirm");
             Find<UnityEngine.UI.Toggle>(Projects + "/group/Row0/Content/Buttons/EditorToggle").isOn = true;
             EngineHost.Step();
+        }
+
+        /// <summary>Behind the login: a new project, a new scene in it, that scene opened in the editor (menu scene 2).</summary>
+        public static EditorMode.GameMainMgr OpenEditor()
+        {
+            NewProject();
             Press(Scenes + "/create");
             Type(Scenes + "/inpoSceneName", "入库");
             Press(Scenes + "/createConfirm");

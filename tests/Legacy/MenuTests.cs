@@ -72,12 +72,7 @@ namespace Tests.Legacy
         [Fact]
         public void AnInterfaceOfAProjectWithNoSceneIsDeleted()
         {
-            BehindLogin();
-            Press(Projects + "/createProject");
-            Type(Projects + "/inpoProjectName", "一号库");
-            Press(Projects + "/createConfirm");
-            Find<Toggle>(Projects + "/group/Row0/Content/Buttons/EditorToggle").isOn = true;
-            EngineHost.Step();
+            NewProject();
             Find<UI_ScenarioManagementInterface>("ScenarioManagementInterface").allToggle[1].isOn = true;   // the interfaces, before any scene is made
             Press(Interfaces + "/create");
             Type(Interfaces + "/inpoInterfaceName", "大屏");

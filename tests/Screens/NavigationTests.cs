@@ -48,12 +48,7 @@ namespace Tests.Screens
         [Fact]
         public void AnInterfacesPreviewComesBackToItsWindow()
         {
-            BehindLogin();
-            Press(Projects + "/createProject");
-            Type(Projects + "/inpoProjectName", "一号库");
-            Press(Projects + "/createConfirm");
-            Find<Toggle>(Projects + "/group/Row0/Content/Buttons/EditorToggle").isOn = true;
-            EngineHost.Step();
+            NewProject();
             Press(Scenes + "/create");
             Type(Scenes + "/inpoSceneName", "入库");
             Press(Scenes + "/createConfirm");

@@ -84,12 +84,7 @@ namespace Tests.Screens
         [InlineData(1, Interfaces, "inpoInterfaceName")]
         public void AnEntryMadeOnANewPageIsReachedAndDeletingItTurnsBack(int tab, string path, string nameField)
         {
-            BehindLogin();
-            Press(Projects + "/createProject");
-            Type(Projects + "/inpoProjectName", "一号库");
-            Press(Projects + "/createConfirm");
-            Find<Toggle>(Projects + "/group/Row0/Content/Buttons/EditorToggle").isOn = true;
-            EngineHost.Step();
+            NewProject();
             Find<UI_ScenarioManagementInterface>("ScenarioManagementInterface").allToggle[tab].isOn = true;
             var list = Find(path);
             var pager = list.Find("Pager").GetComponent<UI_PageControl>();
