@@ -226,8 +226,7 @@ namespace MainInterfaceUI
                 DataSave.projectManagementInterfaceDatas[DataSave.projectIndex].UseInformation.useInterface = null;
             }
 
-            // This dereferences UseInformation without a null check, unlike the line above.
-            if (DataSave.projectManagementInterfaceDatas[DataSave.projectIndex].UseInformation.interfaces!=null)
+            if (DataSave.projectManagementInterfaceDatas[DataSave.projectIndex].UseInformation?.interfaces!=null)
             {
                 int Index= DictionaryToList.GetID(DataSave.projectManagementInterfaceDatas[DataSave.projectIndex].UseInformation.interfaces).IndexOf(interfaceManagementData.ID);
                 if (Index >= 0)
@@ -243,8 +242,9 @@ namespace MainInterfaceUI
 
             DataSave.projectManagementInterfaceDatas[DataSave.projectIndex].interfaces.Remove(interfaceManagementData);
             LoadDataToDataSave.ins.SaveprojectManagementInterfaceDatas();
-            // If the deleted scene was the last one on the last page, nowPage is left unchanged.
+            // If the deleted scene was the last one on the last page, StartPage turns back to the new last page.
             ShowUI();
+            StartPage();
         }
 
         /// <summary>
@@ -294,6 +294,7 @@ namespace MainInterfaceUI
 
             BuildeDefaultInterface(indexString);
             ShowUI();
+            StartPage();
             LoadDataToDataSave.ins.SaveprojectManagementInterfaceDatas();
             CloseCreateProjectWindows();
         }
