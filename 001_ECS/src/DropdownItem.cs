@@ -25,6 +25,11 @@ public class DropdownItem : MonoBehaviour,ICanGetSystem
         UpdateData();
     }
 
+    private void OnDestroy()
+    {
+        this.GetSystem<MultiLanguageSystem>().RemoveUpdateListener(UpdateData);
+    }
+
     void UpdateData()
     {
         for (int i = 0; i < IDs.Count; i++)

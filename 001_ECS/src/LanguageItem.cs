@@ -24,6 +24,11 @@ public class LanguageItem : MonoBehaviour,ICanGetSystem
         this.GetSystem<MultiLanguageSystem>().AddUpdateListener(UpdateData);
     }
 
+    private void OnDestroy()
+    {
+        this.GetSystem<MultiLanguageSystem>().RemoveUpdateListener(UpdateData);
+    }
+
     public void SetID(int id)
     {
         this.ID = id;

@@ -83,8 +83,13 @@ public class MultiLanguageSystem: AbstractSystem
     /// <param name="update"></param>
     public void AddUpdateListener(Action update)
     {
-        // Listeners are never removed, so destroyed items stay subscribed.
+        // An item removes its listener when it is destroyed (RemoveUpdateListener).
         mOnUpdate += update;
+    }
+
+    public void RemoveUpdateListener(Action update)
+    {
+        mOnUpdate -= update;
     }
 
     /// <summary>
