@@ -1,3 +1,4 @@
+using System.Globalization;
 using UnityEngine;
 
 /// <summary>
@@ -292,17 +293,17 @@ public static class GlobalMath
     }
 
     /// <summary>
-    /// The format uses the current culture, so a decimal comma would add extra fields when parsed
-    /// back.
+    /// The format uses the invariant culture, so a decimal comma cannot add extra fields when
+    /// parsed back.
     /// </summary>
     public static string TransformVec3ToString(Vector3 t_vec3)
     {
-        return string.Format("{0},{1},{2}", t_vec3.x, t_vec3.y, t_vec3.z);
+        return string.Format(CultureInfo.InvariantCulture, "{0},{1},{2}", t_vec3.x, t_vec3.y, t_vec3.z);
     }
 
     public static string TransformVec2ToString(Vector2 t_vec2)
     {
-        return string.Format("{0},{1}", t_vec2.x, t_vec2.y);
+        return string.Format(CultureInfo.InvariantCulture, "{0},{1}", t_vec2.x, t_vec2.y);
     }
 
     public static Vector3 TransformStringToVec3(string t_content)
@@ -313,13 +314,13 @@ public static class GlobalMath
         Vector3 v3 = Vector3.zero;
         if (contents.Length == 0)
             return v3;
-        float.TryParse(contents[0], out v3.x);
+        float.TryParse(contents[0], NumberStyles.Float, CultureInfo.InvariantCulture, out v3.x);
         if (contents.Length == 1)
             return v3;
-        float.TryParse(contents[1], out v3.y);
+        float.TryParse(contents[1], NumberStyles.Float, CultureInfo.InvariantCulture, out v3.y);
         if (contents.Length == 2)
             return v3;
-        float.TryParse(contents[2], out v3.z);
+        float.TryParse(contents[2], NumberStyles.Float, CultureInfo.InvariantCulture, out v3.z);
         return v3;
     }
 
@@ -377,16 +378,16 @@ public static class GlobalMath
     {
         string[] contents = t_content.Split(",");
         Color t_color;
-        float.TryParse(contents[0], out t_color.r);
-        float.TryParse(contents[1], out t_color.g);
-        float.TryParse(contents[2], out t_color.b);
-        float.TryParse(contents[3], out t_color.a);
+        float.TryParse(contents[0], NumberStyles.Float, CultureInfo.InvariantCulture, out t_color.r);
+        float.TryParse(contents[1], NumberStyles.Float, CultureInfo.InvariantCulture, out t_color.g);
+        float.TryParse(contents[2], NumberStyles.Float, CultureInfo.InvariantCulture, out t_color.b);
+        float.TryParse(contents[3], NumberStyles.Float, CultureInfo.InvariantCulture, out t_color.a);
         return t_color;
     }
 
     public static string TransformColorToString(Color t_color)
     {
-        return string.Format("{0},{1},{2},{3}", t_color.r, t_color.g, t_color.b, t_color.a);
+        return string.Format(CultureInfo.InvariantCulture, "{0},{1},{2},{3}", t_color.r, t_color.g, t_color.b, t_color.a);
     }
 
     /// <summary>

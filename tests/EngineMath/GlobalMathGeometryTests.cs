@@ -1,6 +1,7 @@
 using System.Globalization;
 using UnityEngine;
 using Xunit;
+using static Tests.Motion.Layout;
 
 namespace Tests.EngineMath
 {
@@ -68,6 +69,38 @@ namespace Tests.EngineMath
                 Assert.True(GlobalMath.TransformStringToVec3("1,2").Equals(new Vector3(1, 2, 0)));
                 Assert.Equal(new Vector3Int(0, 7, 0), GlobalMath.TransformStringToVec3Int("x,7"));
                 Assert.Equal(new Vector3Int(4, 5, 6), GlobalMath.TransformStringToVec3Int(GlobalMath.TransformVec3IntToString(new Vector3Int(4, 5, 6))));
+            }
+            finally
+            {
+                CultureInfo.CurrentCulture = saved;
+            }
+        }
+
+        [Fact]
+        public void AScaleDraggedOnAMachineWithADecimalCommaIsUndoneToTheOldScale()
+        {
+            Player.OpenEditor();
+            Tests.Files.CustomModelTests.Import("box.fbx", "箱子");
+            var box = Place("1000", Vector3.zero);
+            Tests.Ecs.EditingJobTests.Tool("BianJi");
+            EngineHost.Step();
+
+            CultureInfo saved = CultureInfo.CurrentCulture;
+            CultureInfo.CurrentCulture = new CultureInfo("de-DE");      // 1,5 for one and a half
+            try
+            {
+                // the scale tool's x handle pulled 1 m out, as EditingJobTests does: the step kept is "1.2067,0,0"
+                var grab = GameGizmos.Instance.TransformGizmos.transform.GetChild(2).GetChild(0).position;
+                Mouse(grab, false);
+                Mouse(grab, false);
+                Mouse(grab, true);
+                for (float x = 0.25f; x <= 1f; x += 0.25f) Mouse(grab + new Vector3(x, 0, 0), true);
+                Mouse(grab + Vector3.right, false);
+                Assert.Equal(2.2067f, Trans(box).Scale.Value.x, 3);
+
+                Tests.Ecs.EditingJobTests.Tool("ShangYiBu");
+                var scale = Trans(box).Scale.Value;
+                Assert.Equal((1f, 1f, 1f), ((float)System.Math.Round(scale.x, 3), scale.y, scale.z));
             }
             finally
             {
