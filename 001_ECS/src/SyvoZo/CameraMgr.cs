@@ -178,10 +178,10 @@ namespace SyvoZo
             float sinZ = (float)Math.Sin(z * 0.5f);
             float cosZ = (float)Math.Cos(z * 0.5f);
 
-            float qx = sinX * cosY * cosZ - cosX * sinY * sinZ;
+            float qx = sinX * cosY * cosZ + cosX * sinY * sinZ;
             float qy = cosX * sinY * cosZ - sinX * cosY * sinZ;
             float qz = cosX * cosY * sinZ - sinX * sinY * cosZ;
-            float qw = cosX * cosY * cosZ - sinX * sinY * sinZ;
+            float qw = cosX * cosY * cosZ + sinX * sinY * sinZ;
 
             Vector3 src = Vector3.forward;
             float dx = qx * 2f;
