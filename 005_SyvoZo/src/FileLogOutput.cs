@@ -120,7 +120,7 @@ namespace SyvoZo
 
         private void WriteLog()
         {
-            while (mIsRunning)
+            while (mIsRunning || mWritingLogQueue.Count > 0 || mWaitingLogQueue.Count > 0)
             {
                 // When the local batch is empty, wait for new entries and swap the two queues, so
                 // producers only hold the lock for one enqueue.
@@ -137,7 +137,8 @@ namespace SyvoZo
 
                         (mWritingLogQueue, mWaitingLogQueue) = (mWaitingLogQueue, mWritingLogQueue);
                     }
-                    // Re-checks mIsRunning before draining the newly swapped batch.
+                    // Re-checks the loop before draining the newly swapped batch; after Close it still
+                    // drains what was queued.
                     continue;
                 }
 
@@ -180,8 +181,8 @@ namespace SyvoZo
         }
 
         /// <summary>
-        /// Clears mIsRunning and wakes the writer thread, which then ends; the file is closed once it
-        /// has.
+        /// Clears mIsRunning and wakes the writer thread, which writes what is still queued and then
+        /// ends; the file is closed once it has.
         /// </summary>
         public void Close()
         {

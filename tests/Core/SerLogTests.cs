@@ -34,5 +34,26 @@ namespace Tests.Core
             Assert.DoesNotContain("plain entry", text);
             Assert.DoesNotContain("warning entry", text);
         }
+
+        [Fact]
+        public void WritesTheEntriesStillQueuedWhenTheFileIsClosedAtQuit()
+        {
+            // ten runs that each log two errors and quit at once, often before the writer's thread has woken for them
+            for (int run = 0; run < 10; run++)
+            {
+                EngineHost.Reset();
+                Application.dataPath = Path.Combine(Path.GetTempPath(), "serlog-" + Path.GetRandomFileName());
+                var logDir = Path.Combine(Application.dataPath, "PersistentPath", "Log");
+
+                SerLog.ReInitWriter();   // SerLog keeps one writer a process: the run's own file, as a rollover starts one
+                SerLog.LogError("error entry a" + run);
+                SerLog.LogError("error entry b" + run);
+                Application.Quit();      // closes the writer
+
+                string text = File.ReadAllText(Directory.GetFiles(logDir, "*.txt").Single());
+                Assert.Contains("error entry a" + run + "\n", text);
+                Assert.Contains("error entry b" + run + "\n", text);
+            }
+        }
     }
 }
