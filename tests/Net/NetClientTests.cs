@@ -132,6 +132,19 @@ namespace Tests.Net
         }
 
         [Fact]
+        public void AFailedCallsErrorReachesItsListenerOnTheMainThread()
+        {
+            using var server = new DataCenterServer();
+            using var scene = NetScene.Make(moveOn: false);
+            Start(server);
+            var threads = new List<int>();
+            NetMgr.Main.Bind.onError.AddListener(_ => threads.Add(Thread.CurrentThread.ManagedThreadId));
+            var unknown = NetMgr.Main.Call("GetNothing", "");
+            Assert.True(NetScene.Until(() => unknown.IsCompleted));
+            Assert.Equal(new[] { EngineHost.MainThreadId }, threads);
+        }
+
+        [Fact]
         public void ACallbackCallIsDoneWithOnceItsReplyIsIn()
         {
             using var server = new DataCenterServer();

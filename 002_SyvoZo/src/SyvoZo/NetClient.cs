@@ -488,7 +488,7 @@ namespace SyvoZo
             {
                 case NetRequest.Way.Call:
                     {
-                        CheckCallData(t_command, t_gidStr, data);
+                        PushEvent(() => CheckCallData(t_command, t_gidStr, data));
                     }
                     break;
                 case NetRequest.Way.Send:
@@ -725,8 +725,8 @@ namespace SyvoZo
                 request.mMsg = e.Message;
             }
 
-            // mIsDone is set from the socket thread; the callback itself runs later on the main
-            // thread through PushEvent.
+            // mIsDone is set on the main thread, where the reply was posted; PushEvent then runs the
+            // callback at once.
             request.mIsDone = true;
             if (request.Callback == null)
             {
