@@ -89,13 +89,11 @@ namespace Tests.EngineMath
             CultureInfo.CurrentCulture = new CultureInfo("de-DE");      // 1,5 for one and a half
             try
             {
-                // the scale tool's x handle pulled 1 m out, as EditingJobTests does: the step kept is "1.2067,0,0"
+                // the scale tool's x handle hovered, pressed, pulled 1 m out in quarters and let go, as EditingJobTests
+                // does: the step kept is "1.2067,0,0"
                 var grab = GameGizmos.Instance.TransformGizmos.transform.GetChild(2).GetChild(0).position;
-                Mouse(grab, false);
-                Mouse(grab, false);
-                Mouse(grab, true);
-                for (float x = 0.25f; x <= 1f; x += 0.25f) Mouse(grab + new Vector3(x, 0, 0), true);
-                Mouse(grab + Vector3.right, false);
+                foreach (var (x, down) in new[] { (0f, false), (0f, false), (0f, true), (0.25f, true), (0.5f, true), (0.75f, true), (1f, true), (1f, false) })
+                    Mouse(grab + new Vector3(x, 0, 0), down);
                 Assert.Equal(2.2067f, Trans(box).Scale.Value.x, 3);
 
                 Tests.Ecs.EditingJobTests.Tool("ShangYiBu");
