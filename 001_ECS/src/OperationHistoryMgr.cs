@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Text;
 using UnityEngine;
@@ -1801,9 +1802,9 @@ public class OperationHistoryMgr : Singleton<OperationHistoryMgr>
 
         string[] st = t_str.Split(",");
         Vector3 t_angle = Vector3.zero;
-        float.TryParse(st[0], out t_angle.x);
-        float.TryParse(st[1], out t_angle.y);
-        float.TryParse(st[2], out t_angle.z);
+        float.TryParse(st[0], NumberStyles.Float, CultureInfo.InvariantCulture, out t_angle.x);
+        float.TryParse(st[1], NumberStyles.Float, CultureInfo.InvariantCulture, out t_angle.y);
+        float.TryParse(st[2], NumberStyles.Float, CultureInfo.InvariantCulture, out t_angle.z);
         int t_axis = 0;
         int.TryParse(st[3], out t_axis);
 

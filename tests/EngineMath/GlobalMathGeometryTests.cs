@@ -99,6 +99,12 @@ namespace Tests.EngineMath
                 Tests.Ecs.EditingJobTests.Tool("ShangYiBu");
                 var scale = Trans(box).Scale.Value;
                 Assert.Equal((1f, 1f, 1f), ((float)System.Math.Round(scale.x, 3), scale.y, scale.z));
+
+                // turned 30° about y, then 40° about its own x in the property view: the step kept is "0.8660254,0,-0.5,40"
+                Player.Type("RightWindow/DevInfoView/PropertyView_FBXMODEL/RotateItem/YItem/InputField (TMP)", "30");
+                Player.Type("RightWindow/DevInfoView/PropertyView_FBXMODEL/RotateItem/XItem/InputField (TMP)", "40");
+                Tests.Ecs.EditingJobTests.Tool("ShangYiBu");
+                Assert.Equal(new Vector3Int(0, 30, 0), Trans(box).EulerAngles.Value);
             }
             finally
             {
