@@ -438,6 +438,27 @@ public class ZMCarHoister : MonoBehaviour, IController
                     mSpeed = 0;
                 }
             }
+            else
+            {
+                // A car that can no longer board (its task was stopped while the lift came for
+                // it) is let go, and the lift task ends below.
+                curStacker.isMoveToBridge = false;
+                curStacker = null;
+            }
+        }
+
+        // With no car to load (none found by name, or one let go above), the lift task ends as
+        // RemoveStacker ends one: its queued instructions are dropped and the lift idles.
+        if (curStacker == null)
+        {
+            instructs.Clear();
+            if (curLiftTask != null)
+            {
+                curLiftTask.DevTaskStatus = DevTaskStatus.Done;
+            }
+
+            CurModel.DynamicModel.IsDoingTask = false;
+            MoveStatus.SetValueAndForceNotify(State.静止);
         }
     }
 
@@ -504,6 +525,7 @@ public class ZMCarHoister : MonoBehaviour, IController
             curLiftTask = null;
             instructs.Clear();
             MoveStatus.SetValueAndForceNotify(State.静止);
+            curStacker.isMoveToBridge = false;
             curStacker.transform.SetParent(_galderexSystem._carsRoot);
             // Vector3.zero marks "no saved position", so a car that boarded exactly at the world
             // origin is not moved back.

@@ -131,6 +131,37 @@ namespace Tests.Motion
             Assert.True(RunPaced(() => Vector3.Distance(slot.pos, shelves._goodsRoot.InverseTransformPoint(fed.position)) < 0.01f, 20, 25));
         }
 
+        /// <summary>A parent-child car shelf of two levels and one car, which its level lift carries between them.</summary>
+        static (Entity rack, GALDEREXSystem shelves, WarehouseDevModels devices) TwoLevelsOneCar()
+        {
+            var rack = Shelf("66", new Vector3(0, 0, 6));
+            Type("PropertyView-子母车库", "CargoColumn", 4);
+            Type("PropertyView-子母车库", "CargoLayer", 2);
+            Type("PropertyView-子母车库", "mCarCntInput", 1);
+            Type("PropertyView-子母车库", "mGoodCreateInputField", 0);
+            var devices = rack.ModelTrans.GetComponent<WarehouseDevModels>();
+            Assert.True(RunPaced(() => devices.GetDevsByName("子母车").Count == 1, 30));
+            return (rack, rack.ModelTrans.GetComponent<GALDEREXSystem>(), devices);
+        }
+
+        [Theory]
+        [InlineData(false)]
+        [InlineData(true)]
+        public void AParentChildCarsPathStoppedWhileItsLevelLiftComesForTheCarOrCarriesItLetsBothGoAndStoresAgainWhenPlayed(bool riding)
+        {
+            var (rack, shelves, devices) = TwoLevelsOneCar();
+            var (feed, _) = Conveyors(rack, 0, 1);
+            MakePath("IN", E_PathType.输送线, 8, "木托盘", true, feed, rack);
+            Play("IN");
+            var lift = devices.GetDevsByName("换层提升机").Single();
+            ZMCar car() => devices.GetDevsByName("子母车").Single().Obj.GetComponent<ZMCar>();
+            Assert.True(RunPaced(() => car().isMoveToBridge && (car().transform.parent.name == "载货台") == riding, 60, 25));   // the first goods sent to the other level
+            Play("IN", stop: true);
+            Assert.True(RunPaced(() => !car().isMoveToBridge && !lift.DynamicModel.IsDoingTask, 2));   // the car free to move, the lift to take the next car
+            Play("IN");
+            NothingThrown(() => Assert.True(RunPaced(() => shelves.mStorageDic.Values.Any(s => s[1].Count > 0), 300, 25)));
+        }
+
         [Fact]
         public void TheParentChildCarShelfsColumnCountTypedIntoItsViewIsUndoneFromTheToolBar()
         {
