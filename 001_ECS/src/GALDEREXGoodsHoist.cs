@@ -661,6 +661,9 @@ public class GALDEREXGoodsHoist : MonoBehaviour, IController
         mCurTakeOrPutModel.isPutting = true;
         if (CurPallet == null) return;
         var pallet = CurPallet;
+        // The job is kept with the pallet: before the inbound push ends, the next frame marks this
+        // put done and the hoist may take up its next job.
+        var model = mCurTakeOrPutModel;
         
         if (CurPallet != null)
         {
@@ -699,14 +702,14 @@ public class GALDEREXGoodsHoist : MonoBehaviour, IController
                 var trackNum = Int32.Parse(CurModel.RealCode.Split('-')[0]);
                 // First tries the car serving this exact track and floor. If there is none, it
                 // falls back to the car on the track with the fewest tasks.
-                var devModel = _warehouseDevModels.GetDevByRealCode(CarType + "-" + trackNum + "-" + mCurTakeOrPutModel.floor);
+                var devModel = _warehouseDevModels.GetDevByRealCode(CarType + "-" + trackNum + "-" + model.floor);
                 if(devModel==null)
                 {
                     devModel = _taskCenterSystem.GetMinTaskNumCarByTrack(trackNum, CurModel.RealCode);
                 }
                 if (devModel == null)
                 {
-                    Debug.Log("未找到该设备:" + "ZMC" + trackNum + "-" + mCurTakeOrPutModel.floor);
+                    Debug.Log("未找到该设备:" + "ZMC" + trackNum + "-" + model.floor);
                     return;
                 }
                 var fromFork = 0;
@@ -722,12 +725,12 @@ public class GALDEREXGoodsHoist : MonoBehaviour, IController
                 int forkWorkType = 0;
                 // The key is RealCode plus "-" plus floor, and it must exist in the station
                 // dictionary or the lookup throws.
-                Vector3 stationPos = _stationPosDict[CurModel.RealCode + "-" + mCurTakeOrPutModel.floor.ToString()];
-                Debug.Log("入库任务：" + CurModel.RealCode + "-" + mCurTakeOrPutModel.floor.ToString());
+                Vector3 stationPos = _stationPosDict[CurModel.RealCode + "-" + model.floor.ToString()];
+                Debug.Log("入库任务：" + CurModel.RealCode + "-" + model.floor.ToString());
                 fromPos = stationPos;
-                toFork = mCurTakeOrPutModel.inOrOut == TaskTypeEnum.入库 ?  0 : 1;
+                toFork = model.inOrOut == TaskTypeEnum.入库 ?  0 : 1;
                 fromFork = -1;
-                fromFloor = mCurTakeOrPutModel.floor;
+                fromFloor = model.floor;
                 fromForkPos.x = 0f;
                 // Fork reach is the absolute sideways distance from the car to the station,
                 // measured in the car's local space.
@@ -741,7 +744,7 @@ public class GALDEREXGoodsHoist : MonoBehaviour, IController
                     {
                         CurColunmAndFloor = new Vector2(fromPos.z, fromPos.y)
                     },
-                    ForkWorkType = GetForkType(mCurTakeOrPutModel.inOrOut),
+                    ForkWorkType = GetForkType(model.inOrOut),
                     ForkPos = fromForkPos,
                     StationPos = stationPos,
                     SpeedVec = new Vector3(_warehouseSystem._shelvesDefComponent.ParentCarMaxSpeed.Value * 1f / 100,_warehouseSystem._shelvesDefComponent.ChildCarMaxSpeed.Value * 1f / 100, animatorComp.Speeds[1]*1f/100 ),
@@ -760,8 +763,8 @@ public class GALDEREXGoodsHoist : MonoBehaviour, IController
                     SpeedVec = new Vector3(_warehouseSystem._shelvesDefComponent.ParentCarMaxSpeed.Value * 1f / 100,_warehouseSystem._shelvesDefComponent.ChildCarMaxSpeed.Value * 1f / 100, animatorComp.Speeds[1]*1f/100 ),
                 };
                  _taskCenterSystem.AddZMCTask(fromNode, toNode, devModel.RealCode,this, pallet, null,null,
-                     CurModel.RealCode + "-" + mCurTakeOrPutModel.floor.ToString() + "_" + pallet.name, TaskTypeEnum.入库,
-                     mCurTakeOrPutModel.pathName, trackNum, toFork, fromFloor,mCurTakeOrPutModel.goodsInfo);
+                     CurModel.RealCode + "-" + model.floor.ToString() + "_" + pallet.name, TaskTypeEnum.入库,
+                     model.pathName, trackNum, toFork, fromFloor,model.goodsInfo);
             });
         }
         else

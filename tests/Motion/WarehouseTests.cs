@@ -163,6 +163,30 @@ namespace Tests.Motion
         }
 
         [Fact]
+        public void AParentChildCarShelfsHoistHandsAPalletOnTheLevelItLiftedItToThoughTheNextPathsGoodsFollowAtOnce()
+        {
+            var (rack, shelves, _) = TwoLevelsOneCar();
+            var (feed, _) = Conveyors(rack, 0, 1);
+            MakePath("IN", E_PathType.输送线, 8, "木托盘", true, feed, rack);
+            MakePath("IN2", E_PathType.输送线, 8, "木托盘", true, feed, rack);   // a second inbound path over the same conveyor and hoist
+            Play("IN");
+            Play("IN2");
+            Transform fed = null;
+            bool lifted = false;
+            float? setDown = null;
+            float Height() => shelves._goodsRoot.InverseTransformPoint(fed.position).y;
+            NothingThrown(() => Assert.True(RunPaced(() =>
+            {
+                fed ??= Goods().FirstOrDefault();
+                if (fed == null) return false;
+                lifted |= fed.parent.name == "载货台";                          // on the hoist's platform
+                if (lifted && setDown == null && fed.parent == shelves._goodsRoot) setDown = Height();   // pushed off it at a level
+                return setDown != null && shelves.mStorageDic.Values.Any(s => s[1].Any(slot => slot.goods == fed));
+            }, 200, 25)));
+            Assert.Equal(setDown.Value, Height(), 1);                            // taken by the car and stored on that level
+        }
+
+        [Fact]
         public void TheParentChildCarShelfsColumnCountTypedIntoItsViewIsUndoneFromTheToolBar()
         {
             var rack = Shelf("66", new Vector3(0, 0, 6));                       // no path through it: no confirmation asked
