@@ -285,7 +285,7 @@ namespace ECS.MotionSimulationFuncs
                     //  因为都是由上一个，压进来，要从下一个那里，拿到收货状态
                     //  如果是可以正常收货的
                     //  那么就让其走入收货状态，并记录当前正在操作的收货队列
-                    if (_animatorSystem.Call_GetTheTargetMotion(t_motionInfo._PathEntityIDs[t_pathInfo._IndexInThePath + 1]).Call_IsCanIntoGoods(t_targetPos, _receivingPathName, _goodsInfos[0]._GoodsObj.name))
+                    if (_animatorSystem.Call_GetTheTargetMotion(t_motionInfo._PathEntityIDs[t_pathInfo._IndexInThePath + 1]).Call_IsCanIntoGoods(t_targetPos, _receivingPathName, t_motionInfo._GoodsName))
                     {
                         //  要去取货
                         _lastMotion = _animatorSystem.Call_GetTheTargetMotion(t_motionInfo._PathEntityIDs[t_pathInfo._IndexInThePath - 1]);
@@ -492,11 +492,11 @@ namespace ECS.MotionSimulationFuncs
         }
 
         /// <summary>
-        /// 空动画(等待)
+        /// 空动画(等待)：空闲时轮询等待收货队列
         /// </summary>
         protected void Animator_Null()
         {
-
+            UpdateTheWaitReceiveGoodsQueue();
         }
 
         /// <summary>
