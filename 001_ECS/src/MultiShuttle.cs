@@ -132,14 +132,17 @@ public class MultiShuttle : MonoBehaviour, IController
     public bool isMoveToBridge = false;
 
     /// <summary>
-    /// Only task mode is advanced per frame here. PointModeMoving is never called from this class,
-    /// so point moves set by SetMovePoint do not run unless another caller drives them.
+    /// Each frame advances the mode the car is in: a task, or the point move set by SetMovePoint.
     /// </summary>
     protected void LateUpdate()
     {
         if (stackerWorkType == StackerWorkMode.Task)
         {
             TaskModeMoving();
+        }
+        else
+        {
+            PointModeMoving();
         }
 
     }
