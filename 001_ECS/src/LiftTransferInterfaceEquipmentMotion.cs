@@ -19,6 +19,9 @@ public class LiftTransferInterfaceEquipmentMotion : LiftTransferEquipmentMotion
 
         Stru_MotionInfo t_motion = _motionPaths[0];
 
+        //记录物品移动的目标位置(举升体不调整高度，即其当前的高度)
+        _goodsMoveTargetPos = _bindEquipment.selfObj.transform.position + UnityEngine.Vector3.up * _liftObj.position.y;
+
         // Accepts whenever it is running and idle, with no height match or downstream check.
         return true;
     }
