@@ -293,7 +293,8 @@ namespace EditorMode.UI.LeftTools.SecondLevel_Motion
                         t_tempBool = false;
                         for (int i = 0; i < _dragMoveManager._implictMatchFunc._MatchEquipment.interfaces.Length; i++)
                         {
-                            if (_dragMoveManager._implictMatchFunc._MatchEquipment.interfaces[i].linkInterface != null)
+                            if (_dragMoveManager._implictMatchFunc._MatchEquipment.interfaces[i].linkInterface != null
+                                && _dragMoveManager._implictMatchFunc._MatchEquipment.interfaces[i].linkInterface.selfModel._IsSelected == false)
                             {
                                 SaveTheInterface(ref t_moveDirNum, _dragMoveManager._implictMatchFunc._MatchEquipment.interfaces[i], i);
                                 t_tempBool = true;
