@@ -661,8 +661,8 @@ public class GALDEREXGoodsHoist : MonoBehaviour, IController
         mCurTakeOrPutModel.isPutting = true;
         if (CurPallet == null) return;
         var pallet = CurPallet;
-        // The job is kept with the pallet: before the inbound push ends, the next frame marks this
-        // put done and the hoist may take up its next job.
+        // The job is kept with the pallet: before the push ends, the next frame may mark this put
+        // done and the hoist take up its next job, or a stopped path clear it.
         var model = mCurTakeOrPutModel;
         
         if (CurPallet != null)
@@ -786,10 +786,10 @@ public class GALDEREXGoodsHoist : MonoBehaviour, IController
                 
                 // On paths without a first level, the floor is released and the car stops waiting
                 // for the lift once the pallet has left.
-                if (isWithOutFirstLevel[mCurTakeOrPutModel.pathName])
+                if (isWithOutFirstLevel[model.pathName])
                 {
-                    mFloorBusyList[mCurTakeOrPutModel.floor] = false;
-                    mCurTakeOrPutModel.carModel.Obj.GetComponent<ZMCar>().isWaitHoist = false;
+                    mFloorBusyList[model.floor] = false;
+                    model.carModel.Obj.GetComponent<ZMCar>().isWaitHoist = false;
                 }
                
                 mGoodOnDeviceOut = false;
@@ -798,7 +798,7 @@ public class GALDEREXGoodsHoist : MonoBehaviour, IController
                 if (mCurTakeOrPutModel == null) return;
                 // Hands the goods to the once-per-second poller, which moves them along their path
                 // when the way is free.
-                mWaitingGoodsInfoList.Add(mCurTakeOrPutModel.goodsInfo);
+                mWaitingGoodsInfoList.Add(model.goodsInfo);
             });
         }
     }

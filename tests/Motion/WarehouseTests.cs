@@ -187,6 +187,33 @@ namespace Tests.Motion
         }
 
         [Fact]
+        public void AParentChildCarShelfsOutboundPathStoppedWhileItsHoistPushesAPalletOffStopsCleanly()
+        {
+            var rack = Shelf("66", new Vector3(0, 0, 6));
+            Type("PropertyView-子母车库", "CargoColumn", 4);
+            Type("PropertyView-子母车库", "mGoodCreateInputField", 50);
+            var shelves = rack.ModelTrans.GetComponent<GALDEREXSystem>();
+            var devices = rack.ModelTrans.GetComponent<WarehouseDevModels>();
+            Assert.True(RunPaced(() => Filled(shelves.mStorageDic) == 16, 30));
+            var (_, take) = Conveyors(rack, 0, 1);
+            MakePath("OUT", E_PathType.输送线, 8, "木托盘", true, rack, take);
+            Play("OUT");
+            var hoist = devices.GetDevsByName("货物提升机").Single(d => d.RealCode == "0-1").Obj.GetComponent<GALDEREXGoodsHoist>();
+            bool lifted = false;
+            Assert.True(RunPaced(() =>
+            {
+                var pallet = hoist.CurPallet?.transform;
+                lifted |= pallet != null && pallet.parent.name == "载货台";
+                return lifted && pallet != null && pallet.parent == shelves._goodsRoot;   // being pushed off the platform
+            }, 600, 25));
+            NothingThrown(() =>
+            {
+                Play("OUT", stop: true);
+                RunPaced(() => false, 4, 25);                                      // past the push's end
+            });
+        }
+
+        [Fact]
         public void TheParentChildCarShelfsColumnCountTypedIntoItsViewIsUndoneFromTheToolBar()
         {
             var rack = Shelf("66", new Vector3(0, 0, 6));                       // no path through it: no confirmation asked
