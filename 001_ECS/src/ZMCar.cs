@@ -86,6 +86,10 @@ public class ZMCar : MonoBehaviour, IController
         {
             TaskModeMoving();
         }
+        else
+        {
+            PointModeMoving();
+        }
     }
 
     private IStackerFork mStackerFork;
